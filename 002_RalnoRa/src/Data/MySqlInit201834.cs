@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+namespace RalnoRa.Data
+{
+    /// <summary>
+    /// Version 201834 has no schema changes. It returns empty results for this version.
+    /// </summary>
+    public class MySqlInit201834 : DatabaseInitializerBase
+    {
+        public MySqlInit201834(MySqlDA db) : base(db, DbScriptRunFromVersion.Version201834) { }
+
+        public override Dictionary<string, string> GetColumnCreationDictionary()
+        {
+            return this.ColumnCreationDictionary;
+        }
+
+        public override string GetExecuteCommands()
+        {
+            return string.Empty;
+        }
+
+        public override string GetPostExecuteCommands()
+        {
+            return string.Empty;
+        }
+    }
+}

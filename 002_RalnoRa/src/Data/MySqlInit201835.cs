@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+namespace RalnoRa.Data
+{
+    /// <summary>
+    /// Version 201835 has no schema changes. It returns empty results for this version.
+    /// </summary>
+    public class MySqlInit201835 : DatabaseInitializerBase
+    {
+        public MySqlInit201835(MySqlDA db) : base(db, DbScriptRunFromVersion.Version201835) { }
+
+        public override Dictionary<string, string> GetColumnCreationDictionary()
+        {
+            return this.ColumnCreationDictionary;
+        }
+
+        public override string GetExecuteCommands()
+        {
+            return string.Empty;
+        }
+
+        public override string GetPostExecuteCommands()
+        {
+            return string.Empty;
+        }
+    }
+}

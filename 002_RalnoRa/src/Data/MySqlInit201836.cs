@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace RalnoRa.Data
+{
+    /// <summary>
+    /// Version 201836 has no schema changes. It returns empty results for this version.
+    /// </summary>
+    public class MySqlInit201836: DatabaseInitializerBase
+    {
+        public MySqlInit201836(MySqlDA db) : base(db, DbScriptRunFromVersion.Version201836) { }
+
+        public override Dictionary<string, string> GetColumnCreationDictionary()
+        {
+            return this.ColumnCreationDictionary;
+        }
+
+        public override string GetExecuteCommands()
+        {
+            return string.Empty;
+        }
+
+        public override string GetPostExecuteCommands()
+        {
+            return string.Empty;
+        }
+
+    }
+}

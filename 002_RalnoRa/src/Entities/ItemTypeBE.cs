@@ -1,0 +1,59 @@
+using RalnoRa.Utils;
+
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Item type as an id and description pair.
+    /// </summary>
+    public class ItemTypeBE
+    {
+        private int _initialHashCode;
+        private int _id;
+        private string _description;
+
+        public ItemTypeBE(int Id, string Description)
+        {
+            _id = Id;
+            _description = Description;
+        }
+
+        public ItemTypeBE()
+        {
+            // Only the parameterless constructor records the starting hash; the other leaves it at
+            // zero.
+            _initialHashCode = GetHashCode();
+        }
+
+        public int Id
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
+
+        public string Description
+        {
+            get { return _description; }
+            set { _description = value; }
+        }
+
+        /// <summary>
+        /// Shallow copy; strings are shared, which is harmless since they cannot change.
+        /// </summary>
+        public ItemTypeBE Clone()
+        {
+            return (ItemTypeBE)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Compares the hash taken at construction with the current one; with the default object
+        /// hash this tracks identity, not field values.
+        /// </summary>
+        public bool HasChanges()
+        {
+            if (_initialHashCode != GetHashCode())
+                return true;
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,457 @@
+using System.Collections.Generic;
+using System;
+
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Date-only value that can also carry a textual form, a function name followed by day, month
+    /// or year offsets such as "F [DAYS,5] [MONTHS,-1]". Comparison, equality and hashing use only
+    /// the date, so the function name and offsets are ignored.
+    /// </summary>
+    public class MultiDateTimeBase : IComparable, IFormattable,
+        System.Runtime.Serialization.ISerializable,
+        IComparable<MultiDateTimeBase>, IEquatable<MultiDateTimeBase>
+    {
+
+        private DateTime _dt;
+        private List<ValueOperator> _valueOperators;
+        private string _functionValue;
+
+        //Campos estáticos
+        public static readonly MultiDateTimeBase MaxValue = new MultiDateTimeBase(DateTime.MaxValue);
+        public static readonly MultiDateTimeBase MinValue = new MultiDateTimeBase(DateTime.MinValue);
+
+        /// <summary>
+        /// One offset token, written as "[DAYS,n]", "[MONTHS,n]" or "[YEARS,n]".
+        /// </summary>
+        public class ValueOperator{
+            private TargetValues _targetValue;
+            private decimal _value;
+
+            //Propiedades
+            public TargetValues TargetValue{
+                get { return _targetValue; }
+                set { _targetValue = value; }
+            }
+            public decimal Value{             
+                get { return _value; }
+                set { _value = value; }
+            }
+            //Operadores implicitos
+            public static implicit operator String(ValueOperator vo){
+                string resultValue = "";
+                // A target outside the three handled cases gives an empty string.
+                switch (vo.TargetValue)
+                {
+                    case TargetValues.Days:
+                        resultValue = "[DAYS," + vo.Value.ToString() + "]";
+                        break;
+                    case TargetValues.Months:
+                        resultValue = "[MONTHS," + vo.Value.ToString() + "]";
+                        break;
+                    case TargetValues.Years:
+                        resultValue = "[YEARS," + vo.Value.ToString() + "]";
+                        break;
+                }
+
+                return (resultValue);
+            }
+            /// <summary>
+            /// Tokens that match none of the three prefixes give null rather than throwing.
+            /// </summary>
+            public static implicit operator ValueOperator(string s)
+            {
+                ValueOperator resultValue = null;
+
+                if (s.StartsWith("[DAYS,") && s.EndsWith("]"))
+                {
+                    resultValue = new ValueOperator();
+                    resultValue.TargetValue = TargetValues.Days;
+                    // For "[DAYS,-3]" the split gives "[DAYS" and "-3]", and dropping the bracket
+                    // leaves -3. The number itself must not contain a comma, because everything
+                    // after a second comma is lost. Convert.ToDecimal reads it with the current
+                    // culture.
+                    resultValue.Value = Convert.ToDecimal(s.Split(new char[] { ',' })[1].Replace("]", ""));
+                }
+                else if (s.StartsWith("[MONTHS,") && s.EndsWith("]"))
+                {
+                    resultValue = new ValueOperator();
+                    resultValue.TargetValue = TargetValues.Months;
+                    resultValue.Value = Convert.ToDecimal(s.Split(new char[] { ',' })[1].Replace("]", ""));
+                }
+                else if (s.StartsWith("[YEARS,") && s.EndsWith("]"))
+                {
+                    resultValue = new ValueOperator();
+                    resultValue.TargetValue = TargetValues.Years;
+                    resultValue.Value = Convert.ToDecimal(s.Split(new char[] { ',' })[1].Replace("]", ""));
+                }
+
+                return (resultValue);
+            }
+
+            //Metodos
+            public override String ToString(){
+                return ((string)this);
+            }
+
+
+        }
+
+        public enum TargetValues{ Days, Months, Years}
+
+
+        public MultiDateTimeBase(int year, int month, int day)
+        {
+            _dt = new DateTime(year, month, day);
+        }
+
+        public MultiDateTimeBase(DateTime dateTime)
+        {
+            // Drops hours, minutes, seconds and milliseconds so that every instance sits at
+            // midnight. For example, 14:35:20.500 becomes 00:00:00.000 on the same day.
+            _dt = dateTime.AddHours(-dateTime.Hour).AddMinutes(-dateTime.Minute).AddSeconds(-dateTime.Second).AddMilliseconds(-dateTime.Millisecond);
+        }
+
+        public static TimeSpan operator -(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt - d2._dt;
+        }
+
+        /// <summary>
+        /// The result is truncated to midnight again, so subtracting a few hours from midnight
+        /// lands on midnight of the previous day.
+        /// </summary>
+        public static MultiDateTimeBase operator -(MultiDateTimeBase d, TimeSpan t)
+        {
+            return new MultiDateTimeBase(d._dt - t);
+        }
+
+        public static bool operator !=(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt != d2._dt;
+        }
+
+        /// <summary>
+        /// The result is truncated to midnight again. Adding 36 hours gives the next day, and
+        /// adding 12 hours leaves the date unchanged.
+        /// </summary>
+        public static MultiDateTimeBase operator +(MultiDateTimeBase d, TimeSpan t)
+        {
+            return new MultiDateTimeBase(d._dt + t);
+        }
+
+        public static bool operator <(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt < d2._dt;
+        }
+
+        public static bool operator <=(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt <= d2._dt;
+        }
+
+        public static bool operator ==(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt == d2._dt;
+        }
+
+        public static bool operator >(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt > d2._dt;
+        }
+
+        public static bool operator >=(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt >= d2._dt;
+        }
+
+        public static implicit operator DateTime(MultiDateTimeBase d)
+        {
+            return d._dt;
+        }
+
+        public static implicit operator MultiDateTimeBase(DateTime d)
+        {
+            return new MultiDateTimeBase(d);
+        }
+
+        /// <summary>
+        /// Requires ValueOperators to be set, because only the string conversion creates that list.
+        /// Each token is joined with a single space after the function name.
+        /// </summary>
+        public static implicit operator String(MultiDateTimeBase mdv){
+            
+            string resultValue = null;
+
+            resultValue = mdv._functionValue;
+
+            for (int i = 0; i < mdv._valueOperators.Count; i++){
+                resultValue += " ";
+                resultValue += (string)mdv._valueOperators[i];
+            }
+
+            return (resultValue);
+
+        }
+        /// <summary>
+        /// Splits on single spaces. The first token becomes the function name and each later token
+        /// becomes an offset. The date is set to DateTime.MinValue, because the text carries no
+        /// date.
+        /// </summary>
+        public static implicit operator MultiDateTimeBase(string s){
+
+            MultiDateTimeBase resultValue = new MultiDateTimeBase(DateTime.MinValue);
+
+            var separatedValues = s.Split(new char[] { ' ' });
+
+            resultValue._functionValue = separatedValues[0];
+            resultValue._valueOperators = new List<ValueOperator>();
+
+            for (int i = 0; i < separatedValues.Length; i++)
+            {
+                if (i != 0){
+                    resultValue._valueOperators.Add(separatedValues[i]);
+                }
+            }
+
+            return (resultValue);
+
+        }
+
+        //Propiedades
+
+        public DateTime DateTimeValue{
+            get { return _dt; }
+            set { _dt = value; }
+        }
+
+        public string FunctionValue  {
+            get { return _functionValue; }
+            set { _functionValue = value; }
+        }
+
+        public int Day
+        {
+            get { return _dt.Day; }
+        }
+
+        public DayOfWeek DayOfWeek
+        {
+            get { return _dt.DayOfWeek; }
+        }
+
+        public int DayOfYear
+        {
+            get { return _dt.DayOfYear; }
+        }
+
+        public int Month
+        {
+            get { return _dt.Month; }
+        }
+
+        public static MultiDateTimeBase Today
+        {
+            get { return new MultiDateTimeBase(DateTime.Today); }
+        }
+
+        public int Year
+        {
+            get { return _dt.Year; }
+        }
+        public List<ValueOperator> ValueOperators
+        {
+            get { return _valueOperators; }
+            set { _valueOperators = value; }
+        }
+
+        
+
+
+
+        //Methods
+
+
+        public MultiDateTimeBase AddDays(int value)
+        {
+            // The new instance has only a date, with no function name or offsets.
+            return new MultiDateTimeBase(_dt.AddDays(value));
+        }
+
+        public MultiDateTimeBase AddMonths(int value)
+        {
+            return new MultiDateTimeBase(_dt.AddMonths(value));
+        }
+
+        public MultiDateTimeBase AddYears(int value)
+        {
+            return new MultiDateTimeBase(_dt.AddYears(value));
+        }
+
+        public static int Compare(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1.CompareTo(d2);
+        }
+
+        public int CompareTo(MultiDateTimeBase value)
+        {
+            return _dt.CompareTo(value._dt);
+        }
+
+        public int CompareTo(object value)
+        {
+            return _dt.CompareTo(value);
+        }
+
+        public static int DaysInMonth(int year, int month)
+        {
+            return DateTime.DaysInMonth(year, month);
+        }
+
+        public bool Equals(MultiDateTimeBase value)
+        {
+            return _dt.Equals(value._dt);
+        }
+
+        public override bool Equals(object value)
+        {
+            return (value is MultiDateTimeBase) && _dt.Equals(((MultiDateTimeBase)value)._dt);
+        }
+
+        public override int GetHashCode()
+        {
+            return _dt.GetHashCode();
+        }
+
+        public static bool Equals(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        {
+            return d1._dt.Equals(d2._dt);
+        }
+
+        void System.Runtime.Serialization.ISerializable.GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            // Only the date ticks are written, not the function name or the offsets.
+            info.AddValue("ticks", _dt.Ticks);
+        }
+
+        public static bool IsLeapYear(int year)
+        {
+            return DateTime.IsLeapYear(year);
+        }
+
+        public static MultiDateTimeBase Parse(string s)
+        {
+            return new MultiDateTimeBase(DateTime.Parse(s));
+        }
+
+        public static MultiDateTimeBase Parse(string s, IFormatProvider provider)
+        {
+            return new MultiDateTimeBase(DateTime.Parse(s, provider));
+        }
+
+        public static MultiDateTimeBase Parse(string s, IFormatProvider provider, System.Globalization.DateTimeStyles style)
+        {
+            return new MultiDateTimeBase(DateTime.Parse(s, provider, style));
+        }
+
+        public static MultiDateTimeBase ParseExact(string s, string format, IFormatProvider provider)
+        {
+            return new MultiDateTimeBase(DateTime.ParseExact(s, format, provider));
+        }
+
+        public static MultiDateTimeBase ParseExact(string s, string format, IFormatProvider provider, System.Globalization.DateTimeStyles style)
+        {
+            return new MultiDateTimeBase(DateTime.ParseExact(s, format, provider, style));
+        }
+
+        public static MultiDateTimeBase ParseExact(string s, string[] formats, IFormatProvider provider, System.Globalization.DateTimeStyles style)
+        {
+            return new MultiDateTimeBase(DateTime.ParseExact(s, formats, provider, style));
+        }
+
+        public TimeSpan Subtract(MultiDateTimeBase value)
+        {
+            return this - value;
+        }
+
+        public MultiDateTimeBase Subtract(TimeSpan value)
+        {
+            return this - value;
+        }
+
+        public String ToLongString()
+        {
+            return _dt.ToLongDateString();
+        }
+
+        public String ToShortString()
+        {
+            return _dt.ToShortDateString();
+        }
+
+        public override String ToString()
+        {
+            return ToShortString();
+        }
+
+        public string ToString(IFormatProvider provider)
+        {
+            return _dt.ToString(provider);
+        }
+
+        public string ToString(string format)
+        {
+            // These formats give a date-only "yyyy-MM-dd" result, with no time part.
+            if (format == "O" || format == "o" || format == "s"){
+                return (ToString("yyyy-MM-dd"));
+            }
+
+            // "code" returns the function-and-offsets text instead of a date.
+            if (format == "code"){
+                return((string)this);
+            }
+
+            return _dt.ToString(format);
+        }
+
+        public string ToString(string format, IFormatProvider provider)
+        {
+            return _dt.ToString(format, provider);
+        }
+
+        public static bool TryParse(string s, out MultiDateTimeBase result)
+        {
+            DateTime dt;
+            // When parsing fails, dt is left at DateTime.MinValue, and result still wraps it.
+            bool res = DateTime.TryParse(s, out dt);
+            result = new MultiDateTimeBase(dt);
+            return res;
+        }
+
+        public static bool TryParse(string s, IFormatProvider provider, System.Globalization.DateTimeStyles style, out MultiDateTimeBase result)
+        {
+            DateTime dt;
+            bool res = DateTime.TryParse(s, provider, style, out dt);
+            result = new MultiDateTimeBase(dt);
+            return res;
+        }
+
+        public static bool TryParseExact(string s, string format, IFormatProvider provider, System.Globalization.DateTimeStyles style, out MultiDateTimeBase result)
+        {
+            DateTime dt;
+            bool res = DateTime.TryParseExact(s, format, provider, style, out dt);
+            result = new MultiDateTimeBase(dt);
+            return res;
+        }
+
+        public static bool TryParseExact(string s, string[] formats, IFormatProvider provider, System.Globalization.DateTimeStyles style, out MultiDateTimeBase result)
+        {
+            DateTime dt;
+            bool res = DateTime.TryParseExact(s, formats, provider, style, out dt);
+            result = new MultiDateTimeBase(dt);
+            return res;
+        }
+
+    }
+
+}

@@ -1,0 +1,60 @@
+namespace RalnoRa.Entities.SAFTAO.SAFTAO1_01_01_A {
+    using System.Xml.Serialization;
+
+
+    /// <remarks/>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="urn:OECD:StandardAuditFile-Tax:AO_1.01_01")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="urn:OECD:StandardAuditFile-Tax:AO_1.01_01", IsNullable=false)]
+    [System.SerializableAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    public enum WorkType {
+
+        /// <remarks/>
+        CM,
+
+        /// <remarks/>
+        CC,
+
+        /// <remarks/>
+        GR,
+
+        /// <remarks/>
+        NR,
+
+        /// <remarks/>
+        FO,
+
+        /// <remarks/>
+        NE,
+
+        /// <remarks/>
+        OU,
+
+        /// <remarks/>
+        OR,
+
+        /// <remarks/>
+        PF,
+
+        /// <remarks/>
+        DC,
+
+        /// <remarks/>
+        RP,
+
+        /// <remarks/>
+        RE,
+
+        /// <remarks/>
+        CS,
+
+        /// <remarks/>
+        LD,
+
+        /// <remarks/>
+        RA,
+
+        /// <remarks/>
+        PP,
+    }
+}

@@ -1,0 +1,36 @@
+using RalnoRa.Utils;
+
+namespace RalnoRa.Framework
+{
+    /// <summary>
+    /// Detail panel rendered from a data template, identified by a URI and a key.
+    /// </summary>
+    public class CardDetailDescriptor : DetailDescriptor
+    {
+        public CardDetailDescriptor(string bindingFieldName, string dataTemplateUri, string dataTemplateKey, string header = null)
+            : base(bindingFieldName, header)
+        {
+            DataTemplateUri = dataTemplateUri;
+            DataTemplateKey = dataTemplateKey;
+        }
+
+
+        /// <summary>
+        /// Shallow copy only: reference fields are shared with the original.
+        /// </summary>
+        public override object Clone()
+        {
+            var returnValue = (CardDetailDescriptor)this.MemberwiseClone();
+            return returnValue;
+        }
+
+        public override DetailDescriptorTypes DetailDescriptorType
+        {
+            get
+            {
+                return DetailDescriptorTypes.Card;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace RalnoRa.Utils
+{
+    public static class AssemblyExtensions
+    {
+        /// <summary>
+        /// Returns every type when all load; otherwise only the types that did load and that have a
+        /// static constructor.
+        /// </summary>
+        public static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null && t.TypeInitializer != null);
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using RalnoRa.Resources;
+
+namespace RalnoRa.Utils
+{
+    public enum CashierMovementType
+    {
+        /// <summary>
+        /// NotDefined = 0 has no display name and is the default value.
+        /// </summary>
+        NotDefined = 0,
+        [EnumDisplayName(10155)]
+        Opening = 1,
+
+        [EnumDisplayName(10156)]
+        Inlet = 2,
+
+        [EnumDisplayName(10157)]
+        Outlet = 3,
+
+        [EnumDisplayName(10158)]
+        Depletion = 4,
+
+        [EnumDisplayName(10167)]
+        sales = 5,
+
+        [EnumDisplayName(10168)]
+        Closing = 6
+
+    }
+}

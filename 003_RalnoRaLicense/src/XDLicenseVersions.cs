@@ -1,0 +1,15 @@
+namespace RalnoRa.License
+{
+    /// <summary>
+    /// Sequential from 0, so an unset value reads as XD2014.
+    /// </summary>
+    public enum XDLicenseVersions
+    {
+        XD2014 = 0,
+        XD2015 = 1,
+        XD2016 = 2,
+        XD2017 = 3,
+        XD2018 = 4,
+        XD2019 = 5,
+    }
+}

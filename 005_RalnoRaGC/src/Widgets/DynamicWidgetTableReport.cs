@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using RalnoRa.Framework;
+using RalnoRa.GC.Reports.Data;
+using RalnoRa.GC.Reports.Model;
+
+namespace RalnoRa.GC.Widgets
+{
+
+    /// <summary>
+    /// Holds a session date parameter and the rows handed to the widget.
+    /// </summary>
+    public class DynamicWidgetTableReport : ICloudWidgetDataHolder
+    {
+        private ReportParameter<Date> _sessionDate;
+
+        /// <summary>
+        /// Converts between DateTime and the framework Date on each access; _sessionDate must be
+        /// set before use.
+        /// </summary>
+        public DateTime SessionDate { get => (DateTime)_sessionDate.Value; set => _sessionDate.Value = (Date)value; }
+
+        public List<Dictionary<string, object>> WidgetValues => _widgetValues;
+        private List<Dictionary<string, object>> _widgetValues = new List<Dictionary<string, object>>();
+    }
+}

@@ -1,0 +1,18 @@
+using RalnoRa.Entities;
+using System;
+using System.Collections.Generic;
+using RalnoRa.Store;
+using RalnoRa.Port;
+
+namespace RalnoRa.GC.Widgets
+{
+    /// <summary>
+    /// Exposes report rows as key/value dictionaries for cloud widgets, together with the session
+    /// time each holder reports.
+    /// </summary>
+    interface ICloudWidgetDataHolder
+    {
+        List<Dictionary<string, object>> WidgetValues { get; }
+        DateTime SessionDate { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using RalnoRa.Framework;
+using RalnoRa.GC.Reports.Model;
+
+namespace RalnoRa.GC.Widgets
+{
+    /// <summary>
+    /// Creates the daily-sales widget and applies the saved parameters of its dashboard entry.
+    /// </summary>
+    public class MonthDailySalesFactory : ICloudWidgetFactory
+    {
+        public ICloudWidget CreateWidgetData(DashboardWidget widget)
+        {
+            var salesByTerminal = new MonthDailySales();
+            salesByTerminal.FillWidgetParamValues(widget, false);
+            return salesByTerminal;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using System.Diagnostics;
+using System.CodeDom.Compiler;
+
+namespace UBL_jallaNor
+{
+	[DebuggerStepThrough()]
+	[DesignerCategory("code")]
+	[XmlRoot("CatalogueDocumentReference", Namespace="urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
+	[Serializable()]
+	[GeneratedCode("XmlSchemaClassGenerator", "1.0.0.0")]
+	public class CatalogueDocumentReference : DocumentReferenceType
+	{
+	}
+}

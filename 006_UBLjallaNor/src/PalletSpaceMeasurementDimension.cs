@@ -1,0 +1,19 @@
+namespace UBL_jallaNor {
+    using System.Xml.Serialization;
+    using System;
+    using System.Diagnostics;
+    using System.ComponentModel;
+    using System.CodeDom.Compiler;
+    
+    
+    /// <summary>
+    ///A group of business terms providing information about the allocated space for one pallet, including any overhang.
+    ///</summary>
+    [SerializableAttribute()]
+    [GeneratedCodeAttribute("XmlSchemaClassGenerator", "1.0.0.0")]
+    [DebuggerStepThroughAttribute()]
+    [DesignerCategoryAttribute("code")]
+    [XmlRootAttribute("PalletSpaceMeasurementDimension", Namespace="urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
+    public class PalletSpaceMeasurementDimension : DimensionType {
+    }
+}

@@ -1,0 +1,22 @@
+using System.Diagnostics;
+using System.Xml.Serialization;
+using System.ComponentModel.DataAnnotations;
+using System.Xml.Schema;
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+
+namespace UBL_jallaNor
+{
+	/// <summary>
+	/// Info about TechnicalDocumentReferenceType
+	/// </summary>
+	[GeneratedCodeAttribute("XmlSchemaClassGenerator", "1.0.0.0")]
+	[SerializableAttribute()]
+	[DebuggerStepThroughAttribute()]
+	[DesignerCategoryAttribute("code")]
+	[XmlRootAttribute(ElementName = "TechnicalDocumentReference", Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
+	public class TechnicalDocumentReference : DocumentReferenceType
+	{
+	}
+}

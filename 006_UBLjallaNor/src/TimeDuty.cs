@@ -1,0 +1,17 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using System.Diagnostics;
+
+namespace UBL_jallaNor
+{
+    [GeneratedCode("XmlSchemaClassGenerator", "1.0.0.0")]
+    [Serializable]
+    [DebuggerStepThrough]
+    [DesignerCategory("code")]
+    [XmlRoot("TimeDuty", Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
+    public class TimeDuty : DutyType_2
+    {
+    }
+}

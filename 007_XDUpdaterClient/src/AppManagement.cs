@@ -1,0 +1,64 @@
+using System;
+using System.ServiceProcess;
+
+namespace XDUpdaterClient
+{
+    /// <summary>
+    /// Maps the numeric app code from the command line to the Windows service it controls; code 1
+    /// is the only one handled, so any other value leaves every service untouched.
+    /// </summary>
+    public static class AppManagement
+    {
+        private static void KillXDWebAPI()
+        {
+            try
+            {
+                // Any failure here, such as a missing service or no rights to stop it, is
+                // swallowed, so the update goes on anyway.
+                ServiceController sc = new ServiceController("XDWebAPI");
+                if (sc.Status.Equals(ServiceControllerStatus.Running))
+                {
+                    // Stop only asks the service to stop and returns before it has stopped.
+                    sc.Stop();
+                }
+
+                sc.Refresh();
+            }
+            catch (Exception)
+            { }
+        }
+
+        private static void StartXDWebAPI()
+        {
+            try
+            {
+                ServiceController sc = new ServiceController("XDWebAPI");
+                // A service that is still stopping is not yet Stopped, so it is not started here.
+                if (sc.Status.Equals(ServiceControllerStatus.Stopped))
+                {
+                    sc.Start();
+                }
+
+                sc.Refresh();
+            }
+            catch (Exception)
+            { }
+        }
+
+        public static void KillApp(int app)
+        {
+            if (app == 1)
+            {
+                KillXDWebAPI();
+            }
+        }
+
+        public static void StartApp(int app)
+        {
+            if (app == 1)
+            {
+                StartXDWebAPI();
+            }
+        }
+    }
+}
