@@ -1,7 +1,6 @@
 using System.Data.Common;
 
 using Dapper;
-using Dapper.Contrib.Extensions;
 
 using System.Security.Cryptography.X509Certificates;
 using RalnoRa.Entities;
@@ -12,7 +11,7 @@ namespace RalnoRa.Data
     /// <summary>
     /// Interfaz de clases de acceso a datos
     /// </summary>
-    public interface ISqlDA
+    public partial interface ISqlDA
     {
         /// <summary>
         /// Hace un insert de una linea de un documento y asigna su identificador a la linea
