@@ -212,6 +212,11 @@ namespace RalnoRa.Data
                     {
                         this.Open();
                     }
+                    else if (string.IsNullOrEmpty(_connection.Database) && IsDatabaseCreated())
+                    {
+                        // opened at server level before the database was created
+                        _connection.ChangeDatabase(_database);
+                    }
                     this._transaction = this._connection.BeginTransaction();
                 }
             }
