@@ -2,7 +2,8 @@ namespace RalnoRa.License
 {
     /// <summary>
     /// Numbered from 1 with no 0 member, so default(LicenseModules) names no module and ToText
-    /// gives an empty string for it. Values run from 1 to 107 without gaps, in declaration order.
+    /// gives an empty string for it. Values run from 1 to 107 without gaps, in declaration order;
+    /// the aliases and the members from 1001 on follow them.
     /// Members are matched by these numbers, so renumbering changes which module a stored value
     /// means.
     /// </summary>
@@ -116,8 +117,22 @@ namespace RalnoRa.License
         IAQueryGenerator = 105, // Módulo para geração de Queries AI
         InvoiceImporter = 106, //Módulo para Importação de Faturas AI
         /// <summary>
-        /// This is the highest value. ToText's cases cover exactly 1 to 107.
+        /// This is the highest licence value. ToText's cases cover exactly 1 to 107.
         /// </summary>
         LoyaltySystem = 107, // Módulo de fidelização
+
+        // Names other callers use for the modules above.
+        GDPR = GDPR1,
+        StockControl = StockManagement,
+        eCommerce = OnlineShop,
+        MBWayPayment = MbWayIntegration,
+        GuitaPayment = GuitaIntegration,
+
+        // Modules callers check that no number above stands for. They are numbered apart from the
+        // licence's own so that no licence module number is read as one of them.
+        Payments = 1001, // Pagamentos
+        MBReference = 1002, // Referências MB
+        MBReferenceService = 1003, // Serviço de Referências MB
+        RemoteConnection = 1004, // Ligação Remota
     }
 }

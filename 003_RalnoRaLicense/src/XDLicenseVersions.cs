@@ -11,5 +11,11 @@ namespace RalnoRa.License
         XD2017 = 3,
         XD2018 = 4,
         XD2019 = 5,
+
+        // Layout versions of the licence file, ordered so that a later layout compares greater.
+        Base = 100,
+        Version1 = 101,
+        Version2 = 102,
+        Version3 = 103,
     }
 }
