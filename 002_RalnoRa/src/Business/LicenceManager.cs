@@ -140,6 +140,12 @@ namespace RalnoRa.Business
                 existen = provider.Get(terminalNumber);
             } catch (Exception e) { }
 
+            // A terminal the licence does not hold yet takes one of its places, so it is refused
+            // once the licence has MaxTerminalNumber terminals.
+            if ((existen == null || existen.LicenceNumber != licenceNumber) && !TerminalsAvailableForLicence(licenceNumber))
+            {
+                throw new LicenseMismatchException("Licence {0} has no terminal left: the maximum is {1}.", licenceNumber, XDLicence.MaxTerminalNumber);
+            }
 
             if (existen == null)
             {

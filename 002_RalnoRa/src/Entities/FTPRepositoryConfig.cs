@@ -159,7 +159,7 @@ namespace RalnoRa.Entities
   
                 // The extended archive options are read from the stored JSON only while the GDPR2
                 // module is licensed.
-                if (SolroMex.IsModuleActive(LicenseModules.GDPR2))
+                if (XDLicence.IsModuleActive(LicenseModules.GDPR2))
                 {
                     GroupDocumentsByKeyId = ftpRepositoryConfig.GroupDocumentsByKeyId;
                     SaveDocumentAsPDF = ftpRepositoryConfig.SaveDocumentAsPDF;

@@ -236,10 +236,10 @@ namespace RalnoRa.Entities
         /// Controls show only when the setting is on and the GDPR license module is active.
         /// </summary>
         [JsonIgnore]
-        public bool ShowUIControls => _active && SolroMex.IsModuleActive(LicenseModules.GDPR);
+        public bool ShowUIControls => _active && XDLicence.IsModuleActive(LicenseModules.GDPR);
 
         [JsonIgnore]
-        public bool GDPR2Active => SolroMex.IsModuleActive(LicenseModules.GDPR2);
+        public bool GDPR2Active => XDLicence.IsModuleActive(LicenseModules.GDPR2);
 
         /// <summary>
         /// Returns false on malformed JSON or a null result and leaves the current values untouched

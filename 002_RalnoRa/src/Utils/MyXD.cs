@@ -161,14 +161,14 @@ namespace RalnoRa.Utils
                     // warning.
                     if (!new CodeVerificationManager().Verify(-9999))
                     {
-                        throw new Exceptions.DateWorkErrorException(licenseDateWork, XDLicence.GetDataWorkErrorMessage());
+                        throw new RalnoRa.Exceptions.DateWorkErrorException(licenseDateWork, XDLicence.GetDataWorkErrorMessage());
                     }
                 }
                 else if (licenseDateWork.AddDays(12) <= networkDate.Date)
                 {
                     if (!new CodeVerificationManager().Verify(-9999))
                     {
-                        throw new Exceptions.DateWorkWarningException(licenseDateWork, XDLicence.GetDataWorkWarningMessage(networkDate, licenseDateWork));
+                        throw new RalnoRa.Exceptions.DateWorkWarningException(licenseDateWork, XDLicence.GetDataWorkWarningMessage(networkDate, licenseDateWork));
                     }
                 }
             }
@@ -231,14 +231,14 @@ namespace RalnoRa.Utils
             {
                 if (new Business.XDUpdateManager().IsUpdateAvailable())
                 {
-                    throw new Exceptions.Boot001_0WarningException();
+                    throw new RalnoRa.Exceptions.Boot001_0WarningException();
                 }
             }
             else if (licBootData.Boot001 == 2)
             {
                 if (new Business.XDUpdateManager().IsUpdateAvailable())
                 {
-                    throw new Exceptions.Boot001_1WarningException();
+                    throw new RalnoRa.Exceptions.Boot001_1WarningException();
                 }
             }
 
@@ -246,17 +246,17 @@ namespace RalnoRa.Utils
             // are not evaluated.
             if (licBootData.Boot002 == 1)
             {
-                throw new Exceptions.Boot002WarningException(licBootData.Boot002Message);
+                throw new RalnoRa.Exceptions.Boot002WarningException(licBootData.Boot002Message);
             }
 
             if (licBootData.Boot003 == 1)
             {
-                throw new Exceptions.Boot003WarningException();
+                throw new RalnoRa.Exceptions.Boot003WarningException();
             }
 
             if (licBootData.Boot004 == 1)
             {
-                throw new Exceptions.Boot004WarningException();
+                throw new RalnoRa.Exceptions.Boot004WarningException();
             }
 
             // A partner block always throws. It is an error once the block date is reached, and a
@@ -268,11 +268,11 @@ namespace RalnoRa.Utils
 
                 if (blockDate.Date <= currentDate)
                 {
-                    throw new Exceptions.LicPartnerBlockErrorException(blockDate, XDLicence.GetLicPartnerBlockErrorMessage(blockDate));
+                    throw new RalnoRa.Exceptions.LicPartnerBlockErrorException(blockDate, XDLicence.GetLicPartnerBlockErrorMessage(blockDate));
                 }
                 else
                 {
-                    throw new Exceptions.LicPartnerBlockWarningException(blockDate, XDLicence.GetLicPartnerBlockWarningMessage(blockDate));
+                    throw new RalnoRa.Exceptions.LicPartnerBlockWarningException(blockDate, XDLicence.GetLicPartnerBlockWarningMessage(blockDate));
                 }
             }
         }

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -13,11 +14,11 @@ namespace RalnoRa.Utils
     /// <summary>
     /// Client for the licensing web service. Every call posts a form to WEB_SERVICE_URI plus the
     /// operation name and reads the reply as JSON. When MyXD.ValidateOnlineLicense is off, no
-    /// request is sent.
+    /// request is sent. The address is the application setting "MyXDServiceUri" when it is set.
     /// </summary>
     internal class MyXDOldService
     {
-        private const String WEB_SERVICE_URI = "https://licensing.example/";
+        private static readonly String WEB_SERVICE_URI = ConfigurationManager.AppSettings["MyXDServiceUri"] ?? "https://licensing.example/";
 
         /// <summary>
         /// Typed list of operation names. ToString gives the path segment that is appended to
