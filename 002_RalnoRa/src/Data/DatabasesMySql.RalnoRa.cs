@@ -2,7 +2,6 @@ using MySqlConnector;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Common;
-using RalnoRa.Licensing.SourceCode.Models;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data

@@ -8,7 +8,6 @@ using RalnoRa.Utils;
 using RalnoRa.Entities.Keeper;
 using RalnoRa.Entities;
 using RalnoRa.Data.TransferDTO;
-using RalnoRa.Core;
 using DataTable = System.Data.DataTable;
 
 namespace RalnoRa.Data
