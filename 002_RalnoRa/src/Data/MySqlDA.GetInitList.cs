@@ -54,34 +54,6 @@ namespace RalnoRa.Data
             dbsInitList.Add(new MySqlInit201759(this));
             dbsInitList.Add(new MySqlInit201760(this));
             dbsInitList.Add(new MySqlInit201761(this));
-            dbsInitList.Add(new MySqlInit201763(this));
-            // Suffixed steps such as 201763B sit right after the step with the same number and run
-            // after it.
-            dbsInitList.Add(new MySqlInit201763B(this));
-            dbsInitList.Add(new MySqlInit201765(this));
-            dbsInitList.Add(new MySqlInit201766(this));
-            dbsInitList.Add(new MySqlInit201768(this));
-            dbsInitList.Add(new MySqlInit201804(this));
-            dbsInitList.Add(new MySqlInit201806(this));
-            dbsInitList.Add(new MySqlInit201807(this));
-            dbsInitList.Add(new MySqlInit201808(this));
-            dbsInitList.Add(new MySqlInit201809(this));
-            dbsInitList.Add(new MySqlInit201810(this));
-            dbsInitList.Add(new MySqlInit201811(this));
-            dbsInitList.Add(new MySqlInit201812(this));
-            dbsInitList.Add(new MySqlInit201813(this));
-            dbsInitList.Add(new MySqlInit201815(this));
-            dbsInitList.Add(new MySqlInit201816(this));
-            dbsInitList.Add(new MySqlInit201817(this));
-            dbsInitList.Add(new MySqlInit201817B(this));
-            dbsInitList.Add(new MySqlInit201818(this));
-            dbsInitList.Add(new MySqlInit201819(this));
-            dbsInitList.Add(new MySqlInit201820(this));
-            dbsInitList.Add(new MySqlInit201821(this));
-            dbsInitList.Add(new MySqlInit201822(this));
-            dbsInitList.Add(new MySqlInit201823(this));
-            dbsInitList.Add(new MySqlInit201824(this));
-            dbsInitList.Add(new MySqlInit201825(this));
             dbsInitList.Add(new MySqlInit201826(this));
             dbsInitList.Add(new MySqlInit201827(this));
             dbsInitList.Add(new MySqlInit201828(this));
@@ -143,31 +115,7 @@ namespace RalnoRa.Data
             dbsInitList.Add(new MySqlInit202104(this));
             dbsInitList.Add(new MySqlInit202105(this));
             dbsInitList.Add(new MySqlInit202106(this));
-            dbsInitList.Add(new MySqlInit202107(this));
-            dbsInitList.Add(new MySqlInit202108(this));
-            dbsInitList.Add(new MySqlInit202110(this));
-            dbsInitList.Add(new MySqlInit202112(this));
-            dbsInitList.Add(new MySqlInit202113(this));
-            dbsInitList.Add(new MySqlInit202114(this));
-            dbsInitList.Add(new MySqlInit202117(this));
             dbsInitList.Add(new MySqlInit202118(this));
-            dbsInitList.Add(new MySqlInit202120(this));
-            dbsInitList.Add(new MySqlInit202122(this));
-            dbsInitList.Add(new MySqlInit202123(this));
-            dbsInitList.Add(new MySqlInit202125(this));
-            dbsInitList.Add(new MySqlInit202202(this));
-            dbsInitList.Add(new MySqlInit202204(this));
-            dbsInitList.Add(new MySqlInit202205(this));
-            dbsInitList.Add(new MySqlInit202207(this));
-            dbsInitList.Add(new MySqlInit202301(this));
-            dbsInitList.Add(new MySqlInit202304(this));
-            dbsInitList.Add(new MySqlInit202305(this));
-            dbsInitList.Add(new MySqlInit202308(this));
-            dbsInitList.Add(new MySqlInit202309(this));
-            dbsInitList.Add(new MySqlInit202310(this));
-            dbsInitList.Add(new MySqlInit202311(this));
-            dbsInitList.Add(new MySqlInit202312(this));
-            dbsInitList.Add(new MySqlInit202314(this));
 
             #endregion
 
@@ -175,7 +123,6 @@ namespace RalnoRa.Data
 
             // Append new steps here, after the last 2024 entry, so that they run after every
             // earlier step.
-            dbsInitList.Add(new MySqlInit202401(this));
             dbsInitList.Add(new MySqlInit202402(this));
             #endregion
 

@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+
+namespace  RalnoRa.Data 
+{
+    /// <summary>
+    /// Base de datos de partida: stock, bank payment details, business accounts, price tables, covenant agreements, sales zones, suppliers
+    /// </summary>
+    public class MySqlInitFirstVersion7 : DatabaseInitializerBase
+    {
+        public MySqlInitFirstVersion7(MySqlDA db) : base(db, DbScriptRunFromVersion.Version201735) { }
+
+        public override Dictionary<string, string> GetColumnCreationDictionary()
+        {
+            return ColumnCreationDictionary;
+        }
+
+        /// <summary>
+        /// Tables in their plainest form: the key and the columns the program's SQL uses that no
+        /// later step adds. Every statement is CREATE TABLE IF NOT EXISTS, so it can be re-run.
+        /// </summary>
+        public override string GetExecuteCommands()
+        {
+            return @"
+                    CREATE TABLE IF NOT EXISTS ItemStock
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            ItemKeyId VARCHAR(25) NULL,
+                            WarehouseId INT NULL,
+                            AttributeCode VARCHAR(50) NULL,
+                            AvailableQuantity DECIMAL(18,6) NULL,
+                            CustomerOrderQuantity DECIMAL(18,6) NULL,
+                            CustomerConsignmentQuantity DECIMAL(18,6) NULL,
+                            SupplierOrderQuantity DECIMAL(18,6) NULL,
+                            SupplierConsignmentQuantity DECIMAL(18,6) NULL,
+                            LastCostPrice DECIMAL(18,6) NULL,
+                            LastEntrance DATETIME NULL,
+                            LastExit DATETIME NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS PaymentBankDetails
+                        (
+                            AccountNumber VARCHAR(50) NULL,
+                            Amount DECIMAL(18,6) NULL,
+                            BankDescription VARCHAR(255) NULL,
+                            BankKeyId VARCHAR(50) NULL,
+                            CheckSequenceNumber VARCHAR(50) NULL,
+                            DeferredDate DATETIME NULL,
+                            DocumentTypeId INT NULL,
+                            ImageGuid VARCHAR(50) NULL,
+                            Number INT NULL,
+                            Observation TEXT NULL,
+                            PaymentMechanism VARCHAR(255) NULL,
+                            PaymenttypeId INT NULL,
+                            SerieId INT NULL,
+                            Guid VARCHAR(50) NOT NULL,
+                            Type INT NULL,
+                            DocumentIdentifier VARCHAR(255) NULL,
+                            PRIMARY KEY (Guid)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS BusinessAccounts
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            Name VARCHAR(255) NULL,
+                            Type INT NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS BusinessAccountLedger
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            Amount DECIMAL(18,6) NULL,
+                            BalanceType INT NULL,
+                            BusinessAccountId INT NULL,
+                            CreationDate DATETIME NULL,
+                            CurrencyId INT NULL,
+                            CurrencyRate DECIMAL(18,6) NULL,
+                            DocumentNumber INT NULL,
+                            DocumentSerieId INT NULL,
+                            DocumentTypeId INT NULL,
+                            EntityKeyId VARCHAR(50) NULL,
+                            IsPending TINYINT(1) NULL,
+                            PaymentDate DATETIME NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS CustomerCovenantAgreements
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            CovenantId INT NULL,
+                            EntityKeyId VARCHAR(50) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS CovenantAgreementItems
+                        (
+                            Id VARCHAR(50) NOT NULL,
+                            ItemKeyId VARCHAR(50) NULL,
+                            Description VARCHAR(255) NULL,
+                            Quantity DECIMAL(18,6) NULL,
+                            NetPrice DECIMAL(18,6) NULL,
+                            TaxIncludedPrice DECIMAL(18,6) NULL,
+                            UnitPrice DECIMAL(18,6) NULL,
+                            Discount DECIMAL(18,6) NULL,
+                            AttributesKey VARCHAR(50) NULL,
+                            Reference VARCHAR(255) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS SalesZone
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            Description VARCHAR(255) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS PriceTables
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS PriceTableItems
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemSupplier
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            CostPriceDate DATETIME NULL,
+                            CurrencyKeyId VARCHAR(50) NULL,
+                            CurrencyRate DECIMAL(18,6) NULL,
+                            Discount1 DECIMAL(18,6) NULL,
+                            Discount2 DECIMAL(18,6) NULL,
+                            Discount3 DECIMAL(18,6) NULL,
+                            ItemId VARCHAR(50) NULL,
+                            LastDocNumber INT NULL,
+                            LastDocSeries INT NULL,
+                            LastDocType INT NULL,
+                            LastNetAmount DECIMAL(18,6) NULL,
+                            LastQuantity DECIMAL(18,6) NULL,
+                            MinOrder DECIMAL(18,6) NULL,
+                            NetPrice DECIMAL(18,6) NULL,
+                            RetailPrice DECIMAL(18,6) NULL,
+                            SupplierId VARCHAR(50) NULL,
+                            SupplierItemId VARCHAR(50) NULL,
+                            UnitOfMeasure INT NULL,
+                            AttributeKey VARCHAR(255) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS DocumentsReferences
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            DestinationBodyGuid VARCHAR(50) NULL,
+                            DestinationDocumentGuid VARCHAR(50) NULL,
+                            OriginBodyGuid VARCHAR(50) NULL,
+                            OriginDocumentGuid VARCHAR(50) NULL,
+                            RelationType INT NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS CheckingAccountCards
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            Amount DECIMAL(18,6) NULL,
+                            CardNumber VARCHAR(50) NULL,
+                            CreationDate DATETIME NULL,
+                            Description VARCHAR(255) NULL,
+                            Flow INT NULL,
+                            FlowType INT NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ConsignedItems
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemBatchStock
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemBatchStockOrders
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemIssue
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            ItemKeyId VARCHAR(50) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemIssueDetail
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemIssueStock
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemIssueStockOrders
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS MBWayPaymentDetails
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS MBReferencesGroup
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            DocumentGuid VARCHAR(50) NULL,
+                            GroupGuid VARCHAR(50) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ItemContractDetail
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS DetailItemAttributeMapping
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS ManualItemPriceChanges
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            PRIMARY KEY (Id)
+                        );
+                    ";
+        }
+
+        public override string GetPostExecuteCommands()
+        {
+            return "";
+        }
+    }
+}

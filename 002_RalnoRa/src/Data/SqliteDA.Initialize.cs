@@ -1,0 +1,40 @@
+using System;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Data
+{
+    public partial class SqliteDA
+    {
+        private readonly object transactionLock = new object();
+
+        /// <summary>
+        /// Opens the database file and brings it up to date with the update scripts. The program
+        /// has no SQLite schema creation, so the file must exist with its structure and its XConfig
+        /// row; a missing file is refused.
+        /// </summary>
+        public void InitializeDatabase(ILogicUI logicUI, bool skipWindows)
+        {
+            Open();
+            if (_flagNewDatabase)
+            {
+                Close();
+                throw new InvalidOperationException("SQLite database " + _database + " does not exist: the program creates MySQL databases only, a SQLite database must be supplied with its structure.");
+            }
+
+            if (!skipWindows && logicUI != null)
+                _demoData = logicUI.GetDemoData();
+
+            if (IniFile.VerifyDatabase.Trim().ToUpper() == "ON")
+            {
+                VerifyDatabase();
+            }
+
+            XConfigProvider xConfigProvider = new XConfigProvider(new DbUniversal(2, _userName, _password, _database, _server, _port, _extraOptions, ""));
+            XConfigBE xconf = xConfigProvider.Get(IniFile.ConfigID);
+            if (xconf != null)
+            {
+                RunUpdateScripts(xConfigProvider, xconf, false);
+            }
+        }
+    }
+}
