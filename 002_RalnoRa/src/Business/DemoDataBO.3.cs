@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using RalnoRa.Business.Cache;
 using RalnoRa.Utils;
 using RalnoRa.Entities;
-using RalnoRa.Utils.Extension;
 
 namespace RalnoRa.Business
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using RalnoRa.Dal.DBContext;
 using RalnoRa.License;
 using RalnoRa.Utils;
-using RalnoRa.Standard.Serializable;
 
 namespace RalnoRa.Business
 {
