@@ -53,6 +53,8 @@ namespace RalnoRa.Utils
         public static bool MySQLRebuildIndex = false;
         public static bool BackupWithMySQLDump = false;
         public static string MySQLDumpPath = "mysqldump";
+        /// <summary>Business model (RalnoRa.Utils.BusinessModel) of the base data put in a new database; 1 = PT_AT.</summary>
+        public static int DemoBusinessModel = 1;
         public static bool OfflineSystemActive = false;
         public static int OfflineDbPort = 3306;
         public static string OfflineDbUser = "root";

@@ -1,0 +1,113 @@
+using System;
+using RalnoRa.Data;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Start
+{
+    /// <summary>
+    /// Starts the program without its screens: reads the settings (xd.ini beside the program), opens
+    /// the database and brings its structure up to date, loads the licence and the terminal, then
+    /// runs typed commands, one a line from standard input, or the one command given as arguments.
+    /// </summary>
+    public static partial class Program
+    {
+        public static int Main(string[] args)
+        {
+            try
+            {
+                Boot();
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                Console.Error.WriteLine("Start failed: " + ex.GetType().Name + ": " + ex.Message);
+                return 1;
+            }
+
+            if (args.Length > 0)
+            {
+                RunCommand(string.Join(" ", args));
+                return 0;
+            }
+
+            Console.WriteLine("Ready. Commands: status, quit");
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (!RunCommand(line))
+                    break;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The steps the main window took before it showed itself, in their order. The licence comes
+        /// before the database, because the structure check reads the licensed program and country.
+        /// </summary>
+        private static void Boot()
+        {
+            IniFile.Load();
+            Console.WriteLine("Settings: " + IniFile.FilePath);
+
+            Db.IncrementedSplash += (sender, e) => { if (!string.IsNullOrEmpty(e.Message)) Console.WriteLine(e.Message); };
+
+            XDLicence.Load();
+            Console.WriteLine("Licence: " + LicenceState());
+
+            Db.Configure();
+            Db.Connect();
+            Console.WriteLine("Database: " + IniFile.DbServer + ":" + IniFile.DbPort + " " + IniFile.DbName);
+
+            bool done = false;
+            InitializeDatabase(ref done);
+            if (!done)
+                throw new NotSupportedException("the database structure check is not part of this build");
+
+            done = false;
+            LoadTerminal(ref done);
+            if (!done)
+                throw new NotSupportedException("the terminal check is not part of this build");
+        }
+
+        /// <summary>Runs one command; false when the command ends the program.</summary>
+        private static bool RunCommand(string line)
+        {
+            string command = line.Trim().ToLowerInvariant();
+            switch (command)
+            {
+                case "":
+                    return true;
+                case "quit":
+                case "exit":
+                    return false;
+                case "status":
+                    PrintStatus();
+                    return true;
+                default:
+                    Console.WriteLine("Unknown command: " + command + " (commands: status, quit)");
+                    return true;
+            }
+        }
+
+        private static void PrintStatus()
+        {
+            bool done = false;
+            PrintDatabaseStatus(ref done);
+            if (!done)
+                Console.WriteLine("Database: " + IniFile.DbName);
+            Console.WriteLine("Licence: " + LicenceState());
+        }
+
+        private static string LicenceState()
+        {
+            if (XDLicence.GetObject() == null)
+                return "none (" + Constant.LicFile + " not found or unreadable)";
+            return (XDLicence.ValidLicense ? "valid" : "not valid") + ", number " + XDLicence.Number + ", program " + XDLicence.XDProgram;
+        }
+
+        // Boot.cs, which needs the data layer's structure check, TerminalProvider and XConfigProvider.
+        static partial void InitializeDatabase(ref bool done);
+        static partial void LoadTerminal(ref bool done);
+        static partial void PrintDatabaseStatus(ref bool done);
+    }
+}
