@@ -90,5 +90,13 @@ namespace RalnoRa.Tests
             Assert.False(_db.IndexExists("Items", "IX_Other"));
             Assert.True(_db.ColumnExists("items", "DESCRIPTION"));
         }
+
+        [Fact]
+        public void ServerPassesTheCriticalConfigurationCheck()
+        {
+            // the private MariaDB runs with lower_case_table_names=1 and InnoDB, as the program needs
+            MySqlDA da = (MySqlDA)_db.Connection();
+            da.MySqlConfigurationCriticalCheck();
+        }
     }
 }
