@@ -1,4 +1,4 @@
-using CommonStructures;
+using RalnoRa.Entities.CommonStructures;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

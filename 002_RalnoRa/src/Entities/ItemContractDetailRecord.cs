@@ -1,0 +1,21 @@
+namespace RalnoRa.Entities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using RalnoRa.Entities.CommonStructures;
+    using RalnoRa.Utils;
+
+    public class ItemContractDetailRecord
+    {
+        public string ComponentKeyId { get; set; }
+        public string ComponentStringHolder { get; set; }
+        public int DetailType { get; set; }
+        public decimal MaxQuantity { get; set; }
+        public decimal MaxValue { get; set; }
+        public string RecordGuid { get; set; }
+        public decimal TotalQuantity { get; set; }
+        public decimal TotalValue { get; set; }
+    }
+}

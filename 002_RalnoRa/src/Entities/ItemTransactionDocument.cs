@@ -1,0 +1,52 @@
+namespace RalnoRa.Entities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using RalnoRa.Entities.CommonStructures;
+    using RalnoRa.Utils;
+
+    public class ItemTransactionDocument : ExtendableObject
+    {
+        public string ATCUD { get; set; }
+
+        public string CarrierDescription { get; set; }
+        public int CheckingAccountFlow { get; set; }
+        public DateTime CreateDate { get; set; }
+        public DocumentCurrencyBE Currency { get; set; }
+        public bool Deleted { get; set; }
+        public List<SalesDocumentDetail> Details { get; set; }
+        public string DocumentIdentifier { get; set; }
+        public string DocumentKeyId { get; set; }
+        public List<DocumentReferenceBE> DocumentReferences { get; set; }
+        public string DocumentSeriesId { get; set; }
+        public string EmissionReason { get; set; }
+        public Entity Entity { get; set; }
+        public string EntityId { get; set; }
+        public Guid Guid { get; set; }
+        public bool HasIssuedVoucher { get; set; }
+        public bool HasTaxIncludedPrices { get; set; }
+        public string InvoiceType { get; set; }
+        public bool IsNew { get; set; }
+        public bool IsSuspended { get; set; }
+        public Voucher IssuedVoucher { get; set; }
+        public DateTime LastChange { get; set; }
+        public Address LoadPlace { get; set; }
+        public DateTime LoadPlaceDate { get; set; }
+        public int Number { get; set; }
+        public DocumentPrimaryKey? OriginReference { get; set; }
+        public decimal PaidAmount { get; set; }
+        public List<object> PaymentDetails { get; set; }
+        public PaymentTypeBE PaymentType { get; set; }
+        public int Points { get; set; }
+        public UserBE SalesMan { get; set; }
+        public int Series { get; set; }
+        public XConfigDocumentsSeriesBE SeriesEntity { get; set; }
+        public decimal TotalAmount { get; set; }
+        public int Type { get; set; }
+        public XConfigDocumentsTypesBE TypeEntity { get; set; }
+        public Address UnloadPlace { get; set; }
+        public DateTime UnloadPlaceDate { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace RalnoRa.Entities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using RalnoRa.Entities.CommonStructures;
+    using RalnoRa.Utils;
+
+    public class SalesDocumentExtraInfo
+    {
+        public string Status { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace RalnoRa.Entities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using RalnoRa.Entities.CommonStructures;
+    using RalnoRa.Utils;
+
+    public class SalesPromoBE : ExtendableObject
+    {
+        public DateTime EndDate { get; set; }
+        public DateTime InitialDate { get; set; }
+        public List<object> PromoItems { get; set; }
+        public string TerminalList { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+namespace RalnoRa.Entities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using RalnoRa.Entities.CommonStructures;
+    using RalnoRa.Utils;
+
+    public class ServiceOrderDetail
+    {
+        public int DefaultTaxId { get; set; }
+        public string Description { get; set; }
+        public Guid DocumentGuid { get; set; }
+        public Guid Guid { get; set; }
+        public string Imei { get; set; }
+        public ItemBE Item { get; set; }
+        public ItemGroupBE ItemGroup { get; set; }
+        public string ItemKeyId { get; set; }
+        public Price Price { get; set; }
+        public decimal Quantity { get; set; }
+        public string SerialNumber { get; set; }
+        public DetailStateType State { get; set; }
+        public TaxValue TaxValue { get; set; }
+    }
+}

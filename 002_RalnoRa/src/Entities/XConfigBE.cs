@@ -1,0 +1,141 @@
+namespace RalnoRa.Entities
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    using RalnoRa.Entities.CommonStructures;
+    using RalnoRa.Utils;
+
+    public class XConfigBE
+    {
+        public bool AskNumberPersons { get; set; }
+        public bool AutoCloseSession { get; set; }
+        public DateTime AutoCloseTime { get; set; }
+        public List<BarcodeMaskBE> BarcodeMasks { get; set; }
+        public BusinessModel BizModel { get; set; }
+        public string BusinessDataGlobal { get; set; }
+        public bool CancelRequestByBar { get; set; }
+        public string CardPrefix { get; set; }
+        public bool CashVatRegime { get; set; }
+        public bool ChangeCustomerData { get; set; }
+        public int CloakEnd { get; set; }
+        public int CloakIni { get; set; }
+        public bool CloakIsExtra { get; set; }
+        public bool CloseDayCashier { get; set; }
+        public bool CloseDaySendEmail { get; set; }
+        public bool ClosedFridays { get; set; }
+        public bool ClosedMondays { get; set; }
+        public bool ClosedSaturdays { get; set; }
+        public bool ClosedSundays { get; set; }
+        public bool ClosedThursdays { get; set; }
+        public bool ClosedTuesdays { get; set; }
+        public bool ClosedWednesdays { get; set; }
+        public string CompanyID { get; set; }
+        public string CompanyInformation { get; set; }
+        public bool CustomerFields { get; set; }
+        public bool CustomerLineDiscount { get; set; }
+        public Guid DatabaseIdentifier { get; set; }
+        public DatabaseResourcesConfig DbResourceConfig { get; set; }
+        public int DefaultCurrency { get; set; }
+        public int DefaultPaymentType { get; set; }
+        public int DefaultSerie { get; set; }
+        public bool DeliveryServiceTax { get; set; }
+        public int DeliveryTaxesGroupId { get; set; }
+        public List<EmailConfigurationUsage> EmailConfigs { get; set; }
+        public bool ExclusiveBoards { get; set; }
+        public bool FamixAlphaSort { get; set; }
+        public int FixOffer { get; set; }
+        public bool HoldingTax { get; set; }
+        public int ICDocumentTypeId { get; set; }
+        public int ICPaymentTypeId { get; set; }
+        public int ICPriceLine { get; set; }
+        public int Id { get; set; }
+        public int InvoiceCounter { get; set; }
+        public string ItemPrefix { get; set; }
+        public string Language1 { get; set; }
+        public string Language2 { get; set; }
+        public string Language3 { get; set; }
+        public string Language4 { get; set; }
+        public string Language5 { get; set; }
+        public string LanguageIcon1 { get; set; }
+        public string LanguageIcon2 { get; set; }
+        public string LanguageIcon3 { get; set; }
+        public string LanguageIcon4 { get; set; }
+        public string LanguageIcon5 { get; set; }
+        public DateTime LastSessionClose { get; set; }
+        public bool LockAfterSCONTA { get; set; }
+        public int ManualInvoiceCounter { get; set; }
+        public bool ManualMovementsCashier { get; set; }
+        public int MaxOfferQty { get; set; }
+        public bool OnlineStock { get; set; }
+        public int OrderCounter { get; set; }
+        public int OrderCounterDelivery { get; set; }
+        public bool OrdersById { get; set; }
+        public DateTime OsDate { get; set; }
+        public XConfigMisc OtherConfigurations { get; set; }
+        public string PasswordAT { get; set; }
+        public bool PrintByFiles { get; set; }
+        public bool PrintFreePass { get; set; }
+        public string Printer1 { get; set; }
+        public string Printer10 { get; set; }
+        public string Printer11 { get; set; }
+        public string Printer12 { get; set; }
+        public string Printer13 { get; set; }
+        public string Printer14 { get; set; }
+        public string Printer15 { get; set; }
+        public string Printer16 { get; set; }
+        public string Printer17 { get; set; }
+        public string Printer18 { get; set; }
+        public string Printer19 { get; set; }
+        public string Printer2 { get; set; }
+        public string Printer20 { get; set; }
+        public string Printer21 { get; set; }
+        public string Printer22 { get; set; }
+        public string Printer23 { get; set; }
+        public string Printer3 { get; set; }
+        public string Printer4 { get; set; }
+        public string Printer5 { get; set; }
+        public string Printer6 { get; set; }
+        public string Printer7 { get; set; }
+        public string Printer8 { get; set; }
+        public string Printer9 { get; set; }
+        public int RegionId { get; set; }
+        public bool ResetOrderCounter { get; set; }
+        public string SalePoint1 { get; set; }
+        public string SalePoint2 { get; set; }
+        public string SalePoint3 { get; set; }
+        public string SalePoint4 { get; set; }
+        public string SalePoint5 { get; set; }
+        public bool SalesManLine { get; set; }
+        public bool SearchByGlassButton { get; set; }
+        public int SecoundDefaultCurrency { get; set; }
+        public bool SerieCardsOnly { get; set; }
+        public bool ServiceTaxAfterDiscount { get; set; }
+        public int ServiceTaxRule { get; set; }
+        public bool ServiceTaxType { get; set; }
+        public int ServiceTxTaxesId { get; set; }
+        public decimal ServiceTxtTax { get; set; }
+        public int Session { get; set; }
+        public DateTime SessionDate { get; set; }
+        public int Shift { get; set; }
+        public string SignatureHashManualPT { get; set; }
+        public string SignatureHashPT { get; set; }
+        public string SignatureHashSubPT { get; set; }
+        public int SignatureVersionPT { get; set; }
+        public SortConfig SortConfiguration { get; set; }
+        public int SubTotalCounter { get; set; }
+        public string TaxCountryRegion { get; set; }
+        public bool TransactionHistory { get; set; }
+        public string UpdateLocation { get; set; }
+        public string UpdateNetwork { get; set; }
+        public string UpdatePass { get; set; }
+        public int UpdateScript { get; set; }
+        public string UpdateUser { get; set; }
+        public bool UseTransportationWS { get; set; }
+        public bool UserPasswordRequired { get; set; }
+        public string UsernameAT { get; set; }
+        public bool UsingServiceTax { get; set; }
+        public decimal Version { get; set; }
+    }
+}
