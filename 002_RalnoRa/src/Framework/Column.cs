@@ -5,7 +5,7 @@ using System.Linq;
 using RalnoRa.Utils;
 using System.Reflection;
 using System.ComponentModel;
-using RalnoRa.Utils.ColumnCustomSort;
+using static RalnoRa.Utils.ColumnCustomSort;
 using Newtonsoft.Json;
 
 namespace RalnoRa.Framework

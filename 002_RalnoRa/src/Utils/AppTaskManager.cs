@@ -6,7 +6,7 @@ using System.Threading.Tasks.Schedulers;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
-using RalnoRa.Localization;
+using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.Utils
 {

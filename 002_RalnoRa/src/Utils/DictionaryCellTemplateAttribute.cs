@@ -106,7 +106,7 @@ namespace RalnoRa.Utils
         /// The country list is built once per attribute instance from the ISO 3166-1 alpha-2 codes,
         /// keyed and valued by strings.
         /// </summary>
-        private DictionaryCellTemplateAttributeParameters _dictionaryCellTemplateAttributeParameters = new DictionaryCellTemplateAttributeParameters<string, string>(Localization.GetISO31661Alpha2(),
+        private DictionaryCellTemplateAttributeParameters _dictionaryCellTemplateAttributeParameters = new DictionaryCellTemplateAttributeParameters<string, string>(Localization.Localization.GetISO31661Alpha2(),
             "cell_countries");
 
         public override bool IsCellTemplate { get { return false; } }

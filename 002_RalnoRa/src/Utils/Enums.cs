@@ -5,17 +5,8 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel;
 using RalnoRa.License;
 using System.Resources;
-using RalnoRa.Data.MasterData;
-using RalnoRa.Options;
 using Dapper;
-using Dapper.Contrib.Extensions;
-using RalnoRa.Data.Queries;
 using RalnoRa.Entities;
-using RalnoRa.Entities.Local;
-using RalnoRa.Entities.Local.IntegrationModels.UBLDocument;
-using DbException = RalnoRa.Data.DbException;
-using DbRuntimeColumn = RalnoRa.Data.DbRuntimeColumn;
-using DbRuntimeData = RalnoRa.Data.DbRuntimeData;
 
 namespace RalnoRa.Utils
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using RalnoRa.Data;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
-using RalnoRa.Localization;
+using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.Utils
 {

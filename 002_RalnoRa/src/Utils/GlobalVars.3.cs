@@ -6,7 +6,7 @@ using RalnoRa.Data;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 
-using RalnoRa.Localization;
+using RalnoRa.Utils.Localization;
 using RalnoRa.Plugins;
 using RalnoRa.Framework;
 using RalnoRa.License;

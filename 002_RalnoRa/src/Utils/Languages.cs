@@ -7,9 +7,8 @@ using System.Xml;
 using System.Xml.XPath;
 using RalnoRa.Entities;
 using RalnoRa.License;
-using RalnoRa.Persistence;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Language;
+using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.Utils
 {

@@ -108,7 +108,7 @@ namespace RalnoRa.Utils
                     // Convert.ToInt32 throws on an empty or non-numeric PriceLineID, which aborts
                     // the whole pull.
                     entity.PriceLine = Convert.ToInt32(row["PriceLineID"].ToString());
-                    entity.Country = Localization.ConvertToISOAplha2(row["countryId"].ToString());
+                    entity.Country = Localization.Localization.ConvertToISOAplha2(row["countryId"].ToString());
                     entity.EntityType = 0;
 
                     // The entity was just created, so this branch always runs and every pulled
@@ -721,7 +721,7 @@ namespace RalnoRa.Utils
                     entity.Name = row["SalesmanName"].ToString();
                     entity.Address = row["AddressLine1"].ToString();
                     entity.State = row["AddressLine2"].ToString();
-                    entity.Country = Localization.ConvertToISOAplha2(row["CountryID"].ToString());
+                    entity.Country = Localization.Localization.ConvertToISOAplha2(row["CountryID"].ToString());
 
                     // The code and city are split on the first spaces only. For example, "1000-001
                     // Lisboa" gives "1000-001" and "Lisboa", and a city after a second space is
@@ -802,7 +802,7 @@ namespace RalnoRa.Utils
                     entity.Id = Convert.ToInt32(row["AddressID"].ToString());
                     entity.AddressLine1 = row["AddressLine1"].ToString();
                     entity.AddressLine2 = row["AddressLine2"].ToString();
-                    entity.Country = Localization.ConvertToISOAplha2(row["CountryID"].ToString());
+                    entity.Country = Localization.Localization.ConvertToISOAplha2(row["CountryID"].ToString());
 
                     string[] postalCity = row["Postalcode"].ToString().Split(' ');
 

@@ -1,4 +1,4 @@
-namespace RalnoRa.Utils.Language
+namespace RalnoRa.Utils.Localization
 {
     using Newtonsoft.Json;
     using System;

@@ -1,0 +1,183 @@
+using System;
+
+namespace RalnoRa.Utils
+{
+    /// <summary>
+    /// Base of the grid column template attributes. DataTemplate names the template the grid
+    /// uses, Parameters is handed to it, and IsCellTemplate says whether the template draws the
+    /// cell (true) or is kept on the column as its editor (false). Column copies these values in
+    /// its CellTemplateAttribute setter.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
+    public abstract class CellTemplateAttribute : Attribute
+    {
+        private readonly bool _isCellTemplate = true;
+        private readonly object _parameters;
+        private ColumnHorizontalContentAlignment _horizontalContentAlignment = ColumnHorizontalContentAlignment.Default;
+        private ColumnCustomSort.ColumnCustomSortMode _columnSortMode = ColumnCustomSort.ColumnCustomSortMode.None;
+
+        protected CellTemplateAttribute()
+        {
+        }
+
+        protected CellTemplateAttribute(bool isCellTemplate)
+        {
+            _isCellTemplate = isCellTemplate;
+        }
+
+        protected CellTemplateAttribute(object parameters)
+        {
+            _parameters = parameters;
+        }
+
+        public virtual string DataTemplate { get { return null; } }
+
+        public virtual object Parameters { get { return _parameters; } }
+
+        public virtual bool IsCellTemplate { get { return _isCellTemplate; } }
+
+        public virtual ColumnHorizontalContentAlignment HorizontalContentAlignment
+        {
+            get { return _horizontalContentAlignment; }
+            set { _horizontalContentAlignment = value; }
+        }
+
+        public virtual ColumnCustomSort.ColumnCustomSortMode ColumnSortMode
+        {
+            get { return _columnSortMode; }
+            set { _columnSortMode = value; }
+        }
+    }
+
+    /// <summary>
+    /// A template given only by its name, e.g. the "cell_baseTemplate" Column creates to carry a
+    /// sort mode.
+    /// </summary>
+    public class CustomCellTemplateAttribute : CellTemplateAttribute
+    {
+        private readonly string _dataTemplate;
+
+        public CustomCellTemplateAttribute(string dataTemplate)
+        {
+            _dataTemplate = dataTemplate;
+        }
+
+        public override string DataTemplate { get { return _dataTemplate; } }
+    }
+
+    /// <summary>
+    /// Base of the templates that open another view from the cell.
+    /// </summary>
+    public abstract class LinkCellTemplateAttribute : CellTemplateAttribute
+    {
+        protected LinkCellTemplateAttribute()
+        {
+        }
+
+        protected LinkCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
+        {
+        }
+
+        public override string DataTemplate { get { return "cell_link"; } }
+    }
+
+    /// <summary>
+    /// Base of the drop-down list templates. The template name comes from the
+    /// ListCellTemplateAttributeParameters the subclass returns, else "cell_list".
+    /// </summary>
+    public abstract class ListCellTemplateAttribute : CellTemplateAttribute
+    {
+        protected ListCellTemplateAttribute()
+        {
+        }
+
+        protected ListCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
+        {
+        }
+
+        public override string DataTemplate
+        {
+            get
+            {
+                var parameters = Parameters as ListCellTemplateAttributeParameters;
+                return parameters != null && parameters.DataTemplate != null ? parameters.DataTemplate : "cell_list";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Base of the search-box templates. The template name comes from the
+    /// SearchCellTemplateAttributeParameters the subclass returns, else "cell_search".
+    /// </summary>
+    public abstract class SearchCellTemplateAttribute : CellTemplateAttribute
+    {
+        protected SearchCellTemplateAttribute()
+        {
+        }
+
+        protected SearchCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
+        {
+        }
+
+        public override string DataTemplate
+        {
+            get
+            {
+                var parameters = Parameters as SearchCellTemplateAttributeParameters;
+                return parameters != null && parameters.DataTemplate != null ? parameters.DataTemplate : "cell_search";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Base of the key/value dictionary templates. The template name comes from the
+    /// DictionaryCellTemplateAttributeParameters the subclass returns, else "cell_dictionary".
+    /// </summary>
+    public abstract class DictionaryCellTemplateAttribute : CellTemplateAttribute
+    {
+        protected DictionaryCellTemplateAttribute()
+        {
+        }
+
+        protected DictionaryCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
+        {
+        }
+
+        public override string DataTemplate
+        {
+            get
+            {
+                var parameters = Parameters as DictionaryCellTemplateAttributeParameters;
+                return parameters != null && parameters.DataTemplate != null ? parameters.DataTemplate : "cell_dictionary";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Carried by SensitiveDataCellTemplateAttribute: which value of the row is personal data and
+    /// is masked when the user may not see it.
+    /// </summary>
+    public class SensitiveDataParameters
+    {
+        /// <param name="dataType">type that holds the value (for example a binary file type)</param>
+        /// <param name="property">name of the property that is masked</param>
+        /// <param name="ignoreAsSensitive">true when the value is never masked</param>
+        public SensitiveDataParameters(Type dataType, string property, bool ignoreAsSensitive)
+        {
+            DataType = dataType;
+            Property = property;
+            IgnoreAsSensitive = ignoreAsSensitive;
+        }
+
+        public Type DataType { get; private set; }
+
+        public string Property { get; private set; }
+
+        public bool IgnoreAsSensitive { get; private set; }
+
+        /// <summary>
+        /// Property of the row that holds the entity the value belongs to.
+        /// </summary>
+        public string EntityProperty { get; set; }
+    }
+}
