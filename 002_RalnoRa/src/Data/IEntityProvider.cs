@@ -5,11 +5,11 @@ using RalnoRa.Entities;
 namespace RalnoRa.Data
 {
     /// <summary>
-    /// Shorthand for providers whose key is a string; Fill completes an existing instance.
+    /// Shorthand for providers whose key is a string. Fill, which completes an existing instance,
+    /// is not part of it: only some providers have one, and it is called on the provider itself.
     /// </summary>
     public interface IEntityProvider<T> : IEntityProvider<T, string>
     {
-        void Fill(T Entity);
     }
     /// <summary>
     /// TPrimaryKey is contravariant, so a provider taking a base key type can serve a narrower one.

@@ -9,9 +9,8 @@ using RalnoRa.Utils;
 
 namespace RalnoRa.Data.Document
 {
-    public class SaftDocumentProvider
+    public partial class SaftDocumentProvider
     {
-        private readonly DbUniversal _currentDb;
 
         private List<DocumentBodyBE> GetDocumentsBodys(DateTime startDate, DateTime endDate, List<string> natures,
             List<string> certificationNumbers)

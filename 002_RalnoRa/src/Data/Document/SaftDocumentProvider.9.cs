@@ -7,7 +7,6 @@ using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Dapper;
 using System.Data.Common;
-using XDSync.Packing;
 
 namespace RalnoRa.Data.Document {
     /// <summary>
@@ -15,8 +14,7 @@ namespace RalnoRa.Data.Document {
     /// descriptions and links to originating documents are joined onto each line, and every row is
     /// mapped by hand into a DocumentBodyBE.
     /// </summary>
-    public class SaftDocumentProvider {
-        private readonly DbUniversal _currentDb;
+    public partial class SaftDocumentProvider {
 
         /// <summary>
         /// Returns every matching line between StartDate and EndDate, by calendar day of CloseDate;

@@ -2,7 +2,7 @@ using System;
 using System.IO.Ports;
 using System.Text;
 using System.Threading;
-using RalnoRa.Utils.IniFile;
+using static RalnoRa.Utils.IniFile;
 
 namespace RalnoRa.PosDevices.CheckoutScales
 {

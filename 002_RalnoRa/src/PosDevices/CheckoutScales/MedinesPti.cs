@@ -1,7 +1,7 @@
 using System.IO.Ports;
 using System.Threading;
 using RalnoRa.Utils;
-using RalnoRa.Utils.IniFile;
+using static RalnoRa.Utils.IniFile;
 
 namespace RalnoRa.PosDevices.CheckoutScales
 {

@@ -1,6 +1,6 @@
 using System.IO.Ports;
 using System.Threading;
-using RalnoRa.Utils.IniFile;
+using static RalnoRa.Utils.IniFile;
 
 namespace RalnoRa.PosDevices.CheckoutScales
 {
