@@ -1,14 +1,9 @@
 using System.Linq;
 using System.Data;
-using RalnoRa.Search;
 using RalnoRa.Utils;
-using RalnoRa.Variables;
 using System.Collections.Generic;
 using System;
-using RalnoRa.DataBase;
 using RalnoRa.Entities;
-using Utilities;
-using RalnoRa.Controllers;
 using MySqlConnector;
 
 namespace RalnoRa.Data

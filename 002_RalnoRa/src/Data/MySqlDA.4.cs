@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using MySqlConnector;
 using System.Data;
 using System.Data.Common;
-using MySqlBackup;
 using RalnoRa.Utils;
-using RalnoRa.Entities.Keeper;
 using RalnoRa.Entities;
-using RalnoRa.Data.TransferDTO;
 using DataTable = System.Data.DataTable;
 
 namespace RalnoRa.Data

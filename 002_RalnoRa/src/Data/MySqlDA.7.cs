@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
-using RalnoRa.Services;
 using RalnoRa.Exceptions;
 using System.Data;
 

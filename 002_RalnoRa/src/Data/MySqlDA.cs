@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.SqlClient;
 using MySqlConnector;
 using System.Text.RegularExpressions;
-using RalnoRa.Settings;
 using Dapper;
 using RalnoRa.Entities;
 namespace RalnoRa.Data

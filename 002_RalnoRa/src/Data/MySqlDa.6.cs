@@ -3,7 +3,6 @@ using System.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using System.Linq;
-using RalnoRa.Utils.Gnats.Errors;
 using MySqlConnector;
 
 namespace RalnoRa.Data

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using RalnoRa.Accessories;
 using RalnoRa.Entities;
-using RalnoRa.Entities.Filters;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Extensions;
 
 namespace RalnoRa.Data
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using Mono.Data.Sqlite;
 using RalnoRa.Entities;
-using RalnoRa.License.BE;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data

@@ -5,7 +5,6 @@ using System.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Mono.Data.Sqlite;
-using Dapper.Contrib.Extensions;
 using Dapper;
 
 

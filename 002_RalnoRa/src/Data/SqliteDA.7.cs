@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using Npgsql;
-using NpgsqlTypes;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Mono.Data.Sqlite;

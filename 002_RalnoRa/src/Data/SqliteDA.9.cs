@@ -1,14 +1,10 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using CSScriptLibrary;
 using Dapper;
-using Dapper.Contrib;
-using Dapper.Contrib.Extensions;
 using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using RalnoRa.Entities;
-using RalnoRa.Message;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data
