@@ -4,6 +4,7 @@ using Xunit;
 
 namespace RalnoRa.Tests
 {
+    [Collection("IniFile")]
     public class DataIniFileTests
     {
         [Fact]

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using RalnoRa.Data;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// The start (Start/Program.Main) against the private MariaDB, each test on a database of its own.
+    /// The settings are global, so these tests share a collection with the other IniFile test.
+    /// </summary>
+    [Collection("IniFile")]
+    public class DataBootTests
+    {
+        private const string Waiting = "waits for Start/Boot.cs to build (MySqlDA.11, TerminalProvider, XConfigProvider, GlobalVars)";
+
+        private static int Boot(string database, int terminal, string command, out string output)
+        {
+            string ini = Path.Combine(Path.GetTempPath(), database + ".ini");
+            File.WriteAllLines(ini, new[] {
+                "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                "DbUser=root", "DbPassword=", "DbName=" + database, "Terminal=" + terminal, "ConfigID=1"
+            });
+            string previous = Constant.IniFile;
+            TextWriter oldOut = Console.Out, oldErr = Console.Error;
+            StringWriter captured = new StringWriter();
+            try
+            {
+                Constant.IniFile = ini;
+                Console.SetOut(captured);
+                Console.SetError(captured);
+                return RalnoRa.Start.Program.Main(new[] { command });
+            }
+            finally
+            {
+                Console.SetOut(oldOut);
+                Console.SetError(oldErr);
+                Constant.IniFile = previous;
+                output = captured.ToString();
+                File.Delete(ini);
+            }
+        }
+
+        private static string NewDatabaseName()
+        {
+            return "t_boot_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        private static void Drop(string database)
+        {
+            Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + database + "`;");
+        }
+
+        [Fact(Skip = Waiting)]
+        public void BootOnEmptyDatabaseCreatesTheSchemaThenASecondBootRunsNoStep()
+        {
+            string database = NewDatabaseName();
+            string output;
+            try
+            {
+                Assert.Equal(0, Boot(database, 1, "status", out output));
+                Assert.True(Db.CurrentDatabase.TableExists("DocumentsHeaders"));
+                Assert.Equal(1, Convert.ToInt32(Db.CurrentDatabase.ExecuteScalarCommand("select count(*) from entities where keyid='0';")));
+                Assert.Contains("version 2.429", output);
+
+                int structureSteps = 0;
+                EventHandler<SetSplashCounterArgs> count = (s, e) => structureSteps++;
+                Db.ResetSplashCounter += count;
+                try
+                {
+                    Assert.Equal(0, Boot(database, 1, "status", out output));
+                }
+                finally
+                {
+                    Db.ResetSplashCounter -= count;
+                }
+                // the structure phase and the run-always steps each reset the counter; a current
+                // database skips the structure phase
+                Assert.True(structureSteps <= 2, output);
+            }
+            finally
+            {
+                Drop(database);
+            }
+        }
+
+        [Fact(Skip = Waiting)]
+        public void BootWithUnknownTerminalEndsWithTerminalException()
+        {
+            string database = NewDatabaseName();
+            string output;
+            try
+            {
+                Assert.Equal(1, Boot(database, 9, "status", out output));
+                Assert.Contains("TerminalException", output);
+                Assert.Contains("Terminal 9 is not configured", output);
+            }
+            finally
+            {
+                Drop(database);
+            }
+        }
+
+        [Fact(Skip = Waiting)]
+        public void DatabaseNewerThanTheProgramEndsWithMustUpdateVersion()
+        {
+            string database = NewDatabaseName();
+            string output;
+            try
+            {
+                Assert.Equal(0, Boot(database, 1, "status", out output));
+                Db.CurrentDatabase.ExecuteCommand("update XConfig set Version = 2.430;");
+                Assert.Equal(1, Boot(database, 1, "status", out output));
+                Assert.Contains("MustUpdateVersionException", output);
+            }
+            finally
+            {
+                Drop(database);
+            }
+        }
+    }
+}
