@@ -12,6 +12,12 @@ namespace  RalnoRa.Data
 
         public override Dictionary<string, string> GetColumnCreationDictionary()
         {
+            AddDatabaseColumn(new DbVarchar("Entities", "AddressLine2", 200, true));
+            AddDatabaseColumn(new DbVarchar("Entities", "PortNumber", 20, true));
+            AddDatabaseColumn(new DbVarchar("Entities", "Complement", 100, true));
+            AddDatabaseColumn(new DbVarchar("Entities", "Neighborhood", 100, true));
+            AddDatabaseColumn(new DbVarchar("Entities", "Reference", 255, true));
+            AddDatabaseColumn(new DbInt("Entities", "DeliveryRegionId", true, "0"));
             return ColumnCreationDictionary;
         }
 
@@ -98,6 +104,24 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS EntityAddresses
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            AddressType INT NULL,
+                            EntityType INT NULL,
+                            EntityKeyId VARCHAR(25) NULL,
+                            AddressLine1 VARCHAR(200) NULL,
+                            AddressLine2 VARCHAR(200) NULL,
+                            PortNumber VARCHAR(20) NULL,
+                            Neighborhood VARCHAR(255) NULL,
+                            Complement VARCHAR(255) NULL,
+                            Reference VARCHAR(255) NULL,
+                            DeliveryRegionId INT NULL,
+                            City VARCHAR(255) NULL,
+                            PostalCode VARCHAR(20) NULL,
+                            Country VARCHAR(20) NULL,
+                            State VARCHAR(255) NULL,
+                            Latitude VARCHAR(50) NULL,
+                            Longitude VARCHAR(50) NULL,
+                            MunicipalCode INT NULL,
+                            SensitiveDataLevel INT NULL,
                             PRIMARY KEY (Id)
                         );
 
