@@ -149,6 +149,12 @@ namespace RalnoRa.Utils
             _pluralText = _text;
         }
 
+        public ClassTranslationAttribute(string text, string pluralText)
+        {
+            _text = new LocalizedText(text);
+            _pluralText = new LocalizedText(pluralText);
+        }
+
         public int PhraseId { get { return _text.PhraseId; } }
 
         public int PluralPhraseId { get { return _pluralText.PhraseId; } }
