@@ -120,7 +120,7 @@ namespace RalnoRa.Entities
         public decimal HoldingTaxValue { get; set; }
         public int Id { get; set; }
         public int IdShop { get; set; }
-        public string InvoicePaymentDetailsList { get; set; }
+        public List<InvoicePaymentDetailsBE> InvoicePaymentDetailsList { get; set; }
         public string InvoiceStatus { get; set; }
         public string InvoiceType { get; set; }
         public decimal LineDiscountAmount { get; set; }

@@ -21,5 +21,17 @@ namespace RalnoRa.Entities
         public int PaymentTypeId { get; set; }
         public int SerieId { get; set; }
         public decimal Total { get; set; }
+        public PaymentBankDetail PaymentBankDetail { get; set; }
+        public PaymentMBWayDetail PaymentMBWayDetail { get; set; }
+        public PaymentGuitaDetail PaymentGuitaDetail { get; set; }
+        public VoucherPaymentDetail VoucherPaymentDetail { get; set; }
+
+        /// <summary>
+        /// The payment type of the line, from the loaded payment types.
+        /// </summary>
+        public PaymentTypeBE PaymentType()
+        {
+            return GlobalVars.GlobalListPaymentType?.FirstOrDefault(x => x.Id == this.PaymentTypeId);
+        }
     }
 }

@@ -19,5 +19,9 @@ namespace RalnoRa.Entities
         public DateTime ProductionDate { get; set; }
         public decimal Quantity { get; set; }
         public DateTime SystemEntryDate { get; set; }
+        /// <summary>
+        /// Guid of the component line the row belongs to, when it belongs to a component.
+        /// </summary>
+        public string ComponentBelongs { get; set; }
     }
 }

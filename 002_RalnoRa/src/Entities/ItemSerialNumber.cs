@@ -26,5 +26,9 @@ namespace RalnoRa.Entities
         public string ItemKeyId { get; set; }
         public SerialNumberType SerialNumberType { get; set; }
         public int WarehouseId { get; set; }
+        /// <summary>
+        /// Guid of the component line the row belongs to, when it belongs to a component.
+        /// </summary>
+        public string ComponentBelongs { get; set; }
     }
 }

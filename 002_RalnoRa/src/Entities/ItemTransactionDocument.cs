@@ -37,7 +37,7 @@ namespace RalnoRa.Entities
         public int Number { get; set; }
         public DocumentPrimaryKey? OriginReference { get; set; }
         public decimal PaidAmount { get; set; }
-        public List<object> PaymentDetails { get; set; }
+        public List<InvoicePaymentDetailsBE> PaymentDetails { get; set; }
         public PaymentTypeBE PaymentType { get; set; }
         public int Points { get; set; }
         public UserBE SalesMan { get; set; }

@@ -96,5 +96,20 @@ namespace RalnoRa.Entities
         public decimal TotalNetAmount { get; set; }
         public decimal TotalTaxAmount { get; set; }
         public decimal UnitPrice { get; set; }
+        public string ComponentBelongs { get; set; }
+        public decimal AverageCostPrice { get; set; }
+        public decimal LastCostPrice { get; set; }
+        public bool IsReturn { get; set; }
+        public StockBehaviour StockBehavior { get; set; }
+
+        public decimal NetPrice()
+        {
+            return this.Price.NetPrice;
+        }
+
+        public decimal TaxIncludedPrice()
+        {
+            return this.Price.TaxIncludedPrice;
+        }
     }
 }

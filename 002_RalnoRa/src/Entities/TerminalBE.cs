@@ -95,5 +95,6 @@ namespace RalnoRa.Entities
         public string TradeBalancePort { get; set; }
         public bool UnlimitedNumberTables { get; set; }
         public string VideoPort { get; set; }
+        public bool HasOfflineSeries { get; set; }
     }
 }

@@ -12,5 +12,17 @@ namespace RalnoRa.Entities
         // CTOR [['(?dr.GetInt32(0),?dr.GetString(1),?dr.GetInt32(2))', 2]]
         public string Description { get; set; }
         public int Id { get; set; }
+        public int IdShop { get; set; }
+
+        public TerminalIdentification()
+        {
+        }
+
+        public TerminalIdentification(int id, string description, int idShop)
+        {
+            this.Id = id;
+            this.Description = description;
+            this.IdShop = idShop;
+        }
     }
 }

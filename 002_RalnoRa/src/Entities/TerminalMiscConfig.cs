@@ -51,5 +51,8 @@ namespace RalnoRa.Entities
         }
 
         #endregion
+
+        public int DokTotalPrinter { get; set; }
+        public string TerminalAplicationSeriesCriteria { get; set; }
     }
 }

@@ -44,5 +44,22 @@ namespace RalnoRa.Entities
         public Guid ThumbId { get; set; }
         public bool Transfers { get; set; }
         public string Vat { get; set; }
+        public UserPreferences Preferences { get; set; }
+
+        /// <summary>
+        /// Administrators may do everything; other users what their group's permissions list.
+        /// </summary>
+        public bool CheckActionPermission(string actionKey)
+        {
+            if (this.IsAdmin)
+                return true;
+            var group = GlobalVars.GlobalListEmployeeGroup?.FirstOrDefault(x => x.Id == this.GroupId);
+            return group != null && group.Permissions != null && group.Permissions.ContainsKey(actionKey);
+        }
+
+        public UserBE Clone()
+        {
+            return (UserBE)this.MemberwiseClone();
+        }
     }
 }

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using RalnoRa.Data.Providers;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Data
+{
+    /// <summary>
+    /// Document counters per document type and series (table XConfigDocumentsCounters). The
+    /// counter's checksum is kept in SignatureHashPT.
+    /// </summary>
+    public class DocumentCounterProvider
+    {
+        private string SelectCounters
+        {
+            get
+            {
+                return @"SELECT c.Id, c.DocumentId, c.SerieId, c.Counter, c.ExclusiveTerminal, c.ATCUD, " + (HasATSeriesState ? "c.ATSeriesState, " : "") +
+                    @"IFNULL(c.SignatureHashPT, '') AS CheckSum, t.KeyId AS DocumentTypeKeyId, t.Description AS DocumentShortDescriptionHolder
+                      FROM XConfigDocumentsCounters c
+                      LEFT JOIN XConfigDocumentsTypes t ON t.Id = c.DocumentId ";
+            }
+        }
+
+        /// <summary>
+        /// The series communication state has its own column only in databases that keep it;
+        /// without it every counter reads as Undefined.
+        /// </summary>
+        private bool HasATSeriesState
+        {
+            get { return _currentDb.ColumnExists("XConfigDocumentsCounters", "ATSeriesState"); }
+        }
+
+        private readonly DbUniversal _currentDb;
+
+        public DocumentCounterProvider()
+        {
+            _currentDb = Db.CurrentDatabase;
+        }
+
+        public DocumentCounterProvider(DbUniversal context)
+        {
+            _currentDb = context;
+        }
+
+        public XConfigDocumentsCountersBE Get(int id)
+        {
+            var row = _currentDb.GetDataRow(SelectCounters + "WHERE c.Id = @p_id;", _currentDb.CreateParameter("@p_id", id));
+            return row == null ? null : FromRow(row);
+        }
+
+        /// <summary>
+        /// The stored counters; with includeNotStored also one counter (Id 0, Counter 0) for each
+        /// document type and series that has none yet.
+        /// </summary>
+        public List<XConfigDocumentsCountersBE> GetAll(bool includeNotStored)
+        {
+            var table = _currentDb.GetDataTable(SelectCounters + "ORDER BY c.DocumentId, c.SerieId;");
+            var counters = table.Rows.Cast<DataRow>().Select(FromRow).ToList();
+            if (includeNotStored)
+            {
+                var stored = new HashSet<Tuple<int, int>>(counters.Select(x => Tuple.Create(x.DocumentId, x.SerieId)));
+                var types = _currentDb.GetDataTable("SELECT Id, KeyId, Description FROM XConfigDocumentsTypes ORDER BY Id;");
+                var series = _currentDb.GetDataTable("SELECT Id FROM XConfigDocumentsSeries ORDER BY Id;");
+                foreach (DataRow type in types.Rows)
+                {
+                    foreach (DataRow serie in series.Rows)
+                    {
+                        int typeId = Convert.ToInt32(type["Id"]), serieId = Convert.ToInt32(serie["Id"]);
+                        if (stored.Contains(Tuple.Create(typeId, serieId)))
+                            continue;
+                        counters.Add(new XConfigDocumentsCountersBE
+                        {
+                            DocumentId = typeId,
+                            SerieId = serieId,
+                            DocumentTypeKeyId = type["KeyId"].ToString(),
+                            DocumentShortDescriptionHolder = type["Description"].ToString(),
+                            CheckSum = string.Empty
+                        });
+                    }
+                }
+            }
+            return counters;
+        }
+
+        /// <summary>
+        /// The counters of a series that are still communicated to the tax authority as active.
+        /// </summary>
+        public List<XConfigDocumentsCountersBE> GetAllActivesForSerie(int serieId)
+        {
+            if (!HasATSeriesState)
+                return new List<XConfigDocumentsCountersBE>();
+            var table = _currentDb.GetDataTable(SelectCounters + "WHERE c.SerieId = @p_serieId AND c.ATSeriesState = @p_state;",
+                _currentDb.CreateParameter("@p_serieId", serieId),
+                _currentDb.CreateParameter("@p_state", ((char)SeriesCommunicationState.Active).ToString()));
+            return table.Rows.Cast<DataRow>().Select(FromRow).ToList();
+        }
+
+        public void ATSeriesState(int counterId, SeriesCommunicationState state)
+        {
+            if (!HasATSeriesState)
+                throw new InvalidOperationException("XConfigDocumentsCounters has no ATSeriesState column.");
+            _currentDb.ExecuteCommand("UPDATE XConfigDocumentsCounters SET ATSeriesState = @p_state WHERE Id = @p_id;",
+                _currentDb.CreateParameter("@p_state", ((char)state).ToString()),
+                _currentDb.CreateParameter("@p_id", counterId));
+        }
+
+        public void Save(XConfigDocumentsCountersBE counter, bool isNew)
+        {
+            var parameters = new IDbDataParameter[]
+            {
+                _currentDb.CreateParameter("@p_documentId", counter.DocumentId),
+                _currentDb.CreateParameter("@p_serieId", counter.SerieId),
+                _currentDb.CreateParameter("@p_counter", counter.Counter),
+                _currentDb.CreateParameter("@p_exclusiveTerminal", counter.ExclusiveTerminal),
+                _currentDb.CreateParameter("@p_checkSum", counter.CheckSum ?? string.Empty),
+                _currentDb.CreateParameter("@p_id", counter.Id)
+            };
+            if (isNew)
+            {
+                _currentDb.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, ExclusiveTerminal, SignatureHashPT)
+                                            VALUES (@p_documentId, @p_serieId, @p_counter, @p_exclusiveTerminal, @p_checkSum);", parameters);
+                counter.Id = Convert.ToInt32(_currentDb.ExecuteScalarCommand("SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_documentId AND SerieId = @p_serieId ORDER BY Id DESC LIMIT 1;",
+                    _currentDb.CreateParameter("@p_documentId", counter.DocumentId), _currentDb.CreateParameter("@p_serieId", counter.SerieId)));
+            }
+            else
+            {
+                _currentDb.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET DocumentId = @p_documentId, SerieId = @p_serieId, Counter = @p_counter,
+                                            ExclusiveTerminal = @p_exclusiveTerminal, SignatureHashPT = @p_checkSum WHERE Id = @p_id;", parameters);
+            }
+        }
+
+        public void Delete(XConfigDocumentsCountersBE counter)
+        {
+            _currentDb.ExecuteCommand("DELETE FROM XConfigDocumentsCounters WHERE Id = @p_id;", _currentDb.CreateParameter("@p_id", counter.Id));
+        }
+
+        private static XConfigDocumentsCountersBE FromRow(DataRow row)
+        {
+            var counter = DataRowMapper.Fill(new XConfigDocumentsCountersBE(), row);
+            if (row.Table.Columns.Contains("ATSeriesState") && !row.IsNull("ATSeriesState") && row["ATSeriesState"].ToString().Length > 0)
+                counter.ATSeriesState = (SeriesCommunicationState)row["ATSeriesState"].ToString()[0];
+            return counter;
+        }
+    }
+}
