@@ -576,9 +576,9 @@ namespace RalnoRa.Data
             {
                 StockOperation stockOrder = groupedStockOrders[i];
 
-                // Groups with StockFlowEnum.Null carry no movement, so they are neither applied
+                // Groups with StockFlow.Null carry no movement, so they are neither applied
                 // nor reported through OnUpdate.
-                if(stockOrder.StockFlow == StockFlowEnum.Null)
+                if(stockOrder.StockFlow == StockFlow.Null)
                     continue;
 
                 // The stock change is applied before OnUpdate is raised, so listeners see the
@@ -593,7 +593,7 @@ namespace RalnoRa.Data
             for (int i = 0; i < stockOrders.Count; i++)
             {
                 StockOperation stockOrder = stockOrders[i];
-                if (stockOrder.StockFlow != StockFlowEnum.Null && !stockOrder.IsUndoOperation)
+                if (stockOrder.StockFlow != StockFlow.Null && !stockOrder.IsUndoOperation)
                     InsertItemStockOrder(stockOrder);
             }
         }

@@ -569,7 +569,7 @@ namespace RalnoRa.Data
                                 {
                                     // An item that has no stock record gets an empty ItemStock,
                                     // unless its stock flow is Do_Nothing.
-                                    if (documentDetail.StockFlow != StockFlowEnum.Do_Nothing)
+                                    if (documentDetail.StockFlow != StockFlow.Do_Nothing)
                                         documentDetail.CurrentStock = new ItemStock();
                                 }
 

@@ -39,7 +39,24 @@ namespace RalnoRa.Entities
         [EnumDisplayName(32203)] outgoing,
         [EnumDisplayName(20320)] transfer,
         [EnumDisplayName(20321)] count,
-        [EnumDisplayName(20322)] inventory
+        [EnumDisplayName(20322)] inventory,
+        // Document types whose stock effect is not given, or is of another kind than the above.
+        withoutData = 6,
+        other = 7,
+        // Names other versions of the code use for the members above.
+        None = none,
+        Null = none,
+        Do_Nothing = none,
+        UNDEFINED = none,
+        nottospecified = none,
+        IN = ingoing,
+        Input = ingoing,
+        Entry = ingoing,
+        OUT = outgoing,
+        Output = outgoing,
+        TRANSFER = transfer,
+        Counting = count,
+        INVENTORY = inventory
     }
     public enum NotifyOptions
     {
