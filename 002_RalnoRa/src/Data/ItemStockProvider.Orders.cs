@@ -46,20 +46,6 @@ namespace RalnoRa.Data
         public event EventHandler<ProgressInfoEvent> ItemStockProgress;
 
         /// <summary>
-        /// The stock row of the item in the warehouse for the attribute combination; null when
-        /// there is none.
-        /// </summary>
-        public ItemStock Get(string keyId, int warehouseId, string attributeCode)
-        {
-            DataRow dr = _currentDb.GetDataRow("SELECT * FROM " + _tableName + " WHERE " + c_ItemKeyId + " = @p_itemKeyId AND " + c_WarehouseId +
-                " = @p_warehouseId AND IFNULL(" + c_AttributeCode + ", '') = @p_attributeCode;",
-                _currentDb.CreateParameter("@p_itemKeyId", keyId),
-                _currentDb.CreateParameter("@p_warehouseId", warehouseId),
-                _currentDb.CreateParameter("@p_attributeCode", attributeCode ?? string.Empty));
-            return dr == null ? null : GetFromDataRow(dr, false);
-        }
-
-        /// <summary>
         /// Applies one movement to the stock row, creating the row when missing. With
         /// updateCostPrices the movement's last and average cost prices are written to the row (a
         /// fully discounted entry, discount 100, leaves the last cost price). With validateStock an
@@ -83,8 +69,9 @@ namespace RalnoRa.Data
                 return;
             }
 
+            // Get gives an empty ItemStock when the row does not exist yet.
             ItemStock stock = Get(stockOrder.ItemKeyId, stockOrder.WarehouseId, stockOrder.AttributeCode);
-            bool isNew = stock == null;
+            bool isNew = stock == null || stock.ItemKeyId == null;
             if (isNew)
             {
                 stock = new ItemStock

@@ -6,22 +6,12 @@ using System.ComponentModel.Composition;
 using System.Data;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
-using RalnoRa.Entities.Messages;
 using RalnoRa.Utils;
-using RalnoRa.Entities.Biometry;
-using RalnoRa.Entities.Work;
 using System.ComponentModel;
 using RalnoRa.Entities.SAFT;
 using RalnoRa.Entities.SAFT.SAFTPT103_01;
 using RalnoRa.Entities.AddressFormat;
 using System.Resources;
-using RalnoRa.Entities.DigitalSignature;
-using RalnoRa.Entities.ScaleTicket;
-using RalnoRa.Entities.Intervention;
-using RalnoRa.Entities.CovenantsSealingAgreement;
-using RalnoRa.Entities.Dimension;
-using RalnoRa.Entities.Taxes;
-using RalnoRa.Entities.EDI;
 
 #endregion
 

@@ -88,7 +88,7 @@ namespace RalnoRa.Entities
         {
             return this.ItemType == 15 && this.EcoTaxValue != 0;
         }
-        public string ItemContractDetails { get; set; }
+        public List<ItemContractDetail> ItemContractDetails { get; set; }
         public ItemGroupBE ItemGroup { get; set; }
         public int ItemType { get; set; }
         public decimal KerbWeight { get; set; }
