@@ -22,12 +22,12 @@ namespace RalnoRa.Entities
         public bool HasPreCompiledObject { get; set; }
         public Guid Id { get; set; }
         public int[] IncludedTerminals { get; set; }
-        public object? Object { get; set; }
+        public object Object { get; set; }
         public int Order { get; set; }
         public string PreCompiledObjectType { get; set; }
         public DateTime StartDate { get; set; }
         public string Target { get; set; }
-        public object? TargetObject { get; set; }
+        public object TargetObject { get; set; }
         public int WeekDaysAvailability { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace RalnoRa.Entities
     public class AdvancedDiscountSettings
     {
         public Guid LineGuid { get; set; }
-        public int AdvancedDiscountId { get; set; }
+        public Guid AdvancedDiscountId { get; set; }
         public decimal DiscountPercentage { get; set; }
         public decimal DiscountValue { get; set; }
         public decimal OfferedQuantity { get; set; }
