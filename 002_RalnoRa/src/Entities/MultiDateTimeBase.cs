@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 using System;
 
-namespace RalnoRa.Entities
+namespace RalnoRa.Framework
 {
     /// <summary>
     /// Date-only value that can also carry a textual form, a function name followed by day, month
     /// or year offsets such as "F [DAYS,5] [MONTHS,-1]". Comparison, equality and hashing use only
     /// the date, so the function name and offsets are ignored.
     /// </summary>
-    public class MultiDateTimeBase : IComparable, IFormattable,
+    public class Date : IComparable, IFormattable,
         System.Runtime.Serialization.ISerializable,
-        IComparable<MultiDateTimeBase>, IEquatable<MultiDateTimeBase>
+        IComparable<Date>, IEquatable<Date>
     {
 
         private DateTime _dt;
@@ -18,8 +18,8 @@ namespace RalnoRa.Entities
         private string _functionValue;
 
         //Campos estáticos
-        public static readonly MultiDateTimeBase MaxValue = new MultiDateTimeBase(DateTime.MaxValue);
-        public static readonly MultiDateTimeBase MinValue = new MultiDateTimeBase(DateTime.MinValue);
+        public static readonly Date MaxValue = new Date(DateTime.MaxValue);
+        public static readonly Date MinValue = new Date(DateTime.MinValue);
 
         /// <summary>
         /// One offset token, written as "[DAYS,n]", "[MONTHS,n]" or "[YEARS,n]".
@@ -100,19 +100,19 @@ namespace RalnoRa.Entities
         public enum TargetValues{ Days, Months, Years}
 
 
-        public MultiDateTimeBase(int year, int month, int day)
+        public Date(int year, int month, int day)
         {
             _dt = new DateTime(year, month, day);
         }
 
-        public MultiDateTimeBase(DateTime dateTime)
+        public Date(DateTime dateTime)
         {
             // Drops hours, minutes, seconds and milliseconds so that every instance sits at
             // midnight. For example, 14:35:20.500 becomes 00:00:00.000 on the same day.
             _dt = dateTime.AddHours(-dateTime.Hour).AddMinutes(-dateTime.Minute).AddSeconds(-dateTime.Second).AddMilliseconds(-dateTime.Millisecond);
         }
 
-        public static TimeSpan operator -(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static TimeSpan operator -(Date d1, Date d2)
         {
             return d1._dt - d2._dt;
         }
@@ -121,12 +121,12 @@ namespace RalnoRa.Entities
         /// The result is truncated to midnight again, so subtracting a few hours from midnight
         /// lands on midnight of the previous day.
         /// </summary>
-        public static MultiDateTimeBase operator -(MultiDateTimeBase d, TimeSpan t)
+        public static Date operator -(Date d, TimeSpan t)
         {
-            return new MultiDateTimeBase(d._dt - t);
+            return new Date(d._dt - t);
         }
 
-        public static bool operator !=(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool operator !=(Date d1, Date d2)
         {
             return d1._dt != d2._dt;
         }
@@ -135,51 +135,51 @@ namespace RalnoRa.Entities
         /// The result is truncated to midnight again. Adding 36 hours gives the next day, and
         /// adding 12 hours leaves the date unchanged.
         /// </summary>
-        public static MultiDateTimeBase operator +(MultiDateTimeBase d, TimeSpan t)
+        public static Date operator +(Date d, TimeSpan t)
         {
-            return new MultiDateTimeBase(d._dt + t);
+            return new Date(d._dt + t);
         }
 
-        public static bool operator <(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool operator <(Date d1, Date d2)
         {
             return d1._dt < d2._dt;
         }
 
-        public static bool operator <=(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool operator <=(Date d1, Date d2)
         {
             return d1._dt <= d2._dt;
         }
 
-        public static bool operator ==(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool operator ==(Date d1, Date d2)
         {
             return d1._dt == d2._dt;
         }
 
-        public static bool operator >(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool operator >(Date d1, Date d2)
         {
             return d1._dt > d2._dt;
         }
 
-        public static bool operator >=(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool operator >=(Date d1, Date d2)
         {
             return d1._dt >= d2._dt;
         }
 
-        public static implicit operator DateTime(MultiDateTimeBase d)
+        public static implicit operator DateTime(Date d)
         {
             return d._dt;
         }
 
-        public static implicit operator MultiDateTimeBase(DateTime d)
+        public static implicit operator Date(DateTime d)
         {
-            return new MultiDateTimeBase(d);
+            return new Date(d);
         }
 
         /// <summary>
         /// Requires ValueOperators to be set, because only the string conversion creates that list.
         /// Each token is joined with a single space after the function name.
         /// </summary>
-        public static implicit operator String(MultiDateTimeBase mdv){
+        public static implicit operator String(Date mdv){
             
             string resultValue = null;
 
@@ -198,9 +198,9 @@ namespace RalnoRa.Entities
         /// becomes an offset. The date is set to DateTime.MinValue, because the text carries no
         /// date.
         /// </summary>
-        public static implicit operator MultiDateTimeBase(string s){
+        public static implicit operator Date(string s){
 
-            MultiDateTimeBase resultValue = new MultiDateTimeBase(DateTime.MinValue);
+            Date resultValue = new Date(DateTime.MinValue);
 
             var separatedValues = s.Split(new char[] { ' ' });
 
@@ -250,9 +250,9 @@ namespace RalnoRa.Entities
             get { return _dt.Month; }
         }
 
-        public static MultiDateTimeBase Today
+        public static Date Today
         {
-            get { return new MultiDateTimeBase(DateTime.Today); }
+            get { return new Date(DateTime.Today); }
         }
 
         public int Year
@@ -272,28 +272,28 @@ namespace RalnoRa.Entities
         //Methods
 
 
-        public MultiDateTimeBase AddDays(int value)
+        public Date AddDays(int value)
         {
             // The new instance has only a date, with no function name or offsets.
-            return new MultiDateTimeBase(_dt.AddDays(value));
+            return new Date(_dt.AddDays(value));
         }
 
-        public MultiDateTimeBase AddMonths(int value)
+        public Date AddMonths(int value)
         {
-            return new MultiDateTimeBase(_dt.AddMonths(value));
+            return new Date(_dt.AddMonths(value));
         }
 
-        public MultiDateTimeBase AddYears(int value)
+        public Date AddYears(int value)
         {
-            return new MultiDateTimeBase(_dt.AddYears(value));
+            return new Date(_dt.AddYears(value));
         }
 
-        public static int Compare(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static int Compare(Date d1, Date d2)
         {
             return d1.CompareTo(d2);
         }
 
-        public int CompareTo(MultiDateTimeBase value)
+        public int CompareTo(Date value)
         {
             return _dt.CompareTo(value._dt);
         }
@@ -308,14 +308,14 @@ namespace RalnoRa.Entities
             return DateTime.DaysInMonth(year, month);
         }
 
-        public bool Equals(MultiDateTimeBase value)
+        public bool Equals(Date value)
         {
             return _dt.Equals(value._dt);
         }
 
         public override bool Equals(object value)
         {
-            return (value is MultiDateTimeBase) && _dt.Equals(((MultiDateTimeBase)value)._dt);
+            return (value is Date) && _dt.Equals(((Date)value)._dt);
         }
 
         public override int GetHashCode()
@@ -323,7 +323,7 @@ namespace RalnoRa.Entities
             return _dt.GetHashCode();
         }
 
-        public static bool Equals(MultiDateTimeBase d1, MultiDateTimeBase d2)
+        public static bool Equals(Date d1, Date d2)
         {
             return d1._dt.Equals(d2._dt);
         }
@@ -339,42 +339,42 @@ namespace RalnoRa.Entities
             return DateTime.IsLeapYear(year);
         }
 
-        public static MultiDateTimeBase Parse(string s)
+        public static Date Parse(string s)
         {
-            return new MultiDateTimeBase(DateTime.Parse(s));
+            return new Date(DateTime.Parse(s));
         }
 
-        public static MultiDateTimeBase Parse(string s, IFormatProvider provider)
+        public static Date Parse(string s, IFormatProvider provider)
         {
-            return new MultiDateTimeBase(DateTime.Parse(s, provider));
+            return new Date(DateTime.Parse(s, provider));
         }
 
-        public static MultiDateTimeBase Parse(string s, IFormatProvider provider, System.Globalization.DateTimeStyles style)
+        public static Date Parse(string s, IFormatProvider provider, System.Globalization.DateTimeStyles style)
         {
-            return new MultiDateTimeBase(DateTime.Parse(s, provider, style));
+            return new Date(DateTime.Parse(s, provider, style));
         }
 
-        public static MultiDateTimeBase ParseExact(string s, string format, IFormatProvider provider)
+        public static Date ParseExact(string s, string format, IFormatProvider provider)
         {
-            return new MultiDateTimeBase(DateTime.ParseExact(s, format, provider));
+            return new Date(DateTime.ParseExact(s, format, provider));
         }
 
-        public static MultiDateTimeBase ParseExact(string s, string format, IFormatProvider provider, System.Globalization.DateTimeStyles style)
+        public static Date ParseExact(string s, string format, IFormatProvider provider, System.Globalization.DateTimeStyles style)
         {
-            return new MultiDateTimeBase(DateTime.ParseExact(s, format, provider, style));
+            return new Date(DateTime.ParseExact(s, format, provider, style));
         }
 
-        public static MultiDateTimeBase ParseExact(string s, string[] formats, IFormatProvider provider, System.Globalization.DateTimeStyles style)
+        public static Date ParseExact(string s, string[] formats, IFormatProvider provider, System.Globalization.DateTimeStyles style)
         {
-            return new MultiDateTimeBase(DateTime.ParseExact(s, formats, provider, style));
+            return new Date(DateTime.ParseExact(s, formats, provider, style));
         }
 
-        public TimeSpan Subtract(MultiDateTimeBase value)
+        public TimeSpan Subtract(Date value)
         {
             return this - value;
         }
 
-        public MultiDateTimeBase Subtract(TimeSpan value)
+        public Date Subtract(TimeSpan value)
         {
             return this - value;
         }
@@ -419,36 +419,36 @@ namespace RalnoRa.Entities
             return _dt.ToString(format, provider);
         }
 
-        public static bool TryParse(string s, out MultiDateTimeBase result)
+        public static bool TryParse(string s, out Date result)
         {
             DateTime dt;
             // When parsing fails, dt is left at DateTime.MinValue, and result still wraps it.
             bool res = DateTime.TryParse(s, out dt);
-            result = new MultiDateTimeBase(dt);
+            result = new Date(dt);
             return res;
         }
 
-        public static bool TryParse(string s, IFormatProvider provider, System.Globalization.DateTimeStyles style, out MultiDateTimeBase result)
+        public static bool TryParse(string s, IFormatProvider provider, System.Globalization.DateTimeStyles style, out Date result)
         {
             DateTime dt;
             bool res = DateTime.TryParse(s, provider, style, out dt);
-            result = new MultiDateTimeBase(dt);
+            result = new Date(dt);
             return res;
         }
 
-        public static bool TryParseExact(string s, string format, IFormatProvider provider, System.Globalization.DateTimeStyles style, out MultiDateTimeBase result)
+        public static bool TryParseExact(string s, string format, IFormatProvider provider, System.Globalization.DateTimeStyles style, out Date result)
         {
             DateTime dt;
             bool res = DateTime.TryParseExact(s, format, provider, style, out dt);
-            result = new MultiDateTimeBase(dt);
+            result = new Date(dt);
             return res;
         }
 
-        public static bool TryParseExact(string s, string[] formats, IFormatProvider provider, System.Globalization.DateTimeStyles style, out MultiDateTimeBase result)
+        public static bool TryParseExact(string s, string[] formats, IFormatProvider provider, System.Globalization.DateTimeStyles style, out Date result)
         {
             DateTime dt;
             bool res = DateTime.TryParseExact(s, formats, provider, style, out dt);
-            result = new MultiDateTimeBase(dt);
+            result = new Date(dt);
             return res;
         }
 

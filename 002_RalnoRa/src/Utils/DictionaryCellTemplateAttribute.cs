@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using RalnoRa.Entities;
-using RalnoRa.EntityRelation;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Utils

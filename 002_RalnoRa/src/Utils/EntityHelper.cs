@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using RalnoRa.Base.Entities;
 using RalnoRa.Framework;
 
 namespace RalnoRa.Utils

@@ -10,6 +10,14 @@ namespace RalnoRa.Utils
             return !dataRow.Table.Columns.Contains(columnName) || dataRow.IsNull(columnName);
         }
 
+        /// <summary>
+        /// The name the report widgets use for IsNullOrMissing.
+        /// </summary>
+        public static bool IsNullOrNotExists(this DataRow dataRow, string columnName)
+        {
+            return dataRow.IsNullOrMissing(columnName);
+        }
+
         public static bool GetValue<T>(this DataRow row, string columnName, out T value)
         {
             bool result = false;
