@@ -2,7 +2,7 @@
 // cannot be had). It listens on 127.0.0.1 only and refuses every licence: each known operation gets
 // the service's own error reply (a JSON array holding one object with a "success" field, which the
 // client reads as "no boot data"), and anything else gets 403. No request is ever accepted.
-// Run: mono LicensingService.exe [port]   (default 5080), then set the application setting
+// Run: mono LicensingService.exe [port]   (default 5081), then set the application setting
 // MyXDServiceUri to http://127.0.0.1:<port>/.
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace LicensingService
 
         public static void Main(string[] args)
         {
-            int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
+            int port = args.Length > 0 ? int.Parse(args[0]) : 5081;
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
