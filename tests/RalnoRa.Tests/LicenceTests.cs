@@ -90,6 +90,7 @@ namespace RalnoRa.Tests
                     }
                     Assert.Equal(0, XDLicence.MaxTerminalNumber);
                     Assert.Equal(XDProg.NoneValid, XDLicence.XDProgram);
+                    Assert.Equal("", XDLicence.ModulesString);
                     Assert.True(XDLicence.IsActiveProtectionExpired);
                     Assert.Equal(DateTime.MinValue, XDLicence.DateWork);
 

@@ -45,7 +45,7 @@ namespace RalnoRa.Utils
 
         public static string Number => _licence?.Number ?? "";
         public static DateTime CreationDate => _licence?.CreationDate ?? DateTime.MinValue;
-        public static string ModulesString => _licence?.ModulesString ?? "";
+        public static string ModulesString => ValidLicense ? _licence.ModulesString : "";
 
         public static string ClientComercialName => _licence?.ComercialName ?? "";
         public static string ClientFiscalName => _licence?.FiscalName ?? "";
