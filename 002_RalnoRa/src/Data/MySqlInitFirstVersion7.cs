@@ -25,94 +25,115 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ItemStock
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            ItemKeyId VARCHAR(25) NULL,
-                            WarehouseId INT NULL,
-                            AttributeCode VARCHAR(50) NULL,
-                            AvailableQuantity DECIMAL(18,6) NULL,
-                            CustomerOrderQuantity DECIMAL(18,6) NULL,
-                            CustomerConsignmentQuantity DECIMAL(18,6) NULL,
-                            SupplierOrderQuantity DECIMAL(18,6) NULL,
-                            SupplierConsignmentQuantity DECIMAL(18,6) NULL,
-                            LastCostPrice DECIMAL(18,6) NULL,
-                            LastEntrance DATETIME NULL,
-                            LastExit DATETIME NULL,
+                            `ItemKeyId` VARCHAR(25) NULL,
+                            `WarehouseId` INT NULL,
+                            `AttributeCode` VARCHAR(255) NULL,
+                            `AvailableQuantity` DECIMAL(18,6) NULL,
+                            `CustomerOrderQuantity` DECIMAL(18,6) NULL,
+                            `CustomerConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `SupplierOrderQuantity` DECIMAL(18,6) NULL,
+                            `SupplierConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `LastCostPrice` DECIMAL(18,6) NULL,
+                            `LastEntrance` DATETIME NULL,
+                            `LastExit` DATETIME NULL,
+                            `MinimumQuantity` DECIMAL(18,6) NULL,
+                            `RestockQuantity` DECIMAL(18,6) NULL,
+                            `WarehouseDescription` VARCHAR(255) NULL,
+                            `WarehouseLocation` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS PaymentBankDetails
                         (
-                            AccountNumber VARCHAR(50) NULL,
-                            Amount DECIMAL(18,6) NULL,
-                            BankDescription VARCHAR(255) NULL,
-                            BankKeyId VARCHAR(50) NULL,
-                            CheckSequenceNumber VARCHAR(50) NULL,
-                            DeferredDate DATETIME NULL,
-                            DocumentTypeId INT NULL,
-                            ImageGuid VARCHAR(50) NULL,
-                            Number INT NULL,
-                            Observation TEXT NULL,
-                            PaymentMechanism VARCHAR(255) NULL,
-                            PaymenttypeId INT NULL,
-                            SerieId INT NULL,
-                            Guid VARCHAR(50) NOT NULL,
-                            Type INT NULL,
-                            DocumentIdentifier VARCHAR(255) NULL,
+                            `AccountNumber` VARCHAR(255) NULL,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `BankDescription` VARCHAR(255) NULL,
+                            `BankKeyId` VARCHAR(50) NULL,
+                            `CheckSequenceNumber` VARCHAR(255) NULL,
+                            `DeferredDate` DATETIME NULL,
+                            `DocumentTypeId` INT NULL,
+                            `ImageGuid` VARCHAR(50) NULL,
+                            `Number` INT NULL,
+                            `Observation` VARCHAR(255) NULL,
+                            `PaymentMechanism` VARCHAR(255) NULL,
+                            `PaymenttypeId` INT NULL,
+                            `SerieId` INT NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `Type` INT NULL,
+                            `DocumentIdentifier` VARCHAR(255) NULL,
+                            `PaymenTypeId` INT NULL,
+                            `EntityBusinessAccountId` INT NULL,
                             PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS BusinessAccounts
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Name VARCHAR(255) NULL,
-                            Type INT NULL,
+                            `Name` VARCHAR(255) NULL,
+                            `Type` INT NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `MaxBalance` DECIMAL(18,6) NULL,
+                            `WarningBalance` DECIMAL(18,6) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS BusinessAccountLedger
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Amount DECIMAL(18,6) NULL,
-                            BalanceType INT NULL,
-                            BusinessAccountId INT NULL,
-                            CreationDate DATETIME NULL,
-                            CurrencyId INT NULL,
-                            CurrencyRate DECIMAL(18,6) NULL,
-                            DocumentNumber INT NULL,
-                            DocumentSerieId INT NULL,
-                            DocumentTypeId INT NULL,
-                            EntityKeyId VARCHAR(50) NULL,
-                            IsPending TINYINT(1) NULL,
-                            PaymentDate DATETIME NULL,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `BalanceType` INT NULL,
+                            `BusinessAccountId` INT NULL,
+                            `CreationDate` DATETIME NULL,
+                            `CurrencyId` INT NULL,
+                            `CurrencyRate` DECIMAL(18,6) NULL,
+                            `DocumentNumber` INT NULL,
+                            `DocumentSerieId` INT NULL,
+                            `DocumentTypeId` INT NULL,
+                            `EntityKeyId` VARCHAR(50) NULL,
+                            `IsPending` TINYINT(1) NULL,
+                            `PaymentDate` DATETIME NULL,
+                            `AccountCategoryId` INT NULL,
+                            `AccountHeadingId` INT NULL,
+                            `ApplicationSessionDate` DATETIME NULL,
+                            `Comments` VARCHAR(255) NULL,
+                            `CreationUserId` INT NULL,
+                            `DocReferences` VARCHAR(255) NULL,
+                            `EntityType` INT NULL,
+                            `IsManual` TINYINT(1) NULL,
+                            `OriginalTransferId` INT NULL,
+                            `Shift` INT NULL,
+                            `Terminal` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS CustomerCovenantAgreements
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            CovenantId INT NULL,
-                            EntityKeyId VARCHAR(50) NULL,
+                            `CovenantId` INT NULL,
+                            `EntityKeyId` VARCHAR(50) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS CovenantAgreementItems
                         (
-                            Id VARCHAR(50) NOT NULL,
-                            ItemKeyId VARCHAR(50) NULL,
-                            Description VARCHAR(255) NULL,
-                            Quantity DECIMAL(18,6) NULL,
-                            NetPrice DECIMAL(18,6) NULL,
-                            TaxIncludedPrice DECIMAL(18,6) NULL,
-                            UnitPrice DECIMAL(18,6) NULL,
-                            Discount DECIMAL(18,6) NULL,
-                            AttributesKey VARCHAR(50) NULL,
-                            Reference VARCHAR(255) NULL,
+                            `Id` VARCHAR(50) NOT NULL,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
+                            `NetPrice` DECIMAL(18,6) NULL,
+                            `TaxIncludedPrice` DECIMAL(18,6) NULL,
+                            `UnitPrice` DECIMAL(18,6) NULL,
+                            `Discount` DECIMAL(18,6) NULL,
+                            `AttributesKey` VARCHAR(255) NULL,
+                            `Reference` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS SalesZone
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Description VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Name` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -131,48 +152,49 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ItemSupplier
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            CostPriceDate DATETIME NULL,
-                            CurrencyKeyId VARCHAR(50) NULL,
-                            CurrencyRate DECIMAL(18,6) NULL,
-                            Discount1 DECIMAL(18,6) NULL,
-                            Discount2 DECIMAL(18,6) NULL,
-                            Discount3 DECIMAL(18,6) NULL,
-                            ItemId VARCHAR(50) NULL,
-                            LastDocNumber INT NULL,
-                            LastDocSeries INT NULL,
-                            LastDocType INT NULL,
-                            LastNetAmount DECIMAL(18,6) NULL,
-                            LastQuantity DECIMAL(18,6) NULL,
-                            MinOrder DECIMAL(18,6) NULL,
-                            NetPrice DECIMAL(18,6) NULL,
-                            RetailPrice DECIMAL(18,6) NULL,
-                            SupplierId VARCHAR(50) NULL,
-                            SupplierItemId VARCHAR(50) NULL,
-                            UnitOfMeasure INT NULL,
-                            AttributeKey VARCHAR(255) NULL,
+                            `CostPriceDate` DATETIME NULL,
+                            `CurrencyKeyId` VARCHAR(50) NULL,
+                            `CurrencyRate` DECIMAL(18,6) NULL,
+                            `Discount1` DECIMAL(18,6) NULL,
+                            `Discount2` DECIMAL(18,6) NULL,
+                            `Discount3` DECIMAL(18,6) NULL,
+                            `ItemId` VARCHAR(255) NULL,
+                            `LastDocNumber` INT NULL,
+                            `LastDocSeries` INT NULL,
+                            `LastDocType` VARCHAR(255) NULL,
+                            `LastNetAmount` DECIMAL(18,6) NULL,
+                            `LastQuantity` DECIMAL(18,6) NULL,
+                            `MinOrder` DECIMAL(18,6) NULL,
+                            `NetPrice` DECIMAL(18,6) NULL,
+                            `RetailPrice` DECIMAL(18,6) NULL,
+                            `SupplierId` VARCHAR(255) NULL,
+                            `SupplierItemId` VARCHAR(255) NULL,
+                            `UnitOfMeasure` INT NULL,
+                            `AttributeKey` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS DocumentsReferences
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            DestinationBodyGuid VARCHAR(50) NULL,
-                            DestinationDocumentGuid VARCHAR(50) NULL,
-                            OriginBodyGuid VARCHAR(50) NULL,
-                            OriginDocumentGuid VARCHAR(50) NULL,
-                            RelationType INT NULL,
+                            `DestinationBodyGuid` VARCHAR(50) NULL,
+                            `DestinationDocumentGuid` VARCHAR(50) NULL,
+                            `OriginBodyGuid` VARCHAR(50) NULL,
+                            `OriginDocumentGuid` VARCHAR(50) NULL,
+                            `RelationType` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS CheckingAccountCards
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Amount DECIMAL(18,6) NULL,
-                            CardNumber VARCHAR(50) NULL,
-                            CreationDate DATETIME NULL,
-                            Description VARCHAR(255) NULL,
-                            Flow INT NULL,
-                            FlowType INT NULL,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `CardNumber` INT NULL,
+                            `CreationDate` DATETIME NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Flow` INT NULL,
+                            `FlowType` VARCHAR(255) NULL,
+                            `ExpirationDate` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -196,9 +218,14 @@ namespace  RalnoRa.Data
 
                     CREATE TABLE IF NOT EXISTS ItemIssue
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
-                            ItemKeyId VARCHAR(50) NULL,
-                            PRIMARY KEY (Id)
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `IssueId` VARCHAR(255) NULL,
+                            `ReturnWeek` INT NULL,
+                            `ReturnYear` INT NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
+                            `WarehouseId` INT NULL,
+                            PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemIssueDetail
@@ -210,12 +237,40 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ItemIssueStock
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `IssueGuid` VARCHAR(50) NULL,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `ItemDescription` VARCHAR(255) NULL,
+                            `IssueId` VARCHAR(255) NULL,
+                            `WarehouseId` INT NULL,
+                            `WarehouseDescription` VARCHAR(255) NULL,
+                            `AvailableQuantity` DECIMAL(18,6) NULL,
+                            `CustomerConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `SupplierConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `ReturnWeek` INT NULL,
+                            `ReturnYear` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemIssueStockOrders
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `ItemIssueGuid` VARCHAR(50) NULL,
+                            `ItemIssueId` VARCHAR(255) NULL,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `WarehouseId` INT NULL,
+                            `DestinationWarehouseId` INT NULL,
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `DetailGuid` VARCHAR(50) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
+                            `CustomerConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `SupplierConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `StockFlow` INT NULL,
+                            `StockBehaviour` INT NULL,
+                            `EntityType` INT NULL,
+                            `TaxPointDate` DATETIME NULL,
+                            `IsTransfer` TINYINT(1) NULL,
+                            `IsUndoOperation` TINYINT(1) NULL,
+                            `IsInventory` TINYINT(1) NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -228,14 +283,20 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS MBReferencesGroup
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            DocumentGuid VARCHAR(50) NULL,
-                            GroupGuid VARCHAR(50) NULL,
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `GroupGuid` VARCHAR(50) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemContractDetail
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `ComponentKeyId` VARCHAR(50) NULL,
+                            `DetailType` INT NULL,
+                            `MaxValue` DECIMAL(18,6) NULL,
+                            `MaxQuantity` DECIMAL(18,6) NULL,
+                            `AttributeCode` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -248,6 +309,16 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ManualItemPriceChanges
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `AttributeCode` VARCHAR(255) NULL,
+                            `PreviousNetPrice` DECIMAL(18,6) NULL,
+                            `PreviousPrice` DECIMAL(18,6) NULL,
+                            `Price` DECIMAL(18,6) NULL,
+                            `NetPrice` DECIMAL(18,6) NULL,
+                            `PriceLine` INT NULL,
+                            `UserId` INT NULL,
+                            `TerminalId` INT NULL,
+                            `ChangeDate` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
                     ";

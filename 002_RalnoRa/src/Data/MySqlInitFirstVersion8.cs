@@ -31,123 +31,130 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS DeliveryStatus
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            OrderDate DATETIME NULL,
+                            `OrderDate` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS DeliveryItem
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            DeliveryStatusId INT NULL,
-                            Description VARCHAR(255) NULL,
-                            GroupNumber INT NULL,
-                            ItemKeyId VARCHAR(25) NULL,
-                            OrderNumber INT NULL,
-                            Price DECIMAL(18,6) NULL,
-                            ProductionOrder INT NULL,
-                            Quantity DECIMAL(18,6) NULL,
-                            Status INT NULL,
-                            Type INT NULL,
+                            `DeliveryStatusId` INT NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `GroupNumber` INT NULL,
+                            `ItemKeyId` VARCHAR(25) NULL,
+                            `OrderNumber` INT NULL,
+                            `Price` VARCHAR(255) NULL,
+                            `ProductionOrder` INT NULL,
+                            `Quantity` VARCHAR(255) NULL,
+                            `Status` VARCHAR(255) NULL,
+                            `Type` VARCHAR(255) NULL,
+                            `QuantityDecimal` DECIMAL(18,6) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS DeliveryRegion
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Description VARCHAR(255) NULL,
-                            Type INT NULL,
-                            Value DECIMAL(18,6) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Type` INT NULL,
+                            `Value` DECIMAL(18,6) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS DeliveryBlackList
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Description VARCHAR(255) NULL,
-                            Phone VARCHAR(50) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Phone` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS CustomerAddress
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Address VARCHAR(255) NULL,
-                            City VARCHAR(255) NULL,
-                            Complement VARCHAR(255) NULL,
-                            CustomerKeyId VARCHAR(50) NULL,
-                            DeliveryRegionId INT NULL,
-                            Neighborhood VARCHAR(255) NULL,
-                            Number INT NULL,
-                            Reference VARCHAR(255) NULL,
-                            ZipCode VARCHAR(50) NULL,
+                            `Address` VARCHAR(255) NULL,
+                            `City` VARCHAR(255) NULL,
+                            `Complement` VARCHAR(255) NULL,
+                            `CustomerKeyId` VARCHAR(50) NULL,
+                            `DeliveryRegionId` INT NULL,
+                            `Neighborhood` VARCHAR(255) NULL,
+                            `Number` INT NULL,
+                            `Reference` VARCHAR(255) NULL,
+                            `ZipCode` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ProductionOrder
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Number INT NULL,
-                            SerieId INT NULL,
+                            `Number` INT NULL,
+                            `SerieId` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ProductionOrderDetail
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            ProductionOrderId INT NULL,
-                            ItemKeyId VARCHAR(50) NULL,
-                            Quantity DECIMAL(18,6) NULL,
-                            ItemUnitPrice DECIMAL(18,6) NULL,
+                            `ProductionOrderId` INT NULL,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
+                            `ItemUnitPrice` DECIMAL(18,6) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS EntityAddresses
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            AddressType INT NULL,
-                            EntityType INT NULL,
-                            EntityKeyId VARCHAR(25) NULL,
-                            AddressLine1 VARCHAR(200) NULL,
-                            AddressLine2 VARCHAR(200) NULL,
-                            PortNumber VARCHAR(20) NULL,
-                            Neighborhood VARCHAR(255) NULL,
-                            Complement VARCHAR(255) NULL,
-                            Reference VARCHAR(255) NULL,
-                            DeliveryRegionId INT NULL,
-                            City VARCHAR(255) NULL,
-                            PostalCode VARCHAR(20) NULL,
-                            Country VARCHAR(20) NULL,
-                            State VARCHAR(255) NULL,
-                            Latitude VARCHAR(50) NULL,
-                            Longitude VARCHAR(50) NULL,
-                            MunicipalCode INT NULL,
-                            SensitiveDataLevel INT NULL,
+                            `AddressType` INT NULL,
+                            `EntityType` INT NULL,
+                            `EntityKeyId` VARCHAR(25) NULL,
+                            `AddressLine1` VARCHAR(200) NULL,
+                            `AddressLine2` VARCHAR(200) NULL,
+                            `PortNumber` VARCHAR(20) NULL,
+                            `Neighborhood` VARCHAR(255) NULL,
+                            `Complement` VARCHAR(255) NULL,
+                            `Reference` VARCHAR(255) NULL,
+                            `DeliveryRegionId` INT NULL,
+                            `City` VARCHAR(255) NULL,
+                            `PostalCode` VARCHAR(20) NULL,
+                            `Country` VARCHAR(20) NULL,
+                            `State` VARCHAR(255) NULL,
+                            `Latitude` VARCHAR(50) NULL,
+                            `Longitude` VARCHAR(50) NULL,
+                            `MunicipalCode` INT NULL,
+                            `SensitiveDataLevel` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS EntitiesTypes
                         (
-                            EntityKeyId VARCHAR(25) NULL,
-                            EntityTypeId INT NULL
+                            `EntityKeyId` VARCHAR(25) NULL,
+                            `EntityTypeId` INT NULL
                         );
 
                     CREATE TABLE IF NOT EXISTS AddressType
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Description VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS AccountType
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Description VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS Appointment
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `Description` VARCHAR(255) NULL,
+                            `EndTime` DATETIME NULL,
+                            `Location` VARCHAR(255) NULL,
+                            `ReminderInfo` VARCHAR(255) NULL,
+                            `StartTime` DATETIME NULL,
+                            `Subject` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -166,13 +173,40 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS FixedExpensesAndRevenues
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `BusinessAccountId` INT NULL,
+                            `Name` VARCHAR(255) NULL,
+                            `AccountHeadingId` INT NULL,
+                            `AccountCategoryId` INT NULL,
+                            `CreationDate` DATETIME NULL,
+                            `PaymentDate` DATETIME NULL,
+                            `LastMovementDate` DATETIME NULL,
+                            `NextMovementDate` DATETIME NULL,
+                            `EntityType` INT NULL,
+                            `EntityKeyId` VARCHAR(50) NULL,
+                            `BalanceType` INT NULL,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `CurrencyId` INT NULL,
+                            `CurrencyRate` DECIMAL(18,6) NULL,
+                            `DocReferences` VARCHAR(255) NULL,
+                            `DocumentTypeId` INT NULL,
+                            `DocumentSerieId` INT NULL,
+                            `DocumentNumber` INT NULL,
+                            `IsPending` TINYINT(1) NULL,
+                            `HasDocument` TINYINT(1) NULL,
+                            `IsPeriodic` TINYINT(1) NULL,
+                            `IsPaused` TINYINT(1) NULL,
+                            `RecurrenceType` INT NULL,
+                            `InitialDate` DATETIME NULL,
+                            `FinalDate` DATETIME NULL,
+                            `DailyValue` INT NULL,
+                            `OnEach` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS XDDiscoOnlineSession
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            session INT NULL,
+                            `session` INT NULL,
                             PRIMARY KEY (Id)
                         );
 

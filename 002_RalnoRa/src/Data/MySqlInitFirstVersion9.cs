@@ -31,94 +31,111 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ScheduledTasks
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Status INT NULL,
+                            `Status` INT NULL,
+                            `Active` TINYINT(1) NULL,
+                            `ConfiguredEmailId` VARCHAR(50) NULL,
+                            `DaysOfMonth` INT NULL,
+                            `DaysOfWeek` VARCHAR(255) NULL,
+                            `EmailToNotify` VARCHAR(255) NULL,
+                            `EndDate` DATETIME NULL,
+                            `Frequency` INT NULL,
+                            `IsEnabledToNotifyByEmail` TINYINT(1) NULL,
+                            `IsEnabledToNotifyBySMS` TINYINT(1) NULL,
+                            `MinutesInterval` INT NULL,
+                            `Months` VARCHAR(255) NULL,
+                            `PhoneNumberToNotify` VARCHAR(255) NULL,
+                            `StartTime` DATETIME NULL,
+                            `TaskSchedulerId` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS DynamicReportTypes
                         (
-                            Guid VARCHAR(50) NULL,
-                            ReportType INT NULL
+                            `Guid` VARCHAR(50) NULL,
+                            `ReportType` INT NULL
                         );
 
                     CREATE TABLE IF NOT EXISTS DynamicReport
                         (
-                            Guid VARCHAR(50) NOT NULL,
-                            Name VARCHAR(255) NULL,
-                            ReportData LONGTEXT NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `Name` VARCHAR(255) NULL,
+                            `ReportData` LONGTEXT NULL,
                             PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS DynamicReportReference
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            DynamicReportGuid VARCHAR(50) NULL,
-                            ReferenceGuid VARCHAR(50) NULL,
-                            ReportType INT NULL,
+                            `DynamicReportGuid` VARCHAR(50) NULL,
+                            `ReferenceGuid` VARCHAR(50) NULL,
+                            `ReportType` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ExtraTablesAndFieldsSettings
                         (
-                            AllowInDocuments TINYINT(1) NULL,
-                            AssetsType INT NULL,
-                            Data LONGTEXT NULL,
-                            Description VARCHAR(255) NULL,
-                            Guid VARCHAR(50) NOT NULL,
-                            PermissionType INT NULL,
-                            TypeName VARCHAR(255) NULL,
-                            UserId INT NULL,
+                            `AllowInDocuments` TINYINT(1) NULL,
+                            `AssetsType` INT NULL,
+                            `Data` VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Guid` VARCHAR(255) NOT NULL,
+                            `PermissionType` INT NULL,
+                            `TypeName` VARCHAR(255) NULL,
+                            `UserId` INT NULL,
+                            `Label` VARCHAR(255) NULL,
+                            `OwnerType` INT NULL,
                             PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS FilterAndViewSettings
                         (
-                            AssetsType INT NULL,
-                            Description VARCHAR(255) NULL,
-                            FilterAndViewData LONGTEXT NULL,
-                            Guid VARCHAR(50) NOT NULL,
-                            PermissionType INT NULL,
-                            TypeName VARCHAR(255) NULL,
-                            UserId INT NULL,
+                            `AssetsType` INT NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `FilterAndViewData` VARCHAR(255) NULL,
+                            `Guid` VARCHAR(255) NOT NULL,
+                            `PermissionType` INT NULL,
+                            `TypeName` VARCHAR(255) NULL,
+                            `UserId` INT NULL,
+                            `SaveId` VARCHAR(255) NULL,
                             PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS ExtraTableReportConfig
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            ConfigData LONGTEXT NULL,
-                            DynamicReportGuid VARCHAR(50) NULL,
-                            ExtraTableGuid VARCHAR(50) NULL,
-                            TypeName VARCHAR(255) NULL,
+                            `ConfigData` LONGTEXT NULL,
+                            `DynamicReportGuid` VARCHAR(50) NULL,
+                            `ExtraTableGuid` VARCHAR(50) NULL,
+                            `TypeName` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS AssetsGroupPermissions
                         (
-                            GroupId INT NULL,
-                            Guid VARCHAR(50) NOT NULL,
+                            `GroupId` INT NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
                             PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS EmailConfigurationUsage
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            EmailConfigurationId INT NULL,
-                            EntityId INT NULL,
-                            EntityTypeId INT NULL,
-                            FunctionId INT NULL,
-                            Layout LONGTEXT NULL,
-                            Recipients TEXT NULL,
+                            `EmailConfigurationId` INT NULL,
+                            `EntityId` INT NULL,
+                            `EntityTypeId` INT NULL,
+                            `FunctionId` INT NULL,
+                            `Layout` LONGTEXT NULL,
+                            `Recipients` TEXT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS DocumentExtraFieldReference
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            BaseTypeName VARCHAR(255) NULL,
-                            DetailGuid VARCHAR(50) NULL,
-                            DocGuid VARCHAR(50) NULL,
-                            ExtraFieldRegistryId INT NULL,
+                            `BaseTypeName` VARCHAR(255) NULL,
+                            `DetailGuid` VARCHAR(50) NULL,
+                            `DocGuid` VARCHAR(50) NULL,
+                            `ExtraFieldRegistryId` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -131,6 +148,14 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS RecordAudit
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `TerminalId` INT NULL,
+                            `UserId` INT NULL,
+                            `ObjectId` VARCHAR(255) NULL,
+                            `ObjectType` VARCHAR(255) NULL,
+                            `OperationType` VARCHAR(255) NULL,
+                            `MachineId` VARCHAR(255) NULL,
+                            `MachineIp` VARCHAR(255) NULL,
+                            `TimeStamp` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -149,12 +174,22 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS CommandExecutionLog
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `UserId` INT NULL,
+                            `CommandId` VARCHAR(255) NULL,
+                            `ViewId` VARCHAR(255) NULL,
+                            `Terminal` INT NULL,
+                            `OSDate` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS PersonalDataExportLog
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `UserId` INT NULL,
+                            `ViewId` VARCHAR(255) NULL,
+                            `FileExtension` VARCHAR(255) NULL,
+                            `Terminal` INT NULL,
+                            `OSDate` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -167,7 +202,7 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS scheduler_resources
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            Description VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
                     ";
