@@ -29,7 +29,10 @@ namespace RalnoRa.Data
                 VerifyDatabase();
             }
 
-            XConfigProvider xConfigProvider = new XConfigProvider(new DbUniversal(2, _userName, _password, _database, _server, _port, _extraOptions, ""));
+            // The provider gets a handle of its own; Open sets the connection string its commands use.
+            DbUniversal context = new DbUniversal(2, _userName, _password, _database, _server, _port, _extraOptions, "");
+            context.Open();
+            XConfigProvider xConfigProvider = new XConfigProvider(context);
             XConfigBE xconf = xConfigProvider.Get(IniFile.ConfigID);
             if (xconf != null)
             {
