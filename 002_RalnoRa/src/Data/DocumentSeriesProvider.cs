@@ -41,8 +41,8 @@ namespace RalnoRa.Data
 
         public void Save(XConfigDocumentsSeriesBE series, bool isNew)
         {
-            var columns = new List<string> { "Id", "Description", "Offline" };
-            foreach (var optional in new[] { "CertificationNumber", "InitialDate", "SourceBilling" })
+            var columns = new List<string> { "Id", "Description" };
+            foreach (var optional in new[] { "Offline", "Inactive", "CertificationNumber", "InitialDate", "SourceBilling" })
             {
                 if (_currentDb.ColumnExists("XConfigDocumentsSeries", optional))
                     columns.Add(optional);

@@ -432,6 +432,14 @@ namespace RalnoRa.Entities
         /// Carries no display name attribute, unlike the members before it.
         /// </summary>
         ManualCheckingAccount = 5,
+        // Names other versions of the code use for the members above.
+        Undefined = NotDefined,
+        NONE = NotDefined,
+        Sale = Sales,
+        SalesDocument = Sales,
+        Purchases = Purchase,
+        PurchaseDocument = Purchase,
+        StockDocument = Stock,
     }
     public enum MovementType
     {

@@ -30,7 +30,7 @@ namespace RalnoRa.Entities
         public Entity Clone()
         {
             var clone = (Entity)this.MemberwiseClone();
-            clone.CustomValues = new Dictionary<string, object>(this.CustomValues);
+            clone.CustomValues = new Dictionary<string, object>(this.CustomValues, StringComparer.InvariantCultureIgnoreCase);
             clone.AddressList = this.AddressList == null ? null : new List<EntityAddress>(this.AddressList);
             clone.ContactList = this.ContactList == null ? null : new List<EntityContactsBE>(this.ContactList);
             clone.AccountList = this.AccountList == null ? null : new List<BankAccount>(this.AccountList);

@@ -33,5 +33,6 @@ namespace RalnoRa.Entities
         {
             return GlobalVars.GlobalListPaymentType?.FirstOrDefault(x => x.Id == this.PaymentTypeId);
         }
+        public TPAPaymentDetail TPAPaymentDetail { get; set; }
     }
 }

@@ -225,5 +225,6 @@ namespace RalnoRa.Entities
         public int VisibleOnMobile { get; set; }
         public string WarningMessage { get; set; }
         public decimal WarningStock { get; set; }
+        public string DefaultSupplierName { get; set; }
     }
 }

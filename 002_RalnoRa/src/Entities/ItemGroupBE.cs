@@ -13,7 +13,7 @@ namespace RalnoRa.Entities
         public ItemGroupBE Clone()
         {
             var clone = (ItemGroupBE)this.MemberwiseClone();
-            clone.CustomValues = new Dictionary<string, object>(this.CustomValues);
+            clone.CustomValues = new Dictionary<string, object>(this.CustomValues, StringComparer.InvariantCultureIgnoreCase);
             return clone;
         }
         public string Description { get; set; }

@@ -15,7 +15,7 @@ namespace RalnoRa.Entities
         public ItemSerialNumber Clone()
         {
             var clone = (ItemSerialNumber)this.MemberwiseClone();
-            clone.CustomValues = new Dictionary<string, object>(this.CustomValues);
+            clone.CustomValues = new Dictionary<string, object>(this.CustomValues, StringComparer.InvariantCultureIgnoreCase);
             return clone;
         }
         public Guid Guid { get; set; }

@@ -36,7 +36,7 @@ namespace RalnoRa.Entities
         public List<DocumentReferenceBE> References { get; set; }
         public ObservableCollection<RMA> RmaList { get; set; }
         public int SerieId { get; set; }
-        public List<ServiceOrderStateHistory> StateHistory { get; set; }
+        public ServiceOrderStateHistory StateHistory { get; set; }
         public ServiceOrderState Status { get; set; }
         public string TechnicalReport { get; set; }
         public UserBE User { get; set; }

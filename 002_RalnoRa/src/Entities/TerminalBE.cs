@@ -7,7 +7,7 @@ namespace RalnoRa.Entities
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
-    public class TerminalBE : ExtendableObject
+    public class TerminalBE : TerminalIdentification
     {
         public bool AltBarcodeMode { get; set; }
         public bool AskNumberPersons { get; set; }
@@ -24,7 +24,7 @@ namespace RalnoRa.Entities
         public TerminalBE Clone()
         {
             var clone = (TerminalBE)this.MemberwiseClone();
-            clone.CustomValues = new Dictionary<string, object>(this.CustomValues);
+            clone.CustomValues = new Dictionary<string, object>(this.CustomValues, StringComparer.InvariantCultureIgnoreCase);
             return clone;
         }
         public string CloseAccountEmailBody { get; set; }
@@ -40,7 +40,6 @@ namespace RalnoRa.Entities
         public int DefaultSerieId { get; set; }
         public int DefaultUserId { get; set; }
         public int DefaultWarehouseId { get; set; }
-        public string Description { get; set; }
         public Dictionary<int, DocDefaultsConfig> DicDocDefaultsConfig { get; set; }
         public bool DirectBarcode { get; set; }
         public int DisplayDriver { get; set; }
@@ -59,8 +58,6 @@ namespace RalnoRa.Entities
         public int GridTextSize { get; set; }
         public bool HasX64Device { get; set; }
         public bool HideBCInput { get; set; }
-        public int Id { get; set; }
-        public int IdShop { get; set; }
         public string InitialDisplayMessage { get; set; }
         public int InitialPage { get; set; }
         public bool KeyboardOnly { get; set; }

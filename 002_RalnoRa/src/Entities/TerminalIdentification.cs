@@ -7,7 +7,7 @@ namespace RalnoRa.Entities
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
-    public class TerminalIdentification
+    public class TerminalIdentification : ExtendableObject
     {
         // CTOR [['(?dr.GetInt32(0),?dr.GetString(1),?dr.GetInt32(2))', 2]]
         public string Description { get; set; }

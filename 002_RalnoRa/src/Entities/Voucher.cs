@@ -24,5 +24,10 @@ namespace RalnoRa.Entities
         public decimal TotalValue { get; set; }
         public XConfigDocumentsTypesBE TypeEntity { get; set; }
         public DateTime UsageDate { get; set; }
+
+        /// <summary>
+        /// True while the voucher has not been stored for the document that issues it.
+        /// </summary>
+        public bool IsNewForDocument { get; set; }
     }
 }

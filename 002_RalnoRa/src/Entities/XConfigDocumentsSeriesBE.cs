@@ -15,5 +15,6 @@ namespace RalnoRa.Entities
         public DateTime InitialDate { get; set; }
         public bool Offline { get; set; }
         public int SourceBilling { get; set; }
+        public bool Inactive { get; set; }
     }
 }
