@@ -21,7 +21,7 @@ namespace RalnoRa.Entities
         }
 
         public bool BalanceCalculationAllowed { get; private set; }
-        public string BalanceData { get; set; }
+        public EntityBalance BalanceData { get; set; }
         public string BankCardNumber { get; set; }
         public string BankIBAN { get; set; }
         public string BankIdentifierCode { get; set; }
@@ -76,7 +76,7 @@ namespace RalnoRa.Entities
         public string PostalCode { get; set; }
         public int PriceLine { get; set; }
         public string Reference { get; set; }
-        public string RelatedEntity { get; set; }
+        public Entity RelatedEntity { get; set; }
         public int SalesMan { get; set; }
         public int SalesZoneId { get; set; }
         public string State { get; set; }

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using RalnoRa.Data.Providers;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Data
+{
+    /// <summary>
+    /// Customers, suppliers and other entities (table Entities), with their addresses.
+    /// </summary>
+    public class EntityProvider
+    {
+        private static readonly string[] Columns =
+        {
+
+        };
+
+        private readonly DbUniversal _currentDb;
+
+        public EntityProvider()
+        {
+            _currentDb = Db.CurrentDatabase;
+        }
+
+        public EntityProvider(DbUniversal context)
+        {
+            _currentDb = context;
+        }
+
+        /// <summary>
+        /// The entity with this key and its addresses; null when there is none.
+        /// </summary>
+        public Entity Get(string keyId)
+        {
+            var row = _currentDb.GetDataRow("SELECT * FROM Entities WHERE KeyId = @p_keyId;", _currentDb.CreateParameter("@p_keyId", keyId));
+            if (row == null)
+                return null;
+            var entity = DataRowMapper.Fill(new Entity(), row);
+            entity.AddressList = new EntityAddressProvider(_currentDb).GetAllByCustomer(keyId) ?? new List<EntityAddress>();
+            return entity;
+        }
+
+        public List<Entity> GetAll()
+        {
+            return DataRowMapper.FillAll<Entity>(_currentDb.GetDataTable("SELECT * FROM Entities ORDER BY KeyId;"));
+        }
+
+        /// <summary>
+        /// The entities whose key lies between the two keys; with numeric the keys are compared as
+        /// numbers (keys that are not numbers are left out).
+        /// </summary>
+        public List<Entity> GetCustomersBetween(string initialKeyId, string finalKeyId, bool numeric)
+        {
+            var where = numeric
+                ? "KeyId REGEXP '^[0-9]+$' AND CAST(KeyId AS DECIMAL(25,0)) BETWEEN CAST(@p_initial AS DECIMAL(25,0)) AND CAST(@p_final AS DECIMAL(25,0))"
+                : "KeyId BETWEEN @p_initial AND @p_final";
+            var table = _currentDb.GetDataTable("SELECT * FROM Entities WHERE " + where + " ORDER BY " + (numeric ? "CAST(KeyId AS DECIMAL(25,0))" : "KeyId") + ";",
+                _currentDb.CreateParameter("@p_initial", initialKeyId),
+                _currentDb.CreateParameter("@p_final", finalKeyId));
+            return DataRowMapper.FillAll<Entity>(table);
+        }
+
+        /// <summary>
+        /// The customer's checking-account balance by ageing period on today's date: debits
+        /// ('D') add, credits ('C') subtract.
+        /// </summary>
+        public EntityBalance GetEntityBalance(string keyId)
+        {
+            var row = _currentDb.GetDataRow(@"SELECT
+                    SUM(CASE WHEN DATEDIFF(CURDATE(), ExpirationDate) < 0 OR ExpirationDate IS NULL THEN Amount ELSE 0 END) AS Unexpired,
+                    SUM(CASE WHEN DATEDIFF(CURDATE(), ExpirationDate) BETWEEN 0 AND 30 THEN Amount ELSE 0 END) AS Period1,
+                    SUM(CASE WHEN DATEDIFF(CURDATE(), ExpirationDate) BETWEEN 31 AND 60 THEN Amount ELSE 0 END) AS Period2,
+                    SUM(CASE WHEN DATEDIFF(CURDATE(), ExpirationDate) BETWEEN 61 AND 90 THEN Amount ELSE 0 END) AS Period3,
+                    SUM(CASE WHEN DATEDIFF(CURDATE(), ExpirationDate) > 90 THEN Amount ELSE 0 END) AS Period4
+                FROM (SELECT ExpirationDate, CASE WHEN Type = 'C' THEN -Total WHEN Type = 'D' THEN Total ELSE 0 END AS Amount
+                      FROM CheckingAccountCustomers WHERE CustomerKeyId = @p_keyId) AS movements;",
+                _currentDb.CreateParameter("@p_keyId", keyId));
+            var balance = new EntityBalance();
+            if (row != null)
+                DataRowMapper.Fill(balance, row);
+            return balance;
+        }
+
+        public void Save(Entity entity, bool isNew)
+        {
+            var columns = Columns.Where(c => _currentDb.ColumnExists("Entities", c)).ToList();
+            DataRowMapper.Save(_currentDb, "Entities", entity, columns, new[] { "KeyId" }, isNew);
+            entity.IsNew = false;
+        }
+
+        public bool Delete(Entity entity)
+        {
+            return _currentDb.ExecuteCommand("DELETE FROM Entities WHERE KeyId = @p_keyId;", _currentDb.CreateParameter("@p_keyId", entity.KeyId)) > 0;
+        }
+
+        public void UpdateEntityLastPurchase(Entity entity)
+        {
+            _currentDb.ExecuteCommand("UPDATE Entities SET LastPurchase = @p_lastPurchase WHERE KeyId = @p_keyId;",
+                _currentDb.CreateParameter("@p_lastPurchase", entity.LastPurchase),
+                _currentDb.CreateParameter("@p_keyId", entity.KeyId));
+        }
+
+        public bool UpdateCloudSyncStamp(int id)
+        {
+            return _currentDb.ExecuteCommand("UPDATE Entities SET CloudSyncStamp = SyncStamp WHERE Id = @p_id;", _currentDb.CreateParameter("@p_id", id)) > 0;
+        }
+    }
+}
