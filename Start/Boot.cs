@@ -1,5 +1,6 @@
 using System;
 using RalnoRa.Data;
+using RalnoRa.Exceptions;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Start
@@ -9,7 +10,17 @@ namespace RalnoRa.Start
         /// <summary>Creates or upgrades the structure and base data (splash messages go to the console).</summary>
         static partial void InitializeDatabase(ref bool done)
         {
-            Db.CurrentDatabase.Connection().InitializeDatabase(new ConsoleLogicUI());
+            try
+            {
+                Db.CurrentDatabase.Connection().InitializeDatabase(new ConsoleLogicUI());
+            }
+            catch (MySqlServerNotRecommendedVersion ex)
+            {
+                // A warning the screens showed once before going on.
+                Console.WriteLine("Warning: " + ex.Message);
+                GlobalVars.GlobalShownMySqlVersionCheck = true;
+                Db.CurrentDatabase.Connection().InitializeDatabase(new ConsoleLogicUI());
+            }
             done = true;
         }
 
