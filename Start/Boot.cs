@@ -32,6 +32,13 @@ namespace RalnoRa.Start
         {
             IniFile.TerminalConfiguration = new TerminalProvider().Get(IniFile.Terminal);
             GlobalVars.LoadTerminalConfig();
+            // The configuration row and the lists the documents need.
+            GlobalVars.LoadCurrency();
+            GlobalVars.LoadTaxes();
+            GlobalVars.LoadWarehouses();
+            GlobalVars.LoadListPaymentTypes();
+            GlobalVars.LoadListXConfigDocumentsTypes();
+            GlobalVars.LoadListXConfigDocumentsSeries();
             done = true;
         }
 
