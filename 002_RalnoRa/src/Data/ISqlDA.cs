@@ -4,7 +4,6 @@ using Dapper;
 
 using System.Security.Cryptography.X509Certificates;
 using RalnoRa.Entities;
-using RalnoRa.Entities.MovesStream;
 
 namespace RalnoRa.Data
 {
