@@ -86,6 +86,7 @@ namespace RalnoRa.Data
         Version202105 = 2132,
         Version202106 = 2133,
         Version202118 = 2145,
+        Version202401 = 2428,
         Version202402 = 2429,
     }
 }

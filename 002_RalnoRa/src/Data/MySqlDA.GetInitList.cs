@@ -123,6 +123,7 @@ namespace RalnoRa.Data
 
             // Append new steps here, after the last 2024 entry, so that they run after every
             // earlier step.
+            dbsInitList.Add(new MySqlInit202401(this));
             dbsInitList.Add(new MySqlInit202402(this));
             #endregion
 

@@ -111,6 +111,12 @@ namespace  RalnoRa.Data
                             Id INT NOT NULL AUTO_INCREMENT,
                             `CovenantId` INT NULL,
                             `EntityKeyId` VARCHAR(50) NULL,
+                            `finalDate` DATETIME NULL,
+                            `IgnoreCustomerDiscount` TINYINT(1) NULL,
+                            `InicialDate` DATETIME NULL,
+                            `LastProcessDate` DATETIME NULL,
+                            `NextDate` DATETIME NULL,
+                            `paymentMode` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -182,6 +188,9 @@ namespace  RalnoRa.Data
                             `OriginBodyGuid` VARCHAR(50) NULL,
                             `OriginDocumentGuid` VARCHAR(50) NULL,
                             `RelationType` INT NULL,
+                            `deductedGross` VARCHAR(255) NULL,
+                            `deductedNet` VARCHAR(255) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -201,24 +210,40 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ConsignedItems
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `KeyId` VARCHAR(50) NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemBatchStock
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
-                            PRIMARY KEY (Id)
+                            `AvailableQuantity` DECIMAL(18,6) NULL,
+                            `FirstEntryDate` DATETIME NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `LastEntryDate` DATETIME NULL,
+                            `LastExitDate` DATETIME NULL,
+                            `WarehouseId` INT NULL,
+                            PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemBatchStockOrders
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `BatchGuid` VARCHAR(50) NULL,
+                            `CustomerConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `DetailGuid` VARCHAR(50) NULL,
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
+                            `StockFlow` VARCHAR(255) NULL,
+                            `SupplierConsignmentQuantity` DECIMAL(18,6) NULL,
+                            `TaxPointDate` DATETIME NULL,
+                            `WarehouseId` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemIssue
                         (
                             `ItemKeyId` VARCHAR(50) NULL,
+                            `RetailPrice` DECIMAL(18,6) NULL,
                             `Guid` VARCHAR(50) NOT NULL,
                             `IssueId` VARCHAR(255) NULL,
                             `ReturnWeek` INT NULL,
@@ -237,6 +262,7 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ItemIssueStock
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `ItemIssueGuid` VARCHAR(50) NULL,
                             `IssueGuid` VARCHAR(50) NULL,
                             `ItemKeyId` VARCHAR(50) NULL,
                             `ItemDescription` VARCHAR(255) NULL,
@@ -280,14 +306,6 @@ namespace  RalnoRa.Data
                             PRIMARY KEY (Id)
                         );
 
-                    CREATE TABLE IF NOT EXISTS MBReferencesGroup
-                        (
-                            Id INT NOT NULL AUTO_INCREMENT,
-                            `DocumentGuid` VARCHAR(50) NULL,
-                            `GroupGuid` VARCHAR(50) NULL,
-                            PRIMARY KEY (Id)
-                        );
-
                     CREATE TABLE IF NOT EXISTS ItemContractDetail
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
@@ -297,12 +315,6 @@ namespace  RalnoRa.Data
                             `MaxValue` DECIMAL(18,6) NULL,
                             `MaxQuantity` DECIMAL(18,6) NULL,
                             `AttributeCode` VARCHAR(255) NULL,
-                            PRIMARY KEY (Id)
-                        );
-
-                    CREATE TABLE IF NOT EXISTS DetailItemAttributeMapping
-                        (
-                            Id INT NOT NULL AUTO_INCREMENT,
                             PRIMARY KEY (Id)
                         );
 

@@ -86,20 +86,37 @@ namespace  RalnoRa.Data
 
                     CREATE TABLE IF NOT EXISTS ProductionOrder
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
                             `Number` INT NULL,
                             `SerieId` INT NULL,
-                            PRIMARY KEY (Id)
+                            `AttributeCode` VARCHAR(50) NULL,
+                            `CompositeType` INT NULL,
+                            `CreationDate` DATETIME NULL,
+                            `finalDate` DATETIME NULL,
+                            `FinalWarehouseId` INT NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `IsDeleted` TINYINT(1) NULL,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `MaterialsWarehouseId` INT NULL,
+                            `Observations` TEXT NULL,
+                            `ProductionDate` DATETIME NULL,
+                            `ProductionQuantity` DECIMAL(18,6) NULL,
+                            `ProductionState` INT NULL,
+                            `ProductionWarehouseId` INT NULL,
+                            `UserId` INT NULL,
+                            PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS ProductionOrderDetail
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
                             `ProductionOrderId` INT NULL,
                             `ItemKeyId` VARCHAR(50) NULL,
                             `Quantity` DECIMAL(18,6) NULL,
                             `ItemUnitPrice` DECIMAL(18,6) NULL,
-                            PRIMARY KEY (Id)
+                            `AttributeCode` VARCHAR(50) NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `IsWastedProduct` TINYINT(1) NULL,
+                            `ProductionOrderGuid` VARCHAR(50) NULL,
+                            PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS EntityAddresses
@@ -149,10 +166,14 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS Appointment
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `EventType` INT NULL,
+                            `Label` INT NULL,
+                            `RecurrenceInfo` TEXT NULL,
+                            `Status` INT NULL,
                             `Description` VARCHAR(255) NULL,
                             `EndTime` DATETIME NULL,
                             `Location` VARCHAR(255) NULL,
-                            `ReminderInfo` VARCHAR(255) NULL,
+                            `ReminderInfo` TEXT NULL,
                             `StartTime` DATETIME NULL,
                             `Subject` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
@@ -161,12 +182,28 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS CashierAccountSessionDeclarations
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `CashierAccountSessionGuid` VARCHAR(50) NULL,
+                            `CurrencyId` INT NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `PaymentGroupId` INT NULL,
+                            `PaymentTypeId` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
                     CREATE TABLE IF NOT EXISTS CashierDeclarationsCorrection
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `BusinessAccountId` INT NULL,
+                            `CashierAccountSessionGuid` VARCHAR(50) NULL,
+                            `CorrectedAmount` DECIMAL(18,6) NULL,
+                            `CorrectedDate` DATETIME NULL,
+                            `CorrectedUserId` INT NULL,
+                            `CorrectionReason` VARCHAR(255) NULL,
+                            `CurrencyId` INT NULL,
+                            `OriginalAmount` DECIMAL(18,6) NULL,
+                            `PaymentGroupId` INT NULL,
+                            `PaymentTypeId` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -212,8 +249,17 @@ namespace  RalnoRa.Data
 
                     CREATE TABLE IF NOT EXISTS MobileInventoryItemSerialNumbers
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
-                            PRIMARY KEY (Id)
+                            `AttributeCode` VARCHAR(50) NULL,
+                            `BatchGuid` VARCHAR(50) NULL,
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `Identifier1` VARCHAR(255) NULL,
+                            `Identifier2` VARCHAR(255) NULL,
+                            `Identifier3` VARCHAR(255) NULL,
+                            `ItemKeyId` VARCHAR(50) NULL,
+                            `MobileInventoryGuid` VARCHAR(50) NULL,
+                            `MobileInventoryItemGuid` VARCHAR(50) NULL,
+                            `SerialNumberType` INT NULL,
+                            PRIMARY KEY (Guid)
                         );
                     ";
         }

@@ -32,6 +32,8 @@ namespace  RalnoRa.Data
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
                             `Status` INT NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `Settings` LONGTEXT NULL,
                             `Active` TINYINT(1) NULL,
                             `ConfiguredEmailId` VARCHAR(50) NULL,
                             `DaysOfMonth` INT NULL,
@@ -96,6 +98,7 @@ namespace  RalnoRa.Data
                             `PermissionType` INT NULL,
                             `TypeName` VARCHAR(255) NULL,
                             `UserId` INT NULL,
+                            `Version` VARCHAR(255) NULL,
                             `SaveId` VARCHAR(255) NULL,
                             PRIMARY KEY (Guid)
                         );
@@ -142,6 +145,10 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS CloudEventLog
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `Date` DATETIME NULL,
+                            `EventCategory` VARCHAR(255) NULL,
+                            `EventType` INT NULL,
+                            `Message` TEXT NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -162,12 +169,29 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS CacExtract
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            PRIMARY KEY (Id)
-                        );
-
-                    CREATE TABLE IF NOT EXISTS SaftExportation
-                        (
-                            Id INT NOT NULL AUTO_INCREMENT,
+                            `BalanceCredit` VARCHAR(255) NULL,
+                            `BalanceDebt` VARCHAR(255) NULL,
+                            `CurrencyId` INT NULL,
+                            `CustomerKeyId` VARCHAR(50) NULL,
+                            `CustomerName` VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `DocNumber` INT NULL,
+                            `ExpirationDate` DATETIME NULL,
+                            `LicenseAdress` VARCHAR(255) NULL,
+                            `LicenseCity` VARCHAR(255) NULL,
+                            `LicenseCompanyName` VARCHAR(255) NULL,
+                            `LicenseCountry` VARCHAR(255) NULL,
+                            `LicensePostalCode` VARCHAR(255) NULL,
+                            `LicenseVat` VARCHAR(255) NULL,
+                            `MovementCredit` VARCHAR(255) NULL,
+                            `MovementDebt` VARCHAR(255) NULL,
+                            `RegisterDate` DATETIME NULL,
+                            `SerieId` INT NULL,
+                            `TotalBalanceCredit` DECIMAL(18,6) NULL,
+                            `TotalBalanceDebt` DECIMAL(18,6) NULL,
+                            `TotalMovementCredit` DECIMAL(18,6) NULL,
+                            `TotalMovementDebt` DECIMAL(18,6) NULL,
+                            `Type` INT NULL,
                             PRIMARY KEY (Id)
                         );
 

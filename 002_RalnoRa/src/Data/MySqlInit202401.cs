@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+
+namespace  RalnoRa.Data 
+{
+    /// <summary>
+    /// Columns the program's SQL reads and writes that no other step adds, on tables the earlier steps create.
+    /// </summary>
+    public class MySqlInit202401 : DatabaseInitializerBase
+    {
+        public MySqlInit202401(MySqlDA db) : base(db, DbScriptRunFromVersion.Version202401) { }
+
+        /// <summary>
+        /// Each column is added only where it is missing, so the step can run again.
+        /// </summary>
+        public override Dictionary<string, string> GetColumnCreationDictionary()
+        {
+            AddDatabaseColumn(new DbBool("XConfigDocumentsTypes", "IsValued", true, "1"));
+            AddDatabaseColumn(new DbInt("XConfigDocumentsTypes", "StockBehaviour", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfigDocumentsTypes", "MoveSetting", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfigDocumentsTypes", "ShowCostChanges", true, "0"));
+            AddDatabaseColumnToHeaders(new DbInt("DocumentsHeaders", "CashierFlow", true, "0"));
+            AddDatabaseColumnToHeaders(new DbInt("DocumentsHeaders", "CheckingAccountFlow", true, "0"));
+            AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "DocumentKeyId", 10, true));
+            AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "InvoiceType", 10, true));
+            AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "EntityCountry", 20, true));
+            AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "ExtraDocReference", 100, true));
+            AddDatabaseColumnToBodys(new DbInt("DocumentsBodys", "StockFlow", true, "0"));
+            AddDatabaseColumnToBodys(new DbInt("DocumentsBodys", "StockBehavior", true, "0"));
+            AddDatabaseColumnToBodys(new DbDecimal("DocumentsBodys", "LastCostPrice", 18, 6, true, "0"));
+            AddDatabaseColumnToBodys(new DbDecimal("DocumentsBodys", "AverageCostPrice", 18, 6, true, "0"));
+            AddDatabaseColumnToBodys(new DbDecimal("DocumentsBodys", "HeaderDiscountAmount", 18, 6, true, "0"));
+            AddDatabaseColumnToBodys(new DbDecimal("DocumentsBodys", "Commission", 18, 6, true, "0"));
+            AddDatabaseColumn(new DbVarchar("XConfig", "DatabaseIdentifier", 50, true));
+            AddDatabaseColumn(new DbBool("XConfig", "ManualMovementsCashier", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfig", "OrderCounterDelivery", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfig", "PrintByFiles", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfig", "PrintFreePass", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfig", "SecoundDefaultCurrency", true, "0"));
+            AddDatabaseColumn(new DbVarchar("XConfigDocumentsCounters", "CheckSum", 255, true));
+            AddDatabaseColumn(new DbInt("XConfigDocumentsCounters", "ATSeriesState", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfigDocumentsSeries", "CertificationNumber", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfigDocumentsSeries", "SourceBilling", true, "0"));
+            AddDatabaseColumn(new DbDateTime("XConfigDocumentsSeries", "FinalDate", true, "NULL"));
+            AddDatabaseColumn(new DbInt("XConfigDocumentsSeries", "NewSerieId", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfigDocumentsTypes", "ForceAskBatches", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfigTerminals", "AutoRecalculateDocument", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfigTerminals", "DefaultWarehouseId", true, "1"));
+            AddDatabaseColumn(new DbInt("XConfigTerminals", "OfflineDefaultAccountId", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfigTerminals", "ShowLastSaleInformation", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentDay", true, "0"));
+            AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentModeType", true, "0"));
+            AddDatabaseColumn(new DbDateTime("XConfigSaleZonesAreaObjects", "SessionDate", true, "NULL"));
+            AddDatabaseColumn(new DbInt("XConfigTaxesGroups", "TaxCodeId", true, "0"));
+            AddDatabaseColumn(new DbInt("EntityTypes", "Padding", true, "0"));
+            AddDatabaseColumn(new DbVarchar("EntityTypes", "Prefix", 10, true));
+            AddDatabaseColumn(new DbInt("EntityTypes", "SensitiveLevel", true, "0"));
+            AddDatabaseColumn(new DbInt("EntityTypes", "StartingNumber", true, "0"));
+            AddDatabaseColumn(new DbBool("EntityTypes", "UseConfig", true, "0"));
+            AddDatabaseColumn(new DbDecimal("Entities", "EntityCommission", 18, 6, true, "0"));
+            AddDatabaseColumn(new DbInt("CustomersContacts", "EntityConsentmentStatus", true, "0"));
+            AddDatabaseColumn(new DbInt("CustomersContacts", "EntityType", true, "0"));
+            AddDatabaseColumn(new DbInt("CustomersContacts", "SensitiveDataLevel", true, "0"));
+            AddDatabaseColumn(new DbDecimal("ReceiptsHeaders", "OtherValues", 18, 6, true, "0"));
+            AddDatabaseColumn(new DbInt("ReceiptsHeaders", "PaymentType", true, "0"));
+            AddDatabaseColumn(new DbDecimal("ReceiptsHeaders", "TotalNetAmount", 18, 6, true, "0"));
+            AddDatabaseColumn(new DbVarchar("ReceiptsPaymentDetails", "PaymentMechanism", 10, true));
+            AddDatabaseColumn(new DbInt("ItemAttributeDetails", "AttributeId", true, "0"));
+            AddDatabaseColumn(new DbInt("ItemAttributeDetails", "AttributeValueId", true, "0"));
+            AddDatabaseColumn(new DbVarchar("ItemStockOrders", "AttributeCode", 50, true));
+            AddDatabaseColumn(new DbText("MobileInventory", "AdditionalInfo", true));
+            AddDatabaseColumn(new DbVarchar("MobileInventory", "EntityKeyId", 25, true));
+            AddDatabaseColumn(new DbVarchar("MobileInventoryItem", "AttributeCode", 50, true));
+            AddDatabaseColumn(new DbVarchar("SeriesDiscount", "DocumentGuid", 50, true));
+            AddDatabaseColumn(new DbInt("SeriesDiscount", "SaleZoneAreaObjectId", true, "0"));
+            AddDatabaseColumn(new DbInt("SeriesDiscount", "SerieId", true, "0"));
+            AddDatabaseColumn(new DbDateTime("SeriesDiscount", "SessionDate", true, "NULL"));
+            AddDatabaseColumn(new DbInt("LoadUnloadPlace", "WarehouseId", true, "0"));
+            AddDatabaseColumn(new DbBool("InvoicePaymentDetails", "IsCheckingAccount", true, "0"));
+            AddDatabaseColumn(new DbDateTime("CheckingAccountCustomers", "CloudSyncStamp", true, "NULL"));
+            AddDatabaseColumn(new DbInt("AdvancedDiscount", "AppliedTo", true, "0"));
+            AddDatabaseColumn(new DbVarchar("AdvancedDiscount", "TargetObject", 255, true));
+            AddDatabaseColumn(new DbVarchar("AdvancedDiscount", "WeekDaysAvailability", 50, true));
+            AddDatabaseColumn(new DbDecimal("Items", "Commission", 18, 6, true, "0"));
+            AddDatabaseColumn(new DbVarchar("Items", "DefaultSupplierKeyId", 25, true));
+            AddDatabaseColumn(new DbInt("Items", "StockType", true, "0"));
+            AddDatabaseColumn(new DbDecimal("ItemsGroups", "Commission", 18, 6, true, "0"));
+            AddDatabaseColumn(new DbVarchar("EntityComunicationLog", "Guid", 50, true));
+            AddDatabaseColumn(new DbVarchar("DetailItemAttributesMapping", "AttributeCode", 50, true));
+            return ColumnCreationDictionary;
+        }
+
+        public override string GetExecuteCommands()
+        {
+            return "";
+        }
+
+        public override string GetPostExecuteCommands()
+        {
+            return "";
+        }
+    }
+}
