@@ -10,7 +10,6 @@ using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Framework;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Logs;
 
 namespace RalnoRa.GC.Reports
 {

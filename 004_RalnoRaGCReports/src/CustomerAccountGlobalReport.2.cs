@@ -10,7 +10,6 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.GC.Resources;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using RalnoRa.Utils.Printing;

@@ -1,7 +1,6 @@
 using System;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.GC.Resources;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using RalnoRa.Utils.Printing;

@@ -10,7 +10,6 @@ using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Export;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

@@ -4,17 +4,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using System.Windows.Input;
-using RalnoRa.APIBase.Interface;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.Security.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Print;
 using RalnoRa.Utils.Printing;
 
 namespace RalnoRa.GC.Reports

@@ -6,7 +6,6 @@ using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using System.Collections.Generic;
 using System;
-using RalnoRa.Core.Task;
 using System.Collections;
 using System.Data;
 using RalnoRa.Utils.Printing;

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Framework.Charts;
-using RalnoRa.Framework.Controls;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;

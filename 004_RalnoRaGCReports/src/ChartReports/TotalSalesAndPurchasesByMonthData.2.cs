@@ -2,14 +2,8 @@ using System;
 
 namespace RalnoRa.GC.Reports.ChartReports
 {
-    public class TotalSalesAndPurchasesByMonthData
+    public partial class TotalSalesAndPurchasesByMonthData
     {
-        public string Month { get; set; }
-
-        public decimal Total { get; set; }
-
-        public int DocumentType { get; set; }
-
         public TotalSalesAndPurchasesByMonthData()
         {
         }

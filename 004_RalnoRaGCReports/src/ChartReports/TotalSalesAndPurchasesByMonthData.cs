@@ -11,7 +11,7 @@ namespace RalnoRa.GC.Reports.ChartReports
     /// <summary>
     /// Row shape for monthly totals; DocumentType keeps the document type for each total.
     /// </summary>
-    public class TotalSalesAndPurchasesByMonthData
+    public partial class TotalSalesAndPurchasesByMonthData
     {
         public string Month { get; set; }
         public decimal Total { get; set; }

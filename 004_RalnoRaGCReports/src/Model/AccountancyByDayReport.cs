@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Queries.GCI_02.Summary;
 using RalnoRa.GC.Reports.Reports.Accountancy;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

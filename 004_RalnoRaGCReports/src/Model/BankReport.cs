@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.Linq;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Util;
-using RalnoRa.BIGDoc.Reports.Services;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.GC.Reports.Resources;
 using RalnoRa.Entities;
 
 namespace RalnoRa.GC.Reports.Model

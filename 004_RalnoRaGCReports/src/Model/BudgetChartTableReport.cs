@@ -11,7 +11,6 @@ using RalnoRa.Utils;
 using System.Dynamic;
 using System.Collections.ObjectModel;
 using RalnoRa.Framework;
-using RalnoRa.Framework.Columns;
 using RalnoRa.Framework.Charts;
 
 namespace RalnoRa.GC.Reports.Model

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
-using RalnoRa.GC.Reports.Helpers;
-using RalnoRa.GC.Reports.ReportModel;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Controls;
 using static RalnoRa.Utils.Localization.Language;
 
 namespace RalnoRa.GC.Reports.Model

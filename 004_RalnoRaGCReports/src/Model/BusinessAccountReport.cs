@@ -8,8 +8,6 @@ using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.View.Accounting;
-using RalnoRa.GC.Reports.View.Accounting.Entrys;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Printing;
 using RalnoRa.Utils.Localization;

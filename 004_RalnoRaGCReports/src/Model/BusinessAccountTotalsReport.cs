@@ -9,8 +9,6 @@ using Newtonsoft.Json;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Filters;
-using RalnoRa.Reports.Filters;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

@@ -7,10 +7,8 @@ using System.Data;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Framework;
-using RalnoRa.Framework.Localization;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Report;
 
 // ReSharper disable once CheckNamespace
 namespace RalnoRa.GC.Reports.Model

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using RalnoRa.Framework;
 using RalnoRa.Framework.Charts;
-using RalnoRa.Framework.Report;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

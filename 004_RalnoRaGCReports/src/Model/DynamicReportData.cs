@@ -7,7 +7,6 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 
 using RalnoRa.Utils;
-using RalnoRa.Utils.PersistenceObjects;
 using System.Linq;
 using RalnoRa.Utils.Printing;
 using Newtonsoft.Json.Linq;

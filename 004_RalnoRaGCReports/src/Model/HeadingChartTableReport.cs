@@ -9,7 +9,6 @@ using RalnoRa.Framework.Charts;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.XMLConfiguration;
 using System.Linq;
 using System.Reflection;
 using System.Globalization;

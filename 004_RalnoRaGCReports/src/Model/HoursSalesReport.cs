@@ -8,7 +8,6 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.XMLConfiguration;
 
 namespace RalnoRa.GC.Reports.Model { 
     [ClassTranslation(Words.Times)]

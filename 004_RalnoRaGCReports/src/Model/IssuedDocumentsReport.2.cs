@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections.Generic;
-using System.Windows;
 using System.IO;
 using System.Linq;
 using RalnoRa.Utils;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using System.Windows;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;

@@ -10,7 +10,6 @@ using RalnoRa.Business;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
-using RalnoRa.SQLServices;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

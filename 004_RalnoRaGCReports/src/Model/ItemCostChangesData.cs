@@ -2,7 +2,6 @@
 
 using System;
 using System.ComponentModel;
-using RalnoRa.Core.Interface;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.License;

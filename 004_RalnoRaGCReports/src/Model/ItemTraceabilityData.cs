@@ -3,9 +3,6 @@ using System.ComponentModel;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Interfaces;
-using RalnoRa.GC.Reports.ViewModels;
-using RalnoRa.Session;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

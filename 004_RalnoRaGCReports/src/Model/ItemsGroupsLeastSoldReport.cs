@@ -4,15 +4,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Collections.ObjectModel;
-using System.Windows;
 using RalnoRa.Utils;
 using RalnoRa.Framework;
 using RalnoRa.Entities;
-using RalnoRa.Session;
 using RalnoRa.Utils.Localization;
-using RalnoRa.GC.Reports.Interfaces;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.ViewModel;
 
 namespace RalnoRa.GC.Reports.Model
 {

@@ -4,16 +4,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Collections.ObjectModel;
-using System.Windows;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Interfaces;
-using RalnoRa.GC.Reports.ParameterControls;
-using RalnoRa.GC.Reports.ViewModel;
-using RalnoRa.Session;
-using RalnoRa.Controls;
-using RalnoRa.Queries;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

@@ -10,7 +10,6 @@ using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using System.Data;
-using RalnoRa.Session;
 using System.Collections.ObjectModel;
 using System.Globalization;
 

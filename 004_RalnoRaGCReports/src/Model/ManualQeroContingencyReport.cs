@@ -14,7 +14,6 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Utils;
-using RalnoRa.Models;
 using RalnoRa.Utils;
 using RalnoRa.Utils.BackgroundProcess;
 using RalnoRa.Utils.Localization;

@@ -8,8 +8,6 @@ using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Settings.Data;
-using RalnoRa.GC.Settings.Model;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

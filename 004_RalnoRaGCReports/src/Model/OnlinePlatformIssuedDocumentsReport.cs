@@ -13,7 +13,6 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Parsing;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Utils;
 

@@ -5,7 +5,6 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Task;
 
 namespace RalnoRa.GC.Reports.Model
 {

@@ -9,7 +9,6 @@ using RalnoRa.Framework;
 using RalnoRa.Entities;
 using RalnoRa.Utils.Localization;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Util;
 
 namespace RalnoRa.GC.Reports.Model
 {

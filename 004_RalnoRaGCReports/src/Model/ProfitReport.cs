@@ -7,7 +7,6 @@ using System.Linq;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Services;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

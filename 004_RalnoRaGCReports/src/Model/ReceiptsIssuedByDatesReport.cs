@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.Broker.Client;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

@@ -1,6 +1,5 @@
 using System;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.Broker.Client;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

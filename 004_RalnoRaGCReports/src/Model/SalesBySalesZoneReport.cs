@@ -13,7 +13,6 @@ namespace RalnoRa.GC.Reports.Model
 	using RalnoRa.GC.Reports.Data;
 	using RalnoRa.Utils;
 	using RalnoRa.Utils.Localization;
-	using RalnoRa.Utils.Preferences;
 
 	[ReportDataType(typeof(SalesBySalesZoneData))]
 	[ClassTranslation(35322)]

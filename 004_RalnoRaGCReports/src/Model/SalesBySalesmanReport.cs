@@ -4,7 +4,6 @@ using System.Collections;
 using System.Data;
 using System.Linq;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.Broker.Client;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

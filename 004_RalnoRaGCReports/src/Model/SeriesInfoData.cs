@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
-using RalnoRa.Validation.New.Entities;
 
 
 namespace RalnoRa.GC.Reports.Model

@@ -8,7 +8,6 @@ using System.Linq;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Session.Licensing;
 using RalnoRa.GC.Reports.MapControl;
 
 namespace RalnoRa.GC.Reports.Model

@@ -8,12 +8,9 @@ using System.ComponentModel;
 
 using RalnoRa.Entities;
 using RalnoRa.Framework;
-using RalnoRa.GC.Reports.BLs;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Configuration;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Logging;
 
 namespace RalnoRa.GC.Reports.Model
 {

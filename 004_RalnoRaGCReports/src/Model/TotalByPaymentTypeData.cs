@@ -4,7 +4,6 @@ using System.ComponentModel;
 
 using RalnoRa.Entities;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Configuration;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model

@@ -12,7 +12,6 @@ namespace RalnoRa.GC.Reports.Model
 	using System.Data.SqlClient;
 	using System.Globalization;
 	using System.Linq;
-	using RalnoRa.Utils.BindingSystem;
 	using RalnoRa.GC.Reports.Data;
     using RalnoRa.Business;
 

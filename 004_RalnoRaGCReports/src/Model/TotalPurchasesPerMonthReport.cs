@@ -9,7 +9,6 @@ using RalnoRa.Framework.Charts;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Classes;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model

@@ -4,9 +4,7 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Framework.Charts;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.Model.Stock;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Classes;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model

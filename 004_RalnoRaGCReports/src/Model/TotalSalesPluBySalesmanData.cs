@@ -1,7 +1,6 @@
 using System;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
-using RalnoRa.Framework.Map.Attributes;
 
 namespace RalnoRa.GC.Reports.Model
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using RalnoRa.Entities;
-using RalnoRa.Functions;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Framework;
 using RalnoRa.Utils;

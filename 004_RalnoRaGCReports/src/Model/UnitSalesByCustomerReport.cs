@@ -5,7 +5,6 @@ using RalnoRa.Utils;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.UserPreferences;
 
 namespace RalnoRa.GC.Reports.Model
 {

@@ -2,8 +2,6 @@ using System;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Printing;
-using RalnoRa.Utils.Validation;
-using RalnoRa.Entities.PropertyEditors;
 using System.Linq;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Framework;
-using RalnoRa.GC.Reports.Attributes;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

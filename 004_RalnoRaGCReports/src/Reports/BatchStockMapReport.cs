@@ -8,7 +8,6 @@ using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.GC.Reports.Reports.ReportTimeLine;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using RalnoRa.Utils.Printing;

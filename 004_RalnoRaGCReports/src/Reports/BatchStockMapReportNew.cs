@@ -8,7 +8,6 @@ using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
-using RalnoRa.GC.Reports.ExcelExport;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Reports.Reports;
 using RalnoRa.GC.Reports.Utils;

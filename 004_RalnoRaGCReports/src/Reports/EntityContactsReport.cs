@@ -10,7 +10,6 @@ using RalnoRa.Entities;
 using RalnoRa.Utils;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Utils;
-using RalnoRa.Framework.UI;
 
 namespace RalnoRa.GC.Reports.Reports
 {

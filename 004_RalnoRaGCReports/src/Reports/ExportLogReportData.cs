@@ -3,13 +3,11 @@ using System.ComponentModel;
 using System;
 using RalnoRa.Utils;
 using RalnoRa.Framework;
-using System.Windows;
 using RalnoRa.Utils.Localization;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Utils;
-using RalnoRa.Framework.UI;
 
 
 namespace RalnoRa.GC.Reports.Reports

@@ -5,13 +5,10 @@ using System.Collections.ObjectModel;
 using System.Data;
 using RalnoRa.Data;
 using RalnoRa.Framework;
-using RalnoRa.GC.Reports.Controls;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.imageNOOK;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Logging;
 
 namespace RalnoRa.GC.Reports.Reports
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using RalnoRa.Entities;
-using RalnoRa.Entities.Util;
 using RalnoRa.Utils;
 
 namespace RalnoRa.GC.Reports.Reports

@@ -10,7 +10,6 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Reports.Reports;
-using RalnoRa.Licensing;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using RalnoRa.Extension.ProjectsExtensions;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;

@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using RalnoRa.Extension.ProjectsExtensions;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;

@@ -2,7 +2,6 @@ using System;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Reports.Reports;
-using RalnoRa.GlobalFramework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

@@ -6,8 +6,6 @@ using System.Data;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.DataSet;
-using RalnoRa.Errors;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
