@@ -401,11 +401,11 @@ namespace RalnoRa.GC.Reports
             {
                 // DiscountTime is shown as spent hours and CommuteTime as kilometres; both are
                 // parsed from text.
-                data.SpentHours = Utils.StringUtils.StringToDecimal(dr["DiscountTime"].ToString());
+                data.SpentHours = RalnoRa.Utils.StringUtils.StringToDecimal(dr["DiscountTime"].ToString());
             }
             if (!dr.IsNull("CommuteTime"))
             {
-                data.Kms = Utils.StringUtils.StringToDecimal(dr["CommuteTime"].ToString());
+                data.Kms = RalnoRa.Utils.StringUtils.StringToDecimal(dr["CommuteTime"].ToString());
             }
             // The way booleans are stored varies by database type, so the active DbType is passed
             // in to decode them.

@@ -55,7 +55,7 @@ namespace RalnoRa.GC.Reports
         [ColumnWidth(80)]
         [EntityType(typeof(Entity), "EntityKeyId")]
         [EntityLinkCellTemplate(typeof(Entity))]
-        [ColumnCustomSort(Utils.ColumnCustomSort.ColumnCustomSortMode.NameByEntityKeyId)]
+        [ColumnCustomSort(RalnoRa.Utils.ColumnCustomSort.ColumnCustomSortMode.NameByEntityKeyId)]
         public string EntityKeyId { get; set; }
         [DisplayNameLocalized(37485)]
         [ColumnWidth(150)]
@@ -99,7 +99,7 @@ namespace RalnoRa.GC.Reports
         [ColumnWidth(80)]
         [EntityType(typeof(Entity), "EntityKeyId")]
         [EntityLinkCellTemplate(typeof(Entity))]
-        [ColumnCustomSort(Utils.ColumnCustomSort.ColumnCustomSortMode.NameByEntityKeyId)]
+        [ColumnCustomSort(RalnoRa.Utils.ColumnCustomSort.ColumnCustomSortMode.NameByEntityKeyId)]
         public string EntityKeyId { get; set; }
         [DisplayNameLocalized(37485)]
         [ColumnWidth(200)]
@@ -150,7 +150,7 @@ namespace RalnoRa.GC.Reports
         [ColumnWidth(80)]
         [EntityType(typeof(Entity), "EntityKeyId")]
         [EntityLinkCellTemplate(typeof(Entity))]
-        [ColumnCustomSort(Utils.ColumnCustomSort.ColumnCustomSortMode.NameByEntityKeyId)]
+        [ColumnCustomSort(RalnoRa.Utils.ColumnCustomSort.ColumnCustomSortMode.NameByEntityKeyId)]
         public string EntityKeyId { get; set; }
         [DisplayNameLocalized(37485)]
         [ColumnWidth(150)]

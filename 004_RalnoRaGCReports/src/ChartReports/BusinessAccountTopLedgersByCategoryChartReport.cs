@@ -16,6 +16,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.ChartReports
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Rows are typed as TopLedgersByCategoryData throughout; the cast in Refresh and SetValues
     /// must match this type or they throw.

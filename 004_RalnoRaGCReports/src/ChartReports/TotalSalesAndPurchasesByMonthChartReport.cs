@@ -14,18 +14,18 @@ using RalnoRa.Utils.Localization;
 namespace RalnoRa.GC.Reports.ChartReports
 {
     [ReportDataType(typeof(TotalSalesAndPurchasesByMonthData))]
-    [ClassTranslation((int)LanguageStrings.TotalSalesPurchasesByMonthChart)]
+    [ClassTranslation(LanguageStrings.TotalSalesPurchasesByMonthChart)]
     public class TotalSalesAndPurchasesByMonthChartReport : ChartReport
     {
         ReportParameter<bool> _withTax;
         ReportParameterList<int> _chartType;
 
-        string _chartName = Language.Translate((int)LanguageStrings.TotalSalesPurchasesByMonthChart);
-        string _description = Language.Translate((int)LanguageStrings.TotalSalesPurchasesByMonthChart);
+        string _chartName = Language.Translate(LanguageStrings.TotalSalesPurchasesByMonthChart);
+        string _description = Language.Translate(LanguageStrings.TotalSalesPurchasesByMonthChart);
         DiagramType _diagramType = DiagramType.Bar;
         string _argumentDataMember = "Month";
         string _valueDataMember = "Total";
-        string _displayName = Language.Translate((int)LanguageStrings.TotalSalesPurchasesByMonthChart);
+        string _displayName = Language.Translate(LanguageStrings.TotalSalesPurchasesByMonthChart);
         bool _showLegend = true;
         MyNumericFormat _myNumericFormat = MyNumericFormat.Currency;
         bool _showSeriesLabel = true;
@@ -40,24 +40,24 @@ namespace RalnoRa.GC.Reports.ChartReports
             {
                 Name = "WithTax",
                 Value = false,
-                Caption = Language.Translate((int)LanguageStrings.WithTaxes),
+                Caption = Language.Translate(LanguageStrings.WithTaxes),
                 ShowOnWidget = true
             };
 
             _chartType = new ReportParameterList<int>
             {
                 Name = "ChartType",
-                Caption = Language.Translate((int)LanguageStrings.ChartType),
+                Caption = Language.Translate(LanguageStrings.ChartType),
                 ShowOnWidget = true,
                 Value = (int)SeriesType.Bar,
                 ValueList = new List<KeyValuePair<int, string>>
                 {
-                    new KeyValuePair<int, string>((int)SeriesType.Bar, Language.Translate((int)LanguageStrings.ChartTypeBar)),
-                    new KeyValuePair<int, string>((int)SeriesType.Spline, Language.Translate((int)LanguageStrings.ChartTypeSpline))
+                    new KeyValuePair<int, string>((int)SeriesType.Bar, Language.Translate(LanguageStrings.ChartTypeBar)),
+                    new KeyValuePair<int, string>((int)SeriesType.Spline, Language.Translate(LanguageStrings.ChartTypeSpline))
                 }
             };
 
-            this.ParameterGroups.Add(new ReportParameterGroup(Language.Translate((int)LanguageStrings.OtherParameters))
+            this.ParameterGroups.Add(new ReportParameterGroup(Language.Translate(LanguageStrings.OtherParameters))
             {
                 Parameters = new List<ReportParameter>
                 {

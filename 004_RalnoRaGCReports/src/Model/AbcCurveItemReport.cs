@@ -12,6 +12,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Ranks items by sales or profit and splits them into A, B and C classes by the share of
     /// items, not by the share of value, producing the rows plus the curve series for the chart.

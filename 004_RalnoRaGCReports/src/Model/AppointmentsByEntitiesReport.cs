@@ -6,8 +6,8 @@ namespace RalnoRa.GC.Reports.Model
 	using Framework;
 	using System.Data;
 	using System.Collections.ObjectModel;
-	using Utils;
-	using Utils.Localization;
+	using RalnoRa.Utils;
+	using RalnoRa.Utils.Localization;
 	using Entities;
 	using System.Xml;
 	using RalnoRa.Data.Providers;

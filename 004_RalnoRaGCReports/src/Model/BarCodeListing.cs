@@ -10,6 +10,7 @@ using System.ComponentModel;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One row per item barcode, with its quantity and retail and net prices; it carries the
     /// barcode's attributes through ItemAttributesHolder.

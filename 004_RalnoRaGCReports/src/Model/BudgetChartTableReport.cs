@@ -15,6 +15,7 @@ using RalnoRa.Framework.Charts;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// A table row is one budget per entity and year, holding the signed sum of its twelve monthly
     /// amounts.

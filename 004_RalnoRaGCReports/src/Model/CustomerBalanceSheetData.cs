@@ -1,7 +1,7 @@
 namespace RalnoRa.GC.Reports.Model
 {
     using Framework;
-    using Utils;
+    using RalnoRa.Utils;
     using Entities;
 
     /// <summary>

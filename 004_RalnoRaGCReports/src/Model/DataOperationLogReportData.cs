@@ -7,6 +7,7 @@ using RalnoRa.Utils;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// A row of the data operation log; the holder properties turn stored ids into display text.
     /// </summary>

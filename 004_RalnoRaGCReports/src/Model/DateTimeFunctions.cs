@@ -2,6 +2,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// The numeric values are explicit and start at 1. Stored or passed selections rely on these
     /// numbers, so existing members must keep their values when new ones are added.

@@ -15,6 +15,7 @@ using System.Globalization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     //Tabla que muestra el resumen de todo y al clickear en la fila te muestra el gráfico con sus resultados para
     //el grupo de cuentas seleccionado
     [ReportDataType(typeof(HeadingTableData))]

@@ -15,6 +15,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One report row: a document line, plus the contract detail and contract it consumed when a
     /// reference exists. Properties marked Browsable(false) are not shown as columns. They feed the

@@ -14,6 +14,7 @@ using RalnoRa.GC.Reports.Data;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Relatório de Rastreabilidade do artigo
     /// </summary>

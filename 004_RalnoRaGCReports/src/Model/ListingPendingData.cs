@@ -10,6 +10,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One row per pending document, with the open amount split into ageing columns (Unexpired,
     /// Period1 to Period4).

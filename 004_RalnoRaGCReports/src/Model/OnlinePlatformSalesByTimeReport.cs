@@ -24,14 +24,14 @@ namespace RalnoRa.GC.Reports.Model
         /// Holds the hour label built by the query, e.g. a close time of 14:37 gives "14:00". It is
         /// not a date.
         /// </summary>
-        [DisplayNameLocalized(Language.DateFormat)]
+        [DisplayNameLocalized("DateFormat")]
         public string DateFormat { get; set; }
 
-        [DisplayNameLocalized(Language.Channel)]
+        [DisplayNameLocalized("Channel")]
         public string Platform { get; set; }
 
         [QuantityCellTemplate]
-        [DisplayNameLocalized(Language.Quantity)]
+        [DisplayNameLocalized("Quantity")]
         [ColumnWidth(60)]
         public decimal Quantity { get; set; }
 
@@ -40,7 +40,7 @@ namespace RalnoRa.GC.Reports.Model
         /// class declares no currency property.
         /// </summary>
         [AmountWithCurrencyFieldCellTemplate("CurrencyId")]
-        [DisplayNameLocalized(Language.lbl_Total)]
+        [DisplayNameLocalized("lbl_Total")]
         public decimal TotalAmount { get; set; }
     }
 
@@ -48,7 +48,7 @@ namespace RalnoRa.GC.Reports.Model
     /// Sums quantities and amounts per hour of day and per platform tag over an inclusive date
     /// range. Days are not kept apart, so 14:00 on every day of the range lands in one row.
     /// </summary>
-    [ClassTranslation(Language.PlatformSales)]
+    [ClassTranslation("PlatformSales")]
     [ReportDataType(typeof(OnlinePlatformSalesByTimeReportData))]
     public class OnlinePlatformSalesByTimeReport : ReportBase
     {
@@ -81,14 +81,14 @@ namespace RalnoRa.GC.Reports.Model
             _platform = new ReportParameterList<string>()
             {
                 Name = "Platform",
-                Description = Language.Translate(Language.ChannelDescription),
-                Caption = Language.Translate(Language.Channel),
+                Description = Language.Translate("ChannelDescription"),
+                Caption = Language.Translate("Channel"),
                 ParamHolder = "@platform",
                 Value = "(All)",
                 Dynamic = false
             };
 
-            _platform.ValueList.Add(new KeyValuePair<string, string>("(All)", Language.Translate(Language.All)));
+            _platform.ValueList.Add(new KeyValuePair<string, string>("(All)", Language.Translate("All")));
 
             // Runs a database query each time the report is constructed, so a tag added later only
             // shows up in the list on a new instance. Null and blank tags are dropped so that they
@@ -106,8 +106,8 @@ namespace RalnoRa.GC.Reports.Model
             _initialDate = new ReportParameter<Date>()
             {
                 Name = "InitialDate",
-                Description = Language.Translate(Language.DateSalesReportDescription1),
-                Caption = Language.Translate(Language.DateSalesReportCaption1),
+                Description = Language.Translate("DateSalesReportDescription1"),
+                Caption = Language.Translate("DateSalesReportCaption1"),
                 ParamHolder = "@p_initialDate",
                 Value = Date.Today.AddMonths(-1),
                 Dynamic = false
@@ -116,8 +116,8 @@ namespace RalnoRa.GC.Reports.Model
             _finalDate = new ReportParameter<Date>()
             {
                 Name = "EndDate",
-                Description = Language.Translate(Language.DateSalesReportDescription2),
-                Caption = Language.Translate(Language.DateSalesReportCaption2),
+                Description = Language.Translate("DateSalesReportDescription2"),
+                Caption = Language.Translate("DateSalesReportCaption2"),
                 ParamHolder = "@p_finalDate",
                 Value = Date.Today,
                 Dynamic = false
@@ -125,7 +125,7 @@ namespace RalnoRa.GC.Reports.Model
 
             // The list capacity of 2 is only an initial size. All three parameters are added and
             // are all sent with the query.
-            ParameterGroups.Add(new ReportParameterGroup(Language.Translate(Language.FiltersForTheInformation)) { Parameters = new List<ReportParameter>(2) { _platform, _initialDate, _finalDate } });
+            ParameterGroups.Add(new ReportParameterGroup(Language.Translate("FiltersForTheInformation")) { Parameters = new List<ReportParameter>(2) { _platform, _initialDate, _finalDate } });
         }
         
         #endregion
@@ -136,7 +136,7 @@ namespace RalnoRa.GC.Reports.Model
         
         public override string Name
         {
-            get { return Language.Translate(Language.PlatformSales); }
+            get { return Language.Translate("PlatformSales"); }
         }
 
         public override IList Values

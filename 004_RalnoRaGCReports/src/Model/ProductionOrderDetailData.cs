@@ -14,7 +14,7 @@ namespace RalnoRa.GC.Reports.Model
     /// </summary>
     public class ProductionOrderDetailData : ItemAttributesHolder
     {
-        [DisplayNameLocalized(Language.Production)]
+        [DisplayNameLocalized("Production")]
         [ColumnWidth(60)]
         [EntityLinkCellTemplate(typeof(ProductionOrder), DocTypeField.SerieNumber, "ProductionOrder.SerieId", "ProductionOrder.Number")]
         public string SerieNumber
@@ -38,7 +38,7 @@ namespace RalnoRa.GC.Reports.Model
         public Guid ProductionOrderGuid { get; internal set; }
 
         [EntityLinkCellTemplate(typeof(ItemBE), "ProductionOrderItemKeyId")]
-        [DisplayNameLocalized(Language.Product)]
+        [DisplayNameLocalized("Product")]
         public string ProductionOrderItemKeyId
         {
             get
@@ -52,7 +52,7 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         [EntityLinkCellTemplate(typeof(ItemBE), "ProductionOrderItemKeyId")]
-        [DisplayNameLocalized(Language.ProductDescription)]
+        [DisplayNameLocalized("ProductDescription")]
         public string ProductionOrderItemDescription
         {
             get
@@ -69,16 +69,16 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         [BrowsableFlags(BrowsableFlagTypes.GridList)]
-        [DisplayNameLocalized(Language.State)]
+        [DisplayNameLocalized("State")]
         [EnumCellTemplate(typeof(ProductionState))]
         public ProductionState ProductionOrderState { get; set; }
 
         [BrowsableFlags(BrowsableFlagTypes.GridList)]
-        [DisplayNameLocalized(Language.Type)]
+        [DisplayNameLocalized("Type")]
         [EnumCellTemplate(typeof(CompositeType))]
         public CompositeType ProductionOrderType { get; set; }
 
-        [DisplayNameLocalized(Language.ProductionQuantity)]
+        [DisplayNameLocalized("ProductionQuantity")]
         public decimal ProductionQuantity
         {
             // The effective quantity is the planned quantity plus the deviation, e.g. 100 planned
@@ -94,7 +94,7 @@ namespace RalnoRa.GC.Reports.Model
             }
         }
 
-        [DisplayNameLocalized(Language.PlannedQuantity)]
+        [DisplayNameLocalized("PlannedQuantity")]
         public decimal ProductionPlannedQuantity
         {
             get
@@ -108,7 +108,7 @@ namespace RalnoRa.GC.Reports.Model
             }
         }
 
-        [DisplayNameLocalized(Language.Deviation)]
+        [DisplayNameLocalized("Deviation")]
         public decimal ProductionDeviation
         {
             get
@@ -123,11 +123,11 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         [EntityLinkCellTemplate(typeof(ItemBE), "ItemKeyId")]
-        [DisplayNameLocalized(Language.KeyId)]
+        [DisplayNameLocalized("KeyId")]
         public string ItemKeyId { get; internal set; }
 
         [EntityLinkCellTemplate(typeof(ItemBE), "ItemKeyId")]
-        [DisplayNameLocalized(Language.Description)]
+        [DisplayNameLocalized("Description")]
         public string ItemDescription
         {
             get
@@ -150,10 +150,10 @@ namespace RalnoRa.GC.Reports.Model
             }
         }
 
-        [DisplayNameLocalized(Language.lbl_Quantity)]
+        [DisplayNameLocalized("lbl_Quantity")]
         public decimal Quantity { get; internal set; }
 
-        [DisplayNameLocalized(Language.TotalDetailQuantity)]
+        [DisplayNameLocalized("TotalDetailQuantity")]
         public decimal TotalDetailQuantity
         {
             // Quantity is per unit produced, scaled by the effective production quantity, e.g. 0.2
@@ -165,7 +165,7 @@ namespace RalnoRa.GC.Reports.Model
         }
 
 
-        [DisplayNameLocalized(Language.ActualStock)]
+        [DisplayNameLocalized("ActualStock")]
         [QuantityCellTemplate]
         public decimal ActualStock { get; set; }
 
@@ -188,14 +188,14 @@ namespace RalnoRa.GC.Reports.Model
         [Browsable(false)]
         public StockBehaviour StockBehaviour { get; internal set; }
 
-        [DisplayNameLocalized(Language.ProductionWastage)]
+        [DisplayNameLocalized("ProductionWastage")]
         public bool IsWastedProduct { get; internal set; }
 
-        [DisplayNameLocalized(Language.lbl_Cost)]
+        [DisplayNameLocalized("lbl_Cost")]
         [AmountCellTemplate]
         public decimal ItemUnitPrice { get; internal set; }
 
-        [DisplayNameLocalized(Language.DocumentDetailTotalPrice)]
+        [DisplayNameLocalized("DocumentDetailTotalPrice")]
         [AmountCellTemplate]
         public decimal ItemTotalCost
         {
@@ -211,7 +211,7 @@ namespace RalnoRa.GC.Reports.Model
         public ProductionOrder ProductionOrder { get; set; }
 
         [EntityLinkCellTemplate(typeof(WarehouseBE), "MaterialsWarehouseId")]
-        [DisplayNameLocalized(Language.MaterialWarehouse)]
+        [DisplayNameLocalized("MaterialWarehouse")]
         public string MaterialsWarehouse { get; set; }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         [EntityLinkCellTemplate(typeof(WarehouseBE), "ProductionWarehouseId")]
-        [DisplayNameLocalized(Language.ProductionLocale)]
+        [DisplayNameLocalized("ProductionLocale")]
         public string ProductionWarehouse { get; set; }
 
         [BrowsableFlags(BrowsableFlagTypes.Filter)]
@@ -251,7 +251,7 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         [EntityLinkCellTemplate(typeof(WarehouseBE), "FinalWarehouseId")]
-        [DisplayNameLocalized(Language.Warehouse)]
+        [DisplayNameLocalized("Warehouse")]
         public string FinalWarehouse { get; set; }
 
         [BrowsableFlags(BrowsableFlagTypes.Filter)]

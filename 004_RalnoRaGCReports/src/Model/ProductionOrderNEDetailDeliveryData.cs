@@ -8,6 +8,7 @@ using RalnoRa.Entities;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One row of the production order report for delivery notes, with one column per property and
     /// localized headings.

@@ -12,6 +12,7 @@ using RalnoRa.GC.Reports.MapControl;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Rows are materialised as TopSalesByCustomerData; GetValuesFromDataTable and ValuesType must
     /// stay on that same type, or the Cast in Refresh fails.

@@ -14,6 +14,7 @@ using RalnoRa.GC.Reports.Data;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Base for the per-entity total reports. The constructor picks purchases or sales; T is the
     /// row type filled from the query, and the extra sales fields are set only when T is

@@ -7,6 +7,7 @@ using RalnoRa.Framework;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Row type for totals by item group. The attributes set the localized caption, width and cell
     /// template of each column.

@@ -12,6 +12,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Base for the per-item-group totals report; the document type passed by a subclass decides
     /// which documents are summed and which columns are shown.

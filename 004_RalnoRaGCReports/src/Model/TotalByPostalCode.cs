@@ -1,5 +1,6 @@
 namespace RalnoRa.GC.Reports.Model
 {
+	using Utils = RalnoRa.Utils;
 	using RalnoRa.Utils;
 	using RalnoRa.Utils.Extensions;
 	using RalnoRa.Utils.Localization;

@@ -11,6 +11,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Totals withholding taxes per customer and rate over a close-date range and a customer-code
     /// range.

@@ -11,6 +11,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Totals quantities of offered and discounted lines per terminal, item and offer method over a
     /// date and time window.

@@ -3,7 +3,7 @@ namespace RalnoRa.GC.Reports.Model
     using System;
     using Entities;
     using Framework;
-    using Utils;
+    using RalnoRa.Utils;
 
     using System.ComponentModel.Composition;
 

@@ -1,5 +1,6 @@
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -7,8 +8,8 @@ namespace RalnoRa.GC.Reports.Model
     using System.Data;
     using System.Linq;
     using Framework;
-    using Utils;
-    using Utils.Localization;
+    using RalnoRa.Utils;
+    using RalnoRa.Utils.Localization;
     using RalnoRa.GC.Reports.Data;
 
     [ClassTranslation(43315)]

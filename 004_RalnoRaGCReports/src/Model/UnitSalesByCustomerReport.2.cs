@@ -12,6 +12,7 @@ using RalnoRa.Utils.Printing;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     [ReportDataType(typeof(UnitSalesByCustomerData))]
     [RalnoRa.Utils.ClassTranslation(32969)]
     public class UnitSalesByCustomerReport : ReportBase

@@ -12,6 +12,7 @@ using RalnoRa.Utils;
 
 namespace RalnoRa.GC.Reports.Reports
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One row of the item issue report, with localized column captions taken from the attributes.
     /// </summary>

@@ -14,6 +14,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Reports
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One row per discount series, holding sales, cost, profit and two margins computed in
     /// GetValuesFromDataTable.

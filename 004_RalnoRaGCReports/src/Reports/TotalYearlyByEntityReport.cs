@@ -10,6 +10,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Reports
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Row type for the per-entity yearly report; one instance per entity, holding five yearly
     /// totals and the four percentage changes between consecutive years.
