@@ -11,6 +11,7 @@ using RalnoRa.Utils;
 using System.Dynamic;
 using System.Collections.ObjectModel;
 using RalnoRa.Framework;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {

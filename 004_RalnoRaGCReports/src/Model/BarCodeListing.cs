@@ -7,6 +7,7 @@ using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Entities;
 using System.ComponentModel;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {

@@ -12,6 +12,7 @@ using System.Dynamic;
 using System.Collections.ObjectModel;
 using RalnoRa.Framework;
 using RalnoRa.Framework.Charts;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {

@@ -12,6 +12,7 @@ using RalnoRa.Utils.Localization;
 using System.Data;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using TopPurchasesBySupplierData = RalnoRa.GC.Reports.Model.TopSalesByCustomerData;
 
 namespace RalnoRa.GC.Reports.Model
 {

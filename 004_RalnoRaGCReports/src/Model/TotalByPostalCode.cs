@@ -379,7 +379,7 @@ namespace RalnoRa.GC.Reports.Model
 				Description = "",
 				Caption = Language.Translate(40713),
 				ParamHolder = "@country",
-				Value = RalnoRa.Utils.Localization.GetCountryCode(RalnoRa.Utils.XDLicence.ClientCountryCode),
+				Value = RalnoRa.Utils.Localization.Localization.GetCountryCode(RalnoRa.Utils.XDLicence.ClientCountryCode),
 				Dynamic = false,
 				ValueList = countries
 			};

@@ -9,6 +9,7 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Utils;
 using RalnoRa.Utils;
+using Localization = RalnoRa.Utils.Localization;
 using Column = RalnoRa.Framework.Column;
 
 namespace RalnoRa.GC.Reports.Model

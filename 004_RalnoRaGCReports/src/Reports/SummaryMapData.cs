@@ -11,6 +11,7 @@ using System.Data;
 using System.Linq;
 using RalnoRa.Entities;
 using RalnoRa.Data;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Reports
 {
@@ -59,7 +60,7 @@ namespace RalnoRa.GC.Reports.Reports
             {
                 string v;
                 // Unknown or unmapped country codes show "ND" instead of failing.
-                if (Localization.GetISO31661Alpha2().TryGetValue(this.CountryISO, out v))
+                if (Localization.Localization.GetISO31661Alpha2().TryGetValue(this.CountryISO, out v))
                 {
                     return v;
                 }
