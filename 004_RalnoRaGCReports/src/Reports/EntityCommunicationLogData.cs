@@ -1,5 +1,6 @@
 using System;
 using RalnoRa.Utils;
+using EntityCommunicationType = RalnoRa.Utils.EntityComunicationType;
 
 namespace RalnoRa.GC.Reports.Reports
 {

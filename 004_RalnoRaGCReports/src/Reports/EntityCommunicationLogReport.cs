@@ -8,6 +8,7 @@ using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
+using EntityCommunicationType = RalnoRa.Utils.EntityComunicationType;
 
 namespace RalnoRa.GC.Reports.Reports
 {
