@@ -8,11 +8,11 @@ using System.Linq;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Session.Licensing;
 using RalnoRa.GC.Reports.MapControl;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Rows are materialised as TopSalesByCustomerData; GetValuesFromDataTable and ValuesType must
     /// stay on that same type, or the Cast in Refresh fails.
