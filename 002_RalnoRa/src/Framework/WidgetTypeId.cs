@@ -14,5 +14,17 @@ namespace RalnoRa.Framework
         NewsFeed = 7,
         WebPage = 8,
         Store = 9,
+        GRID = 10,
+        ReportTable = 11,
+        HTML = 12,
+        DragChart = 13,
+        TilesDashboard = 14,
+        TableWidget = 15,
+        TableView = 16,
+        Table = 17,
+        Static = 18,
+        SimpleTable = 19,
+        List = 20,
+        IframeWidget = 21,
     }
 }

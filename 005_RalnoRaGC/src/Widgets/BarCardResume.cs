@@ -31,7 +31,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = null,
 					DataType = WidgetValueDataKind.String,
 					DataFormat = null,
-					Name = nameof(BarCardResumeReport.ResumeData.paid_caption),
+					Name = nameof(BarCardResumeData.paid_caption),
 					DisplayType = WidgetValueDisplayKind.Title,
 					ShowEmpty = true
 				},
@@ -40,7 +40,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = null,
 					DataType = WidgetValueDataKind.String,
 					DataFormat = null,
-					Name = nameof(BarCardResumeReport.ResumeData.unpaid_caption),
+					Name = nameof(BarCardResumeData.unpaid_caption),
 					DisplayType = WidgetValueDisplayKind.Title,
 					ShowEmpty = true
 				}
@@ -53,7 +53,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = null,
 					DataType = WidgetValueDataKind.Decimal,
 					DataFormat = "1.0-0",
-					Name = nameof(BarCardResumeReport.ResumeData.paid_cards),
+					Name = nameof(BarCardResumeData.paid_cards),
 					DisplayType = WidgetValueDisplayKind.Green,
 					ShowEmpty = true
 				},
@@ -62,7 +62,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = null,
 					DataType = WidgetValueDataKind.Decimal,
 					DataFormat = "1.0-0",
-					Name = nameof(BarCardResumeReport.ResumeData.unpaid_cards),
+					Name = nameof(BarCardResumeData.unpaid_cards),
 					DisplayType = WidgetValueDisplayKind.Red,
 					ShowEmpty = true
 				}
@@ -74,7 +74,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = null,
 					DataType = WidgetValueDataKind.Currency,
 					DataFormat = "EUR",
-					Name = nameof(BarCardResumeReport.ResumeData.paid_cards_value),
+					Name = nameof(BarCardResumeData.paid_cards_value),
 					DisplayType = WidgetValueDisplayKind.Title,
 					ShowEmpty = true
 				},
@@ -83,7 +83,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = null,
 					DataType = WidgetValueDataKind.Currency,
 					DataFormat = "EUR",
-					Name = nameof(BarCardResumeReport.ResumeData.unpaid_cards_value),
+					Name = nameof(BarCardResumeData.unpaid_cards_value),
 					DisplayType = WidgetValueDisplayKind.Title,
 					ShowEmpty = true
 				}
@@ -97,7 +97,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = Language.Translate(45317),
 					DataType = WidgetValueDataKind.Currency,
 					DataFormat = "EUR",
-					Name = nameof(BarCardResumeReport.ResumeData.card_average),
+					Name = nameof(BarCardResumeData.card_average),
 					DisplayType = WidgetValueDisplayKind.Title,
 					ShowEmpty = true
 				},
@@ -106,7 +106,7 @@ namespace RalnoRa.GC.Widgets
 					DisplayName = Language.Translate(31087),
 					DataType = WidgetValueDataKind.Decimal,
 					DataFormat = "1.0-0",
-					Name = nameof(BarCardResumeReport.ResumeData.total_items),
+					Name = nameof(BarCardResumeData.total_items),
 					DisplayType = WidgetValueDisplayKind.Title,
 					ShowEmpty = true
 				}

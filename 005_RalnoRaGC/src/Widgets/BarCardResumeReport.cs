@@ -208,6 +208,14 @@ namespace RalnoRa.GC.Widgets
             record.total_items = unpaindCards;
         }
 
+        /// <summary>
+        /// Unused path for this report; values come only from the DataSet.
+        /// </summary>
+        public override IList GetValuesFromDataTable(DataTable data)
+        {
+            return null;
+        }
+
         public override void SetValues(IList values)
         {
             _values = (List<BarCardResumeData>)values;

@@ -1,5 +1,6 @@
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.GC.Widgets.Standard;
 using RalnoRa.Utils;
 using System;
 

@@ -47,7 +47,7 @@ namespace RalnoRa.GC.Widgets
         /// ReportUtils.GetDate; other entries are copied as they are. Nothing happens when
         /// widgetConfig or its ParametersConfig is null.
         /// </summary>
-        public static void FillWidgetParamValues(this CloudWidgetBase cloudWidget, Entities.DashboardWidget widgetConfig, bool all = false)
+        public static void FillWidgetParamValues(this CloudWidgetBase cloudWidget, DashboardWidget widgetConfig, bool all = false)
         {
             if (widgetConfig != null && widgetConfig.ParametersConfig != null)
             {

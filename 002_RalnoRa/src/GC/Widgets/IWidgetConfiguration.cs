@@ -30,7 +30,12 @@ namespace RalnoRa.GC.Widgets
         None = 0,
         Lookup = 1,
         Combo = 2,
-        List = 3
+        List = 3,
+        Custom = 4,
+        MultipleChoice = 5,
+        Default = None,
+        ComboBox = Combo,
+        AutoComplete = Lookup
     }
 
     /// <summary>
@@ -49,7 +54,26 @@ namespace RalnoRa.GC.Widgets
         SignalNumber = 8,
         SignalCurrency = 9,
         Boolean = 10,
-        ChartSeries = 11
+        ChartSeries = 11,
+        Undefined = None,
+        Integer = Number,
+        Int = Number,
+        FLOAT = Number,
+        Decimal = Number,
+        Double = Number,
+        SimpleNumeric = Number,
+        Text = String,
+        STRING = String,
+        SimpleText = String,
+        DATE = Date,
+        DateTime = Datetime,
+        DATETIME = Datetime,
+        DateAndTime = Datetime,
+        Amount = Currency,
+        CURRENCY = Currency,
+        Cash = Currency,
+        Money = Currency,
+        Ratio = Percentage
     }
 
     /// <summary>
@@ -66,6 +90,24 @@ namespace RalnoRa.GC.Widgets
         Slide = 8,
         Progress = 16,
         Emphasize = 32,
-        Underemphasize = 64
+        Underemphasize = 64,
+        Normal = 128,
+        Simple = 256,
+        Big = 512,
+        Title = 1024,
+        Label = 2048,
+        Records = 4096,
+        MainSecondaryLine = 8192,
+        SecondaryLine = 16384,
+        SecondaryMainLine = 32768,
+        Primary = 65536,
+        Red = 131072,
+        Green = 262144,
+        Ratio = 524288,
+        Gauge = 1048576,
+        GaugeTotal = 2097152,
+        Chart = 4194304,
+        BOLD = Emphasize,
+        PROGRESSBAR = Progress
     }
 }

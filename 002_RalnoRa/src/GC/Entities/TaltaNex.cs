@@ -1,0 +1,72 @@
+using System;
+using Newtonsoft.Json;
+
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// The shop's cloud account, stored through ConfigProvider under the fixed config id "TaltaNex":
+    /// the account (the licence number) and its password, the store name and id the cloud gave it,
+    /// the main store's password, the time of day the cloud takes accumulated totals, and the
+    /// address of the cloud server.
+    /// </summary>
+    public class TaltaNex : IConfig
+    {
+        public const string IConfigId = "TaltaNex";
+
+        /// <summary>
+        /// Cloud server used when none is stored.
+        /// </summary>
+        public const string DefaultServerAddress = "https://cloud.example/";
+
+        public string Account { get; set; }
+        public string Pass { get; set; }
+        public string Store { get; set; }
+        public int StoreId { get; set; }
+        public string MainStorePass { get; set; }
+        /// <summary>
+        /// Stored as UTC; only its time of day is read.
+        /// </summary>
+        public DateTime AccumulatedSyncTime { get; set; }
+        public string ServerAddress { get; set; } = DefaultServerAddress;
+
+        string IConfig.Id => IConfigId;
+
+        string IConfig.SecondaryId => string.Empty;
+
+        public string Serialize()
+        {
+            return JsonConvert.SerializeObject(this);
+        }
+
+        /// <summary>
+        /// Copies the stored values into this instance; false on malformed text.
+        /// </summary>
+        public bool Deserialize(string objectString)
+        {
+            try
+            {
+                var loaded = JsonConvert.DeserializeObject<TaltaNex>(objectString);
+                if (loaded == null)
+                    return false;
+
+                Account = loaded.Account;
+                Pass = loaded.Pass;
+                Store = loaded.Store;
+                StoreId = loaded.StoreId;
+                MainStorePass = loaded.MainStorePass;
+                AccumulatedSyncTime = loaded.AccumulatedSyncTime;
+                ServerAddress = string.IsNullOrWhiteSpace(loaded.ServerAddress) ? DefaultServerAddress : loaded.ServerAddress;
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+}
