@@ -279,7 +279,7 @@ namespace RalnoRa.Utils.CloudSync
             _conflict = false;
             await _connectLock.WaitAsync().ConfigureAwait(false);
             var builder = CreateUriBuilder(_endPointConnectWebSocket);
-            builder.Scheme = "wss";
+            builder.Scheme = WebSocketScheme;
             try
             {
                 bool isConnected = _clientWebSocket?.State == WebSocketState.Open;
