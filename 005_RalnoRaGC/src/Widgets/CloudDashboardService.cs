@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RalnoRa.Binding;
 using RalnoRa.Entities;
-using RalnoRa.Utils.Data;
 using RalnoRa.Utils.Localization;
 using RalnoRa.Framework.Services;
-using RalnoRa.Ticket.Model;
 using RalnoRa.Data;
 using RalnoRa.Utils;
 using RalnoRa.GC.Reports.Model;

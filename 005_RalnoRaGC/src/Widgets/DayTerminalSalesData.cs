@@ -1,11 +1,7 @@
 using System;
-using RalnoRa.Config;
-using RalnoRa.Connection;
-using RalnoRa.Entities.Security;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Widgets.Standard;
-using RalnoRa.Simulation;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Widgets

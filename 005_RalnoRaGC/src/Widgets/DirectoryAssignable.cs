@@ -1,8 +1,6 @@
 using System;
 using RalnoRa.Framework;
 using RalnoRa.Framework.Services;
-using RalnoRa.GC.Widgets.ChartWidgets;
-using RalnoRa.GC.Widgets.ReportWidgets;
 
 namespace RalnoRa.GC.Widgets
 {

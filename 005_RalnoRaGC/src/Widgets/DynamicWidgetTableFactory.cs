@@ -1,6 +1,5 @@
 using RalnoRa.Framework;
 using RalnoRa.Framework.Services;
-using RalnoRa.Standard.Widgets.Extensions;
 
 namespace RalnoRa.GC.Widgets
 {

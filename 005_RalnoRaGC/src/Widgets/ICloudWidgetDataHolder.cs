@@ -1,8 +1,6 @@
 using RalnoRa.Entities;
 using System;
 using System.Collections.Generic;
-using RalnoRa.Store;
-using RalnoRa.Port;
 
 namespace RalnoRa.GC.Widgets
 {

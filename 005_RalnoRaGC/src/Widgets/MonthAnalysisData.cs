@@ -2,7 +2,6 @@ using System;
 
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.Standard.Widgets.Extensions;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Widgets

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 
 using RalnoRa.Framework;
-using RalnoRa.Standard.Widgets.Extensions;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils.Localization;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.Standard.Widgets.Extensions;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Widgets

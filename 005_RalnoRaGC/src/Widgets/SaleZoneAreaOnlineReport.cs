@@ -5,11 +5,8 @@ using Newtonsoft.Json;
 using RalnoRa.Data;
 using RalnoRa.GC.Reports;
 using RalnoRa.GC.Reports.Model;
-using RalnoRa.Port;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.GC.WinFormsPorts;
-using RalnoRa.Data.DataTypes;
 using System.Collections;
 using System;
 

@@ -5,7 +5,6 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils.Localization;
 using RalnoRa.Data;
-using RalnoRa.Data.DataTypes;
 using System.Data;
 
 namespace RalnoRa.GC.Widgets

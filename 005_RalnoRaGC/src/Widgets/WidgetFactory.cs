@@ -1,6 +1,5 @@
 using System;
 using RalnoRa.Framework;
-using RalnoRa.GC.Entities;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Model;
 
