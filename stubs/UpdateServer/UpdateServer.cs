@@ -8,6 +8,8 @@
 //                                                       the files of the highest version, or none when C is the MD5 of
 //                                                       a zero byte followed by those files in ordinal name order
 //   GET /api/Downloader/file/{app}/{version}/{path}      a file's bytes
+//   GET /api/Products                                   JSON list [{Id}] of the apps or products it has folders for
+//   GET /api/Products/{id}/Files?operatingSystem=O       JSON list [{FileLocation}] of the highest version's files
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,6 +91,19 @@ namespace Stubs.UpdateServer
                         Url = $"{BaseUrl}/Downloader/file/{query["xdProduct"]}/{f.Version}/{f.Name}",
                         CheckSum = Md5(File.ReadAllBytes(f.FullPath))
                     });
+                    Write(response, "application/json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(list)));
+                }
+                else if (parts.Length == 2 && Is(parts[0], "api") && Is(parts[1], "Products"))
+                {
+                    var ids = Directory.GetDirectories(_root).Select(Path.GetFileName)
+                        .Where(n => int.TryParse(n, out _)).Select(n => new { Id = int.Parse(n) });
+                    Write(response, "application/json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(ids)));
+                }
+                else if (parts.Length == 4 && Is(parts[0], "api") && Is(parts[1], "Products") && Is(parts[3], "Files"))
+                {
+                    var versions = Versions(parts[2]).ToList();
+                    var files = versions.Count == 0 ? new List<ServedFile>() : FilesOf(parts[2], versions.Max()).ToList();
+                    var list = files.Select(f => new { FileLocation = f.Name });
                     Write(response, "application/json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(list)));
                 }
                 else if (parts.Length > 5 && Is(parts[0], "api") && Is(parts[1], "Downloader") && Is(parts[2], "file"))

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
@@ -10,7 +11,8 @@ namespace RalnoRa.Business
     public class XDUpdateManager
     {
         public static int AppId = 2;
-        private const string VERSION_URL = "https://updater.example/api/version/current/{0}";
+        // The update server's API address comes from the application setting "UpdaterServerUrl" when it is set.
+        private static readonly string VERSION_URL = (ConfigurationManager.AppSettings["UpdaterServerUrl"] ?? "https://updater.example/api") + "/version/current/{0}";
 
         public int GetFileVersion()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -22,7 +23,8 @@ namespace RalnoRa.Business
         private static readonly HttpClient Client = new HttpClient();
         private static readonly string[] CoreFiles = { "XDUpdaterClient.dll", "XDUpdaterLibrary.dll" };
         private static readonly string[] FrameworkFiles = { "XDUpdaterClient.exe", "XDUpdaterLibrary.dll" };
-        private const string BaseUrl = "https://updater.example/api";
+        // The update server's API address; the application setting "UpdaterServerUrl" replaces it when set.
+        private static readonly string BaseUrl = ConfigurationManager.AppSettings["UpdaterServerUrl"] ?? "https://updater.example/api";
 
         public static void SetUp(XDProduct product)
         {
