@@ -10,6 +10,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Utilities.Collections;
 using PdfSharp.Drawing;
@@ -48,7 +49,37 @@ namespace ceTe.DynamicPDF.PDFSigner
         /// <summary>Loads a PFX; a wrong password throws the platform's CryptographicException.</summary>
         public X509Certificate2 LoadCertificate(byte[] pfx, string password)
         {
-            return new X509Certificate2(pfx, password, X509KeyStorageFlags.Exportable);
+            try
+            {
+                return new X509Certificate2(pfx, password, X509KeyStorageFlags.Exportable);
+            }
+            catch (CryptographicException)
+            {
+                // Mono cannot read PFX files protected with PBES2/AES (OpenSSL 3's default); BouncyCastle reads them
+                // and writes them again with the older algorithms Mono reads. A wrong password still fails here.
+                var store = new Pkcs12StoreBuilder().Build();
+                try
+                {
+                    store.Load(new MemoryStream(pfx), (password ?? "").ToCharArray());
+                }
+                catch (Exception)
+                {
+                    store = null;
+                }
+                if (store == null)
+                    throw;
+                using (var legacy = new MemoryStream())
+                {
+                    var copy = new Pkcs12StoreBuilder().Build();
+                    foreach (var alias in store.Aliases)
+                    {
+                        if (store.IsKeyEntry(alias))
+                            copy.SetKeyEntry(alias, store.GetKey(alias), store.GetCertificateChain(alias));
+                    }
+                    copy.Save(legacy, (password ?? "").ToCharArray(), new SecureRandom());
+                    return new X509Certificate2(legacy.ToArray(), password, X509KeyStorageFlags.Exportable);
+                }
+            }
         }
 
         /// <summary>Returns the whole signed file.</summary>

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Asn1.Nist;
+using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
@@ -36,8 +38,11 @@ namespace RalnoRa.Tests
             return path;
         }
 
-        /// <summary>A self-signed RSA certificate with its key, as PFX bytes.</summary>
-        private static byte[] MakePfx(string commonName, string password)
+        /// <summary>
+        /// A self-signed RSA certificate with its key, as PFX bytes; aes protects them with PBES2/AES-256 as
+        /// OpenSSL 3 does by default, which Mono cannot read by itself.
+        /// </summary>
+        private static byte[] MakePfx(string commonName, string password, bool aes = false)
         {
             var random = new SecureRandom();
             var keys = new RsaKeyPairGenerator();
@@ -52,7 +57,13 @@ namespace RalnoRa.Tests
             gen.SetNotAfter(DateTime.UtcNow.AddYears(1));
             gen.SetPublicKey(pair.Public);
             var cert = gen.Generate(new Asn1SignatureFactory("SHA256WithRSA", pair.Private, random));
-            var store = new Pkcs12StoreBuilder().Build();
+            var builder = new Pkcs12StoreBuilder();
+            if (aes)
+            {
+                builder.SetKeyAlgorithm(NistObjectIdentifiers.IdAes256Cbc, PkcsObjectIdentifiers.IdHmacWithSha256);
+                builder.SetCertAlgorithm(NistObjectIdentifiers.IdAes256Cbc, PkcsObjectIdentifiers.IdHmacWithSha256);
+            }
+            var store = builder.Build();
             store.SetKeyEntry("key", new AsymmetricKeyEntry(pair.Private), new[] { new X509CertificateEntry(cert) });
             using (var ms = new MemoryStream())
             {
@@ -95,7 +106,7 @@ namespace RalnoRa.Tests
         public void Sign_WithPfxBytesAndPassword_AddsValidSignature()
         {
             var pdf = MakePdf();
-            SignPDF.Sign(pdf, MakePfx("Test Signer One", "secret"), "secret");
+            SignPDF.Sign(pdf, MakePfx("Test Signer One", "secret", aes: true), "secret");
             AssertValidSignatureBy(pdf, "Test Signer One");
         }
 
@@ -113,7 +124,7 @@ namespace RalnoRa.Tests
         {
             var pdf = MakePdf();
             var before = File.ReadAllBytes(pdf);
-            Assert.ThrowsAny<CryptographicException>(() => SignPDF.Sign(pdf, MakePfx("Test Signer", "right"), "wrong"));
+            Assert.ThrowsAny<CryptographicException>(() => SignPDF.Sign(pdf, MakePfx("Test Signer", "right", aes: true), "wrong"));
             Assert.Equal(before, File.ReadAllBytes(pdf));
         }
     }
