@@ -22,15 +22,14 @@ namespace ceTe.DynamicPDF.PDFSigner
 {
     public class PDFSign
     {
+        private readonly string _licenseKey;
         private byte[] _document;
 
         public PDFSign(string licenseKey)
         {
-            // The real product takes its licence key here; the stand-in keeps it only to have the same shape.
-            LicenseKey = licenseKey;
+            // The real product takes its licence key here; the stand-in needs none and only keeps it.
+            _licenseKey = licenseKey;
         }
-
-        public string LicenseKey { get; private set; }
 
         public X509Certificate2 DigitalSignatureCertificate { get; set; }
 
