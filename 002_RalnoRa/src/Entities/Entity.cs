@@ -21,7 +21,7 @@ namespace RalnoRa.Entities
         }
 
         public bool BalanceCalculationAllowed { get; private set; }
-        public string BalanceData { get; set; }
+        public EntityBalance BalanceData { get; set; }
         public string BankCardNumber { get; set; }
         public string BankIBAN { get; set; }
         public string BankIdentifierCode { get; set; }
@@ -30,7 +30,7 @@ namespace RalnoRa.Entities
         public Entity Clone()
         {
             var clone = (Entity)this.MemberwiseClone();
-            clone.CustomValues = new Dictionary<string, object>(this.CustomValues);
+            clone.CustomValues = new Dictionary<string, object>(this.CustomValues, StringComparer.InvariantCultureIgnoreCase);
             clone.AddressList = this.AddressList == null ? null : new List<EntityAddress>(this.AddressList);
             clone.ContactList = this.ContactList == null ? null : new List<EntityContactsBE>(this.ContactList);
             clone.AccountList = this.AccountList == null ? null : new List<BankAccount>(this.AccountList);
@@ -76,7 +76,7 @@ namespace RalnoRa.Entities
         public string PostalCode { get; set; }
         public int PriceLine { get; set; }
         public string Reference { get; set; }
-        public string RelatedEntity { get; set; }
+        public Entity RelatedEntity { get; set; }
         public int SalesMan { get; set; }
         public int SalesZoneId { get; set; }
         public string State { get; set; }

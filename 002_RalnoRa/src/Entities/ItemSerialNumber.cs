@@ -15,7 +15,7 @@ namespace RalnoRa.Entities
         public ItemSerialNumber Clone()
         {
             var clone = (ItemSerialNumber)this.MemberwiseClone();
-            clone.CustomValues = new Dictionary<string, object>(this.CustomValues);
+            clone.CustomValues = new Dictionary<string, object>(this.CustomValues, StringComparer.InvariantCultureIgnoreCase);
             return clone;
         }
         public Guid Guid { get; set; }
@@ -26,5 +26,9 @@ namespace RalnoRa.Entities
         public string ItemKeyId { get; set; }
         public SerialNumberType SerialNumberType { get; set; }
         public int WarehouseId { get; set; }
+        /// <summary>
+        /// Guid of the component line the row belongs to, when it belongs to a component.
+        /// </summary>
+        public string ComponentBelongs { get; set; }
     }
 }
