@@ -39,7 +39,24 @@ namespace RalnoRa.Entities
         [EnumDisplayName(32203)] outgoing,
         [EnumDisplayName(20320)] transfer,
         [EnumDisplayName(20321)] count,
-        [EnumDisplayName(20322)] inventory
+        [EnumDisplayName(20322)] inventory,
+        /// <summary>
+        /// Other names used by the report and dashboard libraries.
+        /// </summary>
+        None = none,
+        UNDEFINED = none,
+        nottospecified = none,
+        withoutData = none,
+        other = none,
+        Entry = ingoing,
+        IN = ingoing,
+        Input = ingoing,
+        OUT = outgoing,
+        Output = outgoing,
+        QT_OUT = outgoing,
+        TRANSFER_CORRECT = transfer,
+        Counting = count,
+        INVENTORY = inventory,
     }
     public enum NotifyOptions
     {
@@ -152,7 +169,27 @@ namespace RalnoRa.Entities
     {
         [EnumDisplayName(37144)] Available = 0,
         [EnumDisplayName(37145)] Order = 1,
-        [EnumDisplayName(37146)] Consignment = 2
+        [EnumDisplayName(37146)] Consignment = 2,
+        /// <summary>
+        /// Other names used by the report and dashboard libraries; the movement kinds that match none of the three take numbers of their own.
+        /// </summary>
+        Real = Available,
+        PHYSICAL_STOCK = Available,
+        None = Available,
+        Neutral = Available,
+        CustomerOrder_or_SupplierOrder = Order,
+        EXPECTED_INCOMMING = Order,
+        EXPECTED_OUTGOING = Order,
+        Open = Order,
+        CustomerConsignment_or_SupplierConsignment = Consignment,
+        Add = 10,
+        Aditive = Add,
+        Increment = Add,
+        Includes = Add,
+        inAndSell = Add,
+        Decrement = 11,
+        Subtract = Decrement,
+        Revaluation = 12,
     }
 
     public enum ItemAttributePriceMode
@@ -177,21 +214,6 @@ namespace RalnoRa.Entities
         [EnumDisplayName(72)] ItemGroup = 1,
     }
 
-    /// <summary>
-    /// The properties below are hidden from property grids by Browsable(false). They still carry
-    /// the table name, field list and key fields used by Fill and GetValue.
-    /// </summary>
-    public interface ISimpleObject
-    {
-        [Browsable(false)]
-        string TableName { get; }
-        [Browsable(false)]
-        string[] FieldList { get; }
-        [Browsable(false)]
-        string[] PrimaryKeys { get; }
-        void Fill(System.Data.DataRow dr);
-        Object GetValue(string field);
-    }
     public interface IConfig
     {
         String Id { get; }
@@ -425,6 +447,41 @@ namespace RalnoRa.Entities
         /// Carries no display name attribute, unlike the members before it.
         /// </summary>
         ManualCheckingAccount = 5,
+        /// <summary>
+        /// Other names used by the report and dashboard libraries.
+        /// </summary>
+        Sale = Sales,
+        SalesDocument = Sales,
+        SalesInvoice = Sales,
+        Invoice = Sales,
+        Invoicing = Sales,
+        IssuedInvoice = Sales,
+        DocSaleInvoice = Sales,
+        SalesOrder = Sales,
+        SalesPos = Sales,
+        Customer = Sales,
+        Outbound = Sales,
+        COD = Sales,
+        ECF = Sales,
+        BackOffice = Sales,
+        Purchases = Purchase,
+        PurchaseDocument = Purchase,
+        PurchaseOrder = Purchase,
+        DocPurchaseInvoice = Purchase,
+        Supplier = Purchase,
+        Inbound = Purchase,
+        QuotesToSuppliers = Purchase,
+        GoodsReceivingNote = Purchase,
+        Byrdocuments = Purchase,
+        StockDocument = Stock,
+        DocMovementStock = Stock,
+        Internal = Stock,
+        Production = Stock,
+        NONE = NotDefined,
+        Undefined = NotDefined,
+        All = NotDefined,
+        Document = NotDefined,
+        DocMstr = NotDefined,
     }
     public enum MovementType
     {
@@ -603,5 +660,26 @@ namespace RalnoRa.Entities.AddressFormat
         ComplementAddressDoorNr = 5,
         ComplementDoorNrAddress = 6,
         UserExpression = 7
+    }
+}
+namespace RalnoRa.Data
+{
+    using System;
+    using System.ComponentModel;
+
+    /// <summary>
+    /// The properties below are hidden from property grids by Browsable(false). They still carry
+    /// the table name, field list and key fields used by Fill and GetValue.
+    /// </summary>
+    public interface ISimpleObject
+    {
+        [Browsable(false)]
+        string TableName { get; }
+        [Browsable(false)]
+        string[] FieldList { get; }
+        [Browsable(false)]
+        string[] PrimaryKeys { get; }
+        void Fill(System.Data.DataRow dr);
+        Object GetValue(string field);
     }
 }

@@ -14,6 +14,12 @@ namespace RalnoRa.Framework
         [EnumDisplayName(31908)]   
         DataArea = 2,
         [EnumDisplayName(31909)]   
-        FilterArea = 3
+        FilterArea = 3,
+        /// <summary>
+        /// Other names used by the report library.
+        /// </summary>
+        ColumnArea = Column,
+        Row = RowArea,
+        Data = DataArea,
     }
 }

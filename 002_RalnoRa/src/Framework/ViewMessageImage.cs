@@ -9,6 +9,12 @@ namespace RalnoRa.Framework
         Warning = 1,
         Critical = 2,
         Question = 3,
-        Success = 4
+        Success = 4,
+        /// <summary>
+        /// Other names used by the report library.
+        /// </summary>
+        Info = Information,
+        Error = Critical,
+        Ok = Success,
     }
 }

@@ -24,7 +24,43 @@ namespace RalnoRa.Utils
         sales = 5,
 
         [EnumDisplayName(10168)]
-        Closing = 6
+        Closing = 6,
+
+        /// <summary>
+
+        /// Other names used by the report library; the movements that match none above take numbers of their own.
+
+        /// </summary>
+
+        OpenState = Opening,
+
+        OpenTerminal = Opening,
+
+        CloseState = Closing,
+
+        CloseTerminal = Closing,
+
+        Entries = Inlet,
+
+        Income = Inlet,
+
+        Supply = Inlet,
+
+        Withdrawal = Outlet,
+
+        Removal = Outlet,
+
+        Expense = Outlet,
+
+        Sales = sales,
+
+        ManualMovement = 7,
+
+        Declared = 8,
+
+        Commission = 9,
+
+        UninterestedMoment = 10,
 
     }
 }

@@ -68,9 +68,9 @@ namespace RalnoRa.Utils
         {
             try
             {
-                // GetField returns null for a combined flags value or an undefined number, which
+                // The field lookup gives null for a combined flags value or an undefined number, which
                 // lands in the catch below.
-                var attribute = EnumType.GetField(enumValue.ToString()).GetCustomAttributes(typeof(EnumDisplayNameAttribute), false).FirstOrDefault() as EnumDisplayNameAttribute;
+                var attribute = EnumFields.Find(EnumType, enumValue).GetCustomAttributes(typeof(EnumDisplayNameAttribute), false).FirstOrDefault() as EnumDisplayNameAttribute;
 
                 if (attribute != null)
                 {

@@ -446,7 +446,15 @@ namespace RalnoRa.Utils
     public enum MBDocReferenceRelationType
     {
         Document = 1,
-        GroupedDocument = 2
+        GroupedDocument = 2,
+        /// <summary>
+        /// Other names used by the report library; Account takes a number of its own.
+        /// </summary>
+        ByDocument = Document,
+        SalesDocument = Document,
+        GroupedDocs = GroupedDocument,
+        ByGuidList = GroupedDocument,
+        Account = 3,
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]

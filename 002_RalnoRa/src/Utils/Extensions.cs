@@ -144,7 +144,7 @@ namespace RalnoRa.Utils
             {
                 return null;
             }
-            FieldInfo field = value.GetType().GetField(value.ToString());
+            FieldInfo field = EnumFields.Find(value.GetType(), value);
             if (field == null)
             {
                 return value.ToString();

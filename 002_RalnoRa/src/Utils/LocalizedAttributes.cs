@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.Utils
@@ -227,5 +229,26 @@ namespace RalnoRa.Utils
         public int GroupId { get { return _groupId; } }
 
         public string GroupName { get { return Language.Translate(_groupId); } }
+    }
+    /// <summary>
+    /// Finds the member of an enum that holds a value. Where several names share the value (the
+    /// other names some libraries use), the first declared one with an EnumDisplayName is taken,
+    /// so the label does not depend on which name ToString happens to return.
+    /// </summary>
+    internal static class EnumFields
+    {
+        public static FieldInfo Find(Type enumType, object value)
+        {
+            if (enumType == null || value == null)
+            {
+                return null;
+            }
+            object number = Convert.ChangeType(value, Enum.GetUnderlyingType(enumType));
+            var fields = enumType.GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(f => Equals(Convert.ChangeType(f.GetValue(null), Enum.GetUnderlyingType(enumType)), number))
+                .OrderBy(f => f.MetadataToken)
+                .ToList();
+            return fields.FirstOrDefault(f => f.IsDefined(typeof(EnumDisplayNameAttribute), false)) ?? fields.FirstOrDefault();
+        }
     }
 }

@@ -584,7 +584,31 @@ namespace RalnoRa.Utils
         Id = 2,
 
         [EnumDisplayName("$DocTypeField.Guid")]
-        Guid = 3
+        Guid = 3,
+        /// <summary>
+        /// Other names used by the report library; Description is a field of its own.
+        /// </summary>
+        Code = KeyId,
+        Abbreviation = KeyId,
+        Acronym = KeyId,
+        DocType = KeyId,
+        DocumentType = KeyId,
+        DocumentTypes = KeyId,
+        Type = KeyId,
+        Document = KeyId,
+        String = KeyId,
+        Ref = KeyId,
+        Value = KeyId,
+        EntityIdentifier = KeyId,
+        Serie = KeyId,
+        SerieNumber = KeyId,
+        UID = Id,
+        XConfigDocumentTypesId = Id,
+        DocumentTypeId = Id,
+        SerieId = Id,
+        No = Id,
+        Description = 4,
+        DescriptionInternalCode = Description,
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]
@@ -688,7 +712,23 @@ namespace RalnoRa.Utils
         Customer = 0,
 
         [EnumDisplayName("$EntityContactType.Supplier")]
-        Supplier = 1
+        Supplier = 1,
+        /// <summary>
+        /// Other names used by the report library.
+        /// </summary>
+        CUSTOMER = Customer,
+        Client = Customer,
+        CP = Customer,
+        Sale = Customer,
+        EntitySales = Customer,
+        DOCUMENTS_SALE = Customer,
+        Document = Customer,
+        Suplier = Supplier,
+        FC = Supplier,
+        Purchase = Supplier,
+        EntityPurchase = Supplier,
+        DOCUMENTS_PURCHASE = Supplier,
+        DocumentPurchase = Supplier,
     }
 
     public enum EntityComunicationType
@@ -921,6 +961,13 @@ namespace RalnoRa.Utils
         DynamicChart,
         DynamicPivotReport,
         ExtraTablesDynamicReport,
+        /// <summary>
+        /// Other names used by the report library.
+        /// </summary>
+        Classic = DefaultReport,
+        Report = DefaultReport,
+        DynamicData = DynamicReport,
+        Pivot = DynamicPivotReport,
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]

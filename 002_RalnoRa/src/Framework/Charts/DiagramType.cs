@@ -21,5 +21,13 @@ namespace RalnoRa.Framework.Charts {
         SimpleDiagram3D = 4,
         [EnumDisplayName("XYDiagram3D")]
         XYDiagram3D = 5,
+        /// <summary>
+        /// Other names used by the report library.
+        /// </summary>
+        Bar = XYDiagram2D,
+        XYBar = XYDiagram2D,
+        XYDiagram = XYDiagram2D,
+        XyDiagram = XYDiagram2D,
+        XYSeries = XYDiagram2D,
     }
 }

@@ -11,5 +11,11 @@ namespace RalnoRa.Framework.Charts
         Currency = 3,
         Percent = 4,
         Number = 5,
+        /// <summary>
+        /// Other names used by the report library.
+        /// </summary>
+        Real = FixedPoint,
+        PointForValues = FixedPoint,
+        Thousands = Number,
     }
 }

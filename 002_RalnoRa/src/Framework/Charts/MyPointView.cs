@@ -10,5 +10,14 @@ namespace RalnoRa.Framework.Charts
         ArgumentAndValues = 2,
         SeriesName = 3,
         Undefined = 4,
+        /// <summary>
+        /// Other names used by the report library; PercentOfTotal takes a number of its own.
+        /// </summary>
+        ArgumentsAndValues = ArgumentAndValues,
+        FullStackedBarArgument = Argument,
+        DateTimeValue = Argument,
+        Bar = Values,
+        Default = Undefined,
+        PercentOfTotal = 5,
     }
 }

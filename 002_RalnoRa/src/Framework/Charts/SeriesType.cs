@@ -124,6 +124,11 @@ namespace RalnoRa.Framework.Charts
 
         // Polar Point
         [Description("PolarPoint")]
-        PolarPoint = 29
+        PolarPoint = 29,
+        /// <summary>
+        /// Other names used by the report library; Spline takes a number of its own.
+        /// </summary>
+        Bar = SideBySideBar,
+        Spline = 30,
     }
 }
