@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+
+namespace RalnoRa.Utils
+{
+    /// <summary>
+    /// Session properties over the fields declared in GlobalVars.4, the requests the screens
+    /// answer (printing, exporting, dialogs), and the loading of the configuration caches.
+    /// </summary>
+    public static partial class GlobalVars
+    {
+        #region Properties
+
+        /// <summary>
+        /// The company's default currency (LoadCurrency sets it).
+        /// </summary>
+        public static DocumentCurrencyBE GlobalCurrency { get; set; }
+
+        /// <summary>
+        /// True while the program works without the central database (offline mode): stock checks
+        /// and restores are skipped, documents are not synchronised.
+        /// </summary>
+        public static bool IsOffline
+        {
+            get { return _isOffline; }
+            set { _isOffline = value; }
+        }
+
+        /// <summary>
+        /// The series chosen for new documents in this session; 0 when none is chosen.
+        /// </summary>
+        public static int GlobalSelectedSerieId
+        {
+            get { return (int)_globalSelectedSerieId; }
+            set { _globalSelectedSerieId = value; }
+        }
+
+        /// <summary>
+        /// Display format of amounts: thousands separator and the currency's decimal places
+        /// ("#,##0.00" for 2). Set to override.
+        /// </summary>
+        public static string CurrencyMaskFormat
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(_currencyMaskFormat))
+                {
+                    return FixedDecimalsFormat(GlobalCurrency == null ? 2 : GlobalCurrency.DecimalPlaces);
+                }
+                return _currencyMaskFormat;
+            }
+            set { _currencyMaskFormat = value; }
+        }
+
+        /// <summary>
+        /// Display format of unit prices, with the currency's item decimal places. Set to
+        /// override.
+        /// </summary>
+        public static string CurrencyPriceMaskFormat
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(_currencyPriceMaskFormat))
+                {
+                    return FixedDecimalsFormat(GlobalCurrency == null ? 2 : GlobalCurrency.DecimalItemPlaces);
+                }
+                return _currencyPriceMaskFormat;
+            }
+            set { _currencyPriceMaskFormat = value; }
+        }
+
+        /// <summary>
+        /// Display format of quantities: up to three decimals, shown only when present. It never
+        /// equals the amount formats, which always show their decimals.
+        /// </summary>
+        public static string QuantityMaskFormat
+        {
+            get { return "#,##0.###"; }
+        }
+
+        /// <summary>
+        /// True when the cloud connection (TaltaNex) is configured for this installation.
+        /// </summary>
+        public static bool IsTaltaNexActive
+        {
+            get { return GlobalTaltaNexSettings != null; }
+        }
+
+        private static string FixedDecimalsFormat(int decimals)
+        {
+            return decimals <= 0 ? "#,##0" : "#,##0." + new string('0', decimals);
+        }
+
+        #endregion
+
+        #region Requests answered by the screens
+
+        public static event EventHandler<BulkPrintEventArgs> BulkPrintRequest;
+        public static event EventHandler<VoucherPrintEventArgs> VoucherPrintRequest;
+        public static event EventHandler<SaleLayoutExportEventArgs> LayoutExportRequest;
+        public static event EventHandler<CustomerDirectDebitRequestEventArgs> CustomerDirectDebitRequest;
+        public static event EventHandler<AppTaskExecuteEventArgs> ShowAppTaskExecuteDialogRequest;
+
+        /// <summary>
+        /// Asks the host to print many documents at once; nothing happens when no host listens.
+        /// </summary>
+        public static void OnBulkPrintRequest(object sender, BulkPrintEventArgs e)
+        {
+            BulkPrintRequest?.Invoke(sender, e);
+        }
+
+        public static void OnVoucherPrintRequest(object sender, VoucherPrintEventArgs e)
+        {
+            VoucherPrintRequest?.Invoke(sender, e);
+        }
+
+        public static void OnLayoutExportRequest(object sender, SaleLayoutExportEventArgs e)
+        {
+            LayoutExportRequest?.Invoke(sender, e);
+        }
+
+        public static void OnCustomerDirectDebitRequest(object sender, CustomerDirectDebitRequestEventArgs e)
+        {
+            CustomerDirectDebitRequest?.Invoke(sender, e);
+        }
+
+        public static void OnShowAppTaskExecuteDialogRequest(object sender, AppTaskExecuteEventArgs e)
+        {
+            ShowAppTaskExecuteDialogRequest?.Invoke(sender, e);
+        }
+
+        #endregion
+
+        #region Initial load
+
+        /// <summary>
+        /// Number of configuration caches loaded by the last LoadTerminalConfig.
+        /// </summary>
+        public static int InitialLoadCount
+        {
+            get
+            {
+                lock (counterLock)
+                {
+                    return _initialLoadCount;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads this terminal's configuration again (IniFile.Terminal) and fills the
+        /// configuration caches, currency and series first. A cache that fails to load is logged
+        /// and the others still load; the terminal configuration itself must exist.
+        /// </summary>
+        public static void LoadTerminalConfig()
+        {
+            TerminalBE terminal = new TerminalProvider().Get(IniFile.Terminal);
+            if (terminal != null)
+            {
+                IniFile.TerminalConfiguration = terminal;
+            }
+
+            var actions = new List<InitialConfigAction>
+            {
+                new InitialConfigAction("Currency", LoadCurrency, false),
+                new InitialConfigAction("Document types", LoadListXConfigDocumentsTypes, false),
+                new InitialConfigAction("Document series", LoadListXConfigDocumentsSeries, false),
+                new InitialConfigAction("Drivers", LoadListDrivers),
+                new InitialConfigAction("Payment configuration", LoadPaymentConfig),
+                new InitialConfigAction("Inbox configuration", LoadInBoxConfig),
+                new InitialConfigAction("Taxes", LoadTaxes),
+                new InitialConfigAction("Warehouses", LoadWarehouses),
+                new InitialConfigAction("Payment types", LoadListPaymentTypes),
+                new InitialConfigAction("Payment modes", LoadListPaymentModes),
+                new InitialConfigAction("Countries", LoadListCountries),
+                new InitialConfigAction("Regions", LoadListRegions),
+                new InitialConfigAction("Item units", LoadListItemsUnits),
+                new InitialConfigAction("Employees", LoadListEmployees),
+                new InitialConfigAction("Employee groups", LoadListEmployeeGroup),
+                new InitialConfigAction("Load and unload places", LoadListLoadUnloadPlace),
+                new InitialConfigAction("Sale zones", LoadSaleZones),
+                new InitialConfigAction("Business accounts", LoadListBusinessAccount),
+                new InitialConfigAction("Account headings", LoadListAccountHeading),
+                new InitialConfigAction("Account categories", LoadListAccountCategories),
+                new InitialConfigAction("Account types", LoadListAccountType),
+                new InitialConfigAction("Fixed expenses and revenues", LoadListFixedExpensesAndRevenues),
+                new InitialConfigAction("Balance types", LoadListBalanceType),
+                new InitialConfigAction("Promotions", LoadListPromos),
+                new InitialConfigAction("Happy hours", LoadListHappyHour),
+                new InitialConfigAction("Offers", LoadListOfferSystem),
+                new InitialConfigAction("Series discounts", LoadListSeriesDiscounts),
+                new InitialConfigAction("Kitchen weights", LoadListKitchenWeight),
+                new InitialConfigAction("Item groups", LoadListItemGroups),
+                new InitialConfigAction("Item attributes", LoadItemAttributes),
+                new InitialConfigAction("Item attribute values", LoadItemAttributeValues),
+                new InitialConfigAction("Item attribute prices", LoadItemAttributePrices),
+                new InitialConfigAction("Batch types", LoadBatchTypes),
+                new InitialConfigAction("Serial number types", LoadSerialNumberTypes),
+            };
+
+            lock (counterLock)
+            {
+                _initialLoadCount = 0;
+            }
+
+            foreach (InitialConfigAction action in actions)
+            {
+                try
+                {
+                    action.Action();
+                    lock (counterLock)
+                    {
+                        _initialLoadCount++;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Log.Write(action.Description + ": " + ex.Message);
+                }
+            }
+        }
+
+        #endregion
+    }
+}
