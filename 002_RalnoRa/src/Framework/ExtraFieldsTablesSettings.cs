@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RalnoRa.Entities;
-using RalnoRa.Setup;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Framework

@@ -1,6 +1,5 @@
 using System;
 using RalnoRa.Entities;
-using RalnoRa.Setup;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Framework

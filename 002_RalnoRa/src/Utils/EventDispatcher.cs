@@ -4,7 +4,6 @@ using RalnoRa.Entities;
 
 
 using RalnoRa.Utils;
-using RalnoRa.Core;
 
 namespace RalnoRa.Utils
 {

@@ -6,7 +6,6 @@ using XDBackup.Entities;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Plugins;
-using RalnoRa.Translator.Entities;
 
 namespace RalnoRa.Utils
 {

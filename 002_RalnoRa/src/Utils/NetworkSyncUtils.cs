@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Rootics;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 

@@ -8,7 +8,6 @@ using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
-using RalnoRa.Utils.ErrorHelpers;
 
 namespace RalnoRa.Utils
 {

@@ -1,4 +1,3 @@
-using Rootics;
 
 namespace RalnoRa.Utils
 {

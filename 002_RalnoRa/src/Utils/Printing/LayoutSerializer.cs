@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 
-using RalnoRa.Globalization;
 
 using System.Drawing.Printing;
 using System.IO;

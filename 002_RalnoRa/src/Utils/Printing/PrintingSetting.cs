@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RalnoRa.Globalization;
 
 namespace RalnoRa.Utils.Printing
 {
