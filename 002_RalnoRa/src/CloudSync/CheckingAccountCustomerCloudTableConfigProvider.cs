@@ -1,6 +1,7 @@
 using System;
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Utils;
 
 namespace RalnoRa.CloudSync
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RalnoRa.Framework;
+using RalnoRa.Utils;
 
 namespace RalnoRa.CloudSync
 {

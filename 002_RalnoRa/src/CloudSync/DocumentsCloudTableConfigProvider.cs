@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Utils;
 
 namespace RalnoRa.CloudSync
 {

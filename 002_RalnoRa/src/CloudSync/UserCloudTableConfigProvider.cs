@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using RalnoRa.Data;
 using RalnoRa.Framework;
-using RalnoRa.Shared.CloudSync;
+using RalnoRa.Utils;
 
 namespace RalnoRa.CloudSync
 {

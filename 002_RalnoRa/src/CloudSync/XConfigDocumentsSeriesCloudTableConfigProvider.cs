@@ -3,7 +3,7 @@ using System;
 using System.Data;
 using RalnoRa.Data;
 using RalnoRa.Framework;
-using RalnoRa.Shared.CloudSync;
+using RalnoRa.Utils;
 
 namespace RalnoRa.CloudSync
 {
