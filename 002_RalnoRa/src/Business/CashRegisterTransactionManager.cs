@@ -93,7 +93,7 @@ namespace RalnoRa.Business
             ICashierSessionInitiator initiator = cashierSessionInitiatorFactory.Create((CashierControl)flow.BusinessAccount.CashierControl);
             var withoutPasswordRequester = new AccountOperationWithoutNeedPasswordRequester();
 
-            CashierMovementOperator @operator = new CashierAccountManualMovementOperator(
+            BusinessAccountFlowOperator @operator = new CashierAccountManualMovementOperator(
                 withoutPasswordRequester,
                 initiator,
                 accountLedgerProvider,

@@ -8,9 +8,9 @@ namespace RalnoRa.BusinessAccountFlow.CashierSession
   public class AutomaticCashierSessionInitiator : ICashierSessionInitiator
   {
     private readonly CashierAccountSessionProvider _cashierAccountSessionProvider;
-    private readonly IEntityProvider<BusinessAccountLedgerBE> _businessAccountLedgerProvider;
+    private readonly BusinessAccountLedgerProvider _businessAccountLedgerProvider;
 
-    public AutomaticCashierSessionInitiator(IEntityProvider<BusinessAccountLedgerBE> ledgerProvider, CashierAccountSessionProvider sessionProvider)
+    public AutomaticCashierSessionInitiator(BusinessAccountLedgerProvider ledgerProvider, CashierAccountSessionProvider sessionProvider)
     {
       _cashierAccountSessionProvider = sessionProvider;
       _businessAccountLedgerProvider = ledgerProvider;

@@ -17,8 +17,8 @@ namespace RalnoRa.BusinessAccountFlow.Operation
             : base(cashierOperationRecord, defaultAccountGetter)
         {
             // Any other movement type is rejected at construction, so MovementType always holds
-            // one of these three.
-            if (!new[] { CashierMovementType.Commission, CashierMovementType.Expense, CashierMovementType.Income }.Contains(cashierMovementType))
+            // one of the three manual movements the ledger extension and the balance type know.
+            if (!new[] { CashierMovementType.Inlet, CashierMovementType.Outlet, CashierMovementType.Depletion }.Contains(cashierMovementType))
             {
                 throw new System.ArgumentException("cashierMovementType is invalid here!");
             }

@@ -15,10 +15,10 @@ namespace RalnoRa.BusinessAccountFlow.Operator
     private readonly IBusinessAccountPasswordRequester _accountPasswordRequester;
     private readonly BlindCashierClosureValidator _blindCashierClosureValidator;
     private readonly CashierAccountSessionProvider _cashierAccountSessionProvider;
-    private readonly IEntityProvider<BusinessAccountLedgerBE> _businessAccountLedgerProvider;
+    private readonly BusinessAccountLedgerProvider _businessAccountLedgerProvider;
     private readonly CashierAccountSessionDeclarationProvider _cashierAccountSessionDeclarationProvider;
 
-    public CashierAccountClosureOperator(IBusinessAccountPasswordRequester passwordRequester, ISqlDA dbContext, IEntityProvider<BusinessAccountLedgerBE> ledgerProvider, CashierAccountSessionProvider sessionProvider, CashierAccountSessionDeclarationProvider sessionDeclarationProvider, BlindCashierClosureValidator blindClosureValidator) : base(passwordRequester)
+    public CashierAccountClosureOperator(IBusinessAccountPasswordRequester passwordRequester, ISqlDA dbContext, BusinessAccountLedgerProvider ledgerProvider, CashierAccountSessionProvider sessionProvider, CashierAccountSessionDeclarationProvider sessionDeclarationProvider, BlindCashierClosureValidator blindClosureValidator) : base(passwordRequester)
     {
       _dbContext = dbContext;
       _accountPasswordRequester = passwordRequester;

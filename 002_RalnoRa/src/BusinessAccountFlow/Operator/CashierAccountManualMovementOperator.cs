@@ -10,12 +10,12 @@ namespace RalnoRa.BusinessAccountFlow.Operator
 {
   public class CashierAccountManualMovementOperator : BusinessAccountFlowOperator
   {
-    private readonly IEntityProvider<BusinessAccountLedgerBE> _businessAccountLedgerProvider;
+    private readonly BusinessAccountLedgerProvider _businessAccountLedgerProvider;
     private readonly ICashierSessionInitiator _cashierSessionInitiator;
     private readonly ISqlDA _dbContext;
     private readonly IBusinessAccountPasswordRequester _accountPasswordRequester;
 
-    public CashierAccountManualMovementOperator(IBusinessAccountPasswordRequester passwordRequester, ICashierSessionInitiator sessionInitiator, IEntityProvider<BusinessAccountLedgerBE> ledgerProvider, ISqlDA dbContext) : base(passwordRequester)
+    public CashierAccountManualMovementOperator(IBusinessAccountPasswordRequester passwordRequester, ICashierSessionInitiator sessionInitiator, BusinessAccountLedgerProvider ledgerProvider, ISqlDA dbContext) : base(passwordRequester)
     {
       _businessAccountLedgerProvider = ledgerProvider;
       _cashierSessionInitiator = sessionInitiator;

@@ -11,9 +11,9 @@ namespace RalnoRa.BusinessAccountFlow.Operator
   {
     private readonly ISqlDA _dbContext;
     private readonly CashierAccountSessionProvider _cashierAccountSessionProvider;
-    private readonly IEntityProvider<BusinessAccountLedgerBE> _businessAccountLedgerProvider;
+    private readonly BusinessAccountLedgerProvider _businessAccountLedgerProvider;
 
-    public CashierAccountOpeningOperator(IBusinessAccountPasswordRequester passwordRequester, IEntityProvider<BusinessAccountLedgerBE> ledgerProvider, CashierAccountSessionProvider sessionProvider, ISqlDA dbContext) : base(passwordRequester)
+    public CashierAccountOpeningOperator(IBusinessAccountPasswordRequester passwordRequester, BusinessAccountLedgerProvider ledgerProvider, CashierAccountSessionProvider sessionProvider, ISqlDA dbContext) : base(passwordRequester)
     {
       _cashierAccountSessionProvider = sessionProvider;
       _businessAccountLedgerProvider = ledgerProvider;

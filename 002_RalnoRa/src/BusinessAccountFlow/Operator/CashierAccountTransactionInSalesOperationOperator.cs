@@ -14,13 +14,13 @@ namespace RalnoRa.BusinessAccountFlow.Operator
     /// </summary>
     public class CashierAccountTransactionInSalesOperationOperator : BusinessAccountFlowOperator
     {
-        private readonly IEntityProvider<BusinessAccountLedgerBE> _businessAccountLedgerProvider;
+        private readonly BusinessAccountLedgerProvider _businessAccountLedgerProvider;
         private readonly ICashierSessionInitiator _cashierSessionInitiator;
         private readonly ISqlDA _dbContext;
 
         public CashierAccountTransactionInSalesOperationOperator(IBusinessAccountPasswordRequester passwordRequester,
             ICashierSessionInitiator sessionInitiator,
-            IEntityProvider<BusinessAccountLedgerBE> ledgerProvider,
+            BusinessAccountLedgerProvider ledgerProvider,
             ISqlDA dbContext) : base(passwordRequester)
         {
             _businessAccountLedgerProvider = ledgerProvider;
