@@ -30,25 +30,6 @@ namespace RalnoRa.Entities
         [EnumDisplayName(20320)] transfer,
         [EnumDisplayName(20321)] count,
         [EnumDisplayName(20322)] inventory,
-<<<<<<< HEAD
-        // Document types whose stock effect is not given, or is of another kind than the above.
-        withoutData = 6,
-        other = 7,
-        // Names other versions of the code use for the members above.
-        None = none,
-        Null = none,
-        Do_Nothing = none,
-        UNDEFINED = none,
-        nottospecified = none,
-        IN = ingoing,
-        Input = ingoing,
-        Entry = ingoing,
-        OUT = outgoing,
-        Output = outgoing,
-        TRANSFER = transfer,
-        Counting = count,
-        INVENTORY = inventory
-=======
         /// <summary>
         /// Other names used by the report and dashboard libraries.
         /// </summary>
@@ -66,7 +47,9 @@ namespace RalnoRa.Entities
         TRANSFER_CORRECT = transfer,
         Counting = count,
         INVENTORY = inventory,
->>>>>>> h-utils
+        Null = none,
+        Do_Nothing = none,
+        TRANSFER = transfer
     }
     public enum NotifyOptions
     {
@@ -457,16 +440,6 @@ namespace RalnoRa.Entities
         /// Carries no display name attribute, unlike the members before it.
         /// </summary>
         ManualCheckingAccount = 5,
-<<<<<<< HEAD
-        // Names other versions of the code use for the members above.
-        Undefined = NotDefined,
-        NONE = NotDefined,
-        Sale = Sales,
-        SalesDocument = Sales,
-        Purchases = Purchase,
-        PurchaseDocument = Purchase,
-        StockDocument = Stock,
-=======
         /// <summary>
         /// Other names used by the report and dashboard libraries.
         /// </summary>
@@ -502,7 +475,6 @@ namespace RalnoRa.Entities
         All = NotDefined,
         Document = NotDefined,
         DocMstr = NotDefined,
->>>>>>> h-utils
     }
     public enum MovementType
     {
