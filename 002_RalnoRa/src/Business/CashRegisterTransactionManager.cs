@@ -77,11 +77,11 @@ namespace RalnoRa.Business
             }
 
             // Rejected only when all three hold: the account is a cashier-type account, has no
-            // open session, and cashier control is not enabled. Any other account, or one with an
+            // open session, and its cashier is not opened automatically. Any other account, or one with an
             // open session, passes on.
             if (!cashierAccountSessionProvider.IsOpenCashier(flow.BusinessAccount.Id)
-                && flow.BusinessAccount?.CashierControl != (int)CashierControl.Enabled
-                && flow.BusinessAccount?.Type == (int)AccountType.Cashier)
+                && flow.BusinessAccount?.CashierControl != CashierControl.AutomaticOpening
+                && flow.BusinessAccount?.Type == AccountTypes.cashier)
             {
                 response.AppendError(Language.Translate(46356, new string[] { flow.BusinessAccount.ToString() }));
                 return response;

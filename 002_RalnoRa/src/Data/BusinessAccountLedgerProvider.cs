@@ -115,7 +115,7 @@ namespace RalnoRa.Data
 
         private decimal SumInSession(CashierAccountSession session, string movementCondition)
         {
-            var end = session.EndDate == DateTime.MinValue ? DateTime.Now : session.EndDate;
+            var end = session.EndDate ?? DateTime.Now;
             return Sum("BusinessAccountId = @p_accountId AND CreationDate >= @p_start AND CreationDate <= @p_end AND " + movementCondition,
                 _currentDb.CreateParameter("@p_accountId", session.CashierAccountId),
                 _currentDb.CreateParameter("@p_start", session.StartDate),

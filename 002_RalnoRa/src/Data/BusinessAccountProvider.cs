@@ -64,8 +64,8 @@ namespace RalnoRa.Data
         {
             var account = DataRowMapper.Fill(new BusinessAccount(), row);
             account.UsersPermissionList = string.IsNullOrEmpty(account.UserPermissions)
-                ? new List<int>()
-                : account.UserPermissions.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => Convert.ToInt32(x)).ToList();
+                ? new List<string>()
+                : account.UserPermissions.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             return account;
         }
     }

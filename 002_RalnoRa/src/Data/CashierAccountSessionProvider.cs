@@ -72,7 +72,7 @@ namespace RalnoRa.Data
         {
             var parameters = DataRowMapper.Parameters(_currentDb, session, Columns);
             // An open session stores no end date.
-            if (session.EndDate == DateTime.MinValue)
+            if (!session.EndDate.HasValue)
                 parameters[Array.IndexOf(Columns, "EndDate")].Value = DBNull.Value;
             return parameters;
         }

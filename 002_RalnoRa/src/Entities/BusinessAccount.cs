@@ -23,10 +23,10 @@ namespace RalnoRa.Entities
         public decimal MaxBalance { get; set; }
         public string Name { get; set; }
         public string Password { get; set; }
-        public int Type { get; set; }
+        public AccountTypes Type { get; set; }
         public string UserPermissions { get; set; }
-        public List<int> UsersPermissionList { get; set; }
+        public List<string> UsersPermissionList { get; set; }
         public decimal WarningBalance { get; set; }
-        public decimal? WorkingCapital { get; set; }
+        public decimal WorkingCapital { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace RalnoRa.Entities
         public decimal Balance { get; set; }
         public int CashierAccountId { get; set; }
         public int CloseSalesmanId { get; set; }
-        public DateTime EndDate { get; set; }
+        public DateTime? EndDate { get; set; }
         public int Id { get; set; }
         public bool IsSessionOwner { get; set; }
         public int OpenSalesmanId { get; set; }

@@ -254,5 +254,13 @@ namespace RalnoRa.Entities
         {
             return string.Format("{0} {1}", _id, _description);
         }
+
+        /// <summary>
+        /// The currency the payment type is paid in, read from the current database.
+        /// </summary>
+        public DocumentCurrencyBE Currency()
+        {
+            return new RalnoRa.Data.CurrencyProvider().Get(this.CurrencyId);
+        }
     }
 }
