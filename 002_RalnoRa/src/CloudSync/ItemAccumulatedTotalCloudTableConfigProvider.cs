@@ -1,3 +1,5 @@
+using RalnoRa.Utils;
+
 namespace RalnoRa.CloudSync
 {
     /// <summary>
