@@ -48,5 +48,21 @@ namespace RalnoRa.Entities
         public XConfigDocumentsTypesBE TypeEntity { get; set; }
         public Address UnloadPlace { get; set; }
         public DateTime UnloadPlaceDate { get; set; }
+
+        /// <summary>
+        /// Gives the object one custom value "ExtraTableReferences.TABLE.Id" (0 when not set yet)
+        /// for each extra table that documents may reference.
+        /// </summary>
+        public void AppendExtraTableReferences()
+        {
+            if (GlobalVars.GlobalDictionaryExtraTablesByType == null)
+                return;
+            foreach (var table in GlobalVars.GlobalDictionaryExtraTablesByType.Values.SelectMany(x => x.Values).Where(x => x.AllowInDocuments))
+            {
+                var key = "ExtraTableReferences." + table.Name + ".Id";
+                if (!this.CustomValues.ContainsKey(key))
+                    this[key] = 0;
+            }
+        }
     }
 }
