@@ -11,7 +11,7 @@ using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
-using RalnoRa.Utils.IniFile;
+using static RalnoRa.Utils.IniFile;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports

@@ -7,7 +7,6 @@ using System.Linq;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Attributes;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model

@@ -2,7 +2,7 @@ namespace RalnoRa.GC.Reports.Model
 {
 	using Utils = RalnoRa.Utils;
 	using RalnoRa.Utils;
-	using RalnoRa.Utils.Extensions;
+	using static RalnoRa.Utils.Extensions;
 	using RalnoRa.Utils.Localization;
 	using RalnoRa.Framework;
 	using System;

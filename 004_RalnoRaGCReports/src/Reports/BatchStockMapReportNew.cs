@@ -11,7 +11,6 @@ using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Reports.Reports;
 using RalnoRa.GC.Reports.Utils;
-using RalnoRa.Types;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using RalnoRa.Utils.Printing;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Utils;
-using RalnoRa.Types;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 

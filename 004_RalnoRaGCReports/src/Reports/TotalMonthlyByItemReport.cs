@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using RalnoRa.Core;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;

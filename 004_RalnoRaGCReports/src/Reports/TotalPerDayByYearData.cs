@@ -1,6 +1,5 @@
 using System;
 
-using RalnoRa.Core;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
