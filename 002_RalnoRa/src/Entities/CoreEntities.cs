@@ -6,22 +6,12 @@ using System.ComponentModel.Composition;
 using System.Data;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
-using RalnoRa.Entities.Messages;
 using RalnoRa.Utils;
-using RalnoRa.Entities.Biometry;
-using RalnoRa.Entities.Work;
 using System.ComponentModel;
 using RalnoRa.Entities.SAFT;
 using RalnoRa.Entities.SAFT.SAFTPT103_01;
 using RalnoRa.Entities.AddressFormat;
 using System.Resources;
-using RalnoRa.Entities.DigitalSignature;
-using RalnoRa.Entities.ScaleTicket;
-using RalnoRa.Entities.Intervention;
-using RalnoRa.Entities.CovenantsSealingAgreement;
-using RalnoRa.Entities.Dimension;
-using RalnoRa.Entities.Taxes;
-using RalnoRa.Entities.EDI;
 
 #endregion
 
@@ -39,7 +29,24 @@ namespace RalnoRa.Entities
         [EnumDisplayName(32203)] outgoing,
         [EnumDisplayName(20320)] transfer,
         [EnumDisplayName(20321)] count,
-        [EnumDisplayName(20322)] inventory
+        [EnumDisplayName(20322)] inventory,
+        // Document types whose stock effect is not given, or is of another kind than the above.
+        withoutData = 6,
+        other = 7,
+        // Names other versions of the code use for the members above.
+        None = none,
+        Null = none,
+        Do_Nothing = none,
+        UNDEFINED = none,
+        nottospecified = none,
+        IN = ingoing,
+        Input = ingoing,
+        Entry = ingoing,
+        OUT = outgoing,
+        Output = outgoing,
+        TRANSFER = transfer,
+        Counting = count,
+        INVENTORY = inventory
     }
     public enum NotifyOptions
     {
