@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using RalnoRa.Data;
+using RalnoRa.Framework;
+using RalnoRa.GC.Reports.ChartReports;
+using RalnoRa.GC.Reports.Data;
+using RalnoRa.GC.Reports.Model;
+using RalnoRa.GC.Reports.Utils;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Reports on a database the start created (schema by the program's own code), with the rows
+    /// each test needs inserted into that schema.
+    /// </summary>
+    [Collection("IniFile")]
+    public class ReportsTests : IClassFixture<ReportsTests.Database>
+    {
+        public class Database : IDisposable
+        {
+            public readonly string Name = "t_reports_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+            public Database()
+            {
+                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
+                File.WriteAllLines(ini, new[] {
+                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
+                });
+                string previous = Constant.IniFile;
+                try
+                {
+                    Constant.IniFile = ini;
+                    Assert.Equal(0, RalnoRa.Start.Program.Main(new[] { "status" }));
+                }
+                finally
+                {
+                    Constant.IniFile = previous;
+                    File.Delete(ini);
+                }
+            }
+
+            public void Dispose()
+            {
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
+            }
+        }
+
+        private static void Sql(string sql)
+        {
+            Db.CurrentDatabase.ExecuteCommand(sql);
+        }
+
+        private static string Month(int monthsAgo)
+        {
+            return DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-monthsAgo).ToString("yyyy-MM-dd");
+        }
+
+        [Fact]
+        public void CustomerBalanceSumsCreditsLessDebitsAndTheEntityParameterFilters()
+        {
+            Sql("insert into CheckingAccountCustomers (CustomerKeyId, CustomerName, RegisterDate, DocNumber, Total, Type) values " +
+                "('B1', 'Ana', '2024-01-05', 1, 100, 'C'), ('B1', 'Ana', '2024-02-05', 2, 30.5, 'D'), ('B2', 'Rui', '2024-03-01', 3, 7, 'C');");
+            var report = new CustomerBalanceReport();
+            report.Refresh();
+            var rows = report.Values.Cast<CustomerBalanceData>().Where(x => x.CustomerKeyId.StartsWith("B")).ToList();
+            Assert.Equal(new[] { "B1", "B2" }, rows.Select(x => x.CustomerKeyId));
+            Assert.Equal(new[] { 69.5m, 7m }, rows.Select(x => x.Balance));
+
+            // the parameter ReportParameterFactory makes for the entity a view shows
+            var entity = new ReportParameter<string> { Name = "CustomerKeyId", ParamField = "CustomerKeyId", ParamHolder = "@CustomerKeyId", Dynamic = true, Value = "B2" };
+            report.ParameterGroups.Add(new ReportParameterGroup("") { Parameters = new List<ReportParameter> { entity } });
+            report.Refresh();
+            Assert.Equal("B2", Assert.Single(report.Values.Cast<CustomerBalanceData>()).CustomerKeyId);
+        }
+
+        [Fact]
+        public void SalesByMonthChartHasOnePointPerMonthOfTheLastYear()
+        {
+            Sql("insert into XConfigDocumentsTypes (Id, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (901, 0, 'T sale', 1, 2, 0, 1), (902, 0, 'T credit', 2, 1, 0, 2);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, CloseDate, TotalNetAmount) values " +
+                "(901, '" + Month(2) + "', 50), (902, '" + Month(2) + "', 20), (901, '" + Month(1) + "', 10), (901, '" + Month(14) + "', 999);");
+            var chart = new TotalSalesByMonthChartReport();
+            chart.Refresh();
+            var points = ((List<ChartSeries>)chart.Values).Single().Values.Cast<TotalSalesByMonthData>().ToList();
+            Assert.Equal(2, points.Count);
+            Assert.Equal(new[] { 30m, 10m }, points.Select(x => x.Total));
+        }
+
+        [Fact]
+        public void UserDefinedReportSavedThroughItsProviderRunsWithItsParameter()
+        {
+            var data = new DynamicReportData
+            {
+                Guid = Guid.NewGuid().ToString(),
+                Name = "Customers by key",
+                Query = new ReportQuery { Sql = "select KeyId, Name from Entities where KeyId = @p_key" },
+                Parameters = new List<DynamicReportParameter> { new DynamicReportParameter { Name = "@p_key", ParameterType = typeof(string), DefaultValueType = ParamDefaultValue.SpecifyValue, DefaultValue = "0" } }
+            };
+            Assert.True(new DynamicReportProvider<DynamicReportData>().Save(data, true));
+
+            var report = new DynamicReport(new DynamicReportProvider<DynamicReportData>().Get(data.Guid));
+            report.Refresh();
+            Assert.Equal("0", report.ValuesTable.Rows.Cast<System.Data.DataRow>().Single()["KeyId"]);
+        }
+
+        [Fact]
+        public void AccountancyByDaySumsTaxesPerRateWithinTheDates()
+        {
+            Sql("insert into Items (KeyId, Description, InformativeTax) values ('T1', 'Item', 0);");
+            Sql("insert into XConfigDocumentsTypes (Id, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow, InvoiceType) values (903, 0, 'T invoice', 1, 2, 0, 1, 'FT');");
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, CloseDate) values ('h1', 903, '2023-05-10'), ('h2', 903, '2023-05-11'), ('h3', 903, '2023-07-01');");
+            Sql("insert into DocumentsBodys (DocumentGuid, DocumentTypeId, ItemKeyId, CloseDate, TaxId, TaxValue, TotalNetAmount, TotalTaxAmount, TotalAmount) values " +
+                "('h1', 903, 'T1', '2023-05-10', 1, 23, 100, 23, 123), ('h1', 903, 'T1', '2023-05-10', 2, 6, 50, 3, 53), " +
+                "('h2', 903, 'T1', '2023-05-11', 1, 23, 10, 2.3, 12.3), ('h3', 903, 'T1', '2023-07-01', 1, 23, 1000, 230, 1230);");
+            var report = new AccountancyByDayReport();
+            foreach (var p in report.ParameterGroups.SelectMany(g => g.Parameters))
+            {
+                if (p.Name == "InicialDate") ((ReportParameter<Date>)p).Value = new Date(2023, 5, 1);
+                if (p.Name == "FinalDate") ((ReportParameter<Date>)p).Value = new Date(2023, 5, 31);
+            }
+            report.Refresh();
+            var rows = report.Values.Cast<AccountancyByDayData>().ToList();
+            Assert.Equal(25.3m, rows.Where(x => x.TaxValue == 23).Sum(x => x.TotalTaxAmount));
+            Assert.Equal(3m, rows.Where(x => x.TaxValue == 6).Sum(x => x.TotalTaxAmount));
+        }
+    }
+}
