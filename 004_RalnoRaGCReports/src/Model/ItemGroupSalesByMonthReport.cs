@@ -20,7 +20,7 @@ namespace RalnoRa.GC.Reports.Model
         /// Código do artigo.
         /// </summary>
         [DisplayNameLocalized(35169)]
-        [EntityTypeAttribute(typeof(ItemBE), "ItemKeyId", isComboEditor: true)]
+        [EntityType(typeof(ItemBE), "ItemKeyId", isComboEditor: true)]
         public string ItemKeyId { get; set; }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace RalnoRa.GC.Reports.Model
     public class ItemMovementGlobalData : ItemAttributesHolder
     {
         [EntityLinkCellTemplate(typeof(ItemBE))]
-        [EntityTypeAttribute(typeof(ItemBE), "ItemStockOrders.ItemKeyId", isComboEditor: true)]
+        [EntityType(typeof(ItemBE), "ItemStockOrders.ItemKeyId", isComboEditor: true)]
         [DisplayNameLocalized(32098)]
         public string ItemKeyId { get; set; }
 

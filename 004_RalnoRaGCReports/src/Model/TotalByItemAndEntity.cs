@@ -35,7 +35,7 @@ namespace RalnoRa.GC.Reports.Model
         /// </summary>
         [EntityLinkCellTemplateAttribute(typeof(Entity))]
         [ColumnCustomSort(ColumnCustomSort.ColumnCustomSortMode.First)]
-        [EntityTypeAttribute(typeof(Entity), "EntityKeyId", true)]
+        [EntityType(typeof(Entity), "EntityKeyId", true)]
         [DisplayNameLocalizedAttribute(35173)]
         [ColumnWidth(75)]
         [SensitiveDataCellTemplateAttribute(typeof(Entity), "EntityKeyId", "Entity")]
