@@ -106,7 +106,7 @@ namespace RalnoRa.GC.Reports.Model
             // throws at the cast.
             if (ParameterType == typeof(Date))
             {
-                DateTime d = (DateTime)(Value as Date?).Value;
+                DateTime d = (DateTime)(Value as Date);
                 return currentDb.CreateParameter(ParamHolder, d);
             }
 
