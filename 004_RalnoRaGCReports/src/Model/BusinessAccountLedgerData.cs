@@ -12,7 +12,7 @@ namespace RalnoRa.GC.Reports.Model
     /// and the span from CreationDate to PaymentDate.
     /// </summary>
     [ClassTranslation(35321)]
-    [SchedulerReportMapping(kTargetList : "Comments", kStartDate: "CreationDate", kEndDate : "PaymentDate")]
+    [SchedulerReportMapping(subjectPropertyName: "Comments", startTimePropertyName: "CreationDate", endTimePropertyName: "PaymentDate")]
     public class BusinessAccountLedgerData
     {
         [BrowsableFlags(BrowsableFlagTypes.Hidden)]
