@@ -579,6 +579,12 @@ namespace RalnoRa.GC.Reports.Model
             return Color.Blue;
         }
 
+        // UseLegendCaption is false, so the legend shows the range values and this caption is empty.
+        string IMapQualifier.GetLegendCaption(double legendValue)
+        {
+            return string.Empty;
+        }
+
         #endregion
     }
 }
