@@ -6,7 +6,7 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using Language = RalnoRa.Utils.Localization.Language;
-using DisplayName = RalnoRa.Utils.DisplayNameLocalized;
+using DisplayNameAttribute = RalnoRa.Utils.DisplayNameLocalizedAttribute;
 namespace RalnoRa.GC.Reports.Model
 {
 	/// <summary>

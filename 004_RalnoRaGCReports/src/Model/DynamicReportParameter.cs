@@ -7,7 +7,7 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using static RalnoRa.Utils.ReportUtils;
-using DisplayName = RalnoRa.Utils.DisplayNameLocalized;
+using DisplayNameAttribute = RalnoRa.Utils.DisplayNameLocalizedAttribute;
 using Language = RalnoRa.Utils.Localization.Language;
 
 namespace RalnoRa.GC.Reports.Model
