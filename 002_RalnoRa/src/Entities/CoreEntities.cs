@@ -30,25 +30,26 @@ namespace RalnoRa.Entities
         [EnumDisplayName(20320)] transfer,
         [EnumDisplayName(20321)] count,
         [EnumDisplayName(20322)] inventory,
-        // Document types whose stock effect is not given, or is of another kind than the above.
-        withoutData = 6,
-        other = 7,
-        // Names other versions of the code use for the members above.
+        /// <summary>
+        /// Other names used by the report and dashboard libraries.
+        /// </summary>
         None = none,
-        Null = none,
-        Do_Nothing = none,
         UNDEFINED = none,
         nottospecified = none,
+        withoutData = none,
+        other = none,
+        Entry = ingoing,
         IN = ingoing,
         Input = ingoing,
-        Entry = ingoing,
         OUT = outgoing,
         Output = outgoing,
-        TRANSFER = transfer,
+        QT_OUT = outgoing,
+        TRANSFER_CORRECT = transfer,
         Counting = count,
         INVENTORY = inventory,
-        QT_OUT = outgoing,
-        TRANSFER_CORRECT = transfer
+        Null = none,
+        Do_Nothing = none,
+        TRANSFER = transfer
     }
     public enum NotifyOptions
     {
