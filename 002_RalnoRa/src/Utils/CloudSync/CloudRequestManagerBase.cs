@@ -9,6 +9,9 @@ using RalnoRa.CloudSync;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 
+// The start opens the cloud connection (CloudWebSocketRequestManager.Connect).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RalnoRa.Start")]
+
 namespace RalnoRa.Utils.CloudSync
 {
     /// <summary>
