@@ -1,5 +1,5 @@
 using MessagePack;
-using Localization;
+using RalnoRa.Utils.Localization;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ using System.Web;
 using RalnoRa.CloudSync;
 using RalnoRa.GC.Widgets;
 using Newtonsoft.Json;
-using RalnoRa.Enums;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 
