@@ -6,17 +6,11 @@ namespace RalnoRa.Entities
     /// <summary>
     /// The shop's cloud account, stored through ConfigProvider under the fixed config id "TaltaNex":
     /// the account (the licence number) and its password, the store name and id the cloud gave it,
-    /// the main store's password, the time of day the cloud takes accumulated totals, and the
-    /// address of the cloud server.
+    /// the main store's password and the time of day the cloud takes accumulated totals.
     /// </summary>
     public class TaltaNex : IConfig
     {
         public const string IConfigId = "TaltaNex";
-
-        /// <summary>
-        /// Cloud server used when none is stored.
-        /// </summary>
-        public const string DefaultServerAddress = "https://cloud.example/";
 
         public string Account { get; set; }
         public string Pass { get; set; }
@@ -27,7 +21,6 @@ namespace RalnoRa.Entities
         /// Stored as UTC; only its time of day is read.
         /// </summary>
         public DateTime AccumulatedSyncTime { get; set; }
-        public string ServerAddress { get; set; } = DefaultServerAddress;
 
         string IConfig.Id => IConfigId;
 
@@ -55,7 +48,6 @@ namespace RalnoRa.Entities
                 StoreId = loaded.StoreId;
                 MainStorePass = loaded.MainStorePass;
                 AccumulatedSyncTime = loaded.AccumulatedSyncTime;
-                ServerAddress = string.IsNullOrWhiteSpace(loaded.ServerAddress) ? DefaultServerAddress : loaded.ServerAddress;
                 return true;
             }
             catch (Exception)

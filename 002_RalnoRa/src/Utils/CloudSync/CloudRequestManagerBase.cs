@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -15,14 +16,15 @@ using RalnoRa.Entities;
 namespace RalnoRa.Utils.CloudSync
 {
     /// <summary>
-    /// Base of the cloud request managers. The cloud server address and the account come from the
-    /// TaltaNex config (its ServerAddress setting, https://cloud.example/ when none is stored). Login
-    /// posts the account to the server and keeps the session cookie it returns in CookieContainer,
-    /// which later requests and the WebSocket send back.
+    /// Base of the cloud request managers. The cloud server address is the application setting
+    /// "CloudServerUri" when it is set; the account comes from the TaltaNex config. Login posts the
+    /// account to the server and keeps the session cookie it returns in CookieContainer, which later
+    /// requests and the WebSocket send back.
     /// </summary>
     internal abstract class CloudRequestManagerBase
     {
         const string _endPointLogin = "api/account/login";
+        static readonly string _serverUri = ConfigurationManager.AppSettings["CloudServerUri"] ?? "https://cloud.example/";
 
         readonly SemaphoreSlim _loginLock = new SemaphoreSlim(1, 1);
         readonly TaltaNex _config = new TaltaNex();
@@ -38,7 +40,7 @@ namespace RalnoRa.Utils.CloudSync
             {
                 Log.Write(ex);
             }
-            BaseAddress = new Uri(string.IsNullOrWhiteSpace(_config.ServerAddress) ? TaltaNex.DefaultServerAddress : _config.ServerAddress);
+            BaseAddress = new Uri(_serverUri);
         }
 
         protected CookieContainer CookieContainer { get; }
