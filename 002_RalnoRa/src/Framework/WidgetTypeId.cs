@@ -14,17 +14,20 @@ namespace RalnoRa.Framework
         NewsFeed = 7,
         WebPage = 8,
         Store = 9,
-        GRID = 10,
-        ReportTable = 11,
-        HTML = 12,
-        DragChart = 13,
-        TilesDashboard = 14,
+        /// <summary>
+        /// Kinds the dashboard library's widgets report; each takes a number of its own.
+        /// </summary>
+        DragChart = 10,
+        GRID = 11,
+        List = 12,
+        Table = 13,
+        TableView = 14,
         TableWidget = 15,
-        TableView = 16,
-        Table = 17,
-        Static = 18,
-        SimpleTable = 19,
-        List = 20,
-        IframeWidget = 21,
+        SimpleTable = 16,
+        ReportTable = 17,
+        HTML = 18,
+        IframeWidget = 19,
+        Static = 20,
+        TilesDashboard = 21,
     }
 }
