@@ -152,6 +152,7 @@ namespace RalnoRa.Tests
         [Fact]
         public void GetDashboardsPutsTheDefaultFirstUntilAStoredOneHasOwnerZero()
         {
+            GlobalVars.LoadListEmployees();
             var service = new CloudDashboardService();
             Assert.Equal("defaultDashboard", service.GetDashboards().Single().Id);
 
