@@ -10,9 +10,9 @@ using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using System.Data;
-using RalnoRa.Session;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using TopPurchasesBySupplierData = RalnoRa.GC.Reports.Model.TopSalesByCustomerData;
 
 namespace RalnoRa.GC.Reports.Model
 {

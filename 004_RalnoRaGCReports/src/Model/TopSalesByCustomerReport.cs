@@ -8,11 +8,11 @@ using System.Linq;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Session.Licensing;
 using RalnoRa.GC.Reports.MapControl;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Rows are materialised as TopSalesByCustomerData; GetValuesFromDataTable and ValuesType must
     /// stay on that same type, or the Cast in Refresh fails.
@@ -577,6 +577,12 @@ namespace RalnoRa.GC.Reports.Model
             }
             // Blue is returned only when there are no rows.
             return Color.Blue;
+        }
+
+        // UseLegendCaption is false, so the legend shows the range values and this caption is empty.
+        string IMapQualifier.GetLegendCaption(double legendValue)
+        {
+            return string.Empty;
         }
 
         #endregion

@@ -1,5 +1,5 @@
 using MessagePack;
-using Localization;
+using RalnoRa.Utils.Localization;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ using System.Web;
 using RalnoRa.CloudSync;
 using RalnoRa.GC.Widgets;
 using Newtonsoft.Json;
-using RalnoRa.Enums;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 
@@ -279,7 +278,7 @@ namespace RalnoRa.Utils.CloudSync
             _conflict = false;
             await _connectLock.WaitAsync().ConfigureAwait(false);
             var builder = CreateUriBuilder(_endPointConnectWebSocket);
-            builder.Scheme = "wss";
+            builder.Scheme = WebSocketScheme;
             try
             {
                 bool isConnected = _clientWebSocket?.State == WebSocketState.Open;
