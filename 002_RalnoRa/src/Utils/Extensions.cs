@@ -175,13 +175,5 @@ namespace RalnoRa.Utils
             DateTime? moment = value ?? date;
             return moment.HasValue ? moment.Value.ToUnix() : (long?)null;
         }
-
-        /// <summary>
-        /// A payment type whose money goes to a bank account issues a bank receipt.
-        /// </summary>
-        public static bool IssueBankReceipt(PaymentTypeBE paymentType)
-        {
-            return paymentType != null && paymentType.BusinessAccountId > 0;
-        }
     }
 }

@@ -78,7 +78,7 @@ namespace RalnoRa.Utils
         /// </summary>
         public static Dictionary<Type, string> TypeToTableNameMapping { get; private set; }
 
-        public static IDocumentsHandlingProvider _nextInvoiceDestinationCashier = null;
+        public static BusinessAccount _nextInvoiceDestinationCashier = null;
         public static bool ListingPluginOnline = false;
 
         #region Private Inner Classes
