@@ -153,7 +153,7 @@ namespace RalnoRa.Entities
         public string SourceBilling { get; set; }
         public string StatusReason { get; set; }
         public string SubTotalReference { get; set; }
-        public string SyncStamp { get; set; }
+        public DateTime SyncStamp { get; set; }
         public int TaxRegionId { get; set; }
         public int Terminal { get; set; }
         public decimal Total { get; set; }

@@ -2,6 +2,7 @@ namespace RalnoRa.Entities
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.Linq;
 
     using RalnoRa.Entities.CommonStructures;
@@ -16,7 +17,7 @@ namespace RalnoRa.Entities
         public DateTime CreateDate { get; set; }
         public DocumentCurrencyBE Currency { get; set; }
         public bool Deleted { get; set; }
-        public List<SalesDocumentDetail> Details { get; set; }
+        public ObservableCollection<SalesDocumentDetail> Details { get; set; }
         public string DocumentIdentifier { get; set; }
         public string DocumentKeyId { get; set; }
         public List<DocumentReferenceBE> DocumentReferences { get; set; }
@@ -39,7 +40,7 @@ namespace RalnoRa.Entities
         public decimal PaidAmount { get; set; }
         public List<InvoicePaymentDetailsBE> PaymentDetails { get; set; }
         public PaymentTypeBE PaymentType { get; set; }
-        public int Points { get; set; }
+        public decimal Points { get; set; }
         public UserBE SalesMan { get; set; }
         public int Series { get; set; }
         public XConfigDocumentsSeriesBE SeriesEntity { get; set; }
@@ -64,5 +65,59 @@ namespace RalnoRa.Entities
                     this[key] = 0;
             }
         }
+
+        public Account Account { get; set; }
+        public Address Address { get; set; }
+        public PaymentModeBE PaymentMode { get; set; }
+        public SalesDocumentExtraInfo ExtraInfo { get; set; }
+        public XConfigRegionBE TaxRegion { get; set; }
+        public DateTime DueDate { get; set; }
+        public decimal DueValue { get; set; }
+        public int EntityAddressId { get; set; }
+        public string ExtraDocReference { get; set; }
+        public ExternalDocumentPrimaryKey? ExternalDocumentPrimaryKey { get; set; }
+        public string Observation { get; set; }
+        public string StatusReason { get; set; }
+        public string ATDocCodeId { get; set; }
+        public int SalesManId { get; set; }
+        public int CloseUserId { get; set; }
+        public int CashierFlow { get; set; }
+        public int CashierAccountSessionId { get; set; }
+        public int Table { get; set; }
+        public int NumbersCopies { get; set; }
+        public bool Closed { get; set; }
+        public DateTime OsDate { get; set; }
+        public string CheckSum { get; set; }
+        public string ClientVat { get; set; }
+        public string SignatureHashPT { get; set; }
+        public string SignatureStampPT { get; set; }
+        public int SignatureVersionPT { get; set; }
+        public decimal HeaderDiscountAmount { get; set; }
+        public DiscountPercentage HeaderDiscountPercentage { get; set; }
+        public decimal LineDiscountAmount { get; set; }
+        public decimal HoldingTaxPercentage { get; set; }
+        public decimal HoldingTaxAmount { get; set; }
+        public decimal TotalIncome { get; set; }
+        public decimal TotalNetAmount { get; set; }
+        public decimal TotalTaxAmount { get; set; }
+        public decimal TotalTaxes { get; set; }
+        public decimal TotalServiceTax { get; set; }
+        public decimal RoundValue { get; set; }
+        public decimal QeroDiscountAmount { get; set; }
+        public decimal AdvancementNetAmount { get; set; }
+        public decimal AdvancementTaxIncludedAmount { get; set; }
+        public decimal ShipmentCosts { get; set; }
+        public decimal ShipmentNetCosts { get; set; }
+        public decimal ValuesAdditions { get; set; }
+        public decimal ValueDeductions { get; set; }
+        public decimal GrossTotalNetAmount { get; set; }
+        public decimal GrossTotalAmount { get; set; }
+        public List<TaxValue> Taxes { get; set; }
+
+        /// <summary>
+        /// Quantity of each item line (by item stock key) when the document was read, so that a
+        /// change can be told from the stock already moved.
+        /// </summary>
+        public Dictionary<string, decimal> OriginalStock { get; set; }
     }
 }

@@ -10,5 +10,8 @@ namespace RalnoRa.Entities
     public class SalesDocumentExtraInfo
     {
         public string Status { get; set; }
+        public string CustomerIdentificationIssuerCountry { get; set; }
+        public bool IsPublicEntity { get; set; }
+        public Entity InvoiceEntity { get; set; }
     }
 }
