@@ -19,5 +19,19 @@ namespace RalnoRa.Entities
         public string Symbol { get; set; }
         public int SymbolPosition { get; set; }
         public DateTime SyncStamp { get; set; }
+
+        /// <summary>
+        /// A .NET number format for amounts in this currency, with its decimal places; with
+        /// withSymbol the symbol is written on the side SymbolPosition gives (0 after, 1 before),
+        /// with groupThousands the thousands are separated.
+        /// </summary>
+        public string MaskCurrency(bool withSymbol, bool groupThousands)
+        {
+            var mask = (groupThousands ? "#,##0" : "0") + (this.DecimalPlaces > 0 ? "." + new string('0', this.DecimalPlaces) : string.Empty);
+            if (!withSymbol || string.IsNullOrEmpty(this.Symbol))
+                return mask;
+            var symbol = "'" + this.Symbol.Replace("'", string.Empty) + "'";
+            return this.SymbolPosition == 1 ? symbol + " " + mask : mask + " " + symbol;
+        }
     }
 }

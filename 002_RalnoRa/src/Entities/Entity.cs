@@ -87,5 +87,6 @@ namespace RalnoRa.Entities
         public int WarehouseId { get; set; }
         public string WarningMessage { get; set; }
         public string WebSite { get; set; }
+        public DateTime SyncStamp { get; set; }
     }
 }
