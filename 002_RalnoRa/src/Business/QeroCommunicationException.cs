@@ -1,0 +1,14 @@
+using System;
+
+namespace RalnoRa.Business
+{
+    /// <summary>
+    /// The loyalty service gave no answer or refused the call; the message is the service's.
+    /// </summary>
+    public class QeroCommunicationException : Exception
+    {
+        public QeroCommunicationException(string message) : base(message)
+        {
+        }
+    }
+}
