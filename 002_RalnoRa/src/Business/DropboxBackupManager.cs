@@ -4,7 +4,6 @@ namespace RalnoRa.Business
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using Dropbox.Api;
     using Ionic.Zip;
     using Newtonsoft.Json;
     using RalnoRa.Data;

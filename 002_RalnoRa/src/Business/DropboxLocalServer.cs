@@ -4,7 +4,6 @@ namespace RalnoRa.Business
     using System.IO;
     using System.Net;
     using System.Threading;
-    using Dropbox.Api;
     using Utils;
 
     /// <summary>
