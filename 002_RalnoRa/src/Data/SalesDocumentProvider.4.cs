@@ -10,6 +10,7 @@ using RalnoRa.Entities;
 using RalnoRa.Entities.Items;
 using RalnoRa.Framework;
 using RalnoRa.License;
+using DocumentTypes = RalnoRa.Entities.EDocumentType;
 using RalnoRa.Plugins;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

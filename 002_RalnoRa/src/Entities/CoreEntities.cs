@@ -475,6 +475,8 @@ namespace RalnoRa.Entities
         All = NotDefined,
         Document = NotDefined,
         DocMstr = NotDefined,
+        Invoices = Sales,
+        Stockbreeding = Stock,
     }
     public enum MovementType
     {
