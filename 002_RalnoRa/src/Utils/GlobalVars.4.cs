@@ -6,7 +6,6 @@ using XDBackup.Entities;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Plugins;
-using RalnoRa.Translator.Entities;
 
 namespace RalnoRa.Utils
 {
@@ -79,7 +78,7 @@ namespace RalnoRa.Utils
         /// </summary>
         public static Dictionary<Type, string> TypeToTableNameMapping { get; private set; }
 
-        public static IDocumentsHandlingProvider _nextInvoiceDestinationCashier = null;
+        public static BusinessAccount _nextInvoiceDestinationCashier = null;
         public static bool ListingPluginOnline = false;
 
         #region Private Inner Classes
