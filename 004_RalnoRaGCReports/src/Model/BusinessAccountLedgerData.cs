@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
-using RalnoRa.GC.Reports.Helpers;
-using RalnoRa.GC.Reports.ReportModel;
 using RalnoRa.Utils;
-using RalnoRa.Utils.Controls;
 using static RalnoRa.Utils.Localization.Language;
 
 namespace RalnoRa.GC.Reports.Model
@@ -15,7 +12,7 @@ namespace RalnoRa.GC.Reports.Model
     /// and the span from CreationDate to PaymentDate.
     /// </summary>
     [ClassTranslation(35321)]
-    [SchedulerReportMapping(kTargetList : "Comments", kStartDate: "CreationDate", kEndDate : "PaymentDate")]
+    [SchedulerReportMapping(subjectPropertyName: "Comments", startTimePropertyName: "CreationDate", endTimePropertyName: "PaymentDate")]
     public class BusinessAccountLedgerData
     {
         [BrowsableFlags(BrowsableFlagTypes.Hidden)]

@@ -1,7 +1,8 @@
 namespace RalnoRa.GC.Reports.Model
 {
+	using Utils = RalnoRa.Utils;
 	using RalnoRa.Utils;
-	using RalnoRa.Utils.Extensions;
+	using static RalnoRa.Utils.Extensions;
 	using RalnoRa.Utils.Localization;
 	using RalnoRa.Framework;
 	using System;
@@ -12,7 +13,6 @@ namespace RalnoRa.GC.Reports.Model
 	using System.Data.SqlClient;
 	using System.Globalization;
 	using System.Linq;
-	using RalnoRa.Utils.BindingSystem;
 	using RalnoRa.GC.Reports.Data;
     using RalnoRa.Business;
 
@@ -379,7 +379,7 @@ namespace RalnoRa.GC.Reports.Model
 				Description = "",
 				Caption = Language.Translate(40713),
 				ParamHolder = "@country",
-				Value = RalnoRa.Utils.Localization.GetCountryCode(RalnoRa.Utils.XDLicence.ClientCountryCode),
+				Value = RalnoRa.Utils.Localization.Localization.GetCountryCode(RalnoRa.Utils.XDLicence.ClientCountryCode),
 				Dynamic = false,
 				ValueList = countries
 			};
