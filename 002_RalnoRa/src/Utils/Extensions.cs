@@ -106,6 +106,11 @@ namespace RalnoRa.Utils
             column.PropertyType = prop.PropertyType;
             column.VisibleIndex = index;
 
+            column.IsPhoneNumber = prop.IsDefined(typeof(PhoneNumber), true);
+            column.IsEmail = prop.IsDefined(typeof(EmailAddress), true);
+            column.IsLatitude = prop.IsDefined(typeof(Latitude), true);
+            column.IsLongitude = prop.IsDefined(typeof(Longitude), true);
+
             var sort = prop.GetCustomAttribute<ColumnCustomSort>(true);
             if (sort != null)
             {
