@@ -17,5 +17,6 @@ namespace RalnoRa.Entities
         public string Line2 { get; set; }
         public string PostalCode { get; set; }
         public string StateOrProvince { get; set; }
+        public GPSCoordinates Coordinates { get; set; }
     }
 }
