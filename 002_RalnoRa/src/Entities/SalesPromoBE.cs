@@ -7,7 +7,7 @@ namespace RalnoRa.Entities
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
-    public class SalesPromoBE : ExtendableObject
+    public class SalesPromoBE : Campaign
     {
         public DateTime EndDate { get; set; }
         public DateTime InitialDate { get; set; }

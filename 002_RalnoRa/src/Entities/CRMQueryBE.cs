@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// A saved CRM query.
+    /// </summary>
+    public class CRMQueryBE
+    {
+    }
+}

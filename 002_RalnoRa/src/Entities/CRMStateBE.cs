@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// A state of CRM tasks.
+    /// </summary>
+    public class CRMStateBE
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Settings of the delivery service.
+    /// </summary>
+    public class DeliveryConfigBE
+    {
+    }
+}

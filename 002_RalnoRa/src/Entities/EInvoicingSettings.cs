@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Settings of electronic invoicing.
+    /// </summary>
+    public class EInvoicingSettings
+    {
+    }
+}

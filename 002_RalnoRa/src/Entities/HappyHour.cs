@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// A period with special prices (table HappyHour).
+    /// </summary>
+    public class HappyHour
+    {
+    }
+}

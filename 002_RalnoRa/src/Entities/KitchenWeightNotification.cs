@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// A kitchen weighing request sent between terminals.
+    /// </summary>
+    public class KitchenWeightNotification
+    {
+    }
+}

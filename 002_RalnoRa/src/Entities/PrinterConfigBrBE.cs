@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Fiscal printer settings (Brazil).
+    /// </summary>
+    public class PrinterConfigBrBE
+    {
+    }
+}

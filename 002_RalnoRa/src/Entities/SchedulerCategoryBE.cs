@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// A category of appointments.
+    /// </summary>
+    public class SchedulerCategoryBE
+    {
+    }
+}

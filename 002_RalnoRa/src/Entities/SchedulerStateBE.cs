@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// A state of appointments.
+    /// </summary>
+    public class SchedulerStateBE
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Connection settings of the TaltaNex service.
+    /// </summary>
+    public class TaltaNexConnectionSettings
+    {
+    }
+}

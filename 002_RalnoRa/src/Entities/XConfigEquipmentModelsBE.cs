@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// An equipment model.
+    /// </summary>
+    public class XConfigEquipmentModelsBE
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    /// <summary>
+    /// Settings of the B2B link.
+    /// </summary>
+    public class XDB2BSettings
+    {
+    }
+}
