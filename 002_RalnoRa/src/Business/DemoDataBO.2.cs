@@ -1,5 +1,6 @@
 using RalnoRa.Entities;
 using RalnoRa.Utils;
+using RalnoRa.Utils.Localization;
 using System;
 using System.Collections.Generic;
 

@@ -319,7 +319,7 @@ namespace RalnoRa.Business
                     // the SQL literal. If GetCountryCode returns null, the ?. yields null, C#
                     // concatenation treats null as an empty string, and the statement sets
                     // TaxCountryRegion to ''.
-                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
+                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
                     // SymbolPosition 0 is used here, as for the dollar and the pound, while the
                     // Euro rows use 1.
                     lstSQL.Add("INSERT OR IGNORE INTO XConfigCurrency(Id, Description, EuroConvertionRate, Symbol, SymbolPosition, KeyId, Date) VALUES (1,'Real',1,'R$',0,'BRL', datetime('now')); ");
@@ -350,7 +350,7 @@ namespace RalnoRa.Business
 
                     // The same licence-based region rule as Brazil applies: a null country code
                     // results in ''.
-                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
+                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
                     lstSQL.Add("INSERT OR IGNORE INTO XConfigCurrency(Id, Description, EuroConvertionRate, Symbol, SymbolPosition, KeyId, Date) VALUES (1,'Euro',1,'€',1, 'EUR', datetime('now')); ");
 
                     break;
@@ -380,7 +380,7 @@ namespace RalnoRa.Business
 
                     // The same licence-based region rule applies as in the other non-Portugal
                     // models.
-                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
+                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
                     // The pound is seeded at Id 1 with EuroConvertionRate 1, so for this model the
                     // local currency takes the place the Euro has elsewhere.
                     lstSQL.Add("INSERT OR IGNORE INTO XConfigCurrency(Id, Description, EuroConvertionRate, Symbol, SymbolPosition, KeyId, Date) VALUES (1,'Pound',1,'£',0, 'GBP', datetime('now')); ");
@@ -413,7 +413,7 @@ namespace RalnoRa.Business
 
                     // The same licence-based region rule applies: a null country code results in
                     // ''.
-                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
+                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
                     lstSQL.Add("INSERT OR IGNORE INTO XConfigCurrency(Id, Description, EuroConvertionRate, Symbol, SymbolPosition, KeyId, Date) VALUES (1,'Euro',1,'€',1, 'EUR', datetime('now')); ");
                     break;
 
@@ -437,7 +437,7 @@ namespace RalnoRa.Business
 
                     // The region comes from the licence, so a database seeded by this fallback is
                     // tagged with the client's country even though the rates are generic.
-                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
+                    lstSQL.Add("UPDATE XConfig SET TaxCountryRegion = '" + RalnoRa.Utils.Localization.Localization.GetCountryCode(XDLicence.ClientCountryCode)?.Replace("'", "''") + "';");
                     lstSQL.Add("INSERT OR IGNORE INTO XConfigCurrency(Id, Description, EuroConvertionRate, Symbol, SymbolPosition, KeyId, Date) VALUES (1,'Euro',1,'€',1, 'EUR', datetime('now')); ");
                     break;
             }

@@ -581,7 +581,7 @@ public partial class MySqlDA : ISqlDA
                         // set or the database already existed. It rebuilds DemoDataBE from
                         // XConfig, with a business model of 1 when that value is null.
                         System.Data.DataRow drBusinessModel = this.GetDataRow("select ifnull(BusinessModel,1) from XConfig where Id=" + IniFile.ConfigID.ToString() + ";");
-                        System.Data.DataRow drCountry = this.GetDataRow("select ifnull(TaxCountryRegion,'" + Utils.Localization.GetCountryCode(XDLicence.ClientCountryCode) + "') from XConfig where Id=" + IniFile.ConfigID.ToString() + ";");
+                        System.Data.DataRow drCountry = this.GetDataRow("select ifnull(TaxCountryRegion,'" + Utils.Localization.Localization.GetCountryCode(XDLicence.ClientCountryCode) + "') from XConfig where Id=" + IniFile.ConfigID.ToString() + ";");
                         _demoData = new Entities.DemoDataBE();
                         _demoData.BusinessModelDemo = (BusinessModel)Convert.ToInt32(drBusinessModel[0].ToString());
                         _demoData.XDProgram = XDLicence.XDProgram;

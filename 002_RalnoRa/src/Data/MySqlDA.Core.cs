@@ -394,7 +394,7 @@ namespace RalnoRa.Data
         }
 
         /// <summary>The first row of the first result, or null when there is none.</summary>
-        public DataRow GetDataRow(string sqlCommandText, IDbDataParameter[] parameters)
+        public DataRow GetDataRow(string sqlCommandText, params IDbDataParameter[] parameters)
         {
             DataTable dt = GetDataTable(sqlCommandText, parameters);
             return (dt != null && dt.Rows.Count > 0) ? dt.Rows[0] : null;
