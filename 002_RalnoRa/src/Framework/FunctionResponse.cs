@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RalnoRa.Framework;
-using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
 {
@@ -10,7 +8,7 @@ namespace RalnoRa.Entities
     /// Outcome of an operation: Success plus the error messages collected on the way. Appending
     /// an error makes it unsuccessful.
     /// </summary>
-    public class FunctionResponse
+    public partial class FunctionResponse
     {
         private readonly List<string> _errorList = new List<string>();
 
@@ -78,11 +76,6 @@ namespace RalnoRa.Entities
         public virtual string GetErrorMessage()
         {
             return string.Join(Environment.NewLine, _errorList);
-        }
-
-        public MessageResult ShowErrorMessage()
-        {
-            return MessageDispatcher.Show(GetErrorMessage(), Constant.ApplicationName, MessageButton.OK, MessageImage.Error);
         }
     }
 
