@@ -11,5 +11,8 @@ namespace RalnoRa.Entities
     {
         public string Description { get; set; }
         public int Id { get; set; }
+        public string KeyId { get; set; }
+        public string TypeKeyId { get; set; }
+        public string TaxCode { get; set; }
     }
 }
