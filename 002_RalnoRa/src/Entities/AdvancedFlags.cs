@@ -100,6 +100,22 @@ namespace RalnoRa.Entities
         [EnumValueDescription(40729)] // Apresenta o Custo Médio do artigo em vez do Custo do Produto
         ProfitOnAverageCostPrice = 1L << 14,
 
+        // Names the reports of other versions use for the flag above: with it set, costs and
+        // margins are taken at the average cost price.
+        UseAverageCost = ProfitOnAverageCostPrice,
+        AverageCost = ProfitOnAverageCostPrice,
+        UseAverageCostPrice = ProfitOnAverageCostPrice,
+        UsePluAverageCost = ProfitOnAverageCostPrice,
+        UseAverageCostPriceForDocuments = ProfitOnAverageCostPrice,
+        UseAveragPriceForProfitCalculations = ProfitOnAverageCostPrice,
+        PLUReportWithAverageCost = ProfitOnAverageCostPrice,
+        CostItemOnPriceBasedOnAverageCost = ProfitOnAverageCostPrice,
+        CompanyUsesAverageCostPrice = ProfitOnAverageCostPrice,
+        CalcItemCostPriceAverage = ProfitOnAverageCostPrice,
+        SalesMarginondocuments = ProfitOnAverageCostPrice,
+        UseLastCostPrice = ProfitOnAverageCostPrice,
+        Settings15 = ProfitOnAverageCostPrice,
+
         /// <summary>
         /// Bit 15 is skipped as well.
         /// </summary>
