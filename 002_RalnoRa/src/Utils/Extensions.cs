@@ -106,6 +106,11 @@ namespace RalnoRa.Utils
             column.PropertyType = prop.PropertyType;
             column.VisibleIndex = index;
 
+            column.IsPhoneNumber = prop.IsDefined(typeof(PhoneNumber), true);
+            column.IsEmail = prop.IsDefined(typeof(EmailAddress), true);
+            column.IsLatitude = prop.IsDefined(typeof(Latitude), true);
+            column.IsLongitude = prop.IsDefined(typeof(Longitude), true);
+
             var sort = prop.GetCustomAttribute<ColumnCustomSort>(true);
             if (sort != null)
             {
@@ -174,14 +179,6 @@ namespace RalnoRa.Utils
         {
             DateTime? moment = value ?? date;
             return moment.HasValue ? moment.Value.ToUnix() : (long?)null;
-        }
-
-        /// <summary>
-        /// A payment type whose money goes to a bank account issues a bank receipt.
-        /// </summary>
-        public static bool IssueBankReceipt(PaymentTypeBE paymentType)
-        {
-            return paymentType != null && paymentType.BusinessAccountId > 0;
         }
     }
 }
