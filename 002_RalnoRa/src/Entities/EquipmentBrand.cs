@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using RalnoRa.UBL;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
@@ -12,7 +11,7 @@ namespace RalnoRa.Entities
     /// never sets it, so it is never saved or loaded.
     /// </summary>
     [ClassTranslation(37422)]
-    public class EquipmentBrand : RalnoRa.Data.ISimpleObject
+    public class EquipmentBrand : ISimpleObject
     {
         #region private Fields
 
@@ -50,12 +49,12 @@ namespace RalnoRa.Entities
         #endregion
         #region UBL ISimpleObject
 
-        string RalnoRa.Data.ISimpleObject.TableName
+        string ISimpleObject.TableName
         {
             get { return @"equipmentbrands"; }
         }
 
-        string[] RalnoRa.Data.ISimpleObject.FieldList
+        string[] ISimpleObject.FieldList
         {
             get
             {
@@ -66,7 +65,7 @@ namespace RalnoRa.Entities
                 };
             }
         }
-        object RalnoRa.Data.ISimpleObject.GetValue(string field)
+        object ISimpleObject.GetValue(string field)
         {
             // Field names match case-insensitively, so "keyid" and "KeyId" give the same value. A
             // name not listed, including Temporary, returns null, and a null field throws.
@@ -82,12 +81,12 @@ namespace RalnoRa.Entities
         /// <summary>
         /// KeyId alone identifies a row, so two brands with the same KeyId refer to one record.
         /// </summary>
-        string[] RalnoRa.Data.ISimpleObject.PrimaryKeys => new string[]
+        string[] ISimpleObject.PrimaryKeys => new string[]
         {
             "KeyId",
         };
 
-        void RalnoRa.Data.ISimpleObject.Fill(DataRow dr)
+        void ISimpleObject.Fill(DataRow dr)
         {
             if (dr != null)
             {

@@ -3,7 +3,6 @@ using System.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using RalnoRa.Utils;
-using RalnoRa.UBL;
 
 namespace RalnoRa.Entities
 {
@@ -12,7 +11,7 @@ namespace RalnoRa.Entities
     /// and false only once Fill has read a non-null row.
     /// </summary>
     [ClassTranslation(37428)]
-    public class EquipmentModel : RalnoRa.Data.ISimpleObject
+    public class EquipmentModel : ISimpleObject
     {
         public EquipmentModel() : base()
         {
@@ -104,12 +103,12 @@ namespace RalnoRa.Entities
 
         #region UBL ISimpleObject
 
-        string RalnoRa.Data.ISimpleObject.TableName
+        string ISimpleObject.TableName
         {
             get { return @"equipmentmodels"; }
         }
 
-        string[] RalnoRa.Data.ISimpleObject.FieldList
+        string[] ISimpleObject.FieldList
         {
             get
             {
@@ -121,7 +120,7 @@ namespace RalnoRa.Entities
                 };
             }
         }
-        object RalnoRa.Data.ISimpleObject.GetValue(string field)
+        object ISimpleObject.GetValue(string field)
         {
             // Case-insensitive field lookup. Unknown names, including IsNew and Temporary, return
             // null.
@@ -136,12 +135,12 @@ namespace RalnoRa.Entities
             }
             return null;
         }
-        string[] RalnoRa.Data.ISimpleObject.PrimaryKeys => new string[]
+        string[] ISimpleObject.PrimaryKeys => new string[]
         {
             "KeyId",
         };
 
-        void RalnoRa.Data.ISimpleObject.Fill(DataRow dr)
+        void ISimpleObject.Fill(DataRow dr)
         {
             if (dr != null)
             {

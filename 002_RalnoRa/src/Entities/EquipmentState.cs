@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using RalnoRa.UBL;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
@@ -8,7 +7,7 @@ namespace RalnoRa.Entities
     /// <summary>
     /// State record with no extra fields. Only KeyId and Description are saved and loaded.
     /// </summary>
-    public class EquipmentState : RalnoRa.Data.ISimpleObject
+    public class EquipmentState : ISimpleObject
     {
         #region private Fields
 
@@ -42,12 +41,12 @@ namespace RalnoRa.Entities
 
         #region ISimpleObject
 
-        string RalnoRa.Data.ISimpleObject.TableName
+        string ISimpleObject.TableName
         {
             get { return @"equipmentstates"; }
         }
 
-        string[] RalnoRa.Data.ISimpleObject.FieldList
+        string[] ISimpleObject.FieldList
         {
             get
             {
@@ -58,12 +57,12 @@ namespace RalnoRa.Entities
                 };
             }
         }
-        string[] RalnoRa.Data.ISimpleObject.PrimaryKeys => new string[]
+        string[] ISimpleObject.PrimaryKeys => new string[]
         {
             "KeyId",
         };
 
-        void RalnoRa.Data.ISimpleObject.Fill(DataRow dr)
+        void ISimpleObject.Fill(DataRow dr)
         {
             if (dr != null)
             {
@@ -79,7 +78,7 @@ namespace RalnoRa.Entities
                 }
             }
         }
-        object RalnoRa.Data.ISimpleObject.GetValue(string field)
+        object ISimpleObject.GetValue(string field)
         {
             // Unknown field names return null. Names are upper-cased, so matching ignores case.
             switch (field.ToUpper())

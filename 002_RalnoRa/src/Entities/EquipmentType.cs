@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using RalnoRa.UBL;
 using RalnoRa.Utils;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -18,7 +17,7 @@ namespace RalnoRa.Entities
     /// DefaultAccessories and DefaultTasks columns.
     /// </summary>
     [ClassTranslation(37517)]
-    public class EquipmentType : RalnoRa.Data.ISimpleObject
+    public class EquipmentType : ISimpleObject
     {
         #region private Fields
 
