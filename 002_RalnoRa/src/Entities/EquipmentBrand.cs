@@ -11,7 +11,7 @@ namespace RalnoRa.Entities
     /// never sets it, so it is never saved or loaded.
     /// </summary>
     [ClassTranslation(37422)]
-    public class EquipmentBrand : ISimpleObject
+    public class EquipmentBrand : RalnoRa.Data.ISimpleObject
     {
         #region private Fields
 
@@ -49,12 +49,12 @@ namespace RalnoRa.Entities
         #endregion
         #region UBL ISimpleObject
 
-        string ISimpleObject.TableName
+        string RalnoRa.Data.ISimpleObject.TableName
         {
             get { return @"equipmentbrands"; }
         }
 
-        string[] ISimpleObject.FieldList
+        string[] RalnoRa.Data.ISimpleObject.FieldList
         {
             get
             {
@@ -65,7 +65,7 @@ namespace RalnoRa.Entities
                 };
             }
         }
-        object ISimpleObject.GetValue(string field)
+        object RalnoRa.Data.ISimpleObject.GetValue(string field)
         {
             // Field names match case-insensitively, so "keyid" and "KeyId" give the same value. A
             // name not listed, including Temporary, returns null, and a null field throws.
@@ -81,12 +81,12 @@ namespace RalnoRa.Entities
         /// <summary>
         /// KeyId alone identifies a row, so two brands with the same KeyId refer to one record.
         /// </summary>
-        string[] ISimpleObject.PrimaryKeys => new string[]
+        string[] RalnoRa.Data.ISimpleObject.PrimaryKeys => new string[]
         {
             "KeyId",
         };
 
-        void ISimpleObject.Fill(DataRow dr)
+        void RalnoRa.Data.ISimpleObject.Fill(DataRow dr)
         {
             if (dr != null)
             {

@@ -11,7 +11,7 @@ namespace RalnoRa.Entities
     /// and false only once Fill has read a non-null row.
     /// </summary>
     [ClassTranslation(37428)]
-    public class EquipmentModel : ISimpleObject
+    public class EquipmentModel : RalnoRa.Data.ISimpleObject
     {
         public EquipmentModel() : base()
         {
@@ -103,12 +103,12 @@ namespace RalnoRa.Entities
 
         #region UBL ISimpleObject
 
-        string ISimpleObject.TableName
+        string RalnoRa.Data.ISimpleObject.TableName
         {
             get { return @"equipmentmodels"; }
         }
 
-        string[] ISimpleObject.FieldList
+        string[] RalnoRa.Data.ISimpleObject.FieldList
         {
             get
             {
@@ -120,7 +120,7 @@ namespace RalnoRa.Entities
                 };
             }
         }
-        object ISimpleObject.GetValue(string field)
+        object RalnoRa.Data.ISimpleObject.GetValue(string field)
         {
             // Case-insensitive field lookup. Unknown names, including IsNew and Temporary, return
             // null.
@@ -135,12 +135,12 @@ namespace RalnoRa.Entities
             }
             return null;
         }
-        string[] ISimpleObject.PrimaryKeys => new string[]
+        string[] RalnoRa.Data.ISimpleObject.PrimaryKeys => new string[]
         {
             "KeyId",
         };
 
-        void ISimpleObject.Fill(DataRow dr)
+        void RalnoRa.Data.ISimpleObject.Fill(DataRow dr)
         {
             if (dr != null)
             {

@@ -7,7 +7,7 @@ namespace RalnoRa.Entities
     /// <summary>
     /// State record with no extra fields. Only KeyId and Description are saved and loaded.
     /// </summary>
-    public class EquipmentState : ISimpleObject
+    public class EquipmentState : RalnoRa.Data.ISimpleObject
     {
         #region private Fields
 
@@ -39,14 +39,14 @@ namespace RalnoRa.Entities
 
         #endregion
 
-        #region ISimpleObject
+        #region RalnoRa.Data.ISimpleObject
 
-        string ISimpleObject.TableName
+        string RalnoRa.Data.ISimpleObject.TableName
         {
             get { return @"equipmentstates"; }
         }
 
-        string[] ISimpleObject.FieldList
+        string[] RalnoRa.Data.ISimpleObject.FieldList
         {
             get
             {
@@ -57,12 +57,12 @@ namespace RalnoRa.Entities
                 };
             }
         }
-        string[] ISimpleObject.PrimaryKeys => new string[]
+        string[] RalnoRa.Data.ISimpleObject.PrimaryKeys => new string[]
         {
             "KeyId",
         };
 
-        void ISimpleObject.Fill(DataRow dr)
+        void RalnoRa.Data.ISimpleObject.Fill(DataRow dr)
         {
             if (dr != null)
             {
@@ -78,7 +78,7 @@ namespace RalnoRa.Entities
                 }
             }
         }
-        object ISimpleObject.GetValue(string field)
+        object RalnoRa.Data.ISimpleObject.GetValue(string field)
         {
             // Unknown field names return null. Names are upper-cased, so matching ignores case.
             switch (field.ToUpper())

@@ -17,7 +17,7 @@ namespace RalnoRa.Entities
     /// DefaultAccessories and DefaultTasks columns.
     /// </summary>
     [ClassTranslation(37517)]
-    public class EquipmentType : ISimpleObject
+    public class EquipmentType : RalnoRa.Data.ISimpleObject
     {
         #region private Fields
 
