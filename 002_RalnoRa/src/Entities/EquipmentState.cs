@@ -39,7 +39,7 @@ namespace RalnoRa.Entities
 
         #endregion
 
-        #region RalnoRa.Data.ISimpleObject
+        #region ISimpleObject
 
         string RalnoRa.Data.ISimpleObject.TableName
         {
