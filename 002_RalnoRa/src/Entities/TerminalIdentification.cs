@@ -9,7 +9,6 @@ namespace RalnoRa.Entities
 
     public class TerminalIdentification : ExtendableObject
     {
-        // CTOR [['(?dr.GetInt32(0),?dr.GetString(1),?dr.GetInt32(2))', 2]]
         public string Description { get; set; }
         public int Id { get; set; }
         public int IdShop { get; set; }
