@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using RalnoRa.UBL;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
