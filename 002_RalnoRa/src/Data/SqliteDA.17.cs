@@ -54,18 +54,15 @@ namespace RalnoRa.Data
                         // sends the whole call to the catch block.
                         if (!dataRow.IsNull("Session"))
                         {
-                            documentBodyBE.Session = new int?(Convert.ToInt32(dataRow["Session"].ToString()));
+                            documentBodyBE.Session = Convert.ToInt32(dataRow["Session"].ToString());
                         }
                         if (!dataRow.IsNull("Shift"))
                         {
-                            // The stored integer is cast to the enum with no range check, so a
-                            // value with no named member still produces a docShiftBE holding that
-                            // raw number.
-                            documentBodyBE.Shift = (docShiftBE)Convert.ToInt32(dataRow["Shift"].ToString());
+                            documentBodyBE.Shift = Convert.ToInt32(dataRow["Shift"].ToString());
                         }
                         if (!dataRow.IsNull("SaleZoneAreaObjectId"))
                         {
-                            documentBodyBE.SaleZoneAreaObjectId = new int?(Convert.ToInt32(dataRow["SaleZoneAreaObjectId"].ToString()));
+                            documentBodyBE.SaleZoneAreaObjectId = Convert.ToInt32(dataRow["SaleZoneAreaObjectId"].ToString());
                         }
                         if (!dataRow.IsNull("DocumentTypeId"))
                         {
@@ -123,7 +120,7 @@ namespace RalnoRa.Data
                             // ItemType is read even though the query already drops type 4, so
                             // every line in the list has an ItemType other than 4 or keeps the
                             // default when the column is NULL.
-                            documentBodyBE.ItemType = (DocumentItemBE.ItemBehavior)Convert.ToInt32(dataRow["ItemType"].ToString());
+                            documentBodyBE.ItemType = Convert.ToInt32(dataRow["ItemType"].ToString());
                         }
                         if (!dataRow.IsNull("Quantity"))
                         {
@@ -170,7 +167,7 @@ namespace RalnoRa.Data
                         }
                         if (!dataRow.IsNull("PaymentType"))
                         {
-                            documentBodyBE.PaymentType = (DocPaymentBE)Convert.ToInt32(dataRow["PaymentType"].ToString());
+                            documentBodyBE.PaymentType = Convert.ToInt32(dataRow["PaymentType"].ToString());
                         }
                         if (!dataRow.IsNull("Deleted"))
                         {
@@ -338,7 +335,7 @@ namespace RalnoRa.Data
                         }
                         if (!dataRow.IsNull("StockFlow"))
                         {
-                            documentBodyBE.StockFlow = (DocFlowBE)Convert.ToInt32(dataRow["StockFlow"].ToString());
+                            documentBodyBE.StockFlow = Convert.ToInt32(dataRow["StockFlow"].ToString());
                         }
                         if (!dataRow.IsNull("StockBehavior"))
                         {
