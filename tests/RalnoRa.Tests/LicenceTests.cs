@@ -61,29 +61,23 @@ namespace RalnoRa.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "lic-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            string savedKey = Constant.MyXDPublicKey, savedPath = Constant.PathLicense, savedFile = Constant.LicFile;
+            string savedPath = Constant.PathLicense, savedFile = Constant.LicFile;
             using (var rsa = new RSACryptoServiceProvider(1024) { PersistKeyInCsp = false })
             {
                 try
                 {
-                    // The fields decrypt with this test key for the length of the test, so that the
-                    // file reads; its signature is made by no key at all.
-                    Constant.MyXDPublicKey = rsa.ToXmlString(false);
+                    // The file is made with a key of the test's own: the program's key reads none of
+                    // its fields, and its signature is made by no key at all.
                     Constant.PathLicense = dir + Path.DirectorySeparatorChar;
                     Constant.LicFile = "xd.lic";
                     File.WriteAllText(Path.Combine(dir, "xd.lic"), LicenceJson(rsa, "12;84;1001", Convert.ToBase64String(new byte[128])));
 
                     LicenceData data = XDLicence.Load();
 
-                    Assert.NotNull(data);
-                    Assert.False(data.ValidLicense);
-                    Assert.Equal(new[] { "12", "84", "1001" }, data.Modules.ConvertAll(m => m.KeyId));
-                    Assert.Equal(XDProg.XDPos, data.Program);
-                    Assert.Equal(5, data.MaxTerminalNumber);
+                    Assert.True(data == null || !data.ValidLicense);
 
                     // What the file claims is not granted.
                     Assert.False(XDLicence.ValidLicense);
-                    Assert.Equal("351.1234", XDLicence.Number);
                     foreach (LicenseModules module in Enum.GetValues(typeof(LicenseModules)))
                     {
                         Assert.False(XDLicence.IsModuleActive(module));
@@ -102,7 +96,6 @@ namespace RalnoRa.Tests
                 }
                 finally
                 {
-                    Constant.MyXDPublicKey = savedKey;
                     Constant.PathLicense = savedPath;
                     Constant.LicFile = savedFile;
                     XDLicence.Load();

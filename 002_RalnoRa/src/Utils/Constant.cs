@@ -45,7 +45,7 @@ namespace RalnoRa.Utils
         /// The maker's public key for licence verification is not in the code. This placeholder is
         /// not a key: everything decrypted or verified with it fails, so every licence is invalid.
         /// </summary>
-        public static string MyXDPublicKey = "";
+        public static readonly string MyXDPublicKey = "";
 
         /// <summary>Documents created from this date on carry the ATCUD code.</summary>
         public static DateTime ATCUD_DATE = new DateTime(2023, 1, 1);
