@@ -3,7 +3,6 @@ using System.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using RalnoRa.Utils;
-using RalnoRa.UBL;
 
 namespace RalnoRa.Entities
 {
