@@ -13,7 +13,7 @@ namespace RalnoRa.Tests
     [Collection("IniFile")]
     public class DataBootTests
     {
-        private const string Waiting = "waits for Start/Boot.cs to build (MySqlDA.11, TerminalProvider, XConfigProvider, GlobalVars)";
+        private const string Waiting = "waits for Start/Boot.cs to build (MySqlDA.11: InboxBE enums, DocumentBodyBO, PreConfigBO, PrinterFixedBO; TerminalProvider, XConfigProvider, GlobalVars, ILogicUI)";
 
         private static int Boot(string database, int terminal, string command, out string output)
         {
