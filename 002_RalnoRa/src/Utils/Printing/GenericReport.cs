@@ -12,6 +12,12 @@ namespace RalnoRa.Utils.Printing
         public object Header { get; set; }
 
         public IList Details { get; set; }
+
+        /// <summary>
+        /// Extra named values of the header (the layout engine lists them when it flattens the
+        /// report).
+        /// </summary>
+        public Dictionary<string, object> HeaderVars { get; set; }
     }
 
     /// <summary>
