@@ -28,6 +28,7 @@ namespace RalnoRa.Tests
             public string ExportedOnly { get; set; }
 
             [PhoneNumber]
+            [TextCellTemplate(20)]
             public string Plain { get; set; }
         }
 
@@ -41,7 +42,8 @@ namespace RalnoRa.Tests
             Column amount = columns[0];
             Assert.Equal("Valor", amount.FieldCaption);
             Assert.Equal(120d, amount.Width);
-            Assert.Equal("cell_amount", amount.CellTemplate);
+            Assert.IsType<AmountCellTemplateAttribute>(amount.CellTemplateAttribute);
+            Assert.Null(amount.CellTemplate);
             Assert.Equal(ColumnHorizontalContentAlignment.Right, amount.HorizontalContentAlignment);
             Assert.Equal(ColumnCustomSort.ColumnCustomSortMode.Numeric, amount.CustomSortMode);
             Assert.True(amount.Visible);
@@ -55,6 +57,7 @@ namespace RalnoRa.Tests
 
             Assert.Equal("Plain", columns[2].FieldCaption);
             Assert.True(columns[2].IsPhoneNumber);
+            Assert.Equal("cell_text", columns[2].CellTemplate);
             Assert.False(amount.IsPhoneNumber);
         }
 

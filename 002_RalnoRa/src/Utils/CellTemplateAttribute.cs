@@ -4,14 +4,15 @@ namespace RalnoRa.Utils
 {
     /// <summary>
     /// Base of the grid column template attributes. DataTemplate names the template the grid
-    /// uses, Parameters is handed to it, and IsCellTemplate says whether the template draws the
-    /// cell (true) or is kept on the column as its editor (false). Column copies these values in
-    /// its CellTemplateAttribute setter.
+    /// uses, Parameters is handed to it, and IsCellTemplate says whether the template is copied
+    /// into the column's CellTemplate (true) or the attribute itself is kept on the column
+    /// (false, the default: the extendable-object template relies on it). Column copies these
+    /// values in its CellTemplateAttribute setter.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public abstract class CellTemplateAttribute : Attribute
     {
-        private readonly bool _isCellTemplate = true;
+        private readonly bool _isCellTemplate;
         private readonly object _parameters;
         private ColumnHorizontalContentAlignment _horizontalContentAlignment = ColumnHorizontalContentAlignment.Default;
         private ColumnCustomSort.ColumnCustomSortMode _columnSortMode = ColumnCustomSort.ColumnCustomSortMode.None;

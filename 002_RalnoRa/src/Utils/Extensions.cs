@@ -117,10 +117,11 @@ namespace RalnoRa.Utils
                 column.CustomSortMode = sort.Mode;
             }
 
-            // Drawing templates go first and editor or marker templates after, so the column
-            // keeps the drawing template and also holds the editor.
+            // Templates copied into CellTemplate go first; of the ones kept as the column's
+            // attribute the last one set wins, so markers without a template name (sensitive
+            // data) go before the named templates.
             var templates = prop.GetCustomAttributes<CellTemplateAttribute>(true)
-                .OrderBy(t => t.IsCellTemplate && !string.IsNullOrEmpty(t.DataTemplate) ? 0 : 1)
+                .OrderBy(t => t.IsCellTemplate ? 0 : string.IsNullOrEmpty(t.DataTemplate) ? 1 : 2)
                 .ToList();
             foreach (CellTemplateAttribute template in templates)
             {
