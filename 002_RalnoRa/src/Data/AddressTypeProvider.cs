@@ -69,6 +69,26 @@ namespace RalnoRa.Data
             }
         }
 
+        /// <summary>
+        /// The address type with this id, or null when there is none or the key is not a number.
+        /// </summary>
+        public AddressType Get(string id)
+        {
+            if (!int.TryParse(id, out int key))
+                return null;
+
+            DbParameter[] arParam = { _currentDb.CreateParameter("@p_id", key) };
+            DataRow dr = _currentDb.GetDataRow("SELECT Id, Description FROM AddressType WHERE Id = @p_id;", arParam);
+            if (dr == null)
+                return null;
+
+            return new AddressType
+            {
+                Id = key,
+                Description = dr.IsNull("Description") ? null : dr["Description"].ToString()
+            };
+        }
+
         public bool Delete(AddressType Entity)
         {
             DbParameter[] arParam = new DbParameter[1];
