@@ -1,0 +1,83 @@
+// Runs once 002_RalnoRa/src/Utils/UblImporters.cs builds (it waits for Entity, GlobalVars, EDocumentType and
+// Business.Document.IDocumentImporter/ImportedDocumentInfo/ItemDetailImport): then delete this #if and its #endif.
+#if UBL_IMPORTERS_BUILDS
+using System;
+using System.Collections.Generic;
+using System.IO;
+using RalnoRa.Business.Document;
+using RalnoRa.Entities;
+using RalnoRa.Framework;
+using RalnoRa.Interfaces;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    public class UblImportersTests
+    {
+        // Stands for the open-file dialog: it answers with the file the test wrote.
+        private class ChosenFile : IFileChooserDispatcher
+        {
+            private readonly string _path;
+            public ChosenFile(string path) { _path = path; }
+            public string ShowOpenFileDialog(string folderPath, string fileName, string extensionFilter) => _path;
+            public string ShowSaveFileDialog(string folderPath, string fileName, string extensionFilter) => null;
+        }
+
+        private static readonly Entity Supplier = new Entity { KeyId = "F1", Name = "Fornecedor Teste Lda", Vat = "501234560" };
+
+        private static ImportedDocumentInfo Import(string xml)
+        {
+            GlobalVars.GlobalListEntity = new List<Entity> { new Entity { KeyId = "C1", Vat = "999999990" }, Supplier };
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            File.WriteAllText(path, xml);
+            try
+            {
+                FileChooserDispatcher.SetDispatcherClient(new ChosenFile(path));
+                return new UblImporters().Import();
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void InvoiceImportsIntoPurchaseDocumentOfSupplierFoundByVat()
+        {
+            Assert.True(new UblImporters().CanBeLoaded(EDocumentType.Purchase));
+            Assert.False(new UblImporters().CanBeLoaded(EDocumentType.Sales));
+
+            var doc = Import(UBLjallaNorTests.InvoiceWithVat("501234560"));
+
+            Assert.Same(Supplier, doc.Entity);
+            Assert.Equal("FT 2024/17", doc.DocumentNumber);
+            Assert.Equal(new DateTime(2024, 3, 5), doc.CreationDate);
+            Assert.Equal(new DateTime(2024, 4, 4), doc.DueDate);
+            Assert.Equal(1.50m, doc.HeaderDiscountAmount);
+            Assert.Equal(2, doc.Details.Count);
+            Assert.Equal(new object[] { "PAR-M6", "Parafuso M6", 3m, 2.50m },
+                new object[] { doc.Details[0].KeyId, doc.Details[0].Description, doc.Details[0].Quantity, doc.Details[0].NetPrice });
+            Assert.Equal(new object[] { "COL-01", "Cola branca", 2.5m, 4.20m },
+                new object[] { doc.Details[1].KeyId, doc.Details[1].Description, doc.Details[1].Quantity, doc.Details[1].NetPrice });
+        }
+
+        [Fact]
+        public void PartyIdentificationFindsSupplierWhenTaxSchemeVatIsUnknown()
+        {
+            var xml = UBLjallaNorTests.InvoiceWithVat("501234560").Replace("<cbc:CompanyID>PT501234560", "<cbc:CompanyID>PT500000000");
+
+            Assert.Same(Supplier, Import(xml).Entity);
+        }
+
+        [Fact]
+        public void UnknownSupplierVatGivesDocumentWithoutEntity()
+        {
+            var doc = Import(UBLjallaNorTests.InvoiceWithVat("500000000"));
+
+            Assert.Null(doc.Entity);
+            Assert.Equal(2, doc.Details.Count);
+        }
+    }
+}
+#endif
