@@ -1,4 +1,4 @@
-// Runs the update server stand-in: mono UpdateServer.exe ROOT [PORT]   (PORT defaults to 5080; 127.0.0.1 only)
+// Runs the update server stand-in: mono UpdateServer.exe ROOT [PORT]   (PORT defaults to 5082; 127.0.0.1 only)
 using System;
 using System.Threading;
 
@@ -14,7 +14,7 @@ namespace Stubs.UpdateServer
                 return 2;
             }
 
-            var server = new UpdateServer(args[0], args.Length > 1 ? int.Parse(args[1]) : 5080);
+            var server = new UpdateServer(args[0], args.Length > 1 ? int.Parse(args[1]) : 5082);
             server.Start();
             Console.WriteLine("Update server stand-in at {0}, serving {1}", server.BaseUrl, args[0]);
             Thread.Sleep(Timeout.Infinite);
