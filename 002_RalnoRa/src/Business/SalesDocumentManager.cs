@@ -1,14 +1,8 @@
 using ClosedXML.Excel;
 using RalnoRa.Utils;
-using RalnoRa.Security;
 using RalnoRa.Entities;
 using RalnoRa.Data;
-using RalnoRa.Data.Contracts;
 using RalnoRa.License;
-using RalnoRa.Business.Rules;
-using RalnoRa.Businesss.Reports;
-using RalnoRa.Data.SqlClient;
-using RalnoRa.Business.Factories;
 using System;
 using System.Linq;
 using System.Data.Odbc;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using RalnoRa.Business.SAFT;
-using RalnoRa.Business.SAFT.SAFTAO;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

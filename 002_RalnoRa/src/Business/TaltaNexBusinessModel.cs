@@ -1,4 +1,3 @@
-using RalnoRa.Business.TaltaNex;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;

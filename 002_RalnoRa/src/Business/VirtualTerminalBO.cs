@@ -1,7 +1,5 @@
 using System;
-using RalnoRa.DataProvider;
 using RalnoRa.Entities;
-using RalnoRa.Entities.Extensions;
 
 namespace RalnoRa.Business
 {

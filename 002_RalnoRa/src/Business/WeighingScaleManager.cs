@@ -5,14 +5,11 @@ using System.IO.Ports;
 using RalnoRa.PosDevices;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Business.ScaleShapedData;
 using RalnoRa.Entities;
 using System.IO;
 using System.Numerics;
 using RalnoRa.PosDevices.CheckoutScales;
 using RalnoRa.Scales;
-using RalnoRa.PosDevices.ScalesLarge;
-using RalnoRa.Entities.Extensions;
 using RalnoRa.Exceptions;
 
 namespace RalnoRa.Business

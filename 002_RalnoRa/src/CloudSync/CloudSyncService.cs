@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.ComponentModel;
 using RalnoRa.Utils.CloudSync;
-using RalnoRa.Utils.CloudSync.Model;
 
 namespace RalnoRa.CloudSync
 {

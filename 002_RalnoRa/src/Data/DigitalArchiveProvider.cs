@@ -11,7 +11,6 @@ using RalnoRa.Utils.Localization;
 using Dapper;
 using System.Linq;
 using System.IO;
-using RalnoRa.Business.DigitalArchive;
 using RalnoRa.Data.Providers;
 namespace RalnoRa.Data
 {

@@ -1,9 +1,7 @@
-using RalnoRa.Entities.Helpers;
 using System.Data.Common;
 using System.Data;
 using System.Collections.Generic;
 using RalnoRa.Entities;
-using RalnoRa.Utils.Attributes;
 using System.Linq;
 using RalnoRa.Utils;
 using System;

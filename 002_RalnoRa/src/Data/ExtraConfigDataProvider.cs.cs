@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Data.Common;
-using RalnoRa.PermissionsSystem;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Newtonsoft.Json.Linq;

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using RalnoRa.Authentication;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.License;
-using RalnoRa.LiveSite.Entities;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data

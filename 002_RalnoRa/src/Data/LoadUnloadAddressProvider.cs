@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RalnoRa.Entities;
-using RalnoRa.Persistance;
 using RalnoRa.Data.Providers;
 using RalnoRa.Utils;
 using System;

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Entities.CommonStructures;
-using RalnoRa.EntitiesSearchOptions;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data

@@ -5,20 +5,7 @@ using System.Data;
 using System.Linq;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
-using RalnoRa.Entities.Payments;
-using RalnoRa.Entities.Accounting;
 using RalnoRa.Data.Providers;
-using RalnoRa.Entities.Settings;
-using RalnoRa.Entities.Taxes;
-using RalnoRa.Entities.SeriesMode;
-using RalnoRa.Entities.Documents;
-using RalnoRa.Entities.Billings;
-using RalnoRa.Entities.Inventory.Requirements;
-using RalnoRa.Entities.Inventory.Stocks;
-using RalnoRa.Entities.OtherEntities.Modules;
-using RalnoRa.Entities.Users;
-using RalnoRa.Entities.OtherEntities.Items;
-using RalnoRa.Entities.OtherEntities.DocumentPrint;
 using System.Data.Common;
 
 namespace RalnoRa.Data

@@ -2,7 +2,6 @@ using MySqlConnector;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using RalnoRa.Core;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -14,7 +13,6 @@ using Newtonsoft.Json.Linq;
 using Dapper;
 
 using RalnoRa.Utils;
-using RalnoRa.Loader;
 
 using Dapper.Contrib.Extensions;
 

@@ -1,5 +1,4 @@
 using RalnoRa.Utils;
-using RalnoRa.Utils.Attributes;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.Maps;
 
 namespace RalnoRa.Entities
 {

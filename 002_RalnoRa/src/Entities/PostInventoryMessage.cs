@@ -3,7 +3,6 @@ using System;
 using System.Net.Sockets;
 using System.Text;
 using RalnoRa.Business;
-using RalnoRa.Data.DeviceAuth;
 using RalnoRa.Framework;
 using RalnoRa.License;
 using RalnoRa.Utils;

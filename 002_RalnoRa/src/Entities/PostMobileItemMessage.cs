@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using RalnoRa.Business;
 using RalnoRa.Data;
-using RalnoRa.Data.DeviceAuth;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 

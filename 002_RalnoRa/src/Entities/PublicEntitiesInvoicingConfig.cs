@@ -1,14 +1,10 @@
 using Newtonsoft.Json;
-using RalnoRa.BLL;
 using RalnoRa.Entities;
-using RalnoRa.DAL.Contracts;
 using RalnoRa;
 
 using Dapper;
 using DataSyncerModelClasses;
 using RalnoRa.DataSync.Syncers;
-using RalnoRa.ExceptionHandling;
-using RalnoRa.Translation;
 
 namespace RalnoRa.Entities
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using RalnoRa.Entities.EntityExtensions;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Entities

@@ -9,7 +9,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using RalnoRa.Data.Dapper;
 using RalnoRa.Data.Document;
-using RalnoRa.Data.Provider;
 
 namespace RalnoRa.Data.Document
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using RalnoRa.Entities;
-using RalnoRa.Entities.Equipments;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data.Document

@@ -1,22 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
-using RalnoRa.Core;
-using RalnoRa.Core.Collections.Generic;
-using RalnoRa.Enums;
 using RalnoRa.Entities;
-using RalnoRa.Data.Masters;
-using RalnoRa.Entities.Masters;
-using RalnoRa.Entities.Masters.Others;
 using RalnoRa.Exceptions;
-using RalnoRa.Utilities;
 using Newtonsoft.Json;
 using System.ComponentModel.Design;
-using RalnoRa.StudioX.LinQer;
 using System.Data.Common;
-using RalnoRa.IO;
-using RalnoRa.Master;
-using RalnoRa.Entities.Masters.Basic;
 using System.ComponentModel.Composition;
 
 namespace RalnoRa.Data.Document

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using RalnoRa.Data.Structure;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Dapper;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security;
 using System.Text;
 using RalnoRa.Entities;
-using RalnoRa.Framework.Data.Providers;
 using RalnoRa.Framework.Search;
 using RalnoRa.Utils;
 

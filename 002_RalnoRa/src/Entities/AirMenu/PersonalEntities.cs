@@ -1,11 +1,4 @@
 using RalnoRa.Entities.AddressFormat;
-using RalnoRa.Entities.DigitalSignature;
-using RalnoRa.Entities.CovenantsSealingAgreement;
-using RalnoRa.Entities.CrmRelationship;
-using RalnoRa.Entities.Dimension;
-using RalnoRa.Entities.Work;
-using RalnoRa.Entities.EDI;
-using RalnoRa.Entities.Taxes;
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -13,10 +6,7 @@ using RalnoRa.Utils;
 using XDClient.Request;
 using System.Xml.Serialization;
 using System.Windows;
-using RalnoRa.Entities.Events;
-using RalnoRa.Entities.Sync;
 using System.ComponentModel.Composition;
-using RalnoRa.Entities.Staff;
 using RalnoRa.Business;
 
 namespace RalnoRa.Entities.AirMenu

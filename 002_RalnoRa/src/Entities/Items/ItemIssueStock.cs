@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using RalnoRa.Types;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Entities.Items;

@@ -4,7 +4,6 @@ using System.Text;
 using RalnoRa.DataSync;
 using RalnoRa.Entities;
 using RalnoRa.Entities.DeviceAuth;
-using RalnoRa.PosDevices.Printer;
 using RalnoRa.Utils;
 
 namespace RalnoRa.PosDevices.MobilePrinter

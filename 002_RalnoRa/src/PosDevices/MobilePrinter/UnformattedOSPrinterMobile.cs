@@ -3,7 +3,6 @@ using System.Drawing.Printing;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using RalnoRa.Entities;
-using RalnoRa.PosDevices.Printer;
 using RalnoRa.Utils;
 
 namespace RalnoRa.PosDevices.MobilePrinter

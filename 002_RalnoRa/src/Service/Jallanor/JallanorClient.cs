@@ -6,9 +6,6 @@ using JWT.Builder;
 using Newtonsoft.Json;
 using RalnoRa.Entities;
 using RestSharp;
-using RalnoRa.Utils.Certs;
-using RalnoRa.Utils.PDF;
-using RalnoRa.Utils.XML;
 
 namespace RalnoRa.Service.Jallanor {
     public class JallanorClient {
