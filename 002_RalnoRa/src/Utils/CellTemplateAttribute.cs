@@ -4,14 +4,15 @@ namespace RalnoRa.Utils
 {
     /// <summary>
     /// Base of the grid column template attributes. DataTemplate names the template the grid
-    /// uses, Parameters is handed to it, and IsCellTemplate says whether the template draws the
-    /// cell (true) or is kept on the column as its editor (false). Column copies these values in
-    /// its CellTemplateAttribute setter.
+    /// uses, Parameters is handed to it, and IsCellTemplate says whether the template is copied
+    /// into the column's CellTemplate (true) or the attribute itself is kept on the column
+    /// (false, the default: the extendable-object template relies on it). Column copies these
+    /// values in its CellTemplateAttribute setter.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public abstract class CellTemplateAttribute : Attribute
     {
-        private readonly bool _isCellTemplate = true;
+        private readonly bool _isCellTemplate;
         private readonly object _parameters;
         private ColumnHorizontalContentAlignment _horizontalContentAlignment = ColumnHorizontalContentAlignment.Default;
         private ColumnCustomSort.ColumnCustomSortMode _columnSortMode = ColumnCustomSort.ColumnCustomSortMode.None;
@@ -79,78 +80,6 @@ namespace RalnoRa.Utils
         }
 
         public override string DataTemplate { get { return "cell_link"; } }
-    }
-
-    /// <summary>
-    /// Base of the drop-down list templates. The template name comes from the
-    /// ListCellTemplateAttributeParameters the subclass returns, else "cell_list".
-    /// </summary>
-    public abstract class ListCellTemplateAttribute : CellTemplateAttribute
-    {
-        protected ListCellTemplateAttribute()
-        {
-        }
-
-        protected ListCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
-        {
-        }
-
-        public override string DataTemplate
-        {
-            get
-            {
-                var parameters = Parameters as ListCellTemplateAttributeParameters;
-                return parameters != null && parameters.DataTemplate != null ? parameters.DataTemplate : "cell_list";
-            }
-        }
-    }
-
-    /// <summary>
-    /// Base of the search-box templates. The template name comes from the
-    /// SearchCellTemplateAttributeParameters the subclass returns, else "cell_search".
-    /// </summary>
-    public abstract class SearchCellTemplateAttribute : CellTemplateAttribute
-    {
-        protected SearchCellTemplateAttribute()
-        {
-        }
-
-        protected SearchCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
-        {
-        }
-
-        public override string DataTemplate
-        {
-            get
-            {
-                var parameters = Parameters as SearchCellTemplateAttributeParameters;
-                return parameters != null && parameters.DataTemplate != null ? parameters.DataTemplate : "cell_search";
-            }
-        }
-    }
-
-    /// <summary>
-    /// Base of the key/value dictionary templates. The template name comes from the
-    /// DictionaryCellTemplateAttributeParameters the subclass returns, else "cell_dictionary".
-    /// </summary>
-    public abstract class DictionaryCellTemplateAttribute : CellTemplateAttribute
-    {
-        protected DictionaryCellTemplateAttribute()
-        {
-        }
-
-        protected DictionaryCellTemplateAttribute(bool isCellTemplate) : base(isCellTemplate)
-        {
-        }
-
-        public override string DataTemplate
-        {
-            get
-            {
-                var parameters = Parameters as DictionaryCellTemplateAttributeParameters;
-                return parameters != null && parameters.DataTemplate != null ? parameters.DataTemplate : "cell_dictionary";
-            }
-        }
     }
 
     /// <summary>
