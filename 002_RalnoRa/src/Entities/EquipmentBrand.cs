@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using RalnoRa.UBL;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Entities

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Framework.Charts;
-using RalnoRa.Framework.Controls;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
@@ -17,6 +16,7 @@ using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.ChartReports
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// Rows are typed as TopLedgersByCategoryData throughout; the cast in Refresh and SetValues
     /// must match this type or they throw.

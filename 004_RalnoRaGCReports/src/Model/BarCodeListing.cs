@@ -7,9 +7,11 @@ using RalnoRa.Framework;
 using RalnoRa.Utils;
 using RalnoRa.Entities;
 using System.ComponentModel;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One row per item barcode, with its quantity and retail and net prices; it carries the
     /// barcode's attributes through ItemAttributesHolder.

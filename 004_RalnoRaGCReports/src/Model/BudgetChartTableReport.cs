@@ -11,11 +11,12 @@ using RalnoRa.Utils;
 using System.Dynamic;
 using System.Collections.ObjectModel;
 using RalnoRa.Framework;
-using RalnoRa.Framework.Columns;
 using RalnoRa.Framework.Charts;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// A table row is one budget per entity and year, holding the signed sum of its twelve monthly
     /// amounts.

@@ -9,13 +9,13 @@ using RalnoRa.Framework.Charts;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using RalnoRa.Utils.XMLConfiguration;
 using System.Linq;
 using System.Reflection;
 using System.Globalization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     //Tabla que muestra el resumen de todo y al clickear en la fila te muestra el gráfico con sus resultados para
     //el grupo de cuentas seleccionado
     [ReportDataType(typeof(HeadingTableData))]

@@ -10,12 +10,12 @@ using RalnoRa.Business;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
-using RalnoRa.SQLServices;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 
 namespace RalnoRa.GC.Reports.Model
 {
+    using Utils = RalnoRa.Utils;
     /// <summary>
     /// One report row: a document line, plus the contract detail and contract it consumed when a
     /// reference exists. Properties marked Browsable(false) are not shown as columns. They feed the
