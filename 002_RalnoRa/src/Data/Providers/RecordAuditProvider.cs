@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using Dapper;
-using Dapper.Contrib.Extensions;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 
