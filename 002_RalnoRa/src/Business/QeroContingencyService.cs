@@ -90,7 +90,7 @@ namespace RalnoRa.Business
 
         void SendQeroContingencies(CancellationToken token, QeroContingencyProvider contingencyProvider, System.Collections.Generic.List<QeroContingency> contingencies)
         {
-            QeroManager manager = new QeroManager();
+            QeroCommunication manager = new QeroCommunication();
 
             foreach (var item in contingencies)
             {
@@ -122,7 +122,7 @@ namespace RalnoRa.Business
             }
         }
 
-        void SendBuyContingency(QeroContingency contingency, QeroManager manager, QeroContingencyProvider contingencyProvider)
+        void SendBuyContingency(QeroContingency contingency, QeroCommunication manager, QeroContingencyProvider contingencyProvider)
         {
             try
             {
@@ -160,7 +160,7 @@ namespace RalnoRa.Business
             }
         }
 
-        void SendReturnContingency(QeroContingency contingency, QeroManager manager, QeroContingencyProvider contingencyProvider)
+        void SendReturnContingency(QeroContingency contingency, QeroCommunication manager, QeroContingencyProvider contingencyProvider)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace RalnoRa.Business
             }
         }
 
-        void SendManualContingency(QeroContingency contingency, QeroManager manager, QeroContingencyProvider contingencyProvider)
+        void SendManualContingency(QeroContingency contingency, QeroCommunication manager, QeroContingencyProvider contingencyProvider)
         {
             try
             {
