@@ -24,7 +24,7 @@ namespace RalnoRa.Business
 									class Foo : IDocumentToPointsAdapter
 									{
 										decimal TotalPoints = 0;
-										public void CalculatePointsFor(ItemTransactionDocument Document, object[] Params)
+										public void CalculatePointsFor(ItemTransactionDocument Document, bool AllowDecimal, object[] Params)
 										{";
 
         const string ClassFooter = @"	}
