@@ -35,6 +35,31 @@ namespace RalnoRa.PosDevices.CheckoutScales
                 });
             }
         }
+
+        /// <summary>
+        /// After a failed reading, gets the port ready for the next attempt: reopens it when it
+        /// was closed, otherwise drops what is left in its buffers. A port that cannot be reopened
+        /// is only logged; the next attempt then fails too.
+        /// </summary>
+        protected void TryReuseThePort(SerialPort port)
+        {
+            try
+            {
+                if (!port.IsOpen)
+                {
+                    port.Open();
+                }
+                else
+                {
+                    port.DiscardInBuffer();
+                    port.DiscardOutBuffer();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Log.Write(ex);
+            }
+        }
     }
 
     /// <summary>
