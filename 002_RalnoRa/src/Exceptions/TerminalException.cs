@@ -3,7 +3,7 @@ using System;
 namespace RalnoRa.Exceptions
 {
     /// <summary>
-    /// The terminal of xd.ini does not exist in the database: the program cannot start on it.
+    /// The terminal named in the settings is not configured in the database.
     /// </summary>
     public class TerminalException : Exception
     {
