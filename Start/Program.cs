@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Security.Cryptography;
 using RalnoRa.Data;
 using RalnoRa.Utils;
 
@@ -30,7 +32,7 @@ namespace RalnoRa.Start
                 return 0;
             }
 
-            Console.WriteLine("Ready. Commands: status, quit");
+            Console.WriteLine("Ready. Commands: status, sign-pdf, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -72,7 +74,8 @@ namespace RalnoRa.Start
         /// <summary>Runs one command; false when the command ends the program.</summary>
         private static bool RunCommand(string line)
         {
-            string command = line.Trim().ToLowerInvariant();
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string command = words.Length == 0 ? "" : words[0].ToLowerInvariant();
             switch (command)
             {
                 case "":
@@ -83,9 +86,31 @@ namespace RalnoRa.Start
                 case "status":
                     PrintStatus();
                     return true;
-                default:
-                    Console.WriteLine("Unknown command: " + command + " (commands: status, quit)");
+                case "sign-pdf":
+                    SignPdf(words);
                     return true;
+                default:
+                    Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, quit)");
+                    return true;
+            }
+        }
+
+        /// <summary>sign-pdf PDF PFX PASSWORD: signs page 1 of the PDF in place, as the PDF export did when PDFSignatureConfig asked for it.</summary>
+        private static void SignPdf(string[] words)
+        {
+            if (words.Length < 4)
+            {
+                Console.WriteLine("Usage: sign-pdf PDF PFX PASSWORD");
+                return;
+            }
+            try
+            {
+                RalnoRa.PDFSigning.SignPDF.Sign(words[1], File.ReadAllBytes(words[2]), words[3]);
+                Console.WriteLine("Signed: " + Path.GetFullPath(words[1]));
+            }
+            catch (CryptographicException ex)
+            {
+                Console.WriteLine("Signing failed: " + ex.Message);
             }
         }
 
