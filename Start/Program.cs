@@ -32,7 +32,7 @@ namespace RalnoRa.Start
                 return 0;
             }
 
-            Console.WriteLine("Ready. Commands: status, sign-pdf, quit");
+            Console.WriteLine("Ready. Commands: status, sign-pdf, update, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -89,8 +89,11 @@ namespace RalnoRa.Start
                 case "sign-pdf":
                     SignPdf(words);
                     return true;
+                case "update":
+                    Update();
+                    return true;
                 default:
-                    Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, quit)");
+                    Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, update, quit)");
                     return true;
             }
         }
@@ -112,6 +115,17 @@ namespace RalnoRa.Start
             {
                 Console.WriteLine("Signing failed: " + ex.Message);
             }
+        }
+
+        /// <summary>update: asks the update server for a newer version and, if there is one, starts the updater, which ends this program.</summary>
+        private static void Update()
+        {
+            var manager = new RalnoRa.Business.XDUpdateManager();
+            Console.WriteLine("Local version " + manager.GetFileVersion() + ", server version " + manager.GetServerVersion());
+            if (manager.IsUpdateAvailable())
+                manager.LaunchXDUpdate();
+            else
+                Console.WriteLine("No update available");
         }
 
         private static void PrintStatus()
