@@ -5,7 +5,7 @@ using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
 
-namespace RalnoRa.DataSync.Syncers
+namespace RalnoRa.DataSync
 {
     /// <summary>
     /// Keeps the in-memory list of warehouses (GlobalVars.GlobalListWarehouses) in step with changes made on
