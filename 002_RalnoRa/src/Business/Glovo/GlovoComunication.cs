@@ -11,7 +11,8 @@ namespace RalnoRa.Business.Glovo
 {
     internal class GlovoComunication
     {
-        private const string _url = "https://api.glovoapp.com";
+        // The service address is the application setting "GlovoServiceUri" when it is set.
+        private static readonly string _url = System.Configuration.ConfigurationManager.AppSettings["GlovoServiceUri"] ?? "https://api.glovoapp.com";
         private bool _hasAccount = false;
         private string _apiKey;
         private string _apiSecret;

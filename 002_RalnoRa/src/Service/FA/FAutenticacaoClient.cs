@@ -43,9 +43,11 @@ namespace RalnoRa.Service.FA {
         private const string Loopback = "http://127.0.0.1:52450/";
         private const string AuthorizeUrl = "http://127.0.0.1:52450/Authorized";
         private const string LocalRedirectUrl = "http://127.0.0.1:52450/Returned";
-        private const string BaseAuthUrl = "https://autenticacao.gov.pt/oauth/askauthorization?redirect_uri={0}&client_id={1}&scope={2}&response_type=token";
+        // The service addresses are the application settings "AutenticacaoGovAuthUri" and
+        // "AutenticacaoGovAttributeManagerUri" when they are set.
+        private static readonly string BaseAuthUrl = System.Configuration.ConfigurationManager.AppSettings["AutenticacaoGovAuthUri"] ?? "https://autenticacao.gov.pt/oauth/askauthorization?redirect_uri={0}&client_id={1}&scope={2}&response_type=token";
 
-        private const string BaseAttributeManagerUrl = "https://autenticacao.gov.pt/oauthresourceserver/api/AttributeManager";
+        private static readonly string BaseAttributeManagerUrl = System.Configuration.ConfigurationManager.AppSettings["AutenticacaoGovAttributeManagerUri"] ?? "https://autenticacao.gov.pt/oauthresourceserver/api/AttributeManager";
 
         private string _userEmail;
 
@@ -217,7 +219,7 @@ namespace RalnoRa.Service.FA {
                 var client = new HttpClient();
                 while (count < 15) {
                     Console.WriteLine($"Currently on {count + 1} call");
-                    var response = await client.GetAsync($"https://autenticacao.gov.pt/oauthresourceserver/api/AttributeManager/?token={token}&authenticationContextId={authenticationContextId}");
+                    var response = await client.GetAsync($"{BaseAttributeManagerUrl}/?token={token}&authenticationContextId={authenticationContextId}");
                     if (response.IsSuccessStatusCode) {
                         var attrs = JsonConvert.DeserializeObject<List<FaAttribute>>(await response.Content.ReadAsStringAsync());
                         if (attrs.All(attr => attr.Value != null)) {
