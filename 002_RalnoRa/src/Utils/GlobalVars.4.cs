@@ -197,7 +197,7 @@ namespace RalnoRa.Utils
 
         private static DeliveryConfigBE _globalDeliveryConfig = null;
 
-        public static Dictionary<string, Dictionary<string, object>> GlobalDictionaryItems = null;
+        public static Dictionary<string, ItemBE> GlobalDictionaryItems = null;
 
         #region Date Constants
         /// <summary>
@@ -222,8 +222,8 @@ namespace RalnoRa.Utils
         public static DateTime GlobalMaxValueHour = new DateTime(DateTime.MinValue.Year, DateTime.MinValue.Month, DateTime.MinValue.Day, 23, 59, 59);
         #endregion Date Constants
 
-        public static Dictionary<int, Entity> GlobalDictionaryEntities = null;
-        public static Dictionary<Guid, Entity> GlobalDictionaryEntitiesId = null;
+        public static Dictionary<string, Entity> GlobalDictionaryEntities = null;
+        public static Dictionary<string, string> GlobalDictionaryEntitiesId = null;
         public static List<Object[]> GlobalSearchForEntities = null;
 
         public static Dictionary<string, Dictionary<string, object>> GlobalDictionaryItemBarcodes = null;
@@ -292,13 +292,13 @@ namespace RalnoRa.Utils
 
         public static bool GlobalIsDelivery = false;
 
-        public static List<XConfigTaxesBE> GlobalListTaxesTypes = null;
+        public static List<XConfigTaxTypeBE> GlobalListTaxesTypes = null;
 
         public static List<XConfigTaxCodeBE> GlobalListTaxesCodes = null;
 
         public static List<XConfigTaxGroupBE> GlobalListTaxesGroups = null;
 
-        public static List<object[]> GlobalListTaxes = null;
+        public static List<XConfigTaxesBE> GlobalListTaxes = null;
 
         public static List<XConfigDocumentsSeriesBE> GlobalListXConfigDocumentsSeries = null;
 
@@ -336,17 +336,17 @@ namespace RalnoRa.Utils
 
         public static List<WarehouseBE> GlobalListWarehouses = null;
 
-        public static List<string> KitchenPrintersOSDependable = null;
+        public static List<int> KitchenPrintersOSDependable = null;
 
-        public static List<string> KitchenPrintersDirectDependable = null;
+        public static List<int> KitchenPrintersDirectDependable = null;
 
-        public static List<string> DrawerDriversList = null;
+        public static string[] DrawerDriversList = null;
 
-        public static List<string> TradeBalanceDriversList = null;
-        public static List<string> DisplayDriversList = null;
+        public static string[] TradeBalanceDriversList = null;
+        public static string[] DisplayDriversList = null;
 
-        public static List<string> KitchenPrintersDriversList = null;
-        public static List<string> KitchenPrintersNoPortControl = null;
+        public static string[] KitchenPrintersDriversList = null;
+        public static Dictionary<string, DateTime> KitchenPrintersNoPortControl = null;
 
         public static decimal GlobalDiscountPercentage = 0;
 
@@ -370,7 +370,7 @@ namespace RalnoRa.Utils
         public static QeroSettings GlobalQeroSettings = null;
         public static TaltaNexConnectionSettings GlobalTaltaNexSettings = null;
         public static XDB2BSettings GlobalXDB2BSettings = null;
-        public static SIBSSettings GlobalSIBSSettings = null;
+        public static Entities.SIBS.SIBSSettings GlobalSIBSSettings = null;
 
         private static DataSyncService _dataSyncService = null;
 
@@ -384,9 +384,9 @@ namespace RalnoRa.Utils
 
         public static bool RunProfiler = false;
 
-        public static CurrencyInfo GlobalActualCurrency = null;
+        public static DocumentCurrencyBE GlobalActualCurrency = null;
 
-        public static List<CurrencyInfo> GlobalCurrencyList = null;
+        public static List<DocumentCurrencyBE> GlobalCurrencyList = null;
 
         public static List<CRMPriorityBE> GlobalCrmPriorityList = null;
 
@@ -415,6 +415,31 @@ namespace RalnoRa.Utils
         public static int GlobalConfigurationPageNumber = 1000;
 
         public static decimal GlobalPrice = 0.00m;
+
+        private static bool forceGlobalPrice = false;
+
+        /// <summary>
+        /// Contract details of each item, by item key; filled by LoadItemContractsDetailsDictionary.
+        /// </summary>
+        public static Dictionary<string, List<ItemContractDetail>> ItemContractDetailsDictionary = null;
+
+        /// <summary>
+        /// Composite details of each item, by item key; filled by LoadItemCompositeDetailsDictionary.
+        /// </summary>
+        public static Dictionary<string, List<CompositeDetail>> ItemCompositeDetailsDictionary = null;
+
+        /// <summary>
+        /// The tree of user actions, published whole by the method that builds it.
+        /// </summary>
+        public static UserActionBE GlobalXDPosActions = null;
+
+        /// <summary>
+        /// Splash messages from the loading methods go to the same event as those of the database layer.
+        /// </summary>
+        private static void OnIncrementedSplash(object sender, IncrementSplashArgs args)
+        {
+            Db.OnIncrementedSplash(sender, args);
+        }
 
         public static int GlobalFixedBoardNumber = 0;
 
