@@ -11,6 +11,12 @@ namespace RalnoRa.Entities
 	[DataSyncProvider(typeof(ItemStockSynchronizer))]
 	public class StockOperation
 	{
+		// Kinds of a handheld stock document (MobileDocument.Type). The numbers are not given in the code;
+		// they follow the order of the messages PostInventoryMessage shows for them.
+		public const int INVENTORY = 0;
+		public const int ENTRY = 1;
+		public const int EXIT = 2;
+		public const int ADJUST_INVENTORY = 3;
 		public string ItemKeyId { get; set; }
 		public int WarehouseId { get; set; }
 		public int DestinationWarehouseId { get; set; }

@@ -734,4 +734,51 @@ namespace RalnoRa.Entities
         #endregion
 
     }
+
+    /// <summary>
+    /// One transport document as TransportationWebService sends it to the tax authority: who moves
+    /// what, from where to where, and its lines. Item holds the customer's or supplier's tax id.
+    /// </summary>
+    public class StockMovement
+    {
+        public string TaxRegistrationNumber { get; set; }
+        public string CompanyName { get; set; }
+        public string DocumentNumber { get; set; }
+        public string ATCUD { get; set; }
+        public MovementStatus MovementStatus { get; set; }
+        public DateTime MovementDate { get; set; }
+        public MovementType MovementType { get; set; }
+        public string Item { get; set; }
+        public string CustomerName { get; set; }
+        public AddressStructurePT CustomerAddress { get; set; }
+        public AddressStructurePT AddressTo { get; set; }
+        public AddressStructurePT AddressFrom { get; set; }
+        public DateTime MovementEndTime { get; set; }
+        public bool MovementEndTimeSpecified { get; set; }
+        public DateTime MovementStartTime { get; set; }
+        public string VehicleID { get; set; }
+        public Line[] Line { get; set; }
+    }
+
+    public class AddressStructurePT
+    {
+        public string Addressdetail { get; set; }
+        public string City { get; set; }
+        public string PostalCode { get; set; }
+        public string Country { get; set; }
+    }
+
+    public class Line
+    {
+        public OrderReferences[] OrderReferences { get; set; }
+        public string ProductDescription { get; set; }
+        public decimal Quantity { get; set; }
+        public string UnitOfMeasure { get; set; }
+        public decimal UnitPrice { get; set; }
+    }
+
+    public class OrderReferences
+    {
+        public string OriginatingON { get; set; }
+    }
 }
