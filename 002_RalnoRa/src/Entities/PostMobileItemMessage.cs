@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RalnoRa.Business;
@@ -215,5 +216,30 @@ namespace RalnoRa.Entities
             // answer.
             isClient.SendIndividualMessage(MobileServerIdentifier.ToIdentifier(Identifier), answer, false);
         }
+    }
+
+    /// <summary>
+    /// An item as the handhelds get it (MobileItemSynchronizer) and send it back
+    /// (PostMobileItemMessage). UnavailableUntil is a Unix time; 0 means available.
+    /// </summary>
+    public class MobileItem
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public double PurchaseNetPrice { get; set; }
+        public double RetailPrice1 { get; set; }
+        public double RetailPrice2 { get; set; }
+        public double RetailPrice3 { get; set; }
+        public double RetailPrice4 { get; set; }
+        public double RetailPrice5 { get; set; }
+        public int Type { get; set; }
+        public int FamilyId { get; set; }
+        public bool GroupOnAccount { get; set; }
+        public bool GroupOnOrders { get; set; }
+        public string UnitOfSaleShortName { get; set; }
+        public List<ItemAttribute> Attributes { get; set; }
+        public int BatchTypeId { get; set; }
+        public int SerialNumberTypeId { get; set; }
+        public long UnavailableUntil { get; set; }
     }
 }
