@@ -1,5 +1,6 @@
 using System;
 using RalnoRa.Utils;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.Entities
 {
