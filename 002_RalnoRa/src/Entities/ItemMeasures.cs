@@ -9,6 +9,7 @@ namespace RalnoRa.Entities
         public string Measure1Description { get; set; }
         public string Measure2Description { get; set; }
         public string Measure3Description { get; set; }
+        public string Formula { get; set; }
 
         public ItemMeasures Clone()
         {

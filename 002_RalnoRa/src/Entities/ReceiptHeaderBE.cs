@@ -534,7 +534,7 @@ namespace RalnoRa.Entities
 
                 // Produced only for Portuguese clients and for document types whose InvoiceType is
                 // exactly "RE".
-                if (XDLicence.ClientCountryCode == (int)Country.Portugal &&
+                if (XDLicence.ClientCountryCode == (int)CountryCode.Portugal &&
                     xConfigDocumentsTypes != null &&
                     (xConfigDocumentsTypes.InvoiceType == "RE"))
                 {
