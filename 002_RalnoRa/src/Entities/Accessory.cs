@@ -11,5 +11,13 @@ namespace RalnoRa.Entities
     {
         public string Description { get; set; }
         public string SerialNumber { get; set; }
+
+        /// <summary>
+        /// An accessory stored as plain text (EquipmentType.DefaultAccessories) is its description.
+        /// </summary>
+        public static explicit operator Accessory(string description)
+        {
+            return new Accessory { Description = description };
+        }
     }
 }
