@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using RalnoRa.Entities;
+using RalnoRa.Framework;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Extendable_Interfaces

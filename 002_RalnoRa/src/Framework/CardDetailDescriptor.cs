@@ -14,6 +14,16 @@ namespace RalnoRa.Framework
             DataTemplateKey = dataTemplateKey;
         }
 
+        /// <summary>
+        /// Where the data template is (a resource dictionary URI).
+        /// </summary>
+        public string DataTemplateUri { get; set; }
+
+        /// <summary>
+        /// The key of the data template in that dictionary.
+        /// </summary>
+        public string DataTemplateKey { get; set; }
+
 
         /// <summary>
         /// Shallow copy only: reference fields are shared with the original.

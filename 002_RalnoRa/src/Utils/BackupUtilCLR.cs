@@ -738,7 +738,7 @@ namespace RalnoRa.Utils
                                                 OnSetMaxProgress(this, maxProgress);
 
                                                 var incProgress = new IncrementProgressArgs();
-                                                incProgress.Progress = e.PercentageCompleted;
+                                                incProgress.Progress = (long)e.PercentageCompleted;
                                                 OnSetCurrentProgress(this, incProgress);
                                             };
                                             mb.ImportFromFile(sqlFilePath);

@@ -717,7 +717,7 @@ namespace RalnoRa.Utils
         }
 
         ListCellTemplateAttributeParameters _listCellTemplateAttributeParameters =
-            new ListCellTemplateAttributeParameters<RalnoRa.Entities.BalanceType>(GlobalVars.GlobalListBalanceType, "cell_balanceType");
+            new ListCellTemplateAttributeParameters<RalnoRa.Entities.BalanceTypeBE>(GlobalVars.GlobalListBalanceType, "cell_balanceType");
 
         public override object Parameters
         {

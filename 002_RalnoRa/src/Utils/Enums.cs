@@ -1148,7 +1148,9 @@ namespace RalnoRa.Utils
     public enum MeasureDirection
     {
         Horizontal,
-        Vertical
+        Vertical,
+        X = Horizontal,
+        Y = Vertical
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]

@@ -431,7 +431,7 @@ namespace RalnoRa.Utils
             }
             catch
             {
-                GlobalListBalanceType       = new List<BalanceType>();
+                GlobalListBalanceType       = new List<BalanceTypeBE>();
             }
         }
 
@@ -448,7 +448,7 @@ namespace RalnoRa.Utils
             }
             catch
             {
-                GlobalListOfferBE           = new List<XConfigOfferSystemBE>();
+                GlobalListOfferBE           = new List<OfferBE>();
             }
 
            

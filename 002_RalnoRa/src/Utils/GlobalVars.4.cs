@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
-using XDBackup.Entities;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Plugins;
+// The printer lists hold the document printer configurations (TPAIngenicoPrinter and
+// DayCloseBlockStatus read them as XConfigDocumentsPrintersBE).
+using PrinterListItemBE = RalnoRa.Entities.XConfigDocumentsPrintersBE;
 
 namespace RalnoRa.Utils
 {
@@ -306,7 +308,7 @@ namespace RalnoRa.Utils
 
         public static List<TerminalBE> GlobalListTerminals = null;
 
-        public static List<object[]> GlobalListDocumentTypes2 = null;
+        public static List<ApplicationDocumentType> GlobalListDocumentTypes2 = null;
 
         public static List<object[]> GlobalListReservedItemsKeyId = null;
 

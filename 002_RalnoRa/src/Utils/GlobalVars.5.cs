@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 
@@ -129,6 +130,64 @@ namespace RalnoRa.Utils
         public static void OnShowAppTaskExecuteDialogRequest(object sender, AppTaskExecuteEventArgs e)
         {
             ShowAppTaskExecuteDialogRequest?.Invoke(sender, e);
+        }
+
+        #endregion
+
+        #region Lists loaded with the others
+
+        /// <summary>
+        /// The series discounts (LoadListSeriesDiscounts fills it).
+        /// </summary>
+        public static List<SeriesDiscount> GlobalListSeriesDiscount = null;
+
+        /// <summary>
+        /// The items marked as favorites (IsFavorite), loaded after the item groups.
+        /// </summary>
+        public static List<ItemBE> GlobalListFavoriteItems = new List<ItemBE>();
+
+        /// <summary>
+        /// Loads the favorite items. A failure is logged and leaves an empty list.
+        /// </summary>
+        public static void LoadFavoriteItems()
+        {
+            try
+            {
+                GlobalListFavoriteItems = new ItemProvider().GetAll().Where(x => x.IsFavorite).ToList();
+            }
+            catch (Exception ex)
+            {
+                GlobalListFavoriteItems = new List<ItemBE>();
+                Log.Write(ex);
+            }
+        }
+
+        /// <summary>
+        /// Builds the document kinds the application defines (sales, purchases, stock...), each with
+        /// the natures (InvoiceType) of the configured document types of that kind. The tax
+        /// authority code of a nature is its own code when the authority knows it.
+        /// </summary>
+        public static void LoadListDocumentTypes2()
+        {
+            var atNatures = DocumentNature.GetATCUDDocumentNatureList();
+            var configured = GlobalListXConfigDocumentsTypes ?? new List<XConfigDocumentsTypesBE>();
+            var kinds = new[] { EDocumentType.Sales, EDocumentType.Purchase, EDocumentType.CheckingAccount, EDocumentType.Stock,
+                EDocumentType.BankRemittance, EDocumentType.ManualCheckingAccount };
+
+            GlobalListDocumentTypes2 = kinds.Select(kind => new ApplicationDocumentType
+            {
+                Id = kind,
+                DocumentNatures = configured
+                    .Where(x => x.DocumentType == (int)kind && !string.IsNullOrEmpty(x.InvoiceType))
+                    .Select(x => x.InvoiceType)
+                    .Distinct(StringComparer.InvariantCultureIgnoreCase)
+                    .Select(key =>
+                    {
+                        var at = atNatures.FirstOrDefault(n => n.KeyId.Equals(key, StringComparison.InvariantCultureIgnoreCase));
+                        return new DocumentNature { KeyId = key, ATKeyId = at?.ATKeyId, ClassDoc = at?.ClassDoc };
+                    })
+                    .ToList()
+            }).ToList();
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace RalnoRa.Utils.Engines
             {
                 // Icons exist only for the GC edition; every other edition gets null, so callers
                 // must tolerate a missing icon.
-                if (License.XDLicence.DefaultXDProg == License.XDProg.GC)
+                if (XDLicence.DefaultXDProg == License.XDProg.GC)
                 {
                     // The folder icon is the default, used for folders and for variables whose
                     // type is still null.
