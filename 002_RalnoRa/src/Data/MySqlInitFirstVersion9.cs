@@ -229,6 +229,14 @@ namespace  RalnoRa.Data
                             `Description` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
+
+                    CREATE TABLE IF NOT EXISTS DatabaseResources
+                        (
+                            `Id` VARCHAR(50) NOT NULL,
+                            `Content` LONGBLOB NULL,
+                            `ManagerVersion` INT NULL,
+                            PRIMARY KEY (Id)
+                        );
                     ";
         }
 
