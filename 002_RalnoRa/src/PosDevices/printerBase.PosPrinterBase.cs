@@ -39,7 +39,7 @@ namespace RalnoRa.PosDevices
 		protected override bool ExtractDataFromDataTableEscape(string tempString, System.Text.StringBuilder finalString)
 		{
 			// The "~" in an escape entry stands for a space before the escape string is built.
-			if (tempString.Substring(0, 8).ToUpper() == "ESCAPE:")
+			if (tempString.ToUpper().StartsWith("ESCAPE:"))
 			{
 				tempString = tempString.Replace("ESCAPE:", string.Empty);
 				tempString = tempString.Replace("~", " ");
