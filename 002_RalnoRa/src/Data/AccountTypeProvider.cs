@@ -106,9 +106,9 @@ namespace RalnoRa.Data
             {
                 parameters[0] = _currentDb.CreateParameter("@p_id", Entity.Id);
                 _currentDb.ExecuteCommand(msql, parameters);
-                // Extra extended data is removed only on SQL Server; other database types delete
+                // Extra extended data is removed only on MySQL; other database types delete
                 // only the AccountType row.
-                if (_currentDb.DbType == DatabaseType.SqlServer)
+                if (_currentDb.DbType == 1)
                 {
                     Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE> extendableObjectDataProvider = new Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE>(_currentDb);
                     extendableObjectDataProvider.Delete(Entity);
@@ -155,9 +155,9 @@ namespace RalnoRa.Data
                     _currentDb.ExecuteCommand(msql, parameters);
 
                 }
-                // On SQL Server the extended data is saved after the AccountType row is written,
+                // On MySQL the extended data is saved after the AccountType row is written,
                 // for both insert and update.
-                if (_currentDb.DbType == DatabaseType.SqlServer)
+                if (_currentDb.DbType == 1)
                 {
                     Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE> extendableObjectDataProvider = new Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE>(_currentDb);
                     extendableObjectDataProvider.Save(Entity, false);

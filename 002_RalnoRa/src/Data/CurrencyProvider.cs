@@ -20,11 +20,26 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Uses the given context for every query and cloud mirror made by this instance.
+        /// Uses the given context for every query and extended-data write made by this instance.
         /// </summary>
         public CurrencyProvider(DbUniversal context)
         {
             _currentDb = context;
+        }
+
+        /// <summary>
+        /// Looks the currency up by its KeyId; null when no currency has it.
+        /// </summary>
+        public DocumentCurrencyBE Get(string keyId)
+        {
+            DbParameter[] sqlParameters = new DbParameter[1];
+            sqlParameters[0] = _currentDb.CreateParameter("@p_keyId", keyId);
+            DataRow dRow = _currentDb.GetDataRow("Select Id From XConfigCurrency Where KeyId = @p_keyId;", sqlParameters);
+
+            if (dRow == null || dRow.IsNull("Id"))
+                return null;
+
+            return Get(System.Convert.ToInt32(dRow["Id"]));
         }
 
         public DocumentCurrencyBE Get(int id)
@@ -127,7 +142,7 @@ namespace RalnoRa.Data
 
         /// <summary>
         /// Deletes by KeyId rather than Id, and returns the number of rows removed (0 when none
-        /// match). Unlike Delete, nothing is mirrored to the cloud here.
+        /// match). Unlike Delete, no extended data is removed here.
         /// </summary>
         public int DocumentCurrencyDeleteByKeyId(DocumentCurrencyBE documentCurrency)
         {
@@ -214,9 +229,9 @@ namespace RalnoRa.Data
 
             try
             {
-                // With the cloud database, the cloud copy is removed first. An exception there
+                // On MySQL the extended data is removed first. An exception there
                 // leaves the local row in place.
-                if (_currentDb.DbType == DatabaseType.CloudDb)
+                if (_currentDb.DbType == 1)
                 {
                     var extendableprovider = new Providers.ExtendableObjectDataProvider<DocumentCurrencyBE>(_currentDb);
                     extendableprovider.Delete(Entity);
@@ -306,9 +321,9 @@ namespace RalnoRa.Data
                     documentCurrency.Id = System.Convert.ToInt32(newId["Id"].ToString());
                 }
 
-                // The cloud copy is saved only after the Id has been read back, so it carries the
-                // stored Id. If the cloud save throws, the local row is already inserted.
-                if (_currentDb.DbType == DatabaseType.CloudDb)
+                // The extended data is saved only after the Id has been read back, so it carries the
+                // stored Id. If that save throws, the row is already inserted.
+                if (_currentDb.DbType == 1)
                 {
                     var extendableprovider = new Providers.ExtendableObjectDataProvider<DocumentCurrencyBE>(_currentDb);
                     extendableprovider.Save(documentCurrency, false);
@@ -348,9 +363,9 @@ namespace RalnoRa.Data
                 sqlParameters[8] = _currentDb.CreateParameter("@p_decimalPlaces", documentCurrency.DecimalPlaces);
                 sqlParameters[9] = _currentDb.CreateParameter("@p_decimalItemPlaces", documentCurrency.DecimalItemPlaces);
 
-                // The cloud copy is written before the local update. If it throws, the local row
-                // stays unchanged while the cloud may already hold the new values.
-                if (_currentDb.DbType == DatabaseType.CloudDb)
+                // The extended data is written before the update. If it throws, the row
+                // stays unchanged while the extended data may already hold the new values.
+                if (_currentDb.DbType == 1)
                 {
                     var extendableprovider = new Providers.ExtendableObjectDataProvider<DocumentCurrencyBE>(_currentDb);
                     extendableprovider.Save(documentCurrency, false);

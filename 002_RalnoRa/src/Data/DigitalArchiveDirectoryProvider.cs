@@ -27,6 +27,33 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
+        /// Every folder, whatever its permissions, ordered by caption.
+        /// </summary>
+        public List<DigitalArchiveDirectory> GetAll()
+        {
+            try
+            {
+                DataTable dt = _currentDb.GetDataTable("select * from digitalarchivedirectory order by Caption;");
+
+                List<DigitalArchiveDirectory> l = new List<DigitalArchiveDirectory>();
+                for (int i = 0; i < dt.Rows.Count; i++)
+                {
+                    DigitalArchiveDirectory obj = GetFromDataRow(dt.Rows[i]);
+                    if (obj != null)
+                    {
+                        l.Add(obj);
+                    }
+                }
+                return l;
+            }
+            catch (Exception e)
+            {
+                Log.Write(e);
+                return new List<DigitalArchiveDirectory>();
+            }
+        }
+
+        /// <summary>
         /// Lists every folder the user may see. PermissionType 0 is visible to all, 1 only to its
         /// creator, and 2 only when a permission row exists for the given group.
         /// </summary>
@@ -245,7 +272,7 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Order matters here: the Dual-mode extension data goes first, then the folder row, then
+        /// Order matters here: the MySQL extension data goes first, then the folder row, then
         /// the group permission rows keyed by the GUID's string form. A failure part way leaves the
         /// earlier steps done.
         /// </summary>
@@ -258,8 +285,8 @@ namespace RalnoRa.Data
                     "        FolderIdentifier = @p_folderIdentifier;";
             try
             {
-                // In Dual mode the extension data is removed first, before the folder row.
-                if (_currentDb.DbType == ConnectionDbType.Dual)
+                // On MySQL the extension data is removed first, before the folder row.
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<DigitalArchiveDirectory> dataProvider =
                         new ExtendableObjectDataProvider<DigitalArchiveDirectory>(_currentDb);
@@ -327,8 +354,8 @@ namespace RalnoRa.Data
                 parameters[6] = _currentDb.CreateParameter("@p_permissionType", Entity.PermissionType);
                 parameters[7] = _currentDb.CreateParameter("@p_caption", Entity.Caption);
 
-                // In Dual mode the extension data is saved before the folder row is written.
-                if (_currentDb.DbType == ConnectionDbType.Dual)
+                // On MySQL the extension data is saved before the folder row is written.
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<DigitalArchiveDirectory> dataProvider = new ExtendableObjectDataProvider<DigitalArchiveDirectory>(_currentDb);
                     dataProvider.Save(Entity, false);
@@ -372,7 +399,7 @@ namespace RalnoRa.Data
                 parameters[7] = _currentDb.CreateParameter("@p_permissionType", Entity.PermissionType);
                 parameters[8] = _currentDb.CreateParameter("@p_caption", Entity.Caption);
 
-                if (_currentDb.DbType == ConnectionDbType.Dual)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<DigitalArchiveDirectory> dataProvider = new ExtendableObjectDataProvider<DigitalArchiveDirectory>(_currentDb);
                     dataProvider.Save(Entity, false);

@@ -166,6 +166,67 @@ namespace RalnoRa.Data
             }
         }
 
+        /// <summary>
+        /// The log row with this Guid, or null when there is none.
+        /// </summary>
+        public EntityCommunicationLog Get(string guid)
+        {
+            DbParameter[] parameters = new DbParameter[1];
+            try
+            {
+                parameters[0] = _currentDb.CreateParameter("@p_guid", guid);
+                DataRow datarow = _currentDb.GetDataRow("SELECT * FROM EntityComunicationLog WHERE Guid = @p_guid;", parameters);
+
+                return datarow != null ? GetValueFromDataRow(datarow) : null;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                throw ex;
+            }
+        }
+
+        public List<EntityCommunicationLog> GetAll()
+        {
+            List<EntityCommunicationLog> list = new List<EntityCommunicationLog>();
+            try
+            {
+                DataTable datatable = _currentDb.GetDataTable("SELECT * FROM EntityComunicationLog;");
+
+                if (datatable != null)
+                {
+                    foreach (DataRow row in datatable.Rows)
+                        list.Add(GetValueFromDataRow(row));
+                }
+
+                return list;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Removes the log row by its Guid. Failures are logged and turned into false.
+        /// </summary>
+        public bool Delete(EntityCommunicationLog Entity)
+        {
+            DbParameter[] parameters = new DbParameter[1];
+            try
+            {
+                parameters[0] = _currentDb.CreateParameter("@p_guid", Entity.Guid.ToString());
+
+                return _currentDb.ExecuteCommand("DELETE FROM EntityComunicationLog WHERE Guid = @p_guid;", parameters) > 0;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                return false;
+            }
+        }
+
         private EntityCommunicationLog GetValueFromDataRow(DataRow dr)
         {
             EntityCommunicationLog logEntity = new EntityCommunicationLog();

@@ -46,6 +46,21 @@ namespace RalnoRa.Data
         #region Métodos publicos
 
         /// <summary>
+        /// The key is the equipment Id as text; text that is not a number is logged and gives null.
+        /// </summary>
+        public Equipment Get(string KeyId)
+        {
+            int id;
+            if (!int.TryParse(KeyId, out id))
+            {
+                Log.Write("EquipmentProvider.Get: invalid id '" + KeyId + "'");
+                return null;
+            }
+
+            return Get(id);
+        }
+
+        /// <summary>
         /// Obtiene el dato de un Equipment
         /// </summary>
         /// <param name="id"></param>
@@ -135,9 +150,9 @@ namespace RalnoRa.Data
                         equipmentsById[newEquipment.Id.ToString()] = newEquipment;
                     }
 
-                    // The extra fields exist only on an external database and are filled after all
+                    // The extra fields exist only on MySQL and are filled after all
                     // rows are loaded.
-                    if (_currentDb.DbType == MainDbType.External)
+                    if (_currentDb.DbType == 1)
                     {
                         ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                         xProvider.FillAll(equipmentsById);
@@ -177,7 +192,7 @@ namespace RalnoRa.Data
                 _currentDb.ExecuteCommand(_query, _params);
                 
                 // The extra fields are deleted after the main row, and outside any transaction.
-                if (_currentDb.DbType == MainDbType.External)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                     xProvider.Delete(Entity);
@@ -268,7 +283,7 @@ namespace RalnoRa.Data
 
                 // The extra fields go through the same database object after the transaction has
                 // started. The catch rolls back the transaction when either write throws.
-                if (_currentDb.DbType == MainDbType.External)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                     xProvider.Save(entity, false);
@@ -341,7 +356,7 @@ namespace RalnoRa.Data
 
                 // The extra fields are saved first, and then the main row is updated inside the
                 // same transaction.
-                if (_currentDb.DbType == MainDbType.External)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                     xProvider.Save(entity, false);
@@ -532,7 +547,7 @@ namespace RalnoRa.Data
 
                     // The extra fields are loaded here one row at a time, and only when asked for.
                     // GetAll passes false and fills all rows in a single batch afterwards.
-                    if (loadExtraFields && _currentDb.DbType == MainDbType.External)
+                    if (loadExtraFields && _currentDb.DbType == 1)
                     {
                         ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                         xProvider.Fill(ref entity);

@@ -74,6 +74,24 @@ Where
 			}
 		}
 
+		/// <summary>
+		/// Not supported: a key alone does not say which IExtraConfigData type to build. Use
+		/// Get(IExtraConfigData) with an instance of the wanted type.
+		/// </summary>
+		public IExtraConfigData Get(string KeyId)
+		{
+			throw new NotSupportedException();
+		}
+
+		/// <summary>
+		/// Not supported: the rows hold several IExtraConfigData types, which a row does not name
+		/// in a form that can be built.
+		/// </summary>
+		public System.Collections.Generic.List<IExtraConfigData> GetAll()
+		{
+			throw new NotSupportedException();
+		}
+
 		public bool Save(IExtraConfigData config, bool isNew)
 		{
 			try

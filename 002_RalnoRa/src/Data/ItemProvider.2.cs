@@ -42,7 +42,7 @@ namespace RalnoRa.Data
         public List<ItemBE> GetAll()
         {
             // Only SQLite reads row by row; every other database type loads a whole table.
-            if (IniFile.DbType == (int)DatabaseType.SQLite)
+            if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                 return GetAllWithDataReader();
             else
                 return GetAllWithDataTable();

@@ -44,7 +44,7 @@ namespace RalnoRa.Data
                 arParms[0] = this._currentDb.CreateParameter("@p_guid", Entity.Guid);
 
                 // On MySQL, the extension data for the entity is removed before the main row.
-                if(this._currentDb.DbType == DbDatabaseType.db_MySql)
+                if(this._currentDb.DbType == 1)
                 {
                     new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Delete(Entity);
                 }
@@ -334,7 +334,7 @@ namespace RalnoRa.Data
             arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
             // On MySQL, the extension data is saved before the main statement runs.
-            if (this._currentDb.DbType == DbDatabaseType.db_MySql)
+            if (this._currentDb.DbType == 1)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
             }
@@ -367,7 +367,7 @@ namespace RalnoRa.Data
             arParms[6] = this._currentDb.CreateParameter("@p_attributeCode", itemSerialNumber.AttributeCode);
             arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
-            if (this._currentDb.DbType == DbDatabaseType.db_MySql)
+            if (this._currentDb.DbType == 1)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
             }
@@ -412,7 +412,7 @@ namespace RalnoRa.Data
                 arParms[6] = this._currentDb.CreateParameter("@p_attributeCode", itemSerialNumber.AttributeCode);
                 arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
-                if (this._currentDb.DbType == DbDatabaseType.db_MySql)
+                if (this._currentDb.DbType == 1)
                 {
                     new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
                 }
@@ -1461,7 +1461,7 @@ namespace RalnoRa.Data
             itemSerialNumber.IsNew = false;
 
             // On MySQL, extension fields are loaded after the base columns.
-            if(this._currentDb.DbType == DbDatabaseType.db_MySql)
+            if(this._currentDb.DbType == 1)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Fill(ref itemSerialNumber);
             }
@@ -1891,7 +1891,7 @@ namespace RalnoRa.Data
         {
             // MySQL needs CONCAT. The other database type uses the || operator to build the "type
             // series/number" text.
-            var documentIdentifier = IniFile.DbType == DbDatabaseType.db_MySql
+            var documentIdentifier = IniFile.DbType == 1
                 ? @"
                                 Concat(xconfigdocumentstypes.KeyId, ' ', documentsBodys.SerieId, '/', documentsBodys.Number) "
                 : "xconfigdocumentstypes.KeyId || ' ' || documentsBodys.SerieId || '/' || documentsBodys.Number ";

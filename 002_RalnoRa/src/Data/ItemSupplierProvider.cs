@@ -103,6 +103,25 @@ namespace RalnoRa.Data
 
         #region Interface Methods
 
+        /// <summary>
+        /// The row whose table Id is the key given as text, or null when there is none.
+        /// </summary>
+        public ItemSupplier Get(string id)
+        {
+            try
+            {
+                IDbDataParameter[] param = { this._currentDb.CreateParameter("@p_id", id) };
+                List<ItemSupplier> list = GetFromDataTable("SELECT * FROM itemsupplier WHERE Id = @p_id;", param);
+
+                return list.Count > 0 ? list[0] : null;
+            }
+            catch (Exception e)
+            {
+                Log.Write(e);
+                throw e;
+            }
+        }
+
         /**
          * Retorna a lista de todos os ItemSupplier
          * */

@@ -9,7 +9,7 @@ using System.Data.Common;
 namespace RalnoRa.Data {
     /// <summary>
     /// Reads and writes LoadUnloadPlace rows through the DbUniversal it was created with. It also
-    /// keeps linked notes in step when that database is MsAccess.
+    /// keeps linked notes in step when that database is MySQL.
     /// </summary>
     public class LoadUnloadAddressProvider : IEntityProvider<LoadUnloadPlaceBE>, IEntityProvider<LoadUnloadPlaceBE, string>
     {
@@ -251,11 +251,11 @@ namespace RalnoRa.Data {
 				//Custom Delete procedure code before deletion command  - start
 				//Custom Delete procedure code before deletion command  - end
 
-                if (_currentDb.DbType == DBType.MsAccess)
+                if (_currentDb.DbType == 1)
                 {
                     // Effacer les notes liée
                     ExtendableObjectDataProvider<LoadUnloadPlaceBE> LoadUnloadPlaceBENotesProvider = new ExtendableObjectDataProvider<LoadUnloadPlaceBE>(_currentDb);
-                    // On MsAccess the linked notes are deleted before the row. If the row delete
+                    // On MySQL the linked notes are deleted before the row. If the row delete
                     // then fails, the notes are already gone. Other database types delete only the
                     // row.
                     LoadUnloadPlaceBENotesProvider.Delete(loadUnloadPlace);
@@ -393,10 +393,10 @@ namespace RalnoRa.Data {
                         loadUnloadPlace.Id = Convert.ToInt32(row[0]);
                 }
 
-                // Notes are saved only when the database is MsAccess, and only after the Id has
+                // Notes are saved only when the database is MySQL, and only after the Id has
                 // been written back, so the notes are keyed to the new row rather than to the Id
                 // the entity arrived with.
-                if (_currentDb.DbType == DBType.MsAccess)
+                if (_currentDb.DbType == 1)
                 {
                     // Enregistrer les notes
                     ExtendableObjectDataProvider<LoadUnloadPlaceBE> LoadUnloadPlaceBENotesProvider = new ExtendableObjectDataProvider<LoadUnloadPlaceBE>(_currentDb);
@@ -457,9 +457,9 @@ namespace RalnoRa.Data {
                 colParams[7] = _currentDb.CreateParameter("@p_latitude",loadUnloadPlace.Latitude);
                 colParams[8] = _currentDb.CreateParameter("@p_longitude",loadUnloadPlace.Longitude);
                 
-                 // On MsAccess the notes are saved before the row itself is updated. If the update
+                 // On MySQL the notes are saved before the row itself is updated. If the update
                  // command then throws, the notes stay saved while the row keeps its old values.
-                 if (_currentDb.DbType == DBType.MsAccess)
+                 if (_currentDb.DbType == 1)
                 {
                     // Enregistrer les notes
                     ExtendableObjectDataProvider<LoadUnloadPlaceBE> LoadUnloadPlaceBENotesProvider = new ExtendableObjectDataProvider<LoadUnloadPlaceBE>(_currentDb);

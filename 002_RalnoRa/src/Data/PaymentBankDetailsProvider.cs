@@ -30,6 +30,18 @@ namespace RalnoRa.Data
             _currentDb = context;
         }
 
+        /// <summary>
+        /// The key is the Guid as text; text that is not a Guid gives null.
+        /// </summary>
+        public PaymentBankDetail Get(string KeyId)
+        {
+            Guid guid;
+            if (!Guid.TryParse(KeyId, out guid))
+                return null;
+
+            return Get(guid);
+        }
+
         public PaymentBankDetail Get(Guid guid)
         {
             var parameters = new System.Data.Common.DbParameter[1];

@@ -889,6 +889,30 @@ namespace RalnoRa.Data
     }
 
     /// <summary>
+    /// The key is the document Guid as text; text that is not a Guid gives null.
+    /// </summary>
+    public PointsDiscountDocument Get(string KeyId)
+    {
+      Guid docGuid;
+      if (!Guid.TryParse(KeyId, out docGuid))
+      {
+        return null;
+      }
+
+      return Get(docGuid);
+    }
+
+    /// <summary>
+    /// Every points document of the live table, with its body, as GetForTypeAndSeries loads them.
+    /// </summary>
+    public List<PointsDiscountDocument> GetAll()
+    {
+      DataTable dt = this._currentDb.GetDataTable(this.GetQuery("documentsheaders"));
+
+      return GetFromDataTable(dt, false, true);
+    }
+
+    /// <summary>
     /// Obtiene un documento, de la tabla principal o de la de canceladas
     /// </summary>
     /// <param name="docGuid">Guid del documento</param>

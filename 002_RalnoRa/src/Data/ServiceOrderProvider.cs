@@ -747,9 +747,9 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_entityContractId", entity.EntityContractId)
                 };
 
-                // On PostgreSQL the extension data is saved before the main row. An exception at
+                // On MySQL the extension data is saved before the main row. An exception at
                 // either step aborts the caller's transaction.
-                if (_currentDb.DbType == DataBaseType.PostgreSQL)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<ServiceOrder> extendableDataProvider = new ExtendableObjectDataProvider<ServiceOrder>(_currentDb);
                     extendableDataProvider.Save(entity, false);
@@ -870,7 +870,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_entityContractId", entity.EntityContractId)
                 };
 
-                if (_currentDb.DbType == DataBaseType.PostgreSQL)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<ServiceOrder> extendableDataProvider = new ExtendableObjectDataProvider<ServiceOrder>(_currentDb);
                     extendableDataProvider.Save(entity, false);
@@ -923,7 +923,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_deletedDate", dateTime)
                 };
 
-                if (_currentDb.DbType == DataBaseType.PostgreSQL)
+                if (_currentDb.DbType == 1)
                 {
                     ExtendableObjectDataProvider<ServiceOrder> extendableDataProvider = new ExtendableObjectDataProvider<ServiceOrder>(_currentDb);
                     extendableDataProvider.Delete(entity);

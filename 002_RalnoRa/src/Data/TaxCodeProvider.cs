@@ -29,5 +29,33 @@ namespace RalnoRa.Data
         {
             return DataRowMapper.FillAll<XConfigTaxCodeBE>(_currentDb.GetDataTable("SELECT * FROM XConfigTaxesCodes ORDER BY TypeKeyId, KeyId;"));
         }
+
+        /// <summary>
+        /// The tax that an item's tax (an XConfigTaxesLinks id: a tax code of a tax type) stands
+        /// for in the region, through XConfigTaxesGroups; null when the region has none.
+        /// </summary>
+        public XConfigTaxesBE GetPrimaryTax(int taxLinkId, int regionId)
+        {
+            const string sql = @"SELECT XConfigTaxes.*
+                FROM XConfigTaxesLinks
+                    INNER JOIN XConfigTaxesGroups ON
+                        XConfigTaxesGroups.TaxCodeKeyId = XConfigTaxesLinks.TaxCodeKeyId and
+                        XConfigTaxesGroups.TaxTypeKeyId = XConfigTaxesLinks.TaxTypeKeyId and
+                        XConfigTaxesGroups.RegionId = @p_regionId
+                    INNER JOIN XConfigTaxes ON XConfigTaxes.Id = XConfigTaxesGroups.TaxId
+                WHERE XConfigTaxesLinks.Id = @p_linkId;";
+
+            IDbDataParameter[] parameters =
+            {
+                _currentDb.CreateParameter("@p_linkId", taxLinkId),
+                _currentDb.CreateParameter("@p_regionId", regionId)
+            };
+
+            DataRow row = _currentDb.GetDataRow(sql, parameters);
+            if (row == null)
+                return null;
+
+            return DataRowMapper.Fill(new XConfigTaxesBE(), row);
+        }
     }
 }

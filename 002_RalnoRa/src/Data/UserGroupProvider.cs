@@ -123,7 +123,7 @@ namespace RalnoRa.Data
                 // The extended data, group row and permission rows are removed in one transaction;
                 // any failure rolls all of them back and rethrows.
                 _currentDb.StartTransaction();
-                if (_currentDb.DbType == DbUniversalType.SQLLite)
+                if (_currentDb.DbType == 1)
                 {
                     // The extended data is related with the group by a constraint. We have to delete old data first.
                     new RalnoRa.Data.Providers.ExtendableObjectDataProvider<UserGroupBE>(_currentDb).Delete(userGroup);
@@ -184,9 +184,9 @@ namespace RalnoRa.Data
                 }
                 else userGroup.Id = 0;
 
-                // Extended data is written only on the embedded database and only after Id holds
+                // Extended data is written only on MySQL and only after Id holds
                 // the new value.
-                if (_currentDb.DbType == DbUniversalType.SQLLite)
+                if (_currentDb.DbType == 1)
                     new RalnoRa.Data.Providers.ExtendableObjectDataProvider<UserGroupBE>(_currentDb).Save(userGroup, false);
 
                 _currentDb.CommitTransaction();
@@ -213,7 +213,7 @@ namespace RalnoRa.Data
 
                 _currentDb.StartTransaction();
 
-                if (_currentDb.DbType == DbUniversalType.SQLLite)
+                if (_currentDb.DbType == 1)
                     new RalnoRa.Data.Providers.ExtendableObjectDataProvider<UserGroupBE>(_currentDb).Save(userGroup, false);
 
                 // Permission rows are replaced wholesale: all rows of the group are removed, then

@@ -21,6 +21,18 @@ namespace RalnoRa.Data
             _currentDb = context;
         }
 
+        /// <summary>
+        /// The key is the Guid as text; text that is not a Guid gives null.
+        /// </summary>
+        public VoucherPaymentDetail Get(string KeyId)
+        {
+            Guid guid;
+            if (!Guid.TryParse(KeyId, out guid))
+                return null;
+
+            return Get(guid);
+        }
+
         public VoucherPaymentDetail Get(Guid guid)
         {
             string sqlSentence = @"SELECT Guid, VoucherGuid, DocTypeId, DocSerieId, DocNumber, Amount FROM voucherpaymentdetail WHERE Guid = @p_guid;";
