@@ -713,13 +713,13 @@ namespace RalnoRa.Data
             .Get(entityKeyId);
 
         document.Currency = new CurrencyProvider(this._currentDb)
-            .Get(entityKeyId);
+            .Get(currencyId);
 
         document.TypeEntity = new DocumentTypeProvider(this._currentDb)
-            .Get(entityKeyId);
+            .Get(document.Type);
 
         document.SeriesEntity = new DocumentSeriesProvider(this._currentDb)
-            .Get(entityKeyId);
+            .Get(document.Series.ToString());
       }
       else
       {
