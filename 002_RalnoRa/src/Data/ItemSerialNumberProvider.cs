@@ -7,7 +7,6 @@ using RalnoRa.Utils.Localization;
 using System.Data;
 using System.Data.Common;
 using RalnoRa.Data.Providers;
-using static RalnoRa.Entities.DocumentBE;
 
 namespace RalnoRa.Data
 {
@@ -891,7 +890,7 @@ namespace RalnoRa.Data
                     // A purchase document with consignment behaviour, whose origin is not a
                     // consignment, counts in the opposite direction: its entry is treated as an
                     // exit and its exit as an entry.
-                    if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == XConfigDocumentType.Purchase))
+                    if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == (int)EDocumentType.Purchase))
                     {
                         if (stockFlow == 1)
                         {
@@ -1755,7 +1754,7 @@ namespace RalnoRa.Data
 
                             var documentType = GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == documentTypeId);
 
-                            if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == XConfigDocumentType.Purchase))
+                            if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == (int)EDocumentType.Purchase))
                             {
                                 if (stockFlow == 1)
                                 {

@@ -261,7 +261,7 @@ namespace RalnoRa.Data
                         // LastCostPrice is the fallback whenever the line itself gives no usable
                         // unit cost.
                         var s = Get( ItemStockOrder.ItemKeyId, ItemStockOrder.WarehouseId, ItemStockOrder.AttributeCode);
-                        if (documentData.DocumentType == (int)DocumentType.SalesDocument)
+                        if (documentData.DocumentType == (int)EDocumentType.SalesDocument)
                         {
                             ItemStockOrder.EntityType = 1;
                             // A line with 100 discount carries no price, so the stock's existing
@@ -289,7 +289,7 @@ namespace RalnoRa.Data
                                 ItemStockOrder.LastCostPrice = (s == null ? 0 : s.LastCostPrice);
                             }
                         }
-                        else if (documentData.DocumentType == (int)DocumentType.PurchaseDocument)
+                        else if (documentData.DocumentType == (int)EDocumentType.PurchaseDocument)
                         {
                             isPurchase = true;
                             ItemStockOrder.LastCostPrice = (s == null ? 0 : s.LastCostPrice);

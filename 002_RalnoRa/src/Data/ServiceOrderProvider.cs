@@ -1161,7 +1161,7 @@ namespace RalnoRa.Data
 
                     if (!dtRow.IsNull("RetailPrice") && !dtRow.IsNull("NetPrice"))
                     {
-                        detail.Price = new CommonStructures.Price()
+                        detail.Price = new Entities.CommonStructures.Price()
                         {
                             NetPrice = StringUtils.StringToDecimal(dtRow["NetPrice"].ToString()),
                             TaxIncludedPrice = StringUtils.StringToDecimal(dtRow["RetailPrice"].ToString())
