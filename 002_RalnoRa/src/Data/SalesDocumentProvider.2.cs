@@ -580,7 +580,7 @@ namespace RalnoRa.Data
                                 else document.OriginalStock[itemUniqueKey] += documentDetail.Quantity;
                             }
 
-                            if (XDLicence.DefaultXDProg == License.XDProg.RalnoRa_PharmacyDev && _currentDb.DbType == DbProvider.SQLite && LoadFullData)
+                            if (XDLicence.DefaultXDProg == License.XDProg.RalnoRa_PharmacyDev && _currentDb.DbType == (int)IniFile.DatabaseType.SQLite && LoadFullData)
                             {
                                 var dataProvider = new ExtendableObjectDataProvider<SalesDocumentDetail>(_currentDb);
                                 if (wasSuspended)
@@ -603,7 +603,7 @@ namespace RalnoRa.Data
                                     var childDetail = new SalesDocumentDetail();
                                     childDetail.FillFromBody(document, child);
 
-                                    if (XDLicence.DefaultXDProg == License.XDProg.RalnoRa_PharmacyDev && _currentDb.DbType == DbProvider.SQLite && LoadFullData)
+                                    if (XDLicence.DefaultXDProg == License.XDProg.RalnoRa_PharmacyDev && _currentDb.DbType == (int)IniFile.DatabaseType.SQLite && LoadFullData)
                                     {
                                         var dataProvider = new ExtendableObjectDataProvider<SalesDocumentDetail>(_currentDb);
                                         dataProvider.Fill(ref childDetail);
@@ -671,7 +671,7 @@ namespace RalnoRa.Data
 
                 // The extendable header fields are filled only for this program, on SQLite, in a
                 // full load. Suspended documents read from the suspended headers table.
-                if (XDLicence.DefaultXDProg == License.XDProg.RalnoRa_PharmacyDev && _currentDb.DbType == DbProvider.SQLite && LoadFullData)
+                if (XDLicence.DefaultXDProg == License.XDProg.RalnoRa_PharmacyDev && _currentDb.DbType == (int)IniFile.DatabaseType.SQLite && LoadFullData)
                 {
                     var dataProvider = new ExtendableObjectDataProvider<T>(_currentDb);
                     if (wasSuspended)

@@ -7,6 +7,7 @@ using RalnoRa.Entities;
 using RalnoRa.Utils;
 using RalnoRa.Data.Providers;
 using System.Data.Common;
+using CommonStructures = RalnoRa.Entities.CommonStructures;
 
 namespace RalnoRa.Data
 {

@@ -11,6 +11,7 @@ using RalnoRa.Entities.Items;
 using RalnoRa.Framework;
 using RalnoRa.License;
 using DocumentTypes = RalnoRa.Entities.EDocumentType;
+using CommonStructures = RalnoRa.Entities.CommonStructures;
 using RalnoRa.Plugins;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
@@ -300,7 +301,7 @@ namespace RalnoRa.Data
 
                 // This extra-field storage only applies under the Edv program on SQLite. The exact
                 // runtime type is compared, so subclasses of these document types are skipped.
-                if (XDLicence.DefaultXDProg == XDProg.Edv && _currentDb.DbType == DBMS.SQLITE)
+                if (XDLicence.DefaultXDProg == XDProg.Edv && _currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
                 {
                     var transactionType = transaction.GetType();
 
@@ -341,7 +342,7 @@ namespace RalnoRa.Data
                 {
                     // Update path. This is the same extra-field save as above, but the stored
                     // details are cleared first so that removed lines don't linger.
-                    if (XDLicence.DefaultXDProg == XDProg.Edv && _currentDb.DbType == DBMS.SQLITE)
+                    if (XDLicence.DefaultXDProg == XDProg.Edv && _currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
                     {
                         if (transaction.GetType() == typeof(SalesDocument))
                         {
@@ -934,7 +935,7 @@ namespace RalnoRa.Data
                         }
                     }
 
-                    if (XDLicence.DefaultXDProg == XDProg.Edv && _currentDb.DbType == DBMS.SQLITE)
+                    if (XDLicence.DefaultXDProg == XDProg.Edv && _currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
                     {
                         ExtendableObjectDataProvider<SalesDocumentDetail> provider =
                             new ExtendableObjectDataProvider<SalesDocumentDetail>(_currentDb);

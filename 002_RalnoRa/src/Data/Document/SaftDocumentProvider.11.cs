@@ -1,5 +1,4 @@
 using MySqlConnector;
-using Npgsql;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using System;

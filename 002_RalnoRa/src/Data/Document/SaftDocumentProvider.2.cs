@@ -307,7 +307,7 @@ namespace RalnoRa.Data.Document
                 // union branches.
                 var parameters = new List<IDbDataParameter>
                     {_currentDb.CreateParameter("@StartDate", startDate), _currentDb.CreateParameter("@EndDate", endDate), 
-                        _currentDb.CreateParameter("@SourceBilling", (int) SourceBilling.AccountingExportData)};
+                        _currentDb.CreateParameter("@SourceBilling", (int) DocumentSourceBilling.AccountingExportData)};
 
                 // Binds each value to the name built for the same index above, so both loops must
                 // keep walking the list in the same order.
@@ -486,10 +486,10 @@ namespace RalnoRa.Data.Document
                     if (!currentRow.IsNull("SourceBilling"))
                     {
                         var itemValue = Convert.ToInt32(currentRow["SourceBilling"].ToString());
-                        if (itemValue == (int) SourceBilling.ManuallyInvoicedDocuments ||
-                            itemValue == (int) SourceBilling.Both)
+                        if (itemValue == (int) DocumentSourceBilling.ManuallyInvoicedDocuments ||
+                            itemValue == (int) DocumentSourceBilling.Both)
                             documentHeader.SourceBilling = "M";
-                        else if (itemValue == (int) SourceBilling.IntegratedDocuments)
+                        else if (itemValue == (int) DocumentSourceBilling.IntegratedDocuments)
                             documentHeader.SourceBilling = "I";
                         else
                             documentHeader.SourceBilling = "P";

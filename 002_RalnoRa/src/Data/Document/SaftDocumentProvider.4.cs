@@ -38,7 +38,7 @@ namespace RalnoRa.Data.Document
             }
 
             // SQLite has no such setting, so this step is MySQL-only.
-            if (_currentDb.DbType == DatabaseType.Mysql)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 try
                 {
@@ -125,7 +125,7 @@ namespace RalnoRa.Data.Document
                          DocView.ProductDescription as ProductDescription, 
                          GROUP_CONCAT(OriginDB.CloseDate) AS OrderDate, 
                          GROUP_CONCAT(OriginDH.DocReference) AS OriginDocReference, 
-                         GROUP_CONCAT({(_currentDb.DbType == DatabaseType.Mysql
+                         GROUP_CONCAT({(_currentDb.DbType == (int)IniFile.DatabaseType.MySQL
                             ? "concat(OriginDH.DocumentKeyId, ' ', OriginDH.SerieId, '/', OriginDH.Number)"
                             : "OriginDH.DocumentKeyId || ' ' || OriginDH.SerieId || '/' || OriginDH.Number")}) as OriginXDReference 
                      from 
@@ -347,7 +347,7 @@ namespace RalnoRa.Data.Document
                                 {certificationNumbersStr}
                                 and invoiceType IN ({natureNames}) ) as DocView 
                              left join 
-                         DocumentsReferences as DR ON DR.DestinationBodyGuid = DocView.Guid and (DR.RelationType = {(int)DocumentReferenceType.OriginDocument} or DR.RelationType = {(int)DocumentReferenceType.OriginDocumentDraft})
+                         DocumentsReferences as DR ON DR.DestinationBodyGuid = DocView.Guid and (DR.RelationType = {(int)DocumentRelationType.ReferenceOrigin} or DR.RelationType = {(int)DocumentRelationType.Conversion})
                        LEFT JOIN 
                        ( 
                     	  SELECT distinct Guid, DocumentTypeId,SerieId,Number,CloseDate 
@@ -370,7 +370,7 @@ namespace RalnoRa.Data.Document
                 var parameters = new List<DbParameter>
                 {
                     _currentDb.CreateParameter("@StartDate", startDate),
-                    _currentDb.CreateParameter("@EndDate", endDate), _currentDb.CreateParameter("@SourceBilling", (int)SerieBillingType.Global)
+                    _currentDb.CreateParameter("@EndDate", endDate), _currentDb.CreateParameter("@SourceBilling", (int)DocumentSourceBilling.Global)
                 };
                 // Parameter names are built with the same index scheme as the placeholders above,
                 // @Nature0..n and @Certification0..n, so the two must stay in step.

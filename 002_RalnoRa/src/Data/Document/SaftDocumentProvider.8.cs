@@ -102,7 +102,7 @@ namespace RalnoRa.Data.Document
                       $"\tWHERE" +
                       $"\t\t(date(DB.CreationDate) >= '{StartDate:yyyy-MM-dd}')" +
                       $"\t\tand (date(DB.CreationDate) <= '{EndDate:yyyy-MM-dd}')" +
-                      $"            and xconfigdocumentsseries.sourcebilling <> {(int)SerieSourceBilling.WorkOrder}" +
+                      $"            and xconfigdocumentsseries.sourcebilling <> {(int)DocumentSourceBilling.WorkOrder}" +
                       $"           and xconfigdocumentsseries.certificationnumber = {Constant.SoftwareCertificateNumber} " +
                       $"\t\t\tand invoiceType in ({string.Join(",", invoiceTypes)})" +
                       $"UNION ALL SELECT" +
@@ -180,7 +180,7 @@ namespace RalnoRa.Data.Document
                       $"\tWHERE" +
                       $"\t\t(date(DB2.CreationDate) >= '{StartDate:yyyy-MM-dd}')" +
                       $"\t\t\tand (date(DB2.CreationDate) <= '{EndDate:yyyy-MM-dd}')" +
-                      $"            and xconfigdocumentsseries.sourcebilling <> {(int)SerieSourceBilling.WorkOrder}" +
+                      $"            and xconfigdocumentsseries.sourcebilling <> {(int)DocumentSourceBilling.WorkOrder}" +
                       $"           and xconfigdocumentsseries.certificationnumber = {Constant.SoftwareCertificateNumber} " +
                       $"\t\t\tand invoiceType in ({string.Join(",", invoiceTypes)})" +
                       $"UNION ALL SELECT" +
@@ -258,7 +258,7 @@ namespace RalnoRa.Data.Document
                       $"\tWHERE" +
                       $"\t\t(date(DB3.CreationDate) >= '{StartDate:yyyy-MM-dd}')" +
                       $"\t\t\tand (date(DB3.CreationDate) <= '{EndDate:yyyy-MM-dd}')" +
-                      $"            and xconfigdocumentsseries.sourcebilling <> {(int)SerieSourceBilling.WorkOrder}" +
+                      $"            and xconfigdocumentsseries.sourcebilling <> {(int)DocumentSourceBilling.WorkOrder}" +
                       $"           and xconfigdocumentsseries.certificationnumber = {Constant.SoftwareCertificateNumber} " +
                       $"\t\t\tand invoiceType in ({string.Join(",", invoiceTypes)})" +
                       $"\t) as querySaft " +
@@ -874,7 +874,7 @@ namespace RalnoRa.Data.Document
             var references = new Dictionary<string, List<DocumentIdentifier>>();
 
             // dh is the referencing document (the destination of the relation), and dh1 is the
-            // document referred to (the origin). Only relations of type HasReferenceTo are kept.
+            // document referred to (the origin). Only relations of type ReferenceOrigin are kept.
             // The same work-order, certificate and invoice-type filters are applied to the
             // referencing document's series. The same quoting rule for invoiceTypes applies as in
             // GetAODocumentsBetween. Both sides join documentsHeaders only, so references from or
@@ -900,10 +900,10 @@ namespace RalnoRa.Data.Document
                                     INNER JOIN
 	                            xconfigdocumentsseries ON dh.SerieId = xconfigdocumentsseries.Id
                             WHERE
-                                dr.RelationType = {(int)ReferenceType.HasReferenceTo} AND
+                                dr.RelationType = {(int)DocumentRelationType.ReferenceOrigin} AND
                                 date(dh.CreationDate) >= date(@startDate) and 
                                 date(dh.CreationDate) <= date(@endDate) and 
-                                xconfigdocumentsseries.sourcebilling <> {(int)SerieSourceBilling.WorkOrder} and 
+                                xconfigdocumentsseries.sourcebilling <> {(int)DocumentSourceBilling.WorkOrder} and 
                                 xconfigdocumentsseries.certificationnumber = {Constant.SoftwareCertificateNumber} and 
                                 dh.invoiceType in ({string.Join(",", invoiceTypes)})
                             GROUP BY dh.Guid , dh1.DocumentTypeId , dh1.SerieId , dh1.Number , dh1.creationDate;";

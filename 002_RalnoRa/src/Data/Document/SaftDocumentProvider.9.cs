@@ -125,7 +125,7 @@ namespace RalnoRa.Data.Document {
                " as DocView " +
                "     left join \r\n" +
                "     DocumentsReferences as DR  " +
-               "ON DR.DestinationBodyGuid = DocView.Guid and (DR.RelationType = " + (int)DocumentRelationType.IncomingConfirmation + " or DR.RelationType = " + (int)DocumentRelationType.OutgoingConfirmation + ") " +
+               "ON DR.DestinationBodyGuid = DocView.Guid and (DR.RelationType = " + (int)DocumentRelationType.ReferenceOrigin + " or DR.RelationType = " + (int)DocumentRelationType.Conversion + ") " +
                " LEFT JOIN " +
                "  ( " +
                "	  SELECT distinct Guid, DocumentTypeId,SerieId,Number,CloseDate " +

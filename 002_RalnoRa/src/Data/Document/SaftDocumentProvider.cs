@@ -121,7 +121,7 @@ WHERE
             DbParameter[] prms = new DbParameter[] {
                 _currentDb.CreateParameter("@startDate", startDate),
                 _currentDb.CreateParameter("@enddate", endDate),
-                _currentDb.CreateParameter("@relationType", DocumentReferenceRelationType.Advancement),
+                _currentDb.CreateParameter("@relationType", DocumentRelationType.Advancement),
                 };
 
             try
