@@ -1,5 +1,5 @@
-using ClosedXML.Excel;
 using RalnoRa.Utils;
+using RalnoRa.Utils.Localization;
 using RalnoRa.Entities;
 using RalnoRa.Data;
 using RalnoRa.License;
