@@ -276,13 +276,15 @@ namespace RalnoRa.Business
                 _document.Observation = docDefault.Observations;
             }
 
-            SetEntity(GetEntity("0") ?? new Entity { KeyId = "0", Name = string.Empty, IsCustomer = true }, true);
-
+            // The company's side of the transport comes first; the customer's side is set by
+            // SetEntity.
             if (_document.TypeEntity.HasUnloadPlace())
             {
                 if (SwapLoadAndUnloadAddress) SetUnloadPlace(GetDefaultLoadPlaceAddress());
                 else SetLoadPlace(GetDefaultLoadPlaceAddress());
             }
+
+            SetEntity(GetEntity("0") ?? new Entity { KeyId = "0", Name = string.Empty, IsCustomer = true }, true);
 
             RaisePropertyChanged("CurrentDocument");
             return true;
@@ -981,9 +983,9 @@ namespace RalnoRa.Business
         #region Inventory from handheld
 
         /// <summary>
-        /// Builds a stock document from a handheld document: counts and adjustments become an
-        /// inventory, entries ingoing and exits outgoing stock, in the handheld's warehouse. False
-        /// when no stock type fits or an item is unknown.
+        /// Builds a stock document from a handheld document: a count becomes a counting document,
+        /// an adjustment an inventory, entries ingoing and exits outgoing stock, in the handheld's
+        /// warehouse. False when no stock type fits or an item is unknown.
         /// </summary>
         public bool GenerateInventoryCount(MobileDocument mobileDocument)
         {
@@ -999,6 +1001,10 @@ namespace RalnoRa.Business
                     break;
                 case StockOperation.EXIT:
                     _stockFlow = StockFlow.outgoing;
+                    break;
+                case StockOperation.INVENTORY:
+                    // A count stays open until an inventory document takes it over.
+                    _stockFlow = StockFlow.count;
                     break;
                 default:
                     _stockFlow = StockFlow.inventory;

@@ -111,7 +111,7 @@ namespace RalnoRa.Business
             }
 
 
-            if (_document.TypeEntity.DocumentType == RalnoRa.Entities.EDocumentType.Sales)
+            if (_document.TypeEntity.DocumentType == (int)RalnoRa.Entities.EDocumentType.Sales)
             {
                 // Holding tax type 3 is what marks a public entity; any other value clears the
                 // flag.
@@ -683,7 +683,7 @@ namespace RalnoRa.Business
             {
                 // Purchases swap load and unload places, except the types "GAF", "GDF" and "NGT",
                 // which keep the sales layout.
-                if (_document.TypeEntity.DocumentType == RalnoRa.Entities.EDocumentType.Purchase)
+                if (_document.TypeEntity.DocumentType == (int)RalnoRa.Entities.EDocumentType.Purchase)
                 {
                     if (_document.TypeEntity.InvoiceType == "GAF")
                     {

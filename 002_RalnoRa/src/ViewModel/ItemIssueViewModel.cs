@@ -78,7 +78,7 @@ namespace RalnoRa.ViewModel
                                                     (x.RelationType == DocumentRelationType.Conversion || x.RelationType == DocumentRelationType.ReferenceOrigin));
 
                     if (_detailReference != null && _detailReference.OriginDocIdentifier.TypeEntity.StockBehaviour != DocumentStockBehaviour.DoesntAffectStock &&
-                            _detailReference.OriginDocIdentifier.TypeEntity.StockFlow != StockFlow.outgoing)
+                            _detailReference.OriginDocIdentifier.TypeEntity.StockFlow != (int)StockFlow.outgoing)
                     {
                         _originBodyGuid = _detailReference.OriginBodyGuid;
                     }
