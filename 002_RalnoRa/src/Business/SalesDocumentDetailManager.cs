@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Entities.CommonStructures;
+using RalnoRa.Framework;
 using RalnoRa.Plugins.Manager;
 using RalnoRa.Utils;
 
@@ -17,6 +19,19 @@ namespace RalnoRa.Business
         public const string ADDED = "ADDED";
         public const string MODIFIED = "MODIFIED";
         public const string SAVED = "SAVED";
+    }
+
+    /// <summary>
+    /// How an item is added to a line: validate checks the item and its stock, updateStock loads
+    /// the line's stock, force skips the checks that would refuse the item.
+    /// </summary>
+    [Flags]
+    public enum ItemDetailAdditionFlags
+    {
+        none = 0,
+        validate = 1 << 0,
+        updateStock = 1 << 1,
+        force = 1 << 2
     }
 
     /// <summary>
@@ -142,14 +157,31 @@ namespace RalnoRa.Business
         #region Setters
 
         /// <summary>
-        /// Sets the item with its group, price, tax and costs, as the document kind and the
-        /// customer's price line give them.
+        /// Sets the item (with the chosen attribute values) and its group, price, tax and costs,
+        /// as the document kind and the customer's price line give them. With validate a
+        /// discontinued item is refused unless force is given; updateStock loads the stock.
         /// </summary>
-        public bool SetItem(ItemBE item)
+        public FunctionResponse SetItem(ItemBE item, List<ItemAttributeElement> attributes = null, ItemDetailAdditionFlags flags = ItemDetailAdditionFlags.none)
         {
-            if (item == null || _detail == null)
+            var response = new FunctionResponse(true);
+
+            if (_detail == null)
             {
-                return false;
+                response.AppendError("No line is being edited.");
+                return response;
+            }
+
+            if (item == null)
+            {
+                response.AppendError("The item does not exist.");
+                return response;
+            }
+
+            bool force = (flags & ItemDetailAdditionFlags.force) != 0;
+            if ((flags & ItemDetailAdditionFlags.validate) != 0 && !force && item.Discontinued && !_documentManager.IsStock)
+            {
+                response.AppendError("The item " + item.KeyId + " is discontinued.");
+                return response;
             }
 
             _detail.Item = item;
@@ -157,35 +189,127 @@ namespace RalnoRa.Business
             _detail.ItemGroup = GlobalVars.GlobalListItemGroups?.FirstOrDefault(x => x.Id == item.GroupId);
             _detail.AverageCostPrice = item.AverageCostPrice;
             _detail.LastCostPrice = item.PurchaseNetPrice;
+            _detail.AttributesInfo = attributes != null && attributes.Count > 0
+                ? new ItemDocAttributeInfo { Attributes = attributes }
+                : null;
+            _detail.CurrentStock = null;
 
             SetTaxFromItem();
             SetPriceFromItem();
 
+            if ((flags & ItemDetailAdditionFlags.updateStock) != 0 && item.StockControl)
+            {
+                UpdateDetailStock(_detail);
+            }
+
             OnValueChanged("Item");
-            return true;
+            return response;
         }
 
-        public bool SetQuantity(decimal quantity, bool calculate, bool updateStock)
+        /// <summary>
+        /// The item of a typed code: by its key, or by a barcode (ItemsBarcodes, then the item's
+        /// own barcode). A barcode of an attribute combination gives that combination's key in
+        /// keyFormat. Null when nothing matches.
+        /// </summary>
+        public ItemBE HandleItemKeyId(string code, ref string keyFormat, bool isBarcode)
+        {
+            if (string.IsNullOrWhiteSpace(code))
+            {
+                return null;
+            }
+
+            code = code.Trim();
+
+            if (!isBarcode)
+            {
+                return FindItem(code);
+            }
+
+            DataRow row = _context.GetDataRow("SELECT ItemKeyId, ItemAttributeCode FROM ItemsBarcodes WHERE Barcode = @p_barcode LIMIT 1;",
+                _context.CreateParameter("@p_barcode", code));
+            if (row != null && !row.IsNull("ItemKeyId"))
+            {
+                ItemBE item = FindItem(row["ItemKeyId"].ToString());
+                if (item != null)
+                {
+                    string attributeCode = row.IsNull("ItemAttributeCode") ? string.Empty : row["ItemAttributeCode"].ToString();
+                    if (!string.IsNullOrEmpty(attributeCode))
+                    {
+                        keyFormat = attributeCode;
+                    }
+                    return item;
+                }
+            }
+
+            return GlobalVars.GlobalListItemBE?.FirstOrDefault(x => string.Equals(x.Barcode, code, StringComparison.InvariantCultureIgnoreCase));
+        }
+
+        private ItemBE FindItem(string keyId)
+        {
+            ItemBE item = null;
+            if (GlobalVars.GlobalDictionaryItems != null && GlobalVars.GlobalDictionaryItems.TryGetValue(keyId, out item))
+            {
+                return item;
+            }
+
+            item = GlobalVars.GlobalListItemBE?.FirstOrDefault(x => string.Equals(x.KeyId, keyId, StringComparison.InvariantCultureIgnoreCase));
+            return item ?? new ItemProvider(_context).Get(keyId);
+        }
+
+        /// <summary>
+        /// With validate, an outgoing line of a stock-controlled item may not take more than the
+        /// available stock unless the item or its warehouse allows negative stock; updateStock
+        /// loads the stock first.
+        /// </summary>
+        public bool SetQuantity(decimal quantity, bool validate, bool updateStock)
         {
             if (_detail == null)
             {
                 return false;
             }
 
-            _detail.Quantity = quantity;
-
-            if (updateStock && _detail.Item != null && _detail.Item.StockControl)
+            if ((updateStock || validate) && _detail.Item != null && _detail.Item.StockControl)
             {
                 UpdateDetailStock(_detail);
             }
 
-            if (calculate)
+            if (validate && !CanTakeQuantity(quantity))
             {
-                Calculate();
+                return false;
             }
+
+            _detail.Quantity = quantity;
+            Calculate();
 
             OnValueChanged("Quantity");
             return true;
+        }
+
+        private bool CanTakeQuantity(decimal quantity)
+        {
+            ItemBE item = _detail.Item;
+            if (item == null || !item.StockControl || _detail.StockFlow != StockFlow.outgoing || _detail.CurrentStock == null)
+            {
+                return true;
+            }
+
+            // Permission 1 always allows negative stock, 2 never; otherwise the warehouse decides.
+            bool allowNegative;
+            if (item.NegativeStockPermission == 1)
+            {
+                allowNegative = true;
+            }
+            else if (item.NegativeStockPermission == 2)
+            {
+                allowNegative = false;
+            }
+            else
+            {
+                WarehouseBE warehouse = GlobalVars.GlobalListWarehouses?.FirstOrDefault(x => x.Id == _detail.OriginWarehouse);
+                allowNegative = warehouse != null && warehouse.AllowNegativeStock;
+            }
+
+            return allowNegative || quantity <= _detail.CurrentStock.AvailableQuantity;
         }
 
         /// <summary>

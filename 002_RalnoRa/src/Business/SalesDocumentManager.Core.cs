@@ -1050,9 +1050,15 @@ namespace RalnoRa.Business
                 }
 
                 _detailManager.Init(false, false);
-                _detailManager.SetItem(item);
                 _detailManager.SetWarehouse(_defaultWarehouseId);
-                _detailManager.SetQuantity(Convert.ToDecimal(line.Quantity), true, true);
+                var added = _detailManager.SetItem(item, ItemAttributeElement.FromKey(line.AttributeCode), ItemDetailAdditionFlags.force);
+                if (!added.Success)
+                {
+                    Log.Write(added.GetErrorMessage());
+                    return false;
+                }
+                // What the handheld read is taken as it is: no stock check refuses it.
+                _detailManager.SetQuantity(Convert.ToDecimal(line.Quantity), false, true);
                 if (line.Price > 0)
                 {
                     _detailManager.SetUnitPrice(Convert.ToDecimal(line.Price));
@@ -1070,6 +1076,46 @@ namespace RalnoRa.Business
 
             Calculate();
             return true;
+        }
+
+        #endregion
+
+        #region Item auto creation
+
+        /// <summary>
+        /// A new item copied from the auto-creation model item, with its own Guid and no key; null
+        /// when auto creation is off or the model item is not found.
+        /// </summary>
+        public ItemBE NewDefaultItem()
+        {
+            if (!AllowItemAutoCreation)
+            {
+                return null;
+            }
+
+            Guid modelGuid = GlobalVars.GlobalXConfigBE.OtherConfigurations.ItemAutoCreationSettings.ItemModelGuid;
+            ItemBE model = GlobalVars.GlobalListItemBE?.FirstOrDefault(x => x.Guid == modelGuid);
+            if (model == null)
+            {
+                object keyId = _context.ExecuteScalarCommand("SELECT KeyId FROM Items WHERE Guid = @p_guid;", _context.CreateParameter("@p_guid", modelGuid));
+                if (keyId != null && keyId != DBNull.Value)
+                {
+                    model = new ItemProvider(_context).Get(keyId.ToString());
+                }
+            }
+
+            if (model == null)
+            {
+                return null;
+            }
+
+            // A deep copy, so the model item is never changed through the new one.
+            ItemBE item = Newtonsoft.Json.JsonConvert.DeserializeObject<ItemBE>(Newtonsoft.Json.JsonConvert.SerializeObject(model));
+            item.Guid = Guid.NewGuid();
+            item.SyncGuid = Guid.NewGuid();
+            item.KeyId = null;
+            item.CurrentStock = 0;
+            return item;
         }
 
         #endregion
