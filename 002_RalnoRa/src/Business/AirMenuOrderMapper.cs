@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using RalnoRa.Utils;
 using RalnoRa.Entities;
+using Localization = RalnoRa.Utils.Localization.Localization;
 
 namespace RalnoRa.Business
 {

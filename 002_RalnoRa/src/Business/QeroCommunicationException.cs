@@ -10,5 +10,10 @@ namespace RalnoRa.Business
         public QeroCommunicationException(string message) : base(message)
         {
         }
+
+        /// <summary>
+        /// The error body the service sent with a refused call; null when it sent none.
+        /// </summary>
+        public Entities.Qero.QeroProtocolError ProtocolError { get; set; }
     }
 }

@@ -8,6 +8,7 @@ using System.Web;
 using Newtonsoft.Json;
 using RalnoRa.Entities.SMS;
 using RalnoRa.Utils;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.Business.SMS
 {
