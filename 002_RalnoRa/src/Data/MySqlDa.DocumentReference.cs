@@ -1,5 +1,6 @@
 namespace RalnoRa.Data {
 	using Entities;
+	using CommonStructures = RalnoRa.Entities.CommonStructures;
 	using System;
 	using System.Collections.Generic;
 	using System.Data;

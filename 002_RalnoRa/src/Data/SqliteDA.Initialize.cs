@@ -1,4 +1,5 @@
 using System;
+using RalnoRa.Entities;
 using RalnoRa.Utils;
 
 namespace RalnoRa.Data

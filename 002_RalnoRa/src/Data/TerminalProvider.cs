@@ -149,7 +149,7 @@ namespace RalnoRa.Data
             try
             {
                 // On MySQL the extension data is removed before the terminal row.
-                if (_currentDb.DbType == DbType.MySql)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<TerminalBE>(_currentDb).Delete(terminal);
                 }
@@ -202,7 +202,7 @@ namespace RalnoRa.Data
                 _currentDb.StartTransaction();
                 // On MySQL the extension data is saved first, inside the same transaction, so a
                 // failure in the main insert rolls both back.
-                if (_currentDb.DbType == DbType.MySql)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<TerminalBE>(_currentDb).Save(terminal, false);
                 }
@@ -258,7 +258,7 @@ namespace RalnoRa.Data
             {
                 var parameters = GetParameters(terminal);
                 _currentDb.StartTransaction();
-                if (_currentDb.DbType == DbType.MySql)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<TerminalBE>(_currentDb).Save(terminal, false);
                 }
@@ -458,7 +458,7 @@ namespace RalnoRa.Data
             }
 
             TerminalSyncProvider tsp = null;
-            if (IniFile.DbType == DbType.MySql)
+            if (IniFile.DbType == (int)IniFile.DatabaseType.MySQL)
                 tsp = new TerminalSyncProvider();
 
             // Only other terminals are flagged; the current terminal, from IniFile.Terminal, is
@@ -471,7 +471,7 @@ namespace RalnoRa.Data
                     {
                         // On BackOffice a file named "<id>_lockedcards.xd" is written in the
                         // server database folder, holding the current time.
-                        if (IniFile.DbType == DbType.BackOffice)
+                        if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                         {
                             var swNotifyLocks = new StreamWriter(Constant.PathServerDatabase + termTmp.Id + "_lockedcards.xd");
                             swNotifyLocks.WriteLine(DateTime.Now.ToString());
@@ -506,7 +506,7 @@ namespace RalnoRa.Data
             }
 
             TerminalSyncProvider tsp = null;
-            if (IniFile.DbType == DbType.MySql)
+            if (IniFile.DbType == (int)IniFile.DatabaseType.MySQL)
                 tsp = new TerminalSyncProvider();
 
             // Every terminal except the current one is flagged to reload its settings.
@@ -518,7 +518,7 @@ namespace RalnoRa.Data
                     {
                         // On BackOffice the flag is a file named "<id>_config.xd" holding the
                         // current time.
-                        if (IniFile.DbType == DbType.BackOffice)
+                        if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                         {
                             var swConfig = new StreamWriter(Constant.PathServerDatabase + termTmp.Id + "_config.xd");
                             swConfig.WriteLine(DateTime.Now.ToString());
@@ -896,7 +896,7 @@ namespace RalnoRa.Data
                 // On MySQL the rows become a single multi-row INSERT, with a comma after every row
                 // but the last. Other database types get one INSERT statement per entry in a
                 // single command.
-                if (_currentDb.DbType == DbType.MySql)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     // The last row is found by comparing with the dictionary's last value, so the
                     // final tuple has no trailing comma before the statement ends.
@@ -928,7 +928,7 @@ namespace RalnoRa.Data
             }
 
             string sql;
-            if (_currentDb.DbType == DbType.MySql)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 // The VALUES list built in the loop is appended here; without this header, the
                 // MySQL text would be only the value tuples.

@@ -129,7 +129,7 @@ namespace RalnoRa.Data
                     _configProvider.Get(ci);
                     // For flat-file databases, the extendable fields of CompanyInfo are filled in
                     // as a second step, on top of what _configProvider.Get loaded.
-                    if (_currentDb.DbType == DbType.FlatFile)
+                    if (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
                     {
                         // The ref argument lets Fill replace the ci instance, so the object
                         // assigned below may be different from the one created above.
@@ -1090,7 +1090,7 @@ namespace RalnoRa.Data
 
             // The extended company data is stored separately only for flat-file databases, so only
             // those need this separate delete.
-            if (_currentDb.DbType == DbType.FlatFile)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
             {
                 new ExtendableObjectDataProvider<CompanyInfo>(_currentDb).Delete(xconf.CompanyInformation);
             }
@@ -1169,7 +1169,7 @@ namespace RalnoRa.Data
 
                 // For flat files, CompanyInformation is saved after the row, with false passed as
                 // the second argument. A null CompanyInformation is passed through as it is.
-                if (_currentDb.DbType == DbType.FlatFile)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
                     new ExtendableObjectDataProvider<CompanyInfo>(_currentDb).Save(xconf.CompanyInformation, false);
 
 
