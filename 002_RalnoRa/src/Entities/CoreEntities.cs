@@ -320,7 +320,12 @@ namespace RalnoRa.Entities
         XDSMS = 8,
         TaltaNex = 9,
         Qero = 10,
-        SIBS = 11
+        SIBS = 11,
+        SerialPort = 12,
+        TCP = 13,
+        UDP = 14,
+        ZKTeco = 15,
+        ZKTecoNet = 16
     }
 
     public static class NetworkLanguage
@@ -405,7 +410,8 @@ namespace RalnoRa.Entities
         New,
         Edit,
         Changed,
-        Merged
+        Merged,
+        Deleted
     }
     public enum RequestType
     {
@@ -616,6 +622,8 @@ namespace RalnoRa.Entities
         QeroOrigin,
         AdvancementUsed,
         IntegrationB2B,
+        IncomingConfirmation,
+        OutgoingConfirmation,
     }
     public enum DocumentRelationDirection
     {
@@ -638,7 +646,8 @@ namespace RalnoRa.Entities
         Static = 0,
         SqlQuery = 1,
         License = 2,
-        Variable = 3
+        Variable = 3,
+        Integrated = 4
     }
 }
 namespace RalnoRa.Entities.AddressFormat

@@ -29,7 +29,7 @@ namespace RalnoRa.Entities
             // A blank or whitespace display name gives an empty attribute array, never null, so
             // descriptors built from it always receive an array.
             if (!string.IsNullOrWhiteSpace(displayName))
-                this.Attributes = new Attribute[] { new DisplayNameLocalized(displayName) };
+                this.Attributes = new Attribute[] { new DisplayNameLocalizedAttribute(displayName) };
             else
                 this.Attributes = new Attribute[0];
         }

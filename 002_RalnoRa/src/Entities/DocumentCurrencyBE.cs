@@ -33,5 +33,16 @@ namespace RalnoRa.Entities
             var symbol = "'" + this.Symbol.Replace("'", string.Empty) + "'";
             return this.SymbolPosition == 1 ? symbol + " " + mask : mask + " " + symbol;
         }
+
+        /// <summary>
+        /// A copy to change without touching this one (the cached currency): the values are copied
+        /// and the custom values get their own dictionary; lists and other objects are shared.
+        /// </summary>
+        public DocumentCurrencyBE Clone()
+        {
+            var clone = (DocumentCurrencyBE)MemberwiseClone();
+            clone.CustomValues = new Dictionary<string, object>(CustomValues, StringComparer.InvariantCultureIgnoreCase);
+            return clone;
+        }
     }
 }

@@ -59,7 +59,7 @@ namespace RalnoRa.Entities
         public string EntityPostalCode { get; set; }
         public string EntityState { get; set; }
         public string EntityVat { get; set; }
-        public ExternalDocumentPrimaryKey? ExternalDocumentPrimaryKey { get; set; }
+        public ExternalDocumentPrimaryKey ExternalDocumentPrimaryKey { get; set; }
         public string ExtraDocReference { get; set; }
         /// <summary>
         /// Copies the document's values into the header row to be stored.

@@ -14,7 +14,6 @@ using Dapper;
 
 using RalnoRa.Utils;
 
-using Dapper.Contrib.Extensions;
 
 namespace RalnoRa.Entities
 {

@@ -73,6 +73,23 @@ namespace RalnoRa.Entities
             return !string.IsNullOrWhiteSpace(_attributeCode);
         }
 
+        /// <summary>
+        /// One text field per item attribute known to the program, under the key that
+        /// updateCustomValues writes the attribute's value to, named after the attribute.
+        /// </summary>
+        public IEnumerable<CustomField> GetAttributeFields()
+        {
+            var fields = new List<CustomField>();
+            if (GlobalVars.GlobalDicItemAttribute == null)
+                return fields;
+
+            foreach (ItemAttribute itemAttribute in GlobalVars.GlobalDicItemAttribute.Values)
+            {
+                fields.Add(new CustomField(ATTRIBUTE_PREFIX + itemAttribute.Id, typeof(string), null, itemAttribute.Name));
+            }
+            return fields;
+        }
+
         private void updateCustomValues()
         {
             // Keys are copied to a list first, because removing from CustomValues while

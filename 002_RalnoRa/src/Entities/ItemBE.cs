@@ -226,5 +226,16 @@ namespace RalnoRa.Entities
         public string WarningMessage { get; set; }
         public decimal WarningStock { get; set; }
         public string DefaultSupplierName { get; set; }
+
+        /// <summary>
+        /// A copy to change without touching this one (the cached item): the values are copied
+        /// and the custom values get their own dictionary; lists and other objects are shared.
+        /// </summary>
+        public ItemBE Clone()
+        {
+            var clone = (ItemBE)MemberwiseClone();
+            clone.CustomValues = new Dictionary<string, object>(CustomValues, StringComparer.InvariantCultureIgnoreCase);
+            return clone;
+        }
     }
 }

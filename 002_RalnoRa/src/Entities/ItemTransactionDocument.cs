@@ -36,7 +36,11 @@ namespace RalnoRa.Entities
         public Address LoadPlace { get; set; }
         public DateTime LoadPlaceDate { get; set; }
         public int Number { get; set; }
-        public DocumentPrimaryKey? OriginReference { get; set; }
+        /// <summary>
+        /// The document this one came from; a field, so that its Type, Series and Number are set in
+        /// place. Zeros mean no origin.
+        /// </summary>
+        public DocumentPrimaryKey OriginReference;
         public decimal PaidAmount { get; set; }
         public List<InvoicePaymentDetailsBE> PaymentDetails { get; set; }
         public PaymentTypeBE PaymentType { get; set; }
@@ -75,7 +79,7 @@ namespace RalnoRa.Entities
         public decimal DueValue { get; set; }
         public int EntityAddressId { get; set; }
         public string ExtraDocReference { get; set; }
-        public ExternalDocumentPrimaryKey? ExternalDocumentPrimaryKey { get; set; }
+        public ExternalDocumentPrimaryKey ExternalDocumentPrimaryKey { get; set; }
         public string Observation { get; set; }
         public string StatusReason { get; set; }
         public string ATDocCodeId { get; set; }

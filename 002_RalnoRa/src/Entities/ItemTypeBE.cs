@@ -7,6 +7,16 @@ namespace RalnoRa.Entities
     /// </summary>
     public class ItemTypeBE
     {
+        /// <summary>
+        /// The item types that are told apart by number (ItemBE.ItemType), with the numbers of
+        /// RalnoRa.Utils.ItemType (Service, ShipmentCosts).
+        /// </summary>
+        public enum ItemTypeEnum
+        {
+            Service = 5,
+            Freight = 10
+        }
+
         private int _initialHashCode;
         private int _id;
         private string _description;

@@ -9,5 +9,6 @@ namespace RalnoRa.Entities
     public class XBoardsBD
     {
         public int Id { get; set; }
+        public string Description { get; set; }
     }
 }

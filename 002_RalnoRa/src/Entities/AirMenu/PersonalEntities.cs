@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization.Formatters.Binary;
 using RalnoRa.Utils;
-using XDClient.Request;
 using System.Xml.Serialization;
 using System.Windows;
 using System.ComponentModel.Composition;

@@ -1,5 +1,7 @@
 namespace RalnoRa.Entities.CommonStructures
 {
+    using System;
+
     /// <summary>
     /// The reference of a document from outside the program, "KEYID SERIES/NUMBER". Setting
     /// ConcatenatedString splits it; text that does not have that form is kept as the Expression.
@@ -11,6 +13,21 @@ namespace RalnoRa.Entities.CommonStructures
         public string KeyId { get; set; }
         public string Series { get; set; }
         public int Number { get; set; }
+
+        /// <summary>
+        /// How the outside document was issued (a SourceBilling letter, e.g. "M" manual or "D"),
+        /// and when; a document issued elsewhere keeps its own creation date.
+        /// </summary>
+        public string SourceBilling { get; set; }
+        public DateTime CreationDate { get; set; }
+
+        /// <summary>
+        /// True when the reference was read as "KEYID SERIES/NUMBER".
+        /// </summary>
+        public bool IsValid
+        {
+            get { return !string.IsNullOrEmpty(KeyId); }
+        }
 
         public string ConcatenatedString
         {
