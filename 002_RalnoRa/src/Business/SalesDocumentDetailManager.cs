@@ -575,7 +575,8 @@ namespace RalnoRa.Business
             detail.TotalNetAmount = net;
             detail.TotalTaxAmount = tax;
             detail.TotalAmount = total;
-            detail.TotalIncome = net - Math.Round(detail.Quantity * detail.AverageCostPrice, 2, MidpointRounding.AwayFromZero);
+            // The line's revenue without tax, as accounting posts it to the sales account.
+            detail.TotalIncome = net;
 
             if (detail.TaxValue != null)
             {

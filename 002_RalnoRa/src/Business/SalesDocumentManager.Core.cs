@@ -809,7 +809,7 @@ namespace RalnoRa.Business
             _document.HoldingTaxAmount = Math.Round(totalNet * _document.HoldingTaxPercentage / 100m, 2, MidpointRounding.AwayFromZero);
             _document.GrossTotalAmount = grossNet + totalTax + lineDiscount + headerDiscountAmount;
             _document.TotalAmount = totalNet + totalTax + _document.ShipmentCosts + _document.ValuesAdditions - _document.ValueDeductions - _document.QeroDiscountAmount;
-            _document.TotalIncome = totalNet - _document.Details.Sum(x => x.Quantity * x.AverageCostPrice);
+            _document.TotalIncome = totalNet;
             _document.DueValue = _document.TotalAmount - _document.HoldingTaxAmount - _document.PaidAmount;
 
             RaisePropertyChanged("TotalAmount");
