@@ -1,0 +1,663 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Data
+{
+    /// <summary>
+    /// The helpers the other pieces of the provider call: line reads and writes through the data
+    /// layer of the database in use, conversion flags, suspended copies, the header extra data,
+    /// the line attributes, batches and serial numbers, and the customer checking account.
+    /// </summary>
+    public partial class SalesDocumentProvider
+    {
+        #region Document lines
+
+        /// <summary>
+        /// Inserts one line into the given table (the document lines table by default) and gives
+        /// the line its new Id.
+        /// </summary>
+        public int DocumentBodyInsert(DocumentBodyBE documentBody, string dataTable = "DocumentsBodys")
+        {
+            return _currentDb.Connection().DocumentBodyInsert(documentBody, dataTable);
+        }
+
+        /// <summary>
+        /// Reads one line by its guid from the given table (the document lines table by default).
+        /// </summary>
+        public DocumentBodyBE DocumentBodySelect(Guid documentBodyGuid, string table = "DocumentsBodys")
+        {
+            SqliteDA sqlite = _currentDb.Connection() as SqliteDA;
+            if (sqlite != null)
+                return sqlite.DocumentBodySelect(documentBodyGuid, table);
+            return ((MySqlDA)_currentDb.Connection()).DocumentBodySelect(documentBodyGuid, table);
+        }
+
+        /// <summary>
+        /// Reads every line of the document with this type, series and number from the given table.
+        /// </summary>
+        public List<DocumentBodyBE> GetAllDocumentBodyOf(int documentType, int serieId, int number, string dataTable)
+        {
+            SqliteDA sqlite = _currentDb.Connection() as SqliteDA;
+            if (sqlite != null)
+                return sqlite.GetAllDocumentBodyOf(documentType, serieId, number, dataTable);
+            return ((MySqlDA)_currentDb.Connection()).GetAllDocumentBodyOf(documentType, serieId, number, dataTable);
+        }
+
+        /// <summary>
+        /// The origin lines that the given (destination) document references, one per reference
+        /// row. With referencedQuantity the line carries the quantity the reference took over
+        /// instead of its own, which is what a save reversed when it converted the line.
+        /// </summary>
+        public List<DocumentBodyBE> GetAllDocumentBodyFromDestination(Guid destinationDocumentGuid, bool referencedQuantity)
+        {
+            var bodies = new List<DocumentBodyBE>();
+            DataTable table = _currentDb.GetDataTable(
+                @"SELECT OriginBodyGuid, Quantity FROM DocumentsReferences
+                  WHERE DestinationDocumentGuid = @p_guid AND OriginBodyGuid IS NOT NULL AND OriginBodyGuid <> '';",
+                _currentDb.CreateParameter("@p_guid", destinationDocumentGuid.ToString()));
+            if (table == null)
+                return bodies;
+
+            foreach (DataRow row in table.Rows)
+            {
+                Guid originBodyGuid;
+                if (!Guid.TryParse(row["OriginBodyGuid"].ToString(), out originBodyGuid))
+                    continue;
+
+                DocumentBodyBE body = DocumentBodySelect(originBodyGuid);
+                if (body == null)
+                    continue;
+
+                if (referencedQuantity && !row.IsNull("Quantity"))
+                    body.Quantity = StringUtils.StringToDecimal(row["Quantity"]);
+
+                bodies.Add(body);
+            }
+            return bodies;
+        }
+
+        #endregion
+
+        #region Existence, payments and suspended copies
+
+        /// <summary>
+        /// True when a stored document already has this guid.
+        /// </summary>
+        private bool TransactionExists(Guid guid)
+        {
+            object count = _currentDb.ExecuteScalarCommand("SELECT COUNT(*) FROM DocumentsHeaders WHERE Guid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", guid.ToString()));
+            return count != null && count != DBNull.Value && Convert.ToInt32(count) > 0;
+        }
+
+        /// <summary>
+        /// The receipts (payment documents) that settle the given document, as the identifiers of
+        /// the receipts. Receipts that were deleted do not count.
+        /// </summary>
+        private List<DocumentIdentifier> GetPaymentDocuments(int documentTypeId, int serieId, int number)
+        {
+            var receipts = new List<DocumentIdentifier>();
+            DataTable table = _currentDb.GetDataTable(
+                @"SELECT DISTINCT RH.DocumentTypeId, RH.SerieId, RH.Number
+                  FROM ReceiptsBodys RB INNER JOIN ReceiptsHeaders RH ON RH.Id = RB.IdHeader
+                  WHERE RB.DocumentTypeId = @p_type AND RB.SerieId = @p_serie AND RB.Number = @p_number
+                        AND IFNULL(RH.Deleted, 0) = 0;",
+                _currentDb.CreateParameter("@p_type", documentTypeId),
+                _currentDb.CreateParameter("@p_serie", serieId),
+                _currentDb.CreateParameter("@p_number", number));
+            if (table == null)
+                return receipts;
+
+            foreach (DataRow row in table.Rows)
+            {
+                receipts.Add(new DocumentIdentifier(Convert.ToInt32(row["DocumentTypeId"]), Convert.ToInt32(row["SerieId"]),
+                    Convert.ToInt32(row["Number"])));
+            }
+            return receipts;
+        }
+
+        /// <summary>
+        /// Removes the suspended copy (header and lines) of a document that is being saved for good.
+        /// </summary>
+        private void DeleteSuspendedTransaction(Guid documentGuid)
+        {
+            var guid = _currentDb.CreateParameter("@p_guid", documentGuid.ToString());
+            _currentDb.ExecuteCommand("DELETE FROM SuspendedDocumentsBodys WHERE DocumentGuid = @p_guid;", guid);
+            _currentDb.ExecuteCommand("DELETE FROM SuspendedDocumentsHeaders WHERE Guid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+        }
+
+        /// <summary>
+        /// Removes the extra information (extra costs) of the lines of a document.
+        /// </summary>
+        private void DeleteDocumentsBodysExtraInfo(Guid documentGuid)
+        {
+            _currentDb.ExecuteCommand("DELETE FROM DocumentsBodysExtraInfo WHERE DocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+        }
+
+        #endregion
+
+        #region Conversion
+
+        /// <summary>
+        /// Before the references of a document are rewritten, every document it referenced is
+        /// marked as not fully converted again.
+        /// </summary>
+        private void ClearConversionFlag(Guid destinationDocumentGuid)
+        {
+            _currentDb.ExecuteCommand(
+                @"UPDATE DocumentsHeaders SET FullyConverted = 0
+                  WHERE Guid IN (SELECT OriginDocumentGuid FROM DocumentsReferences WHERE DestinationDocumentGuid = @p_guid);",
+                _currentDb.CreateParameter("@p_guid", destinationDocumentGuid.ToString()));
+        }
+
+        /// <summary>
+        /// Marks each document referenced by the saved document as fully converted when every one
+        /// of its lines has been taken over, by references of the given kind, in at least its own
+        /// quantity; otherwise it is marked as not fully converted.
+        /// </summary>
+        private void UpdateConversionFlag(Guid destinationDocumentGuid, List<DocumentReferenceBE> references, DocumentRelationType relationType)
+        {
+            if (references == null || references.Count == 0)
+                return;
+
+            foreach (Guid originGuid in references.Select(x => x.OriginDocumentGuid).Where(x => x != Guid.Empty).Distinct())
+            {
+                object pending = _currentDb.ExecuteScalarCommand(
+                    @"SELECT COUNT(*) FROM DocumentsBodys DB
+                      WHERE DB.DocumentGuid = @p_origin
+                        AND ABS(DB.Quantity) > IFNULL((SELECT SUM(ABS(DR.Quantity)) FROM DocumentsReferences DR
+                                                       WHERE DR.OriginBodyGuid = DB.Guid AND DR.RelationType = @p_relationType), 0);",
+                    _currentDb.CreateParameter("@p_origin", originGuid.ToString()),
+                    _currentDb.CreateParameter("@p_relationType", (int)relationType));
+
+                bool fullyConverted = pending != null && pending != DBNull.Value && Convert.ToInt32(pending) == 0;
+
+                _currentDb.ExecuteCommand("UPDATE DocumentsHeaders SET FullyConverted = @p_flag WHERE Guid = @p_origin;",
+                    _currentDb.CreateParameter("@p_flag", fullyConverted),
+                    _currentDb.CreateParameter("@p_origin", originGuid.ToString()));
+            }
+        }
+
+        /// <summary>
+        /// The headers that match the condition (a WHERE clause from DocumentHeaderProvider, or
+        /// null) and are neither deleted nor fully converted. With excludePaid, documents whose
+        /// paid amount already covers their total are left out too.
+        /// </summary>
+        private List<DocumentHeaderBE> GetUnconvertedDocumentHeaders(string condition, bool excludePaid)
+        {
+            string sql = "SELECT * FROM DocumentsHeaders " + (string.IsNullOrWhiteSpace(condition) ? " WHERE 1 = 1 " : condition) +
+                         " AND IFNULL(FullyConverted, 0) = 0 AND IFNULL(Deleted, 0) = 0";
+            if (excludePaid)
+                sql += " AND IFNULL(PaidAmount, 0) < Total";
+            sql += " ORDER BY CreationDate, Number;";
+
+            var headers = new List<DocumentHeaderBE>();
+            DataTable table = _currentDb.GetDataTable(sql);
+            if (table == null)
+                return headers;
+
+            var headerProvider = new DocumentHeaderProvider(_currentDb);
+            foreach (DataRow row in table.Rows)
+                headers.Add(headerProvider.GetFromDataRow(row, false));
+            return headers;
+        }
+
+        /// <summary>
+        /// The lines of the documents that match the condition (a WHERE clause on the headers)
+        /// that are not yet fully converted, each carrying the quantity still left to convert.
+        /// </summary>
+        private List<DocumentBodyBE> GetUnconvertedLines(string condition)
+        {
+            string sql = @"SELECT DB.Guid, DB.Quantity - IFNULL((SELECT SUM(DR.Quantity) FROM DocumentsReferences DR
+                                                               WHERE DR.OriginBodyGuid = DB.Guid), 0) AS Remaining
+                           FROM DocumentsBodys DB
+                           WHERE DB.DocumentGuid IN (SELECT Guid FROM DocumentsHeaders " + (condition ?? string.Empty) + @")
+                           ORDER BY DB.Id;";
+
+            var lines = new List<DocumentBodyBE>();
+            DataTable table = _currentDb.GetDataTable(sql);
+            if (table == null)
+                return lines;
+
+            foreach (DataRow row in table.Rows)
+            {
+                decimal remaining = StringUtils.StringToDecimal(row["Remaining"]);
+                if (remaining <= 0)
+                    continue;
+
+                Guid lineGuid;
+                if (!Guid.TryParse(row["Guid"].ToString(), out lineGuid))
+                    continue;
+
+                DocumentBodyBE line = DocumentBodySelect(lineGuid);
+                if (line == null)
+                    continue;
+
+                line.Quantity = remaining;
+                lines.Add(line);
+            }
+            return lines;
+        }
+
+        #endregion
+
+        #region Header extra data
+
+        /// <summary>
+        /// Writes the document's extra header data (the entity invoiced instead of the customer
+        /// and the status) into DocumentsHeadersExtraData, replacing what was stored.
+        /// </summary>
+        private void InsertOrUpdateHeaderExtraData(ItemTransactionDocument transaction)
+        {
+            _currentDb.ExecuteCommand("DELETE FROM DocumentsHeadersExtraData WHERE Guid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", transaction.Guid.ToString()));
+
+            if (transaction.ExtraInfo == null)
+                return;
+
+            string invoiceEntity = transaction.ExtraInfo.InvoiceEntity != null ? transaction.ExtraInfo.InvoiceEntity.EntityID : null;
+            if (string.IsNullOrEmpty(invoiceEntity) && string.IsNullOrEmpty(transaction.ExtraInfo.Status))
+                return;
+
+            _currentDb.ExecuteCommand("INSERT INTO DocumentsHeadersExtraData (Guid, InvoiceEntity, Status) VALUES (@p_guid, @p_invoiceEntity, @p_status);",
+                _currentDb.CreateParameter("@p_guid", transaction.Guid.ToString()),
+                _currentDb.CreateParameter("@p_invoiceEntity", invoiceEntity ?? string.Empty),
+                _currentDb.CreateParameter("@p_status", (object)transaction.ExtraInfo.Status ?? DBNull.Value));
+        }
+
+        /// <summary>
+        /// Reads the document's extra header data back into ExtraInfo. A document without a row
+        /// keeps an empty ExtraInfo.
+        /// </summary>
+        private void FillHeaderExtraData(ItemTransactionDocument document)
+        {
+            if (document.ExtraInfo == null)
+                document.ExtraInfo = new SalesDocumentExtraInfo();
+
+            DataRow row = _currentDb.GetDataRow("SELECT InvoiceEntity, Status FROM DocumentsHeadersExtraData WHERE Guid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", document.Guid.ToString()));
+            if (row == null)
+                return;
+
+            if (!row.IsNull("Status"))
+                document.ExtraInfo.Status = row["Status"].ToString();
+
+            string invoiceEntity = row.IsNull("InvoiceEntity") ? null : row["InvoiceEntity"].ToString();
+            if (!string.IsNullOrEmpty(invoiceEntity))
+                document.ExtraInfo.InvoiceEntity = new EntityProvider(_currentDb).Get(invoiceEntity);
+        }
+
+        #endregion
+
+        #region Line attributes, batches and serial numbers
+
+        /// <summary>
+        /// The attribute values stored for a document line, in their stored order.
+        /// </summary>
+        public List<ItemAttributeElement> GetDetailAttributes(Guid detailGuid)
+        {
+            var attributes = new List<ItemAttributeElement>();
+            DataTable table = _currentDb.GetDataTable(
+                "SELECT AttributeId, AttributeValueId FROM DetailItemAttributesMapping WHERE DetailGuid = @p_guid ORDER BY ValueOrder;",
+                _currentDb.CreateParameter("@p_guid", detailGuid.ToString()));
+            if (table == null)
+                return attributes;
+
+            foreach (DataRow row in table.Rows)
+            {
+                attributes.Add(new ItemAttributeElement
+                {
+                    ItemAttributeId = Convert.ToInt32(row["AttributeId"]),
+                    ItemAttributeValueId = Convert.ToInt32(row["AttributeValueId"])
+                });
+            }
+            return attributes;
+        }
+
+        private List<ItemAttributeElement> GetDetailAttributes(SalesDocumentDetail detail)
+        {
+            return GetDetailAttributes(detail.Guid);
+        }
+
+        /// <summary>
+        /// Stores the attribute values of a line, in their order, with the line's attribute code.
+        /// </summary>
+        private void InsertDetailAttributes(SalesDocumentDetail detail)
+        {
+            if (detail.AttributesInfo == null || detail.AttributesInfo.Attributes == null || detail.AttributesInfo.Attributes.Count == 0)
+                return;
+
+            string attributeCode = ItemAttributeElement.GetKey(detail.AttributesInfo.Attributes);
+            int order = 0;
+            foreach (var attribute in detail.AttributesInfo.Attributes)
+            {
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO DetailItemAttributesMapping (DocumentGuid, DetailGuid, ItemKeyId, AttributeId, AttributeValueId, ValueOrder, AttributeCode)
+                      VALUES (@p_documentGuid, @p_detailGuid, @p_itemKeyId, @p_attributeId, @p_attributeValueId, @p_order, @p_attributeCode);",
+                    _currentDb.CreateParameter("@p_documentGuid", detail.DocumentGuid.ToString()),
+                    _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_itemKeyId", detail.ItemKeyId),
+                    _currentDb.CreateParameter("@p_attributeId", attribute.ItemAttributeId),
+                    _currentDb.CreateParameter("@p_attributeValueId", attribute.ItemAttributeValueId),
+                    _currentDb.CreateParameter("@p_order", order++),
+                    _currentDb.CreateParameter("@p_attributeCode", attributeCode));
+            }
+        }
+
+        private void DeleteDocumentDetailsAttributes(Guid documentGuid)
+        {
+            _currentDb.ExecuteCommand("DELETE FROM DetailItemAttributesMapping WHERE DocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+        }
+
+        /// <summary>
+        /// Stores which batches, and how much of each, a line moves.
+        /// </summary>
+        private void SaveBatches(SalesDocumentDetail detail)
+        {
+            if (detail.Batches == null)
+                return;
+
+            foreach (var batch in detail.Batches.Where(x => x != null && !string.IsNullOrEmpty(x.KeyId)))
+            {
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO ItemBatchDetail (DocumentGuid, DetailGuid, ItemBatchKeyId, Quantity, BatchTypeId)
+                      VALUES (@p_documentGuid, @p_detailGuid, @p_keyId, @p_quantity, @p_batchTypeId);",
+                    _currentDb.CreateParameter("@p_documentGuid", detail.DocumentGuid.ToString()),
+                    _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_keyId", batch.KeyId),
+                    _currentDb.CreateParameter("@p_quantity", batch.Quantity),
+                    _currentDb.CreateParameter("@p_batchTypeId", batch.BatchTypeId));
+            }
+        }
+
+        /// <summary>
+        /// Reads back the batches a stored line moves into the line's Batches.
+        /// </summary>
+        private void GetDetailBatches(SalesDocumentDetail detail)
+        {
+            DataTable table = _currentDb.GetDataTable(
+                @"SELECT IBD.DetailGuid, IBD.ItemBatchKeyId, IBD.Quantity, IBD.BatchTypeId, IB.Guid, IB.ItemKeyId, IB.AttributeCode,
+                         IB.ExpirationDate, IB.ProductionDate
+                  FROM ItemBatchDetail IBD
+                  LEFT JOIN ItemBatch IB ON IB.KeyId = IBD.ItemBatchKeyId AND IB.ItemKeyId = @p_itemKeyId
+                  WHERE IBD.DetailGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_itemKeyId", detail.ItemKeyId ?? string.Empty),
+                _currentDb.CreateParameter("@p_guid", detail.Guid.ToString()));
+
+            List<ItemBatch> batches;
+            detail.Batches = GetAllBatches(table).TryGetValue(detail.Guid, out batches) ? batches : new List<ItemBatch>();
+        }
+
+        private void DeleteDetailBatches(Guid documentGuid)
+        {
+            _currentDb.ExecuteCommand("DELETE FROM ItemBatchDetail WHERE DocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+        }
+
+        /// <summary>
+        /// Stores the serial numbers of a line: new serial numbers are saved first, then each one
+        /// is linked to the line.
+        /// </summary>
+        private void SaveSerialNumbers(SalesDocumentDetail detail)
+        {
+            if (detail.ListItemSerialNumber == null)
+                return;
+
+            foreach (var serialNumber in detail.ListItemSerialNumber.Where(x => x != null))
+            {
+                if (serialNumber.IsNew)
+                {
+                    _itemSerialNumberProvider.Save(serialNumber, true);
+                    serialNumber.IsNew = false;
+                }
+
+                _currentDb.ExecuteCommand(
+                    @"DELETE FROM ItemSerialNumberDetail WHERE DetailGuid = @p_detailGuid AND SerialNumberGuid = @p_serialGuid;",
+                    _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_serialGuid", serialNumber.Guid.ToString()));
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO ItemSerialNumberDetail (DetailGuid, SerialNumberGuid, SerialNumberType)
+                      VALUES (@p_detailGuid, @p_serialGuid, @p_type);",
+                    _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_serialGuid", serialNumber.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_type", serialNumber.SerialNumberType != null ? (object)serialNumber.SerialNumberType.Id : DBNull.Value));
+            }
+        }
+
+        #endregion
+
+        #region Document details data (full load)
+
+        /// <summary>
+        /// Everything hanging off the lines of a document, read in one go as named tables:
+        /// "references", "attributes", "batches", "serialNumbers", "ItemIssues" and
+        /// "extraTableReferences". Without a full load only the references are read.
+        /// </summary>
+        private List<DataTable> GetDocumentDetailsData(Guid documentGuid, bool loadFullData, bool wasSuspended)
+        {
+            string bodiesTable = wasSuspended ? "SuspendedDocumentsBodys" : "DocumentsBodys";
+            var tables = new List<DataTable>();
+
+            Func<string, string, DataTable> read = (name, sql) =>
+            {
+                DataTable table = _currentDb.GetDataTable(sql, _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+                if (table != null)
+                {
+                    table.TableName = name;
+                    tables.Add(table);
+                }
+                return table;
+            };
+
+            read("references", "SELECT * FROM DocumentsReferences WHERE DestinationDocumentGuid = @p_guid;");
+
+            if (!loadFullData)
+                return tables;
+
+            read("attributes", "SELECT DetailGuid, AttributeId, AttributeValueId, ValueOrder FROM DetailItemAttributesMapping WHERE DocumentGuid = @p_guid ORDER BY DetailGuid, ValueOrder;");
+            read("batches",
+                @"SELECT IBD.DetailGuid, IBD.ItemBatchKeyId, IBD.Quantity, IBD.BatchTypeId, IB.Guid, IB.ItemKeyId, IB.AttributeCode,
+                         IB.ExpirationDate, IB.ProductionDate
+                  FROM ItemBatchDetail IBD
+                  LEFT JOIN " + bodiesTable + @" DB ON DB.Guid = IBD.DetailGuid
+                  LEFT JOIN ItemBatch IB ON IB.KeyId = IBD.ItemBatchKeyId AND IB.ItemKeyId = DB.ItemKeyId
+                  WHERE IBD.DocumentGuid = @p_guid;");
+            read("serialNumbers",
+                @"SELECT SND.DetailGuid, SND.SerialNumberGuid FROM ItemSerialNumberDetail SND
+                  INNER JOIN " + bodiesTable + @" DB ON DB.Guid = SND.DetailGuid
+                  WHERE DB.DocumentGuid = @p_guid;");
+            read("extraTableReferences", "SELECT * FROM DocumentExtraFieldReference WHERE DocGuid = @p_guid;");
+
+            return tables;
+        }
+
+        /// <summary>
+        /// The attribute values of each line, by line guid, from the "attributes" table.
+        /// </summary>
+        private Dictionary<Guid, List<ItemAttributeElement>> GetAllAttributes(DataTable table)
+        {
+            var result = new Dictionary<Guid, List<ItemAttributeElement>>();
+            if (table == null)
+                return result;
+
+            foreach (DataRow row in table.Rows)
+            {
+                Guid detailGuid;
+                if (!Guid.TryParse(row["DetailGuid"].ToString(), out detailGuid))
+                    continue;
+
+                List<ItemAttributeElement> list;
+                if (!result.TryGetValue(detailGuid, out list))
+                    result[detailGuid] = list = new List<ItemAttributeElement>();
+
+                list.Add(new ItemAttributeElement
+                {
+                    ItemAttributeId = Convert.ToInt32(row["AttributeId"]),
+                    ItemAttributeValueId = Convert.ToInt32(row["AttributeValueId"])
+                });
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The batches of each line, by line guid, from the "batches" table.
+        /// </summary>
+        private Dictionary<Guid, List<ItemBatch>> GetAllBatches(DataTable table)
+        {
+            var result = new Dictionary<Guid, List<ItemBatch>>();
+            if (table == null)
+                return result;
+
+            foreach (DataRow row in table.Rows)
+            {
+                Guid detailGuid;
+                if (!Guid.TryParse(row["DetailGuid"].ToString(), out detailGuid))
+                    continue;
+
+                var batch = new ItemBatch
+                {
+                    KeyId = row["ItemBatchKeyId"].ToString(),
+                    Quantity = StringUtils.StringToDecimal(row["Quantity"]),
+                    BatchTypeId = row.IsNull("BatchTypeId") ? 0 : Convert.ToInt32(row["BatchTypeId"])
+                };
+                Guid batchGuid;
+                if (!row.IsNull("Guid") && Guid.TryParse(row["Guid"].ToString(), out batchGuid))
+                    batch.Guid = batchGuid;
+                if (!row.IsNull("ItemKeyId"))
+                    batch.ItemKeyId = row["ItemKeyId"].ToString();
+                if (!row.IsNull("AttributeCode"))
+                    batch.AttributeCode = row["AttributeCode"].ToString();
+                if (!row.IsNull("ExpirationDate"))
+                    batch.ExpirationDate = Convert.ToDateTime(row["ExpirationDate"]);
+                if (!row.IsNull("ProductionDate"))
+                    batch.ProductionDate = Convert.ToDateTime(row["ProductionDate"]);
+
+                List<ItemBatch> list;
+                if (!result.TryGetValue(detailGuid, out list))
+                    result[detailGuid] = list = new List<ItemBatch>();
+                list.Add(batch);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The serial numbers of each line, by line guid, from the "serialNumbers" table; each
+        /// serial number is read whole through the serial number provider.
+        /// </summary>
+        private Dictionary<Guid, List<ItemSerialNumber>> GetAllSerialNumbers(DataTable table)
+        {
+            var result = new Dictionary<Guid, List<ItemSerialNumber>>();
+            if (table == null)
+                return result;
+
+            foreach (DataRow row in table.Rows)
+            {
+                Guid detailGuid, serialGuid;
+                if (!Guid.TryParse(row["DetailGuid"].ToString(), out detailGuid) || !Guid.TryParse(row["SerialNumberGuid"].ToString(), out serialGuid))
+                    continue;
+
+                ItemSerialNumber serialNumber = _itemSerialNumberProvider.Get(serialGuid);
+                if (serialNumber == null)
+                    continue;
+
+                List<ItemSerialNumber> list;
+                if (!result.TryGetValue(detailGuid, out list))
+                    result[detailGuid] = list = new List<ItemSerialNumber>();
+                list.Add(serialNumber);
+            }
+            return result;
+        }
+
+        #endregion
+
+        #region Checking account
+
+        /// <summary>
+        /// Debit for a flow of 1 and credit for a flow of 2, the values CheckingAccountFlow holds.
+        /// A rectifying document (FRT, RTF) moves the account the other way from the document it
+        /// rectifies when its total is negative.
+        /// </summary>
+        private int SetRectifyingTransactionDueValue(ItemTransactionDocument transaction)
+        {
+            int flow = transaction.TypeEntity.CheckingAccountFlow;
+            if (transaction.TotalAmount < 0)
+            {
+                if (flow == 1)
+                    return 2;
+                if (flow == 2)
+                    return 1;
+            }
+            return flow;
+        }
+
+        /// <summary>
+        /// Writes the document's line in the customer checking account (D for debit, C for
+        /// credit), replacing the line it had. The amount is the document's due value, or its
+        /// total when nothing is due, always positive: the type carries the sign.
+        /// </summary>
+        private bool SendToCheckingAccount(DocumentHeaderBE doc, CheckingAccountType type, string description, Entity entity, bool isNew)
+        {
+            try
+            {
+                if (!isNew)
+                    DeleteFromCheckingAccount(doc);
+
+                decimal amount = doc.DueValue != 0 ? doc.DueValue : doc.Total;
+
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO CheckingAccountCustomers
+                        (CustomerKeyId, CustomerName, RegisterDate, ExpirationDate, SerieId, DocNumber, Description, Total, Type, CurrencyId, DocumentTypeId, CurrencyRate)
+                      VALUES
+                        (@p_customerKeyId, @p_customerName, @p_registerDate, @p_expirationDate, @p_serieId, @p_docNumber, @p_description, @p_total, @p_type, @p_currencyId, @p_documentTypeId, @p_currencyRate);",
+                    _currentDb.CreateParameter("@p_customerKeyId", doc.EntityKeyId),
+                    _currentDb.CreateParameter("@p_customerName", entity != null && !string.IsNullOrEmpty(entity.Name) ? entity.Name : (doc.EntityDescription ?? string.Empty)),
+                    _currentDb.CreateParameter("@p_registerDate", doc.CreationDate),
+                    _currentDb.CreateParameter("@p_expirationDate", doc.DueDate == DateTime.MinValue ? doc.CreationDate : doc.DueDate),
+                    _currentDb.CreateParameter("@p_serieId", doc.SerieId),
+                    _currentDb.CreateParameter("@p_docNumber", doc.Number),
+                    _currentDb.CreateParameter("@p_description", description ?? string.Empty),
+                    _currentDb.CreateParameter("@p_total", Math.Abs(amount)),
+                    _currentDb.CreateParameter("@p_type", type == CheckingAccountType.Credit ? "C" : "D"),
+                    _currentDb.CreateParameter("@p_currencyId", doc.CurrencyId == 0 ? 1 : doc.CurrencyId),
+                    _currentDb.CreateParameter("@p_documentTypeId", doc.DocumentTypeId),
+                    _currentDb.CreateParameter("@p_currencyRate", doc.CurrencyRate == 0 ? 1 : doc.CurrencyRate));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Removes the document's line from the customer checking account.
+        /// </summary>
+        private void DeleteFromCheckingAccount(DocumentHeaderBE doc)
+        {
+            _currentDb.ExecuteCommand(
+                "DELETE FROM CheckingAccountCustomers WHERE DocumentTypeId = @p_type AND SerieId = @p_serie AND DocNumber = @p_number;",
+                _currentDb.CreateParameter("@p_type", doc.DocumentTypeId),
+                _currentDb.CreateParameter("@p_serie", doc.SerieId),
+                _currentDb.CreateParameter("@p_number", doc.Number));
+        }
+
+        #endregion
+
+        /// <summary>
+        /// A credit note paid by MB WAY, whose payment has to be refunded through MB WAY.
+        /// </summary>
+        private bool IsDocumentMBWayAndCreditNote(string invoiceType, string paymentMechanism)
+        {
+            return invoiceType == "NC" && paymentMechanism == PaymentMechanism.MW.ToString();
+        }
+    }
+}
