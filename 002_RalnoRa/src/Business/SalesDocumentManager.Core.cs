@@ -233,6 +233,13 @@ namespace RalnoRa.Business
                 return false;
             }
 
+            // The terminal may name its own series for this document type.
+            DocDefaultsConfig docDefault = GetDocDefaults(_document.Type);
+            if (docDefault != null && docDefault.SerieId != 0 && docDefault.SerieId != _document.Series)
+            {
+                SetSeries(docDefault.SerieId);
+            }
+
             DateTime now = DateTime.Now;
             _document.OsDate = now;
             _document.LastChange = now;
@@ -249,10 +256,14 @@ namespace RalnoRa.Business
                 _document.CloseUserId = salesman.Id;
             }
 
+            if (docDefault != null && docDefault.SalesmanId != 0)
+            {
+                SetSalesmanId(docDefault.SalesmanId);
+            }
+
             // Payment defaults: the terminal's type for this document type, else the first one;
             // the first mode that is paid at once.
             PaymentTypeBE paymentType = null;
-            DocDefaultsConfig docDefault = GetDocDefaults(_document.Type);
             if (docDefault != null && docDefault.PaymentTypeId != 0)
             {
                 paymentType = _paymentTypeList.FirstOrDefault(x => x.Id == docDefault.PaymentTypeId);
@@ -378,7 +389,8 @@ namespace RalnoRa.Business
         }
 
         /// <summary>
-        /// A number can only be given to a document not saved yet, and never below 1.
+        /// A number can only be given to a document not saved yet, and never below 1; Save keeps
+        /// it unless the counter has already passed it.
         /// </summary>
         public override bool SetNumber(int number)
         {
@@ -908,7 +920,9 @@ namespace RalnoRa.Business
             {
                 if (isNew)
                 {
-                    _document.Number = GetNextNumber(_document.Type, _document.Series, out DateTime createDate);
+                    // A number given beforehand is kept when no later one was issued meanwhile;
+                    // otherwise the document takes the counter's next number.
+                    _document.Number = Math.Max(_document.Number, GetNextNumber(_document.Type, _document.Series, out DateTime createDate));
                     if (_document.CreateDate.Date < createDate)
                     {
                         _document.CreateDate = createDate;
