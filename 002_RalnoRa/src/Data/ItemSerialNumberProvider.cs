@@ -7,7 +7,6 @@ using RalnoRa.Utils.Localization;
 using System.Data;
 using System.Data.Common;
 using RalnoRa.Data.Providers;
-using static RalnoRa.Entities.DocumentBE;
 
 namespace RalnoRa.Data
 {
@@ -44,7 +43,7 @@ namespace RalnoRa.Data
                 arParms[0] = this._currentDb.CreateParameter("@p_guid", Entity.Guid);
 
                 // On MySQL, the extension data for the entity is removed before the main row.
-                if(this._currentDb.DbType == DbDatabaseType.db_MySql)
+                if(this._currentDb.DbType == 1)
                 {
                     new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Delete(Entity);
                 }
@@ -334,7 +333,7 @@ namespace RalnoRa.Data
             arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
             // On MySQL, the extension data is saved before the main statement runs.
-            if (this._currentDb.DbType == DbDatabaseType.db_MySql)
+            if (this._currentDb.DbType == 1)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
             }
@@ -367,7 +366,7 @@ namespace RalnoRa.Data
             arParms[6] = this._currentDb.CreateParameter("@p_attributeCode", itemSerialNumber.AttributeCode);
             arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
-            if (this._currentDb.DbType == DbDatabaseType.db_MySql)
+            if (this._currentDb.DbType == 1)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
             }
@@ -412,7 +411,7 @@ namespace RalnoRa.Data
                 arParms[6] = this._currentDb.CreateParameter("@p_attributeCode", itemSerialNumber.AttributeCode);
                 arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
-                if (this._currentDb.DbType == DbDatabaseType.db_MySql)
+                if (this._currentDb.DbType == 1)
                 {
                     new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
                 }
@@ -891,7 +890,7 @@ namespace RalnoRa.Data
                     // A purchase document with consignment behaviour, whose origin is not a
                     // consignment, counts in the opposite direction: its entry is treated as an
                     // exit and its exit as an entry.
-                    if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == XConfigDocumentType.Purchase))
+                    if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == (int)EDocumentType.Purchase))
                     {
                         if (stockFlow == 1)
                         {
@@ -1461,7 +1460,7 @@ namespace RalnoRa.Data
             itemSerialNumber.IsNew = false;
 
             // On MySQL, extension fields are loaded after the base columns.
-            if(this._currentDb.DbType == DbDatabaseType.db_MySql)
+            if(this._currentDb.DbType == 1)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Fill(ref itemSerialNumber);
             }
@@ -1755,7 +1754,7 @@ namespace RalnoRa.Data
 
                             var documentType = GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == documentTypeId);
 
-                            if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == XConfigDocumentType.Purchase))
+                            if (orderStockBehavior == StockBehaviour.Consignment && originalOrderStockBehavior != StockBehaviour.Consignment && (documentType != null && documentType.DocumentType == (int)EDocumentType.Purchase))
                             {
                                 if (stockFlow == 1)
                                 {
@@ -1891,7 +1890,7 @@ namespace RalnoRa.Data
         {
             // MySQL needs CONCAT. The other database type uses the || operator to build the "type
             // series/number" text.
-            var documentIdentifier = IniFile.DbType == DbDatabaseType.db_MySql
+            var documentIdentifier = IniFile.DbType == 1
                 ? @"
                                 Concat(xconfigdocumentstypes.KeyId, ' ', documentsBodys.SerieId, '/', documentsBodys.Number) "
                 : "xconfigdocumentstypes.KeyId || ' ' || documentsBodys.SerieId || '/' || documentsBodys.Number ";
