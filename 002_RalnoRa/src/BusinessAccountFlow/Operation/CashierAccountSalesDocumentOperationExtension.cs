@@ -3,7 +3,6 @@ namespace RalnoRa.BusinessAccountFlow.Operation
     using System;
     using RalnoRa.Entities;
     using RalnoRa.Utils;
-    using RalnoRa.Utils.Integration;
 
     /// <summary>
     /// Ledger row for a sales payment. It is not marked manual and carries the sales document's

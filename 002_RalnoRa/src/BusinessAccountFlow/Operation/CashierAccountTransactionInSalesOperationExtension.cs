@@ -3,7 +3,6 @@ namespace RalnoRa.BusinessAccountFlow.Operation
     using System;
     using RalnoRa.Entities;
     using RalnoRa.Utils;
-    using RalnoRa.Utils.Integration;
 
     /// <summary>
     /// Ledger row for a cash inlet or outlet made inside a sales document. Unlike a plain sales
