@@ -713,13 +713,13 @@ namespace RalnoRa.Data
             .Get(entityKeyId);
 
         document.Currency = new CurrencyProvider(this._currentDb)
-            .Get(entityKeyId);
+            .Get(currencyId);
 
         document.TypeEntity = new DocumentTypeProvider(this._currentDb)
-            .Get(entityKeyId);
+            .Get(document.Type);
 
         document.SeriesEntity = new DocumentSeriesProvider(this._currentDb)
-            .Get(entityKeyId);
+            .Get(document.Series.ToString());
       }
       else
       {
@@ -886,6 +886,30 @@ namespace RalnoRa.Data
       {
         return -1;
       }
+    }
+
+    /// <summary>
+    /// The key is the document Guid as text; text that is not a Guid gives null.
+    /// </summary>
+    public PointsDiscountDocument Get(string KeyId)
+    {
+      Guid docGuid;
+      if (!Guid.TryParse(KeyId, out docGuid))
+      {
+        return null;
+      }
+
+      return Get(docGuid);
+    }
+
+    /// <summary>
+    /// Every points document of the live table, with its body, as GetForTypeAndSeries loads them.
+    /// </summary>
+    public List<PointsDiscountDocument> GetAll()
+    {
+      DataTable dt = this._currentDb.GetDataTable(this.GetQuery("documentsheaders"));
+
+      return GetFromDataTable(dt, false, true);
     }
 
     /// <summary>
