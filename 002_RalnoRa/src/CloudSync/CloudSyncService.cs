@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.ComponentModel;
 using RalnoRa.Utils.CloudSync;
+using Localization = RalnoRa.Utils.Localization;
 
 namespace RalnoRa.CloudSync
 {
