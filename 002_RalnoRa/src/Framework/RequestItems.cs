@@ -1,40 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RalnoRa.Utils;
 
 namespace RalnoRa.Framework
 {
-    public enum LabelPosition
-    {
-        Top = 0,
-        Left = 1,
-        Right = 2,
-        None = 3,
-    }
-
-    public enum DataRequestItemHeight
-    {
-        Small = 0,
-        Normal = 1,
-        Large = 2,
-        XL = 3,
-    }
-
-    public enum ItemTemplate
-    {
-        Default = 0,
-        DirectoryChooserCombo = 1,
-        FileChooserCombo = 2,
-        Password = 3,
-        MultiLine = 4,
-    }
-
-    public enum ItemGroupOrientation
-    {
-        Horizontal = 0,
-        Vertical = 1,
-    }
-
     /// <summary>
     /// One entry of a data request form (MessageDispatcher.RequestData, task settings): a caption
     /// and how it is laid out. The host draws the form and writes the answers back into the items.
@@ -69,6 +39,11 @@ namespace RalnoRa.Framework
             get { return _allowEdit; }
             set { _allowEdit = value; }
         }
+
+        /// <summary>
+        /// The form may only close once this item has an answer.
+        /// </summary>
+        public bool IsRequired { get; set; }
     }
 
     /// <summary>

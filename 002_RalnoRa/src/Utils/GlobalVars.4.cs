@@ -230,7 +230,7 @@ namespace RalnoRa.Utils
 
         public static Dictionary<string, Dictionary<string, object>> GlobalDictionaryItemBarcodes = null;
 
-        public static Dictionary<Guid, ExtenderTypeBE> GlobalDictionaryExtConn = null;
+        public static Dictionary<string, ExtenderTypeBE> GlobalDictionaryExtConn = null;
 
         /// <summary>
         /// Outer keys compare case-insensitively under the invariant culture, so "Items" and
@@ -607,7 +607,7 @@ namespace RalnoRa.Utils
 
         public static EInvoicingSettings GlobalEInvoicingConfig = null;
 
-        public static List<XConfigEquipmentsBrandsBE> GlobalDictionaryEquipmentBrand = null;
+        public static Dictionary<string, XConfigEquipmentsBrandsBE> GlobalDictionaryEquipmentBrand = null;
 
         public static List<XConfigEquipmentModelsBE> GlobalDicEquipmentModel = null;
 
@@ -657,7 +657,7 @@ namespace RalnoRa.Utils
 
         public static List<PrinterListItemBE> GlobalListPrinterVars = null;
 
-        public static Object[][] GlobalDictDok = null;
+        public static Dictionary<string, string> GlobalDictDok = null;
 
         /// <summary>
         /// If true all printing will be redirectoed to print queue files

@@ -22,7 +22,7 @@ namespace RalnoRa.Utils
         /// Plain returns the text itself. MD5UTF8 always hashes the UTF-8 bytes; the other kinds use
         /// the given encoding, or the system default when it is null.
         /// </summary>
-        public static string GetHash(string text, HashType hashType, Encoding encoding = null)
+        public static string GetHash(this string text, HashType hashType, Encoding encoding = null)
         {
             if (hashType == HashType.Plain)
                 return text;

@@ -52,7 +52,7 @@ namespace RalnoRa.Utils
     public class DisplayNameLocalizedAttribute : DisplayNameAttribute
     {
         private readonly LocalizedText _text;
-        private readonly LocalizedText? _description;
+        private readonly string[] _args;
 
         public DisplayNameLocalizedAttribute(int phraseId)
         {
@@ -60,16 +60,13 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
-        /// description is an optional longer text (a phrase id written as text, or literal text);
-        /// null leaves the property without one.
+        /// A phrase with arguments: DisplayNameLocalized(id, "1") fills the phrase's {0} with "1"
+        /// (e.g. "Price {0}" gives "Price 1"). Null or no arguments give the plain phrase.
         /// </summary>
-        public DisplayNameLocalizedAttribute(int phraseId, string description)
+        public DisplayNameLocalizedAttribute(int phraseId, params string[] args)
         {
             _text = new LocalizedText(phraseId);
-            if (description != null)
-            {
-                _description = new LocalizedText(description);
-            }
+            _args = args;
         }
 
         public DisplayNameLocalizedAttribute(string text)
@@ -79,9 +76,13 @@ namespace RalnoRa.Utils
 
         public int PhraseId { get { return _text.PhraseId; } }
 
-        public override string DisplayName { get { return _text.Text; } }
-
-        public string Description { get { return _description.HasValue ? _description.Value.Text : null; } }
+        public override string DisplayName
+        {
+            get
+            {
+                return _args != null && _args.Length > 0 ? Language.Translate(_text.PhraseId, _args) : _text.Text;
+            }
+        }
     }
 
     /// <summary>

@@ -348,6 +348,7 @@ namespace RalnoRa.Utils
         Large = 2,
         ExtraLarge = 3,
         Dynamic = 4,
+        XL = ExtraLarge,
     }
 
     public enum DateTimeFunctions

@@ -50,6 +50,14 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// StringToDecimal called on text ("12,5".StringToDecimal()).
+        /// </summary>
+        public static decimal StringToDecimal(this string value)
+        {
+            return StringToDecimal((object)value);
+        }
+
+        /// <summary>
         /// Like StringToDecimal, but text that is not a number gives 0.
         /// </summary>
         public static decimal StringToDecimalIgnoreErrors(string value)
@@ -58,7 +66,7 @@ namespace RalnoRa.Utils
             return TryGetDecimal(value, out result) ? result : 0m;
         }
 
-        public static bool TryGetDecimal(string value, out decimal result)
+        public static bool TryGetDecimal(this string value, out decimal result)
         {
             return decimal.TryParse(Normalize(value), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out result);
         }

@@ -72,5 +72,39 @@ namespace RalnoRa.Utils.Localization
 
             return key + ":TRANSLATE";
         }
+
+        /// <summary>
+        /// The Portuguese name of a program function (the name commands and shortcuts are stored
+        /// under). A name written with its phrase id ("Function.1234" or "1234") is given as that
+        /// id, so TranslateFunction can translate it; any other name already is the Portuguese one.
+        /// </summary>
+        public static string PTFunction(string functionName)
+        {
+            if (string.IsNullOrWhiteSpace(functionName))
+            {
+                return string.Empty;
+            }
+
+            string name = functionName.Trim();
+            int dot = name.LastIndexOf('.');
+            string tail = dot >= 0 ? name.Substring(dot + 1) : name;
+            int phraseId;
+            return int.TryParse(tail, out phraseId) ? phraseId.ToString() : name;
+        }
+
+        /// <summary>
+        /// The caption of a function in the current language: a phrase id is translated, a
+        /// Portuguese name has no phrase of its own and is shown as it is.
+        /// </summary>
+        public static string TranslateFunction(string ptFunction)
+        {
+            if (string.IsNullOrEmpty(ptFunction))
+            {
+                return string.Empty;
+            }
+
+            int phraseId;
+            return int.TryParse(ptFunction, out phraseId) ? Translate(phraseId) : ptFunction;
+        }
     }
 }

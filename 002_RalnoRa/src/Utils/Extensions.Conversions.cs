@@ -1,0 +1,66 @@
+using System;
+using Newtonsoft.Json;
+
+namespace RalnoRa.Utils
+{
+    /// <summary>
+    /// Conversions the providers and entities call on values: Unix times, JSON text and flags
+    /// read from the database.
+    /// </summary>
+    public static partial class Extensions
+    {
+        /// <summary>
+        /// The local time of a Unix time (seconds since 1970-01-01 UTC); the receiver only selects
+        /// the method, as with ToUnix.
+        /// </summary>
+        public static DateTime FromUnix(this DateTime date, long seconds)
+        {
+            return _unixEpoch.AddSeconds(seconds).ToLocalTime();
+        }
+
+        /// <summary>
+        /// The object as JSON text (Json.NET defaults).
+        /// </summary>
+        public static string ToJson(this object value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
+
+        /// <summary>
+        /// The object JSON text describes; default(T) for blank text.
+        /// </summary>
+        public static T ToObject<T>(this string json)
+        {
+            if (string.IsNullOrWhiteSpace(json))
+            {
+                return default(T);
+            }
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        /// <summary>
+        /// A flag as the database returns it: a bool, a number (not zero is true) or text
+        /// (StringUtils.StringToBool). Null and DBNull are false.
+        /// </summary>
+        public static bool GetBoolean(this object value)
+        {
+            if (value == null || value is DBNull)
+            {
+                return false;
+            }
+            if (value is bool)
+            {
+                return (bool)value;
+            }
+            if (value is string)
+            {
+                return StringUtils.StringToBool((string)value);
+            }
+            if (value is IConvertible)
+            {
+                return Convert.ToDecimal(value) != 0m;
+            }
+            return StringUtils.StringToBool(value.ToString());
+        }
+    }
+}
