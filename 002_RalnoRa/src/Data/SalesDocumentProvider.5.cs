@@ -652,6 +652,98 @@ namespace RalnoRa.Data
 
         #endregion
 
+        #region Digital archive folders of the payments
+
+        private const string PaymentsFolderName = "Payments";
+        private const string PaymentsFolderCaption = "Pagamentos";
+
+        /// <summary>
+        /// The folder of the document's payments in the digital archive: a system folder under
+        /// the document's own folder (named by its guid, captioned with its identifier), which
+        /// sits at the root. When parentId names an existing folder (the parent of a payment
+        /// folder already built), that folder is the answer. A missing document folder is
+        /// created. A missing payments folder is created when saveFolders is set, and otherwise
+        /// returned in memory only (Id 0), for the caller to save once a file needs it.
+        /// </summary>
+        private DigitalArchiveDirectory VerifyDocumentTreeFolders(int parentId, DigitalArchiveDirectoryProvider directoryProvider,
+            ItemTransactionDocument transaction, bool saveFolders = false)
+        {
+            if (parentId > 0)
+            {
+                DigitalArchiveDirectory given = directoryProvider.Get(parentId);
+                if (given != null)
+                    return given;
+            }
+
+            string documentFolderName = transaction.Guid.ToString();
+            string documentCaption = string.IsNullOrEmpty(transaction.DocumentIdentifier) ? documentFolderName : transaction.DocumentIdentifier;
+
+            DigitalArchiveDirectory documentFolder = directoryProvider.Get(documentFolderName, typeof(ItemTransactionDocument), documentCaption)
+                ?? directoryProvider.CreateFolderWithParent<ItemTransactionDocument>(documentCaption, null, documentFolderName);
+            if (documentFolder == null)
+                return null;
+
+            DigitalArchiveDirectory paymentsFolder = directoryProvider.Get(PaymentsFolderName, documentFolder.Id, typeof(ItemTransactionDocument));
+            if (paymentsFolder != null)
+                return paymentsFolder;
+
+            if (saveFolders)
+                return directoryProvider.CreateFolderWithParent<ItemTransactionDocument>(PaymentsFolderCaption, documentFolder, PaymentsFolderName);
+
+            Guid folderIdentifier = Guid.NewGuid();
+            return new DigitalArchiveDirectory
+            {
+                Id = 0,
+                FolderIdentifier = folderIdentifier,
+                Name = PaymentsFolderName,
+                Caption = PaymentsFolderCaption,
+                IdParent = documentFolder.Id,
+                Path = documentFolder.Path + "/" + folderIdentifier,
+                Type = typeof(ItemTransactionDocument),
+                CreationUserId = -1,
+                PermissionType = 0,
+                SystemFolder = true
+            };
+        }
+
+        /// <summary>
+        /// Makes sure a payment's folder is stored under the payments folder and returns the
+        /// stored folder. A folder already stored is moved under the payments folder, and its
+        /// caption updated, when they differ; a new one is inserted there.
+        /// </summary>
+        private DigitalArchiveDirectory VerifyPaymentFolder(DigitalArchiveDirectoryProvider directoryProvider, DigitalArchiveDirectory paymentsFolder,
+            DigitalArchiveDirectory paymentFolder)
+        {
+            DigitalArchiveDirectory stored = paymentFolder.FolderIdentifier == Guid.Empty ? null : directoryProvider.Get(paymentFolder.FolderIdentifier);
+            if (stored != null)
+            {
+                if (stored.IdParent != paymentsFolder.Id || stored.Caption != paymentFolder.Caption)
+                {
+                    stored.IdParent = paymentsFolder.Id;
+                    stored.Path = paymentsFolder.Path + "/" + stored.FolderIdentifier;
+                    stored.Caption = paymentFolder.Caption;
+                    directoryProvider.Save(stored, false);
+                }
+                return stored;
+            }
+
+            if (paymentFolder.FolderIdentifier == Guid.Empty)
+                paymentFolder.FolderIdentifier = Guid.NewGuid();
+            if (string.IsNullOrEmpty(paymentFolder.Name))
+                paymentFolder.Name = paymentFolder.FolderIdentifier.ToString();
+            if (paymentFolder.Type == null)
+                paymentFolder.Type = typeof(PaymentBankDetail);
+            paymentFolder.IdParent = paymentsFolder.Id;
+            paymentFolder.Path = paymentsFolder.Path + "/" + paymentFolder.FolderIdentifier;
+            paymentFolder.CreationUserId = -1;
+            paymentFolder.PermissionType = 0;
+
+            directoryProvider.Save(paymentFolder, true);
+            return directoryProvider.Get(paymentFolder.FolderIdentifier) ?? paymentFolder;
+        }
+
+        #endregion
+
         /// <summary>
         /// A credit note paid by MB WAY, whose payment has to be refunded through MB WAY.
         /// </summary>
