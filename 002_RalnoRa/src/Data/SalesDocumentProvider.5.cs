@@ -751,5 +751,14 @@ namespace RalnoRa.Data
         {
             return invoiceType == "NC" && paymentMechanism == PaymentMechanism.MW.ToString();
         }
+
+        /// <summary>
+        /// Refunds through MB WAY the payment of the document the credit note references. Gives
+        /// "Success" when the refund went through, and otherwise the reason it was not done.
+        /// </summary>
+        private string GetPaymentDetailToRefundMBWay(ItemTransactionDocument transaction, DocumentReferenceBE reference)
+        {
+            return new PaymentMBWayDetail().IsRefundSucceeded(transaction, reference);
+        }
     }
 }
