@@ -506,6 +506,29 @@ namespace RalnoRa.Data.Providers
             return result;
         }
 
+        public bool Delete(MBReference Entity)
+        {
+            #region logic
+
+            string sql = "Delete from MBReferences where Guid = @p_guid;";
+
+            try
+            {
+                DbParameter[] param = new DbParameter[] { _currentDb.CreateParameter("@p_guid", Entity.Guid) };
+
+                _currentDb.ExecuteCommand(sql, param);
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                throw ex;
+            }
+
+            #endregion
+
+            return true;
+        }
+
         public bool DeleteReceipt(Guid receiptGuid)
         {
             #region logic

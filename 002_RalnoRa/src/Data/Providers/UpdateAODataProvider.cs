@@ -173,7 +173,7 @@ namespace RalnoRa.Data.Providers
                 // The SQLite dialect spells the conflict clause "INSERT OR IGNORE"; the default
                 // text uses "INSERT IGNORE". Rows that hit an existing key are skipped, not
                 // overwritten.
-                if (IniFile.DbType == (int)DataAccess.LiteDb)
+                if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                 {
                     query = @"
                                     INSERT OR IGNORE INTO xconfigregions (Id,KeyId,CountryId,Description) VALUES (@p_regionId0,'NS',244,'Não sujeito');
@@ -197,7 +197,7 @@ namespace RalnoRa.Data.Providers
                                     INSERT IGNORE INTO xconfigtaxesgroups(taxcodeid, taxtypekeyid, regionid, taxid)
                                     select @p_taxCodeId1, 'IVA', @p_regionId, @p_taxId1 from xconfigtaxes
                                     where TaxCode = @p_taxCode and taxtype = @p_taxType and tax = @p_tax and ExemptionKeyId = @p_taxExemptionKeyId limit 1;";
-                if (IniFile.DbType == (int)DataAccess.LiteDb)
+                if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                 {
                     query = @"INSERT OR IGNORE INTO xconfigtaxescodes(id, description) values(@p_taxCodeId1, @p_taxCodeDescription);
                                 INSERT OR IGNORE INTO XConfigTaxesTypes(KeyId, Description) values ('IVA','Imposto Valor Acrescentado');                                    
@@ -419,7 +419,7 @@ namespace RalnoRa.Data.Providers
             int nregion = GetNextFreeTaxRegion();
             // With an empty onconflict the text reads "INSERT  IGNORE"; the doubled space has no
             // effect on the SQL.
-            string onconflict = IniFile.DbType == (int)DataAccess.LiteDb ? "OR" : string.Empty;
+            string onconflict = IniFile.DbType == (int)IniFile.DatabaseType.SQLite ? "OR" : string.Empty;
             string query = $"INSERT {onconflict} IGNORE INTO xconfigregions (Id,KeyId,CountryId,Description) VALUES (@p_regionId0,'RS',244,'Regime Simplificado');\r\n" +
                 $"                                   INSERT {onconflict} IGNORE INTO XConfigTaxesTypes(KeyId, Description) values ('IVA','Imposto Valor Acrescentado');";
 
