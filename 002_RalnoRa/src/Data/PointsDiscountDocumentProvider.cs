@@ -6,6 +6,7 @@ using System.Linq;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
+using Localization = RalnoRa.Utils.Localization.Localization;
 
 namespace RalnoRa.Data
 {
