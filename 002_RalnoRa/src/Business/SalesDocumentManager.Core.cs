@@ -791,8 +791,10 @@ namespace RalnoRa.Business
                 decimal lineNetAfterLineDiscount = SalesDocumentDetailManager.ApplyDiscounts(lineGrossNet, detail.DiscountPercent);
 
                 grossNet += lineGrossNet;
-                lineDiscount += lineGrossNet - lineNetAfterLineDiscount;
-                headerDiscountAmount += lineNetAfterLineDiscount - detail.TotalNetAmount;
+                if (headerDiscount != 0)
+                {
+                    headerDiscountAmount += lineNetAfterLineDiscount - detail.TotalNetAmount;
+                }
                 totalNet += detail.TotalNetAmount;
                 totalTax += detail.TotalTaxAmount;
 
@@ -810,6 +812,10 @@ namespace RalnoRa.Business
                 tax.TaxAmount += detail.TotalTaxAmount;
                 tax.TaxTotalAmount += detail.TotalAmount;
             }
+
+            // What the lines lost to their own discounts; with tax-included prices this also
+            // takes the cents of working the net out of the price with tax.
+            lineDiscount = grossNet - totalNet - headerDiscountAmount;
 
             _document.Taxes = taxes.Values.ToList();
             _document.GrossTotalNetAmount = grossNet;
