@@ -396,6 +396,68 @@ namespace RalnoRa.Data
             detail.Batches = GetAllBatches(table).TryGetValue(detail.Guid, out batches) ? batches : new List<ItemBatch>();
         }
 
+        /// <summary>
+        /// Narrows the batches of an origin line to the ones a converting line took over: only
+        /// the batches the converting line also carries are kept, each with no more than the
+        /// quantity the converting line moves of it. The orders then generated for the origin
+        /// line undo exactly what was converted.
+        /// </summary>
+        private void GetConvertedBatches(SalesDocumentDetail detail, SalesDocumentDetail referencedDetail)
+        {
+            if (referencedDetail.Batches == null || referencedDetail.Batches.Count == 0)
+                return;
+
+            var converted = new List<ItemBatch>();
+            if (detail.Batches != null)
+            {
+                foreach (var batch in referencedDetail.Batches)
+                {
+                    var taken = detail.Batches.FirstOrDefault(x => x != null && x.KeyId == batch.KeyId);
+                    if (taken == null)
+                        continue;
+
+                    if (Math.Abs(taken.Quantity) < Math.Abs(batch.Quantity))
+                        batch.Quantity = Math.Sign(batch.Quantity) * Math.Abs(taken.Quantity);
+                    converted.Add(batch);
+                }
+            }
+            referencedDetail.Batches = converted;
+        }
+
+        /// <summary>
+        /// The same narrowing for every origin line of a stored document: each origin line is
+        /// paired, through the stored references, with the document's line that converted it.
+        /// </summary>
+        private void GetConvertedBatches(List<SalesDocumentDetail> originDetails, List<SalesDocumentDetail> documentDetails)
+        {
+            if (originDetails == null || documentDetails == null || documentDetails.Count == 0)
+                return;
+
+            DataTable references = _currentDb.GetDataTable(
+                "SELECT OriginBodyGuid, DestinationBodyGuid FROM DocumentsReferences WHERE DestinationDocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentDetails[0].DocumentGuid.ToString()));
+            if (references == null)
+                return;
+
+            foreach (var origin in originDetails)
+            {
+                foreach (DataRow row in references.Rows)
+                {
+                    Guid originGuid, destinationGuid;
+                    if (!Guid.TryParse(row["OriginBodyGuid"].ToString(), out originGuid) || originGuid != origin.Guid
+                        || !Guid.TryParse(row["DestinationBodyGuid"].ToString(), out destinationGuid))
+                        continue;
+
+                    var converting = documentDetails.FirstOrDefault(x => x.Guid == destinationGuid);
+                    if (converting != null)
+                    {
+                        GetConvertedBatches(converting, origin);
+                        break;
+                    }
+                }
+            }
+        }
+
         private void DeleteDetailBatches(Guid documentGuid)
         {
             _currentDb.ExecuteCommand("DELETE FROM ItemBatchDetail WHERE DocumentGuid = @p_guid;",
