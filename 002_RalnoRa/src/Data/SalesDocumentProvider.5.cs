@@ -714,6 +714,64 @@ namespace RalnoRa.Data
 
         #endregion
 
+        #region Business account ledger
+
+        /// <summary>
+        /// Posts each bank payment of the document (a cheque, transfer ... whose bank detail names
+        /// a business account) to that account, one movement per payment, marked as not yet
+        /// deposited. The movement goes to the opposite side of the document type's cashier flow,
+        /// as the cashier movements of the document do; those are posted by the business account
+        /// flow, not here. A deleted document, or a type that moves no money, posts nothing.
+        /// </summary>
+        private void GenerateLedger(ItemTransactionDocument transaction)
+        {
+            if (transaction.Deleted || transaction.PaymentDetails == null || transaction.TypeEntity == null)
+                return;
+
+            BalanceTypes balanceType = transaction.TypeEntity.CashierFlow.GetInverse();
+            if (balanceType == BalanceTypes.none)
+                return;
+
+            foreach (var payment in transaction.PaymentDetails)
+            {
+                var bankDetail = payment.PaymentBankDetail;
+                if (bankDetail == null || bankDetail.Guid == Guid.Empty || bankDetail.BusinessAccountId <= 0)
+                    continue;
+
+                decimal amount = bankDetail.Amount != 0 ? bankDetail.Amount : payment.Total;
+
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO BusinessAccountLedger
+                        (Amount, BalanceType, BusinessAccountId, CreationDate, CurrencyId, CurrencyRate, DocumentNumber, DocumentSerieId, DocumentTypeId,
+                         EntityKeyId, EntityType, IsPending, IsManual, PaymentDate, Comments, CreationUserId, DocReferences, DocumentGuid, PaymentDetailGuid,
+                         DocumentIsDeposited, PaymentTypeId)
+                      VALUES
+                        (@p_amount, @p_balanceType, @p_accountId, @p_creationDate, @p_currencyId, @p_currencyRate, @p_number, @p_serieId, @p_typeId,
+                         @p_entityKeyId, @p_entityType, 0, 0, @p_paymentDate, @p_comments, @p_userId, @p_docReferences, @p_documentGuid, @p_paymentDetailGuid,
+                         0, @p_paymentTypeId);",
+                    _currentDb.CreateParameter("@p_amount", Math.Abs(amount)),
+                    _currentDb.CreateParameter("@p_balanceType", (int)(amount < 0 ? balanceType.GetInverse() : balanceType)),
+                    _currentDb.CreateParameter("@p_accountId", bankDetail.BusinessAccountId),
+                    _currentDb.CreateParameter("@p_creationDate", transaction.CreateDate),
+                    _currentDb.CreateParameter("@p_currencyId", payment.CurrencyId == 0 ? 1 : payment.CurrencyId),
+                    _currentDb.CreateParameter("@p_currencyRate", payment.CurrencyRate == 0 ? 1 : payment.CurrencyRate),
+                    _currentDb.CreateParameter("@p_number", transaction.Number),
+                    _currentDb.CreateParameter("@p_serieId", transaction.Series),
+                    _currentDb.CreateParameter("@p_typeId", transaction.Type),
+                    _currentDb.CreateParameter("@p_entityKeyId", string.IsNullOrEmpty(transaction.EntityId) ? "0" : transaction.EntityId),
+                    _currentDb.CreateParameter("@p_entityType", transaction.TypeEntity.EntityType),
+                    _currentDb.CreateParameter("@p_paymentDate", bankDetail.DeferredDate == DateTime.MinValue ? transaction.CreateDate : bankDetail.DeferredDate),
+                    _currentDb.CreateParameter("@p_comments", (transaction.DocumentIdentifier + " - " + bankDetail.PaymentMechanism).Trim(' ', '-')),
+                    _currentDb.CreateParameter("@p_userId", transaction.SalesManId),
+                    _currentDb.CreateParameter("@p_docReferences", transaction.DocumentIdentifier ?? string.Empty),
+                    _currentDb.CreateParameter("@p_documentGuid", transaction.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_paymentDetailGuid", bankDetail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_paymentTypeId", payment.PaymentTypeId));
+            }
+        }
+
+        #endregion
+
         #region Digital archive folders of the payments
 
         private const string PaymentsFolderName = "Payments";
