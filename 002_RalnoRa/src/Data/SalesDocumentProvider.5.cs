@@ -880,5 +880,39 @@ namespace RalnoRa.Data
         {
             return new PaymentMBWayDetail().IsRefundSucceeded(transaction, reference);
         }
+
+        /// <summary>
+        /// Refunds through Guita the payment of the document a credit note paid by Guita
+        /// references. Any other document needs no refund and succeeds at once. The refund fails
+        /// when the origin has no stored Guita payment, when the credit note exceeds what was
+        /// paid, or when the wallet does not accept it ("Aceitado"); the error then says why.
+        /// </summary>
+        private FunctionResponse GetPaymentDetailToRefundGuita(ItemTransactionDocument transaction, DocumentReferenceBE reference)
+        {
+            var response = new FunctionResponse(true);
+            if (transaction.InvoiceType != "NC" || transaction.PaymentType == null
+                || transaction.PaymentType.PaymentMechanism != PaymentMechanism.GA.ToString())
+                return response;
+
+            DataRow payment = _currentDb.GetDataRow("SELECT TransactionId, Amount FROM Guitapaymentdetails WHERE DocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", reference.OriginDocumentGuid.ToString()));
+            Guid transactionId;
+            if (payment == null || !Guid.TryParse(payment["TransactionId"].ToString(), out transactionId))
+            {
+                response.AppendError("Pagamento Guita do documento de origem não encontrado.");
+                return response;
+            }
+
+            if (transaction.TotalAmount > StringUtils.StringToDecimal(payment["Amount"]))
+            {
+                response.AppendError("O valor a devolver excede o valor pago com Guita.");
+                return response;
+            }
+
+            string status = new PaymentGuitaDetail().RefundPayment(transactionId);
+            if (status != "Aceitado")
+                response.AppendError(string.IsNullOrEmpty(status) ? "Devolução Guita não aceite." : status);
+            return response;
+        }
     }
 }
