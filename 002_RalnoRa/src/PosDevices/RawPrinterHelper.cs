@@ -42,5 +42,25 @@ namespace RalnoRa.PosDevices
 				return false;
 			}
 		}
+
+		/// <summary>Writes to the open port; false (logged) when it is not open or fails</summary>
+		public static bool WriteLpt(byte[] data)
+		{
+			if (!IsLptOpen())
+			{
+				return false;
+			}
+			try
+			{
+				_lptStream.Write(data, 0, data.Length);
+				_lptStream.Flush();
+				return true;
+			}
+			catch (Exception ex)
+			{
+				Log.Write(ex);
+				return false;
+			}
+		}
 	}
 }

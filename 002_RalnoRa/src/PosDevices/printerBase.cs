@@ -426,10 +426,18 @@ namespace RalnoRa.PosDevices
 					}
 					else
 					{
-						PrintScriptCmdDefault(out scriptFunction, out scriptValue, textLine);
+						PrintScriptCmdExtra(out scriptFunction, out scriptValue, commandName, commandValue, textLine);
 					}
 					break;
 			}
+		}
+
+		/// <summary>
+		/// A command the engine does not know: a printer may carry out commands of its own here.
+		/// </summary>
+		protected virtual void PrintScriptCmdExtra(out string scriptFunction, out string scriptValue, string commandName, string commandValue, string textLine)
+		{
+			PrintScriptCmdDefault(out scriptFunction, out scriptValue, textLine);
 		}
 
 		/// <summary>While printing to the queue, a command line is kept as it was written</summary>
