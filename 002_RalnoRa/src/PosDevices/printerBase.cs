@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 
@@ -146,7 +147,10 @@ namespace RalnoRa.PosDevices
 			return defaultValue ?? string.Empty;
 		}
 
-		/// <summary>Replaces every [$NAME] of the script variables in the text</summary>
+		/// <summary>
+		/// Replaces every [$NAME] of the script variables in the text, whatever the case of NAME
+		/// ([$Value] and [$VALUE] alike).
+		/// </summary>
 		protected string GetPrintingVarsValue(string scriptValue)
 		{
 			if (scriptValue == null || _printingVars == null)
@@ -157,7 +161,8 @@ namespace RalnoRa.PosDevices
 			{
 				if (_printingVars[i].VarName != null)
 				{
-					scriptValue = scriptValue.Replace("[$" + _printingVars[i].VarName.Trim().ToUpper() + "]", _printingVars[i].VarValue ?? string.Empty);
+					scriptValue = Regex.Replace(scriptValue, Regex.Escape("[$" + _printingVars[i].VarName.Trim() + "]"),
+						(_printingVars[i].VarValue ?? string.Empty).Replace("$", "$$"), RegexOptions.IgnoreCase);
 				}
 			}
 			return scriptValue;
