@@ -12,9 +12,10 @@ namespace RalnoRa.Data
     {
         /// <summary>
         /// A boolean column as either database returns it: bool, a number (non-zero is true), a
-        /// bit value as bytes, or text ("1", "true", "-1"). Null and DBNull are false.
+        /// bit value as bytes, or text ("1", "true", "-1"). Null and DBNull are false. Also callable
+        /// on the value itself (row["Column"].GetBoolean()).
         /// </summary>
-        public static bool GetBoolean(object value)
+        public static bool GetBoolean(this object value)
         {
             if (value == null || value == DBNull.Value)
                 return false;

@@ -163,6 +163,27 @@ namespace  RalnoRa.Data
                             PRIMARY KEY (Id)
                         );
 
+                    CREATE TABLE IF NOT EXISTS AccountCategory
+                        (
+                            Id INT NOT NULL,
+                            `ParentId` INT NOT NULL DEFAULT 0,
+                            `Name` VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `PictureId` VARCHAR(50) NULL,
+                            `ThumbId` VARCHAR(50) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS AccountHeading
+                        (
+                            Id INT NOT NULL,
+                            `Name` VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `PictureId` VARCHAR(50) NULL,
+                            `ThumbId` VARCHAR(50) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
                     CREATE TABLE IF NOT EXISTS Appointment
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
