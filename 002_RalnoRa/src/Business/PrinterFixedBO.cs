@@ -1,3 +1,4 @@
+using System;
 using System.Drawing.Printing;
 using RalnoRa.Data;
 using RalnoRa.Entities;
@@ -48,7 +49,16 @@ namespace RalnoRa.Business
         /// </summary>
         public void CreateDefaultOsPrinter()
         {
-            string port = new PrinterSettings().PrinterName ?? string.Empty;
+            string port = string.Empty;
+            try
+            {
+                port = new PrinterSettings().PrinterName ?? string.Empty;
+            }
+            catch (Exception ex)
+            {
+                // No printing system (e.g. no CUPS under Mono): the printer is added without a port.
+                Log.Write(ex);
+            }
             DokPrinter printer = new DokPrinter
             {
                 Description = string.IsNullOrEmpty(port) ? GetPrinterDriverString(OsPrinterDriverId) : port,
