@@ -3,7 +3,6 @@ using RalnoRa.Entities;
 using RalnoRa;
 
 using Dapper;
-using DataSyncerModelClasses;
 using RalnoRa.DataSync.Syncers;
 
 namespace RalnoRa.Entities

@@ -7,7 +7,7 @@ namespace RalnoRa.Entities
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
-    public class SalesDocumentDetail : ExtendableObject
+    public class SalesDocumentDetail : DocumentDetail
     {
 
         public ItemDocAttributeInfo AttributesInfo { get; set; }
@@ -67,15 +67,10 @@ namespace RalnoRa.Entities
         public bool HasComponents { get; set; }
         public decimal HoldingTaxPercentage { get; set; }
         public bool IsNewSupplierItemKeyId { get; set; }
-        public ItemBE Item { get; set; }
         public List<ItemAttributeElement> ItemAttributes { get; set; }
         public ItemGroupBE ItemGroup { get; set; }
-        public List<ItemIssue> ItemIssues { get; set; }
-        public string ItemKeyId { get; set; }
         public List<ItemSerialNumber> ListItemSerialNumber { get; set; }
-        public int OriginWarehouse { get; set; }
         public Price Price { get; set; }
-        public decimal Quantity { get; set; }
         /// <summary>
         /// Adds a status flag to the line.
         /// </summary>

@@ -32,7 +32,7 @@ namespace RalnoRa.Entities
         public bool ClosedTuesdays { get; set; }
         public bool ClosedWednesdays { get; set; }
         public string CompanyID { get; set; }
-        public string CompanyInformation { get; set; }
+        public CompanyInfo CompanyInformation { get; set; }
         public bool CustomerFields { get; set; }
         public bool CustomerLineDiscount { get; set; }
         public Guid DatabaseIdentifier { get; set; }
