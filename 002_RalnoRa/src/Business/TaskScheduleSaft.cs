@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalnoRa.Entities;
+using RalnoRa.Enumerations;
 using RalnoRa.Extendable_Interfaces;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
