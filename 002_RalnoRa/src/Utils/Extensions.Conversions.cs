@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace RalnoRa.Utils
 {
@@ -19,11 +20,16 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
-        /// The object as JSON text (Json.NET defaults).
+        /// The object as JSON text (Json.NET defaults); a contract resolver, when given, chooses
+        /// what is written.
         /// </summary>
-        public static string ToJson(this object value)
+        public static string ToJson(this object value, IContractResolver resolver = null)
         {
-            return JsonConvert.SerializeObject(value);
+            if (resolver == null)
+            {
+                return JsonConvert.SerializeObject(value);
+            }
+            return JsonConvert.SerializeObject(value, new JsonSerializerSettings { ContractResolver = resolver });
         }
 
         /// <summary>

@@ -332,7 +332,7 @@ namespace RalnoRa.Utils
 
         public static List<object[]> GlobalListBoardZone = null;
 
-        public static List<object[]> GlobalListAppointments = null;
+        public static List<AppointmentBE> GlobalListAppointments = null;
 
         public static List<SalesZone> GlobalListSalesZones = null;
 

@@ -98,7 +98,7 @@ namespace RalnoRa.Utils
         /// "1", "-1", "true", "yes", "sim", "s" and "y" (any case) are true; anything else,
         /// including null, is false. Other numbers count as true when not zero.
         /// </summary>
-        public static bool StringToBool(string value)
+        public static bool StringToBool(this string value)
         {
             if (string.IsNullOrWhiteSpace(value))
             {
