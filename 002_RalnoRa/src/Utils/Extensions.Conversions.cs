@@ -5,8 +5,7 @@ using Newtonsoft.Json.Serialization;
 namespace RalnoRa.Utils
 {
     /// <summary>
-    /// Conversions the providers and entities call on values: Unix times, JSON text and flags
-    /// read from the database.
+    /// Conversions the providers and entities call on values: Unix times and JSON text.
     /// </summary>
     public static partial class Extensions
     {
@@ -42,31 +41,6 @@ namespace RalnoRa.Utils
                 return default(T);
             }
             return JsonConvert.DeserializeObject<T>(json);
-        }
-
-        /// <summary>
-        /// A flag as the database returns it: a bool, a number (not zero is true) or text
-        /// (StringUtils.StringToBool). Null and DBNull are false.
-        /// </summary>
-        public static bool GetBoolean(this object value)
-        {
-            if (value == null || value is DBNull)
-            {
-                return false;
-            }
-            if (value is bool)
-            {
-                return (bool)value;
-            }
-            if (value is string)
-            {
-                return StringUtils.StringToBool((string)value);
-            }
-            if (value is IConvertible)
-            {
-                return Convert.ToDecimal(value) != 0m;
-            }
-            return StringUtils.StringToBool(value.ToString());
         }
     }
 }
