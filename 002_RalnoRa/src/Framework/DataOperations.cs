@@ -22,5 +22,9 @@ namespace RalnoRa.Framework
         /// PartialUpdate has no display name, so it is not shown in the list.
         /// </summary>
         PartialUpdate = 16,
+        /// <summary>
+        /// The name the report library gives Create.
+        /// </summary>
+        Insert = Create,
     }
 }

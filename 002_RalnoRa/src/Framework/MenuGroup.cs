@@ -20,11 +20,11 @@ namespace RalnoRa.Framework
             _items = new List<MenuItem>();
         }
 
-        public MenuGroup(string key, string caption) : base()
+        public MenuGroup(string id, string name) : base()
         {
             _items = new List<MenuItem>();
-            _key = key;
-            _caption = caption;
+            _key = id;
+            _caption = name;
         }
 
         public string Key { get => _key; set => _key = value; }

@@ -78,12 +78,12 @@ namespace RalnoRa.Framework
         /// <param name="messageBoxText">A System.String that specifies the text to display.</param>
         /// <param name="caption">A System.String that specifies the text to display in the title bar of the message box.</param>
         /// <param name="button">A System.Windows.MessageBoxButton value that specifies the buttons to display in the message box.</param>
-        /// <param name="icon">A System.Windows.MessageBoxImage value that specifies the icon to display in the message box. This icon also determines the sound that is used when the messagebox is displayed.</param>
+        /// <param name="image">A System.Windows.MessageBoxImage value that specifies the icon to display in the message box. This icon also determines the sound that is used when the messagebox is displayed.</param>
         /// <returns>A System.Windows.MessageBoxResult value that specifies which message box button is clicked by the user.</returns>
-        public static MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageImage icon)
+        public static MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageImage image)
         {
             if (_dispatcher != null)
-                return _dispatcher.Show(messageBoxText, caption, button, icon);
+                return _dispatcher.Show(messageBoxText, caption, button, image);
 
             return MessageResult.None;
         }

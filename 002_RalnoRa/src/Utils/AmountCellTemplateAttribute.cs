@@ -10,11 +10,11 @@ namespace RalnoRa.Utils
     {
         /// <summary>
         /// The currency field names another property of the row whose value supplies the currency
-        /// for this amount.
+        /// for this amount (the report library calls it currencyPropertyName).
         /// </summary>
-        public AmountWithCurrencyFieldCellTemplateAttribute(string currencyField) : base(isCellTemplate: true)
+        public AmountWithCurrencyFieldCellTemplateAttribute(string currencyField = null, string currencyPropertyName = null) : base(isCellTemplate: true)
         {
-            this._parameters.CurrencyField = currencyField;
+            this._parameters.CurrencyField = currencyField ?? currencyPropertyName;
         }
 
         private const string _dataTemplate = "cell_amount_w_currencyField";

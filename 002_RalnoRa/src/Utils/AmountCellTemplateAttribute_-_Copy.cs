@@ -216,14 +216,17 @@ namespace RalnoRa.Utils
         private string _dataTemplate = "cell_date";
         /// <summary>
         /// JustTimeValue only takes effect when isDateTime is true; a date-only column always uses
-        /// "cell_date".
+        /// "cell_date". The report library names the same choices otherwise: isHour is
+        /// JustTimeValue, withTime is isDateTime, withDays false (with time) shows the time alone,
+        /// and timeVisibility false shows the date alone.
         /// </summary>
-        public DateCellTemplateAttribute(bool isDateTime = false, bool JustTimeValue = false)
+        public DateCellTemplateAttribute(bool isDateTime = false, bool JustTimeValue = false, bool isHour = false,
+            bool withTime = false, bool withDays = true, bool timeVisibility = true)
         {
-            if (isDateTime)
+            if ((isDateTime || withTime) && timeVisibility)
             {
                 _dataTemplate = "cell_dateTime";
-                if (JustTimeValue)
+                if (JustTimeValue || isHour || !withDays)
                 {
                     _dataTemplate = "cell_dateTime2";
                 }

@@ -57,13 +57,25 @@ namespace RalnoRa.Utils
     public class CustomCellTemplateAttribute : CellTemplateAttribute
     {
         private readonly string _dataTemplate;
+        private readonly bool _isCellTemplate;
+        private readonly object _parameters;
 
-        public CustomCellTemplateAttribute(string dataTemplate)
+        /// <summary>
+        /// isCellTemplate and parameters as in CellTemplateAttribute (e.g. a dynamic report
+        /// column's own format template, with no parameters).
+        /// </summary>
+        public CustomCellTemplateAttribute(string dataTemplate, bool isCellTemplate = false, object parameters = null)
         {
             _dataTemplate = dataTemplate;
+            _isCellTemplate = isCellTemplate;
+            _parameters = parameters;
         }
 
         public override string DataTemplate { get { return _dataTemplate; } }
+
+        public override bool IsCellTemplate { get { return _isCellTemplate; } }
+
+        public override object Parameters { get { return _parameters; } }
     }
 
     /// <summary>

@@ -109,12 +109,13 @@ namespace RalnoRa.Utils
 
     /// <summary>
     /// Marks a property as holding the key of an entity of the given type (Field names it in the
-    /// report's query); reports find the views related to an entity through it.
+    /// report's query; without one, the marked property is the key); reports find the views
+    /// related to an entity through it.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
     public class EntityType : Attribute
     {
-        public EntityType(Type type, string field, bool isComboEditor = false)
+        public EntityType(Type type, string field = null, bool isComboEditor = false)
         {
             Type = type;
             Field = field;

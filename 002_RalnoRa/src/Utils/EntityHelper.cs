@@ -162,8 +162,10 @@ namespace RalnoRa.Utils
         /// With a null enum type, DataTemplate and Parameters both stay null, and only
         /// IsCellTemplate is set.
         /// </summary>
-        public EnumCellTemplateAttribute(Type myenum, bool isCellTemplate = false, bool propertyIsInt = true)
+        public EnumCellTemplateAttribute(Type myenum, bool isCellTemplate = false, bool propertyIsInt = true, bool isGroupable = true, bool isFilterable = true)
         {
+            IsGroupable = isGroupable;
+            IsFilterable = isFilterable;
             if(myenum != null)
             {
                 _dataTemplate = "cell_enum";
@@ -193,6 +195,16 @@ namespace RalnoRa.Utils
         {
             get { return _parameters; }
         }
+
+        /// <summary>
+        /// Whether the grid may group by the column (true unless the attribute says otherwise).
+        /// </summary>
+        public bool IsGroupable { get; private set; }
+
+        /// <summary>
+        /// Whether the grid may filter the column (true unless the attribute says otherwise).
+        /// </summary>
+        public bool IsFilterable { get; private set; }
     }
 
     public class EnumObjectCellTemplateAttribute : CellTemplateAttribute
@@ -718,6 +730,28 @@ namespace RalnoRa.Utils
 
         ListCellTemplateAttributeParameters _listCellTemplateAttributeParameters =
             new ListCellTemplateAttributeParameters<RalnoRa.Entities.BalanceTypeBE>(GlobalVars.GlobalListBalanceType, "cell_balanceType");
+
+        public override object Parameters
+        {
+            get
+            {
+                return _listCellTemplateAttributeParameters;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A business account's type, picked from the account types (GlobalListAccountType).
+    /// </summary>
+    public class AccountTypeCellTemplateAttribute : ListCellTemplateAttribute
+    {
+        public AccountTypeCellTemplateAttribute() : base(true)
+        {
+
+        }
+
+        ListCellTemplateAttributeParameters _listCellTemplateAttributeParameters =
+            new ListCellTemplateAttributeParameters<RalnoRa.Entities.AccountTypeBE>(GlobalVars.GlobalListAccountType, "cell_accountType");
 
         public override object Parameters
         {

@@ -63,7 +63,8 @@ namespace RalnoRa.Utils
     public enum ReportCreationMode
     {
        View=1 , 
-       Menu=2 
+       Menu=2 ,
+       NewView=3
     }
 
     public enum StockCalculusDefinition

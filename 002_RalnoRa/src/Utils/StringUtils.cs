@@ -20,7 +20,7 @@ namespace RalnoRa.Utils
         /// ("1.234,5" and "1,234.5" both give 1234.5). Null, DBNull and blank text give 0; other
         /// text that is not a number throws FormatException.
         /// </summary>
-        public static decimal StringToDecimal(object value)
+        public static decimal StringToDecimal(this object value)
         {
             if (value == null || value is DBNull)
             {
