@@ -503,7 +503,8 @@ namespace RalnoRa.Utils
     {
         AllUsers = 0,
         CurrenUser=1,
-        UserGroups=2
+        UserGroups=2,
+        Self = CurrenUser
     }
 
     public enum SeriesDiscountType

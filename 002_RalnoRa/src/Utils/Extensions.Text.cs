@@ -85,5 +85,24 @@ namespace RalnoRa.Utils
                     return false;
             }
         }
+
+        /// <summary>
+        /// The value of the object's property with that name; for an extendable object without such
+        /// a property, its custom value of that name. Null when there is neither.
+        /// </summary>
+        public static object GetPropertyValue(this object obj, string propertyName)
+        {
+            if (obj == null || string.IsNullOrEmpty(propertyName))
+            {
+                return null;
+            }
+            PropertyInfo property = obj.GetType().GetProperty(propertyName);
+            if (property != null && property.GetIndexParameters().Length == 0)
+            {
+                return property.GetValue(obj, null);
+            }
+            var extendable = obj as RalnoRa.Entities.ExtendableObject;
+            return extendable != null ? extendable[propertyName] : null;
+        }
     }
 }
