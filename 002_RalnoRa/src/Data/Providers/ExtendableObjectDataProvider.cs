@@ -252,8 +252,10 @@ namespace RalnoRa.Data.Providers
                     {
                         string columns = "`" + KeyColumn + "`" + string.Concat(fields.Select(f => ", `" + f.Name + "`"));
                         string values = "@p_key" + string.Concat(Enumerable.Range(0, fields.Count).Select(i => ", @p_" + i));
-                        _currentDb.ExecuteCommand("INSERT INTO `" + tableName + "` (" + columns + ") VALUES (" + values + ")", parameters.ToArray());
-                        object id = _currentDb.ExecuteScalarCommand(_currentDb.DbType == 2 ? "SELECT last_insert_rowid()" : "SELECT LAST_INSERT_ID()");
+                        // The new Id is read in the same command: outside a transaction each
+                        // command may run on another pooled connection.
+                        object id = _currentDb.ExecuteScalarCommand("INSERT INTO `" + tableName + "` (" + columns + ") VALUES (" + values + ");" +
+                            (_currentDb.DbType == 2 ? "SELECT last_insert_rowid();" : "SELECT LAST_INSERT_ID();"), parameters.ToArray());
                         entity[table.Name + ".Id"] = Convert.ToInt32(id);
                     }
                     else
