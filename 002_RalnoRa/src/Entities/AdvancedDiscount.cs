@@ -28,6 +28,6 @@ namespace RalnoRa.Entities
         public DateTime StartDate { get; set; }
         public string Target { get; set; }
         public object TargetObject { get; set; }
-        public int WeekDaysAvailability { get; set; }
+        public WeekDay WeekDaysAvailability { get; set; }
     }
 }

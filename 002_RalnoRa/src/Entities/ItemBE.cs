@@ -19,7 +19,7 @@ namespace RalnoRa.Entities
         public int BarcodeAttributeMaskId { get; set; }
         public int BarcodeType { get; set; }
         public BatchType BatchType { get; set; }
-        public bool BlockSalesBelowCostPrice { get; set; }
+        public VerifySalePrice BlockSalesBelowCostPrice { get; set; }
         public decimal Calories { get; set; }
         public decimal Capacity { get; set; }
         public int CapacityUnit { get; set; }
