@@ -159,7 +159,14 @@ namespace RalnoRa.Entities
         public string ReplacementItem { get; set; }
         public bool ReplacementReportsIncluded { get; set; }
         public bool RequiresQuantity { get; set; }
-        public static string Reserved { get; set; }
+        /// <summary>
+        /// Item codes the program keeps for its own lines (e.g. online-order charges such as 9019),
+        /// which orders may name without an item of that code existing.
+        /// </summary>
+        public static class Reserved
+        {
+            public static readonly HashSet<string> ReservedItems = new HashSet<string> { "9019" };
+        }
         public int RestrictedAvailability { get; set; }
         public decimal RetailPrice1 { get; set; }
         public decimal RetailPrice2 { get; set; }

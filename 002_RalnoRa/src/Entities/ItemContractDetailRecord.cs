@@ -9,6 +9,7 @@ namespace RalnoRa.Entities
 
     public class ItemContractDetailRecord
     {
+        public Guid Guid { get; set; }
         public string ComponentKeyId { get; set; }
         public string ComponentStringHolder { get; set; }
         public int DetailType { get; set; }

@@ -60,6 +60,11 @@ namespace RalnoRa.Entities
             this.ListItemSerialNumber = body.ListItemSerialNumber;
         }
         public Guid Guid { get; set; }
+        /// <summary>
+        /// The salesman and the user who closed the document, copied from the header.
+        /// </summary>
+        public int SalesManId { get; set; }
+        public int CloseUserId { get; set; }
         public bool HasAttributes()
         {
             return this.AttributesInfo != null && this.AttributesInfo.Attributes != null && this.AttributesInfo.Attributes.Count > 0;

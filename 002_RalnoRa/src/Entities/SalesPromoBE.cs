@@ -11,7 +11,7 @@ namespace RalnoRa.Entities
     {
         public DateTime EndDate { get; set; }
         public DateTime InitialDate { get; set; }
-        public List<object> PromoItems { get; set; }
+        public List<PromoObject> PromoItems { get; set; }
         public string TerminalList { get; set; }
     }
 }

@@ -41,6 +41,16 @@ namespace RalnoRa.Entities
         public int DefaultUserId { get; set; }
         public int DefaultWarehouseId { get; set; }
         public Dictionary<int, DocDefaultsConfig> DicDocDefaultsConfig { get; set; }
+        /// <summary>
+        /// The terminal's defaults for documents of this type; null when it has none.
+        /// </summary>
+        public DocDefaultsConfig GetDocDefaultsConfig(int documentTypeId)
+        {
+            DocDefaultsConfig config = null;
+            if (this.DicDocDefaultsConfig != null)
+                this.DicDocDefaultsConfig.TryGetValue(documentTypeId, out config);
+            return config;
+        }
         public bool DirectBarcode { get; set; }
         public int DisplayDriver { get; set; }
         public string DisplayMessage { get; set; }

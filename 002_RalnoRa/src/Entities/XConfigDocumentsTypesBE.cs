@@ -62,6 +62,20 @@ namespace RalnoRa.Entities
         {
             return this.InvoiceType == "NC" || this.InvoiceType == "ND";
         }
+        /// <summary>
+        /// An invoice of the SAF-T set: invoice, simplified invoice or invoice-receipt.
+        /// </summary>
+        public bool IsInvoice()
+        {
+            return this.InvoiceType == "FT" || this.InvoiceType == "FS" || this.InvoiceType == "FR";
+        }
+        /// <summary>
+        /// A movement-of-goods document (GR, GT, GA, GC, GD), which carries load and unload places.
+        /// </summary>
+        public bool HasUnloadPlace()
+        {
+            return this.InvoiceType != null && DocumentNature.GetMovementOfGoodsNatures().Contains(this.InvoiceType);
+        }
         public bool IsTaxIncluded { get; set; }
         public bool IsValued { get; set; }
         public bool KeepPDF { get; set; }

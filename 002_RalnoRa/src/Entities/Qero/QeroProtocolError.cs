@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities.Qero
+{
+    /// <summary>
+    /// The error body the loyalty service sends with a refused call.
+    /// </summary>
+    public class QeroProtocolError
+    {
+    }
+}
