@@ -49,6 +49,38 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
+        /// Deletes one line (by its Id) from the given table.
+        /// </summary>
+        public int DocumentBodyDelete(DocumentBodyBE documentBody, string dataTable)
+        {
+            SqliteDA sqlite = _currentDb.Connection() as SqliteDA;
+            if (sqlite != null)
+                return sqlite.DocumentBodyDelete(documentBody, dataTable);
+            return ((MySqlDA)_currentDb.Connection()).DocumentBodyDelete(documentBody, dataTable);
+        }
+
+        private static readonly string[] HeaderTables =
+        {
+            "documentsheaders", "docheaderscanceled", "suspendeddocumentsheaders", "documentsheadershistory", "docheadersmanual", "documentsheaderssub"
+        };
+
+        /// <summary>
+        /// Deletes one document header from the given header table: by its Id, or by its guid
+        /// when it has no Id. Any other table name is refused.
+        /// </summary>
+        public int DocumentHeaderDelete(DocumentHeaderBE documentHeader, string dataTable)
+        {
+            if (dataTable == null || !HeaderTables.Contains(dataTable.ToLowerInvariant()))
+                throw new ArgumentException("Invalid document header table: " + dataTable, "dataTable");
+
+            if (documentHeader.Id > 0)
+                return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Id = @p_id;",
+                    _currentDb.CreateParameter("@p_id", documentHeader.Id));
+            return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Guid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentHeader.Guid.ToString()));
+        }
+
+        /// <summary>
         /// The origin lines that the given (destination) document references, one per reference
         /// row. With referencedQuantity the line carries the quantity the reference took over
         /// instead of its own, which is what a save reversed when it converted the line.
@@ -139,6 +171,71 @@ namespace RalnoRa.Data
         {
             _currentDb.ExecuteCommand("DELETE FROM DocumentsBodysExtraInfo WHERE DocumentGuid = @p_guid;",
                 _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+        }
+
+        #endregion
+
+        #region Counts and cloud sync status
+
+        /// <summary>
+        /// How many suspended documents of this type and series the entity has.
+        /// </summary>
+        public int GetSuspendedDocumentsCount(int documentTypeId, int serieId, string entityKeyId)
+        {
+            object count = _currentDb.ExecuteScalarCommand(
+                @"SELECT COUNT(*) FROM SuspendedDocumentsHeaders
+                  WHERE DocumentTypeId = @p_type AND SerieId = @p_serie AND EntityKeyId = @p_entityKeyId;",
+                _currentDb.CreateParameter("@p_type", documentTypeId),
+                _currentDb.CreateParameter("@p_serie", serieId),
+                _currentDb.CreateParameter("@p_entityKeyId", entityKeyId ?? string.Empty));
+            return count == null || count == DBNull.Value ? 0 : Convert.ToInt32(count);
+        }
+
+        /// <summary>
+        /// How many advancement documents (invoices FT/FR, or CC, of a type marked as advancement)
+        /// of the entity are not yet fully deducted: the net value of the lines that reference
+        /// them, by advancement or origin relations, is still below their net total. Deleted
+        /// documents do not count.
+        /// </summary>
+        public int GetAdvancementDocumentCount(string entityKeyId)
+        {
+            object count = _currentDb.ExecuteScalarCommand(
+                @"SELECT COUNT(*)
+                  FROM DocumentsHeaders AS dh
+                       INNER JOIN XConfigDocumentsTypes AS doctypes ON dh.DocumentTypeId = doctypes.Id
+                       LEFT JOIN (SELECT dr.OriginDocumentGuid, SUM(db.NetPrice * db.CurrencyRate * dr.Quantity) AS deductedNet
+                                  FROM DocumentsBodys AS db
+                                       INNER JOIN DocumentsReferences AS dr ON db.Guid = dr.DestinationBodyGuid
+                                  WHERE dr.RelationType = @p_advancement OR dr.RelationType = @p_referenceOrigin
+                                  GROUP BY dr.OriginDocumentGuid) AS dr ON dh.Guid = dr.OriginDocumentGuid
+                  WHERE dh.EntityKeyId = @p_entityKeyId AND IFNULL(dh.Deleted, 0) = 0
+                    AND doctypes.IsAdvancement = 1
+                    AND ((doctypes.DocumentType = 0 AND (doctypes.InvoiceType = 'FR' OR doctypes.InvoiceType = 'FT'))
+                         OR (doctypes.DocumentType = 2 AND doctypes.InvoiceType = 'CC'))
+                    AND ROUND(IFNULL(dr.deductedNet, 0), 2) < ROUND(IFNULL(dh.TotalNetAmount, 0), 2);",
+                _currentDb.CreateParameter("@p_advancement", (int)DocumentRelationType.Advancement),
+                _currentDb.CreateParameter("@p_referenceOrigin", (int)DocumentRelationType.ReferenceOrigin),
+                _currentDb.CreateParameter("@p_entityKeyId", entityKeyId ?? string.Empty));
+            return count == null || count == DBNull.Value ? 0 : Convert.ToInt32(count);
+        }
+
+        /// <summary>
+        /// The cloud sync state of the documents: (headers in sync, headers not in sync). A header
+        /// never sent (no CloudSyncStamp) counts as not in sync.
+        /// </summary>
+        public Tuple<int, int> GetCloudSyncStatus()
+        {
+            DataRow data = _currentDb.GetDataRow(
+                @"select
+                    sum(case when SyncStamp = CloudSyncStamp THEN 1 ELSE 0 END) AS Sync,
+                    sum(case when SyncStamp != CloudSyncStamp or cloudsyncstamp is null THEN 1 ELSE 0 END) as NotSync
+                from documentsheaders;");
+            if (data == null)
+                return new Tuple<int, int>(0, 0);
+
+            return new Tuple<int, int>(
+                data.IsNull("Sync") ? 0 : Convert.ToInt32(data["Sync"].ToString()),
+                data.IsNull("NotSync") ? 0 : Convert.ToInt32(data["NotSync"].ToString()));
         }
 
         #endregion
