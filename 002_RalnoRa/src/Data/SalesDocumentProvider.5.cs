@@ -65,19 +65,19 @@ namespace RalnoRa.Data
         };
 
         /// <summary>
-        /// Deletes one document header from the given header table: by its Id, or by its guid
-        /// when it has no Id. Any other table name is refused.
+        /// Deletes one document header from the given header table: by its guid, which is unique,
+        /// or by its Id when it has no guid. Any other table name is refused.
         /// </summary>
         public int DocumentHeaderDelete(DocumentHeaderBE documentHeader, string dataTable)
         {
             if (dataTable == null || !HeaderTables.Contains(dataTable.ToLowerInvariant()))
                 throw new ArgumentException("Invalid document header table: " + dataTable, "dataTable");
 
-            if (documentHeader.Id > 0)
-                return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Id = @p_id;",
-                    _currentDb.CreateParameter("@p_id", documentHeader.Id));
-            return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Guid = @p_guid;",
-                _currentDb.CreateParameter("@p_guid", documentHeader.Guid.ToString()));
+            if (documentHeader.Guid != Guid.Empty)
+                return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Guid = @p_guid;",
+                    _currentDb.CreateParameter("@p_guid", documentHeader.Guid.ToString()));
+            return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Id = @p_id;",
+                _currentDb.CreateParameter("@p_id", documentHeader.Id));
         }
 
         /// <summary>
