@@ -50,6 +50,14 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// StringToDecimal called on text ("12,5".StringToDecimal()).
+        /// </summary>
+        public static decimal StringToDecimal(this string value)
+        {
+            return StringToDecimal((object)value);
+        }
+
+        /// <summary>
         /// Like StringToDecimal, but text that is not a number gives 0.
         /// </summary>
         public static decimal StringToDecimalIgnoreErrors(string value)
@@ -58,7 +66,7 @@ namespace RalnoRa.Utils
             return TryGetDecimal(value, out result) ? result : 0m;
         }
 
-        public static bool TryGetDecimal(string value, out decimal result)
+        public static bool TryGetDecimal(this string value, out decimal result)
         {
             return decimal.TryParse(Normalize(value), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out result);
         }
@@ -90,7 +98,7 @@ namespace RalnoRa.Utils
         /// "1", "-1", "true", "yes", "sim", "s" and "y" (any case) are true; anything else,
         /// including null, is false. Other numbers count as true when not zero.
         /// </summary>
-        public static bool StringToBool(string value)
+        public static bool StringToBool(this string value)
         {
             if (string.IsNullOrWhiteSpace(value))
             {
