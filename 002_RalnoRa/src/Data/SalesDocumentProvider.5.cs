@@ -616,7 +616,16 @@ namespace RalnoRa.Data
                 return table;
             };
 
-            read("references", "SELECT * FROM DocumentsReferences WHERE DestinationDocumentGuid = @p_guid;");
+            // The same columns DocumentReferenceProvider reads its references with, so it can
+            // build them from this table.
+            read("references",
+                @"SELECT r.OriginDocumentGuid, r.OriginBodyGuid, r.Quantity, r.DestinationDocumentGuid, r.DestinationBodyGuid, r.RelationType,
+                         o.DocumentTypeId AS OriginDocumentTypeId, o.SerieId AS OriginSerieId, o.Number AS OriginNumber, o.DocReference,
+                         d.DocumentTypeId AS DestinationDocumentTypeId, d.SerieId AS DestinationSerieId, d.Number AS DestinationNumber
+                  FROM DocumentsReferences r
+                  LEFT JOIN DocumentsHeaders o ON o.Guid = r.OriginDocumentGuid
+                  LEFT JOIN DocumentsHeaders d ON d.Guid = r.DestinationDocumentGuid
+                  WHERE r.DestinationDocumentGuid = @p_guid;");
 
             if (!loadFullData)
                 return tables;
