@@ -70,13 +70,14 @@ namespace RalnoRa.CloudSync
         }
 
         /// <summary>
-        /// The provider of an entity type (a mapping of a base type or interface fits its
-        /// subclasses). With operations, only a provider sending all of them; the one sending
-        /// exactly those wins. Without, the provider that sends creations wins. Null when none fits.
+        /// The provider of an entity type, accumulated totals included (a mapping of a base type
+        /// or interface fits its subclasses). With operations, only a provider sending all of
+        /// them; the one sending exactly those wins. Without, the provider that sends creations
+        /// wins. Null when none fits.
         /// </summary>
         public ICloudTableConfigProvider GetCloudTableConfigProvider(Type entityType, DataOperations operations = 0)
         {
-            var candidates = Mappings.Where(m => !m.Item1.IsAccumulatedTotal && m.Item1.Type.IsAssignableFrom(entityType));
+            var candidates = Mappings.Where(m => m.Item1.Type.IsAssignableFrom(entityType));
 
             if (operations != 0)
             {
