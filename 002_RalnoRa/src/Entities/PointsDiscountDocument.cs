@@ -21,7 +21,7 @@ namespace RalnoRa.Entities
         public Guid Guid { get; set; }
         public int Id { get; set; }
         public bool IsNew { get; set; }
-        public Dictionary<string, object> Item { get; set; }
+        public ItemBE Item { get; set; }
         public string ItemKeyId { get; set; }
         public decimal ItemQuantity { get; set; }
         public int Number { get; set; }

@@ -5,5 +5,7 @@ namespace RalnoRa.Entities.Qero
     /// </summary>
     public class QeroProtocolError
     {
+        public int status { get; set; }
+        public string detail { get; set; }
     }
 }
