@@ -396,6 +396,68 @@ namespace RalnoRa.Data
             detail.Batches = GetAllBatches(table).TryGetValue(detail.Guid, out batches) ? batches : new List<ItemBatch>();
         }
 
+        /// <summary>
+        /// Narrows the batches of an origin line to the ones a converting line took over: only
+        /// the batches the converting line also carries are kept, each with no more than the
+        /// quantity the converting line moves of it. The orders then generated for the origin
+        /// line undo exactly what was converted.
+        /// </summary>
+        private void GetConvertedBatches(SalesDocumentDetail detail, SalesDocumentDetail referencedDetail)
+        {
+            if (referencedDetail.Batches == null || referencedDetail.Batches.Count == 0)
+                return;
+
+            var converted = new List<ItemBatch>();
+            if (detail.Batches != null)
+            {
+                foreach (var batch in referencedDetail.Batches)
+                {
+                    var taken = detail.Batches.FirstOrDefault(x => x != null && x.KeyId == batch.KeyId);
+                    if (taken == null)
+                        continue;
+
+                    if (Math.Abs(taken.Quantity) < Math.Abs(batch.Quantity))
+                        batch.Quantity = Math.Sign(batch.Quantity) * Math.Abs(taken.Quantity);
+                    converted.Add(batch);
+                }
+            }
+            referencedDetail.Batches = converted;
+        }
+
+        /// <summary>
+        /// The same narrowing for every origin line of a stored document: each origin line is
+        /// paired, through the stored references, with the document's line that converted it.
+        /// </summary>
+        private void GetConvertedBatches(List<SalesDocumentDetail> originDetails, List<SalesDocumentDetail> documentDetails)
+        {
+            if (originDetails == null || documentDetails == null || documentDetails.Count == 0)
+                return;
+
+            DataTable references = _currentDb.GetDataTable(
+                "SELECT OriginBodyGuid, DestinationBodyGuid FROM DocumentsReferences WHERE DestinationDocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", documentDetails[0].DocumentGuid.ToString()));
+            if (references == null)
+                return;
+
+            foreach (var origin in originDetails)
+            {
+                foreach (DataRow row in references.Rows)
+                {
+                    Guid originGuid, destinationGuid;
+                    if (!Guid.TryParse(row["OriginBodyGuid"].ToString(), out originGuid) || originGuid != origin.Guid
+                        || !Guid.TryParse(row["DestinationBodyGuid"].ToString(), out destinationGuid))
+                        continue;
+
+                    var converting = documentDetails.FirstOrDefault(x => x.Guid == destinationGuid);
+                    if (converting != null)
+                    {
+                        GetConvertedBatches(converting, origin);
+                        break;
+                    }
+                }
+            }
+        }
+
         private void DeleteDetailBatches(Guid documentGuid)
         {
             _currentDb.ExecuteCommand("DELETE FROM ItemBatchDetail WHERE DocumentGuid = @p_guid;",
@@ -652,6 +714,64 @@ namespace RalnoRa.Data
 
         #endregion
 
+        #region Business account ledger
+
+        /// <summary>
+        /// Posts each bank payment of the document (a cheque, transfer ... whose bank detail names
+        /// a business account) to that account, one movement per payment, marked as not yet
+        /// deposited. The movement goes to the opposite side of the document type's cashier flow,
+        /// as the cashier movements of the document do; those are posted by the business account
+        /// flow, not here. A deleted document, or a type that moves no money, posts nothing.
+        /// </summary>
+        private void GenerateLedger(ItemTransactionDocument transaction)
+        {
+            if (transaction.Deleted || transaction.PaymentDetails == null || transaction.TypeEntity == null)
+                return;
+
+            BalanceTypes balanceType = transaction.TypeEntity.CashierFlow.GetInverse();
+            if (balanceType == BalanceTypes.none)
+                return;
+
+            foreach (var payment in transaction.PaymentDetails)
+            {
+                var bankDetail = payment.PaymentBankDetail;
+                if (bankDetail == null || bankDetail.Guid == Guid.Empty || bankDetail.BusinessAccountId <= 0)
+                    continue;
+
+                decimal amount = bankDetail.Amount != 0 ? bankDetail.Amount : payment.Total;
+
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO BusinessAccountLedger
+                        (Amount, BalanceType, BusinessAccountId, CreationDate, CurrencyId, CurrencyRate, DocumentNumber, DocumentSerieId, DocumentTypeId,
+                         EntityKeyId, EntityType, IsPending, IsManual, PaymentDate, Comments, CreationUserId, DocReferences, DocumentGuid, PaymentDetailGuid,
+                         DocumentIsDeposited, PaymentTypeId)
+                      VALUES
+                        (@p_amount, @p_balanceType, @p_accountId, @p_creationDate, @p_currencyId, @p_currencyRate, @p_number, @p_serieId, @p_typeId,
+                         @p_entityKeyId, @p_entityType, 0, 0, @p_paymentDate, @p_comments, @p_userId, @p_docReferences, @p_documentGuid, @p_paymentDetailGuid,
+                         0, @p_paymentTypeId);",
+                    _currentDb.CreateParameter("@p_amount", Math.Abs(amount)),
+                    _currentDb.CreateParameter("@p_balanceType", (int)(amount < 0 ? balanceType.GetInverse() : balanceType)),
+                    _currentDb.CreateParameter("@p_accountId", bankDetail.BusinessAccountId),
+                    _currentDb.CreateParameter("@p_creationDate", transaction.CreateDate),
+                    _currentDb.CreateParameter("@p_currencyId", payment.CurrencyId == 0 ? 1 : payment.CurrencyId),
+                    _currentDb.CreateParameter("@p_currencyRate", payment.CurrencyRate == 0 ? 1 : payment.CurrencyRate),
+                    _currentDb.CreateParameter("@p_number", transaction.Number),
+                    _currentDb.CreateParameter("@p_serieId", transaction.Series),
+                    _currentDb.CreateParameter("@p_typeId", transaction.Type),
+                    _currentDb.CreateParameter("@p_entityKeyId", string.IsNullOrEmpty(transaction.EntityId) ? "0" : transaction.EntityId),
+                    _currentDb.CreateParameter("@p_entityType", transaction.TypeEntity.EntityType),
+                    _currentDb.CreateParameter("@p_paymentDate", bankDetail.DeferredDate == DateTime.MinValue ? transaction.CreateDate : bankDetail.DeferredDate),
+                    _currentDb.CreateParameter("@p_comments", (transaction.DocumentIdentifier + " - " + bankDetail.PaymentMechanism).Trim(' ', '-')),
+                    _currentDb.CreateParameter("@p_userId", transaction.SalesManId),
+                    _currentDb.CreateParameter("@p_docReferences", transaction.DocumentIdentifier ?? string.Empty),
+                    _currentDb.CreateParameter("@p_documentGuid", transaction.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_paymentDetailGuid", bankDetail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_paymentTypeId", payment.PaymentTypeId));
+            }
+        }
+
+        #endregion
+
         #region Digital archive folders of the payments
 
         private const string PaymentsFolderName = "Payments";
@@ -759,6 +879,40 @@ namespace RalnoRa.Data
         private string GetPaymentDetailToRefundMBWay(ItemTransactionDocument transaction, DocumentReferenceBE reference)
         {
             return new PaymentMBWayDetail().IsRefundSucceeded(transaction, reference);
+        }
+
+        /// <summary>
+        /// Refunds through Guita the payment of the document a credit note paid by Guita
+        /// references. Any other document needs no refund and succeeds at once. The refund fails
+        /// when the origin has no stored Guita payment, when the credit note exceeds what was
+        /// paid, or when the wallet does not accept it ("Aceitado"); the error then says why.
+        /// </summary>
+        private FunctionResponse GetPaymentDetailToRefundGuita(ItemTransactionDocument transaction, DocumentReferenceBE reference)
+        {
+            var response = new FunctionResponse(true);
+            if (transaction.InvoiceType != "NC" || transaction.PaymentType == null
+                || transaction.PaymentType.PaymentMechanism != PaymentMechanism.GA.ToString())
+                return response;
+
+            DataRow payment = _currentDb.GetDataRow("SELECT TransactionId, Amount FROM Guitapaymentdetails WHERE DocumentGuid = @p_guid;",
+                _currentDb.CreateParameter("@p_guid", reference.OriginDocumentGuid.ToString()));
+            Guid transactionId;
+            if (payment == null || !Guid.TryParse(payment["TransactionId"].ToString(), out transactionId))
+            {
+                response.AppendError("Pagamento Guita do documento de origem não encontrado.");
+                return response;
+            }
+
+            if (transaction.TotalAmount > StringUtils.StringToDecimal(payment["Amount"]))
+            {
+                response.AppendError("O valor a devolver excede o valor pago com Guita.");
+                return response;
+            }
+
+            string status = new PaymentGuitaDetail().RefundPayment(transactionId);
+            if (status != "Aceitado")
+                response.AppendError(string.IsNullOrEmpty(status) ? "Devolução Guita não aceite." : status);
+            return response;
         }
     }
 }
