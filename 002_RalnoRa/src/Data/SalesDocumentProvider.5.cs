@@ -820,6 +820,96 @@ namespace RalnoRa.Data
 
         #endregion
 
+        #region Item contracts
+
+        /// <summary>
+        /// Selling a contract item opens a contract for the customer: a record with the item's
+        /// term, value limit and tax basis, expiring after the item's term counted from the
+        /// document date, and one record per component of the item's contract with its limits and
+        /// nothing used yet.
+        /// </summary>
+        private void GenerateItemContractRecord(ItemTransactionDocument transaction, SalesDocumentDetail detail)
+        {
+            ItemBE item = detail.Item;
+            Guid recordGuid = Guid.NewGuid();
+            DateTime recordDate = transaction.CreateDate;
+
+            DateTime expiredDate;
+            switch (item.ExpireTimeUnit)
+            {
+                case PeriodicityUnity.Daily:
+                    expiredDate = recordDate.AddDays(item.ExpireTime);
+                    break;
+                case PeriodicityUnity.Yearly:
+                    expiredDate = recordDate.AddYears(item.ExpireTime);
+                    break;
+                default:
+                    expiredDate = recordDate.AddMonths(item.ExpireTime);
+                    break;
+            }
+
+            _currentDb.ExecuteCommand(
+                @"INSERT INTO ItemContractRecord
+                    (Guid, ExpireTimeUnit, ExpireTime, Max_Value, TaxInclude, ItemKeyId, RecordDate, EntityKeyId, DocumentGuid, DocumentDetailGuid,
+                     TotalValue, ExpiredDate, Credited, FullyCharged, Inactive)
+                  VALUES
+                    (@p_guid, @p_expireTimeUnit, @p_expireTime, @p_maxValue, @p_taxInclude, @p_itemKeyId, @p_recordDate, @p_entityKeyId, @p_documentGuid,
+                     @p_detailGuid, 0, @p_expiredDate, 0, 0, 0);",
+                _currentDb.CreateParameter("@p_guid", recordGuid.ToString()),
+                _currentDb.CreateParameter("@p_expireTimeUnit", (int)item.ExpireTimeUnit),
+                _currentDb.CreateParameter("@p_expireTime", item.ExpireTime),
+                _currentDb.CreateParameter("@p_maxValue", item.MaxValue),
+                _currentDb.CreateParameter("@p_taxInclude", item.TaxInclude),
+                _currentDb.CreateParameter("@p_itemKeyId", detail.ItemKeyId),
+                _currentDb.CreateParameter("@p_recordDate", recordDate),
+                _currentDb.CreateParameter("@p_entityKeyId", transaction.EntityId ?? string.Empty),
+                _currentDb.CreateParameter("@p_documentGuid", transaction.Guid.ToString()),
+                _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                _currentDb.CreateParameter("@p_expiredDate", expiredDate));
+
+            List<ItemContractDetail> components = item.ItemContractDetails;
+            if (components == null || components.Count == 0)
+                components = new ItemContractDetailProvider(_currentDb).GetAll().Where(x => x.ItemKeyId == detail.ItemKeyId).ToList();
+
+            foreach (var component in components)
+            {
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO ItemContractDetailRecord
+                        (Guid, RecordGuid, ItemKeyId, ComponentKeyId, DetailType, Max_Value, MaxQuantity, AttributeCode, RecordDate, TotalValue, TotalQuantity)
+                      VALUES
+                        (@p_guid, @p_recordGuid, @p_itemKeyId, @p_componentKeyId, @p_detailType, @p_maxValue, @p_maxQuantity, @p_attributeCode, @p_recordDate, 0, 0);",
+                    _currentDb.CreateParameter("@p_guid", Guid.NewGuid().ToString()),
+                    _currentDb.CreateParameter("@p_recordGuid", recordGuid.ToString()),
+                    _currentDb.CreateParameter("@p_itemKeyId", detail.ItemKeyId),
+                    _currentDb.CreateParameter("@p_componentKeyId", component.ComponentKeyId ?? string.Empty),
+                    _currentDb.CreateParameter("@p_detailType", component.DetailType),
+                    _currentDb.CreateParameter("@p_maxValue", component.MaxValue),
+                    _currentDb.CreateParameter("@p_maxQuantity", component.MaxQuantity),
+                    _currentDb.CreateParameter("@p_attributeCode", (object)component.AttributeCode ?? DBNull.Value),
+                    _currentDb.CreateParameter("@p_recordDate", recordDate));
+            }
+        }
+
+        /// <summary>
+        /// A contract item returned on an invoice that brings stock in (a credit note) credits the
+        /// contracts its origin lines opened: they stay on record, marked as credited and
+        /// inactive.
+        /// </summary>
+        private void VoidItemContract(ItemTransactionDocument transaction, SalesDocumentDetail detail)
+        {
+            if (detail.DetailReferences == null)
+                return;
+
+            foreach (var reference in detail.DetailReferences.Where(x => x.OriginBodyGuid != Guid.Empty))
+            {
+                _currentDb.ExecuteCommand(
+                    "UPDATE ItemContractRecord SET Credited = 1, Inactive = 1 WHERE DocumentDetailGuid = @p_detailGuid;",
+                    _currentDb.CreateParameter("@p_detailGuid", reference.OriginBodyGuid.ToString()));
+            }
+        }
+
+        #endregion
+
         #region Business account ledger
 
         /// <summary>
