@@ -1,0 +1,9 @@
+using RalnoRa.Entities;
+
+namespace RalnoRa.DataSync
+{
+    /// <summary>Cancellation reasons changed on another terminal.</summary>
+    public class ReasonsCancellationSynchronizer : StoredEntitySynchronizer<ReasonsCancellationBE>
+    {
+    }
+}
