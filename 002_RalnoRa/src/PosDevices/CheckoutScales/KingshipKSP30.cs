@@ -78,7 +78,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
       catch (Exception ex)
       {
         Log.Write(ex);
-        Log.Write("ScaleReadError:{0}", weightString);
+        Log.Write(string.Format("ScaleReadError:{0}", weightString));
         try
         {
           if ((OwnSerialPort != null) && OwnSerialPort.IsOpen)
