@@ -1,34 +1,16 @@
 namespace RalnoRa.Entities
 {
+    using System;
+
     /// <summary>
-    /// A flag left in TerminalSync for one terminal (for example "update_config"), telling it to
-    /// reload something another terminal changed.
+    /// A flag left for a terminal in TerminalSync (TerminalId, Flag), e.g. "update_config" to have
+    /// it reload its settings.
     /// </summary>
     public class TerminalSyncBE
     {
-        private int _id;
-        private int _terminal;
-        private string _flag;
-
-        public int Id
-        {
-            get { return _id; }
-            set { _id = value; }
-        }
-
-        /// <summary>
-        /// The terminal the flag is meant for (column TerminalId).
-        /// </summary>
-        public int Terminal
-        {
-            get { return _terminal; }
-            set { _terminal = value; }
-        }
-
-        public string Flag
-        {
-            get { return _flag; }
-            set { _flag = value; }
-        }
+        public int Id { get; set; }
+        public int Terminal { get; set; }
+        public string Flag { get; set; }
+        public DateTime SyncStamp { get; set; }
     }
 }
