@@ -597,8 +597,10 @@ namespace RalnoRa.Data
 
         /// <summary>
         /// Everything hanging off the lines of a document, read in one go as named tables:
-        /// "references", "attributes", "batches", "serialNumbers", "ItemIssues" and
-        /// "extraTableReferences". Without a full load only the references are read.
+        /// "references", "attributes", "batches", "serialNumbers" and "extraTableReferences".
+        /// Without a full load only the references are read. The issues of the lines
+        /// ("ItemIssues") are not among them yet: ItemIssueDetail has no columns but its Id in the
+        /// scripts at hand.
         /// </summary>
         private List<DataTable> GetDocumentDetailsData(Guid documentGuid, bool loadFullData, bool wasSuspended)
         {
