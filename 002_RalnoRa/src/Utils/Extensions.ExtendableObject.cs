@@ -54,5 +54,31 @@ namespace RalnoRa.Utils
                 }
             }
         }
+
+        /// <summary>
+        /// The fields a document (header or line) has for the extra tables documents may reference
+        /// (AllowInDocuments): "ExtraTableReferences.TABLE.Id", the Id of the chosen record, shown
+        /// with the table's description. They match the custom values AppendExtraTableReferences
+        /// gives the document.
+        /// </summary>
+        public static List<CustomField> GetExtraTableReferenceFields()
+        {
+            var fields = new List<CustomField>();
+            if (GlobalVars.GlobalDictionaryExtraTablesByType == null)
+            {
+                return fields;
+            }
+
+            foreach (ExtraFieldsTable table in GlobalVars.GlobalDictionaryExtraTablesByType.Values.SelectMany(x => x.Values).Where(x => x.AllowInDocuments))
+            {
+                string name = "ExtraTableReferences." + table.Name + ".Id";
+                if (fields.Any(f => f.Name == name))
+                {
+                    continue;
+                }
+                fields.Add(new CustomField(name, typeof(int), null, string.IsNullOrWhiteSpace(table.Description) ? table.Name : table.Description));
+            }
+            return fields;
+        }
     }
 }
