@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using RalnoRa.Business;
 using RalnoRa.Entities;
 
@@ -79,6 +81,23 @@ namespace RalnoRa.Utils
             {
                 Type syncer;
                 return _syncers.TryGetValue(entityType, out syncer) ? syncer : null;
+            }
+        }
+
+        /// <summary>
+        /// Answers a handheld on the stream it wrote on: the reply as ASCII, as the sync server
+        /// writes its own replies. A closed stream is logged.
+        /// </summary>
+        public static void sendResponse(NetworkStream stream, string message)
+        {
+            try
+            {
+                byte[] data = Encoding.ASCII.GetBytes(message ?? string.Empty);
+                stream.Write(data, 0, data.Length);
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
             }
         }
     }
