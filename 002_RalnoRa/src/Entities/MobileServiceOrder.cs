@@ -15,7 +15,7 @@ namespace RalnoRa.Entities
         public string Status { get; set; }
         public long CreationDate { get; set; }
         public int UserId { get; set; }
-        public int EntityKeyId { get; set; }
+        public string EntityKeyId { get; set; }
         public int EquipmentId { get; set; }
         public string EquipmentDescription { get; set; }
         public bool FormatEquipment { get; set; }

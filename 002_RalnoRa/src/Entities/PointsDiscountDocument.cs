@@ -17,7 +17,7 @@ namespace RalnoRa.Entities
         public bool Deleted { get; set; }
         public PointsDiscountType DiscountType { get; set; }
         public Entity Entity { get; set; }
-        public int EntityId { get; set; }
+        public string EntityId { get; set; }
         public Guid Guid { get; set; }
         public int Id { get; set; }
         public bool IsNew { get; set; }
@@ -28,7 +28,7 @@ namespace RalnoRa.Entities
         public string Observations { get; set; }
         public DateTime OsDate { get; set; }
         public decimal PointsBalance { get; set; }
-        public int PointsMovement { get; set; }
+        public decimal PointsMovement { get; set; }
         public int SalesManId { get; set; }
         public UserBE Salesman { get; set; }
         public int Series { get; set; }

@@ -9,7 +9,7 @@ namespace RalnoRa.Entities
 
     public class RMA : ExtendableObject
     {
-        public Dictionary<string, object> Component { get; set; }
+        public ItemBE Component { get; set; }
         public string ComponentKeyId { get; set; }
         public DateTime Date { get; set; }
         public int EquipmentId { get; set; }
@@ -26,7 +26,7 @@ namespace RalnoRa.Entities
         public Guid ServiceOrderGuid { get; set; }
         public string Status { get; set; }
         public Entity Supplier { get; set; }
-        public int SupplierKey { get; set; }
+        public string SupplierKey { get; set; }
         public bool WarrantyValid { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace RalnoRa.Entities
                     property.SetValue(this, property.GetValue(source));
             }
         }
-        public string DatabaseIdentifier { get; set; }
+        public Guid DatabaseIdentifier { get; set; }
         public string DatabaseName { get; set; }
         public string DatabaseServer { get; set; }
         public string DeviceType { get; set; }

@@ -25,11 +25,11 @@ namespace RalnoRa.Entities
         public ObservableCollection<ServiceOrderDetail> Details { get; set; }
         public Entity Entity { get; set; }
         public int EntityContractId { get; set; }
-        public int EntityKeyId { get; set; }
+        public string EntityKeyId { get; set; }
         public Equipment Equipment { get; set; }
         public bool FormatEquipment { get; set; }
         public Guid Guid { get; set; }
-        public List<Intervention> Interventions { get; set; }
+        public ObservableCollection<Intervention> Interventions { get; set; }
         public int Number { get; set; }
         public string OriginalStatus { get; set; }
         public ServiceOrderPriority Priority { get; set; }

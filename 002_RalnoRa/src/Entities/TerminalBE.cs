@@ -15,7 +15,7 @@ namespace RalnoRa.Entities
         public bool AutoTableRefresh { get; set; }
         public string BackupPath { get; set; }
         public int BackupSchedule { get; set; }
-        public string Bar { get; set; }
+        public int Bar { get; set; }
         public bool BlindClose { get; set; }
         public bool BlockCashier { get; set; }
         public string BoardType { get; set; }

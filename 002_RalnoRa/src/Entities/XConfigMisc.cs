@@ -26,7 +26,7 @@ namespace RalnoRa.Entities
         public int DefaultNetworkPort { get; set; }
         public ItemAutoCreationSettings ItemAutoCreationSettings { get; set; }
         public string ItemContractDocumentType { get; set; }
-        public int MBReferenceServiceId { get; set; }
+        public string MBReferenceServiceId { get; set; }
         public string NameTable1 { get; set; }
         public string NameTable2 { get; set; }
         public string NameTable3 { get; set; }
