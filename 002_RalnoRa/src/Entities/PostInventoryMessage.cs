@@ -201,7 +201,7 @@ namespace RalnoRa.Entities
                 if (!DeviceAuthenticationProvider.IsValid(Token))
                 {
                     var unauthorizedDeliverable = GetSyncFailureMessage(new MobileException(MobileServices.Unauthorized));
-                    DataSync.sendResponse(server, unauthorizedDeliverable.PrepMessage);
+                    Utils.DataSync.sendResponse(server, unauthorizedDeliverable.PrepMessage);
                     return;
                 }
                 try
@@ -235,7 +235,7 @@ namespace RalnoRa.Entities
                         // work never delays or fails the reply.
                         var successDeliverable = GetSyncSuccessMessage();
 
-                        DataSync.sendResponse(server, successDeliverable.PrepMessage);
+                        Utils.DataSync.sendResponse(server, successDeliverable.PrepMessage);
 
                         // Runs on its own thread; an exception thrown there is outside the
                         // surrounding catch.
@@ -263,14 +263,14 @@ namespace RalnoRa.Entities
                         // The document name is appended so the reply says which count was
                         // rejected.
                         var invalidDeliverable = GetSyncFailureMessage(new Exception(Language.Translate(41013) + this.Document.Name));
-                        DataSync.sendResponse(server, invalidDeliverable.PrepMessage);
+                        Utils.DataSync.sendResponse(server, invalidDeliverable.PrepMessage);
                     }
                 }
                 catch (Exception ex)
                 {
                     Log.Write(ex);
                     var failureDeliverable = GetSyncFailureMessage(ex);
-                    DataSync.sendResponse(server, failureDeliverable.PrepMessage);
+                    Utils.DataSync.sendResponse(server, failureDeliverable.PrepMessage);
                 }
             }
         }
