@@ -87,12 +87,19 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbDecimal("ItemsGroups", "Commission", 18, 6, true, "0"));
             AddDatabaseColumn(new DbVarchar("EntityComunicationLog", "Guid", 50, true));
             AddDatabaseColumn(new DbVarchar("DetailItemAttributesMapping", "AttributeCode", 50, true));
+            AddDatabaseColumn(new DbInt("EmailConfiguration", "PermissionType", true, "0"));
+            AddDatabaseColumn(new DbVarchar("EmailConfiguration", "UserGroupIds", 255, true));
             return ColumnCreationDictionary;
         }
 
+        /// <summary>
+        /// E-mail accounts are keyed by a Guid (EmailConfiguration, and the usages that point at
+        /// one); MODIFY can run again.
+        /// </summary>
         public override string GetExecuteCommands()
         {
-            return "";
+            return "ALTER TABLE EmailConfiguration MODIFY Id VARCHAR(50) NOT NULL; "
+                + "ALTER TABLE EmailConfigurationUsage MODIFY EmailConfigurationId VARCHAR(50) NULL;";
         }
 
         public override string GetPostExecuteCommands()

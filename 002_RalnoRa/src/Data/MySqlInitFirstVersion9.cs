@@ -30,24 +30,37 @@ namespace  RalnoRa.Data
             return @"
                     CREATE TABLE IF NOT EXISTS ScheduledTasks
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
+                            Id VARCHAR(50) NOT NULL,
                             `Status` INT NULL,
                             `Description` VARCHAR(255) NULL,
                             `Settings` LONGTEXT NULL,
                             `Active` TINYINT(1) NULL,
                             `ConfiguredEmailId` VARCHAR(50) NULL,
                             `DaysOfMonth` INT NULL,
-                            `DaysOfWeek` VARCHAR(255) NULL,
+                            `DaysOfWeek` INT NULL,
                             `EmailToNotify` VARCHAR(255) NULL,
                             `EndDate` DATETIME NULL,
                             `Frequency` INT NULL,
                             `IsEnabledToNotifyByEmail` TINYINT(1) NULL,
                             `IsEnabledToNotifyBySMS` TINYINT(1) NULL,
                             `MinutesInterval` INT NULL,
-                            `Months` VARCHAR(255) NULL,
+                            `Months` INT NULL,
                             `PhoneNumberToNotify` VARCHAR(255) NULL,
                             `StartTime` DATETIME NULL,
-                            `TaskSchedulerId` INT NULL,
+                            `TaskSchedulerId` VARCHAR(50) NULL,
+                            `RecoveryOption` INT NULL,
+                            `NotifyOption` INT NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS HistoryTaskScheduler
+                        (
+                            Id VARCHAR(50) NOT NULL,
+                            `TaskId` VARCHAR(50) NULL,
+                            `StartDate` DATETIME NULL,
+                            `StartTime` DATETIME NULL,
+                            `Occurrence` VARCHAR(255) NULL,
+                            `Terminal` VARCHAR(50) NULL,
                             PRIMARY KEY (Id)
                         );
 
