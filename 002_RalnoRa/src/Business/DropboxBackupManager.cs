@@ -170,7 +170,7 @@ namespace RalnoRa.Business
                         args = new DropboxOperationArgs();
                         args.OperationDescription = Language.Translate(40285);
                         this.OnSetCurrentOperation(this, args);
-                        if (IniFile.DbType == (int)RalnoRa.Utils.Enums.eDBType.SQLite)
+                        if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                         {
                             // Keeps the part from the first "..//" onward and resolves it against
                             // the working directory.
@@ -205,7 +205,7 @@ namespace RalnoRa.Business
 
                             // Polls every 5 seconds until the dump file can be opened. There is no
                             // time limit, so this thread blocks until then.
-                            while (!Utils.Utils.IsFileReady(mysqlFile))
+                            while (!RalnoRa.Utils.Utils.IsFileReady(mysqlFile))
                             {
                                 System.Threading.Thread.Sleep(5000);
                             }
@@ -258,7 +258,7 @@ namespace RalnoRa.Business
                     zip.Save(backupFile);
                     // Only the temporary dump is removed. A SQLite database file is added in place
                     // and left untouched.
-                    if (IniFile.DbType == (int)RalnoRa.Utils.Enums.eDBType.MySQL)
+                    if (IniFile.DbType == (int)IniFile.DatabaseType.MySQL)
                     {
                         if (File.Exists(mysqlFile))
                         {
