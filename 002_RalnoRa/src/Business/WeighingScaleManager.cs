@@ -36,7 +36,7 @@ namespace RalnoRa.Business
                     // Type 8 reads through RubyDelta on the configured trade balance port, so the
                     // factory-built scale is not used for the read.
                     case 8:
-                        weight = new RubyDelta(Utils.IniFile.TerminalConfiguration.TradeBalancePort).GetWeight();
+                        weight = new ScalesLarge.RubyDelta(Utils.IniFile.TerminalConfiguration.TradeBalancePort).GetWeight();
                         break;
                     case 30:
                         var scales = GenericScaleManager.Scales;

@@ -94,12 +94,43 @@ namespace  RalnoRa.Data
 
         /// <summary>
         /// E-mail accounts are keyed by a Guid (EmailConfiguration, and the usages that point at
-        /// one); MODIFY can run again.
+        /// one); the MB WAY and Guita payments of a document are kept by their Guid. MODIFY and
+        /// CREATE TABLE IF NOT EXISTS can run again.
         /// </summary>
         public override string GetExecuteCommands()
         {
             return "ALTER TABLE EmailConfiguration MODIFY Id VARCHAR(50) NOT NULL; "
-                + "ALTER TABLE EmailConfigurationUsage MODIFY EmailConfigurationId VARCHAR(50) NULL;";
+                + "ALTER TABLE EmailConfigurationUsage MODIFY EmailConfigurationId VARCHAR(50) NULL; "
+                + @"CREATE TABLE IF NOT EXISTS PaymentMBWayDetails
+                    (
+                        Guid                VARCHAR(50)     NOT NULL PRIMARY KEY,
+                        Type                INT             NOT NULL DEFAULT 0,
+                        Number              INT             NOT NULL DEFAULT 0,
+                        SerieId             INT             NOT NULL DEFAULT 0,
+                        DocumentTypeId      INT             NOT NULL DEFAULT 0,
+                        PaymentTypeId       INT             NOT NULL DEFAULT 0,
+                        PaymentMechanism    VARCHAR(10),
+                        TransactionId       VARCHAR(100),
+                        DocumentGuid        VARCHAR(50),
+                        Date                DATETIME,
+                        PhoneNumber         VARCHAR(50),
+                        Amount              DECIMAL(18,6)   NOT NULL DEFAULT 0,
+                        BusinessAccountId   INT             NOT NULL DEFAULT 0,
+                        INDEX `DocumentGuidX` (`DocumentGuid`)
+                    ); "
+                + @"CREATE TABLE IF NOT EXISTS PaymentGuitaDetails
+                    (
+                        Guid                VARCHAR(50)     NOT NULL PRIMARY KEY,
+                        DocumentNumber      INT             NOT NULL DEFAULT 0,
+                        DocumentSerieId     INT             NOT NULL DEFAULT 0,
+                        DocumentTypeId      INT             NOT NULL DEFAULT 0,
+                        TransactionId       VARCHAR(50),
+                        DocumentGuid        VARCHAR(50),
+                        Otp                 INT             NOT NULL DEFAULT 0,
+                        PhoneNumber         VARCHAR(50),
+                        Amount              DECIMAL(18,6)   NOT NULL DEFAULT 0,
+                        INDEX `DocumentGuidX` (`DocumentGuid`)
+                    );";
         }
 
         public override string GetPostExecuteCommands()

@@ -221,8 +221,8 @@ namespace  RalnoRa.Data
                             `Guid` VARCHAR(50) NOT NULL,
                             `LastEntryDate` DATETIME NULL,
                             `LastExitDate` DATETIME NULL,
-                            `WarehouseId` INT NULL,
-                            PRIMARY KEY (Guid)
+                            `WarehouseId` INT NOT NULL DEFAULT 0,
+                            PRIMARY KEY (Guid, WarehouseId)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemBatchStockOrders
@@ -256,7 +256,12 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ItemIssueDetail
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            PRIMARY KEY (Id)
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `DetailGuid` VARCHAR(50) NULL,
+                            `ItemIssueGuid` VARCHAR(50) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
+                            PRIMARY KEY (Id),
+                            INDEX `DocumentGuidX` (`DocumentGuid`)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemIssueStock
