@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using RalnoRa.Entities;
 
-namespace RalnoRa.Data
+namespace RalnoRa.Data.Providers
 {
     /// <summary>
     /// The issues (editions) of the items (table ItemIssue), with the quantity in stock of a
