@@ -450,11 +450,8 @@ namespace RalnoRa.Business
                 return entity.DefaultRetailPrice;
             }
 
-            TerminalBE terminal = _documentManager.CurrentTerminal;
-            DocDefaultsConfig docDefault = null;
-            if (terminal != null && terminal.DicDocDefaultsConfig != null && document != null
-                && terminal.DicDocDefaultsConfig.TryGetValue(document.Type, out docDefault)
-                && docDefault.PriceLine >= 1 && docDefault.PriceLine <= 5)
+            DocDefaultsConfig docDefault = document != null ? _documentManager.CurrentTerminal?.GetDocDefaultsConfig(document.Type) : null;
+            if (docDefault != null && docDefault.PriceLine >= 1 && docDefault.PriceLine <= 5)
             {
                 return docDefault.PriceLine;
             }

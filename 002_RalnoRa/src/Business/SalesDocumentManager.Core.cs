@@ -234,7 +234,7 @@ namespace RalnoRa.Business
             }
 
             // The terminal may name its own series for this document type.
-            DocDefaultsConfig docDefault = GetDocDefaults(_document.Type);
+            DocDefaultsConfig docDefault = CurrentTerminal?.GetDocDefaultsConfig(_document.Type);
             if (docDefault != null && docDefault.SerieId != 0 && docDefault.SerieId != _document.Series)
             {
                 SetSeries(docDefault.SerieId);
@@ -299,17 +299,6 @@ namespace RalnoRa.Business
 
             RaisePropertyChanged("CurrentDocument");
             return true;
-        }
-
-        private DocDefaultsConfig GetDocDefaults(int documentTypeId)
-        {
-            TerminalBE terminal = CurrentTerminal;
-            DocDefaultsConfig docDefault = null;
-            if (terminal != null && terminal.DicDocDefaultsConfig != null)
-            {
-                terminal.DicDocDefaultsConfig.TryGetValue(documentTypeId, out docDefault);
-            }
-            return docDefault;
         }
 
         private Entity GetEntity(string keyId)
