@@ -568,7 +568,7 @@ namespace RalnoRa.Business
         {
             // Services and "other" items have no supplier code, while pack and consumable items
             // always qualify.
-            if (DocType == EDocumentType.Purchase && _itemSupplierData != null && _itemSupplierData.Count > 0 && ((detail.Item.ItemType != ItemType.Service && detail.Item.ItemType != ItemType.Other) || (detail.Item.ItemType == ItemType.PackItem || detail.Item.ItemType == ItemType.ConsumableItem)))
+            if (DocType == EDocumentType.Purchase && _itemSupplierData != null && _itemSupplierData.Count > 0 && ((detail.Item.ItemType != (int)ItemType.Service && detail.Item.ItemType != (int)ItemType.Other) || (detail.Item.ItemType == (int)ItemType.PackItem || detail.Item.ItemType == (int)ItemType.ConsumableItem)))
             {
                 // The code is cleared and flagged as new first, so a line with no supplier match
                 // never keeps the previous supplier's code.
