@@ -1106,7 +1106,7 @@ namespace RalnoRa.Business
             ItemBE model = GlobalVars.GlobalListItemBE?.FirstOrDefault(x => x.Guid == modelGuid);
             if (model == null)
             {
-                object keyId = _context.ExecuteScalarCommand("SELECT KeyId FROM Items WHERE Guid = @p_guid;", _context.CreateParameter("@p_guid", modelGuid));
+                object keyId = _context.ExecuteScalarCommand("SELECT KeyId FROM Items WHERE Guid = @p_guid;", _context.CreateParameter("@p_guid", modelGuid.ToString()));
                 if (keyId != null && keyId != DBNull.Value)
                 {
                     model = new ItemProvider(_context).Get(keyId.ToString());
