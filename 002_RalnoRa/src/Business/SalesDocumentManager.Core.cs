@@ -963,7 +963,8 @@ namespace RalnoRa.Business
 
         private void UpdateCounter(int type, int series, int number, string checkSum, DateTime date)
         {
-            var parameters = new IDbDataParameter[]
+            // Each command gets its own parameters.
+            Func<IDbDataParameter[]> parameters = () => new IDbDataParameter[]
             {
                 _context.CreateParameter("@p_type", type),
                 _context.CreateParameter("@p_serie", series),
@@ -973,17 +974,19 @@ namespace RalnoRa.Business
             };
 
             object id = _context.ExecuteScalarCommand(
-                "SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters);
+                "SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_type AND SerieId = @p_serie;",
+                _context.CreateParameter("@p_type", type),
+                _context.CreateParameter("@p_serie", series));
 
             if (id == null || id == DBNull.Value)
             {
                 _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, SignatureHashPT, LastIncrementDate)
-                                          VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters);
+                                          VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters());
             }
             else
             {
                 _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, SignatureHashPT = @p_checkSum, LastIncrementDate = @p_date
-                                          WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters);
+                                          WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters());
             }
         }
 
