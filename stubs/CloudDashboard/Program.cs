@@ -5,6 +5,9 @@
 //   POST /api/account/login      JSON {account, password}; answers a session cookie (or 401)
 //   GET  /api/sync/connect       WebSocket upgrade, for a holder of that cookie (409 while the
 //                                account already has a connection open)
+//   POST /api/sync/table         a CloudMessage of kind TableSync holding a CloudSyncTable, for a
+//                                holder of that cookie; prints the table and answers TableSyncResult
+//                                (same session id, data true)
 // Over the WebSocket it speaks the program's MessagePack messages (CloudMessage, contractless,
 // members keyed by name): it sends RequestEntity for the dashboards and for widgets with
 // parameters, and prints what comes back (SendEntity or SyncError).
@@ -51,6 +54,16 @@ namespace Stubs.CloudDashboard
         public string Id { get; set; }
         public string Name { get; set; }
         public List<DashboardWidget> Widgets { get; set; }
+    }
+
+    // Same members as RalnoRa.CloudSync.CloudSyncTable.
+    public class CloudSyncTable
+    {
+        public string TypeName { get; set; }
+        public bool Delete { get; set; }
+        public List<string> Columns { get; set; }
+        public List<List<object>> Values { get; set; }
+        public List<CloudSyncTable> RelatedData { get; set; }
     }
 
     class WidgetRequest
@@ -117,6 +130,8 @@ namespace Stubs.CloudDashboard
                         Login(stream, Encoding.UTF8.GetString(body));
                     else if (method == "GET" && path == "/api/sync/connect")
                         Connect(stream, headers);
+                    else if (method == "POST" && path == "/api/sync/table")
+                        Table(stream, headers, body);
                     else
                         Answer(stream, "404 Not Found");
                 }
@@ -145,7 +160,7 @@ namespace Stubs.CloudDashboard
             Answer(stream, "200 OK", $"Set-Cookie: session={cookie}; Path=/; Max-Age=3600\r\n");
         }
 
-        static void Connect(Stream stream, Dictionary<string, string> headers)
+        static string SessionAccount(Dictionary<string, string> headers)
         {
             string account = null;
             if (headers.TryGetValue("cookie", out var cookies))
@@ -153,6 +168,48 @@ namespace Stubs.CloudDashboard
                 foreach (var c in cookies.Split(';').Select(x => x.Trim()).Where(x => x.StartsWith("session=")))
                     lock (Lock) if (Sessions.TryGetValue(c.Substring(8), out account)) break;
             }
+            return account;
+        }
+
+        static void Table(Stream stream, Dictionary<string, string> headers, byte[] body)
+        {
+            var account = SessionAccount(headers);
+            if (account == null)
+            {
+                Answer(stream, "401 Unauthorized");
+                return;
+            }
+            var request = MessagePackSerializer.Deserialize<CloudMessage>(body, Options);
+            if (request.MessageKind != CloudMessageKind.TableSync)
+            {
+                Answer(stream, "400 Bad Request");
+                return;
+            }
+            PrintTable(account, MessagePackSerializer.Deserialize<CloudSyncTable>(request.Data, Options), "");
+            var answer = MessagePackSerializer.Serialize(new CloudMessage
+            {
+                MessageKind = CloudMessageKind.TableSyncResult,
+                SessionId = request.SessionId,
+                Data = MessagePackSerializer.Serialize(true, Options)
+            }, Options);
+            var head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/x-msgpack\r\n" +
+                $"Content-Length: {answer.Length}\r\nConnection: close\r\n\r\n");
+            stream.Write(head, 0, head.Length);
+            stream.Write(answer, 0, answer.Length);
+        }
+
+        static void PrintTable(string account, CloudSyncTable table, string indent)
+        {
+            Console.WriteLine($"{indent}table {table.TypeName} from {account}: {(table.Delete ? "delete " : "")}{table.Values?.Count ?? 0} rows [{string.Join(", ", table.Columns ?? new List<string>())}]");
+            foreach (var row in table.Values ?? new List<List<object>>())
+                Console.WriteLine($"{indent}  {string.Join(" | ", row.Select(v => v?.ToString() ?? "null"))}");
+            foreach (var related in table.RelatedData ?? new List<CloudSyncTable>())
+                PrintTable(account, related, indent + "  ");
+        }
+
+        static void Connect(Stream stream, Dictionary<string, string> headers)
+        {
+            string account = SessionAccount(headers);
             if (account == null || !headers.TryGetValue("sec-websocket-key", out var key))
             {
                 Answer(stream, "401 Unauthorized");
