@@ -234,7 +234,7 @@ namespace RalnoRa.Business
             }
 
             // The terminal may name its own series for this document type.
-            DocDefaultsConfig docDefault = GetDocDefaults(_document.Type);
+            DocDefaultsConfig docDefault = CurrentTerminal?.GetDocDefaultsConfig(_document.Type);
             if (docDefault != null && docDefault.SerieId != 0 && docDefault.SerieId != _document.Series)
             {
                 SetSeries(docDefault.SerieId);
@@ -299,17 +299,6 @@ namespace RalnoRa.Business
 
             RaisePropertyChanged("CurrentDocument");
             return true;
-        }
-
-        private DocDefaultsConfig GetDocDefaults(int documentTypeId)
-        {
-            TerminalBE terminal = CurrentTerminal;
-            DocDefaultsConfig docDefault = null;
-            if (terminal != null && terminal.DicDocDefaultsConfig != null)
-            {
-                terminal.DicDocDefaultsConfig.TryGetValue(documentTypeId, out docDefault);
-            }
-            return docDefault;
         }
 
         private Entity GetEntity(string keyId)
@@ -974,7 +963,8 @@ namespace RalnoRa.Business
 
         private void UpdateCounter(int type, int series, int number, string checkSum, DateTime date)
         {
-            var parameters = new IDbDataParameter[]
+            // Each command gets its own parameters.
+            Func<IDbDataParameter[]> parameters = () => new IDbDataParameter[]
             {
                 _context.CreateParameter("@p_type", type),
                 _context.CreateParameter("@p_serie", series),
@@ -984,17 +974,19 @@ namespace RalnoRa.Business
             };
 
             object id = _context.ExecuteScalarCommand(
-                "SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters);
+                "SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_type AND SerieId = @p_serie;",
+                _context.CreateParameter("@p_type", type),
+                _context.CreateParameter("@p_serie", series));
 
             if (id == null || id == DBNull.Value)
             {
                 _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, SignatureHashPT, LastIncrementDate)
-                                          VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters);
+                                          VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters());
             }
             else
             {
                 _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, SignatureHashPT = @p_checkSum, LastIncrementDate = @p_date
-                                          WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters);
+                                          WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters());
             }
         }
 
@@ -1117,7 +1109,7 @@ namespace RalnoRa.Business
             ItemBE model = GlobalVars.GlobalListItemBE?.FirstOrDefault(x => x.Guid == modelGuid);
             if (model == null)
             {
-                object keyId = _context.ExecuteScalarCommand("SELECT KeyId FROM Items WHERE Guid = @p_guid;", _context.CreateParameter("@p_guid", modelGuid));
+                object keyId = _context.ExecuteScalarCommand("SELECT KeyId FROM Items WHERE Guid = @p_guid;", _context.CreateParameter("@p_guid", modelGuid.ToString()));
                 if (keyId != null && keyId != DBNull.Value)
                 {
                     model = new ItemProvider(_context).Get(keyId.ToString());
