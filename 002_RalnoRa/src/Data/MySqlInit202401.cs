@@ -94,8 +94,9 @@ namespace  RalnoRa.Data
 
         /// <summary>
         /// E-mail accounts are keyed by a Guid (EmailConfiguration, and the usages that point at
-        /// one); the MB WAY and Guita payments of a document are kept by their Guid. MODIFY and
-        /// CREATE TABLE IF NOT EXISTS can run again.
+        /// one); the MB WAY and Guita payments of a document are kept by their Guid; the covenants
+        /// agreements hold the series that MySqlDA.ReplaceSeries moves on. MODIFY and CREATE TABLE
+        /// IF NOT EXISTS can run again.
         /// </summary>
         public override string GetExecuteCommands()
         {
@@ -130,6 +131,11 @@ namespace  RalnoRa.Data
                         PhoneNumber         VARCHAR(50),
                         Amount              DECIMAL(18,6)   NOT NULL DEFAULT 0,
                         INDEX `DocumentGuidX` (`DocumentGuid`)
+                    ); "
+                + @"CREATE TABLE IF NOT EXISTS CovenantsAgreement
+                    (
+                        Id                  VARCHAR(50)     NOT NULL PRIMARY KEY,
+                        DocumentSerie       INT             NOT NULL DEFAULT 0
                     );";
         }
 
