@@ -289,7 +289,11 @@ namespace RalnoRa.Utils
         [EnumDisplayName(39869)]
         DayOfTheWeek=1,
         [EnumDisplayName(39870)]
-        DayOfTheMonthAfter=2
+        DayOfTheMonthAfter=2,
+        /// <summary>
+        /// The name the payment mode code gives DaysAfterDate (due a number of days after the date).
+        /// </summary>
+        Days=DaysAfterDate
     }
 
     /// <summary>

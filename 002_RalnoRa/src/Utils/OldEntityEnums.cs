@@ -927,6 +927,11 @@ namespace RalnoRa.Utils
 
         [EnumDisplayName("$ItemFormula.XForY")]
         XForY = 1,
+
+        /// <summary>
+        /// Points counted on the lines' values times the base: XTimes, as the points criteria name it.
+        /// </summary>
+        Value = XTimes,
     }
 
     public enum FunctionsMailling
@@ -1309,7 +1314,18 @@ namespace RalnoRa.Utils
         TaxFreeSurety = 20,
 
         [EnumDisplayName("$Global.Issue")]
-        Issue = 21
+        Issue = 21,
+
+        /// <summary>
+        /// Kinds the purchase and stock code of another version names; no item of this version
+        /// has them yet. ProductsComposition is the composite item.
+        /// </summary>
+        Other = 22,
+        PackItem = 23,
+        ConsumableItem = 24,
+        OwnWork = 25,
+        Ingredients = 26,
+        ProductsComposition = Composite
     }
 
     public enum ItemVisibility
