@@ -10,8 +10,8 @@ namespace RalnoRa.Utils
 {
     /// <summary>
     /// The program's link with the other terminals: the client that sends to them (through the
-    /// database or over the network, as XConfig's SyncType says) and which synchroniser each
-    /// entity type has (its DataSyncProvider attribute).
+    /// database or over the network, as XConfig's SyncType says), which synchroniser each entity
+    /// type has (its DataSyncProvider attribute), and the replies to handhelds.
     /// </summary>
     public static class DataSync
     {
