@@ -13,6 +13,17 @@ namespace RalnoRa.Data.Repository
     /// </summary>
     public abstract class GenericRepository<T, K> : IEntityProvider<T, K>
     {
+        /// <summary>
+        /// Guids are kept as text in the tables, so Dapper reads and writes them through
+        /// DapperGuidTypeHandler instead of its own Guid mapping.
+        /// </summary>
+        static GenericRepository()
+        {
+            SqlMapper.RemoveTypeMap(typeof(Guid));
+            SqlMapper.RemoveTypeMap(typeof(Guid?));
+            SqlMapper.AddTypeHandler(new RalnoRa.Data.Dapper.DapperGuidTypeHandler());
+        }
+
         protected GenericRepository(ISqlDA connection)
         {
             InternalSqlDA = connection;
