@@ -87,6 +87,17 @@ namespace RalnoRa.Data
             return table.Rows.Cast<DataRow>().Select(FromRow).ToList();
         }
 
+        /// <summary>
+        /// The links in a table read beforehand with the columns of SelectReferences (the full
+        /// load of a document reads them with its other detail tables). No table gives none.
+        /// </summary>
+        public List<DocumentReferenceBE> GetAllForDocument(DataTable table)
+        {
+            if (table == null)
+                return new List<DocumentReferenceBE>();
+            return table.Rows.Cast<DataRow>().Select(FromRow).ToList();
+        }
+
         private static DocumentReferenceBE FromRow(DataRow row)
         {
             var reference = new DocumentReferenceBE

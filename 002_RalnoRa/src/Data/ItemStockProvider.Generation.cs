@@ -25,11 +25,11 @@ namespace RalnoRa.Data
                 return result;
             foreach (var detail in details)
             {
-                result.AddRange(GenerateStockOrder(documentGuid, detail, reverse, documentType, false, false));
+                result.AddRange(GenerateStockOrder(documentGuid, detail, reverse, documentType, false, null));
                 if (includeComponents && detail.Components != null)
                 {
                     foreach (var component in detail.Components)
-                        result.AddRange(GenerateStockOrder(documentGuid, component, reverse, documentType, false, false));
+                        result.AddRange(GenerateStockOrder(documentGuid, component, reverse, documentType, false, null));
                 }
             }
             return result;
@@ -38,12 +38,14 @@ namespace RalnoRa.Data
         /// <summary>
         /// The movement of one line: none for lines without an item that controls stock or without
         /// a stock flow. A transfer gives the exit from the origin warehouse and the entry in the
-        /// destination one. With needsCostChange the line's net price is the entry's cost. The
-        /// movement is dated at the line's tax point date; originalOperationDate, when given, is
-        /// the date the line had before it was moved.
+        /// destination one. When needsCostChange is given (the save of a document), an entry of a
+        /// type that can change cost prices takes the line's net price as its cost, and the item
+        /// key joins needsCostChange: the items whose cost this save changes. The movement is
+        /// dated at the line's tax point date; originalOperationDate, when given, is the date the
+        /// line had before it was moved.
         /// </summary>
         public List<StockOperation> GenerateStockOrder(Guid documentGuid, SalesDocumentDetail detail, bool reverse, XConfigDocumentsTypesBE documentType,
-            bool forceZero, bool needsCostChange, DateTime? originalOperationDate = null)
+            bool forceZero, HashSet<string> needsCostChange, DateTime? originalOperationDate = null)
         {
             var result = new List<StockOperation>();
             if (detail == null || string.IsNullOrEmpty(detail.ItemKeyId))
@@ -55,6 +57,10 @@ namespace RalnoRa.Data
             var flow = detail.StockFlow != StockFlow.none ? detail.StockFlow : (StockFlow)(documentType?.StockFlow ?? 0);
             if (flow == StockFlow.none || (detail.Quantity == 0 && !forceZero))
                 return result;
+
+            bool costChange = needsCostChange != null && !reverse && flow == StockFlow.ingoing && documentType != null && documentType.CanChangeCostPrice();
+            if (costChange)
+                needsCostChange.Add(detail.ItemKeyId);
 
             var operation = new StockOperation
             {
@@ -69,7 +75,7 @@ namespace RalnoRa.Data
                 DocumentGuid = documentGuid,
                 DetailGuid = detail.Guid,
                 AttributeCode = detail.AttributesInfo != null ? ItemAttributeElement.GetKey(detail.AttributesInfo.Attributes) : string.Empty,
-                LastCostPrice = needsCostChange ? detail.NetPrice() : detail.LastCostPrice,
+                LastCostPrice = costChange ? detail.NetPrice() : detail.LastCostPrice,
                 AverageCostPrice = detail.AverageCostPrice,
                 IsTransfer = flow == StockFlow.transfer,
                 ForceSaveZero = forceZero

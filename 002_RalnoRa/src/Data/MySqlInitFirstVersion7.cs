@@ -221,8 +221,8 @@ namespace  RalnoRa.Data
                             `Guid` VARCHAR(50) NOT NULL,
                             `LastEntryDate` DATETIME NULL,
                             `LastExitDate` DATETIME NULL,
-                            `WarehouseId` INT NULL,
-                            PRIMARY KEY (Guid)
+                            `WarehouseId` INT NOT NULL,
+                            PRIMARY KEY (Guid, WarehouseId)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemBatchStockOrders
@@ -256,6 +256,10 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS ItemIssueDetail
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `DetailGuid` VARCHAR(50) NULL,
+                            `ItemIssueGuid` VARCHAR(50) NULL,
+                            `Quantity` DECIMAL(18,6) NULL,
                             PRIMARY KEY (Id)
                         );
 
@@ -302,8 +306,20 @@ namespace  RalnoRa.Data
 
                     CREATE TABLE IF NOT EXISTS MBWayPaymentDetails
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
-                            PRIMARY KEY (Id)
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `Type` INT NULL,
+                            `Number` INT NULL,
+                            `SerieId` INT NULL,
+                            `DocumentTypeId` INT NULL,
+                            `PaymentTypeId` INT NULL,
+                            `PaymentMechanism` VARCHAR(255) NULL,
+                            `TransactionId` VARCHAR(255) NULL,
+                            `Date` DATETIME NULL,
+                            `PhoneNumber` VARCHAR(50) NULL,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `BusinessAccountId` INT NULL,
+                            PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemContractDetail

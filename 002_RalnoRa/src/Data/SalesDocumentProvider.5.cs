@@ -597,10 +597,8 @@ namespace RalnoRa.Data
 
         /// <summary>
         /// Everything hanging off the lines of a document, read in one go as named tables:
-        /// "references", "attributes", "batches", "serialNumbers" and "extraTableReferences".
-        /// Without a full load only the references are read. The issues of the lines
-        /// ("ItemIssues") are not among them yet: ItemIssueDetail has no columns but its Id in the
-        /// scripts at hand.
+        /// "references", "attributes", "batches", "serialNumbers", "ItemIssues" and
+        /// "extraTableReferences". Without a full load only the references are read.
         /// </summary>
         private List<DataTable> GetDocumentDetailsData(Guid documentGuid, bool loadFullData, bool wasSuspended)
         {
@@ -644,6 +642,11 @@ namespace RalnoRa.Data
                 @"SELECT SND.DetailGuid, SND.SerialNumberGuid FROM ItemSerialNumberDetail SND
                   INNER JOIN " + bodiesTable + @" DB ON DB.Guid = SND.DetailGuid
                   WHERE DB.DocumentGuid = @p_guid;");
+            read("ItemIssues",
+                @"SELECT IID.DetailGuid, IID.ItemIssueGuid, IID.Quantity, II.ItemKeyId, II.IssueId, II.ReturnWeek, II.ReturnYear, II.WarehouseId
+                  FROM ItemIssueDetail IID
+                  LEFT JOIN ItemIssue II ON II.Guid = IID.ItemIssueGuid
+                  WHERE IID.DocumentGuid = @p_guid;");
             read("extraTableReferences", "SELECT * FROM DocumentExtraFieldReference WHERE DocGuid = @p_guid;");
 
             return tables;
@@ -716,6 +719,79 @@ namespace RalnoRa.Data
                 list.Add(batch);
             }
             return result;
+        }
+
+        /// <summary>
+        /// The issues of each line, by line guid, from the "ItemIssues" table, each with the
+        /// quantity the line moves of it.
+        /// </summary>
+        private Dictionary<Guid, List<ItemIssue>> GetAllItemIssues(DataTable table)
+        {
+            var result = new Dictionary<Guid, List<ItemIssue>>();
+            if (table == null)
+                return result;
+
+            foreach (DataRow row in table.Rows)
+            {
+                Guid detailGuid, issueGuid;
+                if (!Guid.TryParse(row["DetailGuid"].ToString(), out detailGuid) || !Guid.TryParse(row["ItemIssueGuid"].ToString(), out issueGuid))
+                    continue;
+
+                var issue = new ItemIssue
+                {
+                    Guid = issueGuid,
+                    IsNew = false,
+                    Quantity = StringUtils.StringToDecimal(row["Quantity"]),
+                    ItemKeyId = row.IsNull("ItemKeyId") ? null : row["ItemKeyId"].ToString(),
+                    IssueId = row.IsNull("IssueId") ? null : row["IssueId"].ToString(),
+                    ReturnWeek = row.IsNull("ReturnWeek") ? 0 : Convert.ToInt32(row["ReturnWeek"]),
+                    ReturnYear = row.IsNull("ReturnYear") ? 0 : Convert.ToInt32(row["ReturnYear"]),
+                    WarehouseId = row.IsNull("WarehouseId") ? 0 : Convert.ToInt32(row["WarehouseId"])
+                };
+
+                List<ItemIssue> list;
+                if (!result.TryGetValue(detailGuid, out list))
+                    result[detailGuid] = list = new List<ItemIssue>();
+                list.Add(issue);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Stores the issues of a line: a new issue is first added to ItemIssue (with the line's
+        /// item and warehouse when it has none), then each issue is linked to the line with the
+        /// quantity the line moves of it.
+        /// </summary>
+        private void SaveItemIssue(SalesDocumentDetail detail)
+        {
+            if (detail.ItemIssues == null)
+                return;
+
+            foreach (var issue in detail.ItemIssues.Where(x => x != null))
+            {
+                if (issue.IsNew)
+                {
+                    _currentDb.ExecuteCommand(
+                        @"INSERT INTO ItemIssue (Guid, ItemKeyId, IssueId, ReturnWeek, ReturnYear, Quantity, WarehouseId)
+                          VALUES (@p_guid, @p_itemKeyId, @p_issueId, @p_returnWeek, @p_returnYear, @p_quantity, @p_warehouseId);",
+                        _currentDb.CreateParameter("@p_guid", issue.Guid.ToString()),
+                        _currentDb.CreateParameter("@p_itemKeyId", issue.ItemKeyId ?? detail.ItemKeyId),
+                        _currentDb.CreateParameter("@p_issueId", issue.IssueId),
+                        _currentDb.CreateParameter("@p_returnWeek", issue.ReturnWeek),
+                        _currentDb.CreateParameter("@p_returnYear", issue.ReturnYear),
+                        _currentDb.CreateParameter("@p_quantity", issue.Quantity),
+                        _currentDb.CreateParameter("@p_warehouseId", issue.WarehouseId != 0 ? issue.WarehouseId : detail.OriginWarehouse));
+                    issue.IsNew = false;
+                }
+
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO ItemIssueDetail (DocumentGuid, DetailGuid, ItemIssueGuid, Quantity)
+                      VALUES (@p_documentGuid, @p_detailGuid, @p_issueGuid, @p_quantity);",
+                    _currentDb.CreateParameter("@p_documentGuid", detail.DocumentGuid.ToString()),
+                    _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_issueGuid", issue.Guid.ToString()),
+                    _currentDb.CreateParameter("@p_quantity", issue.Quantity));
+            }
         }
 
         /// <summary>
