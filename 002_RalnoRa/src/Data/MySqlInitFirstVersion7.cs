@@ -221,7 +221,7 @@ namespace  RalnoRa.Data
                             `Guid` VARCHAR(50) NOT NULL,
                             `LastEntryDate` DATETIME NULL,
                             `LastExitDate` DATETIME NULL,
-                            `WarehouseId` INT NOT NULL,
+                            `WarehouseId` INT NOT NULL DEFAULT 0,
                             PRIMARY KEY (Guid, WarehouseId)
                         );
 
@@ -260,7 +260,8 @@ namespace  RalnoRa.Data
                             `DetailGuid` VARCHAR(50) NULL,
                             `ItemIssueGuid` VARCHAR(50) NULL,
                             `Quantity` DECIMAL(18,6) NULL,
-                            PRIMARY KEY (Id)
+                            PRIMARY KEY (Id),
+                            INDEX `DocumentGuidX` (`DocumentGuid`)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemIssueStock
