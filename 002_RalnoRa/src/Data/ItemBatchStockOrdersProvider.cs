@@ -186,43 +186,45 @@ namespace RalnoRa.Data
                     continue;
 
                 decimal quantity = order.Quantity + order.CustomerConsignmentQuantity + order.SupplierConsignmentQuantity;
-                var parameters = new IDbDataParameter[]
-                {
+                var row = _currentDb.GetDataRow("SELECT AvailableQuantity, FirstEntryDate, LastEntryDate, LastExitDate FROM ItemBatchStock WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
                     _currentDb.CreateParameter("@p_guid", order.BatchGuid.ToString()),
-                    _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId),
-                    _currentDb.CreateParameter("@p_quantity", quantity),
-                    _currentDb.CreateParameter("@p_date", order.TaxPointDate)
-                };
-                var row = _currentDb.GetDataRow("SELECT AvailableQuantity FROM ItemBatchStock WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;", parameters);
+                    _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId));
                 decimal available = row == null || row.IsNull("AvailableQuantity") ? 0m : Convert.ToDecimal(row["AvailableQuantity"]);
-                string dateColumn;
+                DateTime? firstEntry = row == null || row.IsNull("FirstEntryDate") ? (DateTime?)null : Convert.ToDateTime(row["FirstEntryDate"]);
+                DateTime? lastEntry = row == null || row.IsNull("LastEntryDate") ? (DateTime?)null : Convert.ToDateTime(row["LastEntryDate"]);
+                DateTime? lastExit = row == null || row.IsNull("LastExitDate") ? (DateTime?)null : Convert.ToDateTime(row["LastExitDate"]);
+                DateTime date = order.TaxPointDate;
                 switch (order.StockFlow)
                 {
-                    case StockFlow.ingoing:
-                        available += quantity;
-                        dateColumn = "LastEntryDate";
-                        break;
                     case StockFlow.outgoing:
                         available -= quantity;
-                        dateColumn = "LastExitDate";
                         if (validateStock && available < 0 && !NegativeStockAllowed(order.WarehouseId))
                             throw new InvalidOperationException(string.Format("Stock of batch {0} in warehouse {1} would become negative ({2}).",
                                 order.BatchGuid, order.WarehouseId, available));
+                        if (!lastExit.HasValue || lastExit.Value < date)
+                            lastExit = date;
                         break;
                     default:
-                        available = quantity;
-                        dateColumn = "LastEntryDate";
+                        // An entry adds; a count or an inventory sets the quantity.
+                        available = order.StockFlow == StockFlow.ingoing ? available + quantity : quantity;
+                        if (!lastEntry.HasValue || lastEntry.Value < date)
+                            lastEntry = date;
+                        if (!firstEntry.HasValue || firstEntry.Value > date)
+                            firstEntry = date;
                         break;
                 }
-                parameters[2] = _currentDb.CreateParameter("@p_quantity", available);
 
-                if (row == null)
-                    _currentDb.ExecuteCommand("INSERT INTO ItemBatchStock (Guid, WarehouseId, AvailableQuantity, " + dateColumn + (dateColumn == "LastEntryDate" ? ", FirstEntryDate" : "") +
-                        ") VALUES (@p_guid, @p_warehouseId, @p_quantity, @p_date" + (dateColumn == "LastEntryDate" ? ", @p_date" : "") + ");", parameters);
-                else
-                    _currentDb.ExecuteCommand("UPDATE ItemBatchStock SET AvailableQuantity = @p_quantity, " + dateColumn + " = GREATEST(IFNULL(" + dateColumn + ", @p_date), @p_date)" +
-                        (dateColumn == "LastEntryDate" ? ", FirstEntryDate = LEAST(IFNULL(FirstEntryDate, @p_date), @p_date)" : "") +
-                        " WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;", parameters);
+                _currentDb.ExecuteCommand(row == null
+                        ? @"INSERT INTO ItemBatchStock (Guid, WarehouseId, AvailableQuantity, FirstEntryDate, LastEntryDate, LastExitDate)
+                            VALUES (@p_guid, @p_warehouseId, @p_quantity, @p_firstEntry, @p_lastEntry, @p_lastExit);"
+                        : @"UPDATE ItemBatchStock SET AvailableQuantity = @p_quantity, FirstEntryDate = @p_firstEntry, LastEntryDate = @p_lastEntry, LastExitDate = @p_lastExit
+                            WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
+                    _currentDb.CreateParameter("@p_guid", order.BatchGuid.ToString()),
+                    _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId),
+                    _currentDb.CreateParameter("@p_quantity", available),
+                    _currentDb.CreateParameter("@p_firstEntry", firstEntry.HasValue ? (object)firstEntry.Value : DBNull.Value),
+                    _currentDb.CreateParameter("@p_lastEntry", lastEntry.HasValue ? (object)lastEntry.Value : DBNull.Value),
+                    _currentDb.CreateParameter("@p_lastExit", lastExit.HasValue ? (object)lastExit.Value : DBNull.Value));
 
                 if (!_undoOrders.Contains(order))
                     InsertBatchStockOrder(order);

@@ -218,13 +218,14 @@ namespace RalnoRa.Data
 
         private void ApplyStockOrder(ItemIssueStockOrders order, int warehouseId, StockFlow flow, bool validateStock)
         {
-            var key = new IDbDataParameter[]
+            // Each command gets parameters of its own.
+            Func<IDbDataParameter[]> key = () => new IDbDataParameter[]
             {
                 _currentDb.CreateParameter("@p_issueGuid", order.ItemIssueGuid.ToString()),
                 _currentDb.CreateParameter("@p_warehouseId", warehouseId)
             };
             var row = _currentDb.GetDataRow(@"SELECT AvailableQuantity, CustomerConsignmentQuantity, SupplierConsignmentQuantity FROM ItemIssueStock
-                WHERE ItemIssueGuid = @p_issueGuid AND WarehouseId = @p_warehouseId;", key);
+                WHERE ItemIssueGuid = @p_issueGuid AND WarehouseId = @p_warehouseId;", key());
             decimal available = row == null || row.IsNull("AvailableQuantity") ? 0m : Convert.ToDecimal(row["AvailableQuantity"]);
             decimal customerConsignment = row == null || row.IsNull("CustomerConsignmentQuantity") ? 0m : Convert.ToDecimal(row["CustomerConsignmentQuantity"]);
             decimal supplierConsignment = row == null || row.IsNull("SupplierConsignmentQuantity") ? 0m : Convert.ToDecimal(row["SupplierConsignmentQuantity"]);
@@ -250,7 +251,7 @@ namespace RalnoRa.Data
             else
                 available = quantity;
 
-            var parameters = key.Concat(new IDbDataParameter[]
+            var parameters = key().Concat(new IDbDataParameter[]
             {
                 _currentDb.CreateParameter("@p_available", available),
                 _currentDb.CreateParameter("@p_customerConsignment", customerConsignment),
