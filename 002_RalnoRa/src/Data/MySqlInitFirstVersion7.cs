@@ -307,8 +307,20 @@ namespace  RalnoRa.Data
 
                     CREATE TABLE IF NOT EXISTS MBWayPaymentDetails
                         (
-                            Id INT NOT NULL AUTO_INCREMENT,
-                            PRIMARY KEY (Id)
+                            `Guid` VARCHAR(50) NOT NULL,
+                            `DocumentGuid` VARCHAR(50) NULL,
+                            `Type` INT NULL,
+                            `Number` INT NULL,
+                            `SerieId` INT NULL,
+                            `DocumentTypeId` INT NULL,
+                            `PaymentTypeId` INT NULL,
+                            `PaymentMechanism` VARCHAR(255) NULL,
+                            `TransactionId` VARCHAR(255) NULL,
+                            `Date` DATETIME NULL,
+                            `PhoneNumber` VARCHAR(50) NULL,
+                            `Amount` DECIMAL(18,6) NULL,
+                            `BusinessAccountId` INT NULL,
+                            PRIMARY KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS ItemContractDetail
