@@ -48,8 +48,6 @@ namespace  RalnoRa.Data
                             `PhoneNumberToNotify` VARCHAR(255) NULL,
                             `StartTime` DATETIME NULL,
                             `TaskSchedulerId` VARCHAR(50) NULL,
-                            `RecoveryOption` INT NULL,
-                            `NotifyOption` INT NULL,
                             PRIMARY KEY (Id)
                         );
 
