@@ -388,7 +388,7 @@ namespace RalnoRa.Data
                 SalesDocumentDetail detail = document.Details[i];
 
                 // Own-work items are never recorded against a supplier.
-                if (detail.Item.ItemType != ItemType.OwnWork)
+                if (detail.Item.ItemType != (int)ItemType.OwnWork)
                 {
                     ItemSupplier entity = new ItemSupplier();
                     entity.ItemId = detail.ItemKeyId;
