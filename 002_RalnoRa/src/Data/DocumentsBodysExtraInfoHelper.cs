@@ -1,9 +1,9 @@
 namespace RalnoRa.Data
 {
     /// <summary>
-    /// Helper for the extra information of the document lines (table DocumentsBodysExtraInfo:
-    /// per line, its extra cost). SalesDocumentProvider holds one but calls nothing on it; the
-    /// rows are written and removed by the provider itself.
+    /// Helper for the extra values of document lines (table DocumentsBodysExtraInfo) that
+    /// SalesDocumentProvider holds. Its callers use none of its members yet: the provider reads
+    /// and removes those rows itself.
     /// </summary>
     public class DocumentsBodysExtraInfoHelper
     {

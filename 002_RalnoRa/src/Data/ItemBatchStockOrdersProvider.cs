@@ -4,18 +4,30 @@ using System.Data;
 using System.Linq;
 using RalnoRa.Entities;
 using RalnoRa.Entities.Items;
+using RalnoRa.Utils;
 
 namespace RalnoRa.Data
 {
     /// <summary>
-    /// The stock movements of the batches of the documents' lines: they are kept in
-    /// ItemBatchStockOrders and move the quantities of ItemBatchStock, one row per batch and
-    /// warehouse, with the dates of its first and last entry and last exit. Mirrors the item
-    /// movements of ItemStockProvider; a transfer is kept as its exit and its entry.
+    /// The batch movements of document lines (table ItemBatchStockOrders) and the stock per batch
+    /// and warehouse they give (table ItemBatchStock). As in ItemStockOrders, a movement's
+    /// quantity is stored in Quantity for stock and in the consignment columns for consignment
+    /// (customer side when going out, supplier side when coming in); orders move no batch.
     /// </summary>
     public class ItemBatchStockOrdersProvider
     {
         private readonly DbUniversal _currentDb;
+
+        /// <summary>
+        /// The movements this provider made to undo others (reversed or read back as undo): they
+        /// are applied to the stock but never stored, as the entity has no mark for it.
+        /// </summary>
+        private readonly HashSet<ItemBatchStockOrders> _undoOrders = new HashSet<ItemBatchStockOrders>();
+
+        public ItemBatchStockOrdersProvider()
+        {
+            _currentDb = Db.CurrentDatabase;
+        }
 
         public ItemBatchStockOrdersProvider(DbUniversal context)
         {
@@ -23,8 +35,8 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// The movements of the batches of the lines (and, with includeComponents, of their
-        /// components); with reverse each one undoes the line's.
+        /// The batch movements of the lines (and, with includeComponents, of the components of
+        /// composite lines). With reverse each movement undoes the line's.
         /// </summary>
         public List<ItemBatchStockOrders> GenerateBatchOrders(List<SalesDocumentDetail> details, XConfigDocumentsTypesBE documentType, bool reverse, bool includeComponents)
         {
@@ -44,58 +56,50 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// The movements of the batches of one line, none for a line without batches or without a
-        /// stock flow (or with a zero quantity unless forceZero).
+        /// One movement per batch of the line, in the line's warehouse and at its tax point date;
+        /// none for a line without batches or stock flow, or of a type that moves orders. A
+        /// transfer leaves the origin warehouse and enters the destination one. With forceZero
+        /// batches of no quantity still give a movement.
         /// </summary>
         public List<ItemBatchStockOrders> GenerateBatchOrder(SalesDocumentDetail detail, XConfigDocumentsTypesBE documentType, bool reverse, bool forceZero)
         {
             var result = new List<ItemBatchStockOrders>();
-            if (detail == null || detail.Batches == null)
+            if (detail == null || detail.Batches == null || detail.Batches.Count == 0)
                 return result;
 
             var flow = detail.StockFlow != StockFlow.none ? detail.StockFlow : (StockFlow)(documentType?.StockFlow ?? 0);
-            if (flow == StockFlow.none)
+            var behaviour = documentType != null ? (StockBehaviour)documentType.StockBehaviour : StockBehaviour.Available;
+            if (flow == StockFlow.none || behaviour == StockBehaviour.Order)
                 return result;
 
-            foreach (var batch in detail.Batches)
+            foreach (var batch in detail.Batches.Where(x => x != null && !string.IsNullOrEmpty(x.KeyId)))
             {
                 if (batch.Quantity == 0 && !forceZero)
                     continue;
 
-                var order = new ItemBatchStockOrders
-                {
-                    BatchGuid = batch.Guid,
-                    DocumentGuid = detail.DocumentGuid,
-                    DetailGuid = detail.Guid,
-                    WarehouseId = detail.OriginWarehouse,
-                    Quantity = batch.Quantity,
-                    StockFlow = flow,
-                    TaxPointDate = detail.TaxPointDate
-                };
-                if (documentType != null && (StockBehaviour)documentType.StockBehaviour == StockBehaviour.Consignment && (flow == StockFlow.ingoing || flow == StockFlow.outgoing))
-                {
-                    if (flow == StockFlow.ingoing)
-                        order.SupplierConsignmentQuantity = batch.Quantity;
-                    else
-                        order.CustomerConsignmentQuantity = batch.Quantity;
-                    order.Quantity = 0;
-                }
+                Guid batchGuid = batch.Guid != Guid.Empty ? batch.Guid : FindBatchGuid(batch.KeyId, batch.ItemKeyId ?? detail.ItemKeyId);
+                if (batchGuid == Guid.Empty)
+                    continue;
 
                 if (flow == StockFlow.transfer)
                 {
-                    var exit = order.Clone();
-                    exit.StockFlow = StockFlow.outgoing;
-                    var entry = order.Clone();
-                    entry.StockFlow = StockFlow.ingoing;
-                    entry.WarehouseId = detail.DestinationWarehouse;
-                    result.Add(reverse ? Reverse(exit) : exit);
-                    result.Add(reverse ? Reverse(entry) : entry);
+                    int from = reverse ? detail.DestinationWarehouse : detail.OriginWarehouse;
+                    int to = reverse ? detail.OriginWarehouse : detail.DestinationWarehouse;
+                    result.Add(NewOrder(detail, batchGuid, batch.Quantity, from, StockFlow.outgoing, behaviour));
+                    if (to != 0)
+                        result.Add(NewOrder(detail, batchGuid, batch.Quantity, to, StockFlow.ingoing, behaviour));
+                    continue;
                 }
-                else
-                {
-                    result.Add(reverse ? Reverse(order) : order);
-                }
+
+                var orderFlow = flow;
+                if (reverse && flow == StockFlow.ingoing)
+                    orderFlow = StockFlow.outgoing;
+                else if (reverse && flow == StockFlow.outgoing)
+                    orderFlow = StockFlow.ingoing;
+                result.Add(NewOrder(detail, batchGuid, batch.Quantity, detail.OriginWarehouse, orderFlow, behaviour));
             }
+            if (reverse)
+                _undoOrders.UnionWith(result);
             return result;
         }
 
@@ -106,8 +110,10 @@ namespace RalnoRa.Data
         public List<ItemBatchStockOrders> GetStockOperations(Guid documentGuid, bool asUndo)
         {
             var result = new List<ItemBatchStockOrders>();
-            var table = _currentDb.GetDataTable("SELECT * FROM ItemBatchStockOrders WHERE DocumentGuid = @p_documentGuid;",
+            var table = _currentDb.GetDataTable("SELECT * FROM ItemBatchStockOrders WHERE DocumentGuid = @p_documentGuid ORDER BY Id;",
                 _currentDb.CreateParameter("@p_documentGuid", documentGuid.ToString()));
+            if (table == null)
+                return result;
             foreach (DataRow row in table.Rows)
             {
                 var order = new ItemBatchStockOrders
@@ -117,18 +123,28 @@ namespace RalnoRa.Data
                     DocumentGuid = documentGuid,
                     DetailGuid = Guid.Parse(row["DetailGuid"].ToString()),
                     WarehouseId = row.IsNull("WarehouseId") ? 0 : Convert.ToInt32(row["WarehouseId"]),
-                    Quantity = ToDecimal(row["Quantity"]),
-                    CustomerConsignmentQuantity = ToDecimal(row["CustomerConsignmentQuantity"]),
-                    SupplierConsignmentQuantity = ToDecimal(row["SupplierConsignmentQuantity"]),
+                    Quantity = row.IsNull("Quantity") ? 0m : Convert.ToDecimal(row["Quantity"]),
+                    CustomerConsignmentQuantity = row.IsNull("CustomerConsignmentQuantity") ? 0m : Convert.ToDecimal(row["CustomerConsignmentQuantity"]),
+                    SupplierConsignmentQuantity = row.IsNull("SupplierConsignmentQuantity") ? 0m : Convert.ToDecimal(row["SupplierConsignmentQuantity"]),
                     StockFlow = row.IsNull("StockFlow") ? StockFlow.none : (StockFlow)Convert.ToInt32(row["StockFlow"]),
                     TaxPointDate = row.IsNull("TaxPointDate") ? DateTime.MinValue : Convert.ToDateTime(row["TaxPointDate"])
                 };
-                result.Add(asUndo ? Reverse(order) : order);
+                if (asUndo)
+                {
+                    _undoOrders.Add(order);
+                    if (order.StockFlow == StockFlow.ingoing)
+                        order.StockFlow = StockFlow.outgoing;
+                    else if (order.StockFlow == StockFlow.outgoing)
+                        order.StockFlow = StockFlow.ingoing;
+                }
+                result.Add(order);
             }
             return result;
         }
 
-        /// <summary>Removes the stored movements of these lines (same document, line and batch).</summary>
+        /// <summary>
+        /// Removes the stored movements of these lines (same document, line and batch).
+        /// </summary>
         public void DeleteStockOrders(List<ItemBatchStockOrders> stockOrders)
         {
             if (stockOrders == null)
@@ -142,7 +158,9 @@ namespace RalnoRa.Data
             }
         }
 
-        /// <summary>Removes every movement stored for the document.</summary>
+        /// <summary>
+        /// Removes every batch movement stored for the document.
+        /// </summary>
         public void DeleteBatchStockOrders(Guid documentGuid)
         {
             _currentDb.ExecuteCommand("DELETE FROM ItemBatchStockOrders WHERE DocumentGuid = @p_documentGuid;",
@@ -150,72 +168,73 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Moves the batches' stock and records the movements. With validateStock an exit that
-        /// would leave a negative available quantity is refused.
+        /// Applies the movements to the batch stock and stores every movement that is not an undo.
+        /// With validateStock (dropped while
+        /// offline) an exit that leaves a batch below zero in a warehouse that does not allow
+        /// negative stock is refused.
         /// </summary>
         public void ApplyStockOrders(List<ItemBatchStockOrders> stockOrders, bool validateStock)
         {
             if (stockOrders == null)
                 return;
-            foreach (var order in stockOrders.Where(x => x.StockFlow != StockFlow.none))
+            if (validateStock)
+                validateStock = !GlobalVars.IsOffline;
+
+            foreach (var order in stockOrders)
             {
-                DataRow stock = _currentDb.GetDataRow("SELECT AvailableQuantity, FirstEntryDate FROM ItemBatchStock WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
+                if (order.StockFlow == StockFlow.none)
+                    continue;
+
+                decimal quantity = order.Quantity + order.CustomerConsignmentQuantity + order.SupplierConsignmentQuantity;
+                var row = _currentDb.GetDataRow("SELECT AvailableQuantity, FirstEntryDate, LastEntryDate, LastExitDate FROM ItemBatchStock WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
                     _currentDb.CreateParameter("@p_guid", order.BatchGuid.ToString()),
                     _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId));
-                decimal available = stock == null ? 0 : ToDecimal(stock["AvailableQuantity"]);
-                string dates;
+                decimal available = row == null || row.IsNull("AvailableQuantity") ? 0m : Convert.ToDecimal(row["AvailableQuantity"]);
+                DateTime? firstEntry = row == null || row.IsNull("FirstEntryDate") ? (DateTime?)null : Convert.ToDateTime(row["FirstEntryDate"]);
+                DateTime? lastEntry = row == null || row.IsNull("LastEntryDate") ? (DateTime?)null : Convert.ToDateTime(row["LastEntryDate"]);
+                DateTime? lastExit = row == null || row.IsNull("LastExitDate") ? (DateTime?)null : Convert.ToDateTime(row["LastExitDate"]);
+                DateTime date = order.TaxPointDate;
                 switch (order.StockFlow)
                 {
-                    case StockFlow.ingoing:
-                        available += order.Quantity;
-                        dates = stock == null || stock.IsNull("FirstEntryDate") ? ", FirstEntryDate = @p_date, LastEntryDate = @p_date" : ", LastEntryDate = @p_date";
-                        break;
                     case StockFlow.outgoing:
-                        available -= order.Quantity;
-                        if (validateStock && available < 0)
+                        available -= quantity;
+                        if (validateStock && available < 0 && !NegativeStockAllowed(order.WarehouseId))
                             throw new InvalidOperationException(string.Format("Stock of batch {0} in warehouse {1} would become negative ({2}).",
                                 order.BatchGuid, order.WarehouseId, available));
-                        dates = ", LastExitDate = @p_date";
-                        break;
-                    case StockFlow.count:
-                    case StockFlow.inventory:
-                        available = order.Quantity;
-                        dates = ", LastEntryDate = @p_date";
+                        if (!lastExit.HasValue || lastExit.Value < date)
+                            lastExit = date;
                         break;
                     default:
-                        continue;
+                        // An entry adds; a count or an inventory sets the quantity.
+                        available = order.StockFlow == StockFlow.ingoing ? available + quantity : quantity;
+                        if (!lastEntry.HasValue || lastEntry.Value < date)
+                            lastEntry = date;
+                        if (!firstEntry.HasValue || firstEntry.Value > date)
+                            firstEntry = date;
+                        break;
                 }
 
-                if (stock == null)
-                {
-                    _currentDb.ExecuteCommand("INSERT INTO ItemBatchStock (Guid, WarehouseId, AvailableQuantity) VALUES (@p_guid, @p_warehouseId, 0);",
-                        _currentDb.CreateParameter("@p_guid", order.BatchGuid.ToString()),
-                        _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId));
-                }
-                _currentDb.ExecuteCommand("UPDATE ItemBatchStock SET AvailableQuantity = @p_available" + dates + " WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
-                    _currentDb.CreateParameter("@p_available", available),
-                    _currentDb.CreateParameter("@p_date", order.TaxPointDate),
+                _currentDb.ExecuteCommand(row == null
+                        ? @"INSERT INTO ItemBatchStock (Guid, WarehouseId, AvailableQuantity, FirstEntryDate, LastEntryDate, LastExitDate)
+                            VALUES (@p_guid, @p_warehouseId, @p_quantity, @p_firstEntry, @p_lastEntry, @p_lastExit);"
+                        : @"UPDATE ItemBatchStock SET AvailableQuantity = @p_quantity, FirstEntryDate = @p_firstEntry, LastEntryDate = @p_lastEntry, LastExitDate = @p_lastExit
+                            WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
                     _currentDb.CreateParameter("@p_guid", order.BatchGuid.ToString()),
-                    _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId));
+                    _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId),
+                    _currentDb.CreateParameter("@p_quantity", available),
+                    _currentDb.CreateParameter("@p_firstEntry", firstEntry.HasValue ? (object)firstEntry.Value : DBNull.Value),
+                    _currentDb.CreateParameter("@p_lastEntry", lastEntry.HasValue ? (object)lastEntry.Value : DBNull.Value),
+                    _currentDb.CreateParameter("@p_lastExit", lastExit.HasValue ? (object)lastExit.Value : DBNull.Value));
 
-                _currentDb.ExecuteCommand(
-                    @"INSERT INTO ItemBatchStockOrders (BatchGuid, CustomerConsignmentQuantity, DetailGuid, DocumentGuid, Quantity, StockFlow, SupplierConsignmentQuantity, TaxPointDate, WarehouseId)
-                      VALUES (@p_batchGuid, @p_customerConsignment, @p_detailGuid, @p_documentGuid, @p_quantity, @p_stockFlow, @p_supplierConsignment, @p_taxPointDate, @p_warehouseId);",
-                    _currentDb.CreateParameter("@p_batchGuid", order.BatchGuid.ToString()),
-                    _currentDb.CreateParameter("@p_customerConsignment", order.CustomerConsignmentQuantity),
-                    _currentDb.CreateParameter("@p_detailGuid", order.DetailGuid.ToString()),
-                    _currentDb.CreateParameter("@p_documentGuid", order.DocumentGuid.ToString()),
-                    _currentDb.CreateParameter("@p_quantity", order.Quantity),
-                    _currentDb.CreateParameter("@p_stockFlow", ((int)order.StockFlow).ToString()),
-                    _currentDb.CreateParameter("@p_supplierConsignment", order.SupplierConsignmentQuantity),
-                    _currentDb.CreateParameter("@p_taxPointDate", order.TaxPointDate),
-                    _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId));
+                if (!_undoOrders.Contains(order))
+                    InsertBatchStockOrder(order);
             }
         }
 
         /// <summary>
-        /// Sets again, from the movements stored, the first and last entry and the last exit dates
-        /// of the batches these movements touch.
+        /// The first entry, last entry and last exit of each batch and warehouse moved, read again
+        /// from the stored movements (after a document's movements were removed and written
+        /// again the kept dates may be ones that no longer exist).
         /// </summary>
         public void RecalcItemBatchStockDates(List<ItemBatchStockOrders> stockOrders)
         {
@@ -223,31 +242,63 @@ namespace RalnoRa.Data
                 return;
             foreach (var key in stockOrders.Select(x => new { x.BatchGuid, x.WarehouseId }).Distinct())
             {
-                _currentDb.ExecuteCommand(
-                    @"UPDATE ItemBatchStock SET
-                        FirstEntryDate = (SELECT MIN(TaxPointDate) FROM ItemBatchStockOrders WHERE BatchGuid = @p_guid AND WarehouseId = @p_warehouseId AND StockFlow = @p_in),
-                        LastEntryDate = (SELECT MAX(TaxPointDate) FROM ItemBatchStockOrders WHERE BatchGuid = @p_guid AND WarehouseId = @p_warehouseId AND StockFlow = @p_in),
-                        LastExitDate = (SELECT MAX(TaxPointDate) FROM ItemBatchStockOrders WHERE BatchGuid = @p_guid AND WarehouseId = @p_warehouseId AND StockFlow = @p_out)
-                      WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
+                _currentDb.ExecuteCommand(@"UPDATE ItemBatchStock SET
+                        FirstEntryDate = (SELECT MIN(TaxPointDate) FROM ItemBatchStockOrders WHERE BatchGuid = @p_guid AND WarehouseId = @p_warehouseId AND StockFlow = 1),
+                        LastEntryDate = (SELECT MAX(TaxPointDate) FROM ItemBatchStockOrders WHERE BatchGuid = @p_guid AND WarehouseId = @p_warehouseId AND StockFlow = 1),
+                        LastExitDate = (SELECT MAX(TaxPointDate) FROM ItemBatchStockOrders WHERE BatchGuid = @p_guid AND WarehouseId = @p_warehouseId AND StockFlow = 2)
+                    WHERE Guid = @p_guid AND WarehouseId = @p_warehouseId;",
                     _currentDb.CreateParameter("@p_guid", key.BatchGuid.ToString()),
-                    _currentDb.CreateParameter("@p_warehouseId", key.WarehouseId),
-                    _currentDb.CreateParameter("@p_in", ((int)StockFlow.ingoing).ToString()),
-                    _currentDb.CreateParameter("@p_out", ((int)StockFlow.outgoing).ToString()));
+                    _currentDb.CreateParameter("@p_warehouseId", key.WarehouseId));
             }
         }
 
-        private static ItemBatchStockOrders Reverse(ItemBatchStockOrders order)
+        private ItemBatchStockOrders NewOrder(SalesDocumentDetail detail, Guid batchGuid, decimal quantity, int warehouseId, StockFlow flow, StockBehaviour behaviour)
         {
-            if (order.StockFlow == StockFlow.ingoing)
-                order.StockFlow = StockFlow.outgoing;
-            else if (order.StockFlow == StockFlow.outgoing)
-                order.StockFlow = StockFlow.ingoing;
-            return order;
+            bool consignment = behaviour == StockBehaviour.Consignment;
+            return new ItemBatchStockOrders
+            {
+                BatchGuid = batchGuid,
+                DocumentGuid = detail.DocumentGuid,
+                DetailGuid = detail.Guid,
+                WarehouseId = warehouseId,
+                Quantity = consignment ? 0m : quantity,
+                CustomerConsignmentQuantity = consignment && flow == StockFlow.outgoing ? quantity : 0m,
+                SupplierConsignmentQuantity = consignment && flow == StockFlow.ingoing ? quantity : 0m,
+                StockFlow = flow,
+                TaxPointDate = detail.TaxPointDate
+            };
         }
 
-        private static decimal ToDecimal(object value)
+        private void InsertBatchStockOrder(ItemBatchStockOrders order)
         {
-            return value == null || value == DBNull.Value ? 0 : Convert.ToDecimal(value);
+            _currentDb.ExecuteCommand(@"INSERT INTO ItemBatchStockOrders (BatchGuid, DocumentGuid, DetailGuid, WarehouseId, Quantity, CustomerConsignmentQuantity,
+                    SupplierConsignmentQuantity, StockFlow, TaxPointDate)
+                VALUES (@p_batchGuid, @p_documentGuid, @p_detailGuid, @p_warehouseId, @p_quantity, @p_customerConsignmentQuantity,
+                    @p_supplierConsignmentQuantity, @p_stockFlow, @p_taxPointDate);",
+                _currentDb.CreateParameter("@p_batchGuid", order.BatchGuid.ToString()),
+                _currentDb.CreateParameter("@p_documentGuid", order.DocumentGuid.ToString()),
+                _currentDb.CreateParameter("@p_detailGuid", order.DetailGuid.ToString()),
+                _currentDb.CreateParameter("@p_warehouseId", order.WarehouseId),
+                _currentDb.CreateParameter("@p_quantity", order.Quantity),
+                _currentDb.CreateParameter("@p_customerConsignmentQuantity", order.CustomerConsignmentQuantity),
+                _currentDb.CreateParameter("@p_supplierConsignmentQuantity", order.SupplierConsignmentQuantity),
+                _currentDb.CreateParameter("@p_stockFlow", (int)order.StockFlow),
+                _currentDb.CreateParameter("@p_taxPointDate", order.TaxPointDate));
+        }
+
+        private Guid FindBatchGuid(string batchKeyId, string itemKeyId)
+        {
+            var row = _currentDb.GetDataRow("SELECT Guid FROM ItemBatch WHERE KeyId = @p_keyId AND ItemKeyId = @p_itemKeyId;",
+                _currentDb.CreateParameter("@p_keyId", batchKeyId),
+                _currentDb.CreateParameter("@p_itemKeyId", itemKeyId ?? string.Empty));
+            Guid guid;
+            return row != null && Guid.TryParse(row["Guid"].ToString(), out guid) ? guid : Guid.Empty;
+        }
+
+        private static bool NegativeStockAllowed(int warehouseId)
+        {
+            var warehouse = GlobalVars.GlobalListWarehouses?.FirstOrDefault(x => x.Id == warehouseId);
+            return warehouse == null || warehouse.AllowNegativeStock;
         }
     }
 }
