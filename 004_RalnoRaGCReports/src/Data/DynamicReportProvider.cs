@@ -14,7 +14,7 @@ namespace RalnoRa.GC.Reports.Data
     /// charts, told apart by ReportType. T is created through Activator, so it needs a public
     /// parameterless constructor.
     /// </summary>
-    public class DynamicReportProvider<T> where T : IDynamicReportProviderData
+    public class DynamicReportProvider<T> where T : DynamicReportBase
     {
 
         /// <summary>

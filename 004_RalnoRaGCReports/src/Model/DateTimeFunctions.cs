@@ -10,6 +10,10 @@ namespace RalnoRa.GC.Reports.Model
     public enum DateTimeFunctions
     {
         /// <summary>
+        /// No date function chosen (the date is optional); a date parameter with it gives today.
+        /// </summary>
+        DataOpcional = 0,
+        /// <summary>
         /// The attribute argument is a translation id for the display text, not a date value.
         /// </summary>
         [Utils.EnumDisplayNameAttribute(39292)]

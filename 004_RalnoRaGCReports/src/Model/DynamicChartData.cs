@@ -80,7 +80,7 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         [Browsable(false)]
-        public override int ReportType => (int)DynamicReportType.DynamicChart;
+        public override int ReportType => (int)GCReportType.DynamicChart;
 
         [DisplayNameLocalized(31782)]
         public override int PermissionType

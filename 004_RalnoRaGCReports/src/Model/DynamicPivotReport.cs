@@ -56,27 +56,27 @@ namespace RalnoRa.GC.Reports.Model
             {
                 List<PivotGridField> fields = new List<PivotGridField>();
 
-                foreach (DynamicReportField field in _dynamicReport.Data.Fields)
+                foreach (DynamicReportField @field in _dynamicReport.Data.Fields)
                 {
                     var pivotGridField = new PivotGridField
                     {
-                        Area = field.Area,
-                        Name = "_" + field.Name,
-                        FieldName = field.Name,
+                        Area = @field.Area,
+                        Name = "_" + @field.Name,
+                        FieldName = @field.Name,
                     };
 
-                    if (!string.IsNullOrEmpty(field.Caption))
+                    if (!string.IsNullOrEmpty(@field.Caption))
                     {
-                        pivotGridField.Caption = field.Caption;
+                        pivotGridField.Caption = @field.Caption;
                     }
 
                     // An explicit format always wins; decimal fields with no format of their own
                     // fall back to the quantity format, and other types get none.
-                    if (!string.IsNullOrEmpty(field.Formatting))
+                    if (!string.IsNullOrEmpty(@field.Formatting))
                     {
-                        pivotGridField.CellFormat = field.Formatting;
+                        pivotGridField.CellFormat = @field.Formatting;
                     }
-                    else if (field.FieldType == typeof(decimal))
+                    else if (@field.FieldType == typeof(decimal))
                     {
                         pivotGridField.CellFormat = Formats.QuantityFormat;
                     }

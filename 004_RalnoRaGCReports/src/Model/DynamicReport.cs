@@ -121,10 +121,10 @@ namespace RalnoRa.GC.Reports.Model
                     col.Visible = true;
                     // Field settings are matched by name, ignoring case. Result columns with no
                     // matching field keep the defaults above.
-                    DynamicReportField field = _data.Fields.FirstOrDefault(x => x.Name.Equals(col.FieldName, StringComparison.InvariantCultureIgnoreCase));
-                    if (field != null)
+                    DynamicReportField @field = _data.Fields.FirstOrDefault(x => x.Name.Equals(col.FieldName, StringComparison.InvariantCultureIgnoreCase));
+                    if (@field != null)
                     {
-                        MapFieldToColumn(col, field);
+                        MapFieldToColumn(col, @field);
                     }
                     columns.Add(col);
                 }
@@ -269,9 +269,9 @@ namespace RalnoRa.GC.Reports.Model
                 // kept.
                 if (!string.IsNullOrEmpty(_data.DataAccess))
                 {
-                    if (GlobalVars.GlobalDictionaryExtConn.ContainsKey(_data.DataAccess))
+                    if (GlobalVars.GlobalDictionaryExtConn.ContainsKey(new Guid(_data.DataAccess)))
                     {
-                        var externalConfig = GlobalVars.GlobalDictionaryExtConn[_data.DataAccess];
+                        var externalConfig = GlobalVars.GlobalDictionaryExtConn[new Guid(_data.DataAccess)];
                         data = ReportDataProvider.GetInstance().ExecuteExternalQuery(this.GetQuery(), this.ParameterGroups, externalConfig);
                     }
                 }

@@ -118,7 +118,7 @@ namespace RalnoRa.GC.Reports.Model
             // Fixed value; there is no setter, so serialized input cannot change it.
             get
             {
-                return (int)RalnoRa.GC.Reports.Model.ReportType.ExtraTables;
+                return (int)GCReportType.ExtraTablesDynamicReport;
             }
         }
 

@@ -179,6 +179,26 @@ namespace RalnoRa.GC.Reports.Model
             {
                 return this.ic;
             }
+            set
+            {
+                this.ic = value;
+            }
+        }
+
+        /// <summary>
+        /// The value as an object: setting it goes through SetParameterValue with its text, so a
+        /// typed parameter converts the text to its own type.
+        /// </summary>
+        public object Value
+        {
+            get
+            {
+                return this.ic;
+            }
+            set
+            {
+                this.SetParameterValue(value, true);
+            }
         }
 
         /// <summary>

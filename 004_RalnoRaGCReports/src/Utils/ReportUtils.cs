@@ -1,9 +1,10 @@
 using System;
 using System.Globalization;
-using DateTimeFunctions = RalnoRa.GC.Reports.Model.DateTimeFunctions;
 
 namespace RalnoRa.Utils
 {
+    using DateTimeFunctions = RalnoRa.GC.Reports.Model.DateTimeFunctions;
+
     /// <summary>
     /// Helpers of the user-defined reports. The callers name it in RalnoRa.Utils; it is built with
     /// the reports because it takes their DateTimeFunctions.
