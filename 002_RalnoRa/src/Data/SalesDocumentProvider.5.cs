@@ -49,6 +49,38 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
+        /// Deletes one line (by its Id) from the given table.
+        /// </summary>
+        public int DocumentBodyDelete(DocumentBodyBE documentBody, string dataTable)
+        {
+            SqliteDA sqlite = _currentDb.Connection() as SqliteDA;
+            if (sqlite != null)
+                return sqlite.DocumentBodyDelete(documentBody, dataTable);
+            return ((MySqlDA)_currentDb.Connection()).DocumentBodyDelete(documentBody, dataTable);
+        }
+
+        private static readonly string[] HeaderTables =
+        {
+            "documentsheaders", "docheaderscanceled", "suspendeddocumentsheaders", "documentsheadershistory", "docheadersmanual", "documentsheaderssub"
+        };
+
+        /// <summary>
+        /// Deletes one document header from the given header table: by its guid, which is unique,
+        /// or by its Id when it has no guid. Any other table name is refused.
+        /// </summary>
+        public int DocumentHeaderDelete(DocumentHeaderBE documentHeader, string dataTable)
+        {
+            if (dataTable == null || !HeaderTables.Contains(dataTable.ToLowerInvariant()))
+                throw new ArgumentException("Invalid document header table: " + dataTable, "dataTable");
+
+            if (documentHeader.Guid != Guid.Empty)
+                return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Guid = @p_guid;",
+                    _currentDb.CreateParameter("@p_guid", documentHeader.Guid.ToString()));
+            return _currentDb.ExecuteCommand("DELETE FROM " + dataTable + " WHERE Id = @p_id;",
+                _currentDb.CreateParameter("@p_id", documentHeader.Id));
+        }
+
+        /// <summary>
         /// The origin lines that the given (destination) document references, one per reference
         /// row. With referencedQuantity the line carries the quantity the reference took over
         /// instead of its own, which is what a save reversed when it converted the line.
@@ -139,6 +171,71 @@ namespace RalnoRa.Data
         {
             _currentDb.ExecuteCommand("DELETE FROM DocumentsBodysExtraInfo WHERE DocumentGuid = @p_guid;",
                 _currentDb.CreateParameter("@p_guid", documentGuid.ToString()));
+        }
+
+        #endregion
+
+        #region Counts and cloud sync status
+
+        /// <summary>
+        /// How many suspended documents of this type and series the entity has.
+        /// </summary>
+        public int GetSuspendedDocumentsCount(int documentTypeId, int serieId, string entityKeyId)
+        {
+            object count = _currentDb.ExecuteScalarCommand(
+                @"SELECT COUNT(*) FROM SuspendedDocumentsHeaders
+                  WHERE DocumentTypeId = @p_type AND SerieId = @p_serie AND EntityKeyId = @p_entityKeyId;",
+                _currentDb.CreateParameter("@p_type", documentTypeId),
+                _currentDb.CreateParameter("@p_serie", serieId),
+                _currentDb.CreateParameter("@p_entityKeyId", entityKeyId ?? string.Empty));
+            return count == null || count == DBNull.Value ? 0 : Convert.ToInt32(count);
+        }
+
+        /// <summary>
+        /// How many advancement documents (invoices FT/FR, or CC, of a type marked as advancement)
+        /// of the entity are not yet fully deducted: the net value of the lines that reference
+        /// them, by advancement or origin relations, is still below their net total. Deleted
+        /// documents do not count.
+        /// </summary>
+        public int GetAdvancementDocumentCount(string entityKeyId)
+        {
+            object count = _currentDb.ExecuteScalarCommand(
+                @"SELECT COUNT(*)
+                  FROM DocumentsHeaders AS dh
+                       INNER JOIN XConfigDocumentsTypes AS doctypes ON dh.DocumentTypeId = doctypes.Id
+                       LEFT JOIN (SELECT dr.OriginDocumentGuid, SUM(db.NetPrice * db.CurrencyRate * dr.Quantity) AS deductedNet
+                                  FROM DocumentsBodys AS db
+                                       INNER JOIN DocumentsReferences AS dr ON db.Guid = dr.DestinationBodyGuid
+                                  WHERE dr.RelationType = @p_advancement OR dr.RelationType = @p_referenceOrigin
+                                  GROUP BY dr.OriginDocumentGuid) AS dr ON dh.Guid = dr.OriginDocumentGuid
+                  WHERE dh.EntityKeyId = @p_entityKeyId AND IFNULL(dh.Deleted, 0) = 0
+                    AND doctypes.IsAdvancement = 1
+                    AND ((doctypes.DocumentType = 0 AND (doctypes.InvoiceType = 'FR' OR doctypes.InvoiceType = 'FT'))
+                         OR (doctypes.DocumentType = 2 AND doctypes.InvoiceType = 'CC'))
+                    AND ROUND(IFNULL(dr.deductedNet, 0), 2) < ROUND(IFNULL(dh.TotalNetAmount, 0), 2);",
+                _currentDb.CreateParameter("@p_advancement", (int)DocumentRelationType.Advancement),
+                _currentDb.CreateParameter("@p_referenceOrigin", (int)DocumentRelationType.ReferenceOrigin),
+                _currentDb.CreateParameter("@p_entityKeyId", entityKeyId ?? string.Empty));
+            return count == null || count == DBNull.Value ? 0 : Convert.ToInt32(count);
+        }
+
+        /// <summary>
+        /// The cloud sync state of the documents: (headers in sync, headers not in sync). A header
+        /// never sent (no CloudSyncStamp) counts as not in sync.
+        /// </summary>
+        public Tuple<int, int> GetCloudSyncStatus()
+        {
+            DataRow data = _currentDb.GetDataRow(
+                @"select
+                    sum(case when SyncStamp = CloudSyncStamp THEN 1 ELSE 0 END) AS Sync,
+                    sum(case when SyncStamp != CloudSyncStamp or cloudsyncstamp is null THEN 1 ELSE 0 END) as NotSync
+                from documentsheaders;");
+            if (data == null)
+                return new Tuple<int, int>(0, 0);
+
+            return new Tuple<int, int>(
+                data.IsNull("Sync") ? 0 : Convert.ToInt32(data["Sync"].ToString()),
+                data.IsNull("NotSync") ? 0 : Convert.ToInt32(data["NotSync"].ToString()));
         }
 
         #endregion
@@ -500,8 +597,10 @@ namespace RalnoRa.Data
 
         /// <summary>
         /// Everything hanging off the lines of a document, read in one go as named tables:
-        /// "references", "attributes", "batches", "serialNumbers", "ItemIssues" and
-        /// "extraTableReferences". Without a full load only the references are read.
+        /// "references", "attributes", "batches", "serialNumbers" and "extraTableReferences".
+        /// Without a full load only the references are read. The issues of the lines
+        /// ("ItemIssues") are not among them yet: ItemIssueDetail has no columns but its Id in the
+        /// scripts at hand.
         /// </summary>
         private List<DataTable> GetDocumentDetailsData(Guid documentGuid, bool loadFullData, bool wasSuspended)
         {
@@ -519,7 +618,16 @@ namespace RalnoRa.Data
                 return table;
             };
 
-            read("references", "SELECT * FROM DocumentsReferences WHERE DestinationDocumentGuid = @p_guid;");
+            // The same columns DocumentReferenceProvider reads its references with, so it can
+            // build them from this table.
+            read("references",
+                @"SELECT r.OriginDocumentGuid, r.OriginBodyGuid, r.Quantity, r.DestinationDocumentGuid, r.DestinationBodyGuid, r.RelationType,
+                         o.DocumentTypeId AS OriginDocumentTypeId, o.SerieId AS OriginSerieId, o.Number AS OriginNumber, o.DocReference,
+                         d.DocumentTypeId AS DestinationDocumentTypeId, d.SerieId AS DestinationSerieId, d.Number AS DestinationNumber
+                  FROM DocumentsReferences r
+                  LEFT JOIN DocumentsHeaders o ON o.Guid = r.OriginDocumentGuid
+                  LEFT JOIN DocumentsHeaders d ON d.Guid = r.DestinationDocumentGuid
+                  WHERE r.DestinationDocumentGuid = @p_guid;");
 
             if (!loadFullData)
                 return tables;
@@ -710,6 +818,96 @@ namespace RalnoRa.Data
                 _currentDb.CreateParameter("@p_type", doc.DocumentTypeId),
                 _currentDb.CreateParameter("@p_serie", doc.SerieId),
                 _currentDb.CreateParameter("@p_number", doc.Number));
+        }
+
+        #endregion
+
+        #region Item contracts
+
+        /// <summary>
+        /// Selling a contract item opens a contract for the customer: a record with the item's
+        /// term, value limit and tax basis, expiring after the item's term counted from the
+        /// document date, and one record per component of the item's contract with its limits and
+        /// nothing used yet.
+        /// </summary>
+        private void GenerateItemContractRecord(ItemTransactionDocument transaction, SalesDocumentDetail detail)
+        {
+            ItemBE item = detail.Item;
+            Guid recordGuid = Guid.NewGuid();
+            DateTime recordDate = transaction.CreateDate;
+
+            DateTime expiredDate;
+            switch (item.ExpireTimeUnit)
+            {
+                case PeriodicityUnity.Daily:
+                    expiredDate = recordDate.AddDays(item.ExpireTime);
+                    break;
+                case PeriodicityUnity.Yearly:
+                    expiredDate = recordDate.AddYears(item.ExpireTime);
+                    break;
+                default:
+                    expiredDate = recordDate.AddMonths(item.ExpireTime);
+                    break;
+            }
+
+            _currentDb.ExecuteCommand(
+                @"INSERT INTO ItemContractRecord
+                    (Guid, ExpireTimeUnit, ExpireTime, Max_Value, TaxInclude, ItemKeyId, RecordDate, EntityKeyId, DocumentGuid, DocumentDetailGuid,
+                     TotalValue, ExpiredDate, Credited, FullyCharged, Inactive)
+                  VALUES
+                    (@p_guid, @p_expireTimeUnit, @p_expireTime, @p_maxValue, @p_taxInclude, @p_itemKeyId, @p_recordDate, @p_entityKeyId, @p_documentGuid,
+                     @p_detailGuid, 0, @p_expiredDate, 0, 0, 0);",
+                _currentDb.CreateParameter("@p_guid", recordGuid.ToString()),
+                _currentDb.CreateParameter("@p_expireTimeUnit", (int)item.ExpireTimeUnit),
+                _currentDb.CreateParameter("@p_expireTime", item.ExpireTime),
+                _currentDb.CreateParameter("@p_maxValue", item.MaxValue),
+                _currentDb.CreateParameter("@p_taxInclude", item.TaxInclude),
+                _currentDb.CreateParameter("@p_itemKeyId", detail.ItemKeyId),
+                _currentDb.CreateParameter("@p_recordDate", recordDate),
+                _currentDb.CreateParameter("@p_entityKeyId", transaction.EntityId ?? string.Empty),
+                _currentDb.CreateParameter("@p_documentGuid", transaction.Guid.ToString()),
+                _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
+                _currentDb.CreateParameter("@p_expiredDate", expiredDate));
+
+            List<ItemContractDetail> components = item.ItemContractDetails;
+            if (components == null || components.Count == 0)
+                components = new ItemContractDetailProvider(_currentDb).GetAll().Where(x => x.ItemKeyId == detail.ItemKeyId).ToList();
+
+            foreach (var component in components)
+            {
+                _currentDb.ExecuteCommand(
+                    @"INSERT INTO ItemContractDetailRecord
+                        (Guid, RecordGuid, ItemKeyId, ComponentKeyId, DetailType, Max_Value, MaxQuantity, AttributeCode, RecordDate, TotalValue, TotalQuantity)
+                      VALUES
+                        (@p_guid, @p_recordGuid, @p_itemKeyId, @p_componentKeyId, @p_detailType, @p_maxValue, @p_maxQuantity, @p_attributeCode, @p_recordDate, 0, 0);",
+                    _currentDb.CreateParameter("@p_guid", Guid.NewGuid().ToString()),
+                    _currentDb.CreateParameter("@p_recordGuid", recordGuid.ToString()),
+                    _currentDb.CreateParameter("@p_itemKeyId", detail.ItemKeyId),
+                    _currentDb.CreateParameter("@p_componentKeyId", component.ComponentKeyId ?? string.Empty),
+                    _currentDb.CreateParameter("@p_detailType", component.DetailType),
+                    _currentDb.CreateParameter("@p_maxValue", component.MaxValue),
+                    _currentDb.CreateParameter("@p_maxQuantity", component.MaxQuantity),
+                    _currentDb.CreateParameter("@p_attributeCode", (object)component.AttributeCode ?? DBNull.Value),
+                    _currentDb.CreateParameter("@p_recordDate", recordDate));
+            }
+        }
+
+        /// <summary>
+        /// A contract item returned on an invoice that brings stock in (a credit note) credits the
+        /// contracts its origin lines opened: they stay on record, marked as credited and
+        /// inactive.
+        /// </summary>
+        private void VoidItemContract(ItemTransactionDocument transaction, SalesDocumentDetail detail)
+        {
+            if (detail.DetailReferences == null)
+                return;
+
+            foreach (var reference in detail.DetailReferences.Where(x => x.OriginBodyGuid != Guid.Empty))
+            {
+                _currentDb.ExecuteCommand(
+                    "UPDATE ItemContractRecord SET Credited = 1, Inactive = 1 WHERE DocumentDetailGuid = @p_detailGuid;",
+                    _currentDb.CreateParameter("@p_detailGuid", reference.OriginBodyGuid.ToString()));
+            }
         }
 
         #endregion

@@ -63,7 +63,8 @@ namespace RalnoRa.Utils
     public enum ReportCreationMode
     {
        View=1 , 
-       Menu=2 
+       Menu=2 ,
+       NewView=3
     }
 
     public enum StockCalculusDefinition
@@ -502,7 +503,8 @@ namespace RalnoRa.Utils
     {
         AllUsers = 0,
         CurrenUser=1,
-        UserGroups=2
+        UserGroups=2,
+        Self = CurrenUser
     }
 
     public enum SeriesDiscountType
