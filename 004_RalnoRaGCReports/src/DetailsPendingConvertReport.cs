@@ -563,11 +563,21 @@ namespace RalnoRa.GC.Reports
 
     public class SaleDetailsPendingConversionReport : DetailsPendingConversionsReport
     {
+        public SaleDetailsPendingConversionReport()
+            : base(EDocumentType.Sales, new HashSet<string>(DocumentNature.GetAllowedConversionNatures(EDocumentType.Sales)))
+        {
+        }
+
         public override string ReportGuid => "594F1AC3-505C-4B5B-8C37-86A814F4349E";
     }
 
     public class PurchaseDetailsPendingConversionReport : DetailsPendingConversionsReport
     {
+        public PurchaseDetailsPendingConversionReport()
+            : base(EDocumentType.Purchase, new HashSet<string>(DocumentNature.GetAllowedConversionNatures(EDocumentType.Purchase)))
+        {
+        }
+
         public override string ReportGuid => "2E79022C-5274-444B-BEF1-2C53349763DE";
     }
 }

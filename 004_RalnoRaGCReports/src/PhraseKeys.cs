@@ -26,6 +26,8 @@ namespace RalnoRa.GC.Reports
         public const string Documents = "Documents";
         public const string EndDateLabel = "EndDateLabel";
         public const string Makeractualnetamountnegative = "Makeractualnetamountnegative";
+        public const string NoAccountHeadingAvailable = "NoAccountHeadingAvailable";
+        public const string Noinformationtodisplay = "Noinformationtodisplay";
         public const string ProductDescriptionhDepreciation = "ProductDescriptionhDepreciation";
         public const string ProductIdhGridColumn = "ProductIdhGridColumn";
         public const string ShowAccountBalance = "ShowAccountBalance";

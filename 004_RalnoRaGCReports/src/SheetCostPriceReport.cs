@@ -10,7 +10,6 @@ using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
-using static RalnoRa.Entities.Lov;
 
 namespace RalnoRa.GC.Reports
 {

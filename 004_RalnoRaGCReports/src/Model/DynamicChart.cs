@@ -243,9 +243,9 @@ namespace RalnoRa.GC.Reports.Model
                     // the refreshed event fires.
                     if (string.IsNullOrEmpty(report.DataAccess) == false)
                     {
-                        if (GlobalVars.GlobalDictionaryExtConn.ContainsKey(new Guid(report.DataAccess)))
+                        if (GlobalVars.GlobalDictionaryExtConn.ContainsKey(report.DataAccess))
                         {
-                            Entities.ExternalConnectionConfig conn = GlobalVars.GlobalDictionaryExtConn[new Guid(report.DataAccess)];
+                            Entities.ExternalConnectionConfig conn = GlobalVars.GlobalDictionaryExtConn[report.DataAccess];
                             values = ReportDataProvider.GetInstance().ExecuteExternalQuery(GetQuery(), ParameterGroups, conn);
                         }
                     }

@@ -269,9 +269,9 @@ namespace RalnoRa.GC.Reports.Model
                 // kept.
                 if (!string.IsNullOrEmpty(_data.DataAccess))
                 {
-                    if (GlobalVars.GlobalDictionaryExtConn.ContainsKey(new Guid(_data.DataAccess)))
+                    if (GlobalVars.GlobalDictionaryExtConn.ContainsKey(_data.DataAccess))
                     {
-                        var externalConfig = GlobalVars.GlobalDictionaryExtConn[new Guid(_data.DataAccess)];
+                        var externalConfig = GlobalVars.GlobalDictionaryExtConn[_data.DataAccess];
                         data = ReportDataProvider.GetInstance().ExecuteExternalQuery(this.GetQuery(), this.ParameterGroups, externalConfig);
                     }
                 }

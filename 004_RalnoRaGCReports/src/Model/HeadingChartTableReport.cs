@@ -48,8 +48,8 @@ namespace RalnoRa.GC.Reports.Model
             if (GlobalVars.GlobalListAccountHeading.Count < 1)
             {
                 MessageDispatcher.ViewMessage(ViewMessageImage.Warning,
-                    Utils.Localization.Language.Translate(Utils.Localization.Words.NoAccountHeadingAvailable),
-                    Utils.Localization.Language.Translate(Utils.Localization.Words.Noinformationtodisplay));
+                    Utils.Localization.Language.Translate(Words.NoAccountHeadingAvailable),
+                    Utils.Localization.Language.Translate(Words.Noinformationtodisplay));
             }
         }
 

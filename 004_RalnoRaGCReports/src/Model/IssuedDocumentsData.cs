@@ -35,7 +35,7 @@ namespace RalnoRa.GC.Reports.Model
         public DateTime CreateDate { get; set; }
         
         [DisplayNameLocalized(35017)][ColumnWidth(150)]//Cliente
-        [SensitiveDataCellTemplate(typeof(Entity), nameof(Name), nameof(EntityKeyId))]
+        [SensitiveDataCellTemplate(typeof(Entity), nameof(Entity.Name), nameof(EntityKeyId))]
         public string EntityDescription { get; set; }
 
         [EntityLinkCellTemplate(typeof(Entity))]

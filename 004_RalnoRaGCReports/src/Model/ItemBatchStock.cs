@@ -9,7 +9,7 @@ namespace RalnoRa.Entities
     /// ItemIssueStock and the batch report rows; the entry and exit dates have no phrase id in the
     /// code and are captioned by name.
     /// </summary>
-    public class ItemBatchStock
+    public class ItemBatchStock : ExtendableObject
     {
         [Browsable(false)]
         public Guid BatchGuid { get; set; }

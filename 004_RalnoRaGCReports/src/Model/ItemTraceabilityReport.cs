@@ -50,7 +50,7 @@ namespace RalnoRa.GC.Reports.Model
             {
                 Parameters = new List<ReportParameter>(2)                
                    {
-                       _initialDate = new ReportParameter<Date>
+                       (_initialDate = new ReportParameter<Date>
                        {
                            Name = "InitialDate",
                            Description = Language.Translate(32989),
@@ -58,8 +58,8 @@ namespace RalnoRa.GC.Reports.Model
                            ParamHolder = "@p_initialDate",
                            Value = Date.Today.AddMonths(-1),
                            Dynamic = false,
-                       },
-                       _finalDate = new ReportParameter<Date>
+                       }),
+                       (_finalDate = new ReportParameter<Date>
                        {
                            Name = "EndDate",
                            Description = Language.Translate(32990),
@@ -67,7 +67,7 @@ namespace RalnoRa.GC.Reports.Model
                            ParamHolder = "@p_finalDate",
                            Value = Date.Today,
                            Dynamic = false,
-                       },
+                       }),
                    }
             }
             );
@@ -77,15 +77,15 @@ namespace RalnoRa.GC.Reports.Model
             {
                 Parameters = new List<ReportParameter>(3)
                 {
-                    _item = new ReportParameterLookup<string, ItemBE>
+                    (_item = new ReportParameterLookup<string, ItemBE>
                     {
                         Name = "Item",
                         Caption = Language.Translate(33089),
                         Value = "",
                         ParamHolder = "@p_item",
                         Dynamic = false
-                    },
-                    _batchTypes = new ReportParameterList<int>
+                    }),
+                    (_batchTypes = new ReportParameterList<int>
                     {
                         Name = "BatchTypes",
                         Description = "",
@@ -95,8 +95,8 @@ namespace RalnoRa.GC.Reports.Model
                         Dynamic = false,
                         ValueWidth = 120,
                         ViewType = ReportParameter.ParameterViewType.ComboBox
-                    },
-                    _itemBatch = new ReportParameterLookup<string, ItemBatch>
+                    }),
+                    (_itemBatch = new ReportParameterLookup<string, ItemBatch>
                     {
                         Name = "ItemBatch",
                         Caption = Language.Translate(39615),
@@ -104,7 +104,7 @@ namespace RalnoRa.GC.Reports.Model
                         ParamHolder = "@p_itemBatch",
                         Dynamic = false,
                         ShowDescription = false
-                    }
+                    })
                 }
             });
 
@@ -128,7 +128,7 @@ namespace RalnoRa.GC.Reports.Model
             {
                 Parameters = new List<ReportParameter>(3)
                 {
-                    _warehouse = new ReportParameterList<string>
+                    (_warehouse = new ReportParameterList<string>
                     {
                         Name = "Warehouse",
                         Caption = Language.Translate(33084),
@@ -136,23 +136,23 @@ namespace RalnoRa.GC.Reports.Model
                         ParamHolder = "@p_warehouse",
                         Value = "All",
                         Dynamic = false,
-                    },
-                    _behaviour = new ReportParameterList<int>
+                    }),
+                    (_behaviour = new ReportParameterList<int>
                     {
                         Name = "StockBehaviour",
                         Caption = Language.Translate(38093),
                         ParamHolder = "@p_behavour",
                         Value = -1,
                         Dynamic = false
-                    },
-                    _entity = new ReportParameterLookup<string, Entity>
+                    }),
+                    (_entity = new ReportParameterLookup<string, Entity>
                     {
                         Name = "Entity",
                         Caption = Language.Translate(33025),
                         Value = "",
                         ParamHolder = "@p_entity",
                         ShowOnWidget = true
-                    }
+                    })
                 }
             });
 

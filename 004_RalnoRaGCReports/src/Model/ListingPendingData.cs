@@ -4,7 +4,6 @@ using Utils = RalnoRa.Utils;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Data.Providers;
-using Columns = RalnoRa.Utils.Columns;
 using RalnoRa.Utils.Localization;
 
 

@@ -132,6 +132,35 @@ namespace RalnoRa.GC.Reports.Model
             }
         }
 
+        private System.Threading.CancellationTokenSource _waitForm;
+
+        /// <summary>
+        /// Shows the waiting dialog of the message dispatcher with the caption, until
+        /// CloseWaitForm. Without a dispatcher nothing is shown.
+        /// </summary>
+        protected void ShowWaitForm(string caption)
+        {
+            this.CloseWaitForm();
+            this._waitForm = MessageDispatcher.ShowWaitingDialog(caption);
+        }
+
+        protected void CloseWaitForm()
+        {
+            if (this._waitForm != null)
+            {
+                this._waitForm.Cancel();
+                this._waitForm = null;
+            }
+        }
+
+        /// <summary>
+        /// The columns of a row class, read from its properties' attributes.
+        /// </summary>
+        protected ObservableCollection<Column> GetColumns(Type rowType)
+        {
+            return rowType.GetColumns();
+        }
+
         public bool HasParameters()
         {
             return this.ParameterGroups.GetParametersCount() > 0;

@@ -60,9 +60,8 @@ namespace RalnoRa.GC.Reports.Model
             }
             set
             {
-                // BaseValue is assigned first; if the base raises ValueChanged from that setter,
-                // BaseValueChanged runs and sets Value again, ending on the same value.
-                this._value = (this.BaseValue = value);
+                // BaseValue keeps the same value; its setter raises no ValueChanged.
+                this.BaseValue = this._value = value;
                 try
                 {
                     // ParamValue is only refreshed for value types and strings; for reference

@@ -2,7 +2,6 @@ using System;
 using RalnoRa.Utils;
 using RalnoRa.Framework;
 using RalnoRa.Data;
-using DT = RalnoRa.DocumentTypes;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Business;
 using RalnoRa.Entities;

@@ -9,7 +9,6 @@ using RalnoRa.Utils.Localization;
 using RalnoRa.Framework;
 using RalnoRa.Data;
 using RalnoRa.Data.Providers;
-using DT = RalnoRa.DocumentTypes;
 using RalnoRa.GC.Reports.Data;
 using System.Linq;
 using RalnoRa.Business;
@@ -37,12 +36,12 @@ namespace RalnoRa.GC.Reports.Model
             // with the opposite sign to sales.
             if( baseType == EntityBaseType.Supplier )
             {
-                _docType = (int)DT.DocumentType.Entry;
+                _docType = (int)EDocumentType.Purchase;
                 _title = Language.Translate( 45607 );
             }
             else
             {
-                _docType = (int)DT.DocumentType.Sales;
+                _docType = (int)EDocumentType.Sales;
                 _title = Language.Translate( 45606 );
             }
         }	
@@ -431,7 +430,7 @@ namespace RalnoRa.GC.Reports.Model
         public override ReportQuery GetQuery()
         {
             string resultSignal = string.Empty;
-            if(_docType == (int)DT.DocumentType.Entry )
+            if(_docType == (int)EDocumentType.Purchase )
                 resultSignal = "-";
 
             // Net line value plus its share of the payment division discount, converted by

@@ -211,7 +211,7 @@ namespace RalnoRa.GC.Reports.Model
         {
             var ba = new List<KeyValuePair<int, string>>();
             ba.Add(new KeyValuePair<int, string>(0, Language.Translate(33002)));
-            foreach (var businessAccount in GlobalVars.GlobalListBusinessAccount.Where(x => x.Type == 1))
+            foreach (var businessAccount in GlobalVars.GlobalListBusinessAccount.Where(x => (int)x.Type == 1))
             {
                 ba.Add(new KeyValuePair<int, string>(businessAccount.Id, businessAccount.Name));
             }

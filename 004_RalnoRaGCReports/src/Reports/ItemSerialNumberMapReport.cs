@@ -554,7 +554,7 @@ ORDER BY TaxPointDate, DocumentTypeId, SerieId, Number;",
                             documentTypeId = dataRow.Field<int>("DocumentTypeId");
                         }
                         var documentType = GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == documentTypeId);
-                        if (documentType != null && documentType.DocumentType == RalnoRa.Utils.DocumentType.Purchases)
+                        if (documentType != null && documentType.DocumentType == (int)EDocumentType.Purchase)
                         {
                             if (originStockFlow == 1)
                             {

@@ -328,7 +328,7 @@ namespace RalnoRa.GC.Reports.Reports
                 RalnoRa.Data.DbUtil.CastToDecimal("bal.Amount", 12, 6, decimal.Zero),
                 RalnoRa.Data.DbUtil.CastToDecimal("bal.Amount", 12, 6, decimal.Zero),
                 (int)CashierMovementType.Sales,
-                (int)EntityType.Cashier,
+                (int)RalnoRa.Entities.AccountTypes.cashier,
                 string.Format(innerQuery, "b.CreationUserId"));
         }
 

@@ -56,12 +56,12 @@ namespace RalnoRa.GC.Reports.Reports
 
             if (baseType == EntityBaseType.Purchase)
             {
-                _docType = (int)DocumentType.PurchaseDocument;
+                _docType = (int)EDocumentType.Purchase;
                 _title = Language.Translate(46211);
             }
             else
             {
-                _docType = (int)DocumentType.SaleDocument;
+                _docType = (int)EDocumentType.Sales;
                 _title = Language.Translate(39400);
             }
 
@@ -338,7 +338,7 @@ namespace RalnoRa.GC.Reports.Reports
             // subtracting, purchase totals come out positive like sales.
             switch (_docType)
             {
-                case (int)DocumentType.PurchaseDocument:
+                case (int)EDocumentType.Purchase:
                     negativeSymbol = "-";
 
                     break;

@@ -11,7 +11,6 @@ using RalnoRa.GC.Reports.Model;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 using System.Collections.Generic;
-using EntityComponent = RalnoRa.DAL.EntityComponent;
 
 namespace RalnoRa.GC.Reports.Reports
 {

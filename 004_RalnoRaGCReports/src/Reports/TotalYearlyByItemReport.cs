@@ -50,12 +50,12 @@ namespace RalnoRa.GC.Reports.Reports
 
             if (baseType == EntityBaseType.Purchase)
             {
-                _docType = (int)DocumentType.Buy;
+                _docType = (int)EDocumentType.Purchase;
                 _title = Language.Translate(46214);
             }
             else
             {
-                _docType = (int)DocumentType.Sale;
+                _docType = (int)EDocumentType.Sales;
                 _title = Language.Translate(39401);
             }
 
@@ -277,7 +277,7 @@ namespace RalnoRa.GC.Reports.Reports
             // totals can come out positive whether cashier flow 1 or 2 is the incoming direction.
             var documentDescription = string.Empty;
 
-            if (_docType == (int)DocumentType.Buy)
+            if (_docType == (int)EDocumentType.Purchase)
             {
                 documentDescription = "-";
             }

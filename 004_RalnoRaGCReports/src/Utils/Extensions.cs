@@ -52,6 +52,24 @@ namespace RalnoRa.GC.Reports.Utils
 
         }
 
+        /// <summary>
+        /// The same button, with the argument names some reports use. The style context is a
+        /// screen style and is not used here.
+        /// </summary>
+        internal static MenuButton AppendMenuButton(this MenuGroup group,
+                                           string viewId,
+                                           string name,
+                                           string caption,
+                                           CommandParameter parameter,
+                                           string imagePath16,
+                                           string imagePath32,
+                                           Action<CommandParameter> execute,
+                                           object buttonStyleContext,
+                                           Func<CommandParameter, bool> canExecute = null)
+        {
+            return group.AppendMenuButton(viewId, name, caption, parameter, imagePath16, imagePath32, execute, null, canExecute);
+        }
+
         public static IEnumerable<EntityType> GetColumnsForEntity(this ReportBase report, Type t)
         {          
             // Returns the attribute instances rather than the properties. A property carrying

@@ -1,10 +1,9 @@
 using System;
 using System.Globalization;
+using ReportDateFunction = RalnoRa.GC.Reports.Model.DateTimeFunctions;
 
 namespace RalnoRa.Utils
 {
-    using DateTimeFunctions = RalnoRa.GC.Reports.Model.DateTimeFunctions;
-
     /// <summary>
     /// Helpers of the user-defined reports. The callers name it in RalnoRa.Utils; it is built with
     /// the reports because it takes their DateTimeFunctions.
@@ -15,7 +14,7 @@ namespace RalnoRa.Utils
         /// The date a date function stands for, counted from today. Weeks start on the current
         /// culture's first day of the week. A number that names no function gives today.
         /// </summary>
-        public static DateTime GetDate(DateTimeFunctions function)
+        public static DateTime GetDate(ReportDateFunction function)
         {
             DateTime today = DateTime.Today;
             int sinceWeekStart = ((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
@@ -24,37 +23,37 @@ namespace RalnoRa.Utils
 
             switch (function)
             {
-                case DateTimeFunctions.Yesterday:
+                case ReportDateFunction.Yesterday:
                     return today.AddDays(-1);
-                case DateTimeFunctions.Tomorrow:
+                case ReportDateFunction.Tomorrow:
                     return today.AddDays(1);
-                case DateTimeFunctions.StartOfLastWeek:
+                case ReportDateFunction.StartOfLastWeek:
                     return weekStart.AddDays(-7);
-                case DateTimeFunctions.EndOfLastWeek:
+                case ReportDateFunction.EndOfLastWeek:
                     return weekStart.AddDays(-1);
-                case DateTimeFunctions.StartOfWeek:
+                case ReportDateFunction.StartOfWeek:
                     return weekStart;
-                case DateTimeFunctions.EndOfWeek:
+                case ReportDateFunction.EndOfWeek:
                     return weekStart.AddDays(6);
-                case DateTimeFunctions.StartOfNextWeek:
+                case ReportDateFunction.StartOfNextWeek:
                     return weekStart.AddDays(7);
-                case DateTimeFunctions.EndOfNextWeek:
+                case ReportDateFunction.EndOfNextWeek:
                     return weekStart.AddDays(13);
-                case DateTimeFunctions.StartOfLastMonth:
+                case ReportDateFunction.StartOfLastMonth:
                     return monthStart.AddMonths(-1);
-                case DateTimeFunctions.EndOfLastMonth:
+                case ReportDateFunction.EndOfLastMonth:
                     return monthStart.AddDays(-1);
-                case DateTimeFunctions.StartOfMonth:
+                case ReportDateFunction.StartOfMonth:
                     return monthStart;
-                case DateTimeFunctions.EndOfMonth:
+                case ReportDateFunction.EndOfMonth:
                     return monthStart.AddMonths(1).AddDays(-1);
-                case DateTimeFunctions.StartOfNextMonth:
+                case ReportDateFunction.StartOfNextMonth:
                     return monthStart.AddMonths(1);
-                case DateTimeFunctions.EndOfNextMonth:
+                case ReportDateFunction.EndOfNextMonth:
                     return monthStart.AddMonths(2).AddDays(-1);
-                case DateTimeFunctions.StartOfYear:
+                case ReportDateFunction.StartOfYear:
                     return new DateTime(today.Year, 1, 1);
-                case DateTimeFunctions.EndOfYear:
+                case ReportDateFunction.EndOfYear:
                     return new DateTime(today.Year, 12, 31);
                 default:
                     return today;
