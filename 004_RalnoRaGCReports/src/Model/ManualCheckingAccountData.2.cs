@@ -11,6 +11,7 @@ namespace RalnoRa.GC.Reports.Model
     /// One row of the statement. Properties with DisplayNameLocalized and ColumnWidth become grid
     /// columns; Browsable(false) hides a property from the grid.
     /// </summary>
+    [ClassTranslation(38010)]
     public class ManualCheckingAccountData
     {
         bool _isTransfer;
