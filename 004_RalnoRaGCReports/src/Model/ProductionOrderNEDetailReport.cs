@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using RalnoRa.Framework;
+using Services = RalnoRa.Framework.Services;
 using RalnoRa.GC.Reports.Utils;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;

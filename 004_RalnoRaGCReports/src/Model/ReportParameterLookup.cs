@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 
 using RalnoRa.Framework;
+using Services = RalnoRa.Framework.Services;
 using RalnoRa.GC.Reports.Utils;
 using RalnoRa.Utils;
 

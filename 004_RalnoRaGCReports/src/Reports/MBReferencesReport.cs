@@ -13,6 +13,7 @@ namespace RalnoRa.GC.Reports.Reports
     using System.Linq;
     using System.Threading;
     using Framework;
+    using Services = RalnoRa.Framework.Services;
     using Model;
     using Plugins;
     using Utils;
