@@ -189,6 +189,7 @@ namespace RalnoRa.GC.Reports.Model
         /// The value as an object: setting it goes through SetParameterValue with its text, so a
         /// typed parameter converts the text to its own type.
         /// </summary>
+        [JsonIgnore, Browsable(false)]
         public object Value
         {
             get
