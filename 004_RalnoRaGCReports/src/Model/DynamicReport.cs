@@ -121,10 +121,10 @@ namespace RalnoRa.GC.Reports.Model
                     col.Visible = true;
                     // Field settings are matched by name, ignoring case. Result columns with no
                     // matching field keep the defaults above.
-                    DynamicReportField field = _data.Fields.FirstOrDefault(x => x.Name.Equals(col.FieldName, StringComparison.InvariantCultureIgnoreCase));
-                    if (field != null)
+                    DynamicReportField @field = _data.Fields.FirstOrDefault(x => x.Name.Equals(col.FieldName, StringComparison.InvariantCultureIgnoreCase));
+                    if (@field != null)
                     {
-                        MapFieldToColumn(col, field);
+                        MapFieldToColumn(col, @field);
                     }
                     columns.Add(col);
                 }
