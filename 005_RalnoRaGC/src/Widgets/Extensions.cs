@@ -5,6 +5,7 @@ using RalnoRa.Utils;
 using RalnoRa.GC.Reports.Model;
 using System.Linq;
 using System.Reflection;
+using DateTimeFunctions = RalnoRa.Utils.DateTimeFunctions;
 
 namespace RalnoRa.GC.Widgets
 {
@@ -45,9 +46,10 @@ namespace RalnoRa.GC.Widgets
         /// Rebuilds widgetConfig.ParametersValues from ParametersConfig and then mirrors it into
         /// cloudWidget.ParametersValues. Function entries are resolved to a date through
         /// ReportUtils.GetDate; other entries are copied as they are. Nothing happens when
-        /// widgetConfig or its ParametersConfig is null.
+        /// widgetConfig or its ParametersConfig is null. isMiddleWare names the widget variant the
+        /// factory built; the fill reads no database in either variant, so it changes nothing here.
         /// </summary>
-        public static void FillWidgetParamValues(this CloudWidgetBase cloudWidget, DashboardWidget widgetConfig, bool all = false)
+        public static void FillWidgetParamValues(this CloudWidgetBase cloudWidget, DashboardWidget widgetConfig, bool all = false, bool isMiddleWare = false)
         {
             if (widgetConfig != null && widgetConfig.ParametersConfig != null)
             {
