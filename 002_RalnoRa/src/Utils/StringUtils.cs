@@ -20,7 +20,7 @@ namespace RalnoRa.Utils
         /// ("1.234,5" and "1,234.5" both give 1234.5). Null, DBNull and blank text give 0; other
         /// text that is not a number throws FormatException.
         /// </summary>
-        public static decimal StringToDecimal(object value)
+        public static decimal StringToDecimal(this object value)
         {
             if (value == null || value is DBNull)
             {
@@ -50,6 +50,14 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// StringToDecimal called on text ("12,5".StringToDecimal()).
+        /// </summary>
+        public static decimal StringToDecimal(this string value)
+        {
+            return StringToDecimal((object)value);
+        }
+
+        /// <summary>
         /// Like StringToDecimal, but text that is not a number gives 0.
         /// </summary>
         public static decimal StringToDecimalIgnoreErrors(string value)
@@ -58,7 +66,7 @@ namespace RalnoRa.Utils
             return TryGetDecimal(value, out result) ? result : 0m;
         }
 
-        public static bool TryGetDecimal(string value, out decimal result)
+        public static bool TryGetDecimal(this string value, out decimal result)
         {
             return decimal.TryParse(Normalize(value), NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out result);
         }
@@ -90,7 +98,7 @@ namespace RalnoRa.Utils
         /// "1", "-1", "true", "yes", "sim", "s" and "y" (any case) are true; anything else,
         /// including null, is false. Other numbers count as true when not zero.
         /// </summary>
-        public static bool StringToBool(string value)
+        public static bool StringToBool(this string value)
         {
             if (string.IsNullOrWhiteSpace(value))
             {
