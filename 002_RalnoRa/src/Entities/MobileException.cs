@@ -19,5 +19,10 @@ namespace RalnoRa.Entities
             Description = description;
             ActionGuid = actionGuid;
         }
+
+        public MobileException(RalnoRa.License.MobileServices code, string description = null, string actionGuid = null)
+            : this((int)code, description, actionGuid)
+        {
+        }
     }
 }
