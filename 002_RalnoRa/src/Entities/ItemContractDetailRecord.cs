@@ -18,5 +18,21 @@ namespace RalnoRa.Entities
         public string RecordGuid { get; set; }
         public decimal TotalQuantity { get; set; }
         public decimal TotalValue { get; set; }
+
+        /// <summary>
+        /// A line is used up when its quantity limit is reached (checked first) or its amount
+        /// limit is; a limit of 0 means none.
+        /// </summary>
+        public ItemContractDetailState State
+        {
+            get
+            {
+                if (MaxQuantity != 0 && TotalQuantity >= MaxQuantity)
+                    return ItemContractDetailState.ExpiredQuantity;
+                if (MaxValue != 0 && TotalValue >= MaxValue)
+                    return ItemContractDetailState.ExpiredAmount;
+                return ItemContractDetailState.Valid;
+            }
+        }
     }
 }

@@ -32,6 +32,28 @@ namespace RalnoRa.Entities
         public bool Credited { get; set; }
         public bool FullyCharged { get; set; }
         public bool Inactive { get; set; }
+        /// <summary>The contract is used up by its first sale, whatever its lines have left.</summary>
+        public bool CloseOnFirstUse { get; set; }
         public List<ItemContractDetailRecord> Details { get; set; }
+
+        /// <summary>
+        /// Where the contract stands: switched off, its amount spent, past its date, every line
+        /// used up (FullyCharged), or still valid.
+        /// </summary>
+        public ItemContractState State
+        {
+            get
+            {
+                if (Inactive)
+                    return ItemContractState.Inactive;
+                if (MaxValue != 0 && TotalValue >= MaxValue)
+                    return ItemContractState.ExpiredAmount;
+                if (ExpiredDate != DateTime.MinValue && ExpiredDate.Date < DateTime.Today)
+                    return ItemContractState.ExpiredDate;
+                if (FullyCharged)
+                    return ItemContractState.ExpiredDetails;
+                return ItemContractState.Valid;
+            }
+        }
     }
 }

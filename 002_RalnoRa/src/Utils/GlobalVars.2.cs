@@ -338,7 +338,7 @@ namespace RalnoRa.Utils
             GlobalListCampaign          = campPro.GetAll();
 
             // Fills the extended fields on the same list objects that were just stored globally.
-            new ExtendableObjectDataProvider<SalesPromoBE>().FillAll(GlobalListCampaign);
+            new ExtendableObjectDataProvider<SalesPromoBE>().FillAll(GlobalListCampaign.ConvertAll(c => (SalesPromoBE)c));
         }
 
         /// <summary>
