@@ -490,7 +490,7 @@ namespace RalnoRa.Utils
 
         public static Dictionary<int, ReportPropertiesBE> GlobalDicReportsBE = null;
 
-        public static Dictionary<string, string> GlobalDicUserVars = null;
+        public static Dictionary<string, UserVarsBE> GlobalDicUserVars = null;
 
         public static PrinterConfigBrBE GlobalXConfigPrinterBrBE = null;
 

@@ -163,6 +163,31 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// Loads the terminals of the database (as ReloadDataListMessage reloads them).
+        /// </summary>
+        public static void LoadListTerminals()
+        {
+            GlobalListTerminals = new TerminalProvider().GetAll();
+        }
+
+        /// <summary>
+        /// Loads every item into GlobalListItemBE and GlobalDictionaryItems (by KeyId). The item
+        /// attribute values, the stock rebuild and the reports look items up there.
+        /// </summary>
+        public static void LoadListItems()
+        {
+            List<ItemBE> items = new ItemProvider().GetAll() ?? new List<ItemBE>();
+            var dictionary = new Dictionary<string, ItemBE>(StringComparer.InvariantCultureIgnoreCase);
+            foreach (ItemBE item in items)
+            {
+                if (item.KeyId != null)
+                    dictionary[item.KeyId] = item;
+            }
+            GlobalListItemBE = items;
+            GlobalDictionaryItems = dictionary;
+        }
+
+        /// <summary>
         /// Builds the document kinds the application defines (sales, purchases, stock...), each with
         /// the natures (InvoiceType) of the configured document types of that kind. The tax
         /// authority code of a nature is its own code when the authority knows it.
@@ -251,7 +276,9 @@ namespace RalnoRa.Utils
                 new InitialConfigAction("Offers", LoadListOfferSystem),
                 new InitialConfigAction("Series discounts", LoadListSeriesDiscounts),
                 new InitialConfigAction("Kitchen weights", LoadListKitchenWeight),
+                new InitialConfigAction("Terminals", LoadListTerminals),
                 new InitialConfigAction("Item groups", LoadListItemGroups),
+                new InitialConfigAction("Items", LoadListItems),
                 new InitialConfigAction("Item attributes", LoadItemAttributes),
                 new InitialConfigAction("Item attribute values", LoadItemAttributeValues),
                 new InitialConfigAction("Item attribute prices", LoadItemAttributePrices),
