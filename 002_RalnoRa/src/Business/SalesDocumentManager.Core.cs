@@ -418,6 +418,7 @@ namespace RalnoRa.Business
             _document.CreateDate = createDate.Date == DateTime.Now.Date ? DateTime.Now : createDate;
             _document.DocumentSeriesId = GetCounterATCUD(_document.Type, _document.Series);
             DefaultTaxPointDate = _document.CreateDate;
+            SetIdentifiers();
             if (_document.PaymentMode != null)
             {
                 _document.DueDate = _document.PaymentMode.CalculateDueDate(_document.CreateDate);
@@ -427,6 +428,17 @@ namespace RalnoRa.Business
                 _document.DueDate = _document.CreateDate;
             }
             RaisePropertyChanged("Number");
+        }
+
+        /// <summary>
+        /// The type's key ("FAC"), the identifier ("FAC 1/12") and, in the header's ATCUD column,
+        /// the series validation code of the counter (the SAF-T file adds the number to it).
+        /// </summary>
+        private void SetIdentifiers()
+        {
+            _document.DocumentKeyId = _document.TypeEntity.KeyId;
+            _document.DocumentIdentifier = DocumentIdentifier.GetIdentifier(_document.TypeEntity, _document.Series, _document.Number);
+            _document.ATCUD = _document.DocumentSeriesId;
         }
 
         /// <summary>
@@ -922,6 +934,7 @@ namespace RalnoRa.Business
                     {
                         _document.CreateDate = createDate;
                     }
+                    SetIdentifiers();
                     _document.CheckSum = GetCounterCheckSum(_document.Type, _document.Number, _document.Series);
                     _document.ClientVat = XDLicence.ClientVat;
                     UpdateCounter(_document.Type, _document.Series, _document.Number, _document.CheckSum, _document.CreateDate);
