@@ -19,7 +19,7 @@ namespace RalnoRa.Data
             get
             {
                 return @"SELECT c.Id, c.DocumentId, c.SerieId, c.Counter, c.ExclusiveTerminal, c.ATCUD, " + (HasATSeriesState ? "c.ATSeriesState, " : "") +
-                    @"IFNULL(c.SignatureHashPT, '') AS CheckSum, t.KeyId AS DocumentTypeKeyId, t.Description AS DocumentShortDescriptionHolder
+                    @"IFNULL(c.SignatureHashPT, '') AS CheckSum, t.KeyId AS DocumentTypeKeyId, t.Description AS DocumentShortDescriptionHolder, t.InvoiceType
                       FROM XConfigDocumentsCounters c
                       LEFT JOIN XConfigDocumentsTypes t ON t.Id = c.DocumentId ";
             }

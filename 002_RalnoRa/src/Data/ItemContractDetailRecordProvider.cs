@@ -37,9 +37,9 @@ namespace RalnoRa.Data
             {
                 ItemContractDetailRecord detail = new ItemContractDetailRecord();
                 detail.Guid = Guid.TryParse(row["Guid"].ToString(), out Guid guid) ? guid : Guid.Empty;
-                detail.RecordGuid = row["RecordGuid"].ToString();
+                detail.RecordGuid = Guid.TryParse(row["RecordGuid"].ToString(), out Guid record) ? record : Guid.Empty;
                 detail.ComponentKeyId = row["ComponentKeyId"].ToString();
-                detail.DetailType = Convert.ToInt32(row["DetailType"]);
+                detail.DetailType = (RalnoRa.Utils.ItemContractDetailType)Convert.ToInt32(row["DetailType"]);
                 detail.MaxValue = Convert.ToDecimal(row["Max_Value"]);
                 detail.MaxQuantity = Convert.ToDecimal(row["MaxQuantity"]);
                 detail.TotalValue = Convert.ToDecimal(row["TotalValue"]);
@@ -65,9 +65,9 @@ namespace RalnoRa.Data
                     WHERE Guid = @p_guid;";
             return _currentDb.ExecuteCommand(sql,
                 _currentDb.CreateParameter("@p_guid", entity.Guid.ToString()),
-                _currentDb.CreateParameter("@p_recordGuid", entity.RecordGuid),
+                _currentDb.CreateParameter("@p_recordGuid", entity.RecordGuid.ToString()),
                 _currentDb.CreateParameter("@p_componentKeyId", entity.ComponentKeyId ?? string.Empty),
-                _currentDb.CreateParameter("@p_detailType", entity.DetailType),
+                _currentDb.CreateParameter("@p_detailType", (int)entity.DetailType),
                 _currentDb.CreateParameter("@p_maxValue", entity.MaxValue),
                 _currentDb.CreateParameter("@p_maxQuantity", entity.MaxQuantity),
                 _currentDb.CreateParameter("@p_totalValue", entity.TotalValue),

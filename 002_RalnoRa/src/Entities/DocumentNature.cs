@@ -3,6 +3,8 @@ namespace RalnoRa.Entities
     using System.Collections.Generic;
     using System.Linq;
 
+    using RalnoRa.Utils;
+
     /// <summary>
     /// A document nature of the Portuguese SAF-T: its code (the document type's InvoiceType, e.g.
     /// "FT"), the code the tax authority uses for it, and the class of documents it belongs to
@@ -14,10 +16,44 @@ namespace RalnoRa.Entities
         private static readonly string[] MovementOfGoods = { "GR", "GT", "GA", "GC", "GD" };
         private static readonly string[] WorkingDocuments = { "CM", "CC", "FC", "FO", "NE", "OU", "OR", "PF", "RP", "RE", "CS", "LD", "RA" };
         private static readonly string[] Payments = { "RC", "RG" };
+        // Documents meant to become others (orders, quotes, pro-formas, table consultations,
+        // conference documents, delivery and transport notes), and their supplier forms.
+        private static readonly string[] SalesConversions = { "NE", "OR", "ORC", "PF", "FPF", "CM", "DC", "GR", "GT" };
+        private static readonly string[] PurchaseConversions = { "NEF", "ORF", "GRF" };
 
         public string KeyId { get; set; }
         public string ATKeyId { get; set; }
         public string ClassDoc { get; set; }
+
+        /// <summary>
+        /// The description of the first configured document type of this nature, or the nature's
+        /// code when none has it.
+        /// </summary>
+        public string Description
+        {
+            get
+            {
+                var type = GlobalVars.GlobalListXConfigDocumentsTypes?.FirstOrDefault(x => x.InvoiceType == KeyId);
+                return type != null ? type.Description : KeyId;
+            }
+        }
+
+        /// <summary>
+        /// The natures whose documents wait to be converted into others (a document of them is
+        /// pending while not FullyConverted), for sales or for purchases; none for other kinds.
+        /// </summary>
+        public static IEnumerable<string> GetAllowedConversionNatures(EDocumentType documentType)
+        {
+            switch (documentType)
+            {
+                case EDocumentType.Sales:
+                    return SalesConversions.ToList();
+                case EDocumentType.Purchase:
+                    return PurchaseConversions.ToList();
+                default:
+                    return new List<string>();
+            }
+        }
 
         public static List<string> GetSalesInvoicesNatures()
         {

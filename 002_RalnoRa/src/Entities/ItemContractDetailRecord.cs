@@ -12,10 +12,10 @@ namespace RalnoRa.Entities
         public Guid Guid { get; set; }
         public string ComponentKeyId { get; set; }
         public string ComponentStringHolder { get; set; }
-        public int DetailType { get; set; }
+        public ItemContractDetailType DetailType { get; set; }
         public decimal MaxQuantity { get; set; }
         public decimal MaxValue { get; set; }
-        public string RecordGuid { get; set; }
+        public Guid RecordGuid { get; set; }
         public decimal TotalQuantity { get; set; }
         public decimal TotalValue { get; set; }
 

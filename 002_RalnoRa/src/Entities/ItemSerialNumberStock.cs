@@ -7,13 +7,15 @@ namespace RalnoRa.Entities
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
-    public class ItemSerialNumberStock
+    public class ItemSerialNumberStock : ExtendableObject
     {
         public string AttributeCode { get; set; }
         public int AvailableQuantity { get; set; }
         public Guid BatchGuid { get; set; }
         public string BatchKeyId { get; set; }
         public int BatchTypeId { get; set; }
+        /// <summary>The serial number's own Guid (ItemSerialNumber).</summary>
+        public Guid Guid { get; set; }
         public ItemSerialNumberStock Clone()
         {
             var clone = (ItemSerialNumberStock)this.MemberwiseClone();

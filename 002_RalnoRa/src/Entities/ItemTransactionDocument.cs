@@ -8,7 +8,7 @@ namespace RalnoRa.Entities
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
-    public class ItemTransactionDocument : ExtendableObject
+    public class ItemTransactionDocument : Document
     {
         public string ATCUD { get; set; }
 
@@ -25,7 +25,6 @@ namespace RalnoRa.Entities
         public string EmissionReason { get; set; }
         public Entity Entity { get; set; }
         public string EntityId { get; set; }
-        public Guid Guid { get; set; }
         public bool HasIssuedVoucher { get; set; }
         public bool HasTaxIncludedPrices { get; set; }
         public string InvoiceType { get; set; }
@@ -35,7 +34,6 @@ namespace RalnoRa.Entities
         public DateTime LastChange { get; set; }
         public Address LoadPlace { get; set; }
         public DateTime LoadPlaceDate { get; set; }
-        public int Number { get; set; }
         /// <summary>
         /// The document this one came from; a field, so that its Type, Series and Number are set in
         /// place. Zeros mean no origin.
@@ -46,10 +44,8 @@ namespace RalnoRa.Entities
         public PaymentTypeBE PaymentType { get; set; }
         public decimal Points { get; set; }
         public UserBE SalesMan { get; set; }
-        public int Series { get; set; }
         public XConfigDocumentsSeriesBE SeriesEntity { get; set; }
         public decimal TotalAmount { get; set; }
-        public int Type { get; set; }
         public XConfigDocumentsTypesBE TypeEntity { get; set; }
         public Address UnloadPlace { get; set; }
         public DateTime UnloadPlaceDate { get; set; }

@@ -18,7 +18,7 @@ namespace RalnoRa.Entities
         public string DocumentTypeKeyId { get; set; }
         public int ExclusiveTerminal { get; set; }
         public int Id { get; set; }
-        public int InvoiceType { get; set; }
+        public string InvoiceType { get; set; }
         public int SerieId { get; set; }
     }
 }

@@ -974,7 +974,12 @@ namespace RalnoRa.Utils
         [EnumDisplayName(39763)]//Em Processamento
         Processing,
         [EnumDisplayName(39764)]//Terminada
-        Finalized
+        Finalized,
+        /// <summary>
+        /// Names the report library uses.
+        /// </summary>
+        InProduction = Processing,
+        Closed = Finalized
     }
 
     public enum CreateWorkOrderAutomation

@@ -135,7 +135,12 @@ namespace RalnoRa.Utils
         ProductionComposite = 1,
 
         [EnumDisplayName("$CompositeType.ProductionDeComposite")]
-        ProductionDeComposite = 2
+        ProductionDeComposite = 2,
+
+        /// <summary>
+        /// The name the report library uses.
+        /// </summary>
+        Composition = ProductionComposite
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]
@@ -1151,7 +1156,14 @@ namespace RalnoRa.Utils
         ExpiredAmount = 2,
 
         [EnumDisplayName("$ItemContractDetailState.ExpiredQuantity")]
-        ExpiredQuantity = 4
+        ExpiredQuantity = 4,
+
+        /// <summary>
+        /// Names the report library uses.
+        /// </summary>
+        Available = Valid,
+        FullValue = ExpiredAmount,
+        Full = ExpiredQuantity
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]

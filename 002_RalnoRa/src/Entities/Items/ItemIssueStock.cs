@@ -87,4 +87,10 @@ public class ItemIssueStock
     [ColumnWidth(150)]
     [DisplayNameLocalized(46608)]
     public int ReturnYear { get; set; }
+
+    /// <summary>
+    /// The item's retail price, where the stock query brings it.
+    /// </summary>
+    [BrowsableFlags(BrowsableFlagTypes.IgnoreInList)]
+    public decimal RetailPrice { get; set; }
 }
