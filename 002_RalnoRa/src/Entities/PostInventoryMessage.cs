@@ -3,6 +3,7 @@ using System;
 using System.Net.Sockets;
 using System.Text;
 using RalnoRa.Business;
+using RalnoRa.Data.DeviceAuth;
 using RalnoRa.Framework;
 using RalnoRa.License;
 using RalnoRa.Utils;

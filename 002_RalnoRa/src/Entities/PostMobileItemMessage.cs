@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RalnoRa.Business;
+using RalnoRa.Data.DeviceAuth;
 using RalnoRa.Data;
 using RalnoRa.Framework;
 using RalnoRa.Utils;
