@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 
-namespace RalnoRa.Data
+namespace RalnoRa.Data.Providers
 {
     /// <summary>
     /// Batches of items (table ItemBatch); a batch is one KeyId of an item and attribute code.

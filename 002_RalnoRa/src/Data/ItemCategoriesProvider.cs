@@ -4,11 +4,11 @@ using System.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 
-namespace RalnoRa.Data
+namespace RalnoRa.Data.Providers
 {
     /// <summary>
     /// Item categories (table ItemCategories) and the categories of each item
-    /// (ItemCategoriesReference).
+    /// (ItemCategoriesReference). It stands in RalnoRa.Data.Providers, where the reports look for it.
     /// </summary>
     public class ItemCategoriesProvider
     {
@@ -40,6 +40,19 @@ namespace RalnoRa.Data
                     result.Add(keyId, categories = new Dictionary<int, ItemCategories>());
                 var category = new ItemCategories { Id = Convert.ToInt32(row["Id"]), Description = row["Description"].ToString() };
                 categories[category.Id] = category;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Every category, by description.
+        /// </summary>
+        public List<ItemCategories> GetAll()
+        {
+            var result = new List<ItemCategories>();
+            foreach (DataRow row in _currentDb.GetDataTable("SELECT Id, Description FROM ItemCategories ORDER BY Description;").Rows)
+            {
+                result.Add(new ItemCategories { Id = Convert.ToInt32(row["Id"]), Description = row["Description"].ToString() });
             }
             return result;
         }

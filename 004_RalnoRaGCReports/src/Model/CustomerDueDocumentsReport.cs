@@ -785,11 +785,11 @@ namespace RalnoRa.GC.Reports.Model
                         // When the service creates the reference itself, it is filled with an
                         // expiry one month ahead and then checked for an existing match.
                         service.FillReferenceData(reference, DateTime.Now.AddMonths(1));
-                        alreadyExists = MBReferenceGenerator.GetInstance().Exists(ref reference);
+                        alreadyExists = MBReferenceGenerator.Exists(ref reference);
                     }
                     else
                     {
-                        MBReferenceGenerator.GetInstance().FillGeneratedReference(ref reference, service.SubEntity, true, ref alreadyExists);
+                        MBReferenceGenerator.FillGeneratedReference(ref reference, service.SubEntity, true, out alreadyExists);
                     }
                     
                     // A reference is saved only when it is new and has a non-zero number. Any

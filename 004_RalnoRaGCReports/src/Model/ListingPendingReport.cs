@@ -605,11 +605,11 @@ ORDER BY DATE(CreationDate) , DATE(DueDate);
                                 referenceService.FillReferenceData(reference, DateTime.Now.AddMonths(1));
                                 // When the service builds references, a reference that already
                                 // exists in the database is not saved again.
-                                alreadyExistsInDB = MBReferenceGenerator.GetInstance().Exists(ref reference);
+                                alreadyExistsInDB = MBReferenceGenerator.Exists(ref reference);
                             }
                             else
                             {
-                                MBReferenceGenerator.GetInstance().FillGeneratedReference(ref reference, referenceService.SubEntity, true, ref alreadyExistsInDB);
+                                MBReferenceGenerator.FillGeneratedReference(ref reference, referenceService.SubEntity, true, out alreadyExistsInDB);
                             }
                             if (!alreadyExistsInDB)
                             {
