@@ -7,6 +7,7 @@ using System.Data;
 using System.Linq;
 using System.Xml.Linq;
 using RalnoRa.Business;
+using RalnoRa.Data;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
