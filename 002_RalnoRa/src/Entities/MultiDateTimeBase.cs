@@ -105,6 +105,30 @@ namespace RalnoRa.Framework
             _dt = new DateTime(year, month, day);
         }
 
+        /// <summary>
+        /// A date written as text (its ToString, or yyyy-MM-dd), or else the function-and-offsets
+        /// text the string conversion reads. Null gives DateTime.MinValue.
+        /// </summary>
+        public Date(string text) : this(DateTime.MinValue)
+        {
+            if (text == null)
+            {
+                return;
+            }
+
+            DateTime dateTime;
+            if (DateTime.TryParse(text, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dateTime)
+                || DateTime.TryParse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
+            {
+                _dt = dateTime.Date;
+                return;
+            }
+
+            Date function = text;
+            _functionValue = function._functionValue;
+            _valueOperators = function._valueOperators;
+        }
+
         public Date(DateTime dateTime)
         {
             // Drops hours, minutes, seconds and milliseconds so that every instance sits at

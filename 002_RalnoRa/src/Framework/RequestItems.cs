@@ -57,6 +57,15 @@ namespace RalnoRa.Framework
         }
 
         public T Value { get; set; }
+
+        /// <summary>
+        /// The value is shown but cannot be changed: the other side of AllowEdit.
+        /// </summary>
+        public bool IsReadOnly
+        {
+            get { return !AllowEdit; }
+            set { AllowEdit = !value; }
+        }
     }
 
     /// <summary>

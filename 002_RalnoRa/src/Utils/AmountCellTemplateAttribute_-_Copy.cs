@@ -125,6 +125,15 @@ namespace RalnoRa.Utils
     } 
 
     /// <summary>
+    /// What an amount column holds: a total amount or a unit price.
+    /// </summary>
+    public enum AmountType
+    {
+        Amount,
+        Price
+    }
+
+    /// <summary>
     /// Right-aligned amount column; IsPrice and CurrencyField travel to the grid inside Parameters.
     /// </summary>
     public class AmountCellTemplateAttribute : CellTemplateAttribute
@@ -134,6 +143,14 @@ namespace RalnoRa.Utils
         public AmountCellTemplateAttribute(bool isPrice)
         {
             this._parameters.IsPrice = isPrice;
+        }
+
+        /// <summary>
+        /// An amount column of the given kind: a Price column is shown as a price (IsPrice).
+        /// </summary>
+        public AmountCellTemplateAttribute(AmountType amountType)
+        {
+            this._parameters.IsPrice = amountType == AmountType.Price;
         }
 
         /// <summary>

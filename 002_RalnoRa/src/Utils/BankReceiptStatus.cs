@@ -25,5 +25,12 @@ namespace RalnoRa.Utils {
         ManuallyPaid = 5,
         [EnumDisplayName(38856)]
         ReturnedWithError = 6,
+        // Other names of the same statuses, paired by the phrase that labels them in the lists.
+        Ignored = Issued,
+        Pending = Remitted,
+        Included = Paid,
+        Expired = Returned,
+        Waiting = ManuallyPaid,
+        Cancelled = ReturnedWithError,
     }
 }

@@ -2,7 +2,10 @@ using RalnoRa.Resources;
 
 namespace RalnoRa.Utils
 {
-    public enum BarcodeTypeEnum
+    /// <summary>
+    /// How an item's barcode is read (ItemBE.BarcodeType).
+    /// </summary>
+    public enum EBarcodeType
     {
         [EnumDisplayName(4188)]
         Normal = 0,
@@ -17,6 +20,11 @@ namespace RalnoRa.Utils
         /// </summary>
         [EnumDisplayName(4188)]
         Attributes = 4,
+        /// <summary>
+        /// Another name for Attributes: the barcode is the item's mask filled from the line's
+        /// attributes.
+        /// </summary>
+        ItemMask = Attributes,
         [EnumDisplayName(46606)]
         Issue = 5
     }

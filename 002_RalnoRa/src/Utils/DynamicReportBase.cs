@@ -1,14 +1,14 @@
 using System.Collections.Generic;
-using RalnoRa.Entities;
 
-namespace RalnoRa.Utils
+namespace RalnoRa.Entities
 {
     /// <summary>
     /// A stored user-defined report or chart: its definition (ReportData, serialized by the
     /// subclass) with the owner and who else may open it. The report library's provider stores
-    /// and reads these through the Get/SaveReports delegates.
+    /// and reads these through the Get/SaveReports delegates, which also carry it as is (its
+    /// portable form, with a chart's settings as JSON in ExtraData).
     /// </summary>
-    public abstract class DynamicReportBase
+    public class DynamicReportBase
     {
         public virtual string Guid { get; set; }
 
@@ -32,5 +32,10 @@ namespace RalnoRa.Utils
         public virtual int PermissionType { get; set; }
 
         public virtual List<UserGroupBE> PermissionGroups { get; set; }
+
+        /// <summary>
+        /// Data that travels with the report outside its definition (a chart's settings as JSON).
+        /// </summary>
+        public virtual string ExtraData { get; set; }
     }
 }

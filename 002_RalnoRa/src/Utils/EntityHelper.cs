@@ -6,6 +6,10 @@ namespace RalnoRa.Utils
 {
     public class EntityLinkParameters
     {
+        /// <summary>
+        /// Text the cell shows when it links to nothing.
+        /// </summary>
+        public string NullText { get; set; }
         public Type EntityLinkType { get; set; }
         public string EntityLinkTypeField { get; set; }
         public string DocumentTypeField { get; set; }
@@ -119,6 +123,15 @@ namespace RalnoRa.Utils
         public override object Parameters
         {
             get { return _parameters; }
+        }
+
+        /// <summary>
+        /// Text the cell shows when it links to nothing (travels in Parameters).
+        /// </summary>
+        public string NullText
+        {
+            get { return _parameters.NullText; }
+            set { _parameters.NullText = value; }
         }
     }
 
@@ -304,6 +317,14 @@ namespace RalnoRa.Utils
         /// </summary>
         public ListCellTemplateAttributeParameters(System.Collections.Generic.List<T> list) : this(list, null, "Description") {}
         public ListCellTemplateAttributeParameters(System.Collections.Generic.List<T> list, string dataTemplate) : this(list, dataTemplate, "Description") { }
+        /// <summary>
+        /// The list with its "Description" shown; matchByObject compares the cell value with the
+        /// list's objects themselves instead of their Id.
+        /// </summary>
+        public ListCellTemplateAttributeParameters(System.Collections.Generic.List<T> list, bool matchByObject) : this(list, null, "Description")
+        {
+            MatchByObject = matchByObject;
+        }
 
         public ListCellTemplateAttributeParameters(System.Collections.Generic.List<T> list, string dataTemplate, string descriptionField)
         {

@@ -53,6 +53,35 @@ namespace RalnoRa.Utils
         Yearly = 4
     }
 
+    /// <summary>
+    /// The periodicity numbers under the name the covenant agreements use (the same numbers as
+    /// PeriodicityType; Annual is Yearly).
+    /// </summary>
+    public enum PeriodicityTypes
+    {
+        Daily = (int)PeriodicityType.Daily,
+        Weekly = (int)PeriodicityType.Weekly,
+        Monthly = (int)PeriodicityType.Monthly,
+        Annual = (int)PeriodicityType.Yearly
+    }
+
+    /// <summary>
+    /// Which document types a list takes, by XConfigDocumentsTypes.DocumentType: the issued
+    /// ones are the sales documents.
+    /// </summary>
+    public enum XConfigDocumentsCreation
+    {
+        Issued = (int)EDocumentType.Sales
+    }
+
+    /// <summary>
+    /// The priority of a user task (UserTask.Priority, 0 when not set), shown by its display name.
+    /// </summary>
+    [TypeConverter(typeof(EnumTypeConverter))]
+    public enum UserTasksPriorityType
+    {
+    }
+
     public enum NotificationTarget
     {
         General = 1,
@@ -99,7 +128,10 @@ namespace RalnoRa.Utils
     {
         NewInput = 0,
         Verify = 1,
-        Change = 2
+        Change = 2,
+        // Other names for Verify: the typed password is checked against the given ones.
+        CheckSelection = Verify,
+        Match = Verify
     }
 
     public enum SchedulerRefresh
@@ -974,7 +1006,10 @@ namespace RalnoRa.Utils
         [EnumDisplayName(39763)]//Em Processamento
         Processing,
         [EnumDisplayName(39764)]//Terminada
-        Finalized
+        Finalized,
+        // Other names: an order in production is being processed, a closed one is finished.
+        InProduction = Processing,
+        Closed = Finalized
     }
 
     public enum CreateWorkOrderAutomation

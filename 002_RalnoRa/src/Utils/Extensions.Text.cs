@@ -54,6 +54,45 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// True when the type is baseType, derives from it or implements it (a generic type
+        /// definition matches any of its constructed types).
+        /// </summary>
+        public static bool InheritsFrom(this Type type, Type baseType)
+        {
+            if (type == null || baseType == null)
+            {
+                return false;
+            }
+            if (baseType.IsAssignableFrom(type))
+            {
+                return true;
+            }
+            if (!baseType.IsGenericTypeDefinition)
+            {
+                return false;
+            }
+            if (baseType.IsInterface)
+            {
+                foreach (Type i in type.GetInterfaces())
+                {
+                    if (i.IsGenericType && i.GetGenericTypeDefinition() == baseType)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == baseType)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// True for the numeric types (integers, decimal, float, double), nullable or not.
         /// </summary>
         public static bool IsNumeric(this Type type)

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Utils;
 
-namespace RalnoRa.Utils
+namespace RalnoRa.Business
 {
     /// <summary>
     /// On/off options kept as one 64-bit mask per flags enum (AdvancedFlags...), stored in the

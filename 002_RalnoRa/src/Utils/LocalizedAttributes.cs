@@ -74,13 +74,35 @@ namespace RalnoRa.Utils
             _text = new LocalizedText(text);
         }
 
+        /// <summary>
+        /// A text (or phrase key) with arguments for its {0}, {1}...: a number is translated as a
+        /// phrase with the arguments, other text is formatted with them.
+        /// </summary>
+        public DisplayNameLocalizedAttribute(string text, params string[] args)
+        {
+            int phraseId;
+            _text = text != null && int.TryParse(text, out phraseId) ? new LocalizedText(phraseId) : new LocalizedText(text);
+            _args = args;
+        }
+
         public int PhraseId { get { return _text.PhraseId; } }
 
         public override string DisplayName
         {
             get
             {
-                return _args != null && _args.Length > 0 ? Language.Translate(_text.PhraseId, _args) : _text.Text;
+                if (_args == null || _args.Length == 0)
+                    return _text.Text;
+                if (_text.PhraseId != 0)
+                    return Language.Translate(_text.PhraseId, _args);
+                try
+                {
+                    return string.Format(_text.Text, _args);
+                }
+                catch (FormatException)
+                {
+                    return _text.Text;
+                }
             }
         }
     }

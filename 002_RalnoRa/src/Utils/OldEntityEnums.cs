@@ -135,7 +135,10 @@ namespace RalnoRa.Utils
         ProductionComposite = 1,
 
         [EnumDisplayName("$CompositeType.ProductionDeComposite")]
-        ProductionDeComposite = 2
+        ProductionDeComposite = 2,
+
+        // Another name for Composite.
+        Composition = Composite
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]
@@ -836,7 +839,13 @@ namespace RalnoRa.Utils
         Item = 0,
 
         [EnumDisplayName("$ExtraDescriptionType.Familia")]
-        Family = 1
+        Family = 1,
+
+        [EnumDisplayName("$ExtraDescriptionType.Country")]
+        Country = 2,
+
+        [EnumDisplayName("$ExtraDescriptionType.Organic")]
+        Organic = 3
     }
 
     public enum ExtraFieldFormatType
@@ -1151,7 +1160,13 @@ namespace RalnoRa.Utils
         ExpiredAmount = 2,
 
         [EnumDisplayName("$ItemContractDetailState.ExpiredQuantity")]
-        ExpiredQuantity = 4
+        ExpiredQuantity = 4,
+
+        // Other names: a line with room left is Valid, one whose quantity or amount limit is
+        // reached has that limit expired.
+        Available = Valid,
+        Full = ExpiredQuantity,
+        FullValue = ExpiredAmount
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]
