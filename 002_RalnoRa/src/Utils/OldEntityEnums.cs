@@ -137,9 +137,7 @@ namespace RalnoRa.Utils
         [EnumDisplayName("$CompositeType.ProductionDeComposite")]
         ProductionDeComposite = 2,
 
-        /// <summary>
-        /// The name the report library uses.
-        /// </summary>
+        // Another name for ProductionComposite: the reports pick composite items of type 1 with it.
         Composition = ProductionComposite
     }
 
@@ -841,7 +839,13 @@ namespace RalnoRa.Utils
         Item = 0,
 
         [EnumDisplayName("$ExtraDescriptionType.Familia")]
-        Family = 1
+        Family = 1,
+
+        [EnumDisplayName("$ExtraDescriptionType.Country")]
+        Country = 2,
+
+        [EnumDisplayName("$ExtraDescriptionType.Organic")]
+        Organic = 3
     }
 
     public enum ExtraFieldFormatType
@@ -1158,12 +1162,11 @@ namespace RalnoRa.Utils
         [EnumDisplayName("$ItemContractDetailState.ExpiredQuantity")]
         ExpiredQuantity = 4,
 
-        /// <summary>
-        /// Names the report library uses.
-        /// </summary>
+        // Other names: a line with room left is Valid, one whose quantity or amount limit is
+        // reached has that limit expired.
         Available = Valid,
-        FullValue = ExpiredAmount,
-        Full = ExpiredQuantity
+        Full = ExpiredQuantity,
+        FullValue = ExpiredAmount
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]
