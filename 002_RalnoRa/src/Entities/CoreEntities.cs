@@ -193,6 +193,7 @@ namespace RalnoRa.Entities
         [EnumDisplayName(39547)] Undefined = 0,
         [EnumDisplayName(39548)] PriceRules = 1,
         [EnumDisplayName(39549)] PriceMatrix = 2,
+        None = Undefined,
     }
 
     public enum PriceTableType
@@ -411,7 +412,11 @@ namespace RalnoRa.Entities
         Edit,
         Changed,
         Merged,
-        Deleted
+        Deleted,
+        /// <summary>
+        /// The name the report library uses.
+        /// </summary>
+        Removed = Deleted
     }
     public enum RequestType
     {
