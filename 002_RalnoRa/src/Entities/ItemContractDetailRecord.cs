@@ -4,6 +4,7 @@ namespace RalnoRa.Entities
     using System.Collections.Generic;
     using System.Linq;
 
+    using RalnoRa.Business;
     using RalnoRa.Entities.CommonStructures;
     using RalnoRa.Utils;
 
@@ -20,19 +21,11 @@ namespace RalnoRa.Entities
         public decimal TotalValue { get; set; }
 
         /// <summary>
-        /// A line is used up when its quantity limit is reached (checked first) or its amount
-        /// limit is; a limit of 0 means none.
+        /// Whether the line is used up, by the rule of ItemContractManagerHelper.ContractDetailState.
         /// </summary>
         public ItemContractDetailState State
         {
-            get
-            {
-                if (MaxQuantity != 0 && TotalQuantity >= MaxQuantity)
-                    return ItemContractDetailState.ExpiredQuantity;
-                if (MaxValue != 0 && TotalValue >= MaxValue)
-                    return ItemContractDetailState.ExpiredAmount;
-                return ItemContractDetailState.Valid;
-            }
+            get { return ItemContractManagerHelper.ContractDetailState(MaxQuantity, TotalQuantity, MaxValue, TotalValue); }
         }
     }
 }

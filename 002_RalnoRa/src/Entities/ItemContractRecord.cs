@@ -3,6 +3,7 @@ namespace RalnoRa.Entities
     using System;
     using System.Collections.Generic;
 
+    using RalnoRa.Business;
     using RalnoRa.Utils;
 
     /// <summary>
@@ -37,23 +38,11 @@ namespace RalnoRa.Entities
         public List<ItemContractDetailRecord> Details { get; set; }
 
         /// <summary>
-        /// Where the contract stands: switched off, its amount spent, past its date, every line
-        /// used up (FullyCharged), or still valid.
+        /// Where the contract stands, by the rule of ItemContractManagerHelper.ContractState.
         /// </summary>
         public ItemContractState State
         {
-            get
-            {
-                if (Inactive)
-                    return ItemContractState.Inactive;
-                if (MaxValue != 0 && TotalValue >= MaxValue)
-                    return ItemContractState.ExpiredAmount;
-                if (ExpiredDate != DateTime.MinValue && ExpiredDate.Date < DateTime.Today)
-                    return ItemContractState.ExpiredDate;
-                if (FullyCharged)
-                    return ItemContractState.ExpiredDetails;
-                return ItemContractState.Valid;
-            }
+            get { return ItemContractManagerHelper.ContractState(ExpiredDate, FullyCharged, Inactive, MaxValue, TotalValue); }
         }
     }
 }
