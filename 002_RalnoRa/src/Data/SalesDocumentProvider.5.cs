@@ -600,7 +600,7 @@ namespace RalnoRa.Data
         /// "references", "attributes", "batches", "serialNumbers", "ItemIssues" and
         /// "extraTableReferences". Without a full load only the references are read.
         /// </summary>
-        private List<DataTable> GetDocumentDetailsData(Guid documentGuid, bool loadFullData, bool wasSuspended)
+        internal List<DataTable> GetDocumentDetailsData(Guid documentGuid, bool loadFullData, bool wasSuspended)
         {
             string bodiesTable = wasSuspended ? "SuspendedDocumentsBodys" : "DocumentsBodys";
             var tables = new List<DataTable>();
@@ -655,7 +655,7 @@ namespace RalnoRa.Data
         /// <summary>
         /// The attribute values of each line, by line guid, from the "attributes" table.
         /// </summary>
-        private Dictionary<Guid, List<ItemAttributeElement>> GetAllAttributes(DataTable table)
+        internal Dictionary<Guid, List<ItemAttributeElement>> GetAllAttributes(DataTable table)
         {
             var result = new Dictionary<Guid, List<ItemAttributeElement>>();
             if (table == null)
@@ -683,7 +683,7 @@ namespace RalnoRa.Data
         /// <summary>
         /// The batches of each line, by line guid, from the "batches" table.
         /// </summary>
-        private Dictionary<Guid, List<ItemBatch>> GetAllBatches(DataTable table)
+        internal Dictionary<Guid, List<ItemBatch>> GetAllBatches(DataTable table)
         {
             var result = new Dictionary<Guid, List<ItemBatch>>();
             if (table == null)
@@ -725,7 +725,7 @@ namespace RalnoRa.Data
         /// The issues of each line, by line guid, from the "ItemIssues" table, each with the
         /// quantity the line moves of it.
         /// </summary>
-        private Dictionary<Guid, List<ItemIssue>> GetAllItemIssues(DataTable table)
+        internal Dictionary<Guid, List<ItemIssue>> GetAllItemIssues(DataTable table)
         {
             var result = new Dictionary<Guid, List<ItemIssue>>();
             if (table == null)
@@ -798,7 +798,7 @@ namespace RalnoRa.Data
         /// The serial numbers of each line, by line guid, from the "serialNumbers" table; each
         /// serial number is read whole through the serial number provider.
         /// </summary>
-        private Dictionary<Guid, List<ItemSerialNumber>> GetAllSerialNumbers(DataTable table)
+        internal Dictionary<Guid, List<ItemSerialNumber>> GetAllSerialNumbers(DataTable table)
         {
             var result = new Dictionary<Guid, List<ItemSerialNumber>>();
             if (table == null)
