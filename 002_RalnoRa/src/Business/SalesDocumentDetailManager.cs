@@ -12,13 +12,13 @@ using RalnoRa.Utils;
 namespace RalnoRa.Business
 {
     /// <summary>
-    /// States of a document line while the document is built.
+    /// States of a document line while the document is built (SalesDocumentDetail.State).
     /// </summary>
     public static class AutoSaveProperty
     {
-        public const string ADDED = "ADDED";
-        public const string MODIFIED = "MODIFIED";
-        public const string SAVED = "SAVED";
+        public const DetailStateType ADDED = DetailStateType.New;
+        public const DetailStateType MODIFIED = DetailStateType.Changed;
+        public const DetailStateType SAVED = DetailStateType.Saved;
     }
 
     /// <summary>

@@ -416,7 +416,11 @@ namespace RalnoRa.Entities
         /// <summary>
         /// The name the report library uses.
         /// </summary>
-        Removed = Deleted
+        Removed = Deleted,
+        /// <summary>
+        /// A document line stored with its document.
+        /// </summary>
+        Saved = 5
     }
     public enum RequestType
     {

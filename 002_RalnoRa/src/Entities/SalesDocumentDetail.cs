@@ -85,7 +85,10 @@ namespace RalnoRa.Entities
         }
 
         public ObjectStatus Status { get; set; }
-        public string State { get; set; }
+        /// <summary>
+        /// Where the line stands while the document is built (AutoSaveProperty); none when loaded.
+        /// </summary>
+        public DetailStateType? State { get; set; }
         public StockFlow StockFlow { get; set; }
         public string SupplierItemKeyId { get; set; }
         public DateTime TaxPointDate { get; set; }
