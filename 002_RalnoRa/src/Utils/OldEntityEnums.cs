@@ -137,8 +137,8 @@ namespace RalnoRa.Utils
         [EnumDisplayName("$CompositeType.ProductionDeComposite")]
         ProductionDeComposite = 2,
 
-        // Another name for Composite.
-        Composition = Composite
+        // Another name for ProductionComposite: the reports pick composite items of type 1 with it.
+        Composition = ProductionComposite
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]
