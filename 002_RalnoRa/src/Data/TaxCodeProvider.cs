@@ -31,6 +31,23 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
+        /// The tax codes the region uses: those that a tax group of the region (XConfigTaxesGroups)
+        /// gives a tax to.
+        /// </summary>
+        public List<XConfigTaxCodeBE> GetListByRegion(int regionId)
+        {
+            const string sql = @"SELECT DISTINCT XConfigTaxesCodes.*
+                FROM XConfigTaxesCodes
+                    INNER JOIN XConfigTaxesGroups ON
+                        XConfigTaxesGroups.TaxCodeKeyId = XConfigTaxesCodes.KeyId and
+                        XConfigTaxesGroups.TaxTypeKeyId = XConfigTaxesCodes.TypeKeyId
+                WHERE XConfigTaxesGroups.RegionId = @p_regionId
+                ORDER BY XConfigTaxesCodes.TypeKeyId, XConfigTaxesCodes.KeyId;";
+
+            return DataRowMapper.FillAll<XConfigTaxCodeBE>(_currentDb.GetDataTable(sql, _currentDb.CreateParameter("@p_regionId", regionId)));
+        }
+
+        /// <summary>
         /// The tax that an item's tax (an XConfigTaxesLinks id: a tax code of a tax type) stands
         /// for in the region, through XConfigTaxesGroups; null when the region has none.
         /// </summary>
