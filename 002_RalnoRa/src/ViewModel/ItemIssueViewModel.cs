@@ -77,7 +77,7 @@ namespace RalnoRa.ViewModel
                     var _detailReference = sddetail.DetailReferences.FirstOrDefault(x => x.DestinationBodyGuid == sddetail.Guid &&
                                                     (x.RelationType == DocumentRelationType.Conversion || x.RelationType == DocumentRelationType.ReferenceOrigin));
 
-                    if (_detailReference != null && _detailReference.OriginDocIdentifier.TypeEntity.StockBehaviour != DocumentStockBehaviour.DoesntAffectStock &&
+                    if (_detailReference != null && _detailReference.OriginDocIdentifier.TypeEntity.StockBehaviour != (int)StockBehaviour.Order &&
                             _detailReference.OriginDocIdentifier.TypeEntity.StockFlow != (int)StockFlow.outgoing)
                     {
                         _originBodyGuid = _detailReference.OriginBodyGuid;
