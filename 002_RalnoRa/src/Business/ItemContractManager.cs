@@ -74,7 +74,9 @@ namespace RalnoRa.Business
             string checkInType = GlobalVars.GlobalXConfigBE != null && GlobalVars.GlobalXConfigBE.OtherConfigurations != null
                 ? GlobalVars.GlobalXConfigBE.OtherConfigurations.ItemContractDocumentType
                 : null;
-            if (string.IsNullOrEmpty(checkInType) || document.DocumentKeyId != checkInType
+            // The document takes its type key only when saved, so the type itself is asked.
+            string typeKey = document.TypeEntity != null ? document.TypeEntity.KeyId : document.DocumentKeyId;
+            if (string.IsNullOrEmpty(checkInType) || typeKey != checkInType
                 || document.EntityId != _entityKeyId || document.Details == null)
                 return;
 

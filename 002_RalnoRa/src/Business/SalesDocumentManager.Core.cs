@@ -913,6 +913,12 @@ namespace RalnoRa.Business
         /// </summary>
         public override bool Save()
         {
+            // Lines added after the customer was chosen are tied to the customer's contracts too.
+            if (IsSale && _itemContractManager != null)
+            {
+                _itemContractManager.ApplyEntityContracts(this);
+            }
+
             Calculate();
 
             if (!Validate())
