@@ -26,7 +26,8 @@ namespace RalnoRa.ViewModel
         }
 
         /// <summary>
-        /// The automatic sync, without questions: a shop that syncs by date gives the orders made
+        /// The automatic sync, without questions (SilentMode): the items first when AutoSyncItems
+        /// is set and the shop takes them; then a shop that syncs by date gives the orders made
         /// since the last sync (SyncStamp), any other its pending orders. An order that cannot be
         /// saved is logged and left unacknowledged, so the shop gives it again; the stamp moves to
         /// the start of this sync only when every order was saved.
@@ -39,6 +40,14 @@ namespace RalnoRa.ViewModel
 
             _settings.SilentMode = true;
             DateTime syncStart = DateTime.Now;
+
+            // The items go with the settings as they stand, so the shop can send only what changed
+            // since the last sync (OnlyResendUpdated, SyncStamp).
+            if (_settings.AutoSyncItems && shop.CanSyncItems && GlobalVars.GlobalListItemBE != null)
+            {
+                shop.SyncItems(GlobalVars.GlobalListItemBE.ToList(), _settings);
+            }
+
             List<OnlineShopOrder> orders = shop.CanSyncByDate ? shop.GetOrders(_settings.SyncStamp, syncStart) : shop.GetOrders();
 
             bool allSaved = true;
