@@ -75,7 +75,8 @@ namespace RalnoRa.ViewModel
         /// One order as a sales document: the customer by its VAT number (created first when the
         /// settings allow it, else the final consumer), the settings' salesman and warehouse, the
         /// order's reference, notes and discount, and its lines with the shop's quantity, price
-        /// and discount. An item the program does not know fails the order.
+        /// and discount. An item the program does not know fails the order; an order already saved
+        /// as a document of that type gives that document.
         /// </summary>
         private bool CreateDocument(OnlineShopOrder order, out Guid documentGuid)
         {
@@ -91,6 +92,14 @@ namespace RalnoRa.ViewModel
                     Log.Write("Online shop order " + order.OrderId + ": the document type or series of the settings cannot be used.");
                     return false;
                 }
+
+                // An order brought in before (a sync whose stamp did not move) is only acknowledged.
+                object existing = context.ExecuteScalarCommand(
+                    "SELECT Guid FROM DocumentsHeaders WHERE ExtraDocReference = @p_orderId AND DocumentTypeId = @p_typeId AND (Deleted IS NULL OR Deleted = 0) LIMIT 1;",
+                    context.CreateParameter("@p_orderId", order.OrderId),
+                    context.CreateParameter("@p_typeId", manager.CurrentDocument.Type));
+                if (existing != null && existing != DBNull.Value && Guid.TryParse(existing.ToString(), out documentGuid))
+                    return true;
 
                 Entity customer = GetCustomer(order, context);
                 if (customer != null)
