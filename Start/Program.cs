@@ -29,16 +29,18 @@ namespace RalnoRa.Start
             if (args.Length > 0)
             {
                 RunCommand(string.Join(" ", args));
+                StopServices();
                 return 0;
             }
 
-            Console.WriteLine("Ready. Commands: status, sign-pdf, update, quit");
+            Console.WriteLine("Ready. Commands: status, sign-pdf, update, import, report, reports-for, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
                 if (!RunCommand(line))
                     break;
             }
+            StopServices();
             return 0;
         }
 
@@ -69,6 +71,9 @@ namespace RalnoRa.Start
             LoadTerminal(ref done);
             if (!done)
                 throw new NotSupportedException("the terminal check is not part of this build");
+
+            LoadLists();
+            Register();
         }
 
         /// <summary>Runs one command; false when the command ends the program.</summary>
@@ -93,7 +98,10 @@ namespace RalnoRa.Start
                     Update();
                     return true;
                 default:
-                    Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, update, quit)");
+                    bool handled = false;
+                    RunMoreCommand(command, words, ref handled);
+                    if (!handled)
+                        Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, update, import, report, reports-for, quit)");
                     return true;
             }
         }
@@ -148,5 +156,10 @@ namespace RalnoRa.Start
         static partial void InitializeDatabase(ref bool done);
         static partial void LoadTerminal(ref bool done);
         static partial void PrintDatabaseStatus(ref bool done);
+        // Services.cs and Commands.cs, which need the reports, the widgets and the whole of 002.
+        static partial void LoadLists();
+        static partial void Register();
+        static partial void StopServices();
+        static partial void RunMoreCommand(string command, string[] words, ref bool handled);
     }
 }

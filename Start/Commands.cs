@@ -1,0 +1,191 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using RalnoRa.GC.Reports.Model;
+using RalnoRa.GC.Reports.Utils;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Start
+{
+    public static partial class Program
+    {
+        static partial void RunMoreCommand(string command, string[] words, ref bool handled)
+        {
+            handled = true;
+            switch (command)
+            {
+                case "report":
+                    RunReport(words);
+                    break;
+                case "reports-for":
+                    ReportsFor(words);
+                    break;
+                case "import":
+                    Import(words);
+                    break;
+                default:
+                    handled = false;
+                    break;
+            }
+        }
+
+        /// <summary>import FILE.xml: reads a supplier invoice (UBL) the way the import of the purchase screen did.</summary>
+        private static void Import(string[] words)
+        {
+            if (words.Length < 2)
+            {
+                Console.WriteLine("Usage: import FILE.xml");
+                return;
+            }
+            FileChooserDispatcher.SetDispatcherClient(new ConsoleFileChooser(words[1]));
+            var document = new UblImporters().Import();
+            Console.WriteLine("Document " + document.DocumentNumber + " of " + document.CreationDate.ToString("yyyy-MM-dd") + ", due " + document.DueDate.ToString("yyyy-MM-dd"));
+            Console.WriteLine("Supplier: " + (document.Entity == null ? "none with this VAT number" : document.Entity.KeyId + " " + document.Entity.Name));
+            foreach (var line in document.Details)
+                Console.WriteLine("  " + line.KeyId + "\t" + line.Description + "\t" + line.Quantity.ToString(CultureInfo.InvariantCulture) + "\t" + line.NetPrice.ToString(CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// report CLASS [name=value ...]: runs a report with its parameters and prints its columns and
+        /// rows (a chart: its series). With no values, lists the report's parameters.
+        /// </summary>
+        private static void RunReport(string[] words)
+        {
+            if (words.Length < 2)
+            {
+                Console.WriteLine("Usage: report CLASS [name=value ...]");
+                return;
+            }
+            Type type = ReportTypes().FirstOrDefault(t => string.Equals(t.Name, words[1], StringComparison.OrdinalIgnoreCase));
+            if (type == null)
+            {
+                Console.WriteLine("No report " + words[1]);
+                return;
+            }
+            var report = (ReportBase)Activator.CreateInstance(type);
+            var parameters = report.ParameterGroups.SelectMany(g => g.Parameters).ToList();
+            if (words.Length == 2)
+            {
+                foreach (var p in parameters)
+                    Console.WriteLine(p.Name + "\t" + p.ParamHolder + "\t" + p.Value);
+                return;
+            }
+            foreach (string pair in words.Skip(2))
+            {
+                int eq = pair.IndexOf('=');
+                string name = eq < 0 ? pair : pair.Substring(0, eq);
+                var parameter = parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals((p.ParamHolder ?? "").TrimStart('@'), name, StringComparison.OrdinalIgnoreCase));
+                if (parameter == null)
+                {
+                    Console.WriteLine("No parameter " + name);
+                    return;
+                }
+                SetTyped(parameter, eq < 0 ? "" : pair.Substring(eq + 1));
+            }
+            try
+            {
+                report.Refresh();
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex);
+                Console.WriteLine("Report failed: " + ex.Message);
+                return;
+            }
+            Console.WriteLine(report.Title);
+            if (report is ChartReport || report is ChartTableReport)
+            {
+                var series = report is ChartReport ? ((ChartReport)report).Series : ((ChartTableReport)report).Series;
+                foreach (var s in series)
+                {
+                    Console.WriteLine(s.DisplayName);
+                    foreach (object point in (IEnumerable)s.DataSource ?? s.Values)
+                        Console.WriteLine("  " + Field(point, s.ArgumentDataMember) + "\t" + Field(point, s.ValueDataMember));
+                }
+                return;
+            }
+            var columns = report.Columns.Where(c => c.Visible).ToList();
+            Console.WriteLine(string.Join("\t", columns.Select(c => string.IsNullOrEmpty(c.FieldCaption) ? c.FieldName : c.FieldCaption)));
+            foreach (object row in report.Values)
+                Console.WriteLine(string.Join("\t", columns.Select(c => Field(row, c.FieldName))));
+        }
+
+        /// <summary>reports-for TYPE: the reports the program offers for an entity type (Entity, ItemBE, ...).</summary>
+        private static void ReportsFor(string[] words)
+        {
+            Type type = words.Length < 2 ? null : typeof(GlobalVars).Assembly.GetTypes().FirstOrDefault(t => t.Name == words[1]);
+            if (type == null)
+            {
+                Console.WriteLine("Usage: reports-for TYPE (an entity class, e.g. Entity or ItemBE)");
+                return;
+            }
+            foreach (Type t in ReportManager.GetReports(type).Distinct())
+                Console.WriteLine(t.Name);
+        }
+
+        private static Type[] ReportTypes()
+        {
+            return new[] { typeof(ReportBase).Assembly, typeof(RalnoRa.GC.Widgets.WidgetServices).Assembly }
+                .SelectMany(a => a.GetTypes())
+                .Where(t => typeof(ReportBase).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
+                .ToArray();
+        }
+
+        /// <summary>Sets the typed value of a parameter from its text (dates as yyyy-MM-dd).</summary>
+        private static void SetTyped(ReportParameter parameter, string text)
+        {
+            PropertyInfo value = parameter.GetType().GetProperties().First(p => p.Name == "Value" && p.DeclaringType != typeof(ReportParameter));
+            Type type = Nullable.GetUnderlyingType(value.PropertyType) ?? value.PropertyType;
+            object typed;
+            if (type == typeof(RalnoRa.Framework.Date))
+                typed = new RalnoRa.Framework.Date(DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture));
+            else if (type == typeof(DateTime))
+                typed = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            else if (type.IsEnum)
+                typed = Enum.Parse(type, text, true);
+            else
+                typed = Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            value.SetValue(parameter, typed);
+        }
+
+        private static string Field(object row, string name)
+        {
+            object value;
+            if (row is DataRowView)
+                value = ((DataRowView)row)[name];
+            else if (row is DataRow)
+                value = ((DataRow)row)[name];
+            else
+            {
+                PropertyInfo property = row.GetType().GetProperty(name);
+                value = property != null ? property.GetValue(row) : (row is RalnoRa.Entities.ExtendableObject ? ((RalnoRa.Entities.ExtendableObject)row).CustomValues[name] : null);
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The file the command names stands for the file the open dialog of the screens gave.</summary>
+        private class ConsoleFileChooser : RalnoRa.Interfaces.IFileChooserDispatcher
+        {
+            private readonly string _file;
+
+            public ConsoleFileChooser(string file)
+            {
+                _file = file;
+            }
+
+            public string ShowOpenFileDialog(string folderPath, string fileName, string extensionFilter)
+            {
+                return _file;
+            }
+
+            public string ShowSaveFileDialog(string folderPath, string fileName, string extensionFilter)
+            {
+                return _file;
+            }
+        }
+    }
+}

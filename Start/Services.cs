@@ -1,0 +1,82 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using RalnoRa.Data;
+using RalnoRa.Plugins.Manager;
+using RalnoRa.Utils;
+
+namespace RalnoRa.Start
+{
+    public static partial class Program
+    {
+        /// <summary>
+        /// The lists the documents and reports read, filled once the terminal is known.
+        /// </summary>
+        static partial void LoadLists()
+        {
+            GlobalVars.LoadListEmployees();
+            GlobalVars.LoadListBusinessAccount();
+            GlobalVars.LoadListAccountHeading();
+            GlobalVars.LoadListAccountCategories();
+            GlobalVars.LoadListItemGroups();
+            GlobalVars.LoadListDocumentTypes2();
+            GlobalVars.LoadBatchTypes();
+            GlobalVars.LoadSerialNumberTypes();
+            GlobalVars.LoadItemAttributes();
+            GlobalVars.GlobalListTerminals = new TerminalProvider().GetAll();
+        }
+
+        /// <summary>
+        /// What the main window registered before it showed itself: the plug-ins of plugins/ (and
+        /// the program's own exports) through MEF, the reports, the dashboard widgets and the
+        /// dashboard service, and the background services that the settings turn on.
+        /// </summary>
+        static partial void Register()
+        {
+            var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(GlobalVars).Assembly));
+            if (Directory.Exists("plugins"))
+                catalog.Catalogs.Add(new DirectoryCatalog("plugins"));
+            var container = new CompositionContainer(catalog);
+            DocumentExtensionManager.DocumentPlugins = container.GetExports<RalnoRa.Plugins.IDocumentExtensions>();
+            DocumentExtensionManager.DetailPlugins = container.GetExports<RalnoRa.Plugins.IDetailValueChange>();
+            DocumentExtensionManager.EntityPlugins = container.GetExports<RalnoRa.Plugins.IEntityExtensions>();
+            DocumentExtensionManager.DocumentConversionPlugins = container.GetExports<RalnoRa.Plugins.IDocumentConverterExtensions>();
+            DocumentExtensionManager.DocumentImporters = container.GetExports<RalnoRa.Business.Document.IDocumentImporter>();
+            foreach (var brand in container.GetExportedValues<RalnoRa.Extendable_Interfaces.IBranding>())
+                Branding.CurrentBrand = brand;
+
+            RalnoRa.GC.Reports.Utils.ReportManager.AddReportAssembly(typeof(RalnoRa.GC.Reports.Model.ReportBase).Assembly);
+            RalnoRa.GC.Reports.Utils.ReportManager.AddReportAssembly(typeof(RalnoRa.GC.Widgets.WidgetServices).Assembly);
+            RalnoRa.GC.Reports.Utils.ReportGlobalVars.AddTypeBuilder();
+            RalnoRa.GC.Reports.Utils.ReportGlobalVars.LoadParametersConfig();
+            ExportDelegates.GetDynamicReports = RalnoRa.GC.Reports.Data.DynamicReportDelegateProvider.GetDynamicReports;
+            ExportDelegates.GetDynamicCharts = RalnoRa.GC.Reports.Data.DynamicReportDelegateProvider.GetDyamicCharts;
+            ExportDelegates.GetDynamicReport = RalnoRa.GC.Reports.Data.DynamicReportDelegateProvider.GetDynamicReport;
+            ExportDelegates.GetDynamicChart = RalnoRa.GC.Reports.Data.DynamicReportDelegateProvider.GetDynamicChart;
+            ExportDelegates.GetReportReference = RalnoRa.GC.Reports.Data.DynamicReportDelegateProvider.GetReportReference;
+
+            RalnoRa.GC.Widgets.WidgetServices.Register();
+            RalnoRa.GC.Widgets.CloudDashboardService.RegisterCloudWidgets();
+            RalnoRa.Framework.Services.CloudDashboardService.Register("ICloudDashboardService", new RalnoRa.GC.Widgets.CloudDashboardService());
+
+            // The totals the cloud dashboard reads are kept up to date as documents are saved.
+            RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
+            RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
+
+            // Terminals of one shop talk over the network unless the settings say they share nothing.
+            if (GlobalVars.GlobalXConfigBE.OtherConfigurations.SyncType != 1)
+            {
+                _dataSync = new DataSyncService(new RalnoRa.Business.IPSyncServer());
+                _dataSync.Start();
+            }
+        }
+
+        private static DataSyncService _dataSync;
+
+        static partial void StopServices()
+        {
+            if (_dataSync != null)
+                _dataSync.Stop();
+        }
+    }
+}
