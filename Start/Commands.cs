@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using RalnoRa.GC.Reports.Model;
+using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Utils;
 using RalnoRa.Utils;
 

@@ -13,6 +13,8 @@ namespace RalnoRa.GC.Reports.Model
         /// No date function chosen (the date is optional); a date parameter with it gives today.
         /// </summary>
         DataOpcional = 0,
+        /// <summary>The name the widgets give the same choice.</summary>
+        None = DataOpcional,
         /// <summary>
         /// The attribute argument is a translation id for the display text, not a date value.
         /// </summary>

@@ -142,7 +142,7 @@ namespace RalnoRa.GC.Reports.Model
 
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
-            List<InventoryGlobalExistenceData> values = InventoryUtils.FillDataFromDataTable(dataTable, false);
+            List<InventoryGlobalExistenceData> values = InventoryUtils.FillDataFromDataTable(dataTable);
 
             // A row is dropped only when quantity and both stock values are all exactly zero. For
             // example, quantity 0 with a nonzero PCM value is kept.

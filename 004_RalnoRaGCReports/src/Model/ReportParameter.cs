@@ -71,7 +71,10 @@ namespace RalnoRa.GC.Reports.Model
             Lookup = 2,
             ComboBox = 3,
             ListBox = 4,
-            Query = 5
+            Query = 5,
+            Hidden = 6,
+            MultiChoiceComboBox = 7,
+            AutoComplete = 8
         }
 
         #endregion

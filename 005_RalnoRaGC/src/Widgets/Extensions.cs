@@ -5,7 +5,7 @@ using RalnoRa.Utils;
 using RalnoRa.GC.Reports.Model;
 using System.Linq;
 using System.Reflection;
-using DateTimeFunctions = RalnoRa.Utils.DateTimeFunctions;
+using DateTimeFunctions = RalnoRa.GC.Reports.Model.DateTimeFunctions;
 
 namespace RalnoRa.GC.Widgets
 {
