@@ -13,7 +13,6 @@ namespace RalnoRa.Tests
     [Collection("IniFile")]
     public class DataBootTests
     {
-        private const string Waiting = "waits for Start/Boot.cs to build (MySqlDA.11: InboxBE enums, DocumentBodyBO, PreConfigBO, PrinterFixedBO; TerminalProvider, XConfigProvider, GlobalVars, ILogicUI)";
 
         private static int Boot(string database, int terminal, string command, out string output)
         {
@@ -52,7 +51,7 @@ namespace RalnoRa.Tests
             Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + database + "`;");
         }
 
-        [Fact(Skip = Waiting)]
+        [Fact]
         public void BootOnEmptyDatabaseCreatesTheSchemaThenASecondBootRunsNoStep()
         {
             string database = NewDatabaseName();
@@ -85,7 +84,7 @@ namespace RalnoRa.Tests
             }
         }
 
-        [Fact(Skip = Waiting)]
+        [Fact]
         public void BootWithUnknownTerminalEndsWithTerminalException()
         {
             string database = NewDatabaseName();
@@ -102,7 +101,7 @@ namespace RalnoRa.Tests
             }
         }
 
-        [Fact(Skip = Waiting)]
+        [Fact]
         public void DatabaseNewerThanTheProgramEndsWithMustUpdateVersion()
         {
             string database = NewDatabaseName();

@@ -11,7 +11,6 @@ namespace RalnoRa.Tests
     /// </summary>
     public class DataSqliteTests : IDisposable
     {
-        private const string Waiting = "waits for SqliteDA and DbUniversal.Sqlite.cs to build (entity classes of the SQLite pieces)";
         private readonly string _file;
         private DbUniversal _db;
 
@@ -35,7 +34,7 @@ namespace RalnoRa.Tests
             File.Delete(_file);
         }
 
-        [Fact(Skip = Waiting)]
+        [Fact]
         public void ParameterisedInsertAndSelectOnAFile()
         {
             DbUniversal db = Open();
@@ -46,7 +45,7 @@ namespace RalnoRa.Tests
             Assert.True(File.Exists(_file));
         }
 
-        [Fact(Skip = Waiting)]
+        [Fact]
         public void NestedTransactionCommitsAtOutermostLevelAndRollbackUndoesAll()
         {
             DbUniversal db = Open();
@@ -64,7 +63,7 @@ namespace RalnoRa.Tests
             Assert.Equal(1L, Convert.ToInt64(db.ExecuteScalarCommand("select count(*) from Items;")));
         }
 
-        [Fact(Skip = Waiting)]
+        [Fact]
         public void AnswersTableAndIndexExists()
         {
             DbUniversal db = Open();

@@ -1,6 +1,3 @@
-// Runs once 002_RalnoRa/src/Utils/UblImporters.cs builds (it waits for Entity, GlobalVars, EDocumentType and
-// Business.Document.IDocumentImporter/ImportedDocumentInfo/ItemDetailImport): then delete this #if and its #endif.
-#if UBL_IMPORTERS_BUILDS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,4 +77,3 @@ namespace RalnoRa.Tests
         }
     }
 }
-#endif
