@@ -29,20 +29,5 @@ namespace RalnoRa.Framework
                 commands[command.Id ?? string.Empty] = command;
             }
         }
-
-        /// <summary>
-        /// The command a view registered under the id, or null.
-        /// </summary>
-        public static DelegateCommand<CommandParameter> GetViewCommand(string viewId, string commandId)
-        {
-            lock (_lock)
-            {
-                Dictionary<string, DelegateCommand<CommandParameter>> commands;
-                DelegateCommand<CommandParameter> command;
-                if (_viewCommands.TryGetValue(viewId ?? string.Empty, out commands) && commands.TryGetValue(commandId ?? string.Empty, out command))
-                    return command;
-                return null;
-            }
-        }
     }
 }
