@@ -59,6 +59,14 @@ namespace RalnoRa.Start
             RalnoRa.GC.Widgets.CloudDashboardService.RegisterCloudWidgets();
             RalnoRa.Framework.Services.CloudDashboardService.Register("ICloudDashboardService", new RalnoRa.GC.Widgets.CloudDashboardService());
 
+            // A request to close (after work that needs the program restarted) ends the start.
+            Shutdown.ShutDownRequest += (sender, e) =>
+            {
+                Console.WriteLine("Shutdown requested: " + e.Message);
+                StopServices();
+                Environment.Exit(0);
+            };
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
