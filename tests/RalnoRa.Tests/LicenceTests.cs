@@ -158,5 +158,15 @@ namespace RalnoRa.Tests
             }
             return new BigInteger(le);
         }
+
+        [Fact]
+        public void WorkingOfflinePastTheLimitIsRefusedAndAWarningComesFirst()
+        {
+            // No licence here, so the date given is the last online check; the clock falls back to
+            // this machine's (NtpServers is 127.0.0.1 in App.config).
+            Assert.Throws<RalnoRa.Exceptions.DateWorkErrorException>(() => MyXD.VerifyDateWork(DateTime.UtcNow.AddDays(-21)));
+            Assert.Throws<RalnoRa.Exceptions.DateWorkWarningException>(() => MyXD.VerifyDateWork(DateTime.UtcNow.AddDays(-13)));
+            MyXD.VerifyDateWork(DateTime.UtcNow.AddDays(-11));
+        }
     }
 }

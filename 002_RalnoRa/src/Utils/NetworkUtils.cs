@@ -32,11 +32,12 @@ namespace RalnoRa.Utils
 
         /// <summary>
         /// Queries the servers in order with a 2 s send and receive timeout each. On any failure it
-        /// tries the next one, and it falls back to DateTime.UtcNow.
+        /// tries the next one, and it falls back to DateTime.UtcNow. The servers are the application
+        /// setting NtpServers (comma-separated) when it is set.
         /// </summary>
         public static DateTime GetUtcNetworkTime()
         {
-            string[] ntpServerList = { "ntp02.oal.ul.pt", "ntp04.oal.ul.pt", "pool.ntp.org" };
+            string[] ntpServerList = (System.Configuration.ConfigurationManager.AppSettings["NtpServers"] ?? "ntp02.oal.ul.pt,ntp04.oal.ul.pt,pool.ntp.org").Split(',');
 
             for (int serverIndex = 0; serverIndex < ntpServerList.Length; ++serverIndex)
             {
