@@ -446,7 +446,7 @@ namespace RalnoRa.Data {
             DbParameter[] parameters = new DbParameter[1];
             try
             {
-                parameters[0] = CreateParameter("@p_tableName", DbType.String);
+                parameters[0] = new SqliteParameter("@p_tableName", DbType.String);
                 parameters[0].Value = tableName ?? "";
 
                 dt = GetDataTable(query, parameters);
@@ -489,7 +489,7 @@ namespace RalnoRa.Data {
             DbParameter[] parameters = new DbParameter[1];
             try
             {
-                parameters[0] = CreateParameter("@p_viewName", DbType.String);
+                parameters[0] = new SqliteParameter("@p_viewName", DbType.String);
                 parameters[0].Value = viewName;
 
                 dt = GetDataTable(query, parameters);
@@ -533,9 +533,9 @@ namespace RalnoRa.Data {
             DbParameter[] parameters = new DbParameter[2];
             try
             {
-                parameters[0] = CreateParameter("@p_indexName", DbType.String);
+                parameters[0] = new SqliteParameter("@p_indexName", DbType.String);
                 parameters[0].Value = indexName ?? "";
-                parameters[1] = CreateParameter("@p_tableName", DbType.String);
+                parameters[1] = new SqliteParameter("@p_tableName", DbType.String);
                 parameters[1].Value = tableName ?? "";
 
                 dt = GetDataTable(query, parameters);
