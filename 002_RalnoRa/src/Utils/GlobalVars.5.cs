@@ -188,6 +188,16 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// Loads every partner (customers and suppliers) into GlobalListEntity and its dictionaries
+        /// by KeyId; the imports find a supplier there by VAT number.
+        /// </summary>
+        public static void LoadListCustomers()
+        {
+            GlobalListEntity = new EntityProvider().GetAll() ?? new List<Entity>();
+            BuildEntitiesDictionary();
+        }
+
+        /// <summary>
         /// Builds the document kinds the application defines (sales, purchases, stock...), each with
         /// the natures (InvoiceType) of the configured document types of that kind. The tax
         /// authority code of a nature is its own code when the authority knows it.
