@@ -8,7 +8,7 @@ namespace RalnoRa.Entities
     /// Tells the other terminals to reload a cached list from the database; ObjectType names the
     /// entity of the list, by its assembly-qualified name under OBJECTTYPE.
     /// </summary>
-    public class ReloadDataListMessage : INetworkMessage
+    public class ReloadDataListMessage : NetworkMessageBase
     {
         public static class Grammar
         {
@@ -16,61 +16,33 @@ namespace RalnoRa.Entities
             public const string OBJECT_TYPE_PARAMETER = "OBJECTTYPE";
         }
 
-        private string _messageString;
-
         public Type ObjectType { get; set; }
 
-        public string ToMessageString()
+        public override DeliverableMessage MakeDeliverable()
         {
-            return _messageString;
-        }
-
-        public static ReloadDataListMessage Parse(string networkMessage)
-        {
-            return new ReloadDataListMessage().ParseMessage(networkMessage) as ReloadDataListMessage;
-        }
-
-        public DeliverableMessage MakeDeliverable()
-        {
-            DeliverableMessage msg = new DeliverableMessage();
-            NetworkMessageBuilder mb = new NetworkMessageBuilder();
-            mb.IdentifyMessage(Grammar.RELOAD_DATA_LIST_IDENTIFIER);
-            mb.AddMessageParameter(Grammar.OBJECT_TYPE_PARAMETER, ObjectType == null ? "" : ObjectType.AssemblyQualifiedName);
-            _messageString = mb.ToString();
-            msg.AddMessage(typeof(ReloadDataListMessage), this);
-            return msg;
+            return MakeDeliverable(Grammar.RELOAD_DATA_LIST_IDENTIFIER, Grammar.OBJECT_TYPE_PARAMETER, ObjectType == null ? "" : ObjectType.AssemblyQualifiedName);
         }
 
         /// <summary>
         /// A type name that does not resolve leaves ObjectType null.
         /// </summary>
-        public INetworkMessage ParseMessage(string messageToParse)
+        public override INetworkMessage ParseMessage(string messageToParse)
         {
             ReloadDataListMessage parsed = new ReloadDataListMessage();
-            string[] parameters = NetworkMessageUtils.GetMessageParameters(messageToParse.Replace("[EOM]", ""));
-            for (int i = 0; i < parameters.Length; i++)
+            ReadParameters(messageToParse.Replace("[EOM]", ""), (key, value) =>
             {
-                string[] keyValue;
-                try
+                if (key == Grammar.OBJECT_TYPE_PARAMETER && value != "")
                 {
-                    keyValue = NetworkMessageUtils.GetMessageKeyValue(parameters[i]);
+                    parsed.ObjectType = Type.GetType(value, false);
                 }
-                catch
-                {
-                    continue;
-                }
-                if (keyValue.Length >= 2 && keyValue[0] == Grammar.OBJECT_TYPE_PARAMETER && keyValue[1] != "")
-                {
-                    parsed.ObjectType = Type.GetType(keyValue[1], false);
-                }
-            }
+            });
             return parsed;
         }
 
         /// <summary>
         /// Reloads the list cached for ObjectType; the terminals are the list sent today.
         /// </summary>
-        public void DoWork(object sender)
+        public override void DoWork(object sender)
         {
             if (ObjectType == typeof(TerminalBE))
             {
