@@ -1,8 +1,5 @@
 namespace RalnoRa.Entities
 {
-    using System;
-    using System.ComponentModel;
-
     using RalnoRa.Data;
     using RalnoRa.Data.Providers;
     using RalnoRa.Utils;
@@ -14,61 +11,31 @@ namespace RalnoRa.Entities
     /// combinations are not applied (only the item's own prices are). The task is then marked
     /// executed.
     /// </summary>
-    public class UpdatePricesTask : BaseAppTask
+    public class UpdatePricesTask : ItemUpdateTask
     {
-        private bool _isExecuting;
-
-        public override bool IsExecuting { get { return _isExecuting; } }
-
-        public override void Execute(BackgroundWorker bw)
+        protected override void UpdateItems(DbUniversal db, ItemProvider itemProvider)
         {
-            if (bw != null && !bw.IsBusy)
+            foreach (ItemTempPrices prices in new ItemTempPricesProvider(db).GetAllFromTask(TaskGuid.ToString()))
             {
-                bw.DoWork += (sender, e) => Run();
-                bw.RunWorkerAsync();
-            }
-            else
-            {
-                Run();
-            }
-        }
-
-        private void Run()
-        {
-            _isExecuting = true;
-            var db = Db.CurrentDatabase.Clone();
-            try
-            {
-                var itemProvider = new ItemProvider(db);
-                foreach (ItemTempPrices prices in new ItemTempPricesProvider(db).GetAllFromTask(TaskGuid.ToString()))
+                if (prices.HasAttributes())
                 {
-                    if (prices.HasAttributes())
-                    {
-                        Log.Write("UpdatePricesTask " + TaskGuid + ": prices of " + prices.ItemKeyId + " for attributes " + prices.ItemAttributeCode + " are not applied.");
-                        continue;
-                    }
-
-                    ItemBE item = itemProvider.Get(prices.ItemKeyId);
-                    if (item == null)
-                        continue;
-
-                    if (!prices.IgnorePrice1) { item.NetPrice1 = prices.NetPrice1; item.RetailPrice1 = prices.RetailPrice1; }
-                    if (!prices.IgnorePrice2) { item.NetPrice2 = prices.NetPrice2; item.RetailPrice2 = prices.RetailPrice2; }
-                    if (!prices.IgnorePrice3) { item.NetPrice3 = prices.NetPrice3; item.RetailPrice3 = prices.RetailPrice3; }
-                    if (!prices.IgnorePrice4) { item.NetPrice4 = prices.NetPrice4; item.RetailPrice4 = prices.RetailPrice4; }
-                    if (!prices.IgnorePrice5) { item.NetPrice5 = prices.NetPrice5; item.RetailPrice5 = prices.RetailPrice5; }
-                    if (prices.NewTax > 0)
-                        item.Tax1 = prices.NewTax;
-
-                    itemProvider.Save(item, false);
+                    Log.Write("UpdatePricesTask " + TaskGuid + ": prices of " + prices.ItemKeyId + " for attributes " + prices.ItemAttributeCode + " are not applied.");
+                    continue;
                 }
-            }
-            finally
-            {
-                // Marked executed even when a line fails, so the task is not run again on its own.
-                Status = AppTaskStatus.Executed;
-                new AppTaskProvider(db).SetStatus(TaskGuid.ToString(), Status);
-                _isExecuting = false;
+
+                ItemBE item = itemProvider.Get(prices.ItemKeyId);
+                if (item == null)
+                    continue;
+
+                if (!prices.IgnorePrice1) { item.NetPrice1 = prices.NetPrice1; item.RetailPrice1 = prices.RetailPrice1; }
+                if (!prices.IgnorePrice2) { item.NetPrice2 = prices.NetPrice2; item.RetailPrice2 = prices.RetailPrice2; }
+                if (!prices.IgnorePrice3) { item.NetPrice3 = prices.NetPrice3; item.RetailPrice3 = prices.RetailPrice3; }
+                if (!prices.IgnorePrice4) { item.NetPrice4 = prices.NetPrice4; item.RetailPrice4 = prices.RetailPrice4; }
+                if (!prices.IgnorePrice5) { item.NetPrice5 = prices.NetPrice5; item.RetailPrice5 = prices.RetailPrice5; }
+                if (prices.NewTax > 0)
+                    item.Tax1 = prices.NewTax;
+
+                itemProvider.Save(item, false);
             }
         }
     }
