@@ -57,6 +57,7 @@ namespace RalnoRa.Tests
     public class WidgetsTests
     {
         readonly DbUniversal _db;
+        int _number;
 
         public WidgetsTests(WidgetsDatabase database)
         {
@@ -84,16 +85,17 @@ namespace RalnoRa.Tests
                 _db.CreateParameter("@p_type", DocumentType(cashierFlow)), _db.CreateParameter("@p_flow", cashierFlow),
                 _db.CreateParameter("@p_total", total), _db.CreateParameter("@p_net", net),
                 _db.CreateParameter("@p_tax", total - net), _db.CreateParameter("@p_persons", persons),
+                _db.CreateParameter("@p_number", ++_number),
             };
             _db.ExecuteCommand(
                 "insert into documentsheaders (Terminal, NumDocCx, Session, Shift, SaleZoneAreaObjectId, SerieId, Number, OsDate, CreationDate, CreationUserId, " +
                 "EntityKeyId, CurrencyId, CurrencyRate, PaymentType, DocumentTypeId, Guid, CashierFlow, Total, TotalNetAmount, TotalTaxAmount, NumberPersons, HasTaxIncludedPrices) " +
-                "values (1, 1, 1, 1, 0, 1, 1, @p_date, @p_date, 1, '0', 1, 1, 1, @p_type, @p_guid, @p_flow, @p_total, @p_net, @p_tax, @p_persons, 1);", p);
+                "values (1, 1, 1, 1, 0, 1, @p_number, @p_date, @p_date, 1, '0', 1, 1, 1, @p_type, @p_guid, @p_flow, @p_total, @p_net, @p_tax, @p_persons, 1);", p);
             _db.ExecuteCommand(
                 "insert into documentsbodys (DocumentGuid, DocumentTypeId, Session, Shift, Terminal, NumDocCX, SaleZoneAreaObjectId, SerieId, Number, SessionDate, " +
                 "CreationUserId, CreationDate, CloseUserId, EntityKeyId, ItemGroupId, TaxId, PaymentType, ItemType, ParentGuid, Quantity, RetailPrice, NetPrice, " +
                 "CurrencyRate, Total, TotalAmount, TotalNetAmount, TotalTaxAmount, DiscountValue, PaymentDivisionDiscount, TaxValue) " +
-                "values (@p_guid, @p_type, 1, 1, 1, 1, 0, 1, 1, @p_date, 1, @p_date, 1, '0', 1, 1, 1, 0, '00000000-0000-0000-0000-000000000000', 1, @p_total, @p_net, " +
+                "values (@p_guid, @p_type, 1, 1, 1, 1, 0, 1, @p_number, @p_date, 1, @p_date, 1, '0', 1, 1, 1, 0, '00000000-0000-0000-0000-000000000000', 1, @p_total, @p_net, " +
                 "1, @p_total, @p_total, @p_net, @p_tax, 0, 0, 23);", p);
         }
 
