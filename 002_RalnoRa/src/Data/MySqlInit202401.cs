@@ -74,7 +74,6 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbVarchar("SeriesDiscount", "DocumentGuid", 50, true));
             AddDatabaseColumn(new DbInt("SeriesDiscount", "SaleZoneAreaObjectId", true, "0"));
             AddDatabaseColumn(new DbInt("SeriesDiscount", "SerieId", true, "0"));
-            AddDatabaseColumn(new DbDateTime("SeriesDiscount", "SessionDate", true, "NULL"));
             AddDatabaseColumn(new DbInt("LoadUnloadPlace", "WarehouseId", true, "0"));
             AddDatabaseColumn(new DbBool("InvoicePaymentDetails", "IsCheckingAccount", true, "0"));
             AddDatabaseColumn(new DbDateTime("CheckingAccountCustomers", "CloudSyncStamp", true, "NULL"));
