@@ -264,7 +264,7 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS XDDiscoOnlineSession
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
-                            `session` INT NULL,
+                            `session` DATETIME NULL,
                             PRIMARY KEY (Id)
                         );
 
