@@ -155,6 +155,7 @@ namespace RalnoRa.Tests
         public void GetDashboardsPutsTheDefaultFirstUntilAStoredOneHasOwnerZero()
         {
             GlobalVars.LoadListEmployees();
+            CloudDashboardService.RegisterCloudWidgets();
             var service = new CloudDashboardService();
             Assert.Equal("defaultDashboard", service.GetDashboards().Single().Id);
 
