@@ -59,6 +59,15 @@ namespace RalnoRa.Start
             RalnoRa.GC.Widgets.CloudDashboardService.RegisterCloudWidgets();
             RalnoRa.Framework.Services.CloudDashboardService.Register("ICloudDashboardService", new RalnoRa.GC.Widgets.CloudDashboardService());
 
+            // With a cloud account set, the program opens the WebSocket over which the cloud dashboard
+            // asks for its dashboards and widgets (server: the CloudServerUri setting).
+            var cloudAccount = new RalnoRa.Entities.TaltaNex();
+            if (new ConfigProvider().Get(cloudAccount) && !string.IsNullOrEmpty(cloudAccount.Account))
+            {
+                _cloud = new RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager();
+                Console.WriteLine("Cloud: " + (_cloud.Connect().Result ? "connected" : "not connected, retrying"));
+            }
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
@@ -72,9 +81,16 @@ namespace RalnoRa.Start
         }
 
         private static DataSyncService _dataSync;
+        private static RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager _cloud;
 
         static partial void StopServices()
         {
+            if (_cloud != null)
+            {
+                // Disconnect stops the reconnecting too; it cancels the socket before closing it, so
+                // the close can find the socket aborted.
+                try { _cloud.Disconnect().Wait(); } catch (Exception ex) { Log.Write(ex); }
+            }
             if (_dataSync != null)
                 _dataSync.Stop();
         }
