@@ -158,7 +158,7 @@ namespace  RalnoRa.Data
                             Id INT NOT NULL AUTO_INCREMENT,
                             `Date` DATETIME NULL,
                             `EventCategory` VARCHAR(255) NULL,
-                            `EventType` INT NULL,
+                            `EventType` VARCHAR(255) NULL,
                             `Message` TEXT NULL,
                             PRIMARY KEY (Id)
                         );
