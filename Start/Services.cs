@@ -68,11 +68,20 @@ namespace RalnoRa.Start
                 Environment.Exit(0);
             };
 
+            // With a cloud account set, the program opens the WebSocket over which the cloud dashboard
+            // asks for its dashboards and widgets (server: the CloudServerUri setting).
+            var cloudAccount = new RalnoRa.Entities.TaltaNex();
+            if (new ConfigProvider().Get(cloudAccount) && !string.IsNullOrEmpty(cloudAccount.Account))
+            {
+                _cloud = new RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager();
+                Console.WriteLine("Cloud: " + (_cloud.Connect().Result ? "connected" : "not connected, retrying"));
+            }
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
 
-            // Terminals of one shop talk over the network unless the settings say they share nothing.
+            // Terminals of one shop talk over the network, unless they sync through the database (SyncType 1).
             if (GlobalVars.GlobalXConfigBE.OtherConfigurations.SyncType != 1)
             {
                 _dataSync = new DataSyncService(new RalnoRa.Business.IPSyncServer());
@@ -81,9 +90,16 @@ namespace RalnoRa.Start
         }
 
         private static DataSyncService _dataSync;
+        private static RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager _cloud;
 
         static partial void StopServices()
         {
+            if (_cloud != null)
+            {
+                // Disconnect stops the reconnecting too; it cancels the socket before closing it, so
+                // the close can find the socket aborted.
+                try { _cloud.Disconnect().Wait(); } catch (Exception ex) { Log.Write(ex); }
+            }
             if (_dataSync != null)
                 _dataSync.Stop();
         }
