@@ -65,14 +65,18 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS DynamicReportTypes
                         (
                             `Guid` VARCHAR(50) NULL,
-                            `ReportType` INT NULL
+                            `TypeName` VARCHAR(255) NULL
                         );
 
                     CREATE TABLE IF NOT EXISTS DynamicReport
                         (
                             `Guid` VARCHAR(50) NOT NULL,
                             `Name` VARCHAR(255) NULL,
+                            `Description` VARCHAR(255) NULL,
+                            `ReportType` INT NULL,
                             `ReportData` LONGTEXT NULL,
+                            `UserId` INT NULL,
+                            `PermissionType` INT NULL,
                             PRIMARY KEY (Guid)
                         );
 
