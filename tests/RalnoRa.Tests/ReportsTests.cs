@@ -52,7 +52,8 @@ namespace RalnoRa.Tests
 
         private static void Sql(string sql)
         {
-            Db.CurrentDatabase.ExecuteCommand(sql);
+            // the rows give only the columns the reports read: the others take their type's implicit value
+            Db.CurrentDatabase.ExecuteCommand("set session sql_mode = ''; " + sql);
         }
 
         private static string Month(int monthsAgo)
@@ -81,7 +82,7 @@ namespace RalnoRa.Tests
         [Fact]
         public void SalesByMonthChartHasOnePointPerMonthOfTheLastYear()
         {
-            Sql("insert into XConfigDocumentsTypes (Id, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (901, 0, 'T sale', 1, 2, 0, 1), (902, 0, 'T credit', 2, 1, 0, 2);");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (901, 'T01', 0, 'T sale', 1, 2, 0, 1), (902, 'T02', 0, 'T credit', 2, 1, 0, 2);");
             Sql("insert into DocumentsBodys (DocumentTypeId, CloseDate, TotalNetAmount) values " +
                 "(901, '" + Month(2) + "', 50), (902, '" + Month(2) + "', 20), (901, '" + Month(1) + "', 10), (901, '" + Month(14) + "', 999);");
             var chart = new TotalSalesByMonthChartReport();
@@ -112,8 +113,8 @@ namespace RalnoRa.Tests
         public void AccountancyByDaySumsTaxesPerRateWithinTheDates()
         {
             Sql("insert into Items (KeyId, Description, InformativeTax) values ('T1', 'Item', 0);");
-            Sql("insert into XConfigDocumentsTypes (Id, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow, InvoiceType) values (903, 0, 'T invoice', 1, 2, 0, 1, 'FT');");
-            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, CloseDate) values ('h1', 903, '2023-05-10'), ('h2', 903, '2023-05-11'), ('h3', 903, '2023-07-01');");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow, InvoiceType) values (903, 'T03', 0, 'T invoice', 1, 2, 0, 1, 'FT');");
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, Number, CloseDate) values ('h1', 903, 1, '2023-05-10'), ('h2', 903, 2, '2023-05-11'), ('h3', 903, 3, '2023-07-01');");
             Sql("insert into DocumentsBodys (DocumentGuid, DocumentTypeId, ItemKeyId, CloseDate, TaxId, TaxValue, TotalNetAmount, TotalTaxAmount, TotalAmount) values " +
                 "('h1', 903, 'T1', '2023-05-10', 1, 23, 100, 23, 123), ('h1', 903, 'T1', '2023-05-10', 2, 6, 50, 3, 53), " +
                 "('h2', 903, 'T1', '2023-05-11', 1, 23, 10, 2.3, 12.3), ('h3', 903, 'T1', '2023-07-01', 1, 23, 1000, 230, 1230);");
