@@ -25,6 +25,7 @@ namespace  RalnoRa.Data
             AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "InvoiceType", 10, true));
             AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "EntityCountry", 20, true));
             AddDatabaseColumnToHeaders(new DbVarchar("DocumentsHeaders", "ExtraDocReference", 100, true));
+            AddDatabaseColumnToHeaders(new DbInt("DocumentsHeaders", "EntityAddressId", true, "0"));
             AddDatabaseColumnToBodys(new DbInt("DocumentsBodys", "StockFlow", true, "0"));
             AddDatabaseColumnToBodys(new DbInt("DocumentsBodys", "StockBehavior", true, "0"));
             AddDatabaseColumnToBodys(new DbDecimal("DocumentsBodys", "LastCostPrice", 18, 6, true, "0"));
