@@ -11,6 +11,7 @@ namespace RalnoRa.Tests
     /// Terminal assignment against the private MariaDB (port in RALNORA_DB_PORT), in a database of
     /// its own whose licence tables come from the program's own schema step.
     /// </summary>
+    [Collection("IniFile")] // it sets Db.CurrentDatabase, which the start's tests set too
     public class LicenceManagerTests : IDisposable
     {
         private readonly DbUniversal _db;
