@@ -14,6 +14,7 @@ namespace RalnoRa.Start
         /// </summary>
         static partial void LoadLists()
         {
+            GlobalVars.LoadListEntities();
             GlobalVars.LoadListEmployees();
             GlobalVars.LoadListBusinessAccount();
             GlobalVars.LoadListAccountHeading();

@@ -550,6 +550,16 @@ namespace RalnoRa.Utils
             }
         }
 
+        /// <summary>
+        /// The partners in memory with their dictionaries, which the contacts, addresses and
+        /// reports look partners up in.
+        /// </summary>
+        public static void LoadListEntities()
+        {
+            GlobalListEntity = new EntityProvider().GetAll();
+            BuildEntitiesDictionary();
+        }
+
         private static void BuildEntitiesDictionary()
         {
             // Keys are compared ignoring case, so "ab" and "AB" are one partner. Add throws on
