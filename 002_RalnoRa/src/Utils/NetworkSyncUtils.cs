@@ -210,7 +210,8 @@ namespace RalnoRa.Utils
                 {
                     socket.SendTimeout = 5000;
                     socket.ReceiveTimeout = 5000;
-                    socket.Connect("203.0.113.88", 80);
+                    // The address only picks the route (nothing is sent); the setting LanProbeAddress replaces it.
+                    socket.Connect(System.Configuration.ConfigurationManager.AppSettings["LanProbeAddress"] ?? "203.0.113.88", 80);
                     localIP = (socket.LocalEndPoint as System.Net.IPEndPoint).Address.ToString();
                     NetworkDebugLog.WriteLine(NetworkDebugLog.EntryType.UsingIpFromNetworkSearch, localIP);
                 }
