@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Entity group and filter/view settings providers against the private MariaDB, on the
+    /// schema the start creates through the program's own InitializeDatabase.
+    /// </summary>
+    [Collection("IniFile")]
+    public class EntitiesProvidersTests : IClassFixture<EntitiesProvidersTests.Database>
+    {
+        public class Database : IDisposable
+        {
+            public readonly string Name = "t_ent_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+            public Database()
+            {
+                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
+                File.WriteAllLines(ini, new[] {
+                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
+                });
+                string previous = Constant.IniFile;
+                try
+                {
+                    Constant.IniFile = ini;
+                    Assert.Equal(0, RalnoRa.Start.Program.Main(new[] { "status" }));
+                }
+                finally
+                {
+                    Constant.IniFile = previous;
+                    File.Delete(ini);
+                }
+            }
+
+            public void Dispose()
+            {
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
+            }
+        }
+
+        private readonly DbUniversal _db = Db.CurrentDatabase;
+
+        [Fact]
+        public void EntityGroupIsInsertedUpdatedAndDeleted()
+        {
+            var provider = new EntityGroupsProvider(_db);
+            var group = new EntityGroups { Id = provider.GetNextFreeEntityGroupId(), Description = "Retail", LimitCreditType = (CreditLimitTypes)1, LimitCredit = 250m, LimitDays = 30, Discount = 5m };
+            Assert.True(provider.Save(group, true));
+            group.Description = "Wholesale";
+            Assert.True(provider.Save(group, false));
+
+            var read = provider.Get("1");
+            Assert.Equal("Wholesale", read.Description);
+            Assert.Equal(250m, read.LimitCredit);
+            Assert.Equal((CreditLimitTypes)1, read.LimitCreditType);
+            Assert.Equal(2, provider.GetNextFreeEntityGroupId());
+            Assert.True(provider.Delete(group));
+            Assert.Empty(provider.GetAll());
+        }
+
+        [Fact]
+        public void FilterIsSeenByItsOwnerOnlyUnlessSharedWithAll()
+        {
+            var provider = new FilterAndViewSettingsProvider(_db);
+            var own = new FilterAndViewSettings { Guid = Guid.NewGuid().ToString(), Description = "Mine", UserId = 7, TypeName = "Grid", SaveId = "A1", PermissionType = 1, AssetsType = AssetsType.Filter, FilterAndViewData = "<f/>" };
+            var all = new FilterAndViewSettings { Guid = Guid.NewGuid().ToString(), Description = "All", UserId = 8, TypeName = "Grid", SaveId = "A1", PermissionType = 0, AssetsType = AssetsType.Filter, FilterAndViewData = "<g/>" };
+            Assert.True(provider.Save(own, true));
+            Assert.True(provider.Save(all, true));
+
+            Assert.Equal("A1Grid", provider.Get(own.Guid).TypeName);
+            Assert.Equal(2, provider.GetAllFiltersAndViews("A1Grid", AssetsType.Filter, 7, 0).Count);
+            Assert.Equal("All", Assert.Single(provider.GetAllFiltersAndViews("A1Grid", AssetsType.Filter, 9, 0)).Description);
+            Assert.Empty(provider.GetAllFiltersAndViews("A1Grid", AssetsType.View, 7, 0));
+        }
+
+        [Fact]
+        public void EquipmentIsNumberedSavedAndReadBack()
+        {
+            var provider = new EquipmentProvider(_db);
+            var equipment = new Equipment { Description = "Printer", SerialNumber = "SN-1", Type = new EquipmentType { KeyId = "T" }, Brand = new EquipmentBrand { KeyId = "B" }, Model = new EquipmentModel { KeyId = "M" }, AcquisitionDate = new DateTime(2026, 1, 2), WarrantyEnd = new DateTime(2028, 1, 2) };
+            Assert.True(provider.Save(equipment, true));
+
+            Assert.Equal(1, equipment.Id);
+            var read = provider.Get("1");
+            Assert.Equal("SN-1", read.SerialNumber);
+            Assert.Equal(2, provider.GetNextFreeId());
+        }
+    }
+}
