@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
@@ -90,6 +91,25 @@ namespace RalnoRa.Tests
             var read = provider.Get("1");
             Assert.Equal("SN-1", read.SerialNumber);
             Assert.Equal(2, provider.GetNextFreeId());
+        }
+
+        [Fact]
+        public void CustomerHistoryListsOnlyThatCustomersEntriesNewestFirst()
+        {
+            var provider = new CrmProvider(_db);
+            DateTime day = new DateTime(2026, 3, 1), time = new DateTime(2026, 3, 1, 10, 0, 0);
+            var first = new CRM_HistoryBE { CustomerKeyId = "0", Date = day, EndDate = day, Time = time, EndTime = time, Obs = "called", User = 1, Task_Id = 1 };
+            var second = new CRM_HistoryBE { CustomerKeyId = "0", Date = day.AddDays(1), EndDate = day, Time = time, EndTime = time, Obs = "visited", User = 1, Task_Id = 1 };
+            var other = new CRM_HistoryBE { CustomerKeyId = "X", Date = day, EndDate = day, Time = time, EndTime = time, Obs = "other", User = 1, Task_Id = 1 };
+            Assert.True(provider.Save(first, true));
+            Assert.True(provider.Save(second, true));
+            Assert.True(provider.Save(other, true));
+            first.Obs = "called back";
+            Assert.True(provider.Save(first, false));
+
+            var history = provider.GetAllCustomerHistoryTasks("0");
+            Assert.Equal(new[] { "visited", "called back" }, history.Select(h => h.Obs).ToArray());
+            Assert.Equal(second.Id, history[0].Id);
         }
     }
 }
