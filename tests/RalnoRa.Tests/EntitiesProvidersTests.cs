@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RalnoRa.Data;
@@ -110,6 +111,23 @@ namespace RalnoRa.Tests
             var history = provider.GetAllCustomerHistoryTasks("0");
             Assert.Equal(new[] { "visited", "called back" }, history.Select(h => h.Obs).ToArray());
             Assert.Equal(second.Id, history[0].Id);
+        }
+
+        [Fact]
+        public void EmailAccountIsSavedThenServedFromTheCacheAsACopy()
+        {
+            GlobalVars.GlobalDictionaryEmailConfiguration = null;
+            var manager = new RalnoRa.Business.EmailConfigurationManager();
+            var account = new EmailConfiguration { Id = Guid.NewGuid(), SmtpServer = "127.0.0.1", SmtpPort = 25, SenderEmail = "a@b.c", SyncStamp = DateTime.Now };
+            Assert.True(manager.Save(account, true));
+
+            Assert.Equal(account.Id, Assert.Single(manager.GetAll()).Id);
+            var copy = manager.Get(account.Id);
+            copy.SmtpPort = 587;
+            Assert.Equal(25, manager.Get(account.Id).SmtpPort);
+            Assert.Null(manager.Get(Guid.Empty));
+            Assert.Throws<KeyNotFoundException>(() => manager.Get(Guid.NewGuid()));
+            GlobalVars.GlobalDictionaryEmailConfiguration = new Dictionary<Guid, EmailConfiguration>();
         }
     }
 }
