@@ -147,5 +147,20 @@ namespace RalnoRa.Tests
             Assert.True(provider.DeleteFromServiceOrder(order));
             Assert.Null(provider.Get("RMA-1"));
         }
+
+        [Fact]
+        public void ContactGetsItsNewIdAndIsListedUnderItsEntityOnly()
+        {
+            var provider = new EntityContactsProvider(_db);
+            var contact = new EntityContactsBE { EntityKeyId = "C9", Name = "Ana", PicturePath = "", Latitude = "", Longitude = "", Email1 = "ana@x.pt", BirthDate = new DateTime(1990, 5, 6) };
+            int id = provider.Save(contact, true);
+            provider.Save(new EntityContactsBE { EntityKeyId = "C8", Name = "Rui", PicturePath = "", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true);
+
+            Assert.Equal(contact.Id, id);
+            var listed = Assert.Single(provider.GetEntityContactsByEntityKeyId("C9"));
+            Assert.Equal(id, listed.Id);
+            Assert.Equal("ana@x.pt", listed.Email1);
+            Assert.Equal("Ana", provider.Get(id).Name);
+        }
     }
 }
