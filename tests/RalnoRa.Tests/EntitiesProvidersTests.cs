@@ -10,7 +10,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Entity group and filter/view settings providers against the private MariaDB, on the
+    /// Entity, CRM, e-mail, settings, equipment and RMA providers against the private MariaDB, on the
     /// schema the start creates through the program's own InitializeDatabase.
     /// </summary>
     [Collection("IniFile")]
@@ -82,19 +82,6 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
-        public void EquipmentIsNumberedSavedAndReadBack()
-        {
-            var provider = new EquipmentProvider(_db);
-            var equipment = new Equipment { Description = "Printer", SerialNumber = "SN-1", Type = new EquipmentType { KeyId = "T" }, Brand = new EquipmentBrand { KeyId = "B" }, Model = new EquipmentModel { KeyId = "M" }, AcquisitionDate = new DateTime(2026, 1, 2), WarrantyEnd = new DateTime(2028, 1, 2) };
-            Assert.True(provider.Save(equipment, true));
-
-            Assert.Equal(1, equipment.Id);
-            var read = provider.Get("1");
-            Assert.Equal("SN-1", read.SerialNumber);
-            Assert.Equal(2, provider.GetNextFreeId());
-        }
-
-        [Fact]
         public void CustomerHistoryListsOnlyThatCustomersEntriesNewestFirst()
         {
             var provider = new CrmProvider(_db);
@@ -161,6 +148,31 @@ namespace RalnoRa.Tests
             Assert.Equal(id, listed.Id);
             Assert.Equal("ana@x.pt", listed.Email1);
             Assert.Equal("Ana", provider.Get(id).Name);
+        }
+
+        [Fact]
+        public void EquipmentProviderNumbersAndReadsOnTheDatabaseItWasGiven()
+        {
+            string other = "t_eq_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;
+            _db.ExecuteCommand("create database `" + other + "`;");
+            try
+            {
+                foreach (string table in new[] { "equipments", "equipmenttypes", "equipmentbrands", "equipmentmodels" })
+                    _db.ExecuteCommand("create table `" + other + "`." + table + " like `" + main + "`." + table + ";");
+                _db.ExecuteCommand("insert into `" + other + "`.equipments (Id, Description) values (5, 'old');");
+                var db = new DbUniversal(1, "root", "", other, "127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"), "", "");
+                db.Open();
+                var provider = new EquipmentProvider(db);
+                var equipment = new Equipment { Description = "Scanner", Type = new EquipmentType(), Brand = new EquipmentBrand(), Model = new EquipmentModel(), AcquisitionDate = DateTime.Today, WarrantyEnd = DateTime.Today };
+                Assert.True(provider.Save(equipment, true));
+                Assert.Equal(6, equipment.Id);
+                Assert.Equal("Scanner", provider.Get(6).Description);
+                db.Close();
+            }
+            finally
+            {
+                _db.ExecuteCommand("drop database `" + other + "`;");
+            }
         }
     }
 }

@@ -89,7 +89,7 @@ namespace RalnoRa.Data
                   _currentDb.CreateParameter("@p_id", id)
                 };
 
-                DataRow dr = Db.CurrentDatabase.GetDataRow(_query, _params);
+                DataRow dr = _currentDb.GetDataRow(_query, _params);
 
                 // No matching Id gives null. Errors are logged and also give null, so callers
                 // can't tell the two apart.
@@ -126,7 +126,7 @@ namespace RalnoRa.Data
                             ON eqModel.KeyId = eq.ModelKeyId
                         ;";
 
-                DataTable dt = Db.CurrentDatabase.GetDataTable(_query);
+                DataTable dt = _currentDb.GetDataTable(_query);
 
                 Equipment newEquipment;
                 var newList = new List<Equipment>();
@@ -580,7 +580,7 @@ namespace RalnoRa.Data
                             equipments
                        ;";
 
-                DataRow dr = Db.CurrentDatabase.GetDataRow(_query);
+                DataRow dr = _currentDb.GetDataRow(_query);
 
                 int freeId = 0;
                 // If the value fails to parse, freeId stays 0. Save would then insert with Id 0.
