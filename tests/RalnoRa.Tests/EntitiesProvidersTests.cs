@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Entity, CRM, e-mail, settings, equipment and RMA providers against the private MariaDB, on the
+    /// schema the start creates through the program's own InitializeDatabase.
+    /// </summary>
+    [Collection("IniFile")]
+    public class EntitiesProvidersTests : IClassFixture<EntitiesProvidersTests.Database>
+    {
+        public class Database : IDisposable
+        {
+            public readonly string Name = "t_ent_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+            public Database()
+            {
+                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
+                File.WriteAllLines(ini, new[] {
+                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
+                });
+                string previous = Constant.IniFile;
+                try
+                {
+                    Constant.IniFile = ini;
+                    Assert.Equal(0, RalnoRa.Start.Program.Main(new[] { "status" }));
+                }
+                finally
+                {
+                    Constant.IniFile = previous;
+                    File.Delete(ini);
+                }
+            }
+
+            public void Dispose()
+            {
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
+            }
+        }
+
+        private readonly DbUniversal _db = Db.CurrentDatabase;
+
+        [Fact]
+        public void EntityGroupIsInsertedUpdatedAndDeleted()
+        {
+            var provider = new EntityGroupsProvider(_db);
+            var group = new EntityGroups { Id = provider.GetNextFreeEntityGroupId(), Description = "Retail", LimitCreditType = (CreditLimitTypes)1, LimitCredit = 250m, LimitDays = 30, Discount = 5m };
+            Assert.True(provider.Save(group, true));
+            group.Description = "Wholesale";
+            Assert.True(provider.Save(group, false));
+
+            var read = provider.Get("1");
+            Assert.Equal("Wholesale", read.Description);
+            Assert.Equal(250m, read.LimitCredit);
+            Assert.Equal((CreditLimitTypes)1, read.LimitCreditType);
+            Assert.Equal(2, provider.GetNextFreeEntityGroupId());
+            Assert.True(provider.Delete(group));
+            Assert.Empty(provider.GetAll());
+        }
+
+        [Fact]
+        public void FilterIsSeenByItsOwnerOnlyUnlessSharedWithAll()
+        {
+            var provider = new FilterAndViewSettingsProvider(_db);
+            var own = new FilterAndViewSettings { Guid = Guid.NewGuid().ToString(), Description = "Mine", UserId = 7, TypeName = "Grid", SaveId = "A1", PermissionType = 1, AssetsType = AssetsType.Filter, FilterAndViewData = "<f/>" };
+            var all = new FilterAndViewSettings { Guid = Guid.NewGuid().ToString(), Description = "All", UserId = 8, TypeName = "Grid", SaveId = "A1", PermissionType = 0, AssetsType = AssetsType.Filter, FilterAndViewData = "<g/>" };
+            Assert.True(provider.Save(own, true));
+            Assert.True(provider.Save(all, true));
+
+            Assert.Equal("A1Grid", provider.Get(own.Guid).TypeName);
+            Assert.Equal(2, provider.GetAllFiltersAndViews("A1Grid", AssetsType.Filter, 7, 0).Count);
+            Assert.Equal("All", Assert.Single(provider.GetAllFiltersAndViews("A1Grid", AssetsType.Filter, 9, 0)).Description);
+            Assert.Empty(provider.GetAllFiltersAndViews("A1Grid", AssetsType.View, 7, 0));
+        }
+
+        [Fact]
+        public void CustomerHistoryListsOnlyThatCustomersEntriesNewestFirst()
+        {
+            var provider = new CrmProvider(_db);
+            DateTime day = new DateTime(2026, 3, 1), time = new DateTime(2026, 3, 1, 10, 0, 0);
+            var first = new CRM_HistoryBE { CustomerKeyId = "0", Date = day, EndDate = day, Time = time, EndTime = time, Obs = "called", User = 1, Task_Id = 1 };
+            var second = new CRM_HistoryBE { CustomerKeyId = "0", Date = day.AddDays(1), EndDate = day, Time = time, EndTime = time, Obs = "visited", User = 1, Task_Id = 1 };
+            var other = new CRM_HistoryBE { CustomerKeyId = "X", Date = day, EndDate = day, Time = time, EndTime = time, Obs = "other", User = 1, Task_Id = 1 };
+            Assert.True(provider.Save(first, true));
+            Assert.True(provider.Save(second, true));
+            Assert.True(provider.Save(other, true));
+            first.Obs = "called back";
+            Assert.True(provider.Save(first, false));
+
+            var history = provider.GetAllCustomerHistoryTasks("0");
+            Assert.Equal(new[] { "visited", "called back" }, history.Select(h => h.Obs).ToArray());
+            Assert.Equal(second.Id, history[0].Id);
+        }
+
+        [Fact]
+        public void EmailAccountIsSavedThenServedFromTheCacheAsACopy()
+        {
+            GlobalVars.GlobalDictionaryEmailConfiguration = null;
+            var manager = new RalnoRa.Business.EmailConfigurationManager();
+            var account = new EmailConfiguration { Id = Guid.NewGuid(), SmtpServer = "127.0.0.1", SmtpPort = 25, SenderEmail = "a@b.c", SyncStamp = DateTime.Now };
+            Assert.True(manager.Save(account, true));
+
+            Assert.Equal(account.Id, Assert.Single(manager.GetAll()).Id);
+            var copy = manager.Get(account.Id);
+            copy.SmtpPort = 587;
+            Assert.Equal(25, manager.Get(account.Id).SmtpPort);
+            Assert.Null(manager.Get(Guid.Empty));
+            Assert.Throws<KeyNotFoundException>(() => manager.Get(Guid.NewGuid()));
+            GlobalVars.GlobalDictionaryEmailConfiguration = new Dictionary<Guid, EmailConfiguration>();
+        }
+
+        [Fact]
+        public void RmaIsStoredUnderItsServiceOrderAndGoesWithIt()
+        {
+            var provider = new RMAProvider(_db);
+            var order = Guid.NewGuid();
+            var rma = new RMA { Guid = Guid.NewGuid(), RmaId = "RMA-1", EquipmentId = 1, ComponentKeyId = "C1", Quantity = 2, Date = new DateTime(2026, 4, 1), Observations = "broken", WarrantyValid = true, ServiceOrderGuid = order, Status = "Open", SupplierKey = "0" };
+            Assert.True(provider.Save(rma, true));
+            rma.Status = "Sent";
+            Assert.True(provider.Save(rma, false));
+
+            var read = provider.Get("RMA-1");
+            Assert.Equal("Sent", read.Status);
+            Assert.Equal(2, read.Quantity);
+            Assert.True(read.WarrantyValid);
+            Assert.True(provider.DeleteFromServiceOrder(order));
+            Assert.Null(provider.Get("RMA-1"));
+        }
+
+        [Fact]
+        public void ContactGetsItsNewIdAndIsListedUnderItsEntityOnly()
+        {
+            var provider = new EntityContactsProvider(_db);
+            var contact = new EntityContactsBE { EntityKeyId = "C9", Name = "Ana", PicturePath = "", Latitude = "", Longitude = "", Email1 = "ana@x.pt", BirthDate = new DateTime(1990, 5, 6) };
+            int id = provider.Save(contact, true);
+            provider.Save(new EntityContactsBE { EntityKeyId = "C8", Name = "Rui", PicturePath = "", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true);
+
+            Assert.Equal(contact.Id, id);
+            var listed = Assert.Single(provider.GetEntityContactsByEntityKeyId("C9"));
+            Assert.Equal(id, listed.Id);
+            Assert.Equal("ana@x.pt", listed.Email1);
+            Assert.Equal("Ana", provider.Get(id).Name);
+        }
+
+        [Fact]
+        public void EquipmentProviderNumbersAndReadsOnTheDatabaseItWasGiven()
+        {
+            string other = "t_eq_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;
+            _db.ExecuteCommand("create database `" + other + "`;");
+            try
+            {
+                foreach (string table in new[] { "equipments", "equipmenttypes", "equipmentbrands", "equipmentmodels" })
+                    _db.ExecuteCommand("create table `" + other + "`." + table + " like `" + main + "`." + table + ";");
+                _db.ExecuteCommand("insert into `" + other + "`.equipments (Id, Description) values (5, 'old');");
+                var db = new DbUniversal(1, "root", "", other, "127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"), "", "");
+                db.Open();
+                var provider = new EquipmentProvider(db);
+                var equipment = new Equipment { Description = "Scanner", Type = new EquipmentType(), Brand = new EquipmentBrand(), Model = new EquipmentModel(), AcquisitionDate = DateTime.Today, WarrantyEnd = DateTime.Today };
+                Assert.True(provider.Save(equipment, true));
+                Assert.Equal(6, equipment.Id);
+                Assert.Equal("Scanner", provider.Get(6).Description);
+                db.Close();
+            }
+            finally
+            {
+                _db.ExecuteCommand("drop database `" + other + "`;");
+            }
+        }
+    }
+}
