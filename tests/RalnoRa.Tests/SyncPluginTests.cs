@@ -1,0 +1,98 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using RalnoRa.Business;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Framework;
+using RalnoRa.Plugins;
+using RalnoRa.Plugins.Manager;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>A plug-in the way a plug-in DLL exports one (this test assembly stands for the DLL).</summary>
+    [Export(typeof(IDocumentExtensions))]
+    public class SyncTestPlugin : IDocumentExtensions
+    {
+        public static Entity LastCustomer;
+        public void OnCustomerChanged(ViewModelBase viewModel, Entity newEntity) { LastCustomer = newEntity; }
+        public void OnSelectedDetailChanged(SalesDocumentDetail detail) { }
+        public void OnDetailValueChanged(SalesDocumentDetail detail, string propertyName) { }
+        public void OnCovenantAgreementVerified(ViewModelBase viewModel) { throw new InvalidOperationException("plug-in fault"); }
+        public void OnCovenantAgreementProcess(DocumentGenerationSettings settings) { }
+        public void OnCovenantAgreementSave(CovenantsAgreement agreement) { }
+    }
+
+    /// <summary>
+    /// PluginManager on the Config table the program's initializer creates, with a plugins folder of
+    /// its own, and the MEF loading the start does into DocumentExtensionManager.
+    /// </summary>
+    [Collection("IniFile")] // it sets Db.CurrentDatabase and the working folder
+    public class SyncPluginTests : IDisposable
+    {
+        private readonly DbUniversal _db;
+        private readonly string _name;
+        private readonly string _dir;
+        private readonly string _oldDir;
+
+        public SyncPluginTests()
+        {
+            int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            _name = "t_sync_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            _db = new DbUniversal(1, "root", "", _name, "127.0.0.1", port, "", "");
+            _db.Open();
+            _db.ExecuteCommand("create database `" + _name + "`;");
+            _db.ExecuteCommand(new MySqlInitFirstVersion6((MySqlDA)_db.GetUnderlyingConnection()).GetExecuteCommands());
+            _oldDir = Directory.GetCurrentDirectory();
+            _dir = Path.Combine(Path.GetTempPath(), _name);
+            Directory.CreateDirectory(Path.Combine(_dir, "plugins"));
+            Directory.SetCurrentDirectory(_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(_oldDir);
+            Directory.Delete(_dir, true);
+            DocumentExtensionManager.DocumentPlugins = null;
+            _db.ExecuteCommand("drop database `" + _name + "`;");
+            _db.Close();
+        }
+
+        [Fact]
+        public void InstalledPluginsAreListedSavedAndMergedWithTheFolder()
+        {
+            Db.CurrentDatabase = _db;
+            File.WriteAllText(Path.Combine("plugins", "a.dll"), "");
+            File.WriteAllText(Path.Combine("plugins", "b.dll"), "");
+            var manager = new PluginManager();
+
+            Assert.Equal(new[] { "a.dll", "b.dll" }, manager.GetAllMergedPlugins().Select(p => p.Key).OrderBy(k => k));
+
+            manager.SaveAll(new[] { new PluginIdentifier { Key = "b.dll", Value = false }, new PluginIdentifier { Key = "gone.dll", Value = true } }.ToList());
+            var merged = manager.GetAllMergedPlugins();
+
+            // The saved entry keeps its switch and comes first; a saved file no longer on disk is dropped.
+            Assert.Equal(new[] { "b.dll", "a.dll" }, merged.Select(p => p.Key));
+            Assert.False(merged[0].Value);
+            Assert.True(merged[1].Value);
+        }
+
+        [Fact]
+        public void PluginLoadedWithMefReceivesDocumentEvents()
+        {
+            var container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(GlobalVars).Assembly), new AssemblyCatalog(typeof(SyncTestPlugin).Assembly)));
+            DocumentExtensionManager.DocumentPlugins = container.GetExports<IDocumentExtensions>();
+            var customer = new Entity();
+
+            DocumentExtensionManager.EntityChange(null, customer);
+
+            Assert.Same(customer, SyncTestPlugin.LastCustomer);
+            // The covenant hooks do not swallow a plug-in's fault.
+            Assert.Throws<InvalidOperationException>(() => DocumentExtensionManager.VerifiedCovenantAgreements(null));
+        }
+    }
+}
