@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using RalnoRa.CloudSync;
+using RalnoRa.Data;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Cloud sync of a table through the program's own provider and manager, on the schema
+    /// InitializeDatabase creates (the widget tests' database): pending rows are read, stamped as
+    /// synced, and marked again for a range of days.
+    /// </summary>
+    [Collection("Widgets")]
+    public class SyncCloudTablesTests
+    {
+        readonly DbUniversal _db;
+
+        public SyncCloudTablesTests(WidgetsDatabase database)
+        {
+            _db = Db.CurrentDatabase;
+        }
+
+        [Fact]
+        public void PendingRowsAreFilledStampedAndMarkedAgain()
+        {
+            var provider = new PaymentTypeCloudTableConfigProvider();
+            _db.ExecuteCommand("insert into xconfigpaymenttypes (Id, Description) values (901, 'sync a'), (902, 'sync b');");
+            try
+            {
+                _db.ExecuteCommand("update xconfigpaymenttypes set SyncStamp = now(), CloudSyncStamp = null;");
+                int rows = Convert.ToInt32(_db.ExecuteScalarCommand("select count(*) from xconfigpaymenttypes;"));
+
+                var table = new CloudSyncTableConfigManager(provider).Fill();
+                Assert.Equal(rows, table.Values.Count);
+                Assert.Equal(Tuple.Create(0, rows), provider.GetCloudSyncStatus(_db));
+
+                Assert.True(provider.UpdateCloudSyncStamp(table, table.Values[0], _db));
+                Assert.Equal(Tuple.Create(1, rows - 1), provider.GetCloudSyncStatus(_db));
+                Assert.Equal(rows - 1, new CloudSyncTableConfigManager(provider).Fill().Values.Count);
+
+                new CloudEntitiesSyncProvider(_db).MarkEntitiesForSyncBetweenDates(DateTime.Today, DateTime.Today, new List<ICloudTableConfigProvider> { provider });
+                Assert.Equal(Tuple.Create(0, rows), provider.GetCloudSyncStatus(_db));
+            }
+            finally
+            {
+                _db.ExecuteCommand("delete from xconfigpaymenttypes where Id in (901, 902);");
+            }
+        }
+    }
+}
