@@ -84,7 +84,7 @@ namespace RalnoRa.Tests
         [Fact]
         public void PluginLoadedWithMefReceivesDocumentEvents()
         {
-            var container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(GlobalVars).Assembly), new AssemblyCatalog(typeof(SyncTestPlugin).Assembly)));
+            var container = new CompositionContainer(new AssemblyCatalog(typeof(SyncTestPlugin).Assembly));
             DocumentExtensionManager.DocumentPlugins = container.GetExports<IDocumentExtensions>();
             var customer = new Entity();
 
