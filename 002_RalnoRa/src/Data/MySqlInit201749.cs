@@ -32,6 +32,7 @@ namespace RalnoRa.Data
                     @"CREATE TABLE IF NOT EXISTS CashierAccountSession
                         (
                             Id                  INT             PRIMARY KEY AUTO_INCREMENT NOT NULL,
+                            Guid                VARCHAR(50),
                             StartDate           DateTime        NOT NULL,
                             EndDate             DateTime        DEFAULT NULL,
                             SalesmanId          INT             NOT NULL,

@@ -52,6 +52,9 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentDay", true, "0"));
             AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentModeType", true, "0"));
             AddDatabaseColumn(new DbDateTime("XConfigSaleZonesAreaObjects", "SessionDate", true, "NULL"));
+            AddDatabaseColumn(new DbBool("XConfigSaleZonesAreaObjects", "Inactive", true, "0"));
+            AddDatabaseColumn(new DbBool("documentsheadersextradata", "IsPublicEntity", true, "0"));
+            AddDatabaseColumn(new DbBool("documentsheadersextradata", "WasSubmitted", true, "0"));
             AddDatabaseColumn(new DbInt("XConfigTaxesGroups", "TaxCodeId", true, "0"));
             AddDatabaseColumn(new DbInt("EntityTypes", "Padding", true, "0"));
             AddDatabaseColumn(new DbVarchar("EntityTypes", "Prefix", 10, true));

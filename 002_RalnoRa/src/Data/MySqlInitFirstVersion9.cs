@@ -235,6 +235,15 @@ namespace  RalnoRa.Data
                     CREATE TABLE IF NOT EXISTS DataOperationLog
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
+                            `UserId` INT NULL,
+                            `Terminal` INT NULL,
+                            `DataType` VARCHAR(255) NULL,
+                            `OperationFlags` INT NULL,
+                            `KeyId` VARCHAR(255) NULL,
+                            `OSDate` DATETIME NULL,
+                            `FullOperationLog` BOOLEAN NULL,
+                            `ObjectState` LONGTEXT NULL,
+                            `CheckSum` VARCHAR(255) NULL,
                             PRIMARY KEY (Id)
                         );
 
