@@ -97,7 +97,7 @@ namespace RalnoRa.Entities
         public bool SkipWelcome { get; set; }
         public bool StartWithTables { get; set; }
         public bool SubtotalMaintainsBoard { get; set; }
-        public TerminalMiscConfig TerminalMisc { get; set; }
+        public TerminalMiscConfig TerminalMisc { get; set; } = new TerminalMiscConfig();
         public int TradeBalanceDriver { get; set; }
         public string TradeBalancePort { get; set; }
         public bool UnlimitedNumberTables { get; set; }
