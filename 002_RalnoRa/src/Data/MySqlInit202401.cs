@@ -107,7 +107,18 @@ namespace  RalnoRa.Data
                 + @"CREATE TABLE IF NOT EXISTS CovenantsAgreement
                     (
                         Id                  VARCHAR(50)     NOT NULL PRIMARY KEY,
-                        DocumentSerie       INT             NOT NULL DEFAULT 0
+                        Name                VARCHAR(255),
+                        Description         VARCHAR(255),
+                        DescriptionInDocument BOOLEAN       NOT NULL DEFAULT 0,
+                        IsGlobal            BOOLEAN         NOT NULL DEFAULT 0,
+                        PeriodicityType     INT             NOT NULL DEFAULT 0,
+                        PeriodicityValue    INT             NOT NULL DEFAULT 0,
+                        DocumentTypeToConvert INT           NOT NULL DEFAULT 0,
+                        DocumentSerie       INT             NOT NULL DEFAULT 0,
+                        DocumentType        INT             NOT NULL DEFAULT 0,
+                        PaymentMode         INT             NOT NULL DEFAULT 0,
+                        PriceType           INT             NOT NULL DEFAULT 0,
+                        WithTax             BOOLEAN         NOT NULL DEFAULT 0
                     );";
         }
 
