@@ -53,6 +53,7 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentModeType", true, "0"));
             AddDatabaseColumn(new DbDateTime("XConfigSaleZonesAreaObjects", "SessionDate", true, "NULL"));
             AddDatabaseColumn(new DbBool("XConfigSaleZonesAreaObjects", "Inactive", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfigSaleZonesAreaObjects", "ServiceTxSuspended", true, "0"));
             AddDatabaseColumn(new DbBool("documentsheadersextradata", "IsPublicEntity", true, "0"));
             AddDatabaseColumn(new DbBool("documentsheadersextradata", "WasSubmitted", true, "0"));
             AddDatabaseColumn(new DbInt("XConfigTaxesGroups", "TaxCodeId", true, "0"));
