@@ -52,6 +52,10 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentDay", true, "0"));
             AddDatabaseColumn(new DbInt("XConfigPaymentMode", "PaymentModeType", true, "0"));
             AddDatabaseColumn(new DbDateTime("XConfigSaleZonesAreaObjects", "SessionDate", true, "NULL"));
+            AddDatabaseColumn(new DbBool("XConfigSaleZonesAreaObjects", "Inactive", true, "0"));
+            AddDatabaseColumn(new DbBool("XConfigSaleZonesAreaObjects", "ServiceTxSuspended", true, "0"));
+            AddDatabaseColumn(new DbBool("documentsheadersextradata", "IsPublicEntity", true, "0"));
+            AddDatabaseColumn(new DbBool("documentsheadersextradata", "WasSubmitted", true, "0"));
             AddDatabaseColumn(new DbInt("XConfigTaxesGroups", "TaxCodeId", true, "0"));
             AddDatabaseColumn(new DbInt("EntityTypes", "Padding", true, "0"));
             AddDatabaseColumn(new DbVarchar("EntityTypes", "Prefix", 10, true));
@@ -104,7 +108,18 @@ namespace  RalnoRa.Data
                 + @"CREATE TABLE IF NOT EXISTS CovenantsAgreement
                     (
                         Id                  VARCHAR(50)     NOT NULL PRIMARY KEY,
-                        DocumentSerie       INT             NOT NULL DEFAULT 0
+                        Name                VARCHAR(255),
+                        Description         VARCHAR(255),
+                        DescriptionInDocument BOOLEAN       NOT NULL DEFAULT 0,
+                        IsGlobal            BOOLEAN         NOT NULL DEFAULT 0,
+                        PeriodicityType     INT             NOT NULL DEFAULT 0,
+                        PeriodicityValue    INT             NOT NULL DEFAULT 0,
+                        DocumentTypeToConvert INT           NOT NULL DEFAULT 0,
+                        DocumentSerie       INT             NOT NULL DEFAULT 0,
+                        DocumentType        INT             NOT NULL DEFAULT 0,
+                        PaymentMode         INT             NOT NULL DEFAULT 0,
+                        PriceType           INT             NOT NULL DEFAULT 0,
+                        WithTax             BOOLEAN         NOT NULL DEFAULT 0
                     );";
         }
 
