@@ -66,7 +66,17 @@ namespace RalnoRa.Start
                 Console.WriteLine("No report " + words[1]);
                 return;
             }
-            var report = (ReportBase)Activator.CreateInstance(type);
+            ReportBase report;
+            try
+            {
+                report = (ReportBase)Activator.CreateInstance(type);
+            }
+            catch (TargetInvocationException ex)
+            {
+                Log.Write(ex.InnerException);
+                Console.WriteLine("Report failed: " + ex.InnerException.Message);
+                return;
+            }
             var parameters = report.ParameterGroups.SelectMany(g => g.Parameters).ToList();
             if (words.Length == 2)
             {

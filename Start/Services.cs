@@ -16,6 +16,8 @@ namespace RalnoRa.Start
         {
             GlobalVars.LoadListCustomers();
             GlobalVars.LoadListEmployees();
+            // No login screen: the start works as the first user (Admin) of the database.
+            GlobalVars.GlobalEmployeeNumber = 1;
             GlobalVars.LoadListBusinessAccount();
             GlobalVars.LoadListAccountHeading();
             GlobalVars.LoadListAccountCategories();
