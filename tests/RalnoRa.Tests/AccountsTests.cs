@@ -1,0 +1,87 @@
+using System;
+using System.Data;
+using RalnoRa.Business;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Bank accounts, the digital archive and the day close figures on a database of the program's
+    /// own schema (MySqlDA.InitializeDatabase), made the current database (Db.CurrentDatabase).
+    /// </summary>
+    [Collection("IniFile")]
+    public class AccountsTests : IDisposable
+    {
+        private readonly string _name = "t_acc_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly DbUniversal _db;
+
+        public AccountsTests()
+        {
+            IniFile.DbType = 1;
+            IniFile.DbServer = "127.0.0.1";
+            IniFile.DbPort = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            IniFile.DbUser = "root";
+            IniFile.DbPassword = "";
+            IniFile.DbName = _name;
+            Db.CurrentDatabase = null;
+            Db.Connect();
+            _db = Db.CurrentDatabase;
+            _db.Connection().InitializeDatabase(new LogicUI());
+        }
+
+        public void Dispose()
+        {
+            _db.ExecuteCommand("drop database `" + _name + "`;");
+            _db.Close();
+            Db.CurrentDatabase = null;
+        }
+
+        class LogicUI : ILogicUI
+        {
+            public DemoDataBE GetDemoData()
+            {
+                return new DemoDataBE { BusinessModelDemo = BusinessModel.PT_AT, XDProgram = XDLicence.XDProgram, DemoName = "", DemoNumber = 0 };
+            }
+        }
+
+        [Fact]
+        public void BankAccountIsSavedUnderTheSuggestedIdFoundByOwnerAndUpdated()
+        {
+            var provider = new BankAccountProvider(_db);
+            int id = provider.GetNextSugestedBankAccountId();
+            var account = new BankAccount { Id = id, BankAccountType = BankAccountType.Entity, EntityKeyId = "C7", Description = "Main", IBAN = "PT50000201231234567890154", RemittanceAccount = true, LocalInstrumentCode = 2 };
+            Assert.True(provider.Save(account, true));
+
+            Assert.Equal(id + 1, provider.GetNextSugestedBankAccountId());
+            var stored = provider.Get("C7", BankAccountType.Entity);
+            Assert.Equal(id, stored.Id);
+            Assert.Equal("PT50000201231234567890154", stored.IBAN);
+            Assert.True(stored.RemittanceAccount);
+            Assert.Equal(2, stored.LocalInstrumentCode);
+            Assert.Null(provider.Get("C7", BankAccountType.Account));
+
+            account.Description = "Other";
+            provider.Save(account, false);
+            Assert.Equal("Other", provider.Get(id).Description);
+            Assert.False(provider.HasBankReceipts(id));
+        }
+
+        [Fact]
+        public void DigitalArchiveKeepsItsContentInTheDatabase()
+        {
+            var provider = new DigitalArchiveProvider(_db);
+            var file = new DigitalArchive { Guid = Guid.NewGuid(), Name = "scan", Extension = ".pdf", Path = "/Entities", CreationDate = new DateTime(2026, 3, 1), LastChange = new DateTime(2026, 3, 1), LastUserChange = new DateTime(2026, 3, 1), CreationUserId = 1, Content = new byte[] { 1, 2, 3, 250 } };
+            provider.Save(file, true);
+
+            var stored = provider.Get(file.Guid);
+            Assert.Equal("scan", stored.Name);
+            Assert.Null(stored.Content);
+            provider.FillContent(ref stored);
+            Assert.Equal(new byte[] { 1, 2, 3, 250 }, stored.Content);
+            Assert.Null(provider.Get(Guid.NewGuid()));
+        }
+    }
+}
