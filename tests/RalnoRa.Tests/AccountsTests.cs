@@ -83,5 +83,36 @@ namespace RalnoRa.Tests
             Assert.Equal(new byte[] { 1, 2, 3, 250 }, stored.Content);
             Assert.Null(provider.Get(Guid.NewGuid()));
         }
+
+        [Fact]
+        public void DayCloseSetsTheDeclaredCashAgainstTheMovementsOfTheTerminal()
+        {
+            var ledger = new BusinessAccountLedgerProvider(_db);
+            var day = new DateTime(2026, 4, 2, 9, 0, 0);
+            Action<CashierMovementType, BalanceTypes, decimal, int> add = (type, balance, amount, terminal) => ledger.Save(new BusinessAccountLedgerBE
+                { BusinessAccountId = 1, Amount = amount, BalanceType = balance, MovementType = type, PaymentTypeId = 1, Terminal = terminal, CreationDate = day, ApplicationSessionDate = day });
+            add(CashierMovementType.Opening, BalanceTypes.credit, 50m, 1);
+            add(CashierMovementType.sales, BalanceTypes.credit, 30m, 1);
+            add(CashierMovementType.Outlet, BalanceTypes.debit, 20m, 1);
+            add(CashierMovementType.Declared, BalanceTypes.credit, 55m, 1);
+            add(CashierMovementType.Inlet, BalanceTypes.credit, 999m, 2);
+
+            XConfigBE config = GlobalVars.GlobalXConfigBE;
+            DataTable check;
+            try
+            {
+                GlobalVars.GlobalXConfigBE = new XConfigBE { CloseDaySendEmail = true };
+                check = new DayCloseManager().GetDailyCxMovementsDiferences(day, day, TipoFecho.CDIATERMINAL, 1);
+            }
+            finally
+            {
+                GlobalVars.GlobalXConfigBE = config;
+            }
+
+            Assert.Equal(1, check.Rows.Count);
+            Assert.Equal(60m, Convert.ToDecimal(check.Rows[0]["Expected"]));
+            Assert.Equal(55m, Convert.ToDecimal(check.Rows[0]["Declared"]));
+            Assert.Equal(-5m, Convert.ToDecimal(check.Rows[0]["Difference"]));
+        }
     }
 }

@@ -54,7 +54,7 @@ namespace RalnoRa.Business
                 + Who(tipoDeFecho, "l.CreationUserId", "l.Terminal");
         }
 
-        private const string LedgerSigned = "(CASE WHEN l.BalanceType = 2 THEN -l.Amount ELSE l.Amount END)";
+        private const string LedgerSigned = "(CASE WHEN l.BalanceType = 1 THEN -l.Amount ELSE l.Amount END)";
 
         private static string Who(TipoFecho tipoDeFecho, string userColumn, string terminalColumn)
         {
@@ -417,8 +417,8 @@ namespace RalnoRa.Business
         public DataTable GetDailyCxMovements(DateTime iniDate, DateTime finalDate, TipoFecho tipoDeFecho, int filterParameter)
         {
             string sql = "SELECT l.BusinessAccountId, l.MovementType, l.PaymentTypeId, IFNULL(pt.Description, '') AS PaymentType,"
-                + " SUM(CASE WHEN l.BalanceType = 2 THEN 0 ELSE l.Amount END) AS TotalIn,"
-                + " SUM(CASE WHEN l.BalanceType = 2 THEN l.Amount ELSE 0 END) AS TotalOut,"
+                + " SUM(CASE WHEN l.BalanceType = 1 THEN 0 ELSE l.Amount END) AS TotalIn,"
+                + " SUM(CASE WHEN l.BalanceType = 1 THEN l.Amount ELSE 0 END) AS TotalOut,"
                 + " SUM(" + LedgerSigned + ") AS Balance"
                 + " FROM BusinessAccountLedger AS l LEFT JOIN XConfigPaymentTypes AS pt ON pt.Id = l.PaymentTypeId"
                 + " WHERE l.MovementType <> " + (int)CashierMovementType.Declared + " AND" + LedgerFilter(tipoDeFecho)
@@ -430,8 +430,8 @@ namespace RalnoRa.Business
         public DataTable GetDailyCxMovementsGrouped(DateTime iniDate, DateTime finalDate, TipoFecho tipoDeFecho, int filterParameter)
         {
             string sql = "SELECT l.PaymentTypeId, IFNULL(pt.Description, '') AS PaymentType,"
-                + " SUM(CASE WHEN l.BalanceType = 2 THEN 0 ELSE l.Amount END) AS TotalIn,"
-                + " SUM(CASE WHEN l.BalanceType = 2 THEN l.Amount ELSE 0 END) AS TotalOut,"
+                + " SUM(CASE WHEN l.BalanceType = 1 THEN 0 ELSE l.Amount END) AS TotalIn,"
+                + " SUM(CASE WHEN l.BalanceType = 1 THEN l.Amount ELSE 0 END) AS TotalOut,"
                 + " SUM(" + LedgerSigned + ") AS Balance"
                 + " FROM BusinessAccountLedger AS l LEFT JOIN XConfigPaymentTypes AS pt ON pt.Id = l.PaymentTypeId"
                 + " WHERE l.MovementType <> " + (int)CashierMovementType.Declared + " AND" + LedgerFilter(tipoDeFecho)
