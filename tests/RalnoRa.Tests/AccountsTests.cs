@@ -3,6 +3,7 @@ using System.Data;
 using RalnoRa.Business;
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Framework;
 using RalnoRa.Utils;
 using Xunit;
 
@@ -113,6 +114,32 @@ namespace RalnoRa.Tests
             Assert.Equal(60m, Convert.ToDecimal(check.Rows[0]["Expected"]));
             Assert.Equal(55m, Convert.ToDecimal(check.Rows[0]["Declared"]));
             Assert.Equal(-5m, Convert.ToDecimal(check.Rows[0]["Difference"]));
+        }
+
+        [Fact]
+        public void ManualMovementIsRefusedOnAClosedCashierAndPostedOnceItIsOpen()
+        {
+            var cashier = new BusinessAccount { Id = 4, Type = AccountTypes.cashier, CashierControl = CashierControl.ManualOpening };
+            var cash = new PaymentTypeBE { Id = 1 };
+            UserBE user = SystemSettings.CurrentUser;
+            try
+            {
+                SystemSettings.CurrentUser = new UserBE { Id = 1 };
+                var manager = new CashRegisterTransactionManager(_db);
+
+                Assert.False(manager.Transact(CashRegisterTransactionManager.CROperation.MoneyIn, 25m, "float", cashier, cash).Success);
+                Assert.Equal(0m, new BusinessAccountLedgerProvider(_db).GetTotalBalanceOfAccount(4));
+
+                new CashierAccountSessionProvider(_db).Save(new CashierAccountSession { CashierAccountId = 4, SalesmanId = 1, OpenSalesmanId = 1, IsSessionOwner = true, StartDate = DateTime.Now.AddHours(-1) });
+                var r = manager.Transact(CashRegisterTransactionManager.CROperation.MoneyIn, 25m, "float", cashier, cash);
+                Assert.True(r.Success, string.Join(" | ", r.ErrorList));
+                Assert.True(manager.Transact(CashRegisterTransactionManager.CROperation.MoneyOut, 10m, "change", cashier, cash).Success);
+                Assert.Equal(15m, new BusinessAccountLedgerProvider(_db).GetTotalBalanceOfAccount(4));
+            }
+            finally
+            {
+                SystemSettings.CurrentUser = user;
+            }
         }
     }
 }

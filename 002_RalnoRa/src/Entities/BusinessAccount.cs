@@ -9,7 +9,7 @@ namespace RalnoRa.Entities
 
     public class BusinessAccount : ExtendableObject
     {
-        public int? AccountOwner { get; set; }
+        public int AccountOwner { get; set; }
         public CashierControl CashierControl { get; set; }
         public string Description { get; set; }
         public int Id { get; set; }
