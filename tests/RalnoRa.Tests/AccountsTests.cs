@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using RalnoRa.Business;
 using RalnoRa.Data;
 using RalnoRa.Entities;
@@ -140,6 +141,20 @@ namespace RalnoRa.Tests
             {
                 SystemSettings.CurrentUser = user;
             }
+        }
+
+        [Fact]
+        public void AccountHeadingIsStoredUnderTheNextFreeIdAndKnownUsedOnceTheLedgerNamesIt()
+        {
+            var headings = new AccountHeadingBO();
+            int id = headings.GetNextFreeAccountHeadingId();
+            headings.DbInsert(new AccountHeadingBE { Id = id, Name = "Rent", Description = "Shop rent" });
+
+            Assert.Equal("Rent", headings.GetAllAccountHeadings().Single(h => h.Id == id).Name);
+            Assert.NotEqual(id, headings.GetNextFreeAccountHeadingId());
+            Assert.False(headings.HasDocumentsAssociated(id));
+            new BusinessAccountLedgerProvider(_db).Save(new BusinessAccountLedgerBE { BusinessAccountId = 1, Amount = 300m, BalanceType = BalanceTypes.debit, MovementType = CashierMovementType.Outlet, AccountHeadingId = id, CreationDate = DateTime.Now });
+            Assert.True(headings.HasDocumentsAssociated(id));
         }
     }
 }
