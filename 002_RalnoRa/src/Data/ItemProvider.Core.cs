@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using RalnoRa.Data.Providers;
 using RalnoRa.License;
 
@@ -74,7 +75,9 @@ namespace RalnoRa.Data {
         }
 
         public bool Save(ItemBE item, bool isNew) {
-            var columns = SaveColumns.Where(c => _currentDb.ColumnExists("Items", c)).ToList();
+            // a new row leaves out the unset (null) fields, so the not-null text columns take their defaults
+            var columns = SaveColumns.Where(c => _currentDb.ColumnExists("Items", c) && (!isNew || c == "KeyId"
+                || typeof(ItemBE).GetProperty(c, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)?.GetValue(item) != null)).ToList();
             DataRowMapper.Save(_currentDb, "Items", item, columns, new[] { "KeyId" }, isNew);
             if (isNew) {
                 var id = _currentDb.ExecuteScalarCommand("SELECT Id FROM Items WHERE KeyId = @p_keyId;", _currentDb.CreateParameter("@p_keyId", item.KeyId));

@@ -52,7 +52,7 @@ namespace RalnoRa.Entities
         public int ExpireTime { get; set; }
         public PeriodicityUnity ExpireTimeUnit { get; set; }
         public string ExtraDescription { get; set; }
-        public ItemsExtraFieldsBE ExtraInfo { get; set; }
+        public ItemsExtraFieldsBE ExtraInfo { get; set; } = new ItemsExtraFieldsBE();
         public string ExtraTableType { get; set; }
         public decimal Fats { get; set; }
         public decimal FcpTax { get; set; }
