@@ -40,19 +40,8 @@ namespace RalnoRa.Data
         /// </summary>
         public List<ItemBatchStockOrders> GenerateBatchOrders(List<SalesDocumentDetail> details, XConfigDocumentsTypesBE documentType, bool reverse, bool includeComponents)
         {
-            var result = new List<ItemBatchStockOrders>();
-            if (details == null)
-                return result;
-            foreach (var detail in details)
-            {
-                result.AddRange(GenerateBatchOrder(detail, documentType, reverse, false));
-                if (includeComponents && detail.Components != null)
-                {
-                    foreach (var component in detail.Components)
-                        result.AddRange(GenerateBatchOrder(component, documentType, reverse, false));
-                }
-            }
-            return result;
+            return StockOrderLines.LinesAndComponents(details, includeComponents)
+                .SelectMany(line => GenerateBatchOrder(line, documentType, reverse, false)).ToList();
         }
 
         /// <summary>

@@ -34,19 +34,8 @@ namespace RalnoRa.Data
         /// </summary>
         public List<ItemIssueStockOrders> GenerateItemIssueOrders(List<SalesDocumentDetail> details, XConfigDocumentsTypesBE documentType, bool reverse, bool includeComponents)
         {
-            var result = new List<ItemIssueStockOrders>();
-            if (details == null)
-                return result;
-            foreach (var detail in details)
-            {
-                result.AddRange(GenerateItemIssueOrder(detail, documentType, reverse, false));
-                if (includeComponents && detail.Components != null)
-                {
-                    foreach (var component in detail.Components)
-                        result.AddRange(GenerateItemIssueOrder(component, documentType, reverse, false));
-                }
-            }
-            return result;
+            return StockOrderLines.LinesAndComponents(details, includeComponents)
+                .SelectMany(line => GenerateItemIssueOrder(line, documentType, reverse, false)).ToList();
         }
 
         /// <summary>
