@@ -4,6 +4,9 @@ using RalnoRa.Data;
 using RalnoRa.Utils;
 using Xunit;
 
+// Mono crashes now and then when test collections load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RalnoRa.Tests
 {
     /// <summary>
