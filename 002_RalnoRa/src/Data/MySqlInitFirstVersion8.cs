@@ -188,7 +188,9 @@ namespace  RalnoRa.Data
                         (
                             Id INT NOT NULL AUTO_INCREMENT,
                             `EventType` INT NULL,
-                            `Label` INT NULL,
+                            `Label` BIGINT NULL,
+                            `AllDay` TINYINT(1) NULL,
+                            `ResourceId` INT NULL,
                             `RecurrenceInfo` TEXT NULL,
                             `Status` INT NULL,
                             `Description` VARCHAR(255) NULL,
@@ -281,6 +283,30 @@ namespace  RalnoRa.Data
                             `MobileInventoryItemGuid` VARCHAR(50) NULL,
                             `SerialNumberType` INT NULL,
                             PRIMARY KEY (Guid)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS XDfree01
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            `KeyId` VARCHAR(25) NULL,
+                            `Name` VARCHAR(255) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS XDfree02
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            `KeyId` VARCHAR(25) NULL,
+                            `Name` VARCHAR(255) NULL,
+                            PRIMARY KEY (Id)
+                        );
+
+                    CREATE TABLE IF NOT EXISTS XDfree03
+                        (
+                            Id INT NOT NULL AUTO_INCREMENT,
+                            `KeyId` VARCHAR(25) NULL,
+                            `Name` VARCHAR(255) NULL,
+                            PRIMARY KEY (Id)
                         );
                     ";
         }
