@@ -129,5 +129,18 @@ namespace RalnoRa.Tests
             Assert.Equal(25.3m, rows.Where(x => x.TaxValue == 23).Sum(x => x.TotalTaxAmount));
             Assert.Equal(3m, rows.Where(x => x.TaxValue == 6).Sum(x => x.TotalTaxAmount));
         }
+
+        [Fact]
+        public void CustomerDueDocumentsGroupsTheOpenDocumentsByCustomerKey()
+        {
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, DocumentKeyId, SerieId, Number, CreationDate, DueDate, EntityKeyId, Total, DueValue, CheckingAccountFlow) values " +
+                "('" + Guid.NewGuid() + "', 1, 'FAC', 1, 7, '2024-01-01', '2024-01-31', '0', 80, 50, 1);");
+            var report = new CustomerDueDocumentsReport();
+            Assert.Contains(report.Columns, c => c.FieldName == "Customer.KeyId");
+            report.Refresh();
+            var row = Assert.Single(report.Values.Cast<CustomerDueDocumentsData>());
+            Assert.Equal("0", row.Customer.KeyId);
+            Assert.Equal(50m, row.TotalAmount);
+        }
     }
 }

@@ -34,6 +34,7 @@ namespace RalnoRa.Utils
         /// [Browsable(false)] is left out; so is one whose BrowsableFlags has IgnoreInList, and,
         /// when flags are asked for, one whose BrowsableFlags has none of them. DefaultNotVisible
         /// makes the column hidden, ReadOnly (or a property without a public setter) read-only.
+        /// A property holding a record with a KeyId (an entity, an item) is bound to that key.
         /// </summary>
         public static ObservableCollection<Column> GetColumns(this Type type, BrowsableFlagTypes flags)
         {
@@ -71,7 +72,13 @@ namespace RalnoRa.Utils
                     continue;
                 }
 
-                columns.Add(CreateColumn(prop, propertyFlags, index));
+                Column column = CreateColumn(prop, propertyFlags, index);
+                // A record (a class with a KeyId) shows its key: "Customer" becomes "Customer.KeyId".
+                if (prop.PropertyType.IsClass && prop.PropertyType != typeof(string) && prop.PropertyType.GetProperty("KeyId") != null)
+                {
+                    column.FieldName += ".KeyId";
+                }
+                columns.Add(column);
                 index++;
             }
             return columns;
