@@ -26,6 +26,7 @@ namespace RalnoRa.Start
             GlobalVars.LoadBatchTypes();
             GlobalVars.LoadSerialNumberTypes();
             GlobalVars.LoadItemAttributes();
+            GlobalVars.GlobalListItemBarcodeBE = new ItemBarcodeProvider().GetAll();
             GlobalVars.GlobalListTerminals = new TerminalProvider().GetAll();
         }
 

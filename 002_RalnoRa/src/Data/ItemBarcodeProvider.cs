@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
@@ -20,6 +22,32 @@ namespace RalnoRa.Data
         public ItemBarcodeProvider(DbUniversal context)
         {
             _currentDb = context;
+        }
+
+        /// <summary>
+        /// Every item barcode, by item and barcode: the symbology's name in BarcodeTypeDescription,
+        /// the attribute code as Attributes. NetPrice is not stored, so it stays 0.
+        /// </summary>
+        public List<ItemBarcodeBE> GetAll()
+        {
+            var barcodes = new List<ItemBarcodeBE>();
+            DataTable table = _currentDb.GetDataTable("SELECT ItemKeyId, Barcode, BarcodeType, Description, Quantity, RetailPrice, ItemAttributeCode FROM ItemsBarcodes ORDER BY ItemKeyId, Barcode;");
+            foreach (DataRow row in table.Rows)
+            {
+                int barcodeType = row.IsNull("BarcodeType") ? 0 : Convert.ToInt32(row["BarcodeType"]);
+                barcodes.Add(new ItemBarcodeBE
+                {
+                    ItemKeyId = row["ItemKeyId"].ToString(),
+                    Barcode = row["Barcode"].ToString(),
+                    BarcodeType = barcodeType,
+                    BarcodeTypeDescription = ((BarcodeType)barcodeType).ToString(),
+                    Description = row.IsNull("Description") ? null : row["Description"].ToString(),
+                    Quantity = row.IsNull("Quantity") ? 0 : Convert.ToInt32(row["Quantity"]),
+                    RetailPrice = row.IsNull("RetailPrice") ? 0 : Convert.ToDecimal(row["RetailPrice"]),
+                    Attributes = ItemAttributeElement.FromKey(row["ItemAttributeCode"].ToString())
+                });
+            }
+            return barcodes;
         }
 
         /// <summary>
