@@ -12,7 +12,7 @@ namespace RalnoRa.Entities
         public string AlternativeBarcodes { get; set; }
         public int AlternativeTaxId { get; set; }
         public bool AskingPrice { get; set; }
-        public ItemAttributeInfo AttributeInfo { get; set; }
+        public ItemAttributeInfo AttributeInfo { get; set; } = new ItemAttributeInfo();
         public int AvailableOnline { get; set; }
         public decimal AverageCostPrice { get; set; }
         public string Barcode { get; set; }
