@@ -51,7 +51,7 @@ namespace RalnoRa.Start
 
         /// <summary>
         /// report CLASS [name=value ...]: runs a report with its parameters and prints its columns and
-        /// rows (a chart: its series). With no values, lists the report's parameters.
+        /// rows (a chart: its series). With no values, lists the report's parameters (one without parameters runs).
         /// </summary>
         private static void RunReport(string[] words)
         {
@@ -78,7 +78,7 @@ namespace RalnoRa.Start
                 return;
             }
             var parameters = report.ParameterGroups.SelectMany(g => g.Parameters).ToList();
-            if (words.Length == 2)
+            if (words.Length == 2 && parameters.Count > 0)
             {
                 foreach (var p in parameters)
                     Console.WriteLine(p.Name + "\t" + p.ParamHolder + "\t" + p.Value);
@@ -111,12 +111,21 @@ namespace RalnoRa.Start
             if (report is ChartReport || report is ChartTableReport)
             {
                 var series = report is ChartReport ? ((ChartReport)report).Series : ((ChartTableReport)report).Series;
-                foreach (var s in series)
+                foreach (var s in series ?? new System.Collections.Generic.List<ChartSeries>())
                 {
                     Console.WriteLine(s.DisplayName);
                     foreach (object point in (IEnumerable)s.DataSource ?? s.Values)
                         Console.WriteLine("  " + Field(point, s.ArgumentDataMember) + "\t" + Field(point, s.ValueDataMember));
                 }
+                return;
+            }
+            if (report is PivotReportBase)
+            {
+                // A pivot report has no columns: its fields give the names of the row values.
+                var fields = ((PivotReportBase)report).Fields;
+                Console.WriteLine(string.Join("\t", fields.Select(f => string.IsNullOrEmpty(f.Caption) ? f.FieldName : f.Caption)));
+                foreach (object row in report.Values)
+                    Console.WriteLine(string.Join("\t", fields.Select(f => Field(row, f.FieldName))));
                 return;
             }
             var columns = report.Columns.Where(c => c.Visible).ToList();
@@ -170,6 +179,14 @@ namespace RalnoRa.Start
                 value = ((DataRowView)row)[name];
             else if (row is DataRow)
                 value = ((DataRow)row)[name];
+            else if (name.Contains("."))
+            {
+                // A column bound to a member of a record ("Customer.KeyId").
+                int dot = name.IndexOf('.');
+                PropertyInfo owner = row.GetType().GetProperty(name.Substring(0, dot));
+                object inner = owner == null ? null : owner.GetValue(row);
+                return inner == null ? "" : Field(inner, name.Substring(dot + 1));
+            }
             else
             {
                 PropertyInfo property = row.GetType().GetProperty(name);
