@@ -66,10 +66,18 @@ namespace RalnoRa.Start
                 Console.WriteLine("No report " + words[1]);
                 return;
             }
+            // A constructor whose arguments all have defaults; a report that needs arguments is
+            // opened by its screen (a document, an entity type) and is not run from here.
+            ConstructorInfo constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
+            if (constructor == null)
+            {
+                Console.WriteLine("Report " + type.Name + " is opened with " + string.Join(", ", type.GetConstructors().Select(c => "(" + string.Join(", ", c.GetParameters().Select(p => p.ParameterType.Name)) + ")")));
+                return;
+            }
             ReportBase report;
             try
             {
-                report = (ReportBase)Activator.CreateInstance(type);
+                report = (ReportBase)constructor.Invoke(constructor.GetParameters().Select(p => p.DefaultValue).ToArray());
             }
             catch (TargetInvocationException ex)
             {
