@@ -46,13 +46,10 @@ namespace RalnoRa.Business
 
         public List<EmailConfiguration> GetAll()
         {
-            // The shared dictionary is filled from the provider only once, on the first call that
-            // finds it null.
-            if (GlobalVars.GlobalDictionaryEmailConfiguration == null)
-            {
-                GlobalVars.GlobalDictionaryEmailConfiguration =
-                    _provider.GetAll().ToDictionary(x => x.Id, y => y);
-            }
+            // The shared dictionary starts empty (never null), so it is refilled from the provider
+            // on each call.
+            GlobalVars.GlobalDictionaryEmailConfiguration =
+                _provider.GetAll().ToDictionary(x => x.Id, y => y);
 
             return GlobalVars.GlobalDictionaryEmailConfiguration.Values.ToList();
         }
@@ -68,6 +65,8 @@ namespace RalnoRa.Business
                 if (entity == null)
                     return false;
 
+                // The cached copy is dropped so that Get reads the stored one again.
+                GlobalVars.GlobalDictionaryEmailConfiguration?.Remove(entity.Id);
                 return DataOperationsManager.Save(_provider, entity, isNew);
             }
             catch (Exception ex)
@@ -85,6 +84,8 @@ namespace RalnoRa.Business
                 if (entity == null)
                     return false;
 
+                // The cached copy is dropped so that Get reads the stored one again.
+                GlobalVars.GlobalDictionaryEmailConfiguration?.Remove(entity.Id);
                 return DataOperationsManager.Delete(_provider, entity);
             }
             catch (Exception ex)

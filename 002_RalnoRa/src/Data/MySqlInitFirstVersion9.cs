@@ -132,7 +132,7 @@ namespace  RalnoRa.Data
                         (
                             `GroupId` INT NULL,
                             `Guid` VARCHAR(50) NOT NULL,
-                            PRIMARY KEY (Guid)
+                            KEY (Guid)
                         );
 
                     CREATE TABLE IF NOT EXISTS EmailConfigurationUsage
