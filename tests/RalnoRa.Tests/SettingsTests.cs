@@ -54,6 +54,17 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ExtraTablesAllowedInDocumentsAreListedOnceEach()
+        {
+            var provider = new ExtraTablesAndFieldsSettingsProvider(_db);
+            Func<string, bool, ExtraTablesAndFieldsSettings> table = (description, inDocuments) => new ExtraTablesAndFieldsSettings { Guid = Guid.NewGuid().ToString(), Description = description, UserId = 1, AssetsType = AssetsType.ExtraTable, TypeName = "SalesDoc", Data = "<t/>", AllowInDocuments = inDocuments };
+            provider.Insert(new List<ExtraTablesAndFieldsSettings> { table("Lots", true), table("Seals", true), table("Notes", false) });
+
+            Assert.Equal(new[] { "Lots", "Seals" }, provider.GetAllInDocuments(1, 0).Select(s => s.Description).OrderBy(d => d).ToArray());
+            Assert.Equal(3, provider.GetAllGuids("SalesDoc", (int)AssetsType.ExtraTable).Count);
+        }
+
+        [Fact]
         public void GridFieldsAreKeptPerUserWithTheirGroupsAndDeletedOneByOne()
         {
             var provider = new DynamicGridFieldsConfigProvider(_db);

@@ -419,8 +419,8 @@ namespace RalnoRa.Data
                 {
                     var dr = dt.Rows[i];
                     // Rows with a NULL TypeName are skipped, because the per-type query needs a
-                    // name to match on.
-                    if (!dr.IsNull("TypeName"))
+                    // name to match on; each name is queried once, as that query lists all its settings.
+                    if (!dr.IsNull("TypeName") && !typeNames.Contains(dr["TypeName"].ToString()))
                     {
                         typeNames.Add(dr["TypeName"].ToString());
                     }
