@@ -15,7 +15,8 @@ namespace RalnoRa.Business
     {
         #region Properties
 
-        private const string DEFAULT_ENDPOINT = "https://public-api-qero-saas.e-goi.com/v1/";
+        // The service's address when the Qero settings name none: the application setting "QeroServiceUri" when it is set.
+        private static readonly string DEFAULT_ENDPOINT = System.Configuration.ConfigurationManager.AppSettings["QeroServiceUri"] ?? "https://public-api-qero-saas.e-goi.com/v1/";
         private string ClientAPIKey => GlobalVars.GlobalQeroSettings.QeroApiKey;
         private string ExternalAPIKey => GlobalVars.GlobalQeroSettings.ExternalApiKey;
         private string Endpoint

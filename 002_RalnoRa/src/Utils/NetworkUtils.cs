@@ -129,7 +129,8 @@ namespace RalnoRa.Utils
 
             try
             {
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create("http://www.google.com/");
+                // The page asked is the application setting "InternetCheckUrl" when it is set.
+                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["InternetCheckUrl"] ?? "http://www.google.com/");
                 webRequest.Timeout = 2000; //2 seconds timeout - if there's no response by then, we are pitifuly failing and its better to continue execution as if internet could be failing.
                 HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -17,14 +18,18 @@ namespace RalnoRa.Business.SMS
         private static string _account = "YOUR_ACCOUNT";
         private static string _apiKey = "YOUR_API_KEY";
 
-        private static string _checkApiUrl = "http://smspanel.example/WLAPI/getAPIKey.php?";
-        private static string _createAccountUrl = "http://203.0.113.10/sms/API/createSubUser.php?";
-        private static string _getMBRefUrl = "http://203.0.113.10/sms/admin/WLAPI/getMB.php?";
-        private static string _getCreditsUrl = "http://203.0.113.10/sms/API/getAvailableCredits.php?";
-        private static string _sendSmsUrl = "http://203.0.113.10/sms/API/sendSMS.php?";
-        private static string _changePasswordUrl = "http://203.0.113.10/sms/admin/WLAPI/changePassword.php?";
-        private static string _transferCreditsUrl = "http://203.0.113.10/sms/API/transferCredits.php?";
-        private static string _mbPaymentsUrl = "http://203.0.113.10/sms/admin/WLAPI/getMBPayments.php?";
+        // The gateway's and the panel's addresses are the application settings "SmsGatewayUrl" and "SmsPanelUrl" when set.
+        private static string _gatewayUrl = ConfigurationManager.AppSettings["SmsGatewayUrl"] ?? "http://203.0.113.10/sms/";
+        private static string _panelUrl = ConfigurationManager.AppSettings["SmsPanelUrl"] ?? "http://smspanel.example/";
+
+        private static string _checkApiUrl = _panelUrl + "WLAPI/getAPIKey.php?";
+        private static string _createAccountUrl = _gatewayUrl + "API/createSubUser.php?";
+        private static string _getMBRefUrl = _gatewayUrl + "admin/WLAPI/getMB.php?";
+        private static string _getCreditsUrl = _gatewayUrl + "API/getAvailableCredits.php?";
+        private static string _sendSmsUrl = _gatewayUrl + "API/sendSMS.php?";
+        private static string _changePasswordUrl = _gatewayUrl + "admin/WLAPI/changePassword.php?";
+        private static string _transferCreditsUrl = _gatewayUrl + "API/transferCredits.php?";
+        private static string _mbPaymentsUrl = _gatewayUrl + "admin/WLAPI/getMBPayments.php?";
 
         private string _clientAPIKey;
 
@@ -46,7 +51,7 @@ namespace RalnoRa.Business.SMS
 
         public string GetAccountUrl()
         {
-            return string.Format("http://203.0.113.10/sms/admin/WLAPI/loginAPI.php?account={0}&licensekey={1}", XDLicence.Number, _clientAPIKey);
+            return string.Format(_gatewayUrl + "admin/WLAPI/loginAPI.php?account={0}&licensekey={1}", XDLicence.Number, _clientAPIKey);
         }
 
 
