@@ -95,7 +95,7 @@ namespace RalnoRa.Data
                 string sqlQuery = GetSelect() + " WHERE Guid = @p_guid; " + GetDetailSelect();
 
                 // Get data
-                DataSet ds = Db.CurrentDatabase.GetDataSet(sqlQuery, parameters);
+                DataSet ds = _currentDb.GetDataSet(sqlQuery, parameters);
                 if (ds != null
                     && ds.Tables.Count > 0
                     && ds.Tables[0] != null
@@ -1286,7 +1286,7 @@ namespace RalnoRa.Data
 
                 int value = 0;
                 // Any failure logs the error and returns 0, which Save would then use as the Id.
-                int.TryParse(Db.CurrentDatabase.GetDataRow(sqlQuery)[0].ToString(), out value);
+                int.TryParse(_currentDb.GetDataRow(sqlQuery)[0].ToString(), out value);
                 return value;
             }
             catch (Exception ex)

@@ -186,9 +186,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_guid", KeyId)
                 };
 
-                // The data set is read through Db.CurrentDatabase, while the parameters are
-                // created from _currentDb.
-                DataSet ds = Db.CurrentDatabase.GetDataSet(query, parameters);
+                DataSet ds = _currentDb.GetDataSet(query, parameters);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow dataRow = ds.Tables[0].Rows[0];
@@ -1317,8 +1315,7 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Reads accessories through Db.CurrentDatabase. Missing rows give an empty collection,
-        /// never null.
+        /// Missing rows give an empty collection, never null.
         /// </summary>
         public ObservableCollection<Accessory> GetAcessoriesList(ServiceOrder entity)
         {
@@ -1331,7 +1328,7 @@ namespace RalnoRa.Data
                 _currentDb.CreateParameter("@p_guid", entity.Guid)
             };
 
-            DataTable dataTable = Db.CurrentDatabase.GetDataTable(sql, dbParameters);
+            DataTable dataTable = _currentDb.GetDataTable(sql, dbParameters);
             if (dataTable != null)
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -1636,7 +1633,7 @@ namespace RalnoRa.Data
 
                 int Result;
                 // If the value does not parse, TryParse leaves Result at 0.
-                int.TryParse(Db.CurrentDatabase.GetDataRow(query, dbParameters)[0].ToString(), out Result);
+                int.TryParse(_currentDb.GetDataRow(query, dbParameters)[0].ToString(), out Result);
                 return Result;
             }
             catch (Exception ex)

@@ -14,7 +14,7 @@ namespace RalnoRa.Entities
         public Guid DocumentGuid { get; set; }
         public Guid Guid { get; set; }
         public string Imei { get; set; }
-        public ItemBE Item { get; set; }
+        public ItemBE Item { get; set; } = new ItemBE();
         public ItemGroupBE ItemGroup { get; set; }
         public string ItemKeyId { get; set; }
         public Price Price { get; set; }

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Entities.CommonStructures;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Service orders and interventions against the private MariaDB, on the schema the start
+    /// creates through the program's own InitializeDatabase.
+    /// </summary>
+    [Collection("IniFile")]
+    public class ServiceOrdersTests : IClassFixture<ServiceOrdersTests.Database>
+    {
+        public class Database : IDisposable
+        {
+            public readonly string Name = "t_so_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+            public Database()
+            {
+                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
+                File.WriteAllLines(ini, new[] {
+                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
+                });
+                string previous = Constant.IniFile;
+                try
+                {
+                    Constant.IniFile = ini;
+                    Assert.Equal(0, RalnoRa.Start.Program.Main(new[] { "status" }));
+                }
+                finally
+                {
+                    Constant.IniFile = previous;
+                    File.Delete(ini);
+                }
+            }
+
+            public void Dispose()
+            {
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
+            }
+        }
+
+        private readonly DbUniversal _db = Db.CurrentDatabase;
+
+        private static ServiceOrder NewOrder(int serie, string breakdown)
+        {
+            return new ServiceOrder
+            {
+                Guid = Guid.NewGuid(), SerieId = serie, Designation = "OS", BreakdownDescription = breakdown,
+                Status = new ServiceOrderState { KeyId = "1" }, Priority = new ServiceOrderPriority { KeyId = "1" },
+                CreationDate = new DateTime(2026, 5, 4, 9, 30, 0), DeliveryForecast = new DateTime(2026, 5, 8), DeletedDate = new DateTime(2026, 5, 4),
+                User = new UserBE { Id = 1 }, Entity = new Entity { KeyId = "0", Name = "Ana" }, Equipment = new Equipment { Description = "Laptop", SerialNumber = "SN1", Type = new EquipmentType { KeyId = "PC" } },
+                Details = new ObservableCollection<ServiceOrderDetail>(), Accessories = new ObservableCollection<Accessory>(),
+                Interventions = new ObservableCollection<Intervention>(), RmaList = new ObservableCollection<RMA>()
+            };
+        }
+
+        private static Intervention NewIntervention(string description)
+        {
+            return new Intervention
+            {
+                Guid = Guid.NewGuid(), IsNew = true, Description = description, Type = "Repair", Status = "Open", EntityKeyId = "0", KmsItemId = "", SpentHoursItemId = "",
+                OpeningTime = new DateTime(2026, 5, 4, 10, 0, 0), EstimatedConclusion = new DateTime(2026, 5, 4, 12, 0, 0), ClosureTime = new DateTime(2026, 5, 4, 12, 0, 0),
+                Details = new ObservableCollection<ServiceOrderDetail>(), HoursLog = new ObservableCollection<InterventionHoursLog>()
+            };
+        }
+
+        [Fact]
+        public void ServiceOrderIsNumberedInItsSeriesAndReadBackWithItsInterventionAndAccessories()
+        {
+            var provider = new ServiceOrderProvider(_db);
+            var order = NewOrder(3, "Screen broken");
+            order.Accessories.Add(new Accessory { Description = "Charger", SerialNumber = "CH-1" });
+            order.Interventions.Add(NewIntervention("Replace screen"));
+            Assert.True(provider.Save(order, true));
+            var second = NewOrder(3, "No power");
+            Assert.True(provider.Save(second, true));
+            second.TechnicalReport = "Fuse replaced";
+            second.AssistanceType = new AssistanceType { KeyId = "" };
+            Assert.True(provider.Save(second, false));
+
+            Assert.Equal(new[] { 1, 2 }, new[] { order.Number, second.Number });
+            Assert.Equal(3, provider.GetNextFreeNumber(3));
+            Assert.Equal(1, provider.GetNextFreeNumber(4));
+            var read = provider.Get(order.Guid.ToString());
+            Assert.Equal("Screen broken", read.BreakdownDescription);
+            Assert.Equal("CH-1", Assert.Single(read.Accessories).SerialNumber);
+            var intervention = Assert.Single(read.Interventions);
+            Assert.Equal("Replace screen", intervention.Description);
+            Assert.Equal(order.Guid, intervention.ServiceOrderGuid);
+            Assert.Equal("Fuse replaced", provider.Get(3, 2).TechnicalReport);
+        }
+
+        [Fact]
+        public void InterventionKeepsItsIdOnUpdateAndDropsLinesWithoutQuantity()
+        {
+            var provider = new InterventionProvider(_db);
+            var intervention = NewIntervention("Install printer");
+            int taxId = GlobalVars.GlobalListTaxes.First().Id;
+            foreach (decimal quantity in new[] { 2m, 0m })
+                intervention.Details.Add(new ServiceOrderDetail { ItemKeyId = "CABLE", Quantity = quantity, Item = new ItemBE { Description = "Cable" }, ItemGroup = new ItemGroupBE { Id = 1 }, Price = new Price { NetPrice = 10m, TaxIncludedPrice = 12.3m }, DefaultTaxId = taxId, TaxValue = new TaxValue { Tax = 23m } });
+            intervention.HoursLog.Add(new InterventionHoursLog { InterventionGuid = intervention.Guid, OpeningTime = intervention.OpeningTime, ClosureTime = intervention.OpeningTime.AddMinutes(90) });
+            Assert.True(provider.Save(intervention, true));
+            int id = intervention.Id;
+            intervention.Solution = "Driver installed";
+            intervention.Concluded = true;
+            Assert.True(provider.Save(intervention, false));
+
+            var read = provider.Get(intervention.Guid.ToString());
+            Assert.Equal(id, read.Id);
+            Assert.True(read.Concluded);
+            Assert.Equal("Driver installed", read.Solution);
+            Assert.Equal(2m, Assert.Single(read.Details).Quantity);
+            Assert.Equal("Cable", read.Details[0].Description);
+            Assert.Equal(intervention.OpeningTime.AddMinutes(90), Assert.Single(read.HoursLog).ClosureTime);
+            Assert.Contains(provider.GetAll(), i => i.Guid == intervention.Guid && i.Id == id);
+        }
+
+        [Fact]
+        public void ProvidersNumberAndReadOnTheDatabaseTheyWereGiven()
+        {
+            string other = "t_so2_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;
+            _db.ExecuteCommand("create database `" + other + "`;");
+            try
+            {
+                foreach (string table in new[] { "serviceorder", "serviceorderdetails", "serviceorderaccessories", "intervention", "interventionhourslog", "rma", "documentsreferences", "equipments", "equipmenttypes", "equipmentbrands", "equipmentmodels", "serviceorderstates", "serviceorderpriorities", "assistancetypes" })
+                    _db.ExecuteCommand("create table `" + other + "`." + table + " like `" + main + "`." + table + ";");
+                var db = new DbUniversal(1, "root", "", other, "127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"), "", "");
+                db.Open();
+                var provider = new ServiceOrderProvider(db);
+                var orders = new[] { NewOrder(7, "a"), NewOrder(7, "b") };
+                foreach (var order in orders)
+                {
+                    order.Interventions.Add(NewIntervention(order.BreakdownDescription));
+                    Assert.True(provider.Save(order, true));
+                }
+
+                Assert.Equal(3, provider.GetNextFreeNumber(7));
+                Assert.Equal(new[] { 1, 2 }, orders.Select(o => provider.Get(o.Guid.ToString()).Interventions.Single().Id).ToArray());
+                Assert.Equal("b", new InterventionProvider(db).Get(orders[1].Interventions[0].Guid.ToString()).Description);
+                db.Close();
+            }
+            finally
+            {
+                _db.ExecuteCommand("drop database `" + other + "`;");
+            }
+        }
+    }
+}
