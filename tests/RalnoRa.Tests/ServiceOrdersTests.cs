@@ -143,6 +143,9 @@ namespace RalnoRa.Tests
                 }
 
                 Assert.Equal(3, provider.GetNextFreeNumber(7));
+                Assert.Equal("b", provider.Get(7, 2).BreakdownDescription);
+                Assert.Equal(orders[0].Guid, provider.GetGuid(7, 1));
+                Assert.Equal(new[] { 2, 2, 2 }, new[] { provider.GetAll().Count, provider.GetAll(7).Count, provider.GetAllForUser(1).Count });
                 Assert.Equal(new[] { 1, 2 }, orders.Select(o => provider.Get(o.Guid.ToString()).Interventions.Single().Id).ToArray());
                 Assert.Equal("b", new InterventionProvider(db).Get(orders[1].Interventions[0].Guid.ToString()).Description);
                 db.Close();

@@ -280,7 +280,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_number", number)
                 };
 
-                DataSet ds = Db.CurrentDatabase.GetDataSet(query, parameters);
+                DataSet ds = _currentDb.GetDataSet(query, parameters);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow dataRow = ds.Tables[0].Rows[0];
@@ -331,7 +331,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_number", number)
                 };
 
-                DataTable dt = Db.CurrentDatabase.GetDataTable(query, parameters);
+                DataTable dt = _currentDb.GetDataTable(query, parameters);
                 // A Guid is returned only when exactly one order matches the series and number. No
                 // match, or several, gives Guid.Empty.
                 if (dt != null && dt.Rows.Count == 1 && dt.Rows[0] != null && !dt.Rows[0].IsNull("Guid"))
@@ -358,7 +358,7 @@ namespace RalnoRa.Data
 
                 query += @" order by creationdate desc;";
 
-                DataTable dataTable = Db.CurrentDatabase.GetDataTable(query);
+                DataTable dataTable = _currentDb.GetDataTable(query);
                 ServiceOrder serviceorder;
                 List<ServiceOrder> serviceorderlist = new List<ServiceOrder>();
 
@@ -400,7 +400,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_serieId", serieId)
                 };
 
-                DataTable dataTable = Db.CurrentDatabase.GetDataTable(query, parameters);
+                DataTable dataTable = _currentDb.GetDataTable(query, parameters);
                 ServiceOrder serviceorder;
                 List<ServiceOrder> serviceorderlist = new List<ServiceOrder>();
 
@@ -441,7 +441,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_userId", userId)
                 };
 
-                DataTable dataTable = Db.CurrentDatabase.GetDataTable(query, parameters);
+                DataTable dataTable = _currentDb.GetDataTable(query, parameters);
                 ServiceOrder serviceorder;
                 List<ServiceOrder> serviceorderlist = new List<ServiceOrder>();
 
