@@ -186,9 +186,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_guid", KeyId)
                 };
 
-                // The data set is read through Db.CurrentDatabase, while the parameters are
-                // created from _currentDb.
-                DataSet ds = Db.CurrentDatabase.GetDataSet(query, parameters);
+                DataSet ds = _currentDb.GetDataSet(query, parameters);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow dataRow = ds.Tables[0].Rows[0];
@@ -282,7 +280,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_number", number)
                 };
 
-                DataSet ds = Db.CurrentDatabase.GetDataSet(query, parameters);
+                DataSet ds = _currentDb.GetDataSet(query, parameters);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow dataRow = ds.Tables[0].Rows[0];
@@ -333,7 +331,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_number", number)
                 };
 
-                DataTable dt = Db.CurrentDatabase.GetDataTable(query, parameters);
+                DataTable dt = _currentDb.GetDataTable(query, parameters);
                 // A Guid is returned only when exactly one order matches the series and number. No
                 // match, or several, gives Guid.Empty.
                 if (dt != null && dt.Rows.Count == 1 && dt.Rows[0] != null && !dt.Rows[0].IsNull("Guid"))
@@ -360,7 +358,7 @@ namespace RalnoRa.Data
 
                 query += @" order by creationdate desc;";
 
-                DataTable dataTable = Db.CurrentDatabase.GetDataTable(query);
+                DataTable dataTable = _currentDb.GetDataTable(query);
                 ServiceOrder serviceorder;
                 List<ServiceOrder> serviceorderlist = new List<ServiceOrder>();
 
@@ -402,7 +400,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_serieId", serieId)
                 };
 
-                DataTable dataTable = Db.CurrentDatabase.GetDataTable(query, parameters);
+                DataTable dataTable = _currentDb.GetDataTable(query, parameters);
                 ServiceOrder serviceorder;
                 List<ServiceOrder> serviceorderlist = new List<ServiceOrder>();
 
@@ -443,7 +441,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_userId", userId)
                 };
 
-                DataTable dataTable = Db.CurrentDatabase.GetDataTable(query, parameters);
+                DataTable dataTable = _currentDb.GetDataTable(query, parameters);
                 ServiceOrder serviceorder;
                 List<ServiceOrder> serviceorderlist = new List<ServiceOrder>();
 
@@ -1317,8 +1315,7 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Reads accessories through Db.CurrentDatabase. Missing rows give an empty collection,
-        /// never null.
+        /// Missing rows give an empty collection, never null.
         /// </summary>
         public ObservableCollection<Accessory> GetAcessoriesList(ServiceOrder entity)
         {
@@ -1331,7 +1328,7 @@ namespace RalnoRa.Data
                 _currentDb.CreateParameter("@p_guid", entity.Guid)
             };
 
-            DataTable dataTable = Db.CurrentDatabase.GetDataTable(sql, dbParameters);
+            DataTable dataTable = _currentDb.GetDataTable(sql, dbParameters);
             if (dataTable != null)
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -1636,7 +1633,7 @@ namespace RalnoRa.Data
 
                 int Result;
                 // If the value does not parse, TryParse leaves Result at 0.
-                int.TryParse(Db.CurrentDatabase.GetDataRow(query, dbParameters)[0].ToString(), out Result);
+                int.TryParse(_currentDb.GetDataRow(query, dbParameters)[0].ToString(), out Result);
                 return Result;
             }
             catch (Exception ex)
