@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using RalnoRa.CloudSync;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
+using RalnoRa.HostUpdater;
 using RalnoRa.Utils;
 using Xunit;
 
@@ -94,6 +97,44 @@ namespace RalnoRa.Tests
                 if (!cloud.HasExited)
                     cloud.Kill();
                 cloud.WaitForExit();
+            }
+        }
+    }
+
+    /// <summary>
+    /// HostUpdaterEngine publishes this install's Web API address to the MyXD registry only for the
+    /// stored Web API credentials of this licence's account. Every licence is invalid here, so the
+    /// registry (MyXDRestServiceUri of the test settings, a bare listener standing for it) must
+    /// hear nothing for the credentials of an account.
+    /// </summary>
+    [Collection("Widgets")]
+    public class SyncTotalsHostUpdaterTests
+    {
+        const int RegistryPort = 47347;
+
+        public SyncTotalsHostUpdaterTests(WidgetsDatabase database)
+        {
+        }
+
+        [Fact]
+        public void AddressIsNotPublishedForCredentialsOfAnotherLicence()
+        {
+            var registry = new TcpListener(IPAddress.Loopback, RegistryPort);
+            registry.Start();
+            var credential = new MyXDCredentials { CredentialId = "web-api", Username = "PT.12345", Password = "secret", Type = SmartConnectionType.XDService };
+            try
+            {
+                Assert.True(new MyXDCredentialsProvider().Save(credential, true));
+                Assert.Equal("PT.12345", new MyXDCredentialsProvider().GetOfType(SmartConnectionType.XDService).Username);
+
+                HostUpdaterEngine.Initialize();
+
+                Assert.False(registry.Pending());
+            }
+            finally
+            {
+                new MyXDCredentialsProvider().Delete(credential);
+                registry.Stop();
             }
         }
     }
