@@ -10,7 +10,8 @@ namespace RalnoRa.Tests
     /// <summary>
     /// The card terminal receipt printed through the program's own script engine (TPAIngenicoPrinter
     /// -> CupponPrinter -> PosPrinterBase) on an ESC/POS printer whose port is a plain file standing
-    /// for the printer device (a name holding /dev/lp is written as a device file).
+    /// for the printer device (a name holding /dev/lp is written as a device file); and the command
+    /// file of the Italian Epson fiscal printer (ITPrinterEpson), written into its software's folder.
     /// </summary>
     [Collection("IniFile")]
     public class PrintingTests : IDisposable
@@ -52,6 +53,19 @@ namespace RalnoRa.Tests
             TPAIngenicoPrinter.PrintCuppon(0, "SECOND", 7);    // no printer of type 7
             Assert.Contains("SECOND", File.ReadAllText(fallback.Port));
             Assert.DoesNotContain("SECOND", File.ReadAllText(typed.Port));
+        }
+    
+        [Fact]
+        public void FiscalReceiptIsACommandFileInTheFolderThePrinterSoftwareReads()
+        {
+            var document = new DocumentHeaderBE { CreationUserId = 4, PaymentType = 2, PaymentModeEntity = new PaymentModeBE { Description = "Card" } };
+            var lines = new List<DocumentBodyBE> { new DocumentBodyBE { CreationUserId = 4, ItemDescription = "Coffee", Quantity = 3, RetailPrice = 0.335m, TaxId = 1 } };
+
+            new RalnoRa.CupponPrinting.ITPrinterEpson(_dir).PrintFiscalDocument(document, lines, 1m);
+
+            string file = Assert.Single(Directory.GetFiles(_dir, "Sco*.txt"));
+            Assert.Equal(new[] { "printerFiscalReceipt", "Printer|1", "beginFiscalreceipt|1", "printRecItem|4|Coffee|3|0,335|1|1",
+                "printRecSubtotal|4|0", "printRecTotal|4|Card|1,01|1|1|1", "closeFiscalreceipt|1" }, File.ReadAllLines(file));
         }
     }
 }

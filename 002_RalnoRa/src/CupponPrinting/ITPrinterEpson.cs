@@ -20,12 +20,12 @@ namespace RalnoRa.CupponPrinting
         public ITPrinterEpson(string fpmatePath)
         {
             _fpmatePath = fpmatePath;
-            // A trailing backslash is added so that the file name can be appended directly. An
-            // empty or blank path is left as is, and files are then written relative to the
-            // working directory.
-            if (_fpmatePath.Trim() != "" && !_fpmatePath.EndsWith("\\"))
+            // A trailing directory separator is added so that the file name can be appended
+            // directly. An empty or blank path is left as is, and files are then written relative
+            // to the working directory.
+            if (_fpmatePath.Trim() != "" && !_fpmatePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                _fpmatePath += "\\";
+                _fpmatePath += Path.DirectorySeparatorChar;
             }
             _filePrefix = "Sco";
             _printingVars = new List<Entities.PrinterVars>();
