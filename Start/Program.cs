@@ -15,6 +15,15 @@ namespace RalnoRa.Start
     {
         public static int Main(string[] args)
         {
+            // Ends the process as closing the main window did: Mono keeps it alive while a
+            // service's worker still waits (the cloud WebSocket's send loop).
+            Environment.Exit(Run(args));
+            return 0;
+        }
+
+        /// <summary>Boots and runs the commands; the exit code.</summary>
+        public static int Run(string[] args)
+        {
             try
             {
                 Boot();

@@ -78,6 +78,10 @@ namespace RalnoRa.Start
             {
                 _cloud = new RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager();
                 Console.WriteLine("Cloud: " + (_cloud.Connect().Result ? "connected" : "not connected, retrying"));
+                // The tables and the accumulated totals are sent to the cloud on their timers; the
+                // days that documents changed are recalculated first.
+                RalnoRa.CloudSync.CloudSyncService.Instance.Start();
+                new RalnoRa.CloudSync.BulkUpdateService().Start();
             }
 
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
@@ -102,6 +106,8 @@ namespace RalnoRa.Start
                 // Disconnect stops the reconnecting too; it cancels the socket before closing it, so
                 // the close can find the socket aborted.
                 try { _cloud.Disconnect().Wait(); } catch (Exception ex) { Log.Write(ex); }
+                RalnoRa.CloudSync.CloudSyncService.Instance.Stop();
+                new RalnoRa.CloudSync.BulkUpdateService().Stop(false);
             }
             if (_dataSync != null)
                 _dataSync.Stop();

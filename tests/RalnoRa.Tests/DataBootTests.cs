@@ -10,7 +10,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// The start (Start/Program.Main) against the private MariaDB, each test on a database of its own.
+    /// The start (Start/Program.Run) against the private MariaDB, each test on a database of its own.
     /// The settings are global, so these tests share a collection with the other IniFile test.
     /// </summary>
     [Collection("IniFile")]
@@ -32,7 +32,7 @@ namespace RalnoRa.Tests
                 Constant.IniFile = ini;
                 Console.SetOut(captured);
                 Console.SetError(captured);
-                return RalnoRa.Start.Program.Main(new[] { command });
+                return RalnoRa.Start.Program.Run(new[] { command });
             }
             finally
             {

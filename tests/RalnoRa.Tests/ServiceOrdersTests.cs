@@ -32,7 +32,7 @@ namespace RalnoRa.Tests
                 try
                 {
                     Constant.IniFile = ini;
-                    Assert.Equal(0, RalnoRa.Start.Program.Main(new[] { "status" }));
+                    Assert.Equal(0, RalnoRa.Start.Program.Run(new[] { "status" }));
                 }
                 finally
                 {
