@@ -482,7 +482,7 @@ namespace RalnoRa.Business {
                 // the message.
                 emailBody = emailHeader + emailBody;
 
-                String smtpServer = "mail.alerts.example";
+                String smtpServer = System.Configuration.ConfigurationManager.AppSettings["AlertSmtpServer"] ?? "mail.alerts.example";
                 String from = "alert@alerts.example";
                 String to = "alert@support.example";
                 String username = "alert@alerts.example";

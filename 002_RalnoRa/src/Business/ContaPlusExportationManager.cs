@@ -205,7 +205,7 @@ namespace RalnoRa.Business
             // A Debit checking-account flow marks an invoice: the customer is debited and sales
             // and taxes are credited; any other flow mirrors every side.
             bool isInvoice = transaction.TypeEntity.CheckingAccountFlow == (int)TypeEntityBE.CheckingAccountFlowEnum.Debit;
-            string documentIdentifier = transaction.DocumentIdentifier;
+            string documentIdentifier = transaction.DocumentIdentifier ?? DocumentIdentifier.GetIdentifier(transaction.TypeEntity, transaction.Series, transaction.Number);
             // Returns are told apart by an outgoing cashier flow, which is checked separately from
             // isInvoice, and it only chooses which item accounts are looked up.
             bool isSaleReturn = transaction.TypeEntity.CashierFlow == (int)TypeEntityBE.CashierFlowEnum.Out;

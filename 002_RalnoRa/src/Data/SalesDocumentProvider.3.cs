@@ -50,6 +50,7 @@ namespace RalnoRa.Data
                     // Lines are read from the DocumentsBodys table by type, series and number, the
                     // key that identifies a document.
                     db=GetAllDocumentBodyOf(dh.DocumentTypeId, dh.SerieId, dh.Number, "DocumentsBodys");                
+                    dh.InvoicePaymentDetailsList = new InvoicePaymentDetailProvider(_currentDb).GetAllForDocument(dh.Number, dh.SerieId, dh.DocumentTypeId);
                 }
                 catch (Exception ex)
                 {
