@@ -165,7 +165,7 @@ namespace RalnoRa.Business
             CompilerParameters cp = new CompilerParameters();
 
             cp.ReferencedAssemblies.Add("System.dll");
-            cp.ReferencedAssemblies.Add("RalnoRa.Standard.dll");
+            cp.ReferencedAssemblies.Add(typeof(IDocumentToPointsAdapter).Assembly.Location);
             // True - exe file generation, false - dll file generation
             cp.GenerateExecutable = false;
 

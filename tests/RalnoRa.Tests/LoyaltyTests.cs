@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using RalnoRa.Business;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Loyalty points and advanced discounts (J21): PointSystemManager giving a document its points
+    /// from the point rules in GlobalVars, AdvancedDiscountProvider on the program's own schema.
+    /// </summary>
+    [Collection("Widgets")]
+    public class LoyaltyTests : IDisposable
+    {
+        readonly List<PointsConfig> _oldRules = GlobalVars.GlobalPointSystemSettings.ConfigList;
+
+        public void Dispose()
+        {
+            GlobalVars.GlobalPointSystemSettings.ConfigList = _oldRules;
+        }
+
+        static SalesDocument Document()
+        {
+            return new SalesDocument
+            {
+                Details = new ObservableCollection<SalesDocumentDetail>
+                {
+                    new SalesDocumentDetail { ItemGroup = new ItemGroupBE { Id = 5 }, Quantity = 2, TotalNetAmount = 47m },
+                    new SalesDocumentDetail { ItemGroup = new ItemGroupBE { Id = 6 }, Quantity = 1, TotalNetAmount = 100m },
+                }
+            };
+        }
+
+        static PointsConfig Rule(int order, int group, bool cumulative, int daysLeft = 1)
+        {
+            return new PointsConfig
+            {
+                Order = order, Active = true, Cumulative = cumulative, IsPreCompiled = true,
+                StartDate = DateTime.Now.AddDays(-10), EndDate = DateTime.Now.AddDays(daysLeft),
+                Criteria = new DefaultDetailsWithFamilySearchCriteria
+                {
+                    FormulaBase = FormulaBaseEnum.XForY, EachY = 10, PointsBase = 1, DetailField = DetailFieldsEnum.NetAmount,
+                    SearchPool = new List<ItemGroupBE> { new ItemGroupBE { Id = group } }
+                }
+            };
+        }
+
+        class ScriptRule : IPointsCriteria
+        {
+            public string GetExpression() { return "foreach (var detail in Document.Details) TotalPoints += detail.Quantity * (decimal)Params[0];"; }
+            public object[] GetParams() { return new object[] { 3m }; }
+        }
+
+        [Fact]
+        public void DocumentGetsThePointsOfItsFamilyRule()
+        {
+            var manager = new PointSystemManager();
+            GlobalVars.GlobalPointSystemSettings.ConfigList = new List<PointsConfig> { Rule(1, 5, true), Rule(2, 6, true, -1) };
+
+            // 47 of family 5 at one point each 10, truncated; the rule of family 6 has ended.
+            Assert.True(manager.HasPointsConfig());
+            Assert.Equal(4m, manager.GetPoints(Document()));
+        }
+
+        [Fact]
+        public void RulesRunInOrderAndANonCumulativeOneEndsTheCount()
+        {
+            var manager = new PointSystemManager();
+            var script = new PointsConfig { Order = 3, Active = true, Cumulative = true, StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), Criteria = new ScriptRule() };
+            GlobalVars.GlobalPointSystemSettings.ConfigList = new List<PointsConfig> { Rule(2, 5, true), Rule(1, 6, false), script };
+            Assert.Equal(10m, manager.GetPoints(Document()));
+
+            GlobalVars.GlobalPointSystemSettings.ConfigList = new List<PointsConfig> { Rule(2, 5, true), Rule(1, 6, true), script };
+            Assert.Equal(10m + 4m + 9m, manager.GetPoints(Document()));
+        }
+
+        [Fact]
+        public void AdvancedDiscountIsSavedReadBackInOrderAndUpdated()
+        {
+            var provider = new AdvancedDiscountProvider(Db.CurrentDatabase);
+            var second = new AdvancedDiscount { Id = Guid.NewGuid(), Active = true, Description = "2nd", Order = 2, IncludedTerminals = new[] { 1, 2 }, StartDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 12, 31), AppliedTo = AdvancedDiscount.AppliesTo.Item, WeekDaysAvailability = WeekDay.Sunday | WeekDay.Tuesday };
+            var first = new AdvancedDiscount { Id = Guid.NewGuid(), Description = "1st", Order = 1, IncludedTerminals = new int[0] };
+            try
+            {
+                Assert.True(provider.Save(second, true));
+                Assert.True(provider.Save(first, true));
+
+                var all = provider.GetAll();
+                Assert.Equal(new[] { "1st", "2nd" }, all.Select(d => d.Description));
+                Assert.Equal(second.Id, all[1].Id);
+                Assert.Equal(new[] { 1, 2 }, all[1].IncludedTerminals);
+                Assert.Equal(AdvancedDiscount.AppliesTo.Item, all[1].AppliedTo);
+                Assert.Equal(WeekDay.Sunday | WeekDay.Tuesday, all[1].WeekDaysAvailability);
+
+                second.Order = 0;
+                second.WeekDaysAvailability = WeekDay.Monday;
+                provider.Save(second, false);
+                var stored = provider.Get(second.Id.ToString());
+                Assert.Equal(0, stored.Order);
+                Assert.Equal(WeekDay.Monday, stored.WeekDaysAvailability);
+                Assert.Equal("2nd", provider.GetAll()[0].Description);
+            }
+            finally
+            {
+                provider.Delete(second);
+                provider.Delete(first);
+            }
+        }
+    }
+}
