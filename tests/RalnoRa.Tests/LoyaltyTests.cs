@@ -11,17 +11,22 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Loyalty points and advanced discounts (J21): PointSystemManager giving a document its points
-    /// from the point rules in GlobalVars, AdvancedDiscountProvider on the program's own schema.
+    /// Loyalty points, campaigns and advanced discounts (J21): PointSystemManager giving a document its points
+    /// from the point rules in GlobalVars, MobileCampaignsManager finding the campaign of an item,
+    /// AdvancedDiscountProvider on the program's own schema.
     /// </summary>
     [Collection("Widgets")]
     public class LoyaltyTests : IDisposable
     {
         readonly List<PointsConfig> _oldRules = GlobalVars.GlobalPointSystemSettings.ConfigList;
+        readonly List<Campaign> _oldCampaigns = GlobalVars.GlobalListCampaign;
+        readonly XConfigBE _oldConfig = GlobalVars.GlobalXConfigBE;
 
         public void Dispose()
         {
             GlobalVars.GlobalPointSystemSettings.ConfigList = _oldRules;
+            GlobalVars.GlobalListCampaign = _oldCampaigns;
+            GlobalVars.GlobalXConfigBE = _oldConfig;
         }
 
         static SalesDocument Document()
@@ -110,6 +115,34 @@ namespace RalnoRa.Tests
                 provider.Delete(second);
                 provider.Delete(first);
             }
+        }
+
+        [Fact]
+        public void CampaignCountsForItsItemOrFamilyOnItsDaysAndTerminals()
+        {
+            var promo = new SalesPromoBE
+            {
+                InitialDate = new DateTime(2026, 3, 1, 18, 0, 0), EndDate = new DateTime(2026, 3, 31, 8, 0, 0), TerminalList = "",
+                PromoItems = new List<PromoObject> { new PromoObject { Id = "7", Type = PromoType.Family, Percentage = 10, Quantity = 3, AfterQuantity = true } }
+            };
+            GlobalVars.GlobalListCampaign = new List<Campaign> { promo };
+            GlobalVars.GlobalXConfigBE = new XConfigBE { SessionDate = new DateTime(2026, 3, 1, 9, 0, 0) };
+            var manager = new MobileCampaignsManager();
+            bool afterQuantity;
+            decimal quantity;
+
+            // Whole days count, both ends included; the family's entry holds for its items only.
+            Assert.True(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
+            Assert.True(afterQuantity);
+            Assert.Equal(3m, quantity);
+            Assert.False(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A2", GroupId = 8 }, out afterQuantity, out quantity));
+            GlobalVars.GlobalXConfigBE.SessionDate = new DateTime(2026, 4, 1);
+            Assert.False(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
+            GlobalVars.GlobalXConfigBE.SessionDate = new DateTime(2026, 3, 31, 23, 0, 0);
+            promo.TerminalList = "2";
+            Assert.False(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
+            promo.TerminalList = IniFile.Terminal.ToString();
+            Assert.True(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
         }
     }
 }
