@@ -46,9 +46,10 @@ namespace RalnoRa.Tests
             _db.ExecuteCommand("insert into items (KeyId, GroupId, Description, BarcodeType, ItemType) values ('A1', 1, 'Artigo', 0, 0);");
             GlobalVars.LoadListItems();
             _db.ExecuteCommand("insert into EntityExportation (type, AccountType, xdkey, exportkey) values " +
-                "('ContaPlusAccountsEnum', '', 'GeneralCustomer', '430000'), ('ItemBE', 'SalesAccount', 'A1', '700001'), ('XConfigTaxesBE', 'PayedTaxAccountVAT', '1', '477023');");
+                "('ContaPlusAccountsEnum', '', 'GeneralCustomer', '430000'), ('ItemBE', 'SalesAccount', 'A1', '700001'), ('XConfigTaxesBE', 'PayedTaxAccountVAT', '1', '477023'), ('ContaPlusAccountsEnum', '', 'TenderAccount', '570000');");
             InsertDocument(901, new DateTime(2025, 4, 10, 12, 0, 0), 12.3m, 12.3m);
             InsertDocument(902, new DateTime(2025, 5, 10, 12, 0, 0), 12.3m, 12.3m);
+            _db.ExecuteCommand("insert into InvoicePaymentDetails (Id, InvoiceNumber, SerieId, DocumentTypeId, CurrencyId, CurrencyRate, PaymentTypeId, Total, PaymentMechanism) values (901, 901, 1, 1, 1, 1, 1, 12.3, 'NU');");
             var manager = new ContaPlusExportationManager();
             try
             {
@@ -56,24 +57,28 @@ namespace RalnoRa.Tests
                 var records = File.ReadAllText(manager.FilePath).Split(new[] { "\r\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
                 // counter(6) date(8) account(12) counterpart(12) debit(16) concept(25) credit(16)
-                Assert.Equal(new[] { "430000", "700001", "477023" }, records.Select(r => r.Substring(14, 12).Trim()));
+                // the customer, the sales and the tax; then the customer's portfolio and the cash it was paid with
+                Assert.Equal(new[] { "430000", "700001", "477023", "430000", "570000" }, records.Select(r => r.Substring(14, 12).Trim()));
                 Assert.All(records, r => Assert.Equal("20250410", r.Substring(6, 8)));
                 Assert.Equal(string.Format("{0:0.00}", 12.3m), records[0].Substring(38, 16).Trim());
                 Assert.Equal(string.Format("{0:0.00}", 10m), records[1].Substring(79, 16).Trim());
                 Assert.Equal(string.Format("{0:0.00}", 2.3m), records[2].Substring(79, 16).Trim());
                 Assert.Equal("430000", records[2].Substring(26, 12).Trim());
+                Assert.Equal(string.Format("{0:0.00}", 12.3m), records[3].Substring(79, 16).Trim());
+                Assert.Equal(string.Format("{0:0.00}", 12.3m), records[4].Substring(38, 16).Trim());
+                Assert.EndsWith("2025", records[4]);
                 Assert.Equal(1L, Convert.ToInt64(_db.ExecuteScalarCommand("select count(*) from DocumentExportation where Number = 901 and DocumentTypeId = 1 and SeriesId = 1;")));
 
                 // A document already exported is left out of the next run, unless the previous ones are asked for.
                 manager.ExportAllDocumentsBetween(new DateTime(2025, 4, 1), new DateTime(2025, 4, 30), false);
                 Assert.Equal("", File.ReadAllText(manager.FilePath));
                 manager.ExportAllDocumentsBetween(new DateTime(2025, 4, 1), new DateTime(2025, 4, 30), true);
-                Assert.Equal(3, File.ReadAllText(manager.FilePath).Split(new[] { "\r\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
+                Assert.Equal(5, File.ReadAllText(manager.FilePath).Split(new[] { "\r\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
             }
             finally
             {
                 File.Delete(manager.FilePath ?? "Diario.txt");
-                _db.ExecuteCommand("delete from documentsbodys where Number in (901, 902); delete from documentsheaders where Number in (901, 902); delete from EntityExportation; delete from DocumentExportation; delete from items where KeyId = 'A1';");
+                _db.ExecuteCommand("delete from documentsbodys where Number in (901, 902); delete from documentsheaders where Number in (901, 902); delete from EntityExportation; delete from DocumentExportation; delete from items where KeyId = 'A1'; delete from InvoicePaymentDetails where Id = 901;");
             }
         }
 
