@@ -90,6 +90,9 @@ namespace RalnoRa.Tests
             var provider = new AdvancedDiscountProvider(Db.CurrentDatabase);
             var second = new AdvancedDiscount { Id = Guid.NewGuid(), Active = true, Description = "2nd", Order = 2, IncludedTerminals = new[] { 1, 2 }, StartDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 12, 31), AppliedTo = AdvancedDiscount.AppliesTo.Item, WeekDaysAvailability = WeekDay.Sunday | WeekDay.Tuesday };
             var first = new AdvancedDiscount { Id = Guid.NewGuid(), Description = "1st", Order = 1, IncludedTerminals = new int[0] };
+            var target = new FilterCriteriaGroup { Operator = CriteriaOperatorType.Or };
+            target.Items.AddRange(Enumerable.Range(1, 6).Select(i => new FilterCriteria { Field = "ItemGroupId", Condition = Conditions.Equal, Value = i.ToString() }));
+            second.TargetObject = target;
             try
             {
                 Assert.True(provider.Save(second, true));
@@ -101,6 +104,7 @@ namespace RalnoRa.Tests
                 Assert.Equal(new[] { 1, 2 }, all[1].IncludedTerminals);
                 Assert.Equal(AdvancedDiscount.AppliesTo.Item, all[1].AppliedTo);
                 Assert.Equal(WeekDay.Sunday | WeekDay.Tuesday, all[1].WeekDaysAvailability);
+                Assert.Equal("6", ((FilterCriteria)((FilterCriteriaGroup)all[1].TargetObject).Items[5]).Value);
 
                 second.Order = 0;
                 second.WeekDaysAvailability = WeekDay.Monday;

@@ -83,7 +83,7 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbBool("InvoicePaymentDetails", "IsCheckingAccount", true, "0"));
             AddDatabaseColumn(new DbDateTime("CheckingAccountCustomers", "CloudSyncStamp", true, "NULL"));
             AddDatabaseColumn(new DbInt("AdvancedDiscount", "AppliedTo", true, "0"));
-            AddDatabaseColumn(new DbVarchar("AdvancedDiscount", "TargetObject", 255, true));
+            AddDatabaseColumn(new DbText("AdvancedDiscount", "TargetObject", true));
             AddDatabaseColumn(new DbVarchar("AdvancedDiscount", "WeekDaysAvailability", 50, true));
             AddDatabaseColumn(new DbDecimal("Items", "Commission", 18, 6, true, "0"));
             AddDatabaseColumn(new DbVarchar("Items", "DefaultSupplierKeyId", 25, true));
