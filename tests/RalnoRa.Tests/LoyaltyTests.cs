@@ -77,9 +77,11 @@ namespace RalnoRa.Tests
         {
             var manager = new PointSystemManager();
             var script = new PointsConfig { Order = 3, Active = true, Cumulative = true, StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1), Criteria = new ScriptRule() };
+            // Order 1 (family 6: 100 at one point each 10) is not cumulative and gives points: the count ends there.
             GlobalVars.GlobalPointSystemSettings.ConfigList = new List<PointsConfig> { Rule(2, 5, true), Rule(1, 6, false), script };
             Assert.Equal(10m, manager.GetPoints(Document()));
 
+            // All cumulative: then family 5 and the script rule, compiled from its expression (3 points a unit).
             GlobalVars.GlobalPointSystemSettings.ConfigList = new List<PointsConfig> { Rule(2, 5, true), Rule(1, 6, true), script };
             Assert.Equal(10m + 4m + 9m, manager.GetPoints(Document()));
         }
