@@ -13,7 +13,7 @@ namespace RalnoRa.Entities
         public ItemDocAttributeInfo AttributesInfo { get; set; }
         public decimal AverageCostPrice { get; set; }
         public int Bar { get; set; }
-        public List<DocumentBodyBE> ChildList { get; set; }
+        public List<DocumentBodyBE> ChildList { get; set; } = new List<DocumentBodyBE>();
         /// <summary>
         /// A copy of the line; with newGuid the copy gets its own Guid, so it can be saved as a
         /// new row.

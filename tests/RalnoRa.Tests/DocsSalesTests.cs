@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using RalnoRa.Business;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Sales documents saved through SalesDocumentManager and read back through SalesDocumentProvider,
+    /// with their series counter and checksums, on a database of the program's own schema made current.
+    /// </summary>
+    [Collection("IniFile")]
+    public class DocsSalesTests : IDisposable
+    {
+        private readonly string _name = "t_dsal_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly DbUniversal _db;
+
+        public DocsSalesTests()
+        {
+            IniFile.DbType = 1;
+            IniFile.DbServer = "127.0.0.1";
+            IniFile.DbPort = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            IniFile.DbUser = "root";
+            IniFile.DbPassword = "";
+            IniFile.DbName = _name;
+            Db.CurrentDatabase = null;
+            Db.Connect();
+            _db = Db.CurrentDatabase;
+            _db.Connection().InitializeDatabase(new LogicUI());
+            // what the start's LoadTerminal fills
+            IniFile.Terminal = 1;
+            IniFile.TerminalConfiguration = new TerminalProvider().Get(1);
+            GlobalVars.LoadTerminalConfig();
+            GlobalVars.LoadCurrency();
+            GlobalVars.LoadTaxes();
+            GlobalVars.LoadWarehouses();
+            GlobalVars.LoadListPaymentTypes();
+            GlobalVars.LoadListPaymentModes();
+            GlobalVars.LoadListCustomers();
+            GlobalVars.LoadListXConfigDocumentsTypes();
+            GlobalVars.LoadListXConfigDocumentsSeries();
+            Assert.True(new ItemProvider(_db).Save(new ItemBE { KeyId = "B1", Description = "Bolo", Tax1 = 1, RetailPrice1 = 12.3m }, true));
+            GlobalVars.LoadListItems();
+        }
+
+        public void Dispose()
+        {
+            _db.ExecuteCommand("drop database `" + _name + "`;");
+            _db.Close();
+            Db.CurrentDatabase = null;
+        }
+
+        class LogicUI : ILogicUI
+        {
+            public DemoDataBE GetDemoData()
+            {
+                return new DemoDataBE { BusinessModelDemo = BusinessModel.PT_AT, XDProgram = XDLicence.XDProgram, DemoName = "", DemoNumber = 0 };
+            }
+        }
+
+        private SalesDocumentManager NewSale(decimal quantity)
+        {
+            var manager = new SalesDocumentManager(_db, EDocumentType.Sales);
+            Assert.True(manager.Init());
+            manager.DetailManager.Init(false, false);
+            Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
+            Assert.True(manager.DetailManager.SetQuantity(quantity, false, false));
+            Assert.True(manager.DetailManager.Commit(true, true));
+            return manager;
+        }
+
+        [Fact]
+        public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
+        {
+            var first = NewSale(1);
+            Assert.True(first.Save());
+            var second = NewSale(2);
+            Assert.True(second.Save());
+
+            var a = first.CurrentDocument;
+            var b = second.CurrentDocument;
+            Assert.Equal(a.Series, b.Series);
+            Assert.Equal(a.Number + 1, b.Number);
+
+            var stored = new SalesDocumentProvider(_db).Get<SalesDocument>(b.Guid);
+            Assert.Equal(b.Number, stored.Number);
+            Assert.Equal("B1", stored.Details.Single().ItemKeyId);
+            Assert.Equal(2m, stored.Details.Single().Quantity);
+            Assert.Equal(b.TotalAmount, stored.TotalAmount);
+            Assert.NotEqual(0m, stored.TotalAmount);
+        }
+    }
+}
