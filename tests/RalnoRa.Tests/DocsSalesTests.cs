@@ -91,6 +91,37 @@ namespace RalnoRa.Tests
             Assert.Equal(2m, stored.Details.Single().Quantity);
             Assert.Equal(b.TotalAmount, stored.TotalAmount);
             Assert.NotEqual(0m, stored.TotalAmount);
+
+            // the counter holds the last number and its checksum, which the header carries too; the
+            // boot's check of signed counters reads it from the counter's CheckSum column
+            var counter = new DocumentCounterProvider(_db).GetAll(false).Single(c => c.DocumentId == b.Type && c.SerieId == b.Series);
+            Assert.Equal(b.Number, counter.Counter);
+            Assert.False(string.IsNullOrEmpty(b.CheckSum));
+            Assert.Equal(b.CheckSum, counter.CheckSum);
+            Assert.Equal(b.CheckSum, _db.ExecuteScalarCommand("select checksum from xconfigdocumentscounters where id = @p_id;", _db.CreateParameter("@p_id", counter.Id)));
+            Assert.Equal(b.CheckSum, new DocumentHeaderProvider(_db).Get(b.Guid, null).CheckSum);
+            Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
+        }
+
+        [Fact]
+        public void CountersBehindTheirLastDocumentAreRectifiableOnlyWhileItsChecksumHolds()
+        {
+            Assert.True(NewSale(1).Save());
+            var last = NewSale(1);
+            Assert.True(last.Save());
+            var doc = last.CurrentDocument;
+
+            // rewriting the last documents' checksums keeps the counters where they are
+            new FixCountersManager().UpdateLastDocumentSeriesCheckSum(_db);
+            var next = NewSale(1);
+            Assert.True(next.Save());
+            Assert.Equal(doc.Number + 1, next.CurrentDocument.Number);
+
+            Func<string, int> run = sql => _db.ExecuteCommand(sql, _db.CreateParameter("@p_guid", next.CurrentDocument.Guid.ToString()));
+            run("update xconfigdocumentscounters set counter = counter - 1;");
+            Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
+            run("update documentsheaders set checksum = 'x' where guid = @p_guid;");
+            Assert.False(new FixCountersManager().CanAutomaticRectifyCounters());
         }
     }
 }

@@ -999,12 +999,12 @@ namespace RalnoRa.Business
 
             if (id == null || id == DBNull.Value)
             {
-                _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, SignatureHashPT, LastIncrementDate)
+                _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, CheckSum, LastIncrementDate)
                                           VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters());
             }
             else
             {
-                _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, SignatureHashPT = @p_checkSum, LastIncrementDate = @p_date
+                _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, CheckSum = @p_checkSum, LastIncrementDate = @p_date
                                           WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters());
             }
         }

@@ -10,7 +10,7 @@ namespace RalnoRa.Data
 {
     /// <summary>
     /// Document counters per document type and series (table XConfigDocumentsCounters). The
-    /// counter's checksum is kept in SignatureHashPT.
+    /// counter's checksum is kept in CheckSum (the column the boot's check of signed counters reads).
     /// </summary>
     public class DocumentCounterProvider
     {
@@ -19,7 +19,7 @@ namespace RalnoRa.Data
             get
             {
                 return @"SELECT c.Id, c.DocumentId, c.SerieId, c.Counter, c.ExclusiveTerminal, c.ATCUD, " + (HasATSeriesState ? "c.ATSeriesState, " : "") +
-                    @"IFNULL(c.SignatureHashPT, '') AS CheckSum, t.KeyId AS DocumentTypeKeyId, t.Description AS DocumentShortDescriptionHolder, t.InvoiceType
+                    @"IFNULL(c.CheckSum, '') AS CheckSum, t.KeyId AS DocumentTypeKeyId, t.Description AS DocumentShortDescriptionHolder, t.InvoiceType
                       FROM XConfigDocumentsCounters c
                       LEFT JOIN XConfigDocumentsTypes t ON t.Id = c.DocumentId ";
             }
@@ -53,15 +53,17 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// The stored counters; with includeNotStored also one counter (Id 0, Counter 0) for each
-        /// document type and series that has none yet.
+        /// The stored counters (Counter: the last number issued). With nextNumbers, as the counter
+        /// checks read them, Counter is the next number to issue (stored + 1) and each document
+        /// type and series that has none yet gets a counter too (Id 0).
         /// </summary>
-        public List<XConfigDocumentsCountersBE> GetAll(bool includeNotStored)
+        public List<XConfigDocumentsCountersBE> GetAll(bool nextNumbers)
         {
             var table = _currentDb.GetDataTable(SelectCounters + "ORDER BY c.DocumentId, c.SerieId;");
             var counters = table.Rows.Cast<DataRow>().Select(FromRow).ToList();
-            if (includeNotStored)
+            if (nextNumbers)
             {
+                counters.ForEach(x => x.Counter += 1);
                 var stored = new HashSet<Tuple<int, int>>(counters.Select(x => Tuple.Create(x.DocumentId, x.SerieId)));
                 var types = _currentDb.GetDataTable("SELECT Id, KeyId, Description FROM XConfigDocumentsTypes ORDER BY Id;");
                 var series = _currentDb.GetDataTable("SELECT Id FROM XConfigDocumentsSeries ORDER BY Id;");
@@ -76,6 +78,7 @@ namespace RalnoRa.Data
                         {
                             DocumentId = typeId,
                             SerieId = serieId,
+                            Counter = 1,
                             DocumentTypeKeyId = type["KeyId"].ToString(),
                             DocumentShortDescriptionHolder = type["Description"].ToString(),
                             CheckSum = string.Empty
@@ -121,7 +124,7 @@ namespace RalnoRa.Data
             };
             if (isNew)
             {
-                _currentDb.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, ExclusiveTerminal, SignatureHashPT)
+                _currentDb.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, ExclusiveTerminal, CheckSum)
                                             VALUES (@p_documentId, @p_serieId, @p_counter, @p_exclusiveTerminal, @p_checkSum);", parameters);
                 counter.Id = Convert.ToInt32(_currentDb.ExecuteScalarCommand("SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_documentId AND SerieId = @p_serieId ORDER BY Id DESC LIMIT 1;",
                     _currentDb.CreateParameter("@p_documentId", counter.DocumentId), _currentDb.CreateParameter("@p_serieId", counter.SerieId)));
@@ -129,7 +132,7 @@ namespace RalnoRa.Data
             else
             {
                 _currentDb.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET DocumentId = @p_documentId, SerieId = @p_serieId, Counter = @p_counter,
-                                            ExclusiveTerminal = @p_exclusiveTerminal, SignatureHashPT = @p_checkSum WHERE Id = @p_id;", parameters);
+                                            ExclusiveTerminal = @p_exclusiveTerminal, CheckSum = @p_checkSum WHERE Id = @p_id;", parameters);
             }
         }
 
