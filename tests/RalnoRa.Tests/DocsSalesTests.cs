@@ -9,16 +9,15 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Sales documents saved through SalesDocumentManager and read back through SalesDocumentProvider,
-    /// with their series counter and checksums, on a database of the program's own schema made current.
+    /// A database of the program's own schema made current, with the caches the start's LoadTerminal
+    /// fills, one item "B1", and sales built through SalesDocumentManager.
     /// </summary>
-    [Collection("IniFile")]
-    public class DocsSalesTests : IDisposable
+    public abstract class DocsSalesDatabase : IDisposable
     {
         private readonly string _name = "t_dsal_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-        private readonly DbUniversal _db;
+        protected readonly DbUniversal _db;
 
-        public DocsSalesTests()
+        protected DocsSalesDatabase()
         {
             IniFile.DbType = 1;
             IniFile.DbServer = "127.0.0.1";
@@ -61,7 +60,7 @@ namespace RalnoRa.Tests
             }
         }
 
-        private SalesDocumentManager NewSale(decimal quantity)
+        protected SalesDocumentManager NewSale(decimal quantity)
         {
             var manager = new SalesDocumentManager(_db, EDocumentType.Sales);
             Assert.True(manager.Init());
@@ -71,7 +70,15 @@ namespace RalnoRa.Tests
             Assert.True(manager.DetailManager.Commit(true, true));
             return manager;
         }
+    }
 
+    /// <summary>
+    /// Sales documents saved through SalesDocumentManager and read back through SalesDocumentProvider,
+    /// with their series counter and checksums.
+    /// </summary>
+    [Collection("IniFile")]
+    public class DocsSalesTests : DocsSalesDatabase
+    {
         [Fact]
         public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
         {

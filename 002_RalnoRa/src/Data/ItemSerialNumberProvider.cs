@@ -125,7 +125,7 @@ namespace RalnoRa.Data
             DataRow dr;
             DbParameter[] arParms = new DbParameter[1];
 
-            string sqlStatement = GetSelect() + " WHERE Id = @p_guid";
+            string sqlStatement = GetSelect() + " WHERE Guid = @p_guid";
 
             try
             {

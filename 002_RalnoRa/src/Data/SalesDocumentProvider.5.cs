@@ -583,8 +583,9 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
                     _currentDb.CreateParameter("@p_serialGuid", serialNumber.Guid.ToString()));
                 _currentDb.ExecuteCommand(
-                    @"INSERT INTO ItemSerialNumberDetail (DetailGuid, SerialNumberGuid, SerialNumberType)
-                      VALUES (@p_detailGuid, @p_serialGuid, @p_type);",
+                    @"INSERT INTO ItemSerialNumberDetail (DocumentGuid, DetailGuid, SerialNumberGuid, SerialNumberType)
+                      VALUES (@p_documentGuid, @p_detailGuid, @p_serialGuid, @p_type);",
+                    _currentDb.CreateParameter("@p_documentGuid", detail.DocumentGuid.ToString()),
                     _currentDb.CreateParameter("@p_detailGuid", detail.Guid.ToString()),
                     _currentDb.CreateParameter("@p_serialGuid", serialNumber.Guid.ToString()),
                     _currentDb.CreateParameter("@p_type", serialNumber.SerialNumberType != null ? (object)serialNumber.SerialNumberType.Id : DBNull.Value));

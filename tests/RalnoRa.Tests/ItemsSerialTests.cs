@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// Serial numbers and batches of document lines, stored with a sale (SalesDocumentProvider.Save)
+    /// and read back with it, then found and removed through ItemSerialNumberProvider.
+    /// </summary>
+    [Collection("IniFile")]
+    public class ItemsSerialTests : DocsSalesDatabase
+    {
+        [Fact]
+        public void SerialNumberAndBatchOfALineAreStoredAndReadBackWithTheirDocument()
+        {
+            var sale = NewSale(1);
+            var line = sale.CurrentDocument.Details.Single();
+            var serial = new ItemSerialNumber { Guid = Guid.NewGuid(), ItemKeyId = "B1", Identifier1 = "SN-1", SerialNumberType = new SerialNumberType { Id = 1 }, AttributeCode = "", IsNew = true };
+            line.ListItemSerialNumber = new List<ItemSerialNumber> { serial };
+            line.Batches = new List<ItemBatch> { new ItemBatch { KeyId = "L1", Quantity = 1 } };
+            Assert.True(sale.Save());
+
+            var stored = new SalesDocumentProvider(_db).Get<SalesDocument>(sale.CurrentDocument.Guid).Details.Single();
+            Assert.Equal("SN-1", stored.ListItemSerialNumber.Single().Identifier1);
+            Assert.Equal(1m, stored.Batches.Single(b => b.KeyId == "L1").Quantity);
+
+            var provider = new ItemSerialNumberProvider(_db);
+            Assert.Equal("B1", provider.Get(serial.Guid).ItemKeyId);
+            Assert.True(provider.VerifyIfExist("SN-1", 1, "B1", 1, null, false));
+            Assert.False(provider.VerifyIfExist("SN-1", 1, "B2", 1, null, false));
+            Assert.True(provider.VerifyIfExist("SN-1", 1, "B2", 1, null, true));
+
+            // removing the document's lines takes the serial number it alone used
+            provider.DeleteDetails(sale.CurrentDocument.Guid);
+            Assert.False(provider.VerifyIfExist("SN-1", 1, "B1", 1, null, false));
+        }
+    }
+}
