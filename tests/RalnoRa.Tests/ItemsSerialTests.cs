@@ -15,7 +15,7 @@ namespace RalnoRa.Tests
     public class ItemsSerialTests : DocsSalesDatabase
     {
         [Fact]
-        public void SerialNumberAndBatchOfALineAreStoredAndReadBackWithTheirDocument()
+        public void SerialNumberAndBatchOfALineAreStoredAndReadBackWithTheirDocumentAndGoWithIt()
         {
             var sale = NewSale(1);
             var line = sale.CurrentDocument.Details.Single();
@@ -27,6 +27,11 @@ namespace RalnoRa.Tests
             var stored = new SalesDocumentProvider(_db).Get<SalesDocument>(sale.CurrentDocument.Guid).Details.Single();
             Assert.Equal("SN-1", stored.ListItemSerialNumber.Single().Identifier1);
             Assert.Equal(1m, stored.Batches.Single(b => b.KeyId == "L1").Quantity);
+
+            // saved again (an edit), the line keeps its serial number
+            Assert.True(sale.Save());
+            stored = new SalesDocumentProvider(_db).Get<SalesDocument>(sale.CurrentDocument.Guid).Details.Single();
+            Assert.Equal("SN-1", stored.ListItemSerialNumber.Single().Identifier1);
 
             var provider = new ItemSerialNumberProvider(_db);
             Assert.Equal("B1", provider.Get(serial.Guid).ItemKeyId);

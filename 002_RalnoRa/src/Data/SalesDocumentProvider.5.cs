@@ -562,8 +562,8 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Stores the serial numbers of a line: new serial numbers are saved first, then each one
-        /// is linked to the line.
+        /// Stores the serial numbers of a line: each serial number is written (or written over),
+        /// then linked to the line and its document.
         /// </summary>
         private void SaveSerialNumbers(SalesDocumentDetail detail)
         {
@@ -572,11 +572,10 @@ namespace RalnoRa.Data
 
             foreach (var serialNumber in detail.ListItemSerialNumber.Where(x => x != null))
             {
-                if (serialNumber.IsNew)
-                {
-                    _itemSerialNumberProvider.Save(serialNumber, true);
-                    serialNumber.IsNew = false;
-                }
+                // Written every time: saving over a stored document first removes the serial numbers
+                // only it used (ItemSerialNumberProvider.DeleteDetails).
+                _itemSerialNumberProvider.Save(serialNumber);
+                serialNumber.IsNew = false;
 
                 _currentDb.ExecuteCommand(
                     @"DELETE FROM ItemSerialNumberDetail WHERE DetailGuid = @p_detailGuid AND SerialNumberGuid = @p_serialGuid;",
