@@ -108,6 +108,13 @@ namespace RalnoRa.Tests
             Assert.Equal(b.CheckSum, _db.ExecuteScalarCommand("select checksum from xconfigdocumentscounters where id = @p_id;", _db.CreateParameter("@p_id", counter.Id)));
             Assert.Equal(b.CheckSum, new DocumentHeaderProvider(_db).Get(b.Guid, null).CheckSum);
             Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
+
+            // a document is inserted once; an empty sale is refused and takes no number
+            Assert.Throws<DocumentValidationException>(() => new SalesDocumentProvider(_db).Save(b, true));
+            var empty = new SalesDocumentManager(_db, EDocumentType.Sales);
+            Assert.True(empty.Init());
+            Assert.False(empty.Save());
+            Assert.Equal(b.Number, new DocumentCounterProvider(_db).Get(counter.Id).Counter);
         }
 
         [Fact]
