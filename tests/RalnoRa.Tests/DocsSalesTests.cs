@@ -60,9 +60,9 @@ namespace RalnoRa.Tests
             }
         }
 
-        protected SalesDocumentManager NewSale(decimal quantity)
+        protected SalesDocumentManager NewSale(decimal quantity, EDocumentType kind = EDocumentType.Sales, StockFlow flow = StockFlow.None)
         {
-            var manager = new SalesDocumentManager(_db, EDocumentType.Sales);
+            var manager = new SalesDocumentManager(_db, kind, null, flow);
             Assert.True(manager.Init());
             manager.DetailManager.Init(false, false);
             Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
@@ -115,6 +115,21 @@ namespace RalnoRa.Tests
             Assert.True(empty.Init());
             Assert.False(empty.Save());
             Assert.Equal(b.Number, new DocumentCounterProvider(_db).Get(counter.Id).Counter);
+        }
+
+        [Fact]
+        public void PurchaseAndStockEntryAreSavedInTheirOwnKindAndReadBack()
+        {
+            foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
+            {
+                Assert.True(manager.Save());
+                var doc = manager.CurrentDocument;
+                Assert.Equal((int)manager.DocType, doc.TypeEntity.DocumentType);
+                var stored = new SalesDocumentProvider(_db).Get<StockDocument>(doc.Type, doc.Series, doc.Number);
+                Assert.Equal(doc.Guid, stored.Guid);
+                Assert.Equal(4m, stored.Details.Single().Quantity);
+                Assert.Equal(doc.Currency.Id, stored.Currency.Id);
+            }
         }
 
         [Fact]

@@ -217,6 +217,8 @@ namespace RalnoRa.Business
             _document.Account = new Account { KeyId = string.Empty };
             _document.CashierAccountSessionId = 0;
             _document.NumbersCopies = 1;
+            // The terminal's currency (GlobalVars.LoadCurrency); the purchase prices and the header read it.
+            _document.Currency = GlobalVars.GlobalActualCurrency ?? GlobalVars.GlobalCurrency;
 
             DocumentPrimaryKey key;
             if (_documentNature == null && _stockFlow != StockFlow.None && DocType == EDocumentType.Stock)
