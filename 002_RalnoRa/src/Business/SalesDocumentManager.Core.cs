@@ -217,6 +217,8 @@ namespace RalnoRa.Business
             _document.Account = new Account { KeyId = string.Empty };
             _document.CashierAccountSessionId = 0;
             _document.NumbersCopies = 1;
+            // The terminal's currency (GlobalVars.LoadCurrency); the purchase prices and the header read it.
+            _document.Currency = GlobalVars.GlobalActualCurrency ?? GlobalVars.GlobalCurrency;
 
             DocumentPrimaryKey key;
             if (_documentNature == null && _stockFlow != StockFlow.None && DocType == EDocumentType.Stock)
@@ -999,12 +1001,12 @@ namespace RalnoRa.Business
 
             if (id == null || id == DBNull.Value)
             {
-                _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, SignatureHashPT, LastIncrementDate)
+                _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, CheckSum, LastIncrementDate)
                                           VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters());
             }
             else
             {
-                _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, SignatureHashPT = @p_checkSum, LastIncrementDate = @p_date
+                _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, CheckSum = @p_checkSum, LastIncrementDate = @p_date
                                           WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters());
             }
         }

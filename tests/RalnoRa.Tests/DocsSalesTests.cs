@@ -1,0 +1,156 @@
+using System;
+using System.Linq;
+using RalnoRa.Business;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Utils;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// A database of the program's own schema made current, with the caches the start's LoadTerminal
+    /// fills, one item "B1", and sales built through SalesDocumentManager.
+    /// </summary>
+    public abstract class DocsSalesDatabase : IDisposable
+    {
+        private readonly string _name = "t_dsal_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        protected readonly DbUniversal _db;
+
+        protected DocsSalesDatabase()
+        {
+            IniFile.DbType = 1;
+            IniFile.DbServer = "127.0.0.1";
+            IniFile.DbPort = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            IniFile.DbUser = "root";
+            IniFile.DbPassword = "";
+            IniFile.DbName = _name;
+            Db.CurrentDatabase = null;
+            Db.Connect();
+            _db = Db.CurrentDatabase;
+            _db.Connection().InitializeDatabase(new LogicUI());
+            // what the start's LoadTerminal fills
+            IniFile.Terminal = 1;
+            IniFile.TerminalConfiguration = new TerminalProvider().Get(1);
+            GlobalVars.LoadTerminalConfig();
+            GlobalVars.LoadCurrency();
+            GlobalVars.LoadTaxes();
+            GlobalVars.LoadWarehouses();
+            GlobalVars.LoadListPaymentTypes();
+            GlobalVars.LoadListPaymentModes();
+            GlobalVars.LoadListCustomers();
+            GlobalVars.LoadListXConfigDocumentsTypes();
+            GlobalVars.LoadListXConfigDocumentsSeries();
+            Assert.True(new ItemProvider(_db).Save(new ItemBE { KeyId = "B1", Description = "Bolo", Tax1 = 1, RetailPrice1 = 12.3m }, true));
+            GlobalVars.LoadListItems();
+        }
+
+        public void Dispose()
+        {
+            _db.ExecuteCommand("drop database `" + _name + "`;");
+            _db.Close();
+            Db.CurrentDatabase = null;
+        }
+
+        class LogicUI : ILogicUI
+        {
+            public DemoDataBE GetDemoData()
+            {
+                return new DemoDataBE { BusinessModelDemo = BusinessModel.PT_AT, XDProgram = XDLicence.XDProgram, DemoName = "", DemoNumber = 0 };
+            }
+        }
+
+        protected SalesDocumentManager NewSale(decimal quantity, EDocumentType kind = EDocumentType.Sales, StockFlow flow = StockFlow.None)
+        {
+            var manager = new SalesDocumentManager(_db, kind, null, flow);
+            Assert.True(manager.Init());
+            manager.DetailManager.Init(false, false);
+            Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
+            Assert.True(manager.DetailManager.SetQuantity(quantity, false, false));
+            Assert.True(manager.DetailManager.Commit(true, true));
+            return manager;
+        }
+    }
+
+    /// <summary>
+    /// Sales documents saved through SalesDocumentManager and read back through SalesDocumentProvider,
+    /// with their series counter and checksums.
+    /// </summary>
+    [Collection("IniFile")]
+    public class DocsSalesTests : DocsSalesDatabase
+    {
+        [Fact]
+        public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
+        {
+            var first = NewSale(1);
+            Assert.True(first.Save());
+            var second = NewSale(2);
+            Assert.True(second.Save());
+
+            var a = first.CurrentDocument;
+            var b = second.CurrentDocument;
+            Assert.Equal(a.Series, b.Series);
+            Assert.Equal(a.Number + 1, b.Number);
+
+            var stored = new SalesDocumentProvider(_db).Get<SalesDocument>(b.Guid);
+            Assert.Equal(b.Number, stored.Number);
+            Assert.Equal("B1", stored.Details.Single().ItemKeyId);
+            Assert.Equal(2m, stored.Details.Single().Quantity);
+            Assert.Equal(b.TotalAmount, stored.TotalAmount);
+            Assert.NotEqual(0m, stored.TotalAmount);
+
+            // the counter holds the last number and its checksum, which the header carries too; the
+            // boot's check of signed counters reads it from the counter's CheckSum column
+            var counter = new DocumentCounterProvider(_db).GetAll(false).Single(c => c.DocumentId == b.Type && c.SerieId == b.Series);
+            Assert.Equal(b.Number, counter.Counter);
+            Assert.False(string.IsNullOrEmpty(b.CheckSum));
+            Assert.Equal(b.CheckSum, counter.CheckSum);
+            Assert.Equal(b.CheckSum, _db.ExecuteScalarCommand("select checksum from xconfigdocumentscounters where id = @p_id;", _db.CreateParameter("@p_id", counter.Id)));
+            Assert.Equal(b.CheckSum, new DocumentHeaderProvider(_db).Get(b.Guid, null).CheckSum);
+            Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
+
+            // a document is inserted once; an empty sale is refused and takes no number
+            Assert.Throws<DocumentValidationException>(() => new SalesDocumentProvider(_db).Save(b, true));
+            var empty = new SalesDocumentManager(_db, EDocumentType.Sales);
+            Assert.True(empty.Init());
+            Assert.False(empty.Save());
+            Assert.Equal(b.Number, new DocumentCounterProvider(_db).Get(counter.Id).Counter);
+        }
+
+        [Fact]
+        public void PurchaseAndStockEntryAreSavedInTheirOwnKindAndReadBack()
+        {
+            foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
+            {
+                Assert.True(manager.Save());
+                var doc = manager.CurrentDocument;
+                Assert.Equal((int)manager.DocType, doc.TypeEntity.DocumentType);
+                var stored = new SalesDocumentProvider(_db).Get<StockDocument>(doc.Type, doc.Series, doc.Number);
+                Assert.Equal(doc.Guid, stored.Guid);
+                Assert.Equal(4m, stored.Details.Single().Quantity);
+                Assert.Equal(doc.Currency.Id, stored.Currency.Id);
+            }
+        }
+
+        [Fact]
+        public void CountersBehindTheirLastDocumentAreRectifiableOnlyWhileItsChecksumHolds()
+        {
+            Assert.True(NewSale(1).Save());
+            var last = NewSale(1);
+            Assert.True(last.Save());
+            var doc = last.CurrentDocument;
+
+            // rewriting the last documents' checksums keeps the counters where they are
+            new FixCountersManager().UpdateLastDocumentSeriesCheckSum(_db);
+            var next = NewSale(1);
+            Assert.True(next.Save());
+            Assert.Equal(doc.Number + 1, next.CurrentDocument.Number);
+
+            Func<string, int> run = sql => _db.ExecuteCommand(sql, _db.CreateParameter("@p_guid", next.CurrentDocument.Guid.ToString()));
+            run("update xconfigdocumentscounters set counter = counter - 1;");
+            Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
+            run("update documentsheaders set checksum = 'x' where guid = @p_guid;");
+            Assert.False(new FixCountersManager().CanAutomaticRectifyCounters());
+        }
+    }
+}
