@@ -15,6 +15,8 @@ namespace RalnoRa.Start
         static partial void LoadLists()
         {
             GlobalVars.LoadListCustomers();
+            GlobalVars.LoadListItems();
+            GlobalVars.LoadListPaymentModes();
             GlobalVars.LoadListEmployees();
             // No login screen: the start works as the first user (Admin) of the database.
             GlobalVars.GlobalEmployeeNumber = 1;
