@@ -278,7 +278,7 @@ namespace RalnoRa.Utils
             args.Count = 100;
             OnSetProgressCounter(this, args);
 
-            string ftpPath = "files.example:21";
+            string ftpPath = System.Configuration.ConfigurationManager.AppSettings["SupportFtpServer"] ?? "files.example:21";
             string user = "suporte@files.example";
             string password = "<FTP_PASSWORD>";
             string folder = "/";
@@ -356,7 +356,7 @@ namespace RalnoRa.Utils
         {
             try
             {
-                string host = "mail.example";
+                string host = System.Configuration.ConfigurationManager.AppSettings["SupportSmtpServer"] ?? "mail.example";
                 string port;
                 string from = "ticket@mail.example";
                 string to;
@@ -382,7 +382,7 @@ namespace RalnoRa.Utils
                 
 
                 password = "<SMTP_PASSWORD>";
-                port = "25";
+                port = System.Configuration.ConfigurationManager.AppSettings["SupportSmtpPort"] ?? "25";
                 
                 if(XDLicence.BusinessModel == XDBusinessModels.CloseNavigation)
                 {   
