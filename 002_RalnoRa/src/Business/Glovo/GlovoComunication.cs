@@ -7,6 +7,9 @@ using RalnoRa.Entities;
 using RalnoRa.Plugins;
 using RalnoRa.Utils;
 
+// The tests drive the Glovo client (internal) against the delivery platform's stand-in.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RalnoRa.Tests")]
+
 namespace RalnoRa.Business.Glovo
 {
     internal class GlovoComunication
@@ -19,8 +22,7 @@ namespace RalnoRa.Business.Glovo
         private string _apiAuthorization;
 
         /// <summary>
-        /// Ids and paging values are inserted with string.Format into the {0} and {1} placeholders;
-        /// the colon before an id stays in the final path.
+        /// Ids and paging values are inserted with string.Format into the {0} and {1} placeholders.
         /// </summary>
         private Dictionary<Endpoint, Tuple<HttpMethod, string>> _endpoints = new Dictionary<Endpoint, Tuple<HttpMethod, string>>()
         {
@@ -29,11 +31,11 @@ namespace RalnoRa.Business.Glovo
             { Endpoint.CreateOrderReturn, new Tuple<HttpMethod, string>(HttpMethod.POST, "/b2b/orders") },
             { Endpoint.CreateMultiplePickUpOrder, new Tuple<HttpMethod, string>(HttpMethod.POST, "/b2b/orders") },
             { Endpoint.CreateMultipleDropOffOrder, new Tuple<HttpMethod, string>(HttpMethod.POST, "/b2b/orders") },
-            { Endpoint.GetOrder, new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders/:{0}") },
-            { Endpoint.GetOrderTracking, new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders/:{0}/tracking") },
-            { Endpoint.GetOrderCourierContact, new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders/:{0}/courier-contact") },
+            { Endpoint.GetOrder, new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders/{0}") },
+            { Endpoint.GetOrderTracking, new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders/{0}/tracking") },
+            { Endpoint.GetOrderCourierContact, new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders/{0}/courier-contact") },
             { Endpoint.GetOrders,  new Tuple<HttpMethod, string>(HttpMethod.GET, "/b2b/orders?limit={0}&offset={1}") },
-            { Endpoint.CancelOrder,  new Tuple<HttpMethod, string>(HttpMethod.POST, "/b2b/orders/:{0}/cancel") }
+            { Endpoint.CancelOrder,  new Tuple<HttpMethod, string>(HttpMethod.POST, "/b2b/orders/{0}/cancel") }
         };
                         
         /// <summary>
@@ -84,8 +86,6 @@ namespace RalnoRa.Business.Glovo
                 case Endpoint.GetOrderTracking:
                 case Endpoint.GetOrderCourierContact: 
                 case Endpoint.CancelOrder:
-                    // On this error the endpoint stays null, so the check below replaces the
-                    // message with "No endpoint defined".
                     if (!string.IsNullOrEmpty(data.Post.Id))
                     {
                         methodToSend = _endpoints[data.EndpointType].Item1;
@@ -112,7 +112,7 @@ namespace RalnoRa.Business.Glovo
 
             if (string.IsNullOrEmpty(endpoint))
             {
-                error = "No endpoint defined";
+                error = error ?? "No endpoint defined";
                 return false;
             }
 
@@ -168,6 +168,11 @@ namespace RalnoRa.Business.Glovo
                         // Write the data to the request stream.
                         dataStream.Write(byteArray, 0, byteArray.Length);
                     }
+                }
+                else if (method == HttpMethod.POST)
+                {
+                    // Mono sends no length for a POST without a body (the cancel), which servers refuse (411).
+                    request.ContentLength = 0;
                 }
 
                 // Reads the body with the reader's default encoding, UTF-8 unless a byte order
