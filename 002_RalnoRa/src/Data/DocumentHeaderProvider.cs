@@ -25,7 +25,7 @@ namespace RalnoRa.Data
             "CloseUserId", "Closed", "CreationDate", "CreationUserId", "CurrencyId", "CurrencyRate", "Deleted",
             "Discount", "DiscountPercent1", "DiscountPercent2", "DiscountPercent3", "DiscountValue", "DocReference",
             "DocumentCopy", "DocumentTypeId", "DueDate", "DueValue", "EmissionReason", "EntityAddress", "EntityCity",
-            "EntityDescription", "EntityKeyId", "EntityPostalCode", "EntityState", "EntityVat", "Guid",
+            "EntityDescription", "EntityKeyId", "EntityPostalCode", "EntityState", "EntityVat", "ExtraDocReference", "Guid",
             "HasTaxIncludedPrices", "HoldingTaxValue", "IdShop", "LineDiscountAmount", "LoadPlaceDate",
             "LoadPlaceDescription", "NumDocCX", "Number", "NumberCopies", "NumberPersons", "Obs", "OsDate",
             "PaidAmount", "PaymentDivisionDiscount", "PaymentModeId", "PaymentType", "Points", "PublicRelationsId",
