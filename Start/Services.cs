@@ -50,6 +50,10 @@ namespace RalnoRa.Start
             DocumentExtensionManager.DocumentImporters = container.GetExports<RalnoRa.Business.Document.IDocumentImporter>();
             foreach (var brand in container.GetExportedValues<RalnoRa.Extendable_Interfaces.IBranding>())
                 Branding.CurrentBrand = brand;
+            // The online shop plug-ins; the first is the current shop, whose orders sync on its timer.
+            RalnoRa.Entities.OnlineShop.AllShops = new System.Collections.Generic.List<Lazy<RalnoRa.Plugins.IOnlineShopClient>>(container.GetExports<RalnoRa.Plugins.IOnlineShopClient>());
+            RalnoRa.Entities.OnlineShop.Current = RalnoRa.Entities.OnlineShop.AllShops.Count > 0 ? RalnoRa.Entities.OnlineShop.AllShops[0].Value : null;
+            RalnoRa.Entities.OnlineShop.StartSync();
 
             RalnoRa.GC.Reports.Utils.ReportManager.AddReportAssembly(typeof(RalnoRa.GC.Reports.Model.ReportBase).Assembly);
             RalnoRa.GC.Reports.Utils.ReportManager.AddReportAssembly(typeof(RalnoRa.GC.Widgets.WidgetServices).Assembly);
