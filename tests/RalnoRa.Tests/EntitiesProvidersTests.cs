@@ -49,6 +49,24 @@ namespace RalnoRa.Tests
         private readonly DbUniversal _db = Db.CurrentDatabase;
 
         [Fact]
+        public void CustomerIsSavedReadBackUpdatedAndDeleted()
+        {
+            var provider = new EntityProvider(_db);
+            var customer = new Entity { KeyId = "C9", EntityType = 1, Name = "Cliente Nove", Vat = "501234560", City = "Porto", LimitCredit = 100m };
+            provider.Save(customer, true);
+            customer.City = "Braga";
+            provider.Save(customer, false);
+
+            var read = provider.Get("C9");
+            Assert.Equal("Cliente Nove", read.Name);
+            Assert.Equal("501234560", read.Vat);
+            Assert.Equal("Braga", read.City);
+            Assert.Equal(100m, read.LimitCredit);
+            Assert.True(provider.Delete(read));
+            Assert.Null(provider.Get("C9"));
+        }
+
+        [Fact]
         public void EntityGroupIsInsertedUpdatedAndDeleted()
         {
             var provider = new EntityGroupsProvider(_db);

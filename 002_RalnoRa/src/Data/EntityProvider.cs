@@ -13,9 +13,17 @@ namespace RalnoRa.Data
     /// </summary>
     public class EntityProvider
     {
+        /// <summary>The columns of Entities that Entity holds (Id and SyncStamp the server sets; Balance the movements keep).</summary>
         private static readonly string[] Columns =
         {
-
+            "KeyId", "EntityType", "Name", "Address", "PostalCode", "City", "State", "Country", "Vat", "BankName",
+            "BankIdentifierCode", "BankIBAN", "BankCardNumber", "ContactName", "ContactPhone", "Phone1", "Phone2",
+            "Phone3", "Phone4", "MobilePhone1", "MobilePhone2", "Fax1", "Fax2", "ContactEmail", "Email1", "Email2",
+            "WebSite", "Obs", "LimitCredit", "LastPurchase", "Discount", "DateOfBirth", "Password",
+            "DefaultRetailPrice", "DefaultPaymentType", "Latitude", "Longitude", "HoldingTaxType",
+            "DefaultPaymentMode", "SalesMan", "PriceLine", "PictureId", "ThumbId", "SalesZoneId", "AddressLine2",
+            "PortNumber", "complement", "Neighborhood", "Reference", "DeliveryRegionId", "WarningMessage",
+            "WarehouseId"
         };
 
         private readonly DbUniversal _currentDb;
