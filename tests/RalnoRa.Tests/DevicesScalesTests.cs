@@ -5,9 +5,11 @@ using System.IO;
 using System.Threading.Tasks;
 using RalnoRa.Business;
 using RalnoRa.Data;
+using RalnoRa.Entities;
 using RalnoRa.Scales;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
+using Stubs.CheckoutScale;
 using Xunit;
 
 namespace RalnoRa.Tests
@@ -100,6 +102,37 @@ namespace RalnoRa.Tests
             var refused = Assert.Throws<Exception>(() => Within(() => new WeighingScaleManager().ReadWeight(30, 1)));
             Assert.Equal(Language.Translate(10651), refused.Message);
             Assert.Equal(Language.Translate(10650), refused.InnerException.Message);
+        }
+    }
+
+    /// <summary>
+    /// A checkout scale on the terminal's trade balance port (WeighingScaleManager, scale type 5: DibaG), the port being
+    /// the pseudo-terminal of the checkout scale stand-in (stubs/CheckoutScale).
+    /// </summary>
+    [Collection("IniFile")]
+    public class DevicesScalesCheckoutTests : IDisposable
+    {
+        private readonly TerminalBE _terminal = IniFile.TerminalConfiguration;
+        private readonly CheckoutScale _scale = new CheckoutScale(1.25m);
+
+        public DevicesScalesCheckoutTests()
+        {
+            CheckoutScale.UseAsSerialPort();
+            IniFile.TerminalConfiguration = new TerminalBE { TradeBalancePort = _scale.PortName };
+        }
+
+        public void Dispose()
+        {
+            _scale.Dispose();
+            IniFile.TerminalConfiguration = _terminal;
+        }
+
+        [Fact]
+        public void ReadsTheWeightOnTheScale()
+        {
+            Assert.Equal("001.250", new WeighingScaleManager().ReadWeight(5, 3));
+            _scale.Weight = 12.345m;
+            Assert.Equal("012.345", new WeighingScaleManager().ReadWeight(5, 3));
         }
     }
 }
