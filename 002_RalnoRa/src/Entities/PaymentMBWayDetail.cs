@@ -120,13 +120,14 @@ namespace RalnoRa.Entities
 
             try
             {
+                // Throws, and is logged, when no checkout exists yet, because
+                // _transactionData.Data is null (read here: thrown on the thread below it ended the process).
+                string rowKey = _transactionData.Data.RowKey;
                 // Each provider call below runs on its own thread and is joined, turning the async
                 // call into a blocking one.
                 var xd = new Thread(() =>  
                 {
-                    // Throws, and is logged, when no checkout exists yet, because
-                    // _transactionData.Data is null.
-                    transactionResponse = _sibsManager.GetPaymentStatus(_transactionData.Data.RowKey, forceStatusCheck).Result;
+                    transactionResponse = _sibsManager.GetPaymentStatus(rowKey, forceStatusCheck).Result;
                 });
                 xd.Start();
                 xd.Join();

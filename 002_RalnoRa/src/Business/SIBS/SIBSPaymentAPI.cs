@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -10,7 +11,7 @@ namespace RalnoRa.Business.SIBS
 {
     public class SIBSPaymentAPI
     {
-        private readonly string baseUrl = GlobalVars.SpecialSettings.SIBSTestMode? "https://spg-test.example/api" : "https://spg.example/api";
+        private readonly string baseUrl = GlobalVars.SpecialSettings.SIBSTestMode? ConfigurationManager.AppSettings["SIBSTestServiceUri"] ?? "https://spg-test.example/api" : ConfigurationManager.AppSettings["SIBSServiceUri"] ?? "https://spg.example/api";
 
         public async Task<T> ExecuteRequestAsync<T>(SIBSRequestOptions options, System.Collections.Generic.Dictionary<string, string> headers = null)
         {

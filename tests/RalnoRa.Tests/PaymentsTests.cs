@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using RalnoRa.Data;
+using RalnoRa.Entities;
+using RalnoRa.Entities.SIBS;
+using RalnoRa.Utils;
+using Stubs.PaymentGateway;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// MB WAY payments of a document (PaymentMBWayDetail, through SIBSPaymentManager and SIBSPaymentAPI) against the
+    /// payment gateway stand-in on the port the App.config's SIBSServiceUri names, with the shop's gateway account
+    /// stored in the Config table of a database the start creates.
+    /// </summary>
+    [Collection("IniFile")]
+    public class PaymentsTests : IClassFixture<PaymentsTests.Database>
+    {
+        public class Database : IDisposable
+        {
+            public readonly string Name = "t_pay_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+            public Database()
+            {
+                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
+                File.WriteAllLines(ini, new[] {
+                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
+                });
+                string previous = Constant.IniFile;
+                try
+                {
+                    Constant.IniFile = ini;
+                    Assert.Equal(0, RalnoRa.Start.Program.Run(new[] { "status" }));
+                }
+                finally
+                {
+                    Constant.IniFile = previous;
+                    File.Delete(ini);
+                }
+                new ConfigProvider().Save(new SIBSPayment { Name = XDLicence.Number, Token = "shop-token", RowKey = "shop-user" });
+            }
+
+            public void Dispose()
+            {
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
+            }
+        }
+
+        private static PaymentGateway Gateway(string token)
+        {
+            var gateway = new PaymentGateway(47410);
+            gateway.AddAccount(token, "shop-user");
+            gateway.Start();
+            return gateway;
+        }
+
+        [Fact]
+        public void AnMBWayPaymentIsPendingUntilThePhonePaysItAndIsRefundedAtMostItsAmount()
+        {
+            using (var gateway = Gateway("shop-token"))
+            {
+                var payment = new PaymentMBWayDetail();
+                var checkout = payment.GenerateCheckout("FS 1/7", 12.50m);
+                Assert.True(checkout.Success, checkout.ErrorMessage);
+                Assert.Equal(12.5, checkout.Data.TotalAmount);
+                Assert.Equal("FS 1/7", checkout.Data.Description);
+                Assert.Equal("EUR", checkout.Data.Currency);
+
+                var request = payment.GenerateMBWAY("912345678", checkout.Data.TransactionId, checkout.Data.TransactionSignature);
+                Assert.Equal("MBWAY", request.Data.PaymentMethod);
+                Assert.Equal("Pending", payment.CheckPaymentStatus().Data.Status);
+
+                Assert.True(gateway.Pay(checkout.Data.TransactionId));
+                Assert.Equal("Success", payment.CheckPaymentStatus(true).Data.Status);
+
+                // the credit note of the invoice refunds through the payment stored with the invoice
+                var invoiceGuid = Guid.NewGuid();
+                new PaymentMBWayDetailsProvider().Save(new PaymentMBWayDetail { Guid = Guid.NewGuid(), DocumentGuid = invoiceGuid, PaymentMechanism = "MW",
+                    TransactionId = checkout.Data.TransactionId, Date = DateTime.Now, PhoneNumber = "912345678", Amount = 12.50m });
+                var reference = new DocumentReferenceBE { OriginDocumentGuid = invoiceGuid };
+                var creditNote = new SalesDocument { TotalAmount = 10m, EmissionReason = "Devolução", PaymentType = new PaymentTypeBE { PaymentMechanism = "MW" } };
+                Assert.Equal("Success", new PaymentMBWayDetail().IsRefundSucceeded(creditNote, reference));
+                creditNote.TotalAmount = 13m;
+                Assert.NotEqual("Success", new PaymentMBWayDetail().IsRefundSucceeded(creditNote, reference));
+            }
+        }
+
+        [Fact]
+        public void ATokenTheGatewayRefusesOpensNoCheckoutAndSendsNothingToThePhone()
+        {
+            using (Gateway("another-token"))
+            {
+                var payment = new PaymentMBWayDetail();
+                var checkout = payment.GenerateCheckout("FS 1/8", 5m);
+                Assert.False(checkout.Success);
+                Assert.Contains("Invalid or expired token.", checkout.ErrorMessage);
+
+                var request = payment.GenerateMBWAY("912345678", "any", "any");
+                Assert.Null(request.Data);
+                Assert.Null(payment.CheckPaymentStatus().Data);
+            }
+        }
+    }
+}
