@@ -12,6 +12,13 @@
 //   POST   /api/backoffice/{CancellationPayment|RefundPayment}  {UserId, TransactionId, Description, Amount {Value,
 //                                          Currency}} -> {PaymentStatus "Success", ...}; at most what was paid and not refunded
 // The customer paying on the phone is the owner's call Pay(transactionId), or the line "pay TRANSACTIONID" on the console.
+// It stands in as well for the Guita wallet service (setting GuitaServiceUri, default https://guita.example/api) that
+// 002's Business/Guita/GuitaPaymentAPI calls for ApiManager, with the same accounts' tokens. Each POST /api/transactions
+// {service "wallet", type, ...} makes a request and answers 201 {location: its id}; GET /api/requests/{id} gives it with
+// its status and status_reason (GT_2000 done, GT_4015 waiting, GT_4040 parent not found, GT_4007 parent already done,
+// GT_1000/GT_1001 bad mobile/amount, GT_2002 wrong code). An "authorization" {mobile, amount} waits until a
+// "confirmation" {parent_transaction_id, otp} gives the code the phone got (the owner's call GuitaOtp(id), or the line
+// "otp ID"); a "refund" {parent_transaction_id} gives back a confirmed authorization once. Refusals are {code, message}.
 // Run: mono PaymentGateway.exe TOKEN USERID [PORT]   (PORT defaults to 5090).
 using System;
 using System.Collections.Generic;
@@ -39,6 +46,7 @@ namespace Stubs.PaymentGateway
         private readonly Dictionary<string, string> _accounts = new Dictionary<string, string>();
         private readonly List<Transaction> _transactions = new List<Transaction>();
         private readonly HttpListener _listener = new HttpListener();
+        private readonly Dictionary<string, JObject> _requests = new Dictionary<string, JObject>();
 
         public PaymentGateway(int port)
         {
@@ -63,6 +71,8 @@ namespace Stubs.PaymentGateway
                 string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 2 && words[0] == "pay")
                     Console.WriteLine(gateway.Pay(words[1]) ? "paid" : "no MB WAY request pending for " + words[1]);
+                if (words.Length == 2 && words[0] == "otp")
+                    Console.WriteLine(gateway.GuitaOtp(words[1]) ?? "no authorization " + words[1]);
             }
             return 0;
         }
@@ -85,6 +95,13 @@ namespace Stubs.PaymentGateway
                 t.Status = "Success";
                 return true;
             }
+        }
+
+        /// <summary>The code the customer's phone got for a Guita authorization.</summary>
+        public string GuitaOtp(string authorizationId)
+        {
+            lock (_transactions)
+                return _requests.TryGetValue(authorizationId, out JObject r) ? (string)r["otp"] : null;
         }
 
         public void Start()
@@ -139,7 +156,14 @@ namespace Stubs.PaymentGateway
                 status = 400;
                 reply = ex.Message;
             }
-            reply = reply is string message
+            if (reply is string && status == 200)
+                status = 400;
+            bool guita = context.Request.Url.AbsolutePath.Contains("/transactions") || context.Request.Url.AbsolutePath.Contains("/requests/");
+            if (guita && reply is string refusal)
+                reply = new { code = status == 401 ? "GT_4012" : status == 404 ? "GT_4040" : "GT_4000", message = refusal };
+            else if (guita && status == 200 && context.Request.HttpMethod == "POST")
+                status = 201;
+            reply = guita ? reply : reply is string message
                 ? (object)new { Success = false, StatusCode = status, Report = new[] { new { Message = message } } }
                 : new { Success = true, Data = reply, StatusCode = status };
             byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
@@ -156,6 +180,8 @@ namespace Stubs.PaymentGateway
                 status = 403;
                 return "The user does not belong to this token.";
             }
+            if (path.Length > 1 && (path[1] == "transactions" || path[1] == "requests"))
+                return Wallet(method, path, body, ref status);
             string route = method + " " + string.Join("/", path.Skip(1).Select((p, i) => i == 1 && path[1] == "payments" && p != "checkout" ? "{id}" : p));
             Transaction t = path.Length > 2 ? _transactions.FirstOrDefault(x => x.UserId == userId && (x.TransactionId == path[2] || x.RowKey == path[2])) : null;
             if (route == "POST payments/checkout")
@@ -217,6 +243,53 @@ namespace Stubs.PaymentGateway
             }
             status = 404;
             return "No such endpoint.";
+        }
+
+        private object Wallet(string method, string[] path, JObject body, ref int status)
+        {
+            if (method == "GET" && path.Length == 3 && path[1] == "requests")
+            {
+                if (_requests.TryGetValue(path[2], out JObject found))
+                    return new JObject(found.Properties().Where(p => p.Name != "otp"));
+                status = 404;
+                return "Resource not found.";
+            }
+            string type = (string)body["type"];
+            if (method != "POST" || path.Length != 2 || (string)body["service"] != "wallet" || !new[] { "authorization", "confirmation", "refund" }.Contains(type))
+                return "Bad request: service and type are required.";
+            var r = new JObject { ["id"] = Guid.NewGuid().ToString(), ["type"] = type, ["service"] = "wallet", ["status_datetime"] = DateTime.Now };
+            _requests[(string)r["id"]] = r;
+            string reason = "GT_2000";
+            if (type == "authorization")
+            {
+                decimal amount = body["amount"]?.Type == JTokenType.Float || body["amount"]?.Type == JTokenType.Integer ? (decimal)body["amount"] : 0;
+                r["mobile"] = (string)body["mobile"];
+                r["amount"] = amount.ToString("0.00", CultureInfo.InvariantCulture);
+                r["otp"] = new Random().Next(100000, 999999).ToString();
+                reason = !System.Text.RegularExpressions.Regex.IsMatch((string)r["mobile"] ?? "", @"^9\d{8}$") ? "GT_1000" : amount <= 0 ? "GT_1001" : "GT_4015";
+            }
+            else
+            {
+                string parentId = (string)body["parent_transaction_id"] ?? "";
+                r["parent_transaction_id"] = parentId;
+                _requests.TryGetValue(parentId, out JObject parent);
+                string parentReason = (string)parent?["status_reason"];
+                if (parent == null || (string)parent["type"] != "authorization")
+                    reason = "GT_4040";
+                else if (type == "confirmation" && parentReason != "GT_4015" || type == "refund" && (parentReason != "GT_2000" || parent["refunded"] != null))
+                    reason = "GT_4007";
+                else if (type == "confirmation" && (string)body["otp"] != (string)parent["otp"])
+                    reason = "GT_2002";
+                else
+                {
+                    parent[type == "refund" ? "refunded" : "status_reason"] = type == "refund" ? (JToken)true : "GT_2000";
+                    parent["status"] = type == "refund" ? "refunded" : "accepted";
+                    r["amount"] = parent["amount"];
+                }
+            }
+            r["status_reason"] = reason;
+            r["status"] = reason == "GT_2000" ? "accepted" : reason == "GT_4015" ? "pending" : "rejected";
+            return new { location = (string)r["id"] };
         }
 
         private static object View(Transaction t) => new

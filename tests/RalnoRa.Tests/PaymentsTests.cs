@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using RalnoRa.Business.Guita;
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Entities.Guita;
 using RalnoRa.Entities.SIBS;
 using RalnoRa.Utils;
 using Stubs.PaymentGateway;
@@ -12,7 +14,8 @@ namespace RalnoRa.Tests
     /// <summary>
     /// MB WAY payments of a document (PaymentMBWayDetail, through SIBSPaymentManager and SIBSPaymentAPI) against the
     /// payment gateway stand-in on the port the App.config's SIBSServiceUri names, with the shop's gateway account
-    /// stored in the Config table of a database the start creates.
+    /// stored in the Config table of a database the start creates; Guita wallet payments (ApiManager, the refund of
+    /// PaymentGuitaDetail) against the same stand-in, which GuitaServiceUri names.
     /// </summary>
     [Collection("IniFile")]
     public class PaymentsTests : IClassFixture<PaymentsTests.Database>
@@ -100,6 +103,25 @@ namespace RalnoRa.Tests
                 var request = payment.GenerateMBWAY("912345678", "any", "any");
                 Assert.Null(request.Data);
                 Assert.Null(payment.CheckPaymentStatus().Data);
+            }
+        }
+
+        [Fact]
+        public void AGuitaPaymentIsRefundedOnlyOnceThePhonesCodeConfirmedIt()
+        {
+            new ConfigProvider().Save(new GuitaPaymentConfig { ClientId = "shop", SecretKey = "secret", Token = SimpleCrypt.Encrypt("wallet-token", XDLicence.Number) });
+            using (var gateway = Gateway("wallet-token"))
+            {
+                var checkout = new ApiManager().CreateCheckout(new GenerateCheckout { Mobile = "912345678", Amount = 8.40m }).Result;
+                Assert.Null(checkout.ErrorMessage);
+                string authorization = checkout.Location;
+                Assert.Equal("Indeferido", new PaymentGuitaDetail().RefundPayment(Guid.Parse(authorization)));
+
+                var confirmation = new ApiManager().GeneratePayment(new GeneratePayment { ParentTransactionId = authorization, Otp = gateway.GuitaOtp(authorization) }).Result;
+                var paid = new ApiManager().GetPaymentStatus(confirmation.Location).Result;
+                Assert.Equal("Aceitado", paid.StatusReason.Description);
+                Assert.Equal("8.40", paid.Amount);
+                Assert.Equal("Aceitado", new PaymentGuitaDetail().RefundPayment(Guid.Parse(authorization)));
             }
         }
     }

@@ -34,7 +34,8 @@ namespace RalnoRa.Business.Guita
             }
             if (options.Data != null && options.Method != Method.GET)
             {
-                request.AddJsonBody(options.Data);
+                // Written by Json.NET: the bodies' wire names are its JsonProperty names ("parent_transaction_id").
+                request.AddParameter("application/json", JsonConvert.SerializeObject(options.Data), ParameterType.RequestBody);
             }
 
             var response = await client.ExecuteAsync<T>(request);
