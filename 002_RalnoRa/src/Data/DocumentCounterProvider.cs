@@ -90,7 +90,8 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// The counters of a series that are still communicated to the tax authority as active.
+        /// The counters of a series that are still communicated to the tax authority as active, with
+        /// Counter the next number to issue (stored + 1), as finishing a series reads it.
         /// </summary>
         public List<XConfigDocumentsCountersBE> GetAllActivesForSerie(int serieId)
         {
@@ -99,7 +100,7 @@ namespace RalnoRa.Data
             var table = _currentDb.GetDataTable(SelectCounters + "WHERE c.SerieId = @p_serieId AND c.ATSeriesState = @p_state;",
                 _currentDb.CreateParameter("@p_serieId", serieId),
                 _currentDb.CreateParameter("@p_state", ((char)SeriesCommunicationState.Active).ToString()));
-            return table.Rows.Cast<DataRow>().Select(FromRow).ToList();
+            return table.Rows.Cast<DataRow>().Select(FromRow).Select(x => { x.Counter += 1; return x; }).ToList();
         }
 
         public void ATSeriesState(int counterId, SeriesCommunicationState state)
@@ -120,20 +121,24 @@ namespace RalnoRa.Data
                 _currentDb.CreateParameter("@p_counter", counter.Counter),
                 _currentDb.CreateParameter("@p_exclusiveTerminal", counter.ExclusiveTerminal),
                 _currentDb.CreateParameter("@p_checkSum", counter.CheckSum ?? string.Empty),
+                _currentDb.CreateParameter("@p_atcud", counter.DocumentSeriesId ?? string.Empty),
                 _currentDb.CreateParameter("@p_id", counter.Id)
             };
             if (isNew)
             {
-                _currentDb.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, ExclusiveTerminal, CheckSum)
-                                            VALUES (@p_documentId, @p_serieId, @p_counter, @p_exclusiveTerminal, @p_checkSum);", parameters);
+                _currentDb.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, ExclusiveTerminal, CheckSum, ATCUD)
+                                            VALUES (@p_documentId, @p_serieId, @p_counter, @p_exclusiveTerminal, @p_checkSum, @p_atcud);", parameters);
                 counter.Id = Convert.ToInt32(_currentDb.ExecuteScalarCommand("SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_documentId AND SerieId = @p_serieId ORDER BY Id DESC LIMIT 1;",
                     _currentDb.CreateParameter("@p_documentId", counter.DocumentId), _currentDb.CreateParameter("@p_serieId", counter.SerieId)));
             }
             else
             {
                 _currentDb.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET DocumentId = @p_documentId, SerieId = @p_serieId, Counter = @p_counter,
-                                            ExclusiveTerminal = @p_exclusiveTerminal, CheckSum = @p_checkSum WHERE Id = @p_id;", parameters);
+                                            ExclusiveTerminal = @p_exclusiveTerminal, CheckSum = @p_checkSum, ATCUD = @p_atcud WHERE Id = @p_id;", parameters);
             }
+            // the series' validation code (DocumentSeriesId) is kept in ATCUD, its communication state in ATSeriesState
+            if (counter.ATSeriesState != 0 && HasATSeriesState)
+                ATSeriesState(counter.Id, counter.ATSeriesState);
         }
 
         public void Delete(XConfigDocumentsCountersBE counter)
@@ -146,6 +151,8 @@ namespace RalnoRa.Data
             var counter = DataRowMapper.Fill(new XConfigDocumentsCountersBE(), row);
             if (row.Table.Columns.Contains("ATSeriesState") && !row.IsNull("ATSeriesState") && row["ATSeriesState"].ToString().Length > 0)
                 counter.ATSeriesState = (SeriesCommunicationState)row["ATSeriesState"].ToString()[0];
+            if (row.Table.Columns.Contains("ATCUD") && !row.IsNull("ATCUD"))
+                counter.DocumentSeriesId = row["ATCUD"].ToString();
             return counter;
         }
     }

@@ -39,7 +39,7 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbBool("XConfig", "PrintFreePass", true, "0"));
             AddDatabaseColumn(new DbInt("XConfig", "SecoundDefaultCurrency", true, "0"));
             AddDatabaseColumn(new DbVarchar("XConfigDocumentsCounters", "CheckSum", 255, true));
-            AddDatabaseColumn(new DbInt("XConfigDocumentsCounters", "ATSeriesState", true, "0"));
+            AddDatabaseColumn(new DbVarchar("XConfigDocumentsCounters", "ATSeriesState", 1, true));
             AddDatabaseColumn(new DbInt("XConfigDocumentsSeries", "CertificationNumber", true, "0"));
             AddDatabaseColumn(new DbInt("XConfigDocumentsSeries", "SourceBilling", true, "0"));
             AddDatabaseColumn(new DbDateTime("XConfigDocumentsSeries", "FinalDate", true, "NULL"));

@@ -130,14 +130,15 @@ namespace RalnoRa.Entities
 
 		private string CommunicateToWebService()
 		{
-			string servicesUrl = "https://servicos.portaldasfinancas.gov.pt:422/SeriesWSService";
+			// The addresses are the application settings "ATSeriesServiceUrl" and "ATSeriesServiceTestUrl" when set.
+			string servicesUrl = System.Configuration.ConfigurationManager.AppSettings["ATSeriesServiceUrl"] ?? "https://servicos.portaldasfinancas.gov.pt:422/SeriesWSService";
 			string requestSoapActionUrl = "https://servicos.portaldasfinancas.gov.pt/SeriesWSService/";
 
 			if (GlobalVars.SpecialSettings.CommunicationSeriesTestMode)
 			{
 				// Test mode changes only the port; the SOAPAction stays the same for both
 				// endpoints.
-				servicesUrl = "https://servicos.portaldasfinancas.gov.pt:722/SeriesWSService";
+				servicesUrl = System.Configuration.ConfigurationManager.AppSettings["ATSeriesServiceTestUrl"] ?? "https://servicos.portaldasfinancas.gov.pt:722/SeriesWSService";
 			}
 
 			try

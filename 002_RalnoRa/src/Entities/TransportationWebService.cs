@@ -427,12 +427,13 @@ namespace RalnoRa.Entities
             // gerar Xml
             GenerateXmlString();
 
-            string url = "https://servicos.portaldasfinancas.gov.pt:401/sgdtws/documentosTransporte";
+            // The addresses are the application settings "ATTransportServiceUrl" and "ATTransportServiceTestUrl" when set.
+            string url = System.Configuration.ConfigurationManager.AppSettings["ATTransportServiceUrl"] ?? "https://servicos.portaldasfinancas.gov.pt:401/sgdtws/documentosTransporte";
             string _TypeName = "https://servicos.portaldasfinancas.gov.pt/sgdtws/documentosTransporte/";
 
             // Test mode switches the endpoint port from 401 to 701.
             if (GlobalVars.GlobalGuiasTrasporteWSTestMode == true)
-                url = "https://servicos.portaldasfinancas.gov.pt:701/sgdtws/documentosTransporte";
+                url = System.Configuration.ConfigurationManager.AppSettings["ATTransportServiceTestUrl"] ?? "https://servicos.portaldasfinancas.gov.pt:701/sgdtws/documentosTransporte";
 
             try
             {
