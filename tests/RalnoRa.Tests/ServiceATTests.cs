@@ -14,9 +14,16 @@ namespace RalnoRa.Tests
     /// TransportationWebService) against the stand-in stubs/ATService on the port the App.config names.
     /// </summary>
     [Collection("IniFile")]
-    public class ServiceATTests : DocsSalesDatabase
+    public class ServiceATTests : DocsSalesDatabase, IDisposable
     {
         private const string User = "123456789/1", Password = "senha-AT";
+
+        // the dropped database's pooled connections are closed, so the suite stays under the server's connection limit
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            MySqlConnector.MySqlConnection.ClearAllPools();
+        }
 
         private static ATService Service()
         {
