@@ -11,11 +11,14 @@ namespace RalnoRa.PosDevices.CheckoutScales
     /// </summary>
     public class B0Checkout : WeightCheckoutScale
     {
+        // One port for the whole read: Open, Write and Read must reach the same port.
+        private SerialPort _ownSerialPort;
+
         public override SerialPort OwnSerialPort
         {
             get
             {
-                return new SerialPort()
+                return _ownSerialPort ?? (_ownSerialPort = new SerialPort()
                 {
                     PortName = TerminalConfiguration.TradeBalancePort,
                     BaudRate = 9600,
@@ -23,7 +26,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                     DataBits = 8,
                     StopBits = StopBits.Two,
                     ReadTimeout = 500,
-                };
+                });
             }
         }
 

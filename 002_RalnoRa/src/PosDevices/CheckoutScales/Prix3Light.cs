@@ -5,15 +5,18 @@ namespace RalnoRa.PosDevices.CheckoutScales
 {
     public class Prix3Light : Prix3
     {
+        // One port for the whole read: Open, Write and Read must reach the same port.
+        private SerialPort _ownSerialPort;
+
         /// <summary>
-        /// The same protocol as Prix3, but at 4800 baud. Every access builds a new SerialPort from
-        /// the configured trade balance port.
+        /// The same protocol as Prix3, but at 4800 baud, on a port built once from the configured
+        /// trade balance port.
         /// </summary>
         public override SerialPort OwnSerialPort
         {
             get
             {
-                return new SerialPort()
+                return _ownSerialPort ?? (_ownSerialPort = new SerialPort()
                 {
                     PortName = TerminalConfiguration.TradeBalancePort,
                     BaudRate = 4800,
@@ -21,7 +24,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                     DataBits = 8,
                     StopBits = StopBits.One,
                     ReadTimeout = 500,
-                };
+                });
             }
         }
     }

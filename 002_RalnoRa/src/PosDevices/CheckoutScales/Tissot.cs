@@ -10,11 +10,14 @@ namespace RalnoRa.PosDevices.CheckoutScales
     /// </summary>
     public class Tissot : WeightCheckoutScale
     {
+        // One port for the whole read: Open, Write and Read must reach the same port.
+        private SerialPort _ownSerialPort;
+
         public override SerialPort OwnSerialPort
         {
             get
             {
-                return new SerialPort()
+                return _ownSerialPort ?? (_ownSerialPort = new SerialPort()
                 {
                     PortName = TerminalConfiguration.TradeBalancePort,
                     BaudRate = 9600,
@@ -22,7 +25,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                     DataBits = 7,
                     StopBits = StopBits.One,
                     ReadTimeout = 5000
-                };
+                });
             }
         }
 
