@@ -48,6 +48,7 @@ namespace RalnoRa.Start
             DocumentExtensionManager.EntityPlugins = container.GetExports<RalnoRa.Plugins.IEntityExtensions>();
             DocumentExtensionManager.DocumentConversionPlugins = container.GetExports<RalnoRa.Plugins.IDocumentConverterExtensions>();
             DocumentExtensionManager.DocumentImporters = container.GetExports<RalnoRa.Business.Document.IDocumentImporter>();
+            RalnoRa.Data.Providers.ScheduledTaskProvider.SetTaskSchedulers(container.GetExports<RalnoRa.Extendable_Interfaces.ITaskScheduler>());
             foreach (var brand in container.GetExportedValues<RalnoRa.Extendable_Interfaces.IBranding>())
                 Branding.CurrentBrand = brand;
             // The online shop plug-ins; the first is the current shop, whose orders sync on its timer.
