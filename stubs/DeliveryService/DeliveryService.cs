@@ -23,16 +23,14 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.DeliveryService
 {
-    public class DeliveryService : IDisposable
+    public class DeliveryService : HttpStandIn
     {
         private readonly string _authorization;
         private readonly List<JObject> _orders = new List<JObject>();
-        private readonly HttpListener _listener = new HttpListener();
 
-        public DeliveryService(string key, string secret, int port)
+        public DeliveryService(string key, string secret, int port) : base(port)
         {
             _authorization = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(key + ":" + secret));
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static int Main(string[] args)
@@ -49,32 +47,7 @@ namespace Stubs.DeliveryService
             return 0;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             object reply;

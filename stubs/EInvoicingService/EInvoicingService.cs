@@ -29,7 +29,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.EInvoicingService
 {
-    public class EInvoicingService : IDisposable
+    public class EInvoicingService : HttpStandIn
     {
         private const string Cac = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2";
         private const string Cbc = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2";
@@ -38,13 +38,11 @@ namespace Stubs.EInvoicingService
         private readonly string _username, _password;
         private readonly HashSet<string> _tokens = new HashSet<string>();
         private readonly Dictionary<Guid, List<string>> _processes = new Dictionary<Guid, List<string>>();
-        private readonly HttpListener _listener = new HttpListener();
 
-        public EInvoicingService(string username, string password, int port)
+        public EInvoicingService(string username, string password, int port) : base(port)
         {
             _username = username;
             _password = password;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static int Main(string[] args)
@@ -61,32 +59,7 @@ namespace Stubs.EInvoicingService
             return 0;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             object reply;

@@ -33,7 +33,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.PaymentGateway
 {
-    public class PaymentGateway : IDisposable
+    public class PaymentGateway : HttpStandIn
     {
         private class Transaction
         {
@@ -45,12 +45,10 @@ namespace Stubs.PaymentGateway
 
         private readonly Dictionary<string, string> _accounts = new Dictionary<string, string>();
         private readonly List<Transaction> _transactions = new List<Transaction>();
-        private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, JObject> _requests = new Dictionary<string, JObject>();
 
-        public PaymentGateway(int port)
+        public PaymentGateway(int port) : base(port)
         {
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static int Main(string[] args)
@@ -104,32 +102,7 @@ namespace Stubs.PaymentGateway
                 return _requests.TryGetValue(authorizationId, out JObject r) ? (string)r["otp"] : null;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             object reply;

@@ -24,7 +24,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.QeroService
 {
-    public class QeroService : IDisposable
+    public class QeroService : HttpStandIn
     {
         private class Client
         {
@@ -36,12 +36,10 @@ namespace Stubs.QeroService
         private readonly string _apiKey;
         private readonly Dictionary<string, Client> _clients = new Dictionary<string, Client>();
         private readonly HashSet<string> _secondaryIds = new HashSet<string>();
-        private readonly HttpListener _listener = new HttpListener();
 
-        public QeroService(string apiKey, int port)
+        public QeroService(string apiKey, int port) : base(port)
         {
             _apiKey = apiKey;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static int Main(string[] args)
@@ -58,32 +56,7 @@ namespace Stubs.QeroService
             return 0;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             object reply;

@@ -29,7 +29,7 @@ using Newtonsoft.Json;
 
 namespace Stubs.SmsGateway
 {
-    public class SmsGateway : IDisposable
+    public class SmsGateway : HttpStandIn
     {
         private class Account
         {
@@ -40,14 +40,12 @@ namespace Stubs.SmsGateway
         private static readonly int[] MbWeights = { 51, 73, 17, 89, 38, 62, 45, 53, 15, 50, 5, 49, 34, 81, 76, 27, 90, 9, 30, 3 };
         private readonly List<Account> _accounts = new List<Account>();
         private readonly List<Tuple<int, decimal>> _packages = new List<Tuple<int, decimal>>();
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         private int _lastSmsId;
 
-        public SmsGateway(int port)
+        public SmsGateway(int port) : base(port)
         {
             Port = port;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public int Port { get; }
@@ -62,32 +60,7 @@ namespace Stubs.SmsGateway
 
         public void AddPackage(int volume, decimal unitPrice) => _packages.Add(Tuple.Create(volume, unitPrice));
 
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             var response = context.Response;
             try
