@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Data.UserTasksDataSetTableAdapters;
@@ -15,38 +14,8 @@ namespace RalnoRa.Tests
     /// the start creates through the program's own InitializeDatabase.
     /// </summary>
     [Collection("IniFile")]
-    public class CrmTests : IClassFixture<CrmTests.Database>
+    public class CrmTests : IClassFixture<StartedDatabase>
     {
-        public class Database : IDisposable
-        {
-            public readonly string Name = "t_crm_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-            public Database()
-            {
-                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
-                File.WriteAllLines(ini, new[] {
-                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
-                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
-                });
-                string previous = Constant.IniFile;
-                try
-                {
-                    Constant.IniFile = ini;
-                    Assert.Equal(0, RalnoRa.Start.Program.Run(new[] { "status" }));
-                }
-                finally
-                {
-                    Constant.IniFile = previous;
-                    File.Delete(ini);
-                }
-            }
-
-            public void Dispose()
-            {
-                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
-            }
-        }
-
         private readonly DbUniversal _db = Db.CurrentDatabase;
 
         [Fact]

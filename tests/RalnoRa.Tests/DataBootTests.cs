@@ -10,6 +10,40 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
+    /// A database of its own for a test class, made by booting the start on it (`status`): the schema comes from the
+    /// program's own InitializeDatabase, and it stays the current database. Dropped at the end.
+    /// </summary>
+    public class StartedDatabase : IDisposable
+    {
+        public readonly string Name = "t_start_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        public StartedDatabase()
+        {
+            string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
+            File.WriteAllLines(ini, new[] {
+                "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
+                "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
+            });
+            string previous = Constant.IniFile;
+            try
+            {
+                Constant.IniFile = ini;
+                Assert.Equal(0, RalnoRa.Start.Program.Run(new[] { "status" }));
+            }
+            finally
+            {
+                Constant.IniFile = previous;
+                File.Delete(ini);
+            }
+        }
+
+        public void Dispose()
+        {
+            Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
+        }
+    }
+
+    /// <summary>
     /// The start (Start/Program.Run) against the private MariaDB, each test on a database of its own.
     /// The settings are global, so these tests share a collection with the other IniFile test.
     /// </summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using RalnoRa.Business.Guita;
 using RalnoRa.Data;
 using RalnoRa.Entities;
@@ -20,34 +19,11 @@ namespace RalnoRa.Tests
     [Collection("IniFile")]
     public class PaymentsTests : IClassFixture<PaymentsTests.Database>
     {
-        public class Database : IDisposable
+        public class Database : StartedDatabase
         {
-            public readonly string Name = "t_pay_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
             public Database()
             {
-                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
-                File.WriteAllLines(ini, new[] {
-                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
-                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
-                });
-                string previous = Constant.IniFile;
-                try
-                {
-                    Constant.IniFile = ini;
-                    Assert.Equal(0, RalnoRa.Start.Program.Run(new[] { "status" }));
-                }
-                finally
-                {
-                    Constant.IniFile = previous;
-                    File.Delete(ini);
-                }
                 new ConfigProvider().Save(new SIBSPayment { Name = XDLicence.Number, Token = "shop-token", RowKey = "shop-user" });
-            }
-
-            public void Dispose()
-            {
-                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.IO;
 using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
@@ -15,38 +14,8 @@ namespace RalnoRa.Tests
     /// creates through the program's own InitializeDatabase.
     /// </summary>
     [Collection("IniFile")]
-    public class ServiceOrdersTests : IClassFixture<ServiceOrdersTests.Database>
+    public class ServiceOrdersTests : IClassFixture<StartedDatabase>
     {
-        public class Database : IDisposable
-        {
-            public readonly string Name = "t_so_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-
-            public Database()
-            {
-                string ini = Path.Combine(Path.GetTempPath(), Name + ".ini");
-                File.WriteAllLines(ini, new[] {
-                    "DbType=1", "DbServer=127.0.0.1", "DbPort=" + (Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"),
-                    "DbUser=root", "DbPassword=", "DbName=" + Name, "Terminal=1", "ConfigID=1"
-                });
-                string previous = Constant.IniFile;
-                try
-                {
-                    Constant.IniFile = ini;
-                    Assert.Equal(0, RalnoRa.Start.Program.Run(new[] { "status" }));
-                }
-                finally
-                {
-                    Constant.IniFile = previous;
-                    File.Delete(ini);
-                }
-            }
-
-            public void Dispose()
-            {
-                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + Name + "`;");
-            }
-        }
-
         private readonly DbUniversal _db = Db.CurrentDatabase;
 
         private static ServiceOrder NewOrder(int serie, string breakdown)
