@@ -74,7 +74,7 @@ namespace RalnoRa.Tests
             var intervention = NewIntervention("Install printer");
             int taxId = GlobalVars.GlobalListTaxes.First().Id;
             foreach (decimal quantity in new[] { 2m, 0m })
-                intervention.Details.Add(new ServiceOrderDetail { ItemKeyId = "CABLE", Quantity = quantity, Item = new ItemBE { Description = "Cable" }, ItemGroup = new ItemGroupBE { Id = 1 }, Price = new Price { NetPrice = 10m, TaxIncludedPrice = 12.3m }, DefaultTaxId = taxId, TaxValue = new TaxValue { Tax = 23m } });
+                intervention.Details.Add(new ServiceOrderDetail { Quantity = quantity, Item = new ItemBE { KeyId = "CABLE", Description = "Cable" }, ItemGroup = new ItemGroupBE { Id = 1 }, Price = new Price { NetPrice = 10m, TaxIncludedPrice = 12.3m }, DefaultTaxId = taxId, TaxValue = new TaxValue { Tax = 23m } });
             intervention.HoursLog.Add(new InterventionHoursLog { InterventionGuid = intervention.Guid, OpeningTime = intervention.OpeningTime, ClosureTime = intervention.OpeningTime.AddMinutes(90) });
             Assert.True(provider.Save(intervention, true));
             int id = intervention.Id;
@@ -88,6 +88,12 @@ namespace RalnoRa.Tests
             Assert.Equal("Driver installed", read.Solution);
             Assert.Equal(2m, Assert.Single(read.Details).Quantity);
             Assert.Equal("Cable", read.Details[0].Description);
+            // A line whose item is cached is read as that item, and saving it again keeps its key.
+            GlobalVars.GlobalDictionaryItems["CABLE"] = new ItemBE { KeyId = "CABLE" };
+            try { read = provider.Get(intervention.Guid.ToString()); }
+            finally { GlobalVars.GlobalDictionaryItems.Remove("CABLE"); }
+            Assert.True(provider.Save(read, false));
+            Assert.Equal("CABLE", provider.Get(intervention.Guid.ToString()).Details[0].ItemKeyId);
             Assert.Equal(intervention.OpeningTime.AddMinutes(90), Assert.Single(read.HoursLog).ClosureTime);
             Assert.Contains(provider.GetAll(), i => i.Guid == intervention.Guid && i.Id == id);
         }
