@@ -21,12 +21,16 @@ namespace RalnoRa.Tests
         readonly List<PointsConfig> _oldRules = GlobalVars.GlobalPointSystemSettings.ConfigList;
         readonly List<Campaign> _oldCampaigns = GlobalVars.GlobalListCampaign;
         readonly XConfigBE _oldConfig = GlobalVars.GlobalXConfigBE;
+        readonly List<ItemBE> _oldItems = GlobalVars.GlobalListItemBE;
+        readonly Dictionary<string, ItemBE> _oldItemsByKey = GlobalVars.GlobalDictionaryItems;
 
         public void Dispose()
         {
             GlobalVars.GlobalPointSystemSettings.ConfigList = _oldRules;
             GlobalVars.GlobalListCampaign = _oldCampaigns;
             GlobalVars.GlobalXConfigBE = _oldConfig;
+            GlobalVars.GlobalListItemBE = _oldItems;
+            GlobalVars.GlobalDictionaryItems = _oldItemsByKey;
         }
 
         static SalesDocument Document()
@@ -149,6 +153,27 @@ namespace RalnoRa.Tests
             Assert.False(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
             promo.TerminalList = IniFile.Terminal.ToString();
             Assert.True(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
+        }
+
+        [Fact]
+        public void CampaignCountsWhatTheBoardAlreadyHoldsInThisTerminalsTable()
+        {
+            GlobalVars.GlobalListCampaign = new List<Campaign> { new SalesPromoBE
+            {
+                InitialDate = DateTime.Today, EndDate = DateTime.Today, TerminalList = "",
+                PromoItems = new List<PromoObject> { new PromoObject { Id = "B1", Type = PromoType.Item, Percentage = 10, Quantity = 2 } }
+            } };
+            GlobalVars.GlobalXConfigBE = new XConfigBE { SessionDate = DateTime.Today };
+            GlobalVars.GlobalListItemBE = new List<ItemBE> { new ItemBE { KeyId = "B1", GroupId = 7 } };
+            GlobalVars.GlobalDictionaryItems = new Dictionary<string, ItemBE>();
+            string table = "TmpDocumentsBodys" + IniFile.Terminal;
+            new DocumentBodyBO().DbInsert(new DocumentBodyBE { ItemKeyId = "B1", EntityKeyId = "0", Quantity = 1, SaleZoneAreaObjectId = 41 }, table);
+
+            // One on the board and one more reach the campaign's quantity of two.
+            var body = new DocumentBodyBE { ItemKeyId = "B1", Quantity = 1, SaleZoneAreaObjectId = 41 };
+            new MobileCampaignsManager().ApplyActiveCampaign(new List<DocumentBodyBE> { body }, body);
+            Assert.Equal(10m, StringUtils.StringToDecimal(body.Discount));
+            Assert.Equal(10m, StringUtils.StringToDecimal(Db.CurrentDatabase.GetAllDocumentBody(table, 41).Single().Discount));
         }
     }
 }

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace  RalnoRa.Data 
 {
     /// <summary>
-    /// Commands run at every start, after the structure check. None is needed beyond what the structure steps and the standard data do, so GetExecuteCommands gives null, which InitializeDatabase skips.
+    /// Commands run at every start, after the structure check: this terminal's working table of board lines,
+    /// TmpDocumentsBodys + terminal number, which the board moves and campaigns read, shaped like TmpDocumentsTables.
     /// </summary>
     public class MySqlInitRunAlways : DatabaseInitializerBase
     {
@@ -17,7 +18,7 @@ namespace  RalnoRa.Data
 
         public override string GetExecuteCommands()
         {
-            return null;
+            return "CREATE TABLE IF NOT EXISTS TmpDocumentsBodys" + RalnoRa.Utils.IniFile.Terminal + " LIKE TmpDocumentsTables;";
         }
 
         public override string GetPostExecuteCommands()
