@@ -48,5 +48,12 @@ namespace RalnoRa.Tests
             _reader.Remove();
             Assert.Equal("removed", Next());
         }
+
+        [Fact]
+        public void TheReaderIsNotListenedToWithoutItsRemovalFrame()
+        {
+            var key = new DallasKey(_reader.PortName, "K", "\r", "", DallasKeyRemovalAction.NoAction);
+            Assert.Throws<DallasKey.InsufficientDataException>(() => key.StartListening());
+        }
     }
 }
