@@ -5,19 +5,20 @@
 //   POST /tables/qrcodes   {"enterpriseId","sessionId"}   -> [{"TableId","Url"}] for tables 1..tableCount of an
 //                                                             enterprise of the session's account; 403 otherwise
 // Run: mono AirMenuService.exe ACCOUNTS [PORT]   (PORT defaults to 5083), then set the application setting
-// AirMenuServiceUri to http://127.0.0.1:<port>/.
+// AirMenuServiceUri to http://127.0.0.1:<port>/. A test starts it in-process with the accounts' lines.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.AirMenuService
 {
-    public static class Program
+    public class AirMenuService : HttpStandIn
     {
         private class Account
         {
@@ -25,18 +26,14 @@ namespace Stubs.AirMenuService
             public Dictionary<string, int> Tables = new Dictionary<string, int>();
         }
 
-        private static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
-        private static readonly Dictionary<string, string> Sessions = new Dictionary<string, string>();
+        private readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+        private readonly Dictionary<string, string> Sessions = new Dictionary<string, string>();
+        private readonly string _baseUrl;
 
-        public static int Main(string[] args)
+        public AirMenuService(IEnumerable<string> accounts, int port) : base(port)
         {
-            if (args.Length < 1)
-            {
-                Console.Error.WriteLine("usage: mono AirMenuService.exe ACCOUNTS [PORT]");
-                return 2;
-            }
-
-            foreach (string line in File.ReadAllLines(args[0]))
+            _baseUrl = "http://127.0.0.1:" + port + "/";
+            foreach (string line in accounts)
             {
                 string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 if (parts.Length < 2)
@@ -46,29 +43,37 @@ namespace Stubs.AirMenuService
                     account.Tables[parts[i]] = int.Parse(parts[i + 1]);
                 Accounts[parts[0]] = account;
             }
+        }
 
-            int port = args.Length > 1 ? int.Parse(args[1]) : 5083;
-            string baseUrl = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(baseUrl);
-            listener.Start();
-            Console.WriteLine("AirMenu service stand-in at {0}, {1} accounts", baseUrl, Accounts.Count);
-
-            while (true)
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
             {
-                HttpListenerContext context = listener.GetContext();
-                try
-                {
-                    Handle(context, baseUrl);
-                }
-                catch (Exception ex)
-                {
-                    Reply(context, 400, JsonConvert.SerializeObject(new { error = ex.Message }));
-                }
+                Console.Error.WriteLine("usage: mono AirMenuService.exe ACCOUNTS [PORT]");
+                return 2;
+            }
+            int port = args.Length > 1 ? int.Parse(args[1]) : 5083;
+            var service = new AirMenuService(File.ReadAllLines(args[0]), port);
+            service.Start();
+            Console.WriteLine("AirMenu service stand-in at {0}, {1} accounts", service._baseUrl, service.Accounts.Count);
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+
+        protected override void Handle(HttpListenerContext context)
+        {
+            try
+            {
+                lock (Sessions)
+                    Answer(context);
+            }
+            catch (Exception ex)
+            {
+                Reply(context, 400, JsonConvert.SerializeObject(new { error = ex.Message }));
             }
         }
 
-        private static void Handle(HttpListenerContext context, string baseUrl)
+        private void Answer(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath.Trim('/');
             if (context.Request.HttpMethod != "POST")
@@ -107,7 +112,7 @@ namespace Stubs.AirMenuService
                 var urls = Enumerable.Range(1, tables).Select(t => new
                 {
                     TableId = t,
-                    Url = baseUrl + "menu/" + Uri.EscapeDataString(enterpriseId) + "/" + t
+                    Url = _baseUrl + "menu/" + Uri.EscapeDataString(enterpriseId) + "/" + t
                 });
                 Reply(context, 200, JsonConvert.SerializeObject(urls));
             }
