@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using RalnoRa.Business.B2B;
+using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Entities.CommonStructures;
 using RalnoRa.Utils;
@@ -43,8 +44,7 @@ namespace RalnoRa.Tests
         {
             var settings = GlobalVars.GlobalXConfigBE.OtherConfigurations.ItemAutoCreationSettings;
             settings.Active = true;
-            // the model item as the item list holds it (ItemProvider.Save does not store an item's Guid)
-            settings.ItemModelGuid = GlobalVars.GlobalListItemBE.Single(i => i.KeyId == "B1").Guid;
+            settings.ItemModelGuid = new ItemProvider(_db).Get("B1").Guid;
             try
             {
                 var processor = new B2BSalesDocumentProcessor(_db);

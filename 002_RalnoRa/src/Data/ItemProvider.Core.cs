@@ -26,7 +26,7 @@ namespace RalnoRa.Data {
             "CompositeProductionDuration", "CompositeProductionQuantity", "CompositeType", "CreationDate",
             "Description", "Discontinued", "DocumentsPrintingOrder", "EcoTaxValue", "ExtraDescription",
             "ExtraTableType", "Fats", "FcpTax", "FirstIntervalPriceLine", "FirstIntervalTime", "FixedCostPrice",
-            "FixedWeight", "FollowItem", "Formula", "GroupId", "GroupOnAccount", "GroupOnKitchen", "GroupOnOrders",
+            "FixedWeight", "FollowItem", "Formula", "GroupId", "Guid", "GroupOnAccount", "GroupOnKitchen", "GroupOnOrders",
             "IcmsCode", "IcmsTax", "Image", "IpiCode", "IpiTax", "ItemType", "KerbWeight", "KeyId", "LocalPrinting",
             "MarginRef1", "MarginRef2", "MarginRef3", "MarginRef4", "MarginRef5", "MaxDiscount", "Measure1",
             "Measure2", "Measure3", "NetPrice1", "NetPrice2", "NetPrice3", "NetPrice4", "NetPrice5",
@@ -75,6 +75,9 @@ namespace RalnoRa.Data {
         }
 
         public bool Save(ItemBE item, bool isNew) {
+            // the item keeps one Guid (the readers take it from the row; settings such as the model item name it)
+            if (item.Guid == Guid.Empty)
+                item.Guid = Guid.NewGuid();
             // a new row leaves out the unset (null) fields, so the not-null text columns take their defaults
             var columns = SaveColumns.Where(c => _currentDb.ColumnExists("Items", c) && (!isNew || c == "KeyId"
                 || typeof(ItemBE).GetProperty(c, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)?.GetValue(item) != null)).ToList();
