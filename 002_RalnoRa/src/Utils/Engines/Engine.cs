@@ -93,8 +93,9 @@ namespace RalnoRa.Utils.Engines
             try
             {
                 // Checks typeof(T) as well as the runtime type, so a value passed as
-                // ObservableCollection<> is treated as a list too.
-                if (objType.IsGenericType && (objType.GetGenericTypeDefinition() == typeof(List<>) || objType.GetGenericTypeDefinition() == typeof(System.Collections.ObjectModel.ObservableCollection<>) || typeof(T).GetGenericTypeDefinition() == typeof(System.Collections.ObjectModel.ObservableCollection<>)))
+                // ObservableCollection<> is treated as a list too; a non-generic T (a report's
+                // GenericReport) is not asked for its generic definition.
+                if (objType.IsGenericType && (objType.GetGenericTypeDefinition() == typeof(List<>) || objType.GetGenericTypeDefinition() == typeof(System.Collections.ObjectModel.ObservableCollection<>) || (typeof(T).IsGenericType && typeof(T).GetGenericTypeDefinition() == typeof(System.Collections.ObjectModel.ObservableCollection<>))))
                 {
                     foreach (object element in obj as IEnumerable)
                     {
