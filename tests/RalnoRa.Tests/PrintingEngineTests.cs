@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -16,17 +17,13 @@ namespace RalnoRa.Tests
 {
     /// <summary>
     /// A report printed through the layout engine: the report's own GetGenericReport (run on a
-    /// database the start created) filled into a layout by Engine.Process, and the filled script
-    /// printed on an ESC/POS printer whose port is a plain file standing for the printer device.
+    /// database the start created) filled by Engine.Process into a layout read from a layout file,
+    /// and the filled script printed on an ESC/POS printer whose port is a plain file standing for
+    /// the printer device. Then the rule for a list of documents and the printed parameters.
     /// </summary>
     [Collection("IniFile")]
     public class PrintingEngineTests : IClassFixture<StartedDatabase>
     {
-        static Layout DokLayout(string script)
-        {
-            return new Layout { Name = "Taxes", LayoutType = LayoutTypes.Report, ContentType = LayoutProjectType.Dok, Content = new MemoryStream(Encoding.UTF8.GetBytes(script)) };
-        }
-
         [Fact]
         public void ReportPrintedThroughItsLayoutHoldsTheReportFiguresWhereTheLayoutPutsThem()
         {
@@ -43,14 +40,17 @@ namespace RalnoRa.Tests
             }
             report.Refresh();
 
-            var filled = Engine.Process(report.GetGenericReport(), DokLayout(
-                "<<FONTBOLD=TRUE>>\nTaxes <<Summary.InitialDate.Format(yyyy-MM-dd)>> to <<Summary.FinalDate.Format(yyyy-MM-dd)>>\n" +
-                "<<FONTBOLD=FALSE>>\nVAT <<Summary.Tax1.Value.Format(0)>>%: <<Summary.Tax1.TaxAmount.Format(0.00)>>\nDays: <<Summary.AccountancyByDayData.Count>>\n"));
-
             string port = Path.Combine(Path.GetTempPath(), "engine_" + Guid.NewGuid().ToString("N"), "dev", "lp0");
             Directory.CreateDirectory(Path.GetDirectoryName(port));
             try
             {
+                // the layout file as the layouts are exported and imported
+                string script = "<<FONTBOLD=TRUE>>\nTaxes <<Summary.InitialDate.Format(yyyy-MM-dd)>> to <<Summary.FinalDate.Format(yyyy-MM-dd)>>\n" +
+                    "<<FONTBOLD=FALSE>>\nVAT <<Summary.Tax1.Value.Format(0)>>%: <<Summary.Tax1.TaxAmount.Format(0.00)>>\nDays: <<Summary.AccountancyByDayData.Count>>\n";
+                string file = Path.Combine(Path.GetDirectoryName(port), "taxes.layout");
+                LayoutSerializer.Serialize(new Layout { Name = "Taxes", EntityType = typeof(AccountancyByDayReport), ContentType = LayoutProjectType.Dok, Content = new MemoryStream(Encoding.UTF8.GetBytes(script)) }, file);
+                var filled = Engine.Process(report.GetGenericReport(), LayoutSerializer.Deserialize(file).Single());
+
                 new CupponPrinter(new XConfigDocumentsPrintersBE { DriverId = 2, Port = port }).Print(Assert.Single(filled.Values).Content, null);
                 string job = File.ReadAllText(port, Encoding.GetEncoding(28591));
                 Assert.Contains("\x1b" + "E\x01" + "Taxes 2022-03-01 to 2022-03-31\n", job);
@@ -61,6 +61,17 @@ namespace RalnoRa.Tests
             {
                 Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(port)), true);
             }
+        }
+
+        [Fact]
+        public void AListOfDocumentsFillsOneLayoutEachAndParameterMarkersTakeTheGivenValues()
+        {
+            var documents = new List<SalesDocument> { new SalesDocument { Number = 7, Entity = new Entity { Name = "Ana" } }, new SalesDocument { Number = 8, Entity = new Entity { Name = "Rui" } } };
+            var layout = new Layout(LayoutTypes.Email) { Name = "Invoice <<Doc.Number>>", Content = new MemoryStream(Encoding.UTF8.GetBytes("Dear <<Doc.Entity.Name>>, from <<Parameter.Store>>.")) };
+
+            var filled = Engine.Process(documents, layout, new List<ReportPrintParameter> { new ReportPrintParameter("Store", "Lisboa") });
+            Assert.Equal(new[] { "Invoice 7", "Invoice 8" }, documents.Select(d => filled[d].Subject));
+            Assert.Equal(new[] { "Dear Ana, from Lisboa.", "Dear Rui, from Lisboa." }, documents.Select(d => filled[d].Content));
         }
     }
 }
