@@ -111,5 +111,28 @@ namespace RalnoRa.Tests
             Assert.Equal("0", row.Customer.KeyId);
             Assert.Equal(50m, row.TotalAmount);
         }
+
+        [Fact]
+        public void UserDefinedChartStoredWithItsSettingsIsListedAndRunsItsReportsQuery()
+        {
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, Description) values (931, 'C01', 'C one'), (932, 'C02', 'C two');");
+            var query = new DynamicReportData { Guid = Guid.NewGuid().ToString(), Name = "Types", Parameters = new List<DynamicReportParameter>(),
+                Query = new ReportQuery { Sql = "select KeyId, Id from XConfigDocumentsTypes where KeyId like 'C0%' order by Id" } };
+            new DynamicReportProvider<DynamicReportData>().Save(query, true);
+            var chart = new DynamicChartData { Name = "Types chart" };
+            chart.SettingsEntity.Argument = "KeyId";
+            chart.SettingsEntity.Value = "Id";
+            chart.SettingsEntity.DynamicReportGuid = query.Guid;
+            Assert.True(new DynamicReportProvider<DynamicChartData>().Save(chart, true) && new ConfigProvider().Save(chart.SettingsEntity));
+
+            Assert.Contains(DynamicReportDelegateProvider.GetDyamicCharts(), c => c.Guid == chart.Guid && c.ExtraData.Contains(query.Guid));
+            var stored = new DynamicReportProvider<DynamicChartData>().Get(chart.Guid);
+            new ConfigProvider().Get(stored.SettingsEntity);
+            var run = new DynamicChart(stored);
+            run.Refresh();
+            var points = run.Series.Single().Values.Cast<DynamicChartReportData>().ToList();
+            Assert.Equal(new object[] { "C01", "C02" }, points.Select(p => p.Argument));
+            Assert.Equal(new object[] { 931, 932 }, points.Select(p => p.Value));
+        }
     }
 }
