@@ -12,17 +12,17 @@ namespace RalnoRa.Business
     /// <summary>
     /// What the scheduled SAF-T task can do with the files it exports: send them by e-mail
     /// through the first public e-mail account of the program's own client, or submit them to the
-    /// tax authority. The program has no submission service, so a submission is never enabled and
-    /// always reports that nothing was submitted.
+    /// tax authority through AutoSendSaft (the tax authority's sendSaft.jar) with the company's tax
+    /// authority user and password (XConfig UsernameAT, PasswordAT).
     /// </summary>
     public class SendSaftHelper
     {
         /// <summary>
-        /// False: nothing in the program submits the file to the tax authority.
+        /// True when the company's tax authority user and password are set.
         /// </summary>
         public bool IsSubmissionEnabled
         {
-            get { return false; }
+            get { return !string.IsNullOrWhiteSpace(GlobalVars.GlobalXConfigBE?.UsernameAT) && !string.IsNullOrEmpty(GlobalVars.GlobalXConfigBE.PasswordAT); }
         }
 
         /// <summary>
@@ -34,12 +34,34 @@ namespace RalnoRa.Business
         }
 
         /// <summary>
-        /// Reports that the file of the month was not submitted, with the reason.
+        /// Submits the file of the month through AutoSendSaft: a success when the tax authority
+        /// answers 200, else its error messages.
         /// </summary>
         public FunctionResponse SubmitSaft(string year, string month, string path)
         {
             var response = new FunctionResponse(false);
-            response.AppendError(string.Format("SAF-T {0}/{1} ({2}) was not submitted: no submission service is available.", month, year, path));
+            if (!IsSubmissionEnabled)
+            {
+                response.AppendError(string.Format("SAF-T {0}/{1} ({2}) was not submitted: no tax authority user is set.", month, year, path));
+                return response;
+            }
+
+            string user = GlobalVars.GlobalXConfigBE.UsernameAT.Trim();
+            EventHandler<AutoSaftResponseArgs> answered = (sender, args) =>
+            {
+                response.Success = args.ResponseCode == 200;
+                if (!response.Success)
+                    response.AppendError(args.MessageList ?? new List<string>());
+            };
+            AutoSendSaft.SaftResponse += answered;
+            try
+            {
+                new AutoSendSaft(user, SimpleCrypt.Decrypt(GlobalVars.GlobalXConfigBE.PasswordAT, user)).SendSaft(year, month, path);
+            }
+            finally
+            {
+                AutoSendSaft.SaftResponse -= answered;
+            }
             return response;
         }
 

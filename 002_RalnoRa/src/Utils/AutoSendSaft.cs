@@ -136,6 +136,7 @@ namespace RalnoRa.Utils
                 commandOutput += standardError;
                 proc.WaitForExit();
 
+                Directory.CreateDirectory(Constant.PathLog);
                 File.AppendAllText(Path.Combine(Constant.PathLog, "saftOutput.log"), standardOutput);
                 if (!string.IsNullOrWhiteSpace(standardError)) {
                     File.AppendAllLines(Path.Combine(Constant.PathLog, "saftOutput.log"), new[] {"================================================================"});
