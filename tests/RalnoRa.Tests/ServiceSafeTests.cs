@@ -1,0 +1,38 @@
+using System;
+using System.Linq;
+using RalnoRa.Service.FA;
+using Stubs.AutenticacaoGov;
+using Xunit;
+
+namespace RalnoRa.Tests
+{
+    /// <summary>
+    /// The SAFE signature account read from a signed-in citizen's attributes (J29) through the program's own
+    /// Autenticacao.gov client, FAutenticacaoClient, against the stand-in stubs/AutenticacaoGov on the port the
+    /// App.config names (the steps SafeConfigViewModel takes once the sign-in gave its access token).
+    /// </summary>
+    public class ServiceSafeTests
+    {
+        [Fact]
+        public void TheAccountOfASignedInCitizenIsReadWithItsTokenDatesAndAnotherTokenGetsNoAttributes()
+        {
+            using (var service = new AutenticacaoGov("oauth-token", "12345678", "Ana", "Silva", "500000000", 47480))
+            {
+                service.Start();
+                var client = new FAutenticacaoClient();
+
+                Assert.Null(client.GetAttributeManagerCredentials("another-token").Result);
+
+                var credentials = client.GetAttributeManagerCredentials("oauth-token").Result;
+                var attributes = client.GetAttributes(credentials.Token, credentials.AuthenticationContext).Result;
+                Assert.Equal("12345678", attributes.Single(a => a.Name.EndsWith("/NIC")).Value);
+
+                var account = client.ExtractSafeAccountFromAttributes(attributes);
+                Assert.True(account.Success, account.GetErrorMessage());
+                Assert.InRange(account.ResponseData.AccessTokenExpirationDate, DateTime.UtcNow.AddMinutes(59), DateTime.UtcNow.AddMinutes(61));
+                Assert.InRange(account.ResponseData.RefreshTokenExpirationDate, DateTime.UtcNow.AddDays(29.9), DateTime.UtcNow.AddDays(30.1));
+                Assert.True(account.ResponseData.AccountExpirationDate > DateTime.UtcNow.AddDays(360));
+            }
+        }
+    }
+}
