@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using RalnoRa.Service.FA;
 using Stubs.AutenticacaoGov;
 using Xunit;
@@ -14,17 +15,17 @@ namespace RalnoRa.Tests
     public class ServiceSafeTests
     {
         [Fact]
-        public void TheAccountOfASignedInCitizenIsReadWithItsTokenDatesAndAnotherTokenGetsNoAttributes()
+        public async Task TheAccountOfASignedInCitizenIsReadWithItsTokenDatesAndAnotherTokenGetsNoAttributes()
         {
             using (var service = new AutenticacaoGov("oauth-token", "12345678", "Ana", "Silva", "500000000", 47480))
             {
                 service.Start();
                 var client = new FAutenticacaoClient();
 
-                Assert.Null(client.GetAttributeManagerCredentials("another-token").Result);
+                Assert.Null(await client.GetAttributeManagerCredentials("another-token"));
 
-                var credentials = client.GetAttributeManagerCredentials("oauth-token").Result;
-                var attributes = client.GetAttributes(credentials.Token, credentials.AuthenticationContext).Result;
+                var credentials = await client.GetAttributeManagerCredentials("oauth-token");
+                var attributes = await client.GetAttributes(credentials.Token, credentials.AuthenticationContext);
                 Assert.Equal("12345678", attributes.Single(a => a.Name.EndsWith("/NIC")).Value);
 
                 var account = client.ExtractSafeAccountFromAttributes(attributes);
