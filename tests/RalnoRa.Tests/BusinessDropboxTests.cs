@@ -64,6 +64,8 @@ namespace RalnoRa.Tests
             Assert.StartsWith("backupXD", uploaded);
 
             Assert.True(queries.Delete(query));
+            // restored as by a program started afresh, which has made no backup yet
+            GlobalVars.GlobalBackupSchedule = null;
             var manager = new DropboxBackupManager();
             Assert.Equal(new[] { uploaded }, manager.ListBackupsAsync().Result);
             Assert.True(manager.RestoreAsync(uploaded).Result);

@@ -761,6 +761,15 @@ namespace RalnoRa.Utils
 
                     //------------------------------
                     //-SAVE Backup restaured date-
+                    // A program that has made no backup yet has no schedule: start one as the backup does,
+                    // or the restored database would be dropped by the catch below.
+                    if (GlobalVars.GlobalBackupSchedule == null)
+                        GlobalVars.GlobalBackupSchedule = new BackupSchedule()
+                        {
+                            BackupList = new List<DateTime>(),
+                            RestoreList = new List<DateTime>(),
+                            NextBackup = DateTime.Now
+                        };
                     GlobalVars.GlobalBackupSchedule.RestoreList.Add(DateTime.Now);
 
                     var json = JsonConvert.SerializeObject(GlobalVars.GlobalBackupSchedule);
