@@ -111,7 +111,9 @@ namespace Stubs.DropboxService
                                 return;
                             }
                             byte[] content = File.ReadAllBytes(local);
-                            response.Headers["Dropbox-API-Result"] = Metadata(path, local).ToString(Formatting.None);
+                            // a header is ASCII: other characters go as \uXXXX escapes, as in Dropbox-API-Arg
+                            response.Headers["Dropbox-API-Result"] = JsonConvert.SerializeObject(Metadata(path, local),
+                                new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii });
                             response.ContentType = "application/octet-stream";
                             response.ContentLength64 = content.Length;
                             response.OutputStream.Write(content, 0, content.Length);
