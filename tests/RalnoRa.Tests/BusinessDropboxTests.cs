@@ -36,16 +36,16 @@ namespace RalnoRa.Tests
             _service.Dispose();
             IniFile.TerminalConfiguration.BackupPath = _previousBackupPath;
             Constant.IniFile = _previousIni;
+            // a restore asks the next start to check the database
             IniFile.CheckDatabase = IniFile.VerifyDatabase = "OFF";
             Directory.Delete(_folder, true);
         }
 
-        private static DropboxBackupConfig Connect(string token)
+        private static void Connect(string token)
         {
             var config = new DropboxBackupConfig { AccessToken = token, BackupEveryNDays = 1, LastBackup = DateTime.Now.AddDays(-2) };
             config.ApiUrl = config.ContentUrl = "http://127.0.0.1:47450/2/";
             Assert.True(new ConfigProvider().Save(config));
-            return config;
         }
 
         [Fact]
