@@ -91,6 +91,10 @@ namespace RalnoRa.Start
                 new RalnoRa.CloudSync.BulkUpdateService().Start();
             }
 
+            // With a Dropbox account connected, the backup is made when it is due and timed for the next one;
+            // with no screen to ask, a backup that asks for confirmation is confirmed.
+            RalnoRa.Business.DropboxBackupManager.CheckAndBackupToDropbox(() => true);
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
