@@ -95,6 +95,22 @@ namespace RalnoRa.Start
             // with no screen to ask, a backup that asks for confirmation is confirmed.
             RalnoRa.Business.DropboxBackupManager.CheckAndBackupToDropbox(() => true);
 
+            // With the loyalty service set up, the movements it missed are sent again on a timer.
+            var qero = new RalnoRa.Entities.QeroSettings();
+            if (new ConfigProvider().Get(qero))
+            {
+                GlobalVars.GlobalQeroSettings = qero;
+                _qeroContingency = new RalnoRa.Business.QeroContingencyService();
+                _qeroContingency.Start();
+            }
+
+            // The stored tasks (price and tax updates on their dates) run on the task manager's timer;
+            // the screen that ran each due task is missing, so it is run here.
+            GlobalVars.ShowAppTaskExecuteDialogRequest -= RunAppTask;
+            GlobalVars.ShowAppTaskExecuteDialogRequest += RunAppTask;
+            _appTasks = new AppTaskManager { Tasks = new AppTaskProvider().GetAll().FindAll(t => t != null) };
+            _appTasks.Start();
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
@@ -107,7 +123,15 @@ namespace RalnoRa.Start
             }
         }
 
+        private static void RunAppTask(object sender, AppTaskExecuteEventArgs e)
+        {
+            try { e.AppTask.Execute(null); }
+            catch (Exception ex) { e.Error = ex; }
+        }
+
         private static DataSyncService _dataSync;
+        private static RalnoRa.Business.QeroContingencyService _qeroContingency;
+        private static AppTaskManager _appTasks;
         private static RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager _cloud;
 
         static partial void StopServices()
@@ -122,6 +146,10 @@ namespace RalnoRa.Start
             }
             if (_dataSync != null)
                 _dataSync.Stop();
+            if (_qeroContingency != null)
+                _qeroContingency.Stop();
+            if (_appTasks != null)
+                _appTasks.Stop();
         }
     }
 }
