@@ -28,6 +28,9 @@ namespace RalnoRa.Tests
             Assert.True(new ItemProvider(_db).Save(new ItemBE { KeyId = key, Description = "Bolo", StockControl = true }, true));
             var item = new ItemProvider(_db).Get(key);
             Assert.Equal("Bolo", item.Description);
+            // an item keeps the Guid and SyncGuid it was stored with
+            var again = new ItemProvider(_db).Get(key);
+            Assert.Equal(new[] { item.Guid, item.SyncGuid }, new[] { again.Guid, again.SyncGuid });
 
             var stock = new ItemStockProvider(_db);
             Func<decimal, SalesDocumentDetail> line = q => new SalesDocumentDetail

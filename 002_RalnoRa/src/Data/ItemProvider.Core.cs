@@ -38,7 +38,7 @@ namespace RalnoRa.Data {
             "QuantityFromBalance", "Remote1", "Remote2", "Remote3", "Remote4", "Remote5", "ReplacementItem",
             "RequiresQuantity", "RetailPrice1", "RetailPrice2", "RetailPrice3", "RetailPrice4", "RetailPrice5",
             "SaleComission", "SecondIntervalPriceLine", "SecondIntervalTime", "ServiceTxAuto", "ShortName1",
-            "ShortName2", "ShortName3", "ShortName4", "ShortName5", "ShowComplements", "StockControl", "Tax1", "Tax2",
+            "ShortName2", "ShortName3", "ShortName4", "ShortName5", "ShowComplements", "StockControl", "SyncGuid", "Tax1", "Tax2",
             "Tax3", "Tax4", "Tax5", "TaxOverProfit", "ThumbId", "UnavailableUntil", "UnitOfSale", "Video",
             "VisibleOnAutoPLU", "VisibleOnDelivery", "VisibleOnFamiN", "VisibleOnFamiX", "VisibleOnMobile",
             "WarningStock"
@@ -75,9 +75,12 @@ namespace RalnoRa.Data {
         }
 
         public bool Save(ItemBE item, bool isNew) {
-            // the item keeps one Guid (the readers take it from the row; settings such as the model item name it)
+            // the item keeps one Guid and one SyncGuid (the readers take them from the row; settings such as the
+            // model item and the cloud sync name it by them)
             if (item.Guid == Guid.Empty)
                 item.Guid = Guid.NewGuid();
+            if (item.SyncGuid == Guid.Empty)
+                item.SyncGuid = Guid.NewGuid();
             // a new row leaves out the unset (null) fields, so the not-null text columns take their defaults
             var columns = SaveColumns.Where(c => _currentDb.ColumnExists("Items", c) && (!isNew || c == "KeyId"
                 || typeof(ItemBE).GetProperty(c, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)?.GetValue(item) != null)).ToList();
