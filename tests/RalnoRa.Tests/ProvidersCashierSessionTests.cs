@@ -86,8 +86,8 @@ namespace RalnoRa.Tests
 
             var session = new CashierAccountSession { CashierAccountId = 7, StartDate = day.AddMinutes(-1), EndDate = day.AddHours(3) };
             Assert.Equal(30m, ledger.GetTotalSalesFromCashierAccountSession(session));
-            Assert.Equal(-20m, ledger.GetTotalMovementsFromCashierAccountSession(session, false));
-            Assert.Equal(80m, ledger.GetTotalMovementsFromCashierAccountSession(session, true));
+            Assert.Equal(-20m, ledger.GetTotalMovementsFromCashierAccountSession(session, true));
+            Assert.Equal(80m, ledger.GetTotalMovementsFromCashierAccountSession(session, false));
         }
     }
 }

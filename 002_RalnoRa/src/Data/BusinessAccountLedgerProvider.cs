@@ -102,13 +102,13 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// The manual movements of the session (money in, money out, depletions) and, with
-        /// includeOpening, the opening amount.
+        /// The manual movements of the session (money in, money out, depletions) and the opening
+        /// amount, unless hideOpening (the terminal hides it; the closing report leaves it out too).
         /// </summary>
-        public decimal GetTotalMovementsFromCashierAccountSession(CashierAccountSession session, bool includeOpening)
+        public decimal GetTotalMovementsFromCashierAccountSession(CashierAccountSession session, bool hideOpening)
         {
             var types = new List<int> { (int)CashierMovementType.Inlet, (int)CashierMovementType.Outlet, (int)CashierMovementType.Depletion };
-            if (includeOpening)
+            if (!hideOpening)
                 types.Add((int)CashierMovementType.Opening);
             return SumInSession(session, "MovementType IN (" + string.Join(", ", types) + ")");
         }
