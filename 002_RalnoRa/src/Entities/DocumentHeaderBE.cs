@@ -76,6 +76,7 @@ namespace RalnoRa.Entities
             this.InvoiceType = transaction.InvoiceType;
             this.ATCUD = transaction.ATCUD;
             this.CreationDate = transaction.CreateDate;
+            this.CloseDate = transaction.CreateDate; // a saved document is closed on its date, which the reports read
             this.Deleted = transaction.Deleted;
             this.Total = transaction.TotalAmount;
             this.PaidAmount = transaction.PaidAmount;
