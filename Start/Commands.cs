@@ -116,15 +116,9 @@ namespace RalnoRa.Start
                 return;
             }
             Console.WriteLine(report.Title);
-            if (report is ChartReport || report is ChartTableReport)
+            if (report is ChartReport)
             {
-                var series = report is ChartReport ? ((ChartReport)report).Series : ((ChartTableReport)report).Series;
-                foreach (var s in series ?? new System.Collections.Generic.List<ChartSeries>())
-                {
-                    Console.WriteLine(s.DisplayName);
-                    foreach (object point in (IEnumerable)s.DataSource ?? s.Values)
-                        Console.WriteLine("  " + Field(point, s.ArgumentDataMember) + "\t" + Field(point, s.ValueDataMember));
-                }
+                PrintSeries(((ChartReport)report).Series);
                 return;
             }
             if (report is PivotReportBase)
@@ -140,6 +134,24 @@ namespace RalnoRa.Start
             Console.WriteLine(string.Join("\t", columns.Select(c => string.IsNullOrEmpty(c.FieldCaption) ? c.FieldName : c.FieldCaption)));
             foreach (object row in report.Values)
                 Console.WriteLine(string.Join("\t", columns.Select(c => Field(row, c.FieldName))));
+            // A chart with a table charts the row the screen selected: here the first.
+            var chartTable = report as ChartTableReport;
+            if (chartTable != null && report.Values.Count > 0)
+            {
+                chartTable.SelectedRow = report.Values[0];
+                chartTable.RefreshChart();
+                PrintSeries(chartTable.Series);
+            }
+        }
+
+        private static void PrintSeries(System.Collections.Generic.List<ChartSeries> series)
+        {
+            foreach (var s in series ?? new System.Collections.Generic.List<ChartSeries>())
+            {
+                Console.WriteLine(s.DisplayName);
+                foreach (object point in (IEnumerable)s.DataSource ?? s.Values)
+                    Console.WriteLine("  " + Field(point, s.ArgumentDataMember) + "\t" + Field(point, s.ValueDataMember));
+            }
         }
 
         /// <summary>reports-for TYPE: the reports the program offers for an entity type (Entity, ItemBE, ...).</summary>
