@@ -69,6 +69,7 @@ namespace RalnoRa.Entities
             this.Number = transaction.Number;
             this.EntityKeyId = transaction.Entity != null ? transaction.Entity.KeyId : null;
             this.CreationDate = transaction.CreateDate;
+            this.ClosedDate = transaction.CreateDate;
             if (transaction.Currency != null)
             {
                 this.CurrencyId = transaction.Currency.Id;

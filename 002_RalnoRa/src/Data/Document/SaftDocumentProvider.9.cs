@@ -290,7 +290,7 @@ namespace RalnoRa.Data.Document {
                             // Lines from the cancelled branch always carry 1 here, because the
                             // query supplies that literal in place of their own column.
                             if (!currentSqlReader.IsDBNull(sDeletedColumn))
-                                dbbelast.Deleted = currentSqlReader.GetBoolean(sDeletedColumn);
+                                dbbelast.Deleted = DbUtil.GetBoolean(_currentDb.DbType, currentSqlReader.GetValue(sDeletedColumn));
 
                             int sOrderNumberColumn = currentSqlReader.GetOrdinal("OrderNumber");
                             if (!currentSqlReader.IsDBNull(sOrderNumberColumn))
