@@ -17,10 +17,8 @@ namespace RalnoRa.Tests
     /// its BlindCashierClosureValidator, on a database of the program's own schema.
     /// </summary>
     [Collection("IniFile")]
-    public class AccountsBlindCloseTests : IDisposable
+    public class AccountsBlindCloseTests : DocsSalesDatabase
     {
-        private readonly string _name = "t_blind_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-        private readonly DbUniversal _db;
         private readonly TerminalProvider _terminals;
         private readonly CashierAccountSessionProvider _sessions;
         private readonly BusinessAccountLedgerProvider _ledger;
@@ -28,16 +26,6 @@ namespace RalnoRa.Tests
 
         public AccountsBlindCloseTests()
         {
-            IniFile.DbType = 1;
-            IniFile.DbServer = "127.0.0.1";
-            IniFile.DbPort = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
-            IniFile.DbUser = "root";
-            IniFile.DbPassword = "";
-            IniFile.DbName = _name;
-            Db.CurrentDatabase = null;
-            Db.Connect();
-            _db = Db.CurrentDatabase;
-            _db.Connection().InitializeDatabase(new LogicUI());
             _terminals = new TerminalProvider(_db);
             _sessions = new CashierAccountSessionProvider(_db);
             _ledger = new BusinessAccountLedgerProvider(_db);
@@ -45,21 +33,6 @@ namespace RalnoRa.Tests
             _sessions.Save(new CashierAccountSession { CashierAccountId = 4, SalesmanId = 1, OpenSalesmanId = 1, IsSessionOwner = true, StartDate = DateTime.Now.AddHours(-1) });
             _ledger.Save(new BusinessAccountLedgerBE { BusinessAccountId = 4, Amount = 50m, BalanceType = BalanceTypes.credit, MovementType = CashierMovementType.Opening, PaymentTypeId = 1, CreationDate = DateTime.Now.AddMinutes(-50) });
             _ledger.Save(new BusinessAccountLedgerBE { BusinessAccountId = 4, Amount = 30m, BalanceType = BalanceTypes.credit, MovementType = CashierMovementType.sales, PaymentTypeId = 1, CreationDate = DateTime.Now.AddMinutes(-40) });
-        }
-
-        public void Dispose()
-        {
-            _db.ExecuteCommand("drop database `" + _name + "`;");
-            _db.Close();
-            Db.CurrentDatabase = null;
-        }
-
-        class LogicUI : ILogicUI
-        {
-            public DemoDataBE GetDemoData()
-            {
-                return new DemoDataBE { BusinessModelDemo = BusinessModel.PT_AT, XDProgram = XDLicence.XDProgram, DemoName = "", DemoNumber = 0 };
-            }
         }
 
         private void SetBlindClose(int remainingTries, bool block)
