@@ -103,7 +103,15 @@ namespace RalnoRa.Start
                     Console.WriteLine("No parameter " + name);
                     return;
                 }
-                SetTyped(parameter, eq < 0 ? "" : pair.Substring(eq + 1));
+                try
+                {
+                    SetTyped(parameter, eq < 0 ? "" : pair.Substring(eq + 1));
+                }
+                catch (FormatException)
+                {
+                    Console.WriteLine("Not a valid value for " + name + " (dates as yyyy-MM-dd): " + (eq < 0 ? "" : pair.Substring(eq + 1)));
+                    return;
+                }
             }
             try
             {

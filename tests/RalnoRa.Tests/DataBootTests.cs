@@ -105,12 +105,14 @@ namespace RalnoRa.Tests
                 Db.ResetSplashCounter += count;
                 try
                 {
-                    Assert.Equal(0, Boot(database, 1, "status", out output));
+                    // a mistyped date of the report command is reported, and the start goes on
+                    Assert.Equal(0, Boot(database, 1, "report IssuedSalesReport InitialDate=2026-13-45", out output));
                 }
                 finally
                 {
                     Db.ResetSplashCounter -= count;
                 }
+                Assert.Contains("Not a valid value for InitialDate (dates as yyyy-MM-dd): 2026-13-45", output);
                 // the structure phase and the run-always steps each reset the counter; a current
                 // database skips the structure phase
                 Assert.True(structureSteps <= 2, output);
