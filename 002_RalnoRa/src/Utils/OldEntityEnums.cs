@@ -980,7 +980,7 @@ namespace RalnoRa.Utils
         /// Other names used by the report library.
         /// </summary>
         Classic = DefaultReport,
-        Report = DefaultReport,
+        Report = DynamicReport,
         DynamicData = DynamicReport,
         Pivot = DynamicPivotReport,
     }
