@@ -135,6 +135,28 @@ namespace RalnoRa.Tests
             var points = run.Series.Single().Values.Cast<DynamicChartReportData>().ToList();
             Assert.Equal(new object[] { "C01", "C02" }, points.Select(p => p.Argument));
             Assert.Equal(new object[] { 931, 932 }, points.Select(p => p.Value));
+
+            // exported and imported into a second database, the chart keeps its settings and draws its series there
+            DbUniversal first = Db.CurrentDatabase, second = new DbUniversal(1, "root", "", "t_rep2_" + Guid.NewGuid().ToString("N").Substring(0, 10),
+                "127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"), "", "");
+            try
+            {
+                second.Connection().InitializeDatabase(new RalnoRa.Start.ConsoleLogicUI());
+                DynamicReportDelegateProvider.InsertDynamicReports(second, ExportDelegates.GetDynamicReports());
+                DynamicReportDelegateProvider.InsertDynamicCharts(second, ExportDelegates.GetDynamicCharts());
+                Db.CurrentDatabase = second;
+                Sql("insert into XConfigDocumentsTypes (Id, KeyId, Description) values (931, 'C01', 'C one'), (932, 'C02', 'C two');");
+                var imported = new DynamicReportProvider<DynamicChartData>().Get(chart.Guid);
+                new ConfigProvider().Get(imported.SettingsEntity);
+                run = new DynamicChart(imported);
+                run.Refresh();
+                Assert.Equal(new object[] { "C01", "C02" }, run.Series.Single().Values.Cast<DynamicChartReportData>().Select(p => p.Argument));
+            }
+            finally
+            {
+                Db.CurrentDatabase = first;
+                first.ExecuteCommand("drop database if exists `" + second.Database + "`;");
+            }
         }
     }
 }

@@ -99,13 +99,14 @@ namespace RalnoRa.GC.Reports.Data
 
         /// <summary>
         /// Writes charts into the given database. ExtraData is turned back into
-        /// DynamicChartSettings. An empty ExtraData leaves SettingsEntity unset, and invalid JSON
-        /// throws before anything is written.
+        /// DynamicChartSettings, stored there through ConfigProvider. An empty ExtraData leaves
+        /// SettingsEntity unset, and invalid JSON throws before anything is written.
         /// </summary>
         public static void InsertDynamicCharts(DbUniversal context, List<DynamicReportBase> reports)
         {
             List<DynamicChartData> datas = new List<DynamicChartData>();
-            ConfigProvider cProvider = new ConfigProvider();
+            List<DynamicChartSettings> settings = new List<DynamicChartSettings>();
+            ConfigProvider cProvider = new ConfigProvider(context);
             foreach (DynamicReportBase report in reports)
             {
                 DynamicChartData data = new DynamicChartData
@@ -121,13 +122,13 @@ namespace RalnoRa.GC.Reports.Data
                 if (!string.IsNullOrEmpty(report.ExtraData))
                 {
                     data.SettingsEntity = JsonConvert.DeserializeObject<DynamicChartSettings>(report.ExtraData);
+                    settings.Add(data.SettingsEntity);
                 }
                 datas.Add(data);
             }
-            // Only the dynamicreport row is written here. Nothing in this method stores
-            // SettingsEntity through ConfigProvider.
             DynamicReportProvider<DynamicChartData> provider = new DynamicReportProvider<DynamicChartData>(context);
             provider.Insert(datas);
+            settings.ForEach(s => cProvider.Save(s));
         }
 
         /// <summary>
