@@ -180,6 +180,10 @@ namespace RalnoRa.Tests
 
             manager.ChangeSessionDate(new DateTime(2026, 3, 15, 22, 0, 0));
             Assert.Equal(new DateTime(2026, 3, 15), Convert.ToDateTime(_db.ExecuteScalarCommand("select session from xddiscoonlinesession where id = 1;")));
+            // the stored settings read back as stored
+            var stored = new RalnoRa.GC.Widgets.Standard.DiscoSessionConfig();
+            Assert.True(new ConfigProvider(_db).Get(stored));
+            Assert.Equal(new object[] { 1, new DateTime(2026, 3, 15, 22, 0, 0) }, new object[] { stored.SqlVersion, stored.SessionDate });
         }
     }
 }

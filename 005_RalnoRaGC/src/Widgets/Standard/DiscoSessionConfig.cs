@@ -35,15 +35,19 @@ namespace RalnoRa.GC.Widgets.Standard
         }
 
         /// <summary>
-        /// Reports only whether the text parses as this type. The parsed values are discarded and
-        /// this instance is not changed. Malformed JSON returns false instead of throwing.
+        /// Copies the parsed values into this instance; false when the text does not parse as this
+        /// type. Malformed JSON returns false instead of throwing.
         /// </summary>
         public bool Deserialize(string objectString)
         {
             try
             {
                 var value = JsonConvert.DeserializeObject<DiscoSessionConfig>(objectString);
-
+                if (value != null)
+                {
+                    SessionDate = value.SessionDate;
+                    SqlVersion = value.SqlVersion;
+                }
                 return value != null;
             }
             catch(Exception _)
