@@ -12,7 +12,7 @@ namespace RalnoRa.GC.Reports
 {
     public class AirMenuTableUrlReport : ReportBase
     {
-        public void AirMenuTableUrl()
+        public AirMenuTableUrlReport()
         {
             _config = new AirMenuConfig();
             // The freshly built config only supplies the Id and SecondaryId keys used to load the
@@ -39,7 +39,7 @@ namespace RalnoRa.GC.Reports
 
         List<AirMenuTableUrl> _tables = new List<AirMenuTableUrl>();
         AirMenuConfig _config = new AirMenuConfig();
-        AmJSONLogin _login = new AmJSONLogin();
+        AmJSONLogin _login;
         public override string Name => Language.Translate(43103);//qr codes
 
         public override IList Values => _tables;

@@ -11,7 +11,8 @@ namespace RalnoRa.Tests
     /// AirMenu: an order of the ordering service read into its table, customer and menu tree (AirMenuOrderMapper), and the
     /// table QR-code report (AirMenuTableUrlReport, through AirMenuAPI) against the stand-in on the port of AirMenuServiceUri.
     /// </summary>
-    public class DeliveryAirMenuTests
+    [Collection("IniFile")]
+    public class DeliveryAirMenuTests : IClassFixture<StartedDatabase>
     {
         [Fact]
         public void AnOrderBecomesADeliveryTableWithItsCustomerAndAMenuMultipliesItsItems()
@@ -45,6 +46,12 @@ namespace RalnoRa.Tests
 
                 report.Login = new AmJSONLogin("casa", "errada");
                 Assert.Throws<AirMenuException>(() => report.Refresh());
+
+                // with no login set, the report reads the stored account
+                RalnoRa.Framework.ConfigHelper.Save("AirMenuConfig", "", new AirMenuConfig { LoginData = new AmJSONLogin("casa", "segredo"), EnterpriseId = "E1", EnterpriseData = new AmJSONEnterprise { divisionCount = 2 } });
+                report = new AirMenuTableUrlReport();
+                report.Refresh();
+                Assert.Equal(new[] { 2, 2 }, new[] { report.FinalTable, report.Values.Count });
             }
         }
     }
