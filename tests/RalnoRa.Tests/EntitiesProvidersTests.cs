@@ -21,7 +21,10 @@ namespace RalnoRa.Tests
         public void CustomerIsSavedReadBackUpdatedAndDeleted()
         {
             var provider = new EntityProvider(_db);
-            var customer = new Entity { KeyId = "C9", EntityType = 1, Name = "Cliente Nove", Vat = "501234560", City = "Porto", LimitCredit = 100m };
+            var types = new EntityTypesProvider(_db);
+            var distributor = new EntityTypes { Id = types.GetNextFreeEntityTypeId(), Description = "Distribuidor" };
+            Assert.True(types.Save(distributor, true));
+            var customer = new Entity { KeyId = "C9", EntityType = 1, Name = "Cliente Nove", Vat = "501234560", City = "Porto", LimitCredit = 100m, Types = new Dictionary<int, EntityTypes> { { distributor.Id, distributor } } };
             provider.Save(customer, true);
             customer.City = "Braga";
             provider.Save(customer, false);
@@ -31,6 +34,8 @@ namespace RalnoRa.Tests
             Assert.Equal("501234560", read.Vat);
             Assert.Equal("Braga", read.City);
             Assert.Equal(100m, read.LimitCredit);
+            Assert.Equal("Distribuidor", Assert.Single(read.Types).Value.Description);
+            Assert.Equal(new[] { distributor.Id }, types.GetDicEntityListTypes()["C9"].Keys.ToArray());
             Assert.True(provider.Delete(read));
             Assert.Null(provider.Get("C9"));
         }

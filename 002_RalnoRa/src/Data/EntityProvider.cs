@@ -9,7 +9,7 @@ using RalnoRa.Utils;
 namespace RalnoRa.Data
 {
     /// <summary>
-    /// Customers, suppliers and other entities (table Entities), with their addresses.
+    /// Customers, suppliers and other entities (table Entities), with their addresses and their types (table EntitiesTypes).
     /// </summary>
     public class EntityProvider
     {
@@ -48,6 +48,8 @@ namespace RalnoRa.Data
                 return null;
             var entity = DataRowMapper.Fill(new Entity(), row);
             entity.AddressList = new EntityAddressProvider(_currentDb).GetAllByCustomer(keyId) ?? new List<EntityAddress>();
+            entity.Types = _currentDb.GetDataTable("SELECT DISTINCT EntityTypes.Id FROM EntitiesTypes INNER JOIN EntityTypes ON EntityTypes.Id = EntitiesTypes.EntityTypeId WHERE EntitiesTypes.EntityKeyId = @p_keyId;",
+                _currentDb.CreateParameter("@p_keyId", keyId)).Rows.Cast<DataRow>().Select(r => new EntityTypesProvider(_currentDb).Get(Convert.ToInt32(r[0]))).ToDictionary(t => t.Id);
             return entity;
         }
 
@@ -96,6 +98,12 @@ namespace RalnoRa.Data
         {
             var columns = Columns.Where(c => _currentDb.ColumnExists("Entities", c)).ToList();
             DataRowMapper.Save(_currentDb, "Entities", entity, columns, new[] { "KeyId" }, isNew);
+            if (entity.Types != null)
+            {
+                _currentDb.ExecuteCommand("DELETE FROM EntitiesTypes WHERE EntityKeyId = @p_keyId;", _currentDb.CreateParameter("@p_keyId", entity.KeyId));
+                foreach (int typeId in entity.Types.Keys)
+                    _currentDb.ExecuteCommand("INSERT INTO EntitiesTypes (EntityKeyId, EntityTypeId) VALUES (@p_keyId, @p_typeId);", _currentDb.CreateParameter("@p_keyId", entity.KeyId), _currentDb.CreateParameter("@p_typeId", typeId));
+            }
             entity.IsNew = false;
         }
 
