@@ -114,17 +114,17 @@ namespace RalnoRa.Tests
         {
             var provider = new RMAProvider(_db);
             var order = Guid.NewGuid();
-            var rma = new RMA { Guid = Guid.NewGuid(), RmaId = "RMA-1", EquipmentId = 1, ComponentKeyId = "C1", Quantity = 2, Date = new DateTime(2026, 4, 1), Observations = "broken", WarrantyValid = true, ServiceOrderGuid = order, Status = "Open", SupplierKey = "0" };
+            var rma = new RMA { Guid = Guid.NewGuid(), RmaId = provider.GetNextFreeKeyId(), EquipmentId = 1, ComponentKeyId = "C1", Quantity = 2, Date = new DateTime(2026, 4, 1), Observations = "broken", WarrantyValid = true, ServiceOrderGuid = order, Status = "Open", SupplierKey = "0" };
             Assert.True(provider.Save(rma, true));
             rma.Status = "Sent";
             Assert.True(provider.Save(rma, false));
 
-            var read = provider.Get("RMA-1");
+            var read = provider.Get("1");
             Assert.Equal("Sent", read.Status);
             Assert.Equal(2, read.Quantity);
             Assert.True(read.WarrantyValid);
             Assert.True(provider.DeleteFromServiceOrder(order));
-            Assert.Null(provider.Get("RMA-1"));
+            Assert.Null(provider.Get("1"));
         }
 
         [Fact]

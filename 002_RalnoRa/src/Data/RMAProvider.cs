@@ -440,8 +440,8 @@ namespace RalnoRa.Data
             try
             {
                 // RmaId is text, so it is cast to an integer before MAX; otherwise "9" would rank
-                // above "10". On an empty table MAX is NULL and the sum stays NULL.
-                string sql = " Select Max(" + DbUtil.CastToInt(_currentDb.DbType, "RmaId", 0) + ") + 1 as Counter From rma;";
+                // above "10". On an empty table MAX is NULL and the first number is 1.
+                string sql = " Select ifnull(Max(" + DbUtil.CastToInt(_currentDb.DbType, "RmaId", 0) + ") + 1, 1) as Counter From rma;";
 
                 // This reads from the current global database, not from _currentDb.
                 return Db.CurrentDatabase.GetDataRow(sql)[0].ToString();
