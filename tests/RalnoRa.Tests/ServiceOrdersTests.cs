@@ -95,6 +95,7 @@ namespace RalnoRa.Tests
             Assert.True(provider.Save(read, false));
             Assert.Equal("CABLE", provider.Get(intervention.Guid.ToString()).Details[0].ItemKeyId);
             Assert.Equal(intervention.OpeningTime.AddMinutes(90), Assert.Single(read.HoursLog).ClosureTime);
+            Assert.Equal(TimeSpan.FromMinutes(90), provider.InterventionHoursTotal(intervention.Guid));
             Assert.Contains(provider.GetAll(), i => i.Guid == intervention.Guid && i.Id == id);
         }
 

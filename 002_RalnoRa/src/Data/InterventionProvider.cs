@@ -1420,13 +1420,13 @@ namespace RalnoRa.Data
             DbParameter[] parameters = new DbParameter[1];
             try
             {
-                // SUM over TIMEDIFF adds up the time values in their numeric hhmmss form, not in
-                // seconds, before SEC_TO_TIME converts the total. Entries without a ClosureTime
-                // are ignored, and no entries give a null, which yields TimeSpan.Zero.
+                // The entries' durations are summed in seconds, which SEC_TO_TIME turns into a time.
+                // Entries without a ClosureTime are ignored, and no entries give a null, which
+                // yields TimeSpan.Zero.
                 string queryInterventions = @"
                     Select SEC_TO_TIME(secondsdiffs.seconds) as TimeDiff
                     from(
-                      SELECT  SUM( TIMEDIFF(ClosureTime,OpeningTime) ) as seconds 
+                      SELECT  SUM( TIME_TO_SEC(TIMEDIFF(ClosureTime,OpeningTime)) ) as seconds 
                       from interventionhourslog
                       where ClosureTime IS NOT NULL and interventionGuid = @p_interventionGuid
                     ) as secondsdiffs ;";
