@@ -64,6 +64,8 @@ namespace RalnoRa.Tests
             Assert.True(stored.RemittanceAccount);
             Assert.Equal(2, stored.LocalInstrumentCode);
             Assert.Null(provider.Get("C7", BankAccountType.Account));
+            Assert.True(Assert.Single(provider.GetAll("C7", BankAccountType.Entity)).RemittanceAccount);
+            Assert.Equal("C7", Assert.Single(provider.GetAll(BankAccountType.Entity)).EntityKeyId);
 
             account.Description = "Other";
             provider.Save(account, false);

@@ -261,13 +261,10 @@ namespace RalnoRa.Data
                     if (!row.IsNull("BankName")) { entity.BankName = row["BankName"].ToString(); }
                     if (!row.IsNull("SwiftCode")) { entity.SwiftCode = row["SwiftCode"].ToString(); }
                     if (!row.IsNull("Password")) { entity.Password = row["Password"].ToString(); }
-                    // This overload converts through ToString. Convert.ToBoolean on a string
-                    // accepts only "True" or "False" in any case, so a column stored as 0/1 would
-                    // throw here while the other Get methods would accept it.
-                    if (!row.IsNull("RemittanceAccount")) { entity.RemittanceAccount = Convert.ToBoolean(row["RemittanceAccount"].ToString()); }
+                    if (!row.IsNull("RemittanceAccount")) { entity.RemittanceAccount = Convert.ToBoolean(row["RemittanceAccount"]); }
                     if (!row.IsNull("Suffix")) { entity.Suffix = Convert.ToInt32(row["Suffix"].ToString()); }
                     if (!row.IsNull("SuffixStandard58")) { entity.SuffixStandard58 = Convert.ToInt32(row["SuffixStandard58"].ToString()); }
-                    if (!row.IsNull("DefaultPayments")) { entity.DefaultPayments = Convert.ToBoolean(row["DefaultPayments"].ToString()); }
+                    if (!row.IsNull("DefaultPayments")) { entity.DefaultPayments = Convert.ToBoolean(row["DefaultPayments"]); }
                     if (!row.IsNull("LocalInstrumentCode")) { entity.LocalInstrumentCode = Convert.ToInt32(row["LocalInstrumentCode"].ToString()); }
                     if (!row.IsNull("Holder")) { entity.Holder = row["Holder"].ToString(); }
 
@@ -325,12 +322,10 @@ namespace RalnoRa.Data
                     if (!row.IsNull("BankName")) { entity.BankName = row["BankName"].ToString(); }
                     if (!row.IsNull("SwiftCode")) { entity.SwiftCode = row["SwiftCode"].ToString(); }
                     if (!row.IsNull("Password")) { entity.Password = row["Password"].ToString(); }
-                    // Same string-based boolean conversion as in GetAll(entityKeyId, type); a 0/1
-                    // value would throw here.
-                    if (!row.IsNull("RemittanceAccount")) { entity.RemittanceAccount = Convert.ToBoolean(row["RemittanceAccount"].ToString()); }
+                    if (!row.IsNull("RemittanceAccount")) { entity.RemittanceAccount = Convert.ToBoolean(row["RemittanceAccount"]); }
                     if (!row.IsNull("Suffix")) { entity.Suffix = Convert.ToInt32(row["Suffix"].ToString()); }
                     if (!row.IsNull("SuffixStandard58")) { entity.SuffixStandard58 = Convert.ToInt32(row["SuffixStandard58"].ToString()); }
-                    if (!row.IsNull("DefaultPayments")) { entity.DefaultPayments = Convert.ToBoolean(row["DefaultPayments"].ToString()); }
+                    if (!row.IsNull("DefaultPayments")) { entity.DefaultPayments = Convert.ToBoolean(row["DefaultPayments"]); }
                     if (!row.IsNull("LocalInstrumentCode")) { entity.LocalInstrumentCode = Convert.ToInt32(row["LocalInstrumentCode"].ToString()); }
                     if (!row.IsNull("Holder")) { entity.Holder = row["Holder"].ToString(); }
 
