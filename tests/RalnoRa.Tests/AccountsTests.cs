@@ -77,7 +77,11 @@ namespace RalnoRa.Tests
         public void DigitalArchiveKeepsItsContentInTheDatabase()
         {
             var provider = new DigitalArchiveProvider(_db);
-            var file = new DigitalArchive { Guid = Guid.NewGuid(), Name = "scan", Extension = ".pdf", Path = "/Entities", CreationDate = new DateTime(2026, 3, 1), LastChange = new DateTime(2026, 3, 1), LastUserChange = new DateTime(2026, 3, 1), CreationUserId = 1, Content = new byte[] { 1, 2, 3, 250 } };
+            var folders = new DigitalArchiveDirectoryProvider(_db);
+            var folder = folders.CreateFolderWithParent<Entity>("Customer C7", null, "C7");
+            var subfolder = folders.CreateFolderWithParent<Entity>("Contracts", folder, "C7");
+            provider.Save(new DigitalArchive { Guid = Guid.NewGuid(), Name = "contract", Extension = ".pdf", Path = subfolder.Path, HashTag = "", CreationDate = new DateTime(2026, 3, 1), LastChange = new DateTime(2026, 3, 1), LastUserChange = new DateTime(2026, 3, 1), CreationUserId = 1, Content = new byte[] { 9 } }, true);
+            var file = new DigitalArchive { Guid = Guid.NewGuid(), Name = "scan", Extension = ".pdf", Path = folder.Path, HashTag = "", CreationDate = new DateTime(2026, 3, 1), LastChange = new DateTime(2026, 3, 1), LastUserChange = new DateTime(2026, 3, 1), CreationUserId = 1, Content = new byte[] { 1, 2, 3, 250 } };
             provider.Save(file, true);
 
             var stored = provider.Get(file.Guid);
@@ -85,6 +89,7 @@ namespace RalnoRa.Tests
             Assert.Null(stored.Content);
             provider.FillContent(ref stored);
             Assert.Equal(new byte[] { 1, 2, 3, 250 }, stored.Content);
+            Assert.Equal(new[] { "contract", "scan" }, provider.GetAllFilesFromFolderAndSubfolders(typeof(Entity), 1, 0, "C7", "").Select(f => f.Name).OrderBy(n => n).ToArray());
             Assert.Null(provider.Get(Guid.NewGuid()));
         }
 

@@ -841,7 +841,7 @@ namespace RalnoRa.Data
                 var dt = Db.CurrentDatabase.GetDataTable(@" select DigitalArchive.Name as Name, DigitalArchive.Guid as Guid, Resources.Content as Content, DigitalArchive.HashTag as HashTag, DigitalArchive.ExternalReferences as ExternalReferences, DigitalArchive.Extension as Extension from DigitalArchive
                                 inner join DigitalArchiveDirectory
                                 on DigitalArchiveDirectory.Path = DigitalArchive.Path
-                                inner join Resources
+                                inner join DatabaseResources as Resources
                                 on Resources.Id = DigitalArchive.Guid
                                 left join assetsgrouppermissions
                                 on assetsgrouppermissions.GroupId = @p_groupId and assetsgrouppermissions.Guid = digitalarchivedirectory.FolderIdentifier
