@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RalnoRa.CloudSync;
 using RalnoRa.Data;
+using RalnoRa.Entities;
 using Xunit;
 
 namespace RalnoRa.Tests
@@ -41,10 +42,19 @@ namespace RalnoRa.Tests
 
                 new CloudEntitiesSyncProvider(_db).MarkEntitiesForSyncBetweenDates(DateTime.Today, DateTime.Today, new List<ICloudTableConfigProvider> { provider });
                 Assert.Equal(Tuple.Create(0, rows), provider.GetCloudSyncStatus(_db));
+
+                // Config and XConfigCurrency are synced tables too (the stamp of MySqlInit202013).
+                Assert.True(new ConfigProvider(_db).Save(new XConfigMisc(), true));
+                foreach (var other in new ICloudTableConfigProvider[] { new ConfigCloudTableConfigProvider(), new DocumentCurrencyCloudTableConfigProvider() })
+                {
+                    var pending = new CloudSyncTableConfigManager(other).Fill();
+                    Assert.True(other.UpdateCloudSyncStamp(pending, pending.Values[0], _db));
+                    Assert.Equal(pending.Values.Count - 1, new CloudSyncTableConfigManager(other).Fill().Values.Count);
+                }
             }
             finally
             {
-                _db.ExecuteCommand("delete from xconfigpaymenttypes where Id in (901, 902);");
+                _db.ExecuteCommand("delete from xconfigpaymenttypes where Id in (901, 902); delete from config where Id = 'XConfigMisc';");
             }
         }
     }

@@ -37,6 +37,8 @@ namespace RalnoRa.Data
             AddDatabaseColumn( new DbDateTime( "Xconfigtaxestypes", "SyncStamp", true ) );
             AddDatabaseColumn( new DbDateTime( "Xconfigtaxestypes", "CloudSyncStamp", true ) );
             AddDatabaseColumn( new DbDateTime( "Xconfigpaymenttypes", "CloudSyncStamp", true ) );
+            AddDatabaseColumn( new DbDateTime( "Config", "CloudSyncStamp", true ) );
+            AddDatabaseColumn( new DbDateTime( "Xconfigcurrency", "CloudSyncStamp", true ) );
 
             AddDatabaseColumn( new DbVarchar( "Users", "Guid", 50, true ) );
             AddDatabaseColumn( new DbVarchar( "DeliveryStatus", "Type", 255, true ) );
