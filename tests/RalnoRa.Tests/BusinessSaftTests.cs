@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using RalnoRa.Business.SAFT;
 using RalnoRa.Utils;
 using Xunit;
@@ -11,25 +12,36 @@ namespace RalnoRa.Tests
 {
     /// <summary>
     /// SAF-T (PT) export to a file (J26) through SaftExportationManager and SaftDocumentProvider on the
-    /// program's own schema, made the current database by the widgets' fixture.
+    /// program's own schema, with sales entered through SalesDocumentManager.
     /// </summary>
-    [Collection("Widgets")]
-    public class BusinessSaftTests
+    [Collection("IniFile")]
+    public class BusinessSaftTests : DocsSalesDatabase
     {
+        private static readonly XNamespace Ns = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01";
+
         [Fact]
         public void ExportOfAPeriodWritesAValidAuditFile()
         {
+            for (int quantity = 1; quantity <= 3; quantity++)
+                Assert.True(NewSale(quantity).Save());
+            var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             string directory = Path.Combine(Path.GetTempPath(), "saft_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
             try
             {
                 var manager = new SaftExportationManager(false, SaftPTVersion.Version_1_04, false, null,
-                    new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), directory, "999999990");
+                    month, month.AddMonths(1).AddDays(-1), directory, "999999990");
                 var messages = new List<string>();
 
                 Assert.True(manager.Export("0000", "saft.xml", messages, false), string.Join("\n", messages));
                 Assert.Empty(messages);
                 Assert.True(manager.ValidateSAFT("saft.xml"));
+
+                var file = XDocument.Load(Path.Combine(directory, "saft.xml")).Root;
+                var invoices = file.Element(Ns + "SourceDocuments").Element(Ns + "SalesInvoices");
+                Assert.Equal("3", invoices.Element(Ns + "NumberOfEntries").Value);
+                Assert.Equal(new[] { "1", "2", "3" }, invoices.Elements(Ns + "Invoice").Select(x => x.Element(Ns + "Line").Element(Ns + "Quantity").Value).OrderBy(q => q));
+                Assert.Equal("B1", file.Element(Ns + "MasterFiles").Element(Ns + "Product").Element(Ns + "ProductCode").Value);
             }
             finally
             {

@@ -482,7 +482,7 @@ namespace RalnoRa.Data.Document
                             if (!reader1.IsDBNull(PaymentType)) be.PaymentType = reader1.GetInt32(PaymentType);
 
                             var Deleted = reader1.GetOrdinal("Deleted");
-                            if (!reader1.IsDBNull(Deleted)) be.Deleted = reader1.GetBoolean(Deleted);
+                            if (!reader1.IsDBNull(Deleted)) be.Deleted = DbUtil.GetBoolean(_currentDb.DbType, reader1.GetValue(Deleted));
 
                             var OrderNumber = reader1.GetOrdinal("OrderNumber");
                             if (!reader1.IsDBNull(OrderNumber)) be.OrderNumber = reader1.GetInt32(OrderNumber);
