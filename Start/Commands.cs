@@ -42,7 +42,18 @@ namespace RalnoRa.Start
                 return;
             }
             FileChooserDispatcher.SetDispatcherClient(new ConsoleFileChooser(words[1]));
-            var document = new UblImporters().Import();
+            RalnoRa.Business.Document.ImportedDocumentInfo document;
+            try
+            {
+                document = new UblImporters().Import();
+            }
+            catch (InvalidOperationException ex)
+            {
+                // Not a UBL invoice: the serializer names the root it did not expect.
+                Log.Write(ex);
+                Console.WriteLine("Import failed: " + ex.Message + (ex.InnerException != null ? " " + ex.InnerException.Message : ""));
+                return;
+            }
             Console.WriteLine("Document " + document.DocumentNumber + " of " + document.CreationDate.ToString("yyyy-MM-dd") + ", due " + document.DueDate.ToString("yyyy-MM-dd"));
             Console.WriteLine("Supplier: " + (document.Entity == null ? "none with this VAT number" : document.Entity.KeyId + " " + document.Entity.Name));
             foreach (var line in document.Details)

@@ -51,7 +51,8 @@ namespace RalnoRa.Tests
     public class DataBootTests
     {
 
-        private static int Boot(string database, int terminal, string command, out string output)
+        /// <summary>Runs the command given; several commands, one a line, are typed on standard input.</summary>
+        internal static int Boot(string database, int terminal, string command, out string output)
         {
             string ini = Path.Combine(Path.GetTempPath(), database + ".ini");
             File.WriteAllLines(ini, new[] {
@@ -60,16 +61,19 @@ namespace RalnoRa.Tests
             });
             string previous = Constant.IniFile;
             TextWriter oldOut = Console.Out, oldErr = Console.Error;
+            TextReader oldIn = Console.In;
             StringWriter captured = new StringWriter();
             try
             {
                 Constant.IniFile = ini;
                 Console.SetOut(captured);
                 Console.SetError(captured);
-                return RalnoRa.Start.Program.Run(new[] { command });
+                Console.SetIn(new StringReader(command));
+                return RalnoRa.Start.Program.Run(command.Contains("\n") ? new string[0] : new[] { command });
             }
             finally
             {
+                Console.SetIn(oldIn);
                 Console.SetOut(oldOut);
                 Console.SetError(oldErr);
                 Constant.IniFile = previous;

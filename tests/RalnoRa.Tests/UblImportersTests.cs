@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using RalnoRa.Business.Document;
+using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.Interfaces;
@@ -74,6 +75,26 @@ namespace RalnoRa.Tests
 
             Assert.Null(doc.Entity);
             Assert.Equal(2, doc.Details.Count);
+        }
+
+        [Fact]
+        public void TheStartsImportOfAFileThatIsNotUblSaysWhyAndTheNextCommandRuns()
+        {
+            string database = "t_ubl_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            var path = Path.Combine(Path.GetTempPath(), database + ".xml");
+            File.WriteAllText(path, "<Encomenda><Numero>1</Numero></Encomenda>");
+            try
+            {
+                string output;
+                Assert.Equal(0, DataBootTests.Boot(database, 1, "import " + path + "\nstatus\n", out output));
+                Assert.Contains("<Encomenda xmlns=''> was not expected", output);
+                Assert.Contains("Terminal: 1", output);
+            }
+            finally
+            {
+                File.Delete(path);
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + database + "`;");
+            }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace RalnoRa.Utils
             using (System.IO.Stream reader = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
             {
                 var xmlDoc = serializer.Deserialize(reader) as UBL_jallaNor.InvoiceType;
-                // Deserialization returns null for a root of another type, and the member chains
+                // Deserialization throws for a root of another type, and the member chains
                 // below throw if the supplier party, due date or an item identification is absent.
                 var accountingSupllierParty = xmlDoc.AccountingSupplierParty.Party;
 
