@@ -13,26 +13,6 @@ namespace RalnoRa.Start
 {
     public static partial class Program
     {
-        static partial void RunMoreCommand(string command, string[] words, ref bool handled)
-        {
-            handled = true;
-            switch (command)
-            {
-                case "report":
-                    RunReport(words);
-                    break;
-                case "reports-for":
-                    ReportsFor(words);
-                    break;
-                case "import":
-                    Import(words);
-                    break;
-                default:
-                    handled = false;
-                    break;
-            }
-        }
-
         /// <summary>import FILE.xml: reads a supplier invoice (UBL) the way the import of the purchase screen did.</summary>
         private static void Import(string[] words)
         {

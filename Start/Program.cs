@@ -71,16 +71,8 @@ namespace RalnoRa.Start
             Db.Connect();
             Console.WriteLine("Database: " + IniFile.DbServer + ":" + IniFile.DbPort + " " + IniFile.DbName);
 
-            bool done = false;
-            InitializeDatabase(ref done);
-            if (!done)
-                throw new NotSupportedException("the database structure check is not part of this build");
-
-            done = false;
-            LoadTerminal(ref done);
-            if (!done)
-                throw new NotSupportedException("the terminal check is not part of this build");
-
+            InitializeDatabase();
+            LoadTerminal();
             LoadLists();
             Register();
         }
@@ -106,11 +98,17 @@ namespace RalnoRa.Start
                 case "update":
                     Update();
                     return true;
+                case "report":
+                    RunReport(words);
+                    return true;
+                case "reports-for":
+                    ReportsFor(words);
+                    return true;
+                case "import":
+                    Import(words);
+                    return true;
                 default:
-                    bool handled = false;
-                    RunMoreCommand(command, words, ref handled);
-                    if (!handled)
-                        Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, update, import, report, reports-for, quit)");
+                    Console.WriteLine("Unknown command: " + command + " (commands: status, sign-pdf, update, import, report, reports-for, quit)");
                     return true;
             }
         }
@@ -147,10 +145,7 @@ namespace RalnoRa.Start
 
         private static void PrintStatus()
         {
-            bool done = false;
-            PrintDatabaseStatus(ref done);
-            if (!done)
-                Console.WriteLine("Database: " + IniFile.DbName);
+            PrintDatabaseStatus();
             Console.WriteLine("Licence: " + LicenceState());
         }
 
@@ -160,15 +155,5 @@ namespace RalnoRa.Start
                 return "none (" + Constant.LicFile + " not found or unreadable)";
             return (XDLicence.ValidLicense ? "valid" : "not valid") + ", number " + XDLicence.Number + ", program " + XDLicence.XDProgram;
         }
-
-        // Boot.cs, which needs the data layer's structure check, TerminalProvider and XConfigProvider.
-        static partial void InitializeDatabase(ref bool done);
-        static partial void LoadTerminal(ref bool done);
-        static partial void PrintDatabaseStatus(ref bool done);
-        // Services.cs and Commands.cs, which need the reports, the widgets and the whole of 002.
-        static partial void LoadLists();
-        static partial void Register();
-        static partial void StopServices();
-        static partial void RunMoreCommand(string command, string[] words, ref bool handled);
     }
 }

@@ -12,7 +12,7 @@ namespace RalnoRa.Start
         /// <summary>
         /// The lists the documents and reports read, filled once the terminal is known.
         /// </summary>
-        static partial void LoadLists()
+        private static void LoadLists()
         {
             GlobalVars.LoadListCustomers();
             GlobalVars.LoadListItems();
@@ -37,7 +37,7 @@ namespace RalnoRa.Start
         /// the program's own exports) through MEF, the reports, the dashboard widgets and the
         /// dashboard service, and the background services that the settings turn on.
         /// </summary>
-        static partial void Register()
+        private static void Register()
         {
             var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(GlobalVars).Assembly));
             if (Directory.Exists("plugins"))
@@ -134,7 +134,7 @@ namespace RalnoRa.Start
         private static AppTaskManager _appTasks;
         private static RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager _cloud;
 
-        static partial void StopServices()
+        private static void StopServices()
         {
             if (_cloud != null)
             {

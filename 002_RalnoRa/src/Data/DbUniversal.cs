@@ -43,7 +43,7 @@ namespace RalnoRa.Data
                     _connection = new MySqlDA(user, password, database, server, port, extraOptions, pool);
                     break;
                 case 2:
-                    _connection = CreateSqliteDA(database, extraOptions);
+                    _connection = new SqliteDA(database, extraOptions);
                     break;
                 default:
                     throw new NotSupportedException("Unknown database type " + dbType);
@@ -217,17 +217,5 @@ namespace RalnoRa.Data
             return _connection.GetTableColumns(tableName);
         }
         #endregion
-
-        private static ISqlDA CreateSqliteDA(string database, string extraOptions)
-        {
-            ISqlDA result = null;
-            CreateSqliteDA(database, extraOptions, ref result);
-            if (result == null)
-                throw new NotSupportedException("SQLite data access is not part of this build");
-            return result;
-        }
-
-        // Implemented in DbUniversal.Sqlite.cs, which builds with SqliteDA.
-        static partial void CreateSqliteDA(string database, string extraOptions, ref ISqlDA result);
     }
 }
