@@ -13,26 +13,6 @@ namespace RalnoRa.Start
 {
     public static partial class Program
     {
-        static partial void RunMoreCommand(string command, string[] words, ref bool handled)
-        {
-            handled = true;
-            switch (command)
-            {
-                case "report":
-                    RunReport(words);
-                    break;
-                case "reports-for":
-                    ReportsFor(words);
-                    break;
-                case "import":
-                    Import(words);
-                    break;
-                default:
-                    handled = false;
-                    break;
-            }
-        }
-
         /// <summary>import FILE.xml: reads a supplier invoice (UBL) the way the import of the purchase screen did.</summary>
         private static void Import(string[] words)
         {
@@ -42,7 +22,18 @@ namespace RalnoRa.Start
                 return;
             }
             FileChooserDispatcher.SetDispatcherClient(new ConsoleFileChooser(words[1]));
-            var document = new UblImporters().Import();
+            RalnoRa.Business.Document.ImportedDocumentInfo document;
+            try
+            {
+                document = new UblImporters().Import();
+            }
+            catch (InvalidOperationException ex)
+            {
+                // Not a UBL invoice: the serializer names the root it did not expect.
+                Log.Write(ex);
+                Console.WriteLine("Import failed: " + ex.Message + (ex.InnerException != null ? " " + ex.InnerException.Message : ""));
+                return;
+            }
             Console.WriteLine("Document " + document.DocumentNumber + " of " + document.CreationDate.ToString("yyyy-MM-dd") + ", due " + document.DueDate.ToString("yyyy-MM-dd"));
             Console.WriteLine("Supplier: " + (document.Entity == null ? "none with this VAT number" : document.Entity.KeyId + " " + document.Entity.Name));
             foreach (var line in document.Details)
