@@ -111,6 +111,10 @@ namespace RalnoRa.Start
             _appTasks = new AppTaskManager { Tasks = new AppTaskProvider().GetAll().FindAll(t => t != null) };
             _appTasks.Start();
 
+            // The stored scheduled tasks (backup, SAF-T) run when their schedule is due.
+            _scheduledTasks = new RalnoRa.Business.TaskSchedulerService();
+            _scheduledTasks.Start();
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
@@ -132,6 +136,7 @@ namespace RalnoRa.Start
         private static DataSyncService _dataSync;
         private static RalnoRa.Business.QeroContingencyService _qeroContingency;
         private static AppTaskManager _appTasks;
+        private static RalnoRa.Business.TaskSchedulerService _scheduledTasks;
         private static RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager _cloud;
 
         static partial void StopServices()
@@ -150,6 +155,8 @@ namespace RalnoRa.Start
                 _qeroContingency.Stop();
             if (_appTasks != null)
                 _appTasks.Stop();
+            if (_scheduledTasks != null)
+                _scheduledTasks.Stop();
         }
     }
 }

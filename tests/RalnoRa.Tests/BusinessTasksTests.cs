@@ -1,8 +1,13 @@
 using System;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using RalnoRa.Business;
 using RalnoRa.Data;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
+using RalnoRa.Extendable_Interfaces;
 using RalnoRa.Utils;
 using Xunit;
 
@@ -30,14 +35,61 @@ namespace RalnoRa.Tests
             new AppTaskProvider(db).Save(task, true);
             new ItemTempPricesProvider(db).Save(new ItemTempPrices { ItemKeyId = key, AppTaskGuid = task.TaskGuid, NetPrice1 = 10m, RetailPrice1 = 12.3m, IgnorePrice2 = true, NetPrice2 = 99m, ApplyPricesDate = DateTime.Now });
 
-            var stored = new AppTaskProvider(db).GetUpdatePricesTasks().Single(t => t.TaskGuid == task.TaskGuid);
-            stored.Execute(null);
+            // The start's task manager runs the stored task when due, as the missing screen did.
+            EventHandler<AppTaskExecuteEventArgs> run = (sender, e) => e.AppTask.Execute(null);
+            GlobalVars.ShowAppTaskExecuteDialogRequest += run;
+            var manager = new AppTaskManager { Tasks = new AppTaskProvider(db).GetAll().FindAll(t => t != null) };
+            manager.Start();
+            try
+            {
+                for (int i = 0; i < 900 && (items.Get(key).NetPrice1 != 10m || new AppTaskProvider(db).GetStatus(task.TaskGuid.ToString()) != AppTaskStatus.NotExecuted); i++)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                manager.Stop();
+                GlobalVars.ShowAppTaskExecuteDialogRequest -= run;
+            }
 
             var item = items.Get(key);
             Assert.Equal(10m, item.NetPrice1);
             Assert.Equal(12.3m, item.RetailPrice1);
             Assert.Equal(2m, item.NetPrice2);
-            Assert.Equal(AppTaskStatus.Executed, new AppTaskProvider(db).GetStatus(task.TaskGuid.ToString()));
+            // A one-off task is dropped once run, so the next start does not set its prices again.
+            Assert.DoesNotContain(new AppTaskProvider(db).GetAll(), t => t != null && t.TaskGuid == task.TaskGuid);
+        }
+
+        [Fact]
+        public void StoredRecurrentBackupTaskRunsOncePerOccurrence()
+        {
+            // the task schedulers the start hands ScheduledTaskProvider through MEF
+            ScheduledTaskProvider.SetTaskSchedulers(new CompositionContainer(new AssemblyCatalog(typeof(ScheduledTask).Assembly)).GetExports<ITaskScheduler>());
+            var previous = IniFile.TerminalConfiguration;
+            IniFile.TerminalConfiguration = new TerminalBE { TerminalMisc = new TerminalMiscConfig() };
+            string dir = Path.Combine(Path.GetTempPath(), "bk_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            DateTime start = DateTime.Today.AddHours(9);
+            var task = new AutomaticBackup(new BackupTaskSettings { Path = dir }) { Description = "backup", Frequency = Frequency.Recurrent, MinutesInterval = 1, StartTime = start };
+            var manager = new TaskSchedulerManager();
+            try
+            {
+                Assert.True(manager.Save(task, true));
+                var service = new TaskSchedulerService();
+                service.RunDueTasks(start.AddSeconds(-1));
+                service.RunDueTasks(start.AddSeconds(30));
+                service.RunDueTasks(start.AddSeconds(50));
+                service.RunDueTasks(start.AddMinutes(2.5));
+                service.RunDueTasks(start.AddMinutes(2.9));
+
+                Assert.Equal(new[] { start, start.AddMinutes(2) }, new TaskSchedulerProvider().GetAll().Where(h => h.TaskId == task.Id).Select(h => h.StartDate).OrderBy(d => d));
+                Assert.NotEmpty(Directory.GetFiles(dir, "backup-*.zip"));
+            }
+            finally
+            {
+                manager.Delete(task);
+                IniFile.TerminalConfiguration = previous;
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

@@ -16,6 +16,11 @@ namespace RalnoRa.Entities
 
         public override bool IsExecuting { get { return _isExecuting; } }
 
+        /// <summary>
+        /// A one-off update: once run it is dropped, so a later start does not apply it again.
+        /// </summary>
+        public override bool IsPersistent { get { return false; } }
+
         public override void Execute(BackgroundWorker bw)
         {
             if (bw != null && !bw.IsBusy)
