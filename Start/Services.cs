@@ -115,6 +115,9 @@ namespace RalnoRa.Start
             _scheduledTasks = new RalnoRa.Business.TaskSchedulerService();
             _scheduledTasks.Start();
 
+            // This install's Web API address is published to the registry, for the licence's account only.
+            RalnoRa.HostUpdater.HostUpdaterEngine.Initialize();
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());

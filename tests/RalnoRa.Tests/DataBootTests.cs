@@ -51,7 +51,7 @@ namespace RalnoRa.Tests
     public class DataBootTests
     {
 
-        private static int Boot(string database, int terminal, string command, out string output)
+        internal static int Boot(string database, int terminal, string command, out string output)
         {
             string ini = Path.Combine(Path.GetTempPath(), database + ".ini");
             File.WriteAllLines(ini, new[] {

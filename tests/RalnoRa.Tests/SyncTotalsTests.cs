@@ -111,9 +111,11 @@ namespace RalnoRa.Tests
     public class SyncTotalsHostUpdaterTests
     {
         const int RegistryPort = 47348;
+        readonly string _database;
 
         public SyncTotalsHostUpdaterTests(WidgetsDatabase database)
         {
+            _database = database.Name;
         }
 
         [Fact]
@@ -124,6 +126,10 @@ namespace RalnoRa.Tests
             var credential = new MyXDCredentials { CredentialId = "web-api", Username = "PT.12345", Password = "secret", Type = SmartConnectionType.XDService };
             try
             {
+                // The start sets the publisher going with its other services: with no credentials stored, its timer only.
+                Assert.Equal(0, DataBootTests.Boot(_database, 1, "status", out string output));
+                Assert.NotNull(typeof(HostUpdaterEngine).GetField("_timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+
                 Assert.True(new MyXDCredentialsProvider().Save(credential, true));
                 Assert.Equal("PT.12345", new MyXDCredentialsProvider().GetOfType(SmartConnectionType.XDService).Username);
 
