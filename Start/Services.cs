@@ -40,14 +40,21 @@ namespace RalnoRa.Start
         static partial void Register()
         {
             var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(GlobalVars).Assembly));
+            // Only the plug-ins that PluginManager has on (a file it does not list yet is on), from
+            // the plugins folder it lists.
             if (Directory.Exists("plugins"))
-                catalog.Catalogs.Add(new DirectoryCatalog("plugins"));
+                foreach (var plugin in new RalnoRa.Plugins.PluginManager().GetAllMergedPlugins().FindAll(p => p.Value))
+                    catalog.Catalogs.Add(new DirectoryCatalog(Path.GetFullPath("plugins"), plugin.Key));
             var container = new CompositionContainer(catalog);
             DocumentExtensionManager.DocumentPlugins = container.GetExports<RalnoRa.Plugins.IDocumentExtensions>();
             DocumentExtensionManager.DetailPlugins = container.GetExports<RalnoRa.Plugins.IDetailValueChange>();
             DocumentExtensionManager.EntityPlugins = container.GetExports<RalnoRa.Plugins.IEntityExtensions>();
             DocumentExtensionManager.DocumentConversionPlugins = container.GetExports<RalnoRa.Plugins.IDocumentConverterExtensions>();
             DocumentExtensionManager.DocumentImporters = container.GetExports<RalnoRa.Business.Document.IDocumentImporter>();
+            SimpleViewExtensionManager.PluginList = container.GetExports<RalnoRa.Plugins.ISimpleViewExtensions>();
+            PainelViewExtensionManager.PainelView = container.GetExports<RalnoRa.Plugins.IPainelViewExtension>();
+            CovenantAgreementExtensionsManager.PluginList = container.GetExports<RalnoRa.Plugins.ICovenantAgreementExtensions>();
+            RalnoRa.GC.Reports.ReportExtensions.ReportPlugins = container.GetExports<RalnoRa.GC.Reports.IReportMenu>();
             RalnoRa.Data.Providers.ScheduledTaskProvider.SetTaskSchedulers(container.GetExports<RalnoRa.Extendable_Interfaces.ITaskScheduler>());
             foreach (var brand in container.GetExportedValues<RalnoRa.Extendable_Interfaces.IBranding>())
                 Branding.CurrentBrand = brand;

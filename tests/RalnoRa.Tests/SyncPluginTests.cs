@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using RalnoRa.Business;
@@ -25,6 +24,17 @@ namespace RalnoRa.Tests
         public void OnCovenantAgreementVerified(ViewModelBase viewModel) { throw new InvalidOperationException("plug-in fault"); }
         public void OnCovenantAgreementProcess(DocumentGenerationSettings settings) { }
         public void OnCovenantAgreementSave(CovenantsAgreement agreement) { }
+    }
+
+    /// <summary>A view plug-in, exported as plug-in DLLs export one.</summary>
+    [Export(typeof(IPainelViewExtension))]
+    public class SyncTestPainel : IPainelViewExtension
+    {
+        public Guid PainelId { get; set; }
+        public string PainelName { get; set; }
+        public string PainelTitle { get; set; }
+        public Type ViewType => typeof(SyncTestPlugin);
+        public object PainelContent { get; set; }
     }
 
     /// <summary>
@@ -84,15 +94,32 @@ namespace RalnoRa.Tests
         [Fact]
         public void PluginLoadedWithMefReceivesDocumentEvents()
         {
-            var container = new CompositionContainer(new AssemblyCatalog(typeof(SyncTestPlugin).Assembly));
-            DocumentExtensionManager.DocumentPlugins = container.GetExports<IDocumentExtensions>();
-            var customer = new Entity();
+            // The start loads the plug-ins of plugins/ that PluginManager has on; this test assembly stands for one.
+            File.Copy(typeof(SyncTestPlugin).Assembly.Location, Path.Combine("plugins", "test.dll"));
+            string database = _name + "_start", output;
+            try
+            {
+                Assert.Equal(0, DataBootTests.Boot(database, 1, "status", out output));
+                var customer = new Entity();
 
-            DocumentExtensionManager.EntityChange(null, customer);
+                DocumentExtensionManager.EntityChange(null, customer);
 
-            Assert.Same(customer, SyncTestPlugin.LastCustomer);
-            // The covenant hooks do not swallow a plug-in's fault.
-            Assert.Throws<InvalidOperationException>(() => DocumentExtensionManager.VerifiedCovenantAgreements(null));
+                Assert.Same(customer, SyncTestPlugin.LastCustomer);
+                // The covenant hooks do not swallow a plug-in's fault.
+                Assert.Throws<InvalidOperationException>(() => DocumentExtensionManager.VerifiedCovenantAgreements(null));
+                // The other plug-in lists get their exports too.
+                Assert.NotNull(PainelViewExtensionManager.GetPainel(typeof(SyncTestPlugin)));
+
+                // Switched off, it is not loaded at the next start.
+                new PluginManager().SaveAll(new[] { new PluginIdentifier { Key = "test.dll", Value = false } }.ToList());
+                Assert.Equal(0, DataBootTests.Boot(database, 1, "status", out output));
+                DocumentExtensionManager.EntityChange(null, new Entity());
+                Assert.Same(customer, SyncTestPlugin.LastCustomer);
+            }
+            finally
+            {
+                Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + database + "`;");
+            }
         }
     }
 }
