@@ -40,14 +40,21 @@ namespace RalnoRa.Start
         private static void Register()
         {
             var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(GlobalVars).Assembly));
+            // Only the plug-ins that PluginManager has on (a file it does not list yet is on), from
+            // the plugins folder it lists.
             if (Directory.Exists("plugins"))
-                catalog.Catalogs.Add(new DirectoryCatalog("plugins"));
+                foreach (var plugin in new RalnoRa.Plugins.PluginManager().GetAllMergedPlugins().FindAll(p => p.Value))
+                    catalog.Catalogs.Add(new DirectoryCatalog(Path.GetFullPath("plugins"), plugin.Key));
             var container = new CompositionContainer(catalog);
             DocumentExtensionManager.DocumentPlugins = container.GetExports<RalnoRa.Plugins.IDocumentExtensions>();
             DocumentExtensionManager.DetailPlugins = container.GetExports<RalnoRa.Plugins.IDetailValueChange>();
             DocumentExtensionManager.EntityPlugins = container.GetExports<RalnoRa.Plugins.IEntityExtensions>();
             DocumentExtensionManager.DocumentConversionPlugins = container.GetExports<RalnoRa.Plugins.IDocumentConverterExtensions>();
             DocumentExtensionManager.DocumentImporters = container.GetExports<RalnoRa.Business.Document.IDocumentImporter>();
+            SimpleViewExtensionManager.PluginList = container.GetExports<RalnoRa.Plugins.ISimpleViewExtensions>();
+            PainelViewExtensionManager.PainelView = container.GetExports<RalnoRa.Plugins.IPainelViewExtension>();
+            CovenantAgreementExtensionsManager.PluginList = container.GetExports<RalnoRa.Plugins.ICovenantAgreementExtensions>();
+            RalnoRa.GC.Reports.ReportExtensions.ReportPlugins = container.GetExports<RalnoRa.GC.Reports.IReportMenu>();
             RalnoRa.Data.Providers.ScheduledTaskProvider.SetTaskSchedulers(container.GetExports<RalnoRa.Extendable_Interfaces.ITaskScheduler>());
             foreach (var brand in container.GetExportedValues<RalnoRa.Extendable_Interfaces.IBranding>())
                 Branding.CurrentBrand = brand;
@@ -111,6 +118,13 @@ namespace RalnoRa.Start
             _appTasks = new AppTaskManager { Tasks = new AppTaskProvider().GetAll().FindAll(t => t != null) };
             _appTasks.Start();
 
+            // The stored scheduled tasks (backup, SAF-T) run when their schedule is due.
+            _scheduledTasks = new RalnoRa.Business.TaskSchedulerService();
+            _scheduledTasks.Start();
+
+            // This install's Web API address is published to the registry, for the licence's account only.
+            RalnoRa.HostUpdater.HostUpdaterEngine.Initialize();
+
             // The totals the cloud dashboard reads are kept up to date as documents are saved.
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
@@ -132,6 +146,7 @@ namespace RalnoRa.Start
         private static DataSyncService _dataSync;
         private static RalnoRa.Business.QeroContingencyService _qeroContingency;
         private static AppTaskManager _appTasks;
+        private static RalnoRa.Business.TaskSchedulerService _scheduledTasks;
         private static RalnoRa.Utils.CloudSync.CloudWebSocketRequestManager _cloud;
 
         private static void StopServices()
@@ -150,6 +165,8 @@ namespace RalnoRa.Start
                 _qeroContingency.Stop();
             if (_appTasks != null)
                 _appTasks.Stop();
+            if (_scheduledTasks != null)
+                _scheduledTasks.Stop();
         }
     }
 }
