@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using RalnoRa.Business;
+using RalnoRa.BusinessAccountFlow;
+using RalnoRa.BusinessAccountFlow.Authorization;
+using RalnoRa.BusinessAccountFlow.BlindClosure;
+using RalnoRa.BusinessAccountFlow.Operation;
+using RalnoRa.BusinessAccountFlow.Operator;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
@@ -90,14 +96,27 @@ namespace RalnoRa.Tests
         public void DayCloseSetsTheDeclaredCashAgainstTheMovementsOfTheTerminal()
         {
             var ledger = new BusinessAccountLedgerProvider(_db);
+            var sessions = new CashierAccountSessionProvider(_db);
             var day = new DateTime(2026, 4, 2, 9, 0, 0);
+            sessions.Save(new CashierAccountSession { CashierAccountId = 1, SalesmanId = 1, OpenSalesmanId = 1, IsSessionOwner = true, StartDate = DateTime.Now.AddHours(-1) });
             Action<CashierMovementType, BalanceTypes, decimal, int> add = (type, balance, amount, terminal) => ledger.Save(new BusinessAccountLedgerBE
-                { BusinessAccountId = 1, Amount = amount, BalanceType = balance, MovementType = type, PaymentTypeId = 1, Terminal = terminal, CreationDate = day, ApplicationSessionDate = day });
+                { BusinessAccountId = 1, Amount = amount, BalanceType = balance, MovementType = type, PaymentTypeId = 1, CurrencyId = 1, Terminal = terminal, CreationDate = DateTime.Now.AddMinutes(-30), ApplicationSessionDate = day });
             add(CashierMovementType.Opening, BalanceTypes.credit, 50m, 1);
             add(CashierMovementType.sales, BalanceTypes.credit, 30m, 1);
             add(CashierMovementType.Outlet, BalanceTypes.debit, 20m, 1);
-            add(CashierMovementType.Declared, BalanceTypes.credit, 55m, 1);
             add(CashierMovementType.Inlet, BalanceTypes.credit, 999m, 2);
+
+            // the cashier closes the 60 of the drawer, counting 55 in cash (payment group 0) of the session
+            var session = sessions.GetOpenSession(1);
+            var close = new CashierAccountClosureOperation(new CashierAccountOperationRecord(new BusinessAccount { Id = 1, Type = AccountTypes.cashier }, new UserBE { Id = 1, Name = "admin" }, new TerminalProvider(_db).Get(1)),
+                session, new BusinessAccountGetterByDefaultEntityConfiguration(new BusinessAccountProvider(_db)))
+            {
+                Amount = 60m, ApplicationSessionDate = day, DocumentCurrency = new DocumentCurrencyBE { Id = 1, EuroConvertionRate = 1m },
+                CashierSessionClosureDeclaration = new CashierSessionClosureDeclaration { CardDeclarations = new List<CashierAccountSessionDeclaration>(), OthersDeclarations = new List<CashierAccountSessionDeclaration>(),
+                    CurrencyDeclarations = new List<CashierAccountSessionDeclaration> { new CashierAccountSessionDeclaration { CashierAccountSessionGuid = session.Guid, Amount = 55m, CurrencyId = 1, PaymentGroupId = 0 } } }
+            };
+            Assert.True(new CashierAccountClosureOperator(new AccountOperationWithoutNeedPasswordRequester(), _db.Connection(), ledger, sessions, new CashierAccountSessionDeclarationProvider(_db),
+                new BlindCashierClosureValidator(new CXLogProvider(_db), new TerminalProvider(_db), ledger)).SaveBusinessAccountFlowOperation(close).Success);
 
             XConfigBE config = GlobalVars.GlobalXConfigBE;
             DataTable check;

@@ -440,19 +440,26 @@ namespace RalnoRa.Business
         }
 
         /// <summary>
-        /// The cashier check: per payment type, what the movements say should be there, what was
-        /// declared (counted) at the close and the difference (declared minus expected).
+        /// The cashier check: per payment type, what the movements say should be there (the
+        /// closings left out), what was declared (counted) at the close of the sessions the
+        /// movements belong to, for the payment type or for its payment group and currency, and
+        /// the difference (declared minus expected).
         /// </summary>
         public DataTable GetDailyCxMovementsDifferences(DateTime iniDate, DateTime finalDate, TipoFecho tipoDeFecho, int filterParameter)
         {
-            int declared = (int)CashierMovementType.Declared;
-            string sql = "SELECT l.PaymentTypeId, IFNULL(pt.Description, '') AS PaymentType,"
-                + " SUM(CASE WHEN l.MovementType = " + declared + " THEN 0 ELSE " + LedgerSigned + " END) AS Expected,"
-                + " SUM(CASE WHEN l.MovementType = " + declared + " THEN l.Amount ELSE 0 END) AS Declared,"
-                + " SUM(CASE WHEN l.MovementType = " + declared + " THEN l.Amount ELSE 0 END) - SUM(CASE WHEN l.MovementType = " + declared + " THEN 0 ELSE " + LedgerSigned + " END) AS Difference"
+            string movements = " l.MovementType <> " + (int)CashierMovementType.Closing + " AND" + LedgerFilter(tipoDeFecho);
+            string declared = "SELECT m.PaymentTypeId, SUM(m.Amount) AS Amount FROM (SELECT DISTINCT l.PaymentTypeId, d.Id, d.Amount FROM BusinessAccountLedger AS l"
+                + " INNER JOIN CashierAccountSession AS s ON s.CashierAccountId = l.BusinessAccountId AND l.CreationDate BETWEEN s.StartDate AND s.EndDate"
+                + " LEFT JOIN XConfigPaymentTypes AS x ON x.Id = l.PaymentTypeId"
+                + " INNER JOIN CashierAccountSessionDeclarations AS d ON d.CashierAccountSessionGuid = s.Guid"
+                + " AND ((d.PaymentTypeId <> 0 AND d.PaymentTypeId = l.PaymentTypeId) OR (d.PaymentTypeId = 0 AND d.PaymentGroupId = x.PaymentGroup AND d.CurrencyId = l.CurrencyId))"
+                + " WHERE" + movements + ") AS m GROUP BY m.PaymentTypeId";
+            string sql = "SELECT l.PaymentTypeId, IFNULL(pt.Description, '') AS PaymentType, SUM(" + LedgerSigned + ") AS Expected,"
+                + " IFNULL(dc.Amount, 0) AS Declared, IFNULL(dc.Amount, 0) - SUM(" + LedgerSigned + ") AS Difference"
                 + " FROM BusinessAccountLedger AS l LEFT JOIN XConfigPaymentTypes AS pt ON pt.Id = l.PaymentTypeId"
-                + " WHERE" + LedgerFilter(tipoDeFecho)
-                + " GROUP BY l.PaymentTypeId, pt.Description ORDER BY l.PaymentTypeId;";
+                + " LEFT JOIN (" + declared + ") AS dc ON dc.PaymentTypeId = l.PaymentTypeId"
+                + " WHERE" + movements
+                + " GROUP BY l.PaymentTypeId, pt.Description, dc.Amount ORDER BY l.PaymentTypeId;";
             return Query(sql, iniDate, finalDate, filterParameter);
         }
 

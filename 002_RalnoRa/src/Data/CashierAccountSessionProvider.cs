@@ -15,7 +15,7 @@ namespace RalnoRa.Data
     {
         private static readonly string[] Columns =
         {
-            "StartDate", "EndDate", "SalesmanId", "CashierAccountId", "IsSessionOwner", "OpenSalesmanId", "CloseSalesmanId", "Balance"
+            "Guid", "StartDate", "EndDate", "SalesmanId", "CashierAccountId", "IsSessionOwner", "OpenSalesmanId", "CloseSalesmanId", "Balance"
         };
 
         private readonly DbUniversal _currentDb;

@@ -13,6 +13,7 @@ namespace RalnoRa.Entities
         public int CashierAccountId { get; set; }
         public int CloseSalesmanId { get; set; }
         public DateTime? EndDate { get; set; }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public int Id { get; set; }
         public bool IsSessionOwner { get; set; }
         public int OpenSalesmanId { get; set; }
