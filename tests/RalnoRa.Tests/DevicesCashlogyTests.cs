@@ -102,6 +102,20 @@ namespace RalnoRa.Tests
             Assert.Equal(3m, response.TotalChange);
             Assert.True(response.ExtraData.ShowMessage);
             Assert.Equal(2m, new BusinessAccountLedgerProvider(_db).GetTotalBalanceOfAccount(7));
+
+            // 3.00 paid exactly with 2.00 and 1.00 is settled (#0#); the 3.00 paid out again is settled too
+            _machine.Insert(200, 100);
+            id = _cashlogy.RequestSaleWithValue(3m);
+            response = Next();
+            Assert.Equal(id, response.OperationIdentifier);
+            Assert.True(response.SuccessfullOperation);
+            Assert.Equal(3m, response.TotalInserted);
+            id = _cashlogy.RequestPaymentWithValue(3m);
+            response = Next();
+            Assert.Equal(id, response.OperationIdentifier);
+            Assert.True(response.SuccessfullOperation);
+            Assert.Equal(3m, response.TotalPaidOut);
+            Assert.Equal(2m, new BusinessAccountLedgerProvider(_db).GetTotalBalanceOfAccount(7));
         }
 
         [Fact]

@@ -5,7 +5,7 @@ namespace RalnoRa.PosDevices
 {
     /// <summary>
     /// What the cash machine answered to an operation: whether it succeeded, the amounts in, owed,
-    /// given as change and paid out, and an optional message for the user.
+    /// given as change and paid out, and a message for the user (empty unless the answer has one).
     /// </summary>
     public class ResponseArgs : EventArgs
     {
@@ -22,7 +22,7 @@ namespace RalnoRa.PosDevices
         public decimal TotalOwed { get; set; }
         public decimal TotalChange { get; set; }
         public decimal TotalPaidOut { get; set; }
-        public ExtraData ExtraData { get; set; }
+        public ExtraData ExtraData { get; set; } = new ExtraData();
     }
 
     /// <summary>
