@@ -30,6 +30,7 @@ namespace RalnoRa.Start
             GlobalVars.LoadItemAttributes();
             GlobalVars.GlobalListItemBarcodeBE = new ItemBarcodeProvider().GetAll();
             GlobalVars.GlobalListTerminals = new TerminalProvider().GetAll();
+            GlobalVars.LoadListPrinters();
         }
 
         /// <summary>

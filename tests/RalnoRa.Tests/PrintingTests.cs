@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Xunit;
@@ -12,9 +13,10 @@ namespace RalnoRa.Tests
     /// -> CupponPrinter -> PosPrinterBase) on an ESC/POS printer whose port is a plain file standing
     /// for the printer device (a name holding /dev/lp is written as a device file); and the command
     /// file of the Italian Epson fiscal printer (ITPrinterEpson), written into its software's folder.
+    /// The receipt's printers are this terminal's FCONTA rows of XConfigDocumentsPrinters in a database the start created.
     /// </summary>
     [Collection("IniFile")]
-    public class PrintingTests : IDisposable
+    public class PrintingTests : IClassFixture<StartedDatabase>, IDisposable
     {
         readonly string _dir = Path.Combine(Path.GetTempPath(), "printing_" + Guid.NewGuid().ToString("N"), "dev");
         readonly List<XConfigDocumentsPrintersBE> _previous = GlobalVars.GlobalListPrintersFCONTA;
@@ -30,29 +32,29 @@ namespace RalnoRa.Tests
             Directory.Delete(Path.GetDirectoryName(_dir), true);
         }
 
-        XConfigDocumentsPrintersBE Printer(string documentType, string device)
-        {
-            return new XConfigDocumentsPrintersBE { FunctionParameter = documentType, DriverId = 2, Port = Path.Combine(_dir, device) };
-        }
-
         [Fact]
         public void ReceiptGoesToThePrinterOfItsDocumentTypeOrElseToTheDefaultOne()
         {
-            var typed = Printer("5", "lp1");
-            var fallback = Printer("", "lp0");
-            GlobalVars.GlobalListPrintersFCONTA = new List<XConfigDocumentsPrintersBE> { fallback, typed };
+            Assert.NotNull(GlobalVars.GlobalListPrintersFCONTA);    // the start loaded the (empty) printer lists
+            string typed = Path.Combine(_dir, "lp1"), fallback = Path.Combine(_dir, "lp0");
+            // terminal 2's printer of type 5 and this terminal's receipt (RECIBO) printer are not the card receipt's
+            Db.CurrentDatabase.ExecuteCommand("insert into XConfigDocumentsPrinters (FunctionName, FunctionParameter, PrinterId, TerminalId, Report, DriverId, Port) values " +
+                "('FCONTA', '', 1, 1, '', 2, @p_fallback), ('FCONTA', '5', 1, 2, '', 2, @p_other), ('FCONTA', '5', 1, 1, '', 2, @p_typed), ('RECIBO', '5', 1, 1, '', 2, @p_other);",
+                Db.CurrentDatabase.CreateParameter("@p_fallback", fallback), Db.CurrentDatabase.CreateParameter("@p_typed", typed), Db.CurrentDatabase.CreateParameter("@p_other", Path.Combine(_dir, "lp2")));
+            GlobalVars.LoadListPrinters();
 
             TPAIngenicoPrinter.PrintCuppon(0, "PAID 10,00 EUR", 5);
-            string job = File.ReadAllText(typed.Port, System.Text.Encoding.GetEncoding(28591));
+            string job = File.ReadAllText(typed, System.Text.Encoding.GetEncoding(28591));
             Assert.StartsWith("\x1b" + "E\x01", job);          // bold on
             Assert.Contains("PAID 10,00 EUR\n", job);
             Assert.EndsWith("\x1dV\x01", job);                 // one paper cut at the end
             Assert.Equal(1, job.Split(new[] { "\x1dV" }, StringSplitOptions.None).Length - 1);
-            Assert.False(File.Exists(fallback.Port));
+            Assert.False(File.Exists(fallback));
 
             TPAIngenicoPrinter.PrintCuppon(0, "SECOND", 7);    // no printer of type 7
-            Assert.Contains("SECOND", File.ReadAllText(fallback.Port));
-            Assert.DoesNotContain("SECOND", File.ReadAllText(typed.Port));
+            Assert.Contains("SECOND", File.ReadAllText(fallback));
+            Assert.DoesNotContain("SECOND", File.ReadAllText(typed));
+            Assert.False(File.Exists(Path.Combine(_dir, "lp2")));
         }
     
         [Fact]

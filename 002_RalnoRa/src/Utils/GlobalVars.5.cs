@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalnoRa.Data;
+using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 
 namespace RalnoRa.Utils
@@ -168,6 +169,18 @@ namespace RalnoRa.Utils
         public static void LoadListTerminals()
         {
             GlobalListTerminals = new TerminalProvider().GetAll();
+        }
+
+        /// <summary>
+        /// Loads this terminal's document printers (XConfigDocumentsPrinters) into the list of their
+        /// function: GlobalListPrintersFCONTA holds those of FunctionName FCONTA, and so on.
+        /// </summary>
+        public static void LoadListPrinters()
+        {
+            var printers = DataRowMapper.FillAll<XConfigDocumentsPrintersBE>(Db.CurrentDatabase.GetDataTable("SELECT * FROM XConfigDocumentsPrinters WHERE TerminalId = @p_terminal;",
+                Db.CurrentDatabase.CreateParameter("@p_terminal", IniFile.Terminal)));
+            foreach (var list in typeof(GlobalVars).GetFields().Where(f => f.Name.StartsWith("GlobalListPrinters")))
+                list.SetValue(null, printers.Where(p => p.FunctionName == list.Name.Substring("GlobalListPrinters".Length)).ToList());
         }
 
         /// <summary>
