@@ -31,6 +31,7 @@ namespace RalnoRa.Start
             GlobalVars.GlobalListItemBarcodeBE = new ItemBarcodeProvider().GetAll();
             GlobalVars.GlobalListTerminals = new TerminalProvider().GetAll();
             GlobalVars.LoadListPrinters();
+            GlobalVars.LoadDictDok();
         }
 
         /// <summary>

@@ -126,15 +126,29 @@ namespace RalnoRa.Tests
                 new BlindCashierClosureValidator(new CXLogProvider(_db), new TerminalProvider(_db), ledger)).SaveBusinessAccountFlowOperation(close).Success);
 
             XConfigBE config = GlobalVars.GlobalXConfigBE;
+            var printers = GlobalVars.GlobalListPrintersFDIA;
+            var layouts = GlobalVars.GlobalDictDok;
+            string layout = System.IO.Path.Combine(Constant.PathDocLayout, "fdia_t.dok");
             DataTable check;
             try
             {
                 GlobalVars.GlobalXConfigBE = new XConfigBE { CloseDaySendEmail = true };
                 check = new DayCloseManager().GetDailyCxMovementsDiferences(day, day, TipoFecho.CDIATERMINAL, 1);
+                // not e-mailed: the layout of this terminal's day close printer turns the cashier check on
+                GlobalVars.GlobalXConfigBE = new XConfigBE();
+                System.IO.Directory.CreateDirectory(Constant.PathDocLayout);
+                System.IO.File.WriteAllText(layout, "<<SET=[$CashierCheck],1>>\n");
+                _db.ExecuteCommand("insert into XConfigDocumentsPrinters (FunctionName, FunctionParameter, PrinterId, TerminalId, Report, DriverId, Port) values ('FDIA', '', 1, 1, 'FDIA_T.dok', 2, '');");
+                GlobalVars.LoadListPrinters();
+                GlobalVars.LoadDictDok();
+                Assert.Equal(1, new DayCloseManager().GetDailyCxMovementsDiferences(day, day, TipoFecho.CDIATERMINAL, 1).Rows.Count);
             }
             finally
             {
                 GlobalVars.GlobalXConfigBE = config;
+                GlobalVars.GlobalListPrintersFDIA = printers;
+                GlobalVars.GlobalDictDok = layouts;
+                System.IO.File.Delete(layout);
             }
 
             Assert.Equal(1, check.Rows.Count);

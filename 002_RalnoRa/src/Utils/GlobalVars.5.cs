@@ -184,6 +184,16 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// Loads the layouts of the layout folder into GlobalDictDok, each text under its file name
+        /// within the folder in lower case: the printers and the day close's blocks read them there.
+        /// </summary>
+        public static void LoadDictDok()
+        {
+            GlobalDictDok = !System.IO.Directory.Exists(Constant.PathDocLayout) ? new Dictionary<string, string>()
+                : System.IO.Directory.GetFiles(Constant.PathDocLayout, "*.dok", System.IO.SearchOption.AllDirectories).ToDictionary(f => f.Substring(Constant.PathDocLayout.Length).ToLower(), System.IO.File.ReadAllText);
+        }
+
+        /// <summary>
         /// Loads every item into GlobalListItemBE and GlobalDictionaryItems (by KeyId). The item
         /// attribute values, the stock rebuild and the reports look items up there.
         /// </summary>
