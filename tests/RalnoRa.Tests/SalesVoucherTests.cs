@@ -21,13 +21,16 @@ namespace RalnoRa.Tests
         [Fact]
         public void VoucherPaymentIsReadBackAndGoesWithItsDocument()
         {
+            var voucher = new Voucher { Guid = Guid.NewGuid(), DocGuid = Guid.NewGuid(), TotalValue = 20m };
+            new VoucherProvider(_db).Save(voucher);
             var provider = new VoucherPaymentDetailProvider(_db);
-            var payment = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = Guid.NewGuid(), DocTypeId = 3, DocSerieId = 1, DocNumber = 7, Amount = 12.5m };
+            var payment = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, DocTypeId = 3, DocSerieId = 1, DocNumber = 7, Amount = 12.5m };
             Assert.True(provider.Save(payment, true));
 
             var stored = provider.Get(payment.Guid.ToString());
             Assert.Equal(payment.VoucherGuid, stored.VoucherGuid);
             Assert.Equal(12.5m, stored.Amount);
+            Assert.Equal(20m, stored.Voucher.TotalValue);
             Assert.Null(provider.Get("not a guid"));
 
             Assert.True(provider.Delete(3, 1, 7));

@@ -16,7 +16,7 @@ namespace RalnoRa.Data
     {
         private static readonly string[] Columns =
         {
-            "Guid", "DocGuid", "DocTypeId", "DocSerieId", "DocNumber", "DocTypeKeyId", "CreationDate", "UsageDate", "ExpirationDate",
+            "Guid", "DocGuid", "DocTypeId", "DocSerieId", "DocNumber", "CreationDate", "UsageDate", "ExpirationDate",
             "TotalValue", "SpentValue", "CurrencyId", "CurrencyRate", "Deleted"
         };
 
@@ -55,7 +55,6 @@ namespace RalnoRa.Data
         public void Save(Voucher voucher, bool isNew)
         {
             var parameters = DataRowMapper.Parameters(_currentDb, voucher, Columns);
-            parameters[Array.IndexOf(Columns, "DocTypeKeyId")].Value = voucher.TypeEntity != null ? (object)voucher.TypeEntity.KeyId : string.Empty;
             var sql = isNew ? DataRowMapper.InsertSql("Voucher", Columns) : DataRowMapper.UpdateSql("Voucher", Columns, new[] { "Guid" });
             _currentDb.ExecuteCommand(sql, parameters);
             voucher.IsNew = false;
@@ -68,7 +67,6 @@ namespace RalnoRa.Data
         {
             var columns = Columns.Where(c => c != "Guid").ToList();
             var parameters = DataRowMapper.Parameters(_currentDb, voucher, columns);
-            parameters[columns.IndexOf("DocTypeKeyId")].Value = voucher.TypeEntity != null ? (object)voucher.TypeEntity.KeyId : string.Empty;
             _currentDb.ExecuteCommand("UPDATE Voucher SET " + string.Join(", ", columns.Where(c => c != "DocGuid").Select(c => c + " = @p_" + c)) + " WHERE DocGuid = @p_DocGuid;", parameters);
         }
 
