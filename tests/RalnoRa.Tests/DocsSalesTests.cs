@@ -82,9 +82,15 @@ namespace RalnoRa.Tests
         [Fact]
         public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
         {
+            // the first sale issues a voucher of 10 that pays part of the second
             var first = NewSale(1);
+            var voucher = new Voucher { Guid = Guid.NewGuid(), DocGuid = first.CurrentDocument.Guid, TotalValue = 10m, CurrencyId = 1, CurrencyRate = 1m };
+            first.CurrentDocument.HasIssuedVoucher = true;
+            first.CurrentDocument.IssuedVoucher = voucher;
             Assert.True(first.Save());
             var second = NewSale(2);
+            var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
+            second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, ChildGuid = byVoucher.Guid, VoucherPaymentDetail = byVoucher });
             Assert.True(second.Save());
 
             var a = first.CurrentDocument;
@@ -98,6 +104,8 @@ namespace RalnoRa.Tests
             Assert.Equal(2m, stored.Details.Single().Quantity);
             Assert.Equal(b.TotalAmount, stored.TotalAmount);
             Assert.NotEqual(0m, stored.TotalAmount);
+            Assert.Equal(10m, stored.PaymentDetails.Single(p => p.PaymentMechanism == "CO").VoucherPaymentDetail.Amount);
+            Assert.Equal(10m, new VoucherProvider(_db).Get(voucher.Guid).SpentValue);
 
             // the counter holds the last number and its checksum, which the header carries too; the
             // boot's check of signed counters reads it from the counter's CheckSum column

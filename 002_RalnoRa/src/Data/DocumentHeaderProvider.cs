@@ -129,9 +129,13 @@ namespace RalnoRa.Data
             return DataRowMapper.Fill(new DocumentHeaderBE(), row);
         }
 
+        /// <summary>
+        /// Inserts the header into DocumentsHeaders with its payment lines (InvoicePaymentDetails).
+        /// </summary>
         public void Insert(DocumentHeaderBE header)
         {
             Insert(header, DefaultTable);
+            new InvoicePaymentDetailProvider(_currentDb).InsertInvoicePaymentDetailsHeadersList(header.InvoicePaymentDetailsList);
         }
 
         public void Insert(DocumentHeaderBE header, string table)

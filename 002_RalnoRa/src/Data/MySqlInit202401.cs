@@ -81,6 +81,7 @@ namespace  RalnoRa.Data
             AddDatabaseColumn(new DbInt("SeriesDiscount", "SerieId", true, "0"));
             AddDatabaseColumn(new DbInt("LoadUnloadPlace", "WarehouseId", true, "0"));
             AddDatabaseColumn(new DbBool("InvoicePaymentDetails", "IsCheckingAccount", true, "0"));
+            AddDatabaseColumn(new DbVarchar("InvoicePaymentDetails", "ChildGuid", 50, true));
             AddDatabaseColumn(new DbDateTime("CheckingAccountCustomers", "CloudSyncStamp", true, "NULL"));
             AddDatabaseColumn(new DbInt("AdvancedDiscount", "AppliedTo", true, "0"));
             AddDatabaseColumn(new DbText("AdvancedDiscount", "TargetObject", true));

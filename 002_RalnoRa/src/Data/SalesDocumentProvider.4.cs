@@ -333,12 +333,12 @@ namespace RalnoRa.Data
                 // deleting the old rows.
                 GenerateLedger(transaction);
 
-                if (transaction.HasIssuedVoucher)
+                if (isNew && transaction.HasIssuedVoucher)
                 {
                     VoucherProvider vProv = new VoucherProvider(_currentDb);
                     vProv.Save(transaction.IssuedVoucher);
                 }
-                else
+                else if (!isNew)
                 {
                     // Update path. This is the same extra-field save as above, but the stored
                     // details are cleared first so that removed lines don't linger.

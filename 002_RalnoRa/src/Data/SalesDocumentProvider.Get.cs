@@ -33,6 +33,7 @@ namespace RalnoRa.Data
             if (header == null)
                 return null;
             List<DocumentBodyBE> lines = GetAllDocumentBodyOf(header.DocumentTypeId, header.SerieId, header.Number, "DocumentsBodys");
+            header.InvoicePaymentDetailsList = new InvoicePaymentDetailProvider(_currentDb).GetAllForDocument(header.Number, header.SerieId, header.DocumentTypeId);
             return BuildFromOldEntities<T>(header, lines, true, false);
         }
 
