@@ -82,7 +82,7 @@ namespace RalnoRa.Tests
         [Fact]
         public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
         {
-            // the first sale issues a voucher of 10 that pays part of the second
+            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points
             var first = NewSale(1);
             var voucher = new Voucher { Guid = Guid.NewGuid(), DocGuid = first.CurrentDocument.Guid, TotalValue = 10m, CurrencyId = 1, CurrencyRate = 1m };
             first.CurrentDocument.HasIssuedVoucher = true;
@@ -91,6 +91,10 @@ namespace RalnoRa.Tests
             var second = NewSale(2);
             var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
             second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, ChildGuid = byVoucher.Guid, VoucherPaymentDetail = byVoucher });
+            var customer = new Entity { KeyId = "C1", Name = "Ana", IsCustomer = true };
+            new EntityProvider(_db).Save(customer, true);
+            Assert.True(second.SetEntity(customer));
+            second.CurrentDocument.Points = 3m;
             Assert.True(second.Save());
 
             var a = first.CurrentDocument;
@@ -106,6 +110,7 @@ namespace RalnoRa.Tests
             Assert.NotEqual(0m, stored.TotalAmount);
             Assert.Equal(10m, stored.PaymentDetails.Single(p => p.PaymentMechanism == "CO").VoucherPaymentDetail.Amount);
             Assert.Equal(10m, new VoucherProvider(_db).Get(voucher.Guid).SpentValue);
+            Assert.Equal(3m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
 
             // the counter holds the last number and its checksum, which the header carries too; the
             // boot's check of signed counters reads it from the counter's CheckSum column

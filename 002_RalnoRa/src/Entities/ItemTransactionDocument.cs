@@ -24,7 +24,7 @@ namespace RalnoRa.Entities
         public string DocumentSeriesId { get; set; }
         public string EmissionReason { get; set; }
         public Entity Entity { get; set; }
-        public string EntityId { get; set; }
+        public string EntityId { get { return Entity != null ? Entity.KeyId : null; } }
         public bool HasIssuedVoucher { get; set; }
         public bool HasTaxIncludedPrices { get; set; }
         public string InvoiceType { get; set; }
