@@ -111,6 +111,7 @@ namespace RalnoRa.Tests
             Assert.Equal(10m, stored.PaymentDetails.Single(p => p.PaymentMechanism == "CO").VoucherPaymentDetail.Amount);
             Assert.Equal(10m, new VoucherProvider(_db).Get(voucher.Guid).SpentValue);
             Assert.Equal(3m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
+            Assert.Equal(1, new DocumentHeaderProvider(_db).Get(b.Guid, null).Terminal);
 
             // the counter holds the last number and its checksum, which the header carries too; the
             // boot's check of signed counters reads it from the counter's CheckSum column

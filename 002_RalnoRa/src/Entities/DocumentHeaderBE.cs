@@ -70,6 +70,7 @@ namespace RalnoRa.Entities
             this.DocumentTypeId = transaction.Type;
             this.SerieId = transaction.Series;
             this.Number = transaction.Number;
+            this.Terminal = IniFile.Terminal;
             this.DocumentKeyId = transaction.DocumentKeyId;
             this.DocumentSeriesId = transaction.DocumentSeriesId;
             this.DocumentIdentifier = transaction.DocumentIdentifier;
