@@ -153,6 +153,19 @@ namespace RalnoRa.Tests
             Assert.False(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
             promo.TerminalList = IniFile.Terminal.ToString();
             Assert.True(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
+
+            // A stored campaign is read with what it discounts.
+            Db.CurrentDatabase.ExecuteCommand("insert into Promo (Id, Description, InitialDate, EndDate, ShopDescription, TerminalList) values (1, 'Março', '2026-03-01', '2026-03-31', '', '');"
+                + "insert into PromoObject (IdPromo, IdObject, ObjectType, Percentage) values (1, '7', 1, 10);");
+            try
+            {
+                GlobalVars.LoadListPromos();
+            }
+            finally
+            {
+                Db.CurrentDatabase.ExecuteCommand("delete from PromoObject; delete from Promo;");
+            }
+            Assert.True(manager.ItemHasActiveCampaign(new ItemBE { KeyId = "A1", GroupId = 7 }, out afterQuantity, out quantity));
         }
 
         [Fact]

@@ -9,7 +9,8 @@ using RalnoRa.Utils;
 namespace RalnoRa.Data
 {
     /// <summary>
-    /// Sales campaigns (table Promo); each campaign is read as the promotion it is.
+    /// Sales campaigns (table Promo); each campaign is read as the promotion it is, with what it
+    /// discounts (table PromoObject).
     /// </summary>
     public class CampaignProvider
     {
@@ -27,7 +28,12 @@ namespace RalnoRa.Data
 
         public List<Campaign> GetAll()
         {
-            return DataRowMapper.FillAll<SalesPromoBE>(_currentDb.GetDataTable("SELECT * FROM Promo ORDER BY Id;")).Cast<Campaign>().ToList();
+            var table = _currentDb.GetDataTable("SELECT * FROM Promo ORDER BY Id;");
+            var campaigns = DataRowMapper.FillAll<SalesPromoBE>(table);
+            for (int i = 0; i < campaigns.Count; i++)
+                campaigns[i].PromoItems = DataRowMapper.FillAll<PromoObject>(_currentDb.GetDataTable("SELECT IdObject AS Id, ObjectType AS Type, Percentage FROM PromoObject WHERE IdPromo = @p_id;",
+                    _currentDb.CreateParameter("@p_id", table.Rows[i]["Id"])));
+            return campaigns.Cast<Campaign>().ToList();
         }
     }
 }
