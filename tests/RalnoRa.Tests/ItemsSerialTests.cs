@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalnoRa.Data;
+using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using Xunit;
 
@@ -42,6 +43,21 @@ namespace RalnoRa.Tests
             // removing the document's lines takes the serial number it alone used
             provider.DeleteDetails(sale.CurrentDocument.Guid);
             Assert.False(provider.VerifyIfExist("SN-1", 1, "B1", 1, null, false));
+        }
+
+        [Fact]
+        public void ASaleTakesFromStockTheBatchItNames()
+        {
+            // a stock entry of a new batch of 10, then a sale of 3 of the batch
+            var entry = NewSale(10, EDocumentType.Stock, StockFlow.ingoing);
+            entry.CurrentDocument.Details.Single().Batches = new List<ItemBatch> { new ItemBatch { Guid = Guid.NewGuid(), KeyId = "L1", Quantity = 10 } };
+            Assert.True(entry.Save());
+            var sale = NewSale(3);
+            sale.CurrentDocument.Details.Single().Batches = new List<ItemBatch> { new ItemBatch { KeyId = "L1", Quantity = 3 } };
+            Assert.True(sale.Save());
+
+            Assert.Equal("L1", new ItemBatchProvider(_db, false).GetAll().Single().KeyId);
+            Assert.Equal(7m, Convert.ToDecimal(_db.ExecuteScalarCommand("select AvailableQuantity from ItemBatchStock;")));
         }
     }
 }

@@ -455,7 +455,8 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Stores which batches, and how much of each, a line moves.
+        /// Stores which batches, and how much of each, a line moves; a batch the line brings with
+        /// its own Guid that is not stored yet (a new batch) is stored first.
         /// </summary>
         private void SaveBatches(SalesDocumentDetail detail)
         {
@@ -464,6 +465,20 @@ namespace RalnoRa.Data
 
             foreach (var batch in detail.Batches.Where(x => x != null && !string.IsNullOrEmpty(x.KeyId)))
             {
+                if (batch.Guid != Guid.Empty && Convert.ToInt32(_currentDb.ExecuteScalarCommand("SELECT COUNT(*) FROM ItemBatch WHERE Guid = @p_guid;",
+                    _currentDb.CreateParameter("@p_guid", batch.Guid.ToString()))) == 0)
+                    _currentDb.ExecuteCommand(
+                        @"INSERT INTO ItemBatch (Guid, KeyId, ItemKeyId, AttributeCode, ExpirationDate, ProductionDate, BatchTypeId, SystemEntryDate)
+                          VALUES (@p_guid, @p_keyId, @p_itemKeyId, @p_attributeCode, @p_expirationDate, @p_productionDate, @p_batchTypeId, @p_systemEntryDate);",
+                        _currentDb.CreateParameter("@p_guid", batch.Guid.ToString()),
+                        _currentDb.CreateParameter("@p_keyId", batch.KeyId),
+                        _currentDb.CreateParameter("@p_itemKeyId", batch.ItemKeyId ?? detail.ItemKeyId),
+                        _currentDb.CreateParameter("@p_attributeCode", batch.AttributeCode ?? string.Empty),
+                        _currentDb.CreateParameter("@p_expirationDate", batch.ExpirationDate),
+                        _currentDb.CreateParameter("@p_productionDate", batch.ProductionDate),
+                        _currentDb.CreateParameter("@p_batchTypeId", batch.BatchTypeId),
+                        _currentDb.CreateParameter("@p_systemEntryDate", DateTime.Now));
+
                 _currentDb.ExecuteCommand(
                     @"INSERT INTO ItemBatchDetail (DocumentGuid, DetailGuid, ItemBatchKeyId, Quantity, BatchTypeId)
                       VALUES (@p_documentGuid, @p_detailGuid, @p_keyId, @p_quantity, @p_batchTypeId);",
