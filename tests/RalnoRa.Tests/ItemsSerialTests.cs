@@ -46,18 +46,22 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
-        public void ASaleTakesFromStockTheBatchItNames()
+        public void ASaleTakesFromStockTheSerialNumberAndTheBatchItNames()
         {
-            // a stock entry of a new batch of 10, then a sale of 3 of the batch
+            // a stock entry of two serial numbers and of a new batch of 10, then a sale of one of them and 3 of the batch
             var entry = NewSale(10, EDocumentType.Stock, StockFlow.ingoing);
+            var serials = new[] { "SN-1", "SN-2" }.Select(s => new ItemSerialNumber { Guid = Guid.NewGuid(), ItemKeyId = "B1", Identifier1 = s, SerialNumberType = new SerialNumberType { Id = 1 }, AttributeCode = "", IsNew = true }).ToList();
+            entry.CurrentDocument.Details.Single().ListItemSerialNumber = serials;
             entry.CurrentDocument.Details.Single().Batches = new List<ItemBatch> { new ItemBatch { Guid = Guid.NewGuid(), KeyId = "L1", Quantity = 10 } };
             Assert.True(entry.Save());
             var sale = NewSale(3);
+            sale.CurrentDocument.Details.Single().ListItemSerialNumber = new List<ItemSerialNumber> { serials[0] };
             sale.CurrentDocument.Details.Single().Batches = new List<ItemBatch> { new ItemBatch { KeyId = "L1", Quantity = 3 } };
             Assert.True(sale.Save());
 
             Assert.Equal("L1", new ItemBatchProvider(_db, false).GetAll().Single().KeyId);
             Assert.Equal(7m, Convert.ToDecimal(_db.ExecuteScalarCommand("select AvailableQuantity from ItemBatchStock;")));
+            Assert.Equal("SN-2", new ItemSerialNumberProvider(_db).GetAllItemSerialNumberStock("B1").Single(s => s.AvailableQuantity > 0).Identifier1);
         }
     }
 }

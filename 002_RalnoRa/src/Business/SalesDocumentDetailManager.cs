@@ -91,7 +91,6 @@ namespace RalnoRa.Business
                 IsReturn = isReturn,
                 State = AutoSaveProperty.ADDED,
                 OriginWarehouse = _documentManager.DefaultWarehouseId,
-                DestinationWarehouse = _documentManager.DefaultWarehouseId,
                 TaxPointDate = _documentManager.DefaultTaxPointDate,
                 StockFlow = document != null && document.TypeEntity != null ? (StockFlow)document.TypeEntity.StockFlow : StockFlow.none
             };
@@ -336,7 +335,6 @@ namespace RalnoRa.Business
             }
 
             _detail.OriginWarehouse = warehouseId;
-            _detail.DestinationWarehouse = warehouseId;
             _detail.CurrentStock = null;
             OnValueChanged("OriginWarehouse");
             return true;
