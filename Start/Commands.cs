@@ -86,7 +86,7 @@ namespace RalnoRa.Start
             foreach (string pair in words.Skip(2))
             {
                 int eq = pair.IndexOf('=');
-                string name = eq < 0 ? pair : pair.Substring(0, eq);
+                string name = eq < 0 ? pair : pair.Substring(0, eq), value = eq < 0 ? "" : pair.Substring(eq + 1);
                 var parameter = parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)
                     || string.Equals((p.ParamHolder ?? "").TrimStart('@'), name, StringComparison.OrdinalIgnoreCase));
                 if (parameter == null)
@@ -96,11 +96,11 @@ namespace RalnoRa.Start
                 }
                 try
                 {
-                    SetTyped(parameter, eq < 0 ? "" : pair.Substring(eq + 1));
+                    SetTyped(parameter, value);
                 }
                 catch (FormatException)
                 {
-                    Console.WriteLine("Not a valid value for " + name + " (dates as yyyy-MM-dd): " + (eq < 0 ? "" : pair.Substring(eq + 1)));
+                    Console.WriteLine("Not a valid value for " + name + " (dates as yyyy-MM-dd): " + value);
                     return;
                 }
             }
