@@ -105,7 +105,7 @@ namespace RalnoRa.Tests
     /// HostUpdaterEngine publishes this install's Web API address to the MyXD registry only for the
     /// stored Web API credentials of this licence's account. Every licence is invalid here, so the
     /// registry (MyXDRestServiceUri of the test settings, a bare listener standing for it) must
-    /// hear nothing for the credentials of an account.
+    /// hear nothing for the credentials of an account, nor for an empty user name.
     /// </summary>
     [Collection("Widgets")]
     public class SyncTotalsHostUpdaterTests
@@ -135,6 +135,11 @@ namespace RalnoRa.Tests
 
                 HostUpdaterEngine.Initialize();
 
+                Assert.False(registry.Pending());
+
+                credential.Username = "";   // what XDLicence.Number gives while no licence is loaded
+                Assert.True(new MyXDCredentialsProvider().Save(credential, false));
+                HostUpdaterEngine.Initialize();
                 Assert.False(registry.Pending());
             }
             finally

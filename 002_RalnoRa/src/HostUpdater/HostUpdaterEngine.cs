@@ -35,9 +35,9 @@ namespace RalnoRa.HostUpdater
                 credential = creProvider.GetOfType(SmartConnectionType.XDService);
                 if (credential != null)
                 {
-                    // Credentials for any account other than the licence number end initialization
-                    // here, before the timer is created, so no periodic update ever runs.
-                    if (credential.Username != XDLicence.Number)
+                    // Without a valid licence, or for any account other than the licence number,
+                    // initialization ends here, before the timer is created, so no periodic update ever runs.
+                    if (!XDLicence.ValidLicense || credential.Username != XDLicence.Number)
                         return;
                     var login = new MyXDLogin();
                     login.User = credential.Username;
