@@ -27,9 +27,9 @@ namespace RalnoRa.Start
             {
                 document = new UblImporters().Import();
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is System.IO.IOException)
             {
-                // Not a UBL invoice: the serializer names the root it did not expect.
+                // Not a UBL invoice (the serializer names the root it did not expect), or no such file.
                 Log.Write(ex);
                 Console.WriteLine("Import failed: " + ex.Message + (ex.InnerException != null ? " " + ex.InnerException.Message : ""));
                 return;
@@ -98,7 +98,7 @@ namespace RalnoRa.Start
                 {
                     SetTyped(parameter, value);
                 }
-                catch (FormatException)
+                catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException || ex is OverflowException)
                 {
                     Console.WriteLine("Not a valid value for " + name + " (dates as yyyy-MM-dd): " + value);
                     return;

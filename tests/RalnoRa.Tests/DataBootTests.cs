@@ -120,6 +120,11 @@ namespace RalnoRa.Tests
                 // the structure phase and the run-always steps each reset the counter; a current
                 // database skips the structure phase
                 Assert.True(structureSteps <= 2, output);
+                // a value of another type's parameter (System.Type) and a number out of range are reported too
+                Assert.Equal(0, Boot(database, 1, "report AppointmentsByEntitiesReport Type=Entity\nreport IssuedSalesReport DocumentTypeId=99999999999\nstatus\n", out output));
+                Assert.Contains("Not a valid value for Type (dates as yyyy-MM-dd): Entity", output);
+                Assert.Contains("Not a valid value for DocumentTypeId (dates as yyyy-MM-dd): 99999999999", output);
+                Assert.Contains("Terminal: 1", output);
             }
             finally
             {

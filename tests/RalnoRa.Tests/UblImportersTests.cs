@@ -86,7 +86,8 @@ namespace RalnoRa.Tests
             try
             {
                 string output;
-                Assert.Equal(0, DataBootTests.Boot(database, 1, "import " + path + "\nstatus\n", out output));
+                Assert.Equal(0, DataBootTests.Boot(database, 1, "import " + path + ".none\nimport " + path + "\nstatus\n", out output));
+                Assert.Contains("Import failed: Could not find file", output);
                 Assert.Contains("<Encomenda xmlns=''> was not expected", output);
                 Assert.Contains("Terminal: 1", output);
             }
