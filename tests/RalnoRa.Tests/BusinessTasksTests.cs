@@ -80,8 +80,13 @@ namespace RalnoRa.Tests
                 service.RunDueTasks(start.AddSeconds(50));
                 service.RunDueTasks(start.AddMinutes(2.5));
                 service.RunDueTasks(start.AddMinutes(2.9));
+                // a service started after an occurrence runs it only for ExecuteTheLast, not for Ignore (the task's 0)
+                new TaskSchedulerService().RunDueTasks(start.AddMinutes(4.5));
+                task.RecoveryOption = (int)RecoveryOptions.ExecuteTheLast;
+                Assert.True(manager.Save(task, false));
+                new TaskSchedulerService().RunDueTasks(start.AddMinutes(5.5));
 
-                Assert.Equal(new[] { start, start.AddMinutes(2) }, new TaskSchedulerProvider().GetAll().Where(h => h.TaskId == task.Id).Select(h => h.StartDate).OrderBy(d => d));
+                Assert.Equal(new[] { start, start.AddMinutes(2), start.AddMinutes(5) }, new TaskSchedulerProvider().GetAll().Where(h => h.TaskId == task.Id).Select(h => h.StartDate).OrderBy(d => d));
                 Assert.NotEmpty(Directory.GetFiles(dir, "backup-*.zip"));
             }
             finally

@@ -8,18 +8,23 @@ namespace RalnoRa.Business
     /// <summary>
     /// Runs the stored scheduled tasks when they are due, as the main window did: every 30 seconds
     /// each undone task whose latest occurrence has come and is not yet in its history is run, and
-    /// the occurrence is recorded in the history.
+    /// the occurrence is recorded in the history. One that came before the service started runs only
+    /// when the task's RecoveryOption is ExecuteTheLast.
     /// </summary>
     public class TaskSchedulerService
     {
         private readonly TaskSchedulerManager _manager = new TaskSchedulerManager();
         private bool _isWorking;
         private Timer _timer;
+        private DateTime? _started;
 
         public void Start()
         {
             if (_timer == null)
+            {
+                _started = DateTime.Now;
                 _timer = new Timer(state => RunDueTasks(DateTime.Now), null, TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(30));
+            }
         }
 
         public void Stop()
@@ -32,19 +37,22 @@ namespace RalnoRa.Business
         }
 
         /// <summary>
-        /// Runs the tasks due at now; a tick that comes while tasks still run is skipped.
+        /// Runs the tasks due at now; a tick that comes while tasks still run is skipped. Called without
+        /// Start, its first now is when the service started.
         /// </summary>
         public void RunDueTasks(DateTime now)
         {
             if (_isWorking) return;
             _isWorking = true;
+            _started = _started ?? now;
             try
             {
                 foreach (var task in _manager.GetAllUndoneTasks().Values)
                 {
                     DateTime? occurrence = LastOccurrence(task, now);
                     var last = _manager.GetLastExecutedScheduledTask(task.Id);
-                    if (occurrence == null || (last != null && last.StartDate >= occurrence.Value))
+                    if (occurrence == null || (last != null && last.StartDate >= occurrence.Value)
+                        || (occurrence < _started && task.RecoveryOption != (int)RecoveryOptions.ExecuteTheLast))
                         continue;
                     DateTime started = DateTime.Now;
                     task.Execute(null);
