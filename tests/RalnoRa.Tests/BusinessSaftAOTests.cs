@@ -23,6 +23,8 @@ namespace RalnoRa.Tests
         public void TheDaysSalesAreExportedToAnAOAuditFile()
         {
             var first = NewSale(1);
+            for (int quantity = 2; quantity <= 5; quantity++)
+                AddLine(first, quantity);
             Assert.True(first.Save());
             var second = NewSale(2);
             Assert.True(second.Save());
@@ -37,7 +39,9 @@ namespace RalnoRa.Tests
                 var file = XDocument.Load(Directory.GetFiles(directory, "SAFT_AO_VENDAS_*.xml").Single());
                 var invoices = file.Root.Element(Ns + "SourceDocuments").Element(Ns + "SalesInvoices");
                 Assert.Equal("2", invoices.Element(Ns + "NumberOfEntries").Value);
-                Assert.Equal("30.00", invoices.Element(Ns + "TotalCredit").Value);
+                Assert.Equal("170.00", invoices.Element(Ns + "TotalCredit").Value);
+                // the lines of the first sale in the order entered, numbered so
+                Assert.Equal(Enumerable.Range(1, 5).Select(n => n + ":" + n), invoices.Element(Ns + "Invoice").Elements(Ns + "Line").Select(x => x.Element(Ns + "LineNumber").Value + ":" + x.Element(Ns + "Quantity").Value));
                 var b = second.CurrentDocument;
                 var invoice = invoices.Elements(Ns + "Invoice").Single(x => x.Element(Ns + "InvoiceNo").Value == b.DocumentKeyId + " " + b.Series + "/" + b.Number);
                 Assert.Equal("FT", invoice.Element(Ns + "InvoiceType").Value);

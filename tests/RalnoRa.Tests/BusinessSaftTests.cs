@@ -22,7 +22,11 @@ namespace RalnoRa.Tests
         [Fact]
         public void ExportOfAPeriodWritesAValidAuditFile()
         {
-            for (int quantity = 1; quantity <= 3; quantity++)
+            var sale = NewSale(1);
+            for (int quantity = 2; quantity <= 5; quantity++)
+                AddLine(sale, quantity);
+            Assert.True(sale.Save());
+            for (int quantity = 2; quantity <= 3; quantity++)
                 Assert.True(NewSale(quantity).Save());
             var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             string directory = Path.Combine(Path.GetTempPath(), "saft_" + Guid.NewGuid().ToString("N"));
@@ -41,6 +45,8 @@ namespace RalnoRa.Tests
                 var invoices = file.Element(Ns + "SourceDocuments").Element(Ns + "SalesInvoices");
                 Assert.Equal("3", invoices.Element(Ns + "NumberOfEntries").Value);
                 Assert.Equal(new[] { "1", "2", "3" }, invoices.Elements(Ns + "Invoice").Select(x => x.Element(Ns + "Line").Element(Ns + "Quantity").Value).OrderBy(q => q));
+                // the lines of the first sale in the order entered, numbered so
+                Assert.Equal(Enumerable.Range(1, 5).Select(n => n + ":" + n), invoices.Element(Ns + "Invoice").Elements(Ns + "Line").Select(x => x.Element(Ns + "LineNumber").Value + ":" + x.Element(Ns + "Quantity").Value));
                 Assert.Equal("B1", file.Element(Ns + "MasterFiles").Element(Ns + "Product").Element(Ns + "ProductCode").Value);
             }
             finally

@@ -64,11 +64,16 @@ namespace RalnoRa.Tests
         {
             var manager = new SalesDocumentManager(_db, kind, null, flow);
             Assert.True(manager.Init());
+            AddLine(manager, quantity);
+            return manager;
+        }
+
+        protected void AddLine(SalesDocumentManager manager, decimal quantity)
+        {
             manager.DetailManager.Init(false, false);
             Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
             Assert.True(manager.DetailManager.SetQuantity(quantity, false, false));
             Assert.True(manager.DetailManager.Commit(true, true));
-            return manager;
         }
     }
 

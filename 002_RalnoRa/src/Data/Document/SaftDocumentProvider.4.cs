@@ -364,7 +364,7 @@ namespace RalnoRa.Data.Document
                     	 documentsreferences ON DocumentsHeaders.Guid = documentsreferences.OriginDocumentGuid 
                     	 WHERE documentsreferences.OriginDocumentGuid IS NOT NULL group by Guid
                        ) AS OriginDH ON OriginDH.Guid = DR.OriginDocumentGuid 
-                         WHERE DocView.ItemType <> 12 and DocView.ItemType <> 13 and DocView.TaxId <> 0 group by DocView.DocumentGuid, DocView.Guid;";
+                         WHERE DocView.ItemType <> 12 and DocView.ItemType <> 13 and DocView.TaxId <> 0 group by DocView.DocumentGuid, DocView.Guid order by DocView.Id;";
 
                 var result = new List<DocumentBodyBE>();
                 var parameters = new List<DbParameter>

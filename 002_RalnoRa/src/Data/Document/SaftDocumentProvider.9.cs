@@ -142,7 +142,7 @@ namespace RalnoRa.Data.Document {
                "	documentsreferences ON DocumentsHeaders.Guid = documentsreferences.OriginDocumentGuid " +
                "	WHERE documentsreferences.OriginDocumentGuid IS NOT NULL group by Guid " +
                "  ) AS OriginDH ON OriginDH.Guid = DR.OriginDocumentGuid " + 
-               "     WHERE DocView.ItemType <> 12 and DocView.ItemType <> 13 and DocView.TaxId <> 0 group by DocView.DocumentGuid, DocView.Guid;";
+               "     WHERE DocView.ItemType <> 12 and DocView.ItemType <> 13 and DocView.TaxId <> 0 group by DocView.DocumentGuid, DocView.Guid order by DocView.Id;";
 
                 // Created before the reader is checked, so a query with no rows or a null reader
                 // still returns an empty list rather than null.
