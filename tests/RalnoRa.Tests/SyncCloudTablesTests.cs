@@ -51,6 +51,10 @@ namespace RalnoRa.Tests
                     Assert.True(other.UpdateCloudSyncStamp(pending, pending.Values[0], _db));
                     Assert.Equal(pending.Values.Count - 1, new CloudSyncTableConfigManager(other).Fill().Values.Count);
                 }
+                // a setting changed after it was sent is sent again (the stamps hold whole seconds)
+                System.Threading.Thread.Sleep(1000);
+                Assert.True(new ConfigProvider(_db).Save(new XConfigMisc { DeductibleTax = 1 }, false));
+                Assert.Single(new CloudSyncTableConfigManager(new ConfigCloudTableConfigProvider()).Fill().Values);
             }
             finally
             {

@@ -216,8 +216,8 @@ namespace RalnoRa.Data
         {
             var extended = config as IConfigExtended;
             string sql = extended == null
-                ? "update Config set Data = @p_data where Id = @p_id and SecondaryId = @p_secondaryId;"
-                : "update Config set Data = @p_data, Description = @p_description, UserId = @p_userId, PermissionType = @p_permissionType where Id = @p_id and SecondaryId = @p_secondaryId;";
+                ? "update Config set Data = @p_data, SyncStamp = @p_syncStamp where Id = @p_id and SecondaryId = @p_secondaryId;"
+                : "update Config set Data = @p_data, Description = @p_description, UserId = @p_userId, PermissionType = @p_permissionType, SyncStamp = @p_syncStamp where Id = @p_id and SecondaryId = @p_secondaryId;";
             return _currentDb.ExecuteCommand(sql, RowParameters(config, extended)) > 0;
         }
 
@@ -239,7 +239,9 @@ namespace RalnoRa.Data
                 _currentDb.CreateParameter("@p_data", config.Serialize()),
                 _currentDb.CreateParameter("@p_description", extended == null ? (object)DBNull.Value : (object)extended.Description ?? DBNull.Value),
                 _currentDb.CreateParameter("@p_userId", extended == null ? (object)DBNull.Value : extended.UserId),
-                _currentDb.CreateParameter("@p_permissionType", extended == null ? 0 : (int)extended.PermissionType)
+                _currentDb.CreateParameter("@p_permissionType", extended == null ? 0 : (int)extended.PermissionType),
+                // the time of the save: the row counts as changed for the cloud sync
+                _currentDb.CreateParameter("@p_syncStamp", DateTime.Now)
             };
         }
     }
