@@ -91,9 +91,8 @@ namespace RalnoRa.Tests
             var second = NewSale(2);
             var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
             second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, ChildGuid = byVoucher.Guid, VoucherPaymentDetail = byVoucher });
-            var customer = new Entity { KeyId = "C1", Name = "Ana", IsCustomer = true };
-            new EntityProvider(_db).Save(customer, true);
-            Assert.True(second.SetEntity(customer));
+            new EntityProvider(_db).Save(new Entity { KeyId = "C1", Name = "Ana" }, true);
+            Assert.True(second.SetEntity(new EntityProvider(_db).Get("C1")));
             second.CurrentDocument.Points = 3m;
             Assert.True(second.Save());
 
@@ -134,8 +133,10 @@ namespace RalnoRa.Tests
         [Fact]
         public void PurchaseAndStockEntryAreSavedInTheirOwnKindAndReadBack()
         {
+            new EntityProvider(_db).Save(new Entity { KeyId = "F1", EntityType = 1, Name = "Moagem Lda" }, true);
             foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
             {
+                Assert.True(manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
                 Assert.True(manager.Save());
                 var doc = manager.CurrentDocument;
                 Assert.Equal((int)manager.DocType, doc.TypeEntity.DocumentType);
@@ -143,6 +144,7 @@ namespace RalnoRa.Tests
                 Assert.Equal(doc.Guid, stored.Guid);
                 Assert.Equal(4m, stored.Details.Single().Quantity);
                 Assert.Equal(doc.Currency.Id, stored.Currency.Id);
+                Assert.Equal("F1", stored.Entity.KeyId);
             }
         }
 

@@ -46,7 +46,7 @@ namespace RalnoRa.Data
             var row = _currentDb.GetDataRow("SELECT * FROM Entities WHERE KeyId = @p_keyId;", _currentDb.CreateParameter("@p_keyId", keyId));
             if (row == null)
                 return null;
-            var entity = DataRowMapper.Fill(new Entity(), row);
+            var entity = Kind(DataRowMapper.Fill(new Entity(), row));
             entity.AddressList = new EntityAddressProvider(_currentDb).GetAllByCustomer(keyId) ?? new List<EntityAddress>();
             entity.Types = _currentDb.GetDataTable("SELECT DISTINCT EntityTypes.Id FROM EntitiesTypes INNER JOIN EntityTypes ON EntityTypes.Id = EntitiesTypes.EntityTypeId WHERE EntitiesTypes.EntityKeyId = @p_keyId;",
                 _currentDb.CreateParameter("@p_keyId", keyId)).Rows.Cast<DataRow>().Select(r => new EntityTypesProvider(_currentDb).Get(Convert.ToInt32(r[0]))).ToDictionary(t => t.Id);
@@ -55,7 +55,15 @@ namespace RalnoRa.Data
 
         public List<Entity> GetAll()
         {
-            return DataRowMapper.FillAll<Entity>(_currentDb.GetDataTable("SELECT * FROM Entities ORDER BY KeyId;"));
+            return DataRowMapper.FillAll<Entity>(_currentDb.GetDataTable("SELECT * FROM Entities ORDER BY KeyId;")).Select(Kind).ToList();
+        }
+
+        /// <summary>The entity's kind is its EntityType (Entities has no column for IsCustomer or IsSuplier).</summary>
+        private static Entity Kind(Entity entity)
+        {
+            entity.IsCustomer = entity.EntityType == (int)EntityBE.TypeEntity.Customer;
+            entity.IsSuplier = entity.EntityType == (int)EntityBE.TypeEntity.Provider;
+            return entity;
         }
 
         /// <summary>
