@@ -82,7 +82,8 @@ namespace RalnoRa.Tests
         [Fact]
         public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
         {
-            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points
+            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points;
+            // the customer redeems 2 of them on a points document, whose ledger row counts by a stored header (the first sale's)
             var first = NewSale(1);
             var voucher = new Voucher { Guid = Guid.NewGuid(), DocGuid = first.CurrentDocument.Guid, TotalValue = 10m, CurrencyId = 1, CurrencyRate = 1m };
             first.CurrentDocument.HasIssuedVoucher = true;
@@ -110,6 +111,8 @@ namespace RalnoRa.Tests
             Assert.Equal(10m, stored.PaymentDetails.Single(p => p.PaymentMechanism == "CO").VoucherPaymentDetail.Amount);
             Assert.Equal(10m, new VoucherProvider(_db).Get(voucher.Guid).SpentValue);
             Assert.Equal(3m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
+            new PointsDiscountDocumentProvider(_db).Save(new PointsDiscountDocument { Guid = a.Guid, Entity = stored.Entity, PointsMovement = 2m }, true);
+            Assert.Equal(1m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
             Assert.Equal(1, new DocumentHeaderProvider(_db).Get(b.Guid, null).Terminal);
 
             // the counter holds the last number and its checksum, which the header carries too; the

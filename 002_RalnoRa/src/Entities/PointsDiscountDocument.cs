@@ -17,7 +17,7 @@ namespace RalnoRa.Entities
         public bool Deleted { get; set; }
         public PointsDiscountType DiscountType { get; set; }
         public Entity Entity { get; set; }
-        public string EntityId { get; set; }
+        public string EntityId { get { return Entity != null ? Entity.KeyId : null; } }
         public Guid Guid { get; set; }
         public int Id { get; set; }
         public bool IsNew { get; set; }
