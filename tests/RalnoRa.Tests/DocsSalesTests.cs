@@ -87,7 +87,8 @@ namespace RalnoRa.Tests
         [Fact]
         public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
         {
-            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points
+            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points;
+            // the customer redeems 2 of them on a points document, whose ledger row counts by a stored header (the first sale's)
             var first = NewSale(1);
             var voucher = new Voucher { Guid = Guid.NewGuid(), DocGuid = first.CurrentDocument.Guid, TotalValue = 10m, CurrencyId = 1, CurrencyRate = 1m };
             first.CurrentDocument.HasIssuedVoucher = true;
@@ -96,9 +97,8 @@ namespace RalnoRa.Tests
             var second = NewSale(2);
             var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
             second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, ChildGuid = byVoucher.Guid, VoucherPaymentDetail = byVoucher });
-            var customer = new Entity { KeyId = "C1", Name = "Ana", IsCustomer = true };
-            new EntityProvider(_db).Save(customer, true);
-            Assert.True(second.SetEntity(customer));
+            new EntityProvider(_db).Save(new Entity { KeyId = "C1", Name = "Ana" }, true);
+            Assert.True(second.SetEntity(new EntityProvider(_db).Get("C1")));
             second.CurrentDocument.Points = 3m;
             Assert.True(second.Save());
 
@@ -116,6 +116,8 @@ namespace RalnoRa.Tests
             Assert.Equal(10m, stored.PaymentDetails.Single(p => p.PaymentMechanism == "CO").VoucherPaymentDetail.Amount);
             Assert.Equal(10m, new VoucherProvider(_db).Get(voucher.Guid).SpentValue);
             Assert.Equal(3m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
+            new PointsDiscountDocumentProvider(_db).Save(new PointsDiscountDocument { Guid = a.Guid, Entity = stored.Entity, PointsMovement = 2m }, true);
+            Assert.Equal(1m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
             Assert.Equal(1, new DocumentHeaderProvider(_db).Get(b.Guid, null).Terminal);
 
             // the counter holds the last number and its checksum, which the header carries too; the
@@ -139,8 +141,10 @@ namespace RalnoRa.Tests
         [Fact]
         public void PurchaseAndStockEntryAreSavedInTheirOwnKindAndReadBack()
         {
+            new EntityProvider(_db).Save(new Entity { KeyId = "F1", EntityType = 1, Name = "Moagem Lda" }, true);
             foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
             {
+                Assert.True(manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
                 Assert.True(manager.Save());
                 var doc = manager.CurrentDocument;
                 Assert.Equal((int)manager.DocType, doc.TypeEntity.DocumentType);
@@ -148,6 +152,7 @@ namespace RalnoRa.Tests
                 Assert.Equal(doc.Guid, stored.Guid);
                 Assert.Equal(4m, stored.Details.Single().Quantity);
                 Assert.Equal(doc.Currency.Id, stored.Currency.Id);
+                Assert.Equal("F1", stored.Entity.KeyId);
             }
         }
 
