@@ -90,7 +90,7 @@ namespace RalnoRa.Tests
             Assert.True(first.Save());
             var second = NewSale(2);
             var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
-            second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, ChildGuid = byVoucher.Guid, VoucherPaymentDetail = byVoucher });
+            second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, VoucherPaymentDetail = byVoucher });
             var customer = new Entity { KeyId = "C1", Name = "Ana", IsCustomer = true };
             new EntityProvider(_db).Save(customer, true);
             Assert.True(second.SetEntity(customer));

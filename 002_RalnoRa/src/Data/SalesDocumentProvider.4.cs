@@ -99,6 +99,7 @@ namespace RalnoRa.Data
                         var paymnetbankDetailGuid = pd.PaymentBankDetail.Guid;
                         if (pd.PaymentBankDetail.Guid != Guid.Empty)
                         {
+                            pd.ChildGuid = paymnetbankDetailGuid;
                             pd.PaymentBankDetail.Number = doc.Number;
                             pd.PaymentBankDetail.SerieId = doc.SerieId;
                             pd.PaymentBankDetail.DocumentTypeId = doc.DocumentTypeId;
@@ -110,6 +111,7 @@ namespace RalnoRa.Data
                         var vpDetailGuid = pd.VoucherPaymentDetail.Guid;
                         if (pd.VoucherPaymentDetail.Guid != Guid.Empty)
                         {
+                            pd.ChildGuid = vpDetailGuid;
                             pd.VoucherPaymentDetail.DocNumber = doc.Number;
                             pd.VoucherPaymentDetail.DocSerieId = doc.SerieId;
                             pd.VoucherPaymentDetail.DocTypeId = doc.DocumentTypeId;
