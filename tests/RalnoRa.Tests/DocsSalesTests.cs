@@ -136,6 +136,7 @@ namespace RalnoRa.Tests
         {
             foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
             {
+                manager.CurrentDocument.ExtraDocReference = "FT P/7";   // the supplier's document, as B2BDocumentProcessor sets it
                 Assert.True(manager.Save());
                 var doc = manager.CurrentDocument;
                 Assert.Equal((int)manager.DocType, doc.TypeEntity.DocumentType);
@@ -143,6 +144,7 @@ namespace RalnoRa.Tests
                 Assert.Equal(doc.Guid, stored.Guid);
                 Assert.Equal(4m, stored.Details.Single().Quantity);
                 Assert.Equal(doc.Currency.Id, stored.Currency.Id);
+                Assert.Equal("FT P/7", stored.ExtraDocReference);
             }
         }
 

@@ -138,14 +138,10 @@ namespace RalnoRa.Entities
                 this.EntityState = transaction.Entity.State;
                 this.EntityCountry = transaction.Entity.Country;
             }
-            var sales = transaction as SalesDocument;
-            if (sales != null)
-            {
-                this.DueDate = sales.DueDate;
-                this.DueValue = sales.DueValue;
-                this.EntityAddressId = sales.EntityAddressId;
-                this.ExtraDocReference = sales.ExtraDocReference;
-            }
+            this.DueDate = transaction.DueDate;
+            this.DueValue = transaction.DueValue;
+            this.EntityAddressId = transaction.EntityAddressId;
+            this.ExtraDocReference = transaction.ExtraDocReference;
         }
         public Guid Guid { get; set; }
         public bool HasTaxIncludedPrices { get; set; }
