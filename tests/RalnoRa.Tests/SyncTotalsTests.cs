@@ -17,21 +17,15 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Cloud sync of the accumulated totals (the widget tests' database): the totals listener the
-    /// start registers flags the day of a saved sales document, the update manager recalculates the
-    /// day and the sync manager sends its totals to the cloud stand-in of stubs/CloudDashboard
+    /// Cloud sync of the accumulated totals: the totals listener the start registers flags the day
+    /// of a sale saved through SalesDocumentManager, the update manager recalculates the day (the
+    /// lines' terminal among its keys) and the sync manager sends its totals to the cloud stand-in of stubs/CloudDashboard
     /// (listening where the test settings' CloudServerUri points).
     /// </summary>
-    [Collection("Widgets")]
-    public class SyncTotalsTests
+    [Collection("IniFile")]
+    public class SyncTotalsTests : DocsSalesDatabase
     {
         const int CloudPort = 47346;
-        readonly DbUniversal _db;
-
-        public SyncTotalsTests(WidgetsDatabase database)
-        {
-            _db = Db.CurrentDatabase;
-        }
 
         object Value(string sql, DateTime day)
         {
@@ -41,24 +35,16 @@ namespace RalnoRa.Tests
         [Fact]
         public void DayOfASavedSaleIsRecalculatedAndItsTotalsSentToTheCloud()
         {
-            var day = new DateTime(2026, 4, 20);
-            int type = Convert.ToInt32(_db.ExecuteScalarCommand("select Id from xconfigdocumentstypes where DocumentType = 0 and CashierFlow = 1 order by Id limit 1;"));
-            _db.ExecuteCommand(
-                "insert into documentsbodys (DocumentGuid, DocumentTypeId, Session, Shift, Terminal, NumDocCX, SaleZoneAreaObjectId, SerieId, Number, SessionDate, " +
-                "CreationUserId, CreationDate, CloseUserId, EntityKeyId, ItemGroupId, TaxId, PaymentType, ItemType, ParentGuid, Quantity, RetailPrice, NetPrice, " +
-                "CurrencyRate, Total, TotalAmount, TotalNetAmount, TotalTaxAmount, DiscountValue, PaymentDivisionDiscount, TaxValue) " +
-                "values (uuid(), @p_type, 1, 1, 3, 1, 0, 1, 1, @p_date, 1, @p_date, 1, '0', 1, 1, 1, 0, '00000000-0000-0000-0000-000000000000', 2, 61.5, 50, " +
-                "1, 123, 123, 100, 23, 0, 0, 23);",
-                _db.CreateParameter("@p_type", type), _db.CreateParameter("@p_date", day.AddHours(10)));
-
+            var sale = NewSale(2);
             var listener = new AccumulatedTotalSalesDocumentOperationListener();
             DataOperationsManager.Register(listener);
-            DataOperationsManager.OnCreate(new SalesDocument { CreateDate = day.AddHours(10) });   // the notice SalesDocumentProvider.Save gives
+            Assert.True(sale.Save());   // SalesDocumentProvider.Save gives the listener its notice
             listener.Unregister();
+            var day = sale.CurrentDocument.CreateDate.Date;
             Assert.Equal(1, Convert.ToInt32(Value("select max(NeedUpdate) from cloudaccsync where SyncDate = @p_day;", day)));
 
-            new AccumulatedTotalsUpdateManager().UpdateAllTotals(_db, false, false).Wait();
-            Assert.Equal(123m, Convert.ToDecimal(Value("select Total from terminalaccumulatedtotal where SyncDate = @p_day and TerminalId = 3;", day)));
+            new AccumulatedTotalsUpdateManager().UpdateAllTotals(_db, true, false).Wait();
+            Assert.Equal(sale.CurrentDocument.TotalAmount, Convert.ToDecimal(Value("select Total from terminalaccumulatedtotal where SyncDate = @p_day and TerminalId = 1;", day)));
             Assert.Equal(4, Convert.ToInt32(Value("select count(*) from cloudaccsync where SyncDate = @p_day and NeedSync = 1 and NeedUpdate = 0;", day)));
 
             new ConfigProvider(_db).Save(new TaltaNex { Account = "shop", Pass = "secret" });
@@ -88,8 +74,8 @@ namespace RalnoRa.Tests
                 var lines = Lines();
                 int table = Array.FindIndex(lines, l => l.StartsWith("table TerminalAccumulatedTotal from shop: 1 rows"));
                 Assert.True(table >= 0, string.Join("\n", lines));
-                Assert.Contains("2026", lines[table + 1]);
-                Assert.Contains("123", lines[table + 1]);
+                Assert.Contains(day.Year.ToString(), lines[table + 1]);
+                Assert.Contains("| 24.600000 | 1 |", lines[table + 1]);   // the sale's total as profit, then terminal 1
             }
             finally
             {

@@ -67,6 +67,7 @@ namespace RalnoRa.Entities
             this.DocumentTypeId = transaction.Type;
             this.SerieId = transaction.Series;
             this.Number = transaction.Number;
+            this.Terminal = IniFile.Terminal;
             this.EntityKeyId = transaction.Entity != null ? transaction.Entity.KeyId : null;
             this.CreationDate = transaction.CreateDate;
             this.ClosedDate = transaction.CreateDate;
