@@ -96,7 +96,7 @@ namespace RalnoRa.Tests
             Assert.True(first.Save());
             var second = NewSale(2);
             var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
-            second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, ChildGuid = byVoucher.Guid, VoucherPaymentDetail = byVoucher });
+            second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, VoucherPaymentDetail = byVoucher });
             new EntityProvider(_db).Save(new Entity { KeyId = "C1", Name = "Ana" }, true);
             Assert.True(second.SetEntity(new EntityProvider(_db).Get("C1")));
             second.CurrentDocument.Points = 3m;
@@ -145,6 +145,7 @@ namespace RalnoRa.Tests
             foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
             {
                 Assert.True(manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
+                manager.CurrentDocument.ExtraDocReference = "FT P/7";   // the supplier's document, as B2BDocumentProcessor sets it
                 Assert.True(manager.Save());
                 var doc = manager.CurrentDocument;
                 Assert.Equal((int)manager.DocType, doc.TypeEntity.DocumentType);
@@ -153,6 +154,7 @@ namespace RalnoRa.Tests
                 Assert.Equal(4m, stored.Details.Single().Quantity);
                 Assert.Equal(doc.Currency.Id, stored.Currency.Id);
                 Assert.Equal("F1", stored.Entity.KeyId);
+                Assert.Equal("FT P/7", stored.ExtraDocReference);
             }
         }
 
