@@ -23,8 +23,7 @@ namespace RalnoRa.Tests
         public void TheDaysSalesAreExportedToAnAOAuditFile()
         {
             var first = NewSale(1);
-            for (int quantity = 2; quantity <= 5; quantity++)
-                AddLine(first, quantity);
+            AddLines(first, 2, 3, 4, 5);
             Assert.True(first.Save());
             var second = NewSale(2);
             Assert.True(second.Save());

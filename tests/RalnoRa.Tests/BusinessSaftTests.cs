@@ -23,8 +23,7 @@ namespace RalnoRa.Tests
         public void ExportOfAPeriodWritesAValidAuditFile()
         {
             var sale = NewSale(1);
-            for (int quantity = 2; quantity <= 5; quantity++)
-                AddLine(sale, quantity);
+            AddLines(sale, 2, 3, 4, 5);
             Assert.True(sale.Save());
             for (int quantity = 2; quantity <= 3; quantity++)
                 Assert.True(NewSale(quantity).Save());

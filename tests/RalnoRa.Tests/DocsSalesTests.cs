@@ -64,16 +64,20 @@ namespace RalnoRa.Tests
         {
             var manager = new SalesDocumentManager(_db, kind, null, flow);
             Assert.True(manager.Init());
-            AddLine(manager, quantity);
+            AddLines(manager, quantity);
             return manager;
         }
 
-        protected void AddLine(SalesDocumentManager manager, decimal quantity)
+        /// <summary>Adds a line of B1 for each quantity, in that order.</summary>
+        protected void AddLines(SalesDocumentManager manager, params decimal[] quantities)
         {
-            manager.DetailManager.Init(false, false);
-            Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
-            Assert.True(manager.DetailManager.SetQuantity(quantity, false, false));
-            Assert.True(manager.DetailManager.Commit(true, true));
+            foreach (var quantity in quantities)
+            {
+                manager.DetailManager.Init(false, false);
+                Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
+                Assert.True(manager.DetailManager.SetQuantity(quantity, false, false));
+                Assert.True(manager.DetailManager.Commit(true, true));
+            }
         }
     }
 
