@@ -91,8 +91,7 @@ namespace RalnoRa.Tests
         [Fact]
         public void SalesSavedTwiceInASeriesGetConsecutiveNumbersAndAreReadBack()
         {
-            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points;
-            // the customer redeems 2 of them on a points document, whose ledger row counts by a stored header (the first sale's)
+            // the first sale issues a voucher of 10 that pays part of the second, a customer's, which earns 3 points
             var first = NewSale(1);
             var voucher = new Voucher { Guid = Guid.NewGuid(), DocGuid = first.CurrentDocument.Guid, TotalValue = 10m, CurrencyId = 1, CurrencyRate = 1m };
             first.CurrentDocument.HasIssuedVoucher = true;
@@ -102,6 +101,7 @@ namespace RalnoRa.Tests
             var byVoucher = new VoucherPaymentDetail { Guid = Guid.NewGuid(), VoucherGuid = voucher.Guid, Voucher = voucher, Amount = 10m };
             second.CurrentDocument.PaymentDetails.Add(new InvoicePaymentDetailsBE { PaymentTypeId = 1, PaymentMechanism = "CO", Total = 10m, VoucherPaymentDetail = byVoucher });
             new EntityProvider(_db).Save(new Entity { KeyId = "C1", Name = "Ana" }, true);
+            GlobalVars.LoadListCustomers();
             Assert.True(second.SetEntity(new EntityProvider(_db).Get("C1")));
             second.CurrentDocument.Points = 3m;
             Assert.True(second.Save());
@@ -120,8 +120,6 @@ namespace RalnoRa.Tests
             Assert.Equal(10m, stored.PaymentDetails.Single(p => p.PaymentMechanism == "CO").VoucherPaymentDetail.Amount);
             Assert.Equal(10m, new VoucherProvider(_db).Get(voucher.Guid).SpentValue);
             Assert.Equal(3m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
-            new PointsDiscountDocumentProvider(_db).Save(new PointsDiscountDocument { Guid = a.Guid, Entity = stored.Entity, PointsMovement = 2m }, true);
-            Assert.Equal(1m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
             Assert.Equal(1, new DocumentHeaderProvider(_db).Get(b.Guid, null).Terminal);
 
             // the counter holds the last number and its checksum, which the header carries too; the
@@ -140,6 +138,14 @@ namespace RalnoRa.Tests
             Assert.True(empty.Init());
             Assert.False(empty.Save());
             Assert.Equal(b.Number, new DocumentCounterProvider(_db).Get(counter.Id).Counter);
+
+            // the customer redeems 2 of its 3 points on a points document (DCP) of its own, as a redemption screen saves it
+            var dcp = GlobalVars.GlobalListXConfigDocumentsTypes.Single(t => t.KeyId == "DCP");
+            new PointsDiscountDocumentProvider(_db).Save(new PointsDiscountDocument { Guid = Guid.NewGuid(), Entity = stored.Entity, Address = new Address(), Currency = b.Currency,
+                Salesman = new UserProvider(_db).Get(1), TypeEntity = dcp, Type = dcp.Id, Series = b.Series, Number = 1, PointsMovement = 2m,
+                DiscountType = PointsDiscountType.Immediate, Item = new ItemProvider(_db).Get("B1"), ItemQuantity = 1m }, true);
+            Assert.Equal(1m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
+            Assert.Equal("B1", new PointsDiscountDocumentProvider(_db).Get(dcp.Id, b.Series, 1).ItemKeyId);
         }
 
         [Fact]

@@ -34,17 +34,22 @@ namespace RalnoRa.Data
       //Si se lanza un excepction la transacción no se guarda por eso lo freno antes
       try
       {
-        // Save keeps the header row and the points ledger entry in one transaction, so both are
-        // written or neither is. Any failure is rolled back and the exception goes back to the
+        // Save keeps the header rows, the body and the points ledger entry in one transaction, so
+        // all are written or none is. Any failure is rolled back and the exception goes back to the
         // caller.
-        new SalesDocumentProvider(this._currentDb);
+        SalesDocumentProvider documentProvider = new SalesDocumentProvider(this._currentDb);
 
         this._currentDb.StartTransaction();
 
         if (isNew)
         {
-          // The points header goes in before the ledger entry is written, and both use the same
-          // transaction.
+          // The document header, its body (immediate discounts only) and the points header go in
+          // before the ledger entry is written, all in the same transaction.
+          new DocumentHeaderProvider(this._currentDb).Insert(GetDocumentHeader(document), "DocumentsHeaders");
+          if (document.DiscountType == PointsDiscountType.Immediate)
+          {
+            documentProvider.DocumentBodyInsert(GetDocumentBody(document), "DocumentsBodys");
+          }
           PointsDiscountDocumentInsert(document);
 
           new EntityPointsLedgerProvider(this._currentDb).Save(document);
@@ -75,8 +80,8 @@ namespace RalnoRa.Data
     /// <param name="document">Documento a insertar en documents header</param>
     public void PointsDiscountDocumentInsert(PointsDiscountDocument document)
     {
-      // This writes only the points-specific columns. The shared document header and body are
-      // stored elsewhere and joined to this row by Guid in GetQuery.
+      // This writes only the points-specific columns. Save writes the shared document header and
+      // body, which GetQuery joins to this row by Guid.
       IDbDataParameter[] parameters = new DbParameter[5];
       var query = $@"INSERT INTO PointsDiscountsHeaders
 		          (
@@ -137,9 +142,10 @@ namespace RalnoRa.Data
 
 
     /// <summary>
-    /// This copies the document into the shared header shape used for the cancelled-document
-    /// tables. Address lines 1 and 2 are joined with a single space. A null city, postal code or
-    /// state is stored as an empty string rather than NULL.
+    /// This copies the document into the shared header shape used for the live and cancelled
+    /// header tables. Address lines 1 and 2 are joined with a single space. A null city, postal code
+    /// or state is stored as an empty string rather than NULL, and ATCUD, CheckSum and ClientVat,
+    /// which those tables do not take as NULL, are empty.
     /// </summary>
     private DocumentHeaderBE GetDocumentHeader(PointsDiscountDocument document, bool isVoucher = false)
     {
@@ -168,7 +174,10 @@ namespace RalnoRa.Data
         CreationUserId = document.Salesman.Id,
         DocumentKeyId = document.TypeEntity.KeyId,
         InvoiceType = document.TypeEntity.InvoiceType,
-        StatusReason = document.StatusReason
+        StatusReason = document.StatusReason,
+        ATCUD = string.Empty,
+        CheckSum = string.Empty,
+        ClientVat = string.Empty
       };
       return documentHeader;
     }
