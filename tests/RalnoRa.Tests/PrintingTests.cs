@@ -70,4 +70,29 @@ namespace RalnoRa.Tests
                 "printRecSubtotal|4|0", "printRecTotal|4|Card|1,01|1|1|1", "closeFiscalreceipt|1" }, File.ReadAllLines(file));
         }
     }
+
+    /// <summary>
+    /// The Epson non-fiscal slip of a sale saved through SalesDocumentManager, from its stored header and lines.
+    /// </summary>
+    [Collection("IniFile")]
+    public class PrintingSlipTests : DocsSalesDatabase
+    {
+        [Fact]
+        public void NonFiscalSlipPrintsEachStoredLineWithItsTotal()
+        {
+            var sale = NewSale(2);
+            AddLines(sale, 3);
+            Assert.True(sale.Save());
+            var doc = sale.CurrentDocument;
+            string dir = Path.Combine(Path.GetTempPath(), "slip_" + doc.Guid.ToString("N"));
+            Directory.CreateDirectory(dir);
+            new RalnoRa.CupponPrinting.ITPrinterEpson(dir).PrintNonFiscalDocument(new DocumentHeaderProvider(_db).Get(doc.Guid, null),
+                new SalesDocumentProvider(_db).GetAllDocumentBodyOf(doc.Type, doc.Series, doc.Number, "DocumentsBodys"));
+            string[] slip = File.ReadAllLines(Assert.Single(Directory.GetFiles(dir, "Sco*.txt")));
+            Directory.Delete(dir, true);
+            Assert.Contains("printNormal|1|1|2,000 X 12,30 = 24,60", slip);
+            Assert.Contains("printNormal|1|1|3,000 X 12,30 = 36,90", slip);
+            Assert.Contains("printNormal|1|1|Total 61,50", slip);
+        }
+    }
 }

@@ -106,6 +106,7 @@ namespace RalnoRa.Entities
                 this.SecondTaxValue = detail.TaxValue.SecondaryTax;
                 this.SecondTaxAmount = detail.TaxValue.SecondaryTaxAmount;
             }
+            this.Total = detail.TotalAmount;
             this.TotalAmount = detail.TotalAmount;
             this.TotalNetAmount = detail.TotalNetAmount;
             this.TotalTaxAmount = detail.TotalTaxAmount;
