@@ -465,8 +465,7 @@ namespace RalnoRa.Data
 
             foreach (var batch in detail.Batches.Where(x => x != null && !string.IsNullOrEmpty(x.KeyId)))
             {
-                if (batch.Guid != Guid.Empty && Convert.ToInt32(_currentDb.ExecuteScalarCommand("SELECT COUNT(*) FROM ItemBatch WHERE Guid = @p_guid;",
-                    _currentDb.CreateParameter("@p_guid", batch.Guid.ToString()))) == 0)
+                if (batch.Guid != Guid.Empty && new Providers.ItemBatchProvider(_currentDb, false).Get(batch.Guid.ToString()) == null)
                     _currentDb.ExecuteCommand(
                         @"INSERT INTO ItemBatch (Guid, KeyId, ItemKeyId, AttributeCode, ExpirationDate, ProductionDate, BatchTypeId, SystemEntryDate)
                           VALUES (@p_guid, @p_keyId, @p_itemKeyId, @p_attributeCode, @p_expirationDate, @p_productionDate, @p_batchTypeId, @p_systemEntryDate);",
