@@ -23,8 +23,13 @@ namespace RalnoRa.Tests
             try
             {
                 SystemSettings.CurrentUser = new UserProvider(_db).Get(1);
-                Assert.True(NewSale(2).Save());
-                Assert.True(NewSale(3).Save());
+                // an invoice (FAC) and a simplified invoice (FS) to a stored customer, both unpaid
+                new EntityProvider(_db).Save(new Entity { KeyId = "C1", Name = "Ana" }, true);
+                GlobalVars.LoadListCustomers();
+                bool Save(SalesDocumentManager sale, string type) => sale.SetType(GlobalVars.GlobalListXConfigDocumentsTypes.Single(t => t.KeyId == type).Id)
+                    && sale.SetEntity(new EntityProvider(_db).Get("C1")) && sale.Save();
+                Assert.True(Save(NewSale(2), "FAC"));
+                Assert.True(Save(NewSale(3), "FS"));
                 Assert.True(NewSale(4, EDocumentType.Purchase).Save());
             }
             finally
@@ -44,6 +49,11 @@ namespace RalnoRa.Tests
             Assert.Equal(new object[] { "B1", "Bolo", 1, "Admin", DateTime.Today.Year, (DateTime.Today.Month + 2) / 3, DateTime.Today.Month },
                 new object[] { row.ItemKeyId, row.ItemDescription, row.SalesmanId, row.SalesmanName, row.Year, row.Quarter, row.Month });
             Assert.Equal(new[] { 5m, 61.5m, 50m, 11.5m }, new[] { (decimal)row.Quantity, row.Total, row.TotalNetAmount, row.TotalTaxAmount });
+
+            // the pending list (J05, all entity types) shows the customer's two unpaid sales
+            var pending = new ListingPendingReport();
+            pending.Refresh();
+            Assert.Equal(new[] { 24.6m, 36.9m }, pending.Values.Cast<ListingPendingData>().Where(x => x.KeyId == "C1").Select(x => x.DueValue).OrderBy(x => x));
         }
 
         [Fact]

@@ -21,11 +21,11 @@ namespace RalnoRa.Data
         /// </summary>
         private static readonly string[] Columns =
         {
-            "ATCUD", "ATDocCodeId", "AdvancementAmount", "CarrierDescription", "CheckSum", "ClientVat", "CloseDate",
+            "ATCUD", "ATDocCodeId", "AdvancementAmount", "CarrierDescription", "CashierFlow", "CheckSum", "CheckingAccountFlow", "ClientVat", "CloseDate",
             "CloseUserId", "Closed", "CreationDate", "CreationUserId", "CurrencyId", "CurrencyRate", "Deleted",
             "Discount", "DiscountPercent1", "DiscountPercent2", "DiscountPercent3", "DiscountValue", "DocReference",
-            "DocumentCopy", "DocumentKeyId", "DocumentTypeId", "DueDate", "DueValue", "EmissionReason", "EntityAddress", "EntityCity",
-            "EntityDescription", "EntityKeyId", "EntityPostalCode", "EntityState", "EntityVat", "ExtraDocReference", "Guid",
+            "DocumentCopy", "DocumentKeyId", "DocumentTypeId", "DueDate", "DueValue", "EmissionReason", "EntityAddress", "EntityAddressId", "EntityCity",
+            "EntityCountry", "EntityDescription", "EntityKeyId", "EntityPostalCode", "EntityState", "EntityVat", "ExtraDocReference", "Guid",
             "HasTaxIncludedPrices", "HoldingTaxValue", "IdShop", "InvoiceType", "LineDiscountAmount", "LoadPlaceDate",
             "LoadPlaceDescription", "NumDocCX", "Number", "NumberCopies", "NumberPersons", "Obs", "OsDate",
             "PaidAmount", "PaymentDivisionDiscount", "PaymentModeId", "PaymentType", "Points", "PublicRelationsId",

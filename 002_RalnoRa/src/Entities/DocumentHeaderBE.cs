@@ -83,6 +83,7 @@ namespace RalnoRa.Entities
             this.PaidAmount = transaction.PaidAmount;
             this.Points = transaction.Points;
             this.HasTaxIncludedPrices = transaction.HasTaxIncludedPrices;
+            this.CashierFlow = transaction.CashierFlow;
             this.CheckingAccountFlow = transaction.CheckingAccountFlow;
             this.EmissionReason = transaction.EmissionReason;
             this.CarrierDescription = transaction.CarrierDescription;
