@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RalnoRa.Business;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.GC.Widgets;
@@ -122,6 +123,29 @@ namespace RalnoRa.Tests
             Assert.Equal(25.30m, values["taxes_paid"]);
             Assert.Equal(1m, values["total_items"]);
             Assert.Equal(3m, values["customers"]);
+
+            // asked without a session date, a widget answers for today: here over sales saved through SalesDocumentManager
+            var sales = new SavedSales();
+            try
+            {
+                Assert.True(sales.Sale(2).Save() && sales.Sale(1).Save());
+                var today = new DayTerminalSalesFactory().CreateWidgetData(null);
+                today.SetParameters(null);
+                today.Refresh();
+                Assert.Equal(new object[] { 36.90m, 3m }, new[] { today.Values.Single()["total_paid"], today.Values.Single()["items_paid"] });
+            }
+            finally
+            {
+                sales.Dispose();
+                Db.CurrentDatabase = _db;
+                IniFile.DbName = _db.Database;
+            }
+        }
+
+        /// <summary>The database of DocsSalesDatabase, current while it lives, and its sales.</summary>
+        class SavedSales : DocsSalesDatabase
+        {
+            public SalesDocumentManager Sale(decimal quantity) => NewSale(quantity);
         }
 
         [Fact]

@@ -116,8 +116,9 @@ namespace RalnoRa.GC.Widgets
 		}
 
 		/// <summary>
-		/// A null dictionary becomes empty. A missing SessionDate gets the current UTC time as a
-		/// JSON string, so the report is never left without a date value.
+		/// A null dictionary becomes empty. A missing SessionDate gets the current UTC time as
+		/// round-trip text ("o"), which Date.Parse reads back as today's local date, so the report
+		/// is never left without a date value.
 		/// </summary>
 		public void SetParameters(Dictionary<string, string> parameters)
 		{
@@ -125,7 +126,7 @@ namespace RalnoRa.GC.Widgets
 				parameters = new Dictionary<string, string>();
 
 			if (!parameters.Keys.Any(key => key.Equals(SESSIONDATE, StringComparison.CurrentCultureIgnoreCase)))
-				parameters.Add(SESSIONDATE, JsonConvert.SerializeObject(DateTime.UtcNow));
+				parameters.Add(SESSIONDATE, DateTime.UtcNow.ToString("o"));
 
 			this._parametersValues = parameters;
 
