@@ -982,7 +982,7 @@ namespace RalnoRa.Business
             return true;
         }
 
-        private void UpdateCounter(int type, int series, int number, string checkSum, DateTime date)
+        internal void UpdateCounter(int type, int series, int number, string checkSum, DateTime date)
         {
             // Each command gets its own parameters.
             Func<IDbDataParameter[]> parameters = () => new IDbDataParameter[]
