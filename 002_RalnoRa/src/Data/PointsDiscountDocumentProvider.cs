@@ -301,7 +301,7 @@ namespace RalnoRa.Data
             var documentBodyTemp = this.GetDocumentBody(document);
             documentBodyTemp.Deleted = true;
             // Eliminamos de las tablas oficiales
-            documentProvider.DocumentBodyDelete(documentBodyTemp, "DocumentsBodys");
+            this._currentDb.ExecuteCommand("DELETE FROM DocumentsBodys WHERE DocumentGuid = @p_guid;", this._currentDb.CreateParameter("@p_guid", document.Guid.ToString()));
             // Insertamos en las tablas canceladas los registros a eliminar
             documentProvider.DocumentBodyInsert(documentBodyTemp, "DocBodysCanceled");
           }
