@@ -130,7 +130,6 @@ namespace RalnoRa.Tests
             Assert.Equal(b.CheckSum, counter.CheckSum);
             Assert.Equal(b.CheckSum, _db.ExecuteScalarCommand("select checksum from xconfigdocumentscounters where id = @p_id;", _db.CreateParameter("@p_id", counter.Id)));
             Assert.Equal(b.CheckSum, new DocumentHeaderProvider(_db).Get(b.Guid, null).CheckSum);
-            Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
 
             // a document is inserted once; an empty sale is refused and takes no number
             Assert.Throws<DocumentValidationException>(() => new SalesDocumentProvider(_db).Save(b, true));
@@ -139,13 +138,31 @@ namespace RalnoRa.Tests
             Assert.False(empty.Save());
             Assert.Equal(b.Number, new DocumentCounterProvider(_db).Get(counter.Id).Counter);
 
-            // the customer redeems 2 of its 3 points on a points document (DCP) of its own, as a redemption screen saves it
+            // the customer redeems 2 of its 3 points, then 1, each on a points document (DCP) numbered and saved as a
+            // redemption screen does; cancelling the first gives its 2 points back and takes its line out of the live lines
             var dcp = GlobalVars.GlobalListXConfigDocumentsTypes.Single(t => t.KeyId == "DCP");
-            new PointsDiscountDocumentProvider(_db).Save(new PointsDiscountDocument { Guid = Guid.NewGuid(), Entity = stored.Entity, Address = new Address(), Currency = b.Currency,
-                Salesman = new UserProvider(_db).Get(1), TypeEntity = dcp, Type = dcp.Id, Series = b.Series, Number = 1, PointsMovement = 2m,
-                DiscountType = PointsDiscountType.Immediate, Item = new ItemProvider(_db).Get("B1"), ItemQuantity = 1m }, true);
-            Assert.Equal(1m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
-            Assert.Equal("B1", new PointsDiscountDocumentProvider(_db).Get(dcp.Id, b.Series, 1).ItemKeyId);
+            var points = new PointsDiscountDocumentProvider(_db);
+            Func<decimal, PointsDiscountDocument> redeem = movement =>
+            {
+                var doc = new PointsDiscountDocument { Guid = Guid.NewGuid(), Entity = stored.Entity, Address = new Address(), Currency = b.Currency,
+                    Salesman = new UserProvider(_db).Get(1), TypeEntity = dcp, Type = dcp.Id, Series = b.Series, PointsMovement = movement,
+                    DiscountType = PointsDiscountType.Immediate, Item = new ItemProvider(_db).Get("B1"), ItemQuantity = 1m };
+                doc.Number = points.GetNextNumber(b.Series, dcp.Id, out DateTime date);
+                doc.CreateDate = date;
+                Assert.True(points.Save(doc, true));
+                return doc;
+            };
+            var one = redeem(2m);
+            var two = redeem(1m);
+            Assert.Equal(new[] { 1, 2 }, new[] { one.Number, two.Number });
+            Assert.Equal(0m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
+            Assert.Equal("B1", points.Get(dcp.Id, b.Series, 1).ItemKeyId);
+            Assert.True(points.Delete(one));
+            Assert.Equal(2m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
+            Func<string, object> lines = table => _db.ExecuteScalarCommand("select count(*) from " + table + " where documentguid = @p_guid;", _db.CreateParameter("@p_guid", one.Guid.ToString()));
+            Assert.Equal(0L, Convert.ToInt64(lines("documentsbodys")));
+            Assert.Equal(1L, Convert.ToInt64(lines("docbodyscanceled")));
+            Assert.True(new FixCountersManager().CanAutomaticRectifyCounters());
         }
 
         [Fact]
