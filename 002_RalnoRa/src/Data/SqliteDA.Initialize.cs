@@ -22,9 +22,6 @@ namespace RalnoRa.Data
                 throw new InvalidOperationException("SQLite database " + _database + " does not exist: the program creates MySQL databases only, a SQLite database must be supplied with its structure.");
             }
 
-            if (!skipWindows && logicUI != null)
-                _demoData = logicUI.GetDemoData();
-
             if (IniFile.VerifyDatabase.Trim().ToUpper() == "ON")
             {
                 VerifyDatabase();

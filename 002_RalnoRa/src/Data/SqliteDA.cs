@@ -24,7 +24,6 @@ namespace RalnoRa.Data
 		private string _server;
 		private int _port;
 		private string _extraOptions;
-		private DemoDataBE _demoData;
 		private List<XConfigRegionBE> GlobalListRegions;
 		private SqliteTransaction _transaction;
 		private int _transactionCounter;
