@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.GC.Reports.Model;
 using RalnoRa.GC.Widgets;
 using RalnoRa.Utils;
 using Xunit;
@@ -99,7 +100,7 @@ namespace RalnoRa.Tests
                 "1, @p_total, @p_total, @p_net, @p_tax, 0, 0, 23);", p);
         }
 
-        static ICloudWidget Compute(ICloudWidget widget, string sessionDate)
+        internal static ICloudWidget Compute(ICloudWidget widget, string sessionDate)
         {
             widget.SetParameters(new Dictionary<string, string> { { "sessiondate", sessionDate } });
             widget.Refresh();
@@ -169,7 +170,14 @@ namespace RalnoRa.Tests
             Assert.IsType<DaySalesResume>(new CloudDashboardService().GetWidget("W1"));
             new CloudDashboardProvider(_db).Delete(stored);
         }
+    }
 
+    /// <summary>
+    /// The disco session views and the disco widgets over sales saved through SalesDocumentManager.
+    /// </summary>
+    [Collection("IniFile")]
+    public class DiscoWidgetsTests : DocsSalesDatabase
+    {
         [Fact]
         public void DiscoSessionManagerInstallsItsViewsOnTheProgramsSchema()
         {
@@ -184,6 +192,12 @@ namespace RalnoRa.Tests
             var stored = new RalnoRa.GC.Widgets.Standard.DiscoSessionConfig();
             Assert.True(new ConfigProvider(_db).Get(stored));
             Assert.Equal(new object[] { 1, new DateTime(2026, 3, 15, 22, 0, 0) }, new object[] { stored.SqlVersion, stored.SessionDate });
+
+            // the bar totals of today's session show the sales saved through SalesDocumentManager
+            Assert.True(NewSale(1).Save());
+            Assert.True(NewSale(2).Save());
+            var bar = WidgetsTests.Compute(new BarsOnlineIncomeFactory().CreateWidgetData(null), DateTime.Today.ToString("yyyy-MM-dd")).Values.Single();
+            Assert.Equal(36.90m, bar["Total"]);
         }
     }
 }

@@ -71,6 +71,7 @@ namespace RalnoRa.Entities
             this.EntityKeyId = transaction.Entity != null ? transaction.Entity.KeyId : null;
             this.CreationDate = transaction.CreateDate;
             this.ClosedDate = transaction.CreateDate;
+            this.SessionDate = transaction.OsDate;
             if (transaction.Currency != null)
             {
                 this.CurrencyId = transaction.Currency.Id;
