@@ -20,6 +20,10 @@ namespace RalnoRa.Tests
         public void SalesBySalesmanPivotsTheSavedSalesOfTheSignedInUser()
         {
             UserBE previous = SystemSettings.CurrentUser;
+            var item = new ItemProvider(_db).Get("B1");
+            item.PurchaseNetPrice = 4m;
+            item.AverageCostPrice = 3.5m;
+            Assert.True(new ItemProvider(_db).Save(item, false));
             try
             {
                 SystemSettings.CurrentUser = new UserProvider(_db).Get(1);
@@ -44,6 +48,11 @@ namespace RalnoRa.Tests
             Assert.Equal(new object[] { "B1", "Bolo", 1, "Admin", DateTime.Today.Year, (DateTime.Today.Month + 2) / 3, DateTime.Today.Month },
                 new object[] { row.ItemKeyId, row.ItemDescription, row.SalesmanId, row.SalesmanName, row.Year, row.Quarter, row.Month });
             Assert.Equal(new[] { 5m, 61.5m, 50m, 11.5m }, new[] { (decimal)row.Quantity, row.Total, row.TotalNetAmount, row.TotalTaxAmount });
+
+            // each saved sale line carries the item's costs: last (its net purchase price) and average
+            var lines = new DetailSalesReport(EDocumentType.Sales);
+            lines.Refresh();
+            Assert.Equal(new[] { 4m, 3.5m, 4m, 3.5m }, lines.Values.Cast<DetailSalesData>().SelectMany(l => new[] { l.LastCostPrice, l.AverageCostPrice }));
         }
 
         [Fact]

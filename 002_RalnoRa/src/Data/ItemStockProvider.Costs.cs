@@ -11,7 +11,8 @@ namespace RalnoRa.Data
         /// Sets the average cost (PCM) and last cost of every line of the document, as the stock
         /// rebuild would: from the stock of the line's item, origin warehouse and attributes at
         /// the line's date, leaving out the document's own movements, and from the lines of the
-        /// same item before it in the document.
+        /// same item before it in the document. A line whose item does not control stock moves no
+        /// stock and keeps the costs it has (the item's).
         /// The last cost of a plain ingoing purchase line with positive quantity and amount is its
         /// unit net amount; every other line keeps the stock's last cost. An entry weighs the stock
         /// and the line: (stock * average + quantity * last cost) / (stock + quantity); stock that
@@ -32,7 +33,7 @@ namespace RalnoRa.Data
 
             foreach (SalesDocumentDetail detail in transaction.Details)
             {
-                if (string.IsNullOrEmpty(detail.ItemKeyId))
+                if (string.IsNullOrEmpty(detail.ItemKeyId) || (detail.Item != null && !detail.Item.StockControl))
                     continue;
 
                 List<ItemAttributeElement> attributes = detail.HasAttributes() ? detail.ItemAttributes : null;
