@@ -20,6 +20,10 @@ namespace RalnoRa.Tests
         public void SalesBySalesmanPivotsTheSavedSalesOfTheSignedInUser()
         {
             UserBE previous = SystemSettings.CurrentUser;
+            var item = new ItemProvider(_db).Get("B1");
+            item.PurchaseNetPrice = 4m;
+            item.AverageCostPrice = 3.5m;
+            Assert.True(new ItemProvider(_db).Save(item, false));
             try
             {
                 SystemSettings.CurrentUser = new UserProvider(_db).Get(1);
@@ -54,6 +58,11 @@ namespace RalnoRa.Tests
             var pending = new ListingPendingReport();
             pending.Refresh();
             Assert.Equal(new[] { 24.6m, 36.9m }, pending.Values.Cast<ListingPendingData>().Where(x => x.KeyId == "C1").Select(x => x.DueValue).OrderBy(x => x));
+
+            // each saved sale line carries the item's costs: last (its net purchase price) and average
+            var lines = new DetailSalesReport(EDocumentType.Sales);
+            lines.Refresh();
+            Assert.Equal(new[] { 4m, 3.5m, 4m, 3.5m }, lines.Values.Cast<DetailSalesData>().SelectMany(l => new[] { l.LastCostPrice, l.AverageCostPrice }));
         }
 
         [Fact]
