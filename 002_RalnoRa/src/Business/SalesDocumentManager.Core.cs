@@ -945,7 +945,7 @@ namespace RalnoRa.Business
                     SetIdentifiers();
                     _document.CheckSum = GetCounterCheckSum(_document.Type, _document.Number, _document.Series);
                     _document.ClientVat = XDLicence.ClientVat;
-                    UpdateCounter(_document.Type, _document.Series, _document.Number, _document.CheckSum, _document.CreateDate);
+                    new DocumentCounterProvider(_context).UpdateCounter(_document.Type, _document.Series, _document.Number, _document.CheckSum, _document.CreateDate);
                 }
 
                 foreach (SalesDocumentDetail detail in _document.Details)
@@ -980,35 +980,6 @@ namespace RalnoRa.Business
 
             RaisePropertyChanged("Number");
             return true;
-        }
-
-        internal void UpdateCounter(int type, int series, int number, string checkSum, DateTime date)
-        {
-            // Each command gets its own parameters.
-            Func<IDbDataParameter[]> parameters = () => new IDbDataParameter[]
-            {
-                _context.CreateParameter("@p_type", type),
-                _context.CreateParameter("@p_serie", series),
-                _context.CreateParameter("@p_counter", number),
-                _context.CreateParameter("@p_checkSum", checkSum ?? string.Empty),
-                _context.CreateParameter("@p_date", date.Date)
-            };
-
-            object id = _context.ExecuteScalarCommand(
-                "SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_type AND SerieId = @p_serie;",
-                _context.CreateParameter("@p_type", type),
-                _context.CreateParameter("@p_serie", series));
-
-            if (id == null || id == DBNull.Value)
-            {
-                _context.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, CheckSum, LastIncrementDate)
-                                          VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters());
-            }
-            else
-            {
-                _context.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, CheckSum = @p_checkSum, LastIncrementDate = @p_date
-                                          WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters());
-            }
         }
 
         #endregion

@@ -141,6 +141,39 @@ namespace RalnoRa.Data
                 ATSeriesState(counter.Id, counter.ATSeriesState);
         }
 
+        /// <summary>
+        /// Sets the counter of a document type and series to its last number, checksum and date,
+        /// adding the counter when the type and series have none.
+        /// </summary>
+        public void UpdateCounter(int type, int series, int number, string checkSum, DateTime date)
+        {
+            // Each command gets its own parameters.
+            Func<IDbDataParameter[]> parameters = () => new IDbDataParameter[]
+            {
+                _currentDb.CreateParameter("@p_type", type),
+                _currentDb.CreateParameter("@p_serie", series),
+                _currentDb.CreateParameter("@p_counter", number),
+                _currentDb.CreateParameter("@p_checkSum", checkSum ?? string.Empty),
+                _currentDb.CreateParameter("@p_date", date.Date)
+            };
+
+            object id = _currentDb.ExecuteScalarCommand(
+                "SELECT Id FROM XConfigDocumentsCounters WHERE DocumentId = @p_type AND SerieId = @p_serie;",
+                _currentDb.CreateParameter("@p_type", type),
+                _currentDb.CreateParameter("@p_serie", series));
+
+            if (id == null || id == DBNull.Value)
+            {
+                _currentDb.ExecuteCommand(@"INSERT INTO XConfigDocumentsCounters (DocumentId, SerieId, Counter, CheckSum, LastIncrementDate)
+                                          VALUES (@p_type, @p_serie, @p_counter, @p_checkSum, @p_date);", parameters());
+            }
+            else
+            {
+                _currentDb.ExecuteCommand(@"UPDATE XConfigDocumentsCounters SET Counter = @p_counter, CheckSum = @p_checkSum, LastIncrementDate = @p_date
+                                          WHERE DocumentId = @p_type AND SerieId = @p_serie;", parameters());
+            }
+        }
+
         public void Delete(XConfigDocumentsCountersBE counter)
         {
             _currentDb.ExecuteCommand("DELETE FROM XConfigDocumentsCounters WHERE Id = @p_id;", _currentDb.CreateParameter("@p_id", counter.Id));

@@ -51,7 +51,7 @@ namespace RalnoRa.Data
             documentProvider.DocumentBodyInsert(GetDocumentBody(document), "DocumentsBodys");
           }
           PointsDiscountDocumentInsert(document);
-          new Business.SalesDocumentManager(this._currentDb, EDocumentType.Sales).UpdateCounter(document.Type, document.Series, document.Number, null, document.CreateDate);
+          new DocumentCounterProvider(this._currentDb).UpdateCounter(document.Type, document.Series, document.Number, null, document.CreateDate);
 
           new EntityPointsLedgerProvider(this._currentDb).Save(document);
         }
