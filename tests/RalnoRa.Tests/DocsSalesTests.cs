@@ -169,8 +169,13 @@ namespace RalnoRa.Tests
         public void PurchaseAndStockEntryAreSavedInTheirOwnKindAndReadBack()
         {
             new EntityProvider(_db).Save(new Entity { KeyId = "F1", EntityType = 1, Name = "Moagem Lda" }, true);
+            var item = new ItemProvider(_db).Get("B1");
+            item.PurchaseNetPrice = 8.55m;
+            Assert.True(new ItemProvider(_db).Save(item, false));
             foreach (var manager in new[] { NewSale(4, EDocumentType.Purchase), NewSale(4, EDocumentType.Stock, StockFlow.ingoing) })
             {
+                if (manager.DocType == EDocumentType.Purchase)   // bought at another price than the item's
+                    Assert.True(manager.DetailManager.SetUnitPrice(3.80m) && manager.DetailManager.Commit(true, true));
                 Assert.True(manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
                 manager.CurrentDocument.ExtraDocReference = "FT P/7";   // the supplier's document, as B2BDocumentProcessor sets it
                 Assert.True(manager.Save());
@@ -182,6 +187,9 @@ namespace RalnoRa.Tests
                 Assert.Equal(doc.Currency.Id, stored.Currency.Id);
                 Assert.Equal("F1", stored.Entity.KeyId);
                 Assert.Equal("FT P/7", stored.ExtraDocReference);
+                // the purchase line's last cost is what it was bought at; the stock entry's the item's
+                Assert.Equal(manager.DocType == EDocumentType.Purchase ? 3.80m : 8.55m, 
+                    Convert.ToDecimal(_db.ExecuteScalarCommand("select LastCostPrice from documentsbodys where documentguid = @p_guid;", _db.CreateParameter("@p_guid", doc.Guid.ToString()))));
             }
         }
 

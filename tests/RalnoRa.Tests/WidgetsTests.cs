@@ -217,11 +217,14 @@ namespace RalnoRa.Tests
             Assert.True(new ConfigProvider(_db).Get(stored));
             Assert.Equal(new object[] { 1, new DateTime(2026, 3, 15, 22, 0, 0) }, new object[] { stored.SqlVersion, stored.SessionDate });
 
-            // the bar totals of today's session show the sales saved through SalesDocumentManager
+            // the bar totals of today's session show the sales saved through SalesDocumentManager, under the terminal's bar
+            IniFile.TerminalConfiguration.Bar = 2;
+            Assert.True(new TerminalProvider().Save(IniFile.TerminalConfiguration, false));
+            GlobalVars.LoadTerminalConfig();
             Assert.True(NewSale(1).Save());
             Assert.True(NewSale(2).Save());
             var bar = WidgetsTests.Compute(new BarsOnlineIncomeFactory().CreateWidgetData(null), DateTime.Today.ToString("yyyy-MM-dd")).Values.Single();
-            Assert.Equal(36.90m, bar["Total"]);
+            Assert.Equal(new object[] { "2", 36.90m }, new[] { bar["BarId"], bar["Total"] });
         }
     }
 }

@@ -12,7 +12,7 @@ namespace RalnoRa.Data
         /// rebuild would: from the stock of the line's item, origin warehouse and attributes at
         /// the line's date, leaving out the document's own movements, and from the lines of the
         /// same item before it in the document. A line whose item does not control stock moves no
-        /// stock and keeps the costs it has (the item's).
+        /// stock and keeps the costs it has (the item's), save a purchase line's last cost.
         /// The last cost of a plain ingoing purchase line with positive quantity and amount is its
         /// unit net amount; every other line keeps the stock's last cost. An entry weighs the stock
         /// and the line: (stock * average + quantity * last cost) / (stock + quantity); stock that
@@ -33,8 +33,16 @@ namespace RalnoRa.Data
 
             foreach (SalesDocumentDetail detail in transaction.Details)
             {
-                if (string.IsNullOrEmpty(detail.ItemKeyId) || (detail.Item != null && !detail.Item.StockControl))
+                if (string.IsNullOrEmpty(detail.ItemKeyId))
                     continue;
+
+                bool purchaseLine = isPurchase && flow == StockFlow.ingoing && plainBehaviour && detail.Quantity > 0 && detail.TotalNetAmount > 0;
+                if (detail.Item != null && !detail.Item.StockControl)
+                {
+                    if (purchaseLine)
+                        detail.LastCostPrice = detail.TotalNetAmount / detail.Quantity;
+                    continue;
+                }
 
                 List<ItemAttributeElement> attributes = detail.HasAttributes() ? detail.ItemAttributes : null;
                 string key = detail.ItemKeyId + "|" + detail.OriginWarehouse + "|" + (attributes == null ? string.Empty : ItemAttributeElement.GetKey(attributes));
@@ -50,7 +58,7 @@ namespace RalnoRa.Data
 
                 decimal quantity = detail.Quantity;
                 decimal lastCost = stock.LastCostPrice;
-                if (isPurchase && flow == StockFlow.ingoing && plainBehaviour && quantity > 0 && detail.TotalNetAmount > 0)
+                if (purchaseLine)
                     lastCost = detail.TotalNetAmount / quantity;
 
                 decimal average = stock.AverageCostPrice;

@@ -68,6 +68,7 @@ namespace RalnoRa.Entities
             this.SerieId = transaction.Series;
             this.Number = transaction.Number;
             this.Terminal = IniFile.Terminal;
+            this.Bar = IniFile.TerminalConfiguration.Bar;
             this.EntityKeyId = transaction.Entity != null ? transaction.Entity.KeyId : null;
             this.CreationDate = transaction.CreateDate;
             this.ClosedDate = transaction.CreateDate;
