@@ -123,10 +123,9 @@ namespace RalnoRa.Business
 
             DateTime.TryParse(extraInfoJToken.Value<string>("date"), out DateTime dateResult);
             currentExtraInfo.DeliveryDate = GetExpectedValue(currentExtraInfo.DeliveryDate, dateResult);
-            // A parsed "time" is added as ticks on top of the date, so date "2024-05-01" plus time
-            // "12:30" gives 12:30 on that day only if the time parses with a zero date part; the
-            // result depends on what DateTime.TryParse fills in for the date.
-            currentExtraInfo.DeliveryDate = DateTime.TryParse(extraInfoJToken.Value<string>("time"), out DateTime timeResult) ? currentExtraInfo.DeliveryDate.AddTicks(timeResult.Ticks) : currentExtraInfo.DeliveryDate;
+            // Only the time of day of a parsed "time" is added on top of the date, so date
+            // "2024-05-01" plus time "12:30" gives 12:30 on that day.
+            currentExtraInfo.DeliveryDate = DateTime.TryParse(extraInfoJToken.Value<string>("time"), out DateTime timeResult) ? currentExtraInfo.DeliveryDate.Add(timeResult.TimeOfDay) : currentExtraInfo.DeliveryDate;
             currentExtraInfo.AM_PROVIDER_ORDER_ID = currentExtraInfo.AM_PROVIDER_ORDER_ID == null ? extraInfoJToken.Value<string>("AM_PROVIDER_ORDER_ID") : currentExtraInfo.AM_PROVIDER_ORDER_ID;
             currentExtraInfo.AM_PROVIDER_NAME = currentExtraInfo.AM_PROVIDER_NAME == null ? extraInfoJToken.Value<string>("AM_PROVIDER_NAME") : currentExtraInfo.AM_PROVIDER_NAME;
             currentExtraInfo.Payment = currentExtraInfo.Payment == null ? extraInfoJToken.Value<string>("pagamento") : currentExtraInfo.Payment;
