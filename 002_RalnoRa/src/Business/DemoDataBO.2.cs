@@ -187,7 +187,7 @@ namespace RalnoRa.Business
                                            "INSERT IGNORE INTO XConfigDocumentsTypes (KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, CashierFlow, DocumentType, InvoiceType, LimitValue, NifLimit, FullInfoLimit, IsTaxIncluded ) " +
                                            "    VALUES ('FS',1,'Factura Simplificada',1,2,1,0,'FS',3000,3000,3000, 1); " +
 											           "INSERT IGNORE INTO XConfigDocumentsTypes (KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, CashierFlow, DocumentType, InvoiceType, LimitValue, NifLimit, FullInfoLimit, IsTaxIncluded ) " +
-                                           "    VALUES ('COB',1,'Cobro',2,0,1,0,'RE',9999999,0,0, 1); " +
+                                           "    VALUES ('COB',1,'Cobro',2,0,1,2,'RE',9999999,0,0, 1); " +
                                            "INSERT IGNORE INTO XConfigDocumentsTypes (KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, CashierFlow, DocumentType, InvoiceType, LimitValue, NifLimit, FullInfoLimit, IsTaxIncluded ) " +
                                            "    VALUES ('ND',1,'Nota Cargo',1,0,1,0,'ND',9999999,0,0, 0); " +
                                            "INSERT IGNORE INTO XConfigDocumentsTypes (KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, CashierFlow, DocumentType, InvoiceType, LimitValue, NifLimit, FullInfoLimit, IsTaxIncluded ) " +
