@@ -180,7 +180,7 @@ namespace RalnoRa.Business
                         productTypes.Add("Empty Database (DISCO)");
                         break;
                     case BusinessModel.FR_FR:
-                        productTypes.Add("Base de Données Vide (POS)");
+                        productTypes.Add("Base de Données Vide (DISCO)");
                         break;
                     default:
                         productTypes.Add("Empty Database (DISCO)");
