@@ -77,7 +77,11 @@ namespace RalnoRa.Business
             catch (HttpListenerException ex)
             {
                 Log.Write(ex);
-                throw ex;
+                continueRunning = false;
+                if (ResponseReceived != null)
+                {
+                    ResponseReceived(this, null);
+                }
             }
         }
 
