@@ -105,7 +105,7 @@ namespace RalnoRa.Tests
             copy.SmtpPort = 587;
             Assert.Equal(25, manager.Get(account.Id).SmtpPort);
             Assert.Null(manager.Get(Guid.Empty));
-            Assert.Throws<KeyNotFoundException>(() => manager.Get(Guid.NewGuid()));
+            Assert.Null(manager.Get(Guid.NewGuid()));
             GlobalVars.GlobalDictionaryEmailConfiguration = new Dictionary<Guid, EmailConfiguration>();
         }
 

@@ -105,7 +105,7 @@ namespace RalnoRa.Tests
                 Assert.True(manager.Save(account, false));
                 Assert.Equal(587, manager.Get(account.Id).SmtpPort);
                 Assert.True(manager.Delete(account));
-                Assert.Throws<KeyNotFoundException>(() => manager.Get(account.Id));
+                Assert.Null(manager.Get(account.Id));
             }
             finally
             {

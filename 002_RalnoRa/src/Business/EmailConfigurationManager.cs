@@ -29,11 +29,12 @@ namespace RalnoRa.Business
                 if (!GlobalVars.GlobalDictionaryEmailConfiguration.ContainsKey(id))
                 {
                     var email = _provider.Get(id);
-                    if (email != null)
-                        GlobalVars.GlobalDictionaryEmailConfiguration.Add(id, email);
+                    if (email == null)
+                        return null;
+                    GlobalVars.GlobalDictionaryEmailConfiguration.Add(id, email);
                 }
-                // When the provider returns null, nothing is cached and this indexer throws
-                // KeyNotFoundException, which is logged and rethrown.
+                // When the provider returns null, nothing is cached and null is returned
+                // before this indexer is reached.
                 return GlobalVars.GlobalDictionaryEmailConfiguration[id].Clone();
             }
             catch (Exception ex)
