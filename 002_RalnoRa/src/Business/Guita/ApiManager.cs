@@ -41,10 +41,10 @@ namespace RalnoRa.Business.Guita
 
         public async Task<LocationResponse> CreateCheckout(GenerateCheckout checkoutRequest)
         {
+            _locationData = new LocationResponse();
             try
             {
-                // Without a token no request is sent and the previous response is returned
-                // unchanged.
+                // Without a token no request is sent and an empty response is returned.
                 if (!string.IsNullOrEmpty(GetToken()))
                 {
                     var headers = CreateHeaders();
@@ -70,6 +70,7 @@ namespace RalnoRa.Business.Guita
 
         public async Task<LocationResponse> GeneratePayment(GeneratePayment paymentRequest)
         {
+            _locationData = new LocationResponse();
             try
             {
                 if (!string.IsNullOrEmpty(GetToken()))
