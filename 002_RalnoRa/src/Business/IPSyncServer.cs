@@ -81,7 +81,7 @@ namespace RalnoRa.Business
                     catch (Exception ex)
                     {
                         NetworkDebugLog.WriteLine(NetworkDebugLog.EntryType.BroadcastServiceThrownException, ex.Message);
-                        String[] networkAddress = broadcastServer.Client.RemoteEndPoint.ToString().Split(':');
+                        String[] networkAddress = anyIpEndpoint.ToString().Split(':');
                         ServerIdentifier serverIdentifier = new ServerIdentifier();
                         serverIdentifier.IP = networkAddress[0];
                         if (networkAddress.Length > 1)
@@ -392,6 +392,8 @@ namespace RalnoRa.Business
                     {
                         StopListening();
                     }
+                    broadcastServerThread?.Join();
+                    messageServerThread?.Join();
                     StartListening();
                     Log.Write("Network sync has restarted...");
                     timer = null;
