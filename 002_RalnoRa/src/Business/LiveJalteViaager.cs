@@ -82,6 +82,7 @@ namespace RalnoRa.Business
 			{
 				if (loopScript.Interface == typeof(T).Name && loopScript.EntityType == typeof(Z).Name)
 				{
+					if (!string.IsNullOrWhiteSpace(scriptId) && loopScript.Id.ToString() != scriptId) continue;
 					try
 					{
 						T returnValue = null;
@@ -148,10 +149,10 @@ namespace RalnoRa.Business
 
 			sb.Append(scriptHeader);
 			sb.AppendLine();
-			foreach (var m in iFace.GetMembers())
+			foreach (var m in iFace.GetMembers().OfType<System.Reflection.MethodInfo>().Where(mi => !mi.IsSpecialName))
 			{
-				// Every member of the interface is cast to MethodInfo, so a member that is not a
-				// method makes the cast throw.
+				// Only ordinary methods of the interface are written out; properties, events and
+				// their accessors are skipped.
 				var methodReturnType = c.GetTypeOutput(new System.CodeDom.CodeTypeReference(((System.Reflection.MethodInfo)m).ReturnType));
 				sb.AppendFormat("\tpublic {0} {1} (", methodReturnType, m.Name);
 				var parameters = ((System.Reflection.MethodInfo)m).GetParameters();
