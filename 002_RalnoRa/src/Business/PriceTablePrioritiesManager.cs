@@ -85,8 +85,8 @@ namespace RalnoRa.Business
 
                 for (int i = 0; i < GlobalVars.GlobalListPriceTablesHeaders.Count; i++)
                 {
-                    if (GlobalVars.GlobalListPriceTablesHeaders[i].StartDate.CompareTo(_currentSessionDateTime) <= 0 ||
-                        GlobalVars.GlobalListPriceTablesHeaders[i].StartDate.CompareTo(_currentSessionDateTime) >= 0)
+                    if (GlobalVars.GlobalListPriceTablesHeaders[i].StartDate.CompareTo(_currentSessionDateTime) <= 0 &&
+                        GlobalVars.GlobalListPriceTablesHeaders[i].EndDate.CompareTo(_currentSessionDateTime) >= 0)
                     {
                         // A header is offered only while no in-use entry carries its Id as
                         // PriceLineId, so the in-use and available lists never share a table.
