@@ -146,7 +146,7 @@ namespace RalnoRa.Business
 
         /// <summary>
         /// Each non-empty argument becomes one query parameter, joined with "&amp;". For example,
-        /// mobile "912" and email "a@b" give "client?mobile=912&amp;email=a@b". With all three
+        /// mobile "912" and email "a@b" give "client?mobile=912&amp;email=a%40b". With all three
         /// empty the request is just "client?".
         /// </summary>
         public QeroSubscriber GetSubscriber(string secondaryId, string email, string terciaryId)
@@ -156,13 +156,13 @@ namespace RalnoRa.Business
             var queryList = new List<string>();
 
             if (!String.IsNullOrEmpty(secondaryId))
-                queryList.Add("mobile=" + secondaryId);
+                queryList.Add("mobile=" + Uri.EscapeDataString(secondaryId));
 
             if (!String.IsNullOrEmpty(email))
-                queryList.Add("email=" + email);
+                queryList.Add("email=" + Uri.EscapeDataString(email));
 
             if (!String.IsNullOrEmpty(terciaryId))
-                queryList.Add("terciary_id=" + terciaryId);
+                queryList.Add("terciary_id=" + Uri.EscapeDataString(terciaryId));
 
             endpoint = endpoint + String.Join("&", queryList.ToArray());
 
@@ -487,6 +487,7 @@ namespace RalnoRa.Business
                     var res = ex.Response as HttpWebResponse;
                     response.ResponseCode = (int)res.StatusCode;
                     response.Response = res.StatusDescription;
+                    res.Close();
                 }
                 response.ErrorDescription = ex.Message;
 
