@@ -10,11 +10,13 @@ namespace RalnoRa.Business.SIBS
         private readonly SIBSPayment _sibs;
         private readonly string _userName = XDLicence.Number;
         private readonly SIBSPayment _originalSibs = new SIBSPayment();
+        private readonly bool _hasAccount;
 
         public SIBSBusinessModel()
         {
             var repo = new ConfigProvider();
-            if(repo.Get(_originalSibs))
+            _hasAccount = repo.Get(_originalSibs);
+            if(_hasAccount)
             {
                 _sibs = _originalSibs;
             }
@@ -34,7 +36,7 @@ namespace RalnoRa.Business.SIBS
             _sibs.MainPassword = null;
         }
 
-        public bool HasAccount => _originalSibs != null;
+        public bool HasAccount => _hasAccount;
 
         public bool UserIsLogged => !string.IsNullOrEmpty(_sibs.Token);
 
