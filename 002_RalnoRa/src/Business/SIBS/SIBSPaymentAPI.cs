@@ -104,9 +104,9 @@ namespace RalnoRa.Business.SIBS
         {
             try
             {
-                var errors = JsonConvert.DeserializeObject<ErrorResponse>(content).Report.Select(report => report.Message);
+                var errors = JsonConvert.DeserializeObject<ErrorResponse>(content)?.Report?.Select(report => report.Message);
                 var errorS = "";
-                if (errors.Any())
+                if (errors != null && errors.Any())
                 {
 
                     foreach (var error in errors)
@@ -115,6 +115,7 @@ namespace RalnoRa.Business.SIBS
                     }
                     throw new Exception(errorS);
                 }
+                throw new Exception(content);
             }
             catch (JsonException)
             {
