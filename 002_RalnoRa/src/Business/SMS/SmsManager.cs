@@ -88,7 +88,7 @@ namespace RalnoRa.Business.SMS
 
                 webRequest.BeginGetResponse(ResponseCallBack, requestState);
                 requestState.Done.WaitOne();
-                response = JsonConvert.DeserializeObject<SmsGetApiResponse>(requestState.RequestData.ToString());
+                response = JsonConvert.DeserializeObject<SmsGetApiResponse>(requestState.RequestData.ToString()) ?? response;
 
                 requestState.Response.Close();
             }
@@ -550,11 +550,11 @@ namespace RalnoRa.Business.SMS
             }
             catch (Exception ex)
             {
+                Log.Write(ex);
                 if (requestState != null && requestState.Done != null)
                 {
                     requestState.Done.Set();
                 }
-                throw ex;
             }
         }
 
@@ -581,7 +581,11 @@ namespace RalnoRa.Business.SMS
             }
             catch (Exception e)
             {
-                throw e;
+                Log.Write(e);
+                if (requestState != null && requestState.Done != null)
+                {
+                    requestState.Done.Set();
+                }
             }
         }
 
