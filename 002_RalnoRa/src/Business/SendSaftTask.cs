@@ -56,29 +56,33 @@ namespace RalnoRa.Business
 
         private FunctionResponse SendOrSubmitForPortugal()
         {
-            // Each enabled step overwrites Success, so the result reflects only the last step run.
-            // An earlier failure followed by a later success reports success.
+            // Each enabled step is combined into Success, so any failed step makes the result fail.
             FunctionResponse response = new FunctionResponse(true);
             try
             {
                 if (_saftSettings.IsSendByEmailEnabled)
                 {
-                    response.Success = SendEmailSaft();
+                    response.Success &= SendEmailSaft();
                     
                 }
 
                 if (_saftSettings.IsSubmissionEnabled)
                 {
-                    response.Success = SubmitSaft();
+                    response.Success &= SubmitSaft();
                 }
 
                 if (_saftSettings.IsCloudExportEnabled)
                 {
                     // Blocks on the async upload with .Result, so an upload failure surfaces
-                    // wrapped in an AggregateException, which the catch below does not handle.
-                    response.Success = this.ExportSaftToTaltaNex().Result;
+                    // wrapped in an AggregateException, which the catch below handles.
+                    response.Success &= this.ExportSaftToTaltaNex().Result;
                 }
 
+                return response;
+            }
+            catch (AggregateException ex)
+            {
+                response.AppendError(ex.InnerException != null ? ex.InnerException.Message : ex.Message);
                 return response;
             }
             catch (InvalidOperationException ex)
@@ -121,9 +125,9 @@ namespace RalnoRa.Business
             var response = new FunctionResponse(true);
             try
             {
-                // Removing every '0' shortens the timestamp, e.g. 20240105100300 becomes 2241513.
-                // Different times can give the same name.
-                string fileName = "SAFT_AO_VENDAS_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss").Replace("0", "");
+                // The full timestamp is kept, e.g. 20240105100300.
+                // Different times give different names.
+                string fileName = "SAFT_AO_VENDAS_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 
                 var exportSaftAoTaskProcess = new SaftAOExportationManager(StartTime, DateTime.UtcNow, _saftSettings.Directory, _companyIdGlobal);
 
@@ -174,8 +178,8 @@ namespace RalnoRa.Business
                 }
                 else
                 {
-                    // Products are exported in turn, but each result replaces the previous one, so
-                    // only the last enabled product decides whether delivery runs.
+                    // Products are exported in turn, and the first failed result is kept, so
+                    // any failed product stops delivery.
                     if (_saftSettings.XDGc)
                     {
                         response = this.ExportSaftPT("_XDGC", "2123");
@@ -183,17 +187,20 @@ namespace RalnoRa.Business
 
                     if (_saftSettings.XDRetail)
                     {
-                        response = this.ExportSaftPT("_XDRETAIL", "2611");
+                        var retailResponse = this.ExportSaftPT("_XDRETAIL", "2611");
+                        response = response.Success ? retailResponse : response;
                     }
 
                     if (_saftSettings.XDRest)
                     {
-                        response = this.ExportSaftPT("_XDREST", "1522");
+                        var restResponse = this.ExportSaftPT("_XDREST", "1522");
+                        response = response.Success ? restResponse : response;
                     }
 
                     if (_saftSettings.XDPos)
                     {
-                        response = this.ExportSaftPT("_XDPOS", "1523");
+                        var posResponse = this.ExportSaftPT("_XDPOS", "1523");
+                        response = response.Success ? posResponse : response;
                     }
                 }
 
@@ -224,7 +231,7 @@ namespace RalnoRa.Business
             var response = new FunctionResponse(true);
             try
             {
-                string fileName = "SAFT_PT_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss").Replace("0", "");
+                string fileName = "SAFT_PT_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 
                 SaftPTVersion version = SaftPTVersion.Version_1_04;
                 // Passes local time as the end date, whereas the Angola export and the cloud
