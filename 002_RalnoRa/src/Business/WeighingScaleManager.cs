@@ -162,7 +162,7 @@ namespace RalnoRa.Business
 
             try
             {
-                File.WriteAllText(pathfilename, conteudo.ToString(), System.Text.Encoding.UTF8);
+                File.WriteAllText(pathfilename, conteudo.ToString(), System.Text.Encoding.GetEncoding("ISO-8859-1"));
             }
             catch (Exception ex)
             {
