@@ -98,9 +98,10 @@ namespace RalnoRa.Business
         {
             foreach (var downloaderFile in updatedDownloaderFiles)
             {
+                string savedFileName = null;
                 if (File.Exists(downloaderFile.FileName))
                 {
-                    var savedFileName = downloaderFile.FileName + "." + packCheckSum;
+                    savedFileName = downloaderFile.FileName + "." + packCheckSum;
                     if (File.Exists(savedFileName))
                     {
                         File.Delete(savedFileName);
@@ -109,9 +110,26 @@ namespace RalnoRa.Business
                     File.Move(downloaderFile.FileName, savedFileName);
                 }
 
-                using (var downloadClient = new WebClient())
+                try
                 {
-                    await downloadClient.DownloadFileTaskAsync(new Uri(downloaderFile.Url), downloaderFile.FileName);
+                    using (var downloadClient = new WebClient())
+                    {
+                        await downloadClient.DownloadFileTaskAsync(new Uri(downloaderFile.Url), downloaderFile.FileName);
+                    }
+                }
+                catch
+                {
+                    if (savedFileName != null && File.Exists(savedFileName))
+                    {
+                        if (File.Exists(downloaderFile.FileName))
+                        {
+                            File.Delete(downloaderFile.FileName);
+                        }
+
+                        File.Move(savedFileName, downloaderFile.FileName);
+                    }
+
+                    throw;
                 }
             }
         }
