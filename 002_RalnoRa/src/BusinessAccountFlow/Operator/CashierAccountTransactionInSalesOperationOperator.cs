@@ -61,7 +61,7 @@ namespace RalnoRa.BusinessAccountFlow.Operator
 
             // The session is opened outside the transaction, so it stays open if the ledger save
             // later throws.
-            response = _cashierSessionInitiator.InitiateCashierSession(transactionInSalesOperation.ToCashierAccountDestinationOpeningOperation());
+            response = _cashierSessionInitiator.InitiateCashierSession(transactionInSalesOperation.ToCashierAccountDestinationOpeningOperation()) ?? response;
 
             if (response != null && !response.Success)
             {
