@@ -95,12 +95,17 @@ namespace RalnoRa.CloudSync
         //
         public void Stop()
         {
-            // Cancelling the token lets the timers dispose themselves on their next tick; until
-            // then one more callback can fire.
+            // Cancelling the token and disposing the timers stops further ticks; a callback that
+            // has already started can still run.
             if (_timerToken != null)
             {
                 _timerToken.Cancel();
             }
+
+            _timerAccumulatedValues?.Dispose();
+            _timerAccumulatedValues = null;
+            _timerEntities?.Dispose();
+            _timerEntities = null;
 
             if (_worker != null)
             {
@@ -305,12 +310,14 @@ namespace RalnoRa.CloudSync
         public async Task<bool> RecalcAndSync(DateTime startDate, DateTime endDate)
         {
             // This is a plain flag with no lock, so two callers racing here can both pass the
-            // check. If any awaited step throws, _recalculating stays true and every later call
-            // returns false.
+            // check. If any awaited step throws, _recalculating is still cleared so later calls
+            // can run.
             if (_recalculating)
                 return false;
 
             _recalculating = true;
+            try
+            {
 
             var db = Db.CurrentDatabase.Clone();
             var accTotalProvider = new AccumulatedTotalProvider(db);
@@ -334,6 +341,8 @@ namespace RalnoRa.CloudSync
             // stop acc totals update service
             //
             accumulatedTotalsUpdateService.Stop(false);
+            try
+            {
 
             //
             // remove all accumulated totals between dates
@@ -347,14 +356,21 @@ namespace RalnoRa.CloudSync
             // The include-today flag decides whether today's partial totals take part in the
             // recalculation; see GetIncludeTodayFlag.
             await accumulatedTotalsUpdateManager.UpdateAllTotals(db, GetIncludeTodayFlag(GlobalVars.SpecialSettings.IncludeCurrentDateAccumulatedTotalsUpdate, db), true);
-
+            }
+            finally
+            {
             //
             // start acc totals update service
             //
             accumulatedTotalsUpdateService.Start();
+            }
 
             NotifyInformation(Localization.Language.Translate(45665, startDate.ToString("d"), endDate.ToString("d")), CloudSyncServiceCategory.Recalculation);
-            _recalculating = false;
+            }
+            finally
+            {
+                _recalculating = false;
+            }
 
             return true;
         }
@@ -523,14 +539,11 @@ namespace RalnoRa.CloudSync
         //
         void TimerAccumulated_SyncAction(object state)
         {
-            // Stop only cancels the token and never disposes the timers, so each timer disposes
-            // itself on its next tick after cancellation. Clearing the field lets a later
-            // Worker_InitCompleted build a fresh timer, since it skips creation while the field is
-            // non-null.
+            // Stop cancels the token and disposes the timers, so a tick already under way when
+            // Stop runs returns here. The field is left alone, since after a restart it holds
+            // the new timer.
             if (((CancellationToken)state).IsCancellationRequested)
             {
-                _timerAccumulatedValues.Dispose();
-                _timerAccumulatedValues = null;
                 return;
             }
 
@@ -554,8 +567,6 @@ namespace RalnoRa.CloudSync
         {
             if (((CancellationToken)state).IsCancellationRequested)
             {
-                _timerEntities.Dispose();
-                _timerEntities = null;
                 return;
             }
 
