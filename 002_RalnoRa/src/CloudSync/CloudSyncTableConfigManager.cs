@@ -340,11 +340,12 @@ namespace RalnoRa.CloudSync
 
                 // Each child query joins against the limited main query as a derived table, so
                 // children are loaded only for the selected main rows.
-                foreach (TableRelation relation in _provider.TableRelations)
-                {
-                    string relatedQuery = GenerateQueryRelated(relation, "(" + mainQuery + ") AS " + _provider.TableName);
-                    result += relatedQuery;
-                }
+                if (_provider.TableRelations != null)
+                    foreach (TableRelation relation in _provider.TableRelations)
+                    {
+                        string relatedQuery = GenerateQueryRelated(relation, "(" + mainQuery + ") AS " + _provider.TableName);
+                        result += relatedQuery;
+                    }
             }          
             
             return result; 
@@ -372,6 +373,7 @@ namespace RalnoRa.CloudSync
             string relationQuery = @" " + parentQuery + @"
                                 INNER JOIN " + relation.DestinationTable + " ON " + clausesRelation + " ";
 
+            string groupByClause = string.Empty;
             if (relation.GroupBy != null && relation.GroupBy.Count > 0)
             {
                 string groupsColumnsQuery = string.Empty;
@@ -385,10 +387,10 @@ namespace RalnoRa.CloudSync
                     groupsColumnsQuery += relation.DestinationTable + "." + relation.GroupBy[i];
                 }
 
-                relationQuery += " GROUP BY " + groupsColumnsQuery;
+                groupByClause = " GROUP BY " + groupsColumnsQuery;
             }
 
-            result += "SELECT " + relation.DestinationTable + ".* FROM " + relationQuery + ";";
+            result += "SELECT " + relation.DestinationTable + ".* FROM " + relationQuery + groupByClause + ";";
 
             if (relation.InnerTableRelation != null)
             {
