@@ -16,9 +16,8 @@ namespace RalnoRa.CloudSync
 
         public override Tuple<string, object>[] GetDeleteEntityKeyValues(Object entity)
         {
-            // The entity is cast to ReceiptHeaderBE, not DocumentCurrencyBE; a DocumentCurrencyBE
-            // argument gives null and the next line throws NullReferenceException.
-            var receipt = (entity as ReceiptHeaderBE);
+            // The entity is cast to DocumentCurrencyBE and its Id is used as the delete key.
+            var receipt = (entity as DocumentCurrencyBE);
 
             return new Tuple<string, object>[] 
             {
@@ -28,12 +27,12 @@ namespace RalnoRa.CloudSync
 
         public override Tuple<string, System.Data.IDbDataParameter[]> GetSingleEntityParameters(Object entity)
         {
-            var documenCurrency = (entity as ReceiptHeaderBE);
+            var documenCurrency = (entity as DocumentCurrencyBE);
 
             string clauseQuery = "Id = @p_id";            
           
             var parametersQuery = new System.Data.IDbDataParameter[] {
-                Db.CurrentDatabase.CreateParameter("@p_id", documenCurrency.Guid),
+                Db.CurrentDatabase.CreateParameter("@p_id", documenCurrency.Id),
             };
 
             return new Tuple<string, System.Data.IDbDataParameter[]>(clauseQuery, parametersQuery);
