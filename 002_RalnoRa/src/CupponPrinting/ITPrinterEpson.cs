@@ -199,6 +199,7 @@ namespace RalnoRa.CupponPrinting
             }
             sb.AppendLine("printNormal|1|1| ");
             sb.AppendLine("printNormal|1|1|Total " + doc.Total.ToString("0.00").Replace(".", ","));
+            sb.AppendLine("endNonFiscal|1");
             PrintToFile(sb.ToString());
         }
 
