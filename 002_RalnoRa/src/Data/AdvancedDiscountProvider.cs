@@ -60,9 +60,8 @@ namespace RalnoRa.Data
         {
             DataRow dr;
             DbParameter[] arParam = new DbParameter[1];
-            // The Id column is not selected, so the entity returned keeps its default Guid.
-            // GetFromDataRow tolerates the missing column through IsNullOrNotExists.
-            string sql = @"Select        Active, Description, IncludedTerminals, DiscountOrder,       Cumulative, StartDate, EndDate, Target,       HasPreCompiledObject, PreCompiledObjectType, Object, AppliedTo,        WeekDaysAvailability, TargetObject     From advanceddiscount    Where        Id = @p_guid;";
+            // The Id column is selected, so the entity returned carries its stored Guid.
+            string sql = @"Select        Id, Active, Description, IncludedTerminals, DiscountOrder,       Cumulative, StartDate, EndDate, Target,       HasPreCompiledObject, PreCompiledObjectType, Object, AppliedTo,        WeekDaysAvailability, TargetObject     From advanceddiscount    Where        Id = @p_guid;";
             try
             {
                 arParam[0] = _currentDb.CreateParameter("@p_guid", id);
@@ -114,8 +113,8 @@ namespace RalnoRa.Data
             {
                 var entity = new AdvancedDiscount();
 
-                // Only Id is checked with IsNullOrNotExists, because Get's query omits that column
-                // while the other columns are always selected.
+                // Only Id is checked with IsNullOrNotExists, so a query that omits that column
+                // still works, while the other columns are always selected.
                 if (!dr.IsNullOrNotExists("Id"))
                 {
                     entity.Id = new System.Guid(dr["Id"].ToString());
