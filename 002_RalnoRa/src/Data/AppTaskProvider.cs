@@ -139,12 +139,16 @@ namespace RalnoRa.Data
                 UpdatePricesTask iObject = null;
                 if (dt != null)
                 {
-                    // The Data column is not read, so tasks returned here have no TaskData.
+                    // The Data column is read into TaskData when it is not null.
                     for (int a = 0; a < dt.Rows.Count; a++)
                     {
                         iObject = new UpdatePricesTask();
                         iObject.TaskGuid = Guid.Parse(dt.Rows[a]["Guid"].ToString());
                         iObject.Description = dt.Rows[a]["Description"].ToString();
+                        if (!dt.Rows[a].IsNull("Data"))
+                        {
+                            iObject.TaskData = dt.Rows[a]["Data"].ToString();
+                        }
                         iObject.ExecutionDate = Convert.ToDateTime(dt.Rows[a]["ExecutionDate"].ToString());
                         // Status is converted through its text as an integer, so this works for
                         // any numeric column type, unlike the unboxing cast in FillData.
@@ -168,7 +172,7 @@ namespace RalnoRa.Data
         {
             List<UpdateItemsTaxesTask> returnList = new List<UpdateItemsTaxesTask>();
             // As in GetUpdatePricesTasks, the literal must match the stored class name, and
-            // TaskData is left unset.
+            // TaskData is read from the Data column.
             string query = @"SELECT * FROM AppTasks where TaskType = 'UpdateItemsTaxesTask';";
             try
             {
@@ -181,6 +185,10 @@ namespace RalnoRa.Data
                         iObject = new UpdateItemsTaxesTask();
                         iObject.TaskGuid = Guid.Parse(dt.Rows[a]["Guid"].ToString());
                         iObject.Description = dt.Rows[a]["Description"].ToString();
+                        if (!dt.Rows[a].IsNull("Data"))
+                        {
+                            iObject.TaskData = dt.Rows[a]["Data"].ToString();
+                        }
                         iObject.ExecutionDate = Convert.ToDateTime(dt.Rows[a]["ExecutionDate"].ToString());
                         iObject.Status = (AppTaskStatus)Convert.ToInt32(dt.Rows[a]["Status"].ToString());
                         iObject.IsNotify = Convert.ToBoolean(dt.Rows[a]["Notify"].ToString());
