@@ -13,8 +13,7 @@ namespace RalnoRa.Data
     public class BankAccountProvider
     {
         /// <summary>
-        /// Used by every method except GetNextSugestedBankAccountId, which always uses
-        /// Db.CurrentDatabase.
+        /// Used by every method.
         /// </summary>
         private DbUniversal _currentDb;
 
@@ -476,9 +475,9 @@ namespace RalnoRa.Data
 
             try
             {
-                // This query runs on Db.CurrentDatabase and not on _currentDb, so it ignores a
-                // database passed to the constructor.
-                DataRow row = Db.CurrentDatabase.GetDataRow(commandText);
+                // This query runs on _currentDb, so it honours a database passed to the
+                // constructor.
+                DataRow row = _currentDb.GetDataRow(commandText);
 
                 // A missing row yields 0. Since 1 is the lowest real suggestion, 0 always means no
                 // suggestion.
