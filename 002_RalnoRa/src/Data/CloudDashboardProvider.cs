@@ -118,8 +118,8 @@ namespace RalnoRa.Data
                 result = _provider.InsertUpdate(obj);
 
                 // A null Widgets list throws here, which rolls back and returns false. After the
-                // first failed write the loop stops, but the commit still runs, so earlier writes
-                // are kept.
+                // first failed write the loop stops and the transaction is rolled back, so no
+                // partial save is kept.
                 foreach (DashboardWidget widget in obj.Widgets)
                 {
                     if (!result)
@@ -128,7 +128,10 @@ namespace RalnoRa.Data
                     result = _provider.InsertUpdate(widget);
                 }
 
-                _currentDb.CommitTransaction();
+                if (result)
+                    _currentDb.CommitTransaction();
+                else
+                    _currentDb.RollbackTransaction();
             }
             catch (Exception ex)
             {
@@ -151,14 +154,14 @@ namespace RalnoRa.Data
                 _currentDb.StartTransaction();
                 result = _provider.Delete(obj);
 
-                // As in Save, a failed delete stops the loop but still commits. This means a
-                // dashboard can be deleted while some of its widgets remain.
+                // Widgets are deleted only when the dashboard was. A widget no longer stored (an id
+                // with no stored widget, see GetAll) is skipped, so the others are still deleted.
                 foreach (DashboardWidget widget in obj.Widgets)
                 {
                     if (!result)
                         break;
 
-                    result = _provider.Delete(widget);
+                    _provider.Delete(widget);
                 }
 
                 _currentDb.CommitTransaction();
