@@ -51,9 +51,9 @@ namespace RalnoRa.Data
         {
             var list = new List<CloudEventLog>();
 
-            // MySQL's Date() drops the time part, so both bounds fall at midnight; a row timed
-            // later on finalDate is left out unless the column holds dates only.
-            var sql = "Select * from cloudeventlog where Date >= Date(@initialDate) and Date <= Date(@finalDate)";
+            // MySQL's Date() drops the time part, so the range runs from midnight of initialDate
+            // up to, but not including, midnight of the day after finalDate.
+            var sql = "Select * from cloudeventlog where Date >= Date(@initialDate) and Date < DATE_ADD(Date(@finalDate), INTERVAL 1 DAY)";
             
             // Returns an empty list when no rows match.
             foreach (System.Data.DataRow row in _currentDb.GetDataTable(sql, 
