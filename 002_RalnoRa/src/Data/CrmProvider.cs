@@ -662,7 +662,7 @@ namespace RalnoRa.Data
                 $"Insert into CRM_History(" +
                 $"    CustomerKeyId, Date, Task_Id, User, Obs, incharge_user_id, state_id, priority_id, end_date,time,endtime )" +
                 $"values(" +
-                $"    @p_customerKeyId, @p_date, @p_task_Id, @p_user, @p_obs, @p_incharge_user_id, @p_state_id, @p_priority_id, @p_end_date,@p_time,@p_endtime); SELECT MAX(Id) AS Id FROM CRM_History;";
+                $"    @p_customerKeyId, @p_date, @p_task_Id, @p_user, @p_obs, @p_incharge_user_id, @p_state_id, @p_priority_id, @p_end_date,@p_time,@p_endtime); SELECT LAST_INSERT_ID() AS Id;";
 
             try
             {
