@@ -16,11 +16,18 @@ namespace RalnoRa.Data
 
             DbContexts.AddToPoolWithHint(key, Db.CurrentDatabase.Clone().GetUnderlyingConnection());
 
-            // If the call throws, DisposeWithHint is skipped and the pooled connection stays
-            // registered under this key.
-            T result = contextCall.Invoke();
+            // If the call throws, DisposeWithHint still runs and the pooled connection is
+            // released under this key.
+            T result;
+            try
+            {
+                result = contextCall.Invoke();
+            }
+            finally
+            {
+                DbContexts.DisposeWithHint(key);
+            }
             
-            DbContexts.DisposeWithHint(key);
             return result;
         }
 
@@ -31,8 +38,14 @@ namespace RalnoRa.Data
             string key = $"{callingMethod.DeclaringType?.Name ?? "Base"}.{callingMethod.ToString()}";
 
             DbContexts.AddToPoolWithHint(key, Db.CurrentDatabase.Clone().GetUnderlyingConnection());
-            contextCall.Invoke();
-            DbContexts.DisposeWithHint(key);
+            try
+            {
+                contextCall.Invoke();
+            }
+            finally
+            {
+                DbContexts.DisposeWithHint(key);
+            }
         }
         
         public static T CommitBeforeExecute<T>(Func<T> contextCall)
