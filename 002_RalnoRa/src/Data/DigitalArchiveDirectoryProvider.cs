@@ -501,9 +501,8 @@ namespace RalnoRa.Data
             DbParameter[] parameters = new DbParameter[4];
             try
             {
-                // The first branch returns every root folder of the type (IdParent 0) with no
-                // permission check. Only the second branch applies the public, owner and group
-                // rules.
+                // The first branch returns root folders of the type (IdParent 0). Both branches
+                // apply the public, owner and group rules.
                 string queryString =
                                 @" select * 
                                 from 
@@ -514,7 +513,14 @@ namespace RalnoRa.Data
                                     assetsgrouppermissions.GroupId = @p_groupId and assetsgrouppermissions.Guid = digitalarchivedirectory.FolderIdentifier
                                 where 
                                 (
-                                    ( digitalarchivedirectory.IdParent = 0 and digitalarchivedirectory.Type = @p_type )
+                                    ( digitalarchivedirectory.IdParent = 0 and digitalarchivedirectory.Type = @p_type
+                                        and
+                                        (
+                                            digitalarchivedirectory.PermissionType = 0 
+                                            or ( digitalarchivedirectory.PermissionType = 1 and digitalarchivedirectory.CreationUserId = @p_userId ) 
+                                            or ( digitalarchivedirectory.PermissionType = 2 and assetsgrouppermissions.GroupId = @p_groupId )
+                                        )
+                                    )
                                     or
                                     (
                                         digitalarchivedirectory.Type = @p_type
