@@ -28,7 +28,7 @@ namespace RalnoRa.Data
         public DigitalArchiveProvider(DbUniversal context)
         {
             _currentDb = context;
-            _drm = new DatabaseResourceManager();
+            _drm = new DatabaseResourceManager(context);
         }
 
         public DigitalArchive Get(Guid guid)
@@ -49,7 +49,7 @@ namespace RalnoRa.Data
                       " FROM DigitalArchive" +
                       " WHERE Guid = @p_guid";
 
-            var dr = Db.CurrentDatabase.GetDataRow(sql, _currentDb.CreateParameter("@p_guid", guid));
+            var dr = _currentDb.GetDataRow(sql, _currentDb.CreateParameter("@p_guid", guid));
 
             if (dr == null)
                 return null;
@@ -375,8 +375,7 @@ namespace RalnoRa.Data
                                         )
 	                                    order by digitalarchive.Name;";
 
-                // This runs on Db.CurrentDatabase, while the parameters come from _currentDb.
-                var dr = Db.CurrentDatabase.GetDataTable(sql, _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId));
+                var dr = _currentDb.GetDataTable(sql, _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId));
                 var result = new List<DigitalArchive>();
                 if (dr != null)
                 {
@@ -433,7 +432,7 @@ namespace RalnoRa.Data
                                 )
                                 order by digitalarchive.Name;";
 
-                    var dr = Db.CurrentDatabase.GetDataTable(sql, _currentDb.CreateParameter("@p_type", type.FullName), _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId), _currentDb.CreateParameter("@p_keyId", keyId));
+                    var dr = _currentDb.GetDataTable(sql, _currentDb.CreateParameter("@p_type", type.FullName), _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId), _currentDb.CreateParameter("@p_keyId", keyId));
                     if (dr != null)
                     {
                         for (int i = 0; i < dr.Rows.Count; i++)
@@ -466,7 +465,7 @@ namespace RalnoRa.Data
                 if (!string.IsNullOrEmpty(path))
                 {
                     var sql = "SELECT * FROM DigitalArchive Where Path = @p_path Order By Name;";
-                    var dt = Db.CurrentDatabase.GetDataTable(sql, _currentDb.CreateParameter("@p_path", path));
+                    var dt = _currentDb.GetDataTable(sql, _currentDb.CreateParameter("@p_path", path));
                     if (dt != null)
                     {
                         var result = new List<DigitalArchive>();
@@ -518,7 +517,7 @@ namespace RalnoRa.Data
                                         where
                                             mainFolder.Id = @p_folderId;";
 
-                    var dt = Db.CurrentDatabase.GetDataTable(sql, _currentDb.CreateParameter("@p_folderId", folderId));
+                    var dt = _currentDb.GetDataTable(sql, _currentDb.CreateParameter("@p_folderId", folderId));
 
 
 
@@ -622,7 +621,7 @@ namespace RalnoRa.Data
         {
             try
             {
-                var dt = Db.CurrentDatabase.GetDataTable(GetAllFilesAndFoldersSql(false), _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId));
+                var dt = _currentDb.GetDataTable(GetAllFilesAndFoldersSql(false), _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId));
                 if (dt != null)
                 {
                     return GetFilesAndFoldersFromDataTable(dt);
@@ -641,7 +640,7 @@ namespace RalnoRa.Data
         {
             try
             {
-                var dt = Db.CurrentDatabase.GetDataTable(GetAllFilesAndFoldersSql(true), _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId), _currentDb.CreateParameter("@p_entityType", entityType.FullName));
+                var dt = _currentDb.GetDataTable(GetAllFilesAndFoldersSql(true), _currentDb.CreateParameter("@p_userId", userId), _currentDb.CreateParameter("@p_groupId", groupId), _currentDb.CreateParameter("@p_entityType", entityType.FullName));
                 if (dt != null)
                 {
                     return GetFilesAndFoldersFromDataTable(dt);
@@ -838,7 +837,7 @@ namespace RalnoRa.Data
 
             try
             {
-                var dt = Db.CurrentDatabase.GetDataTable(@" select DigitalArchive.Name as Name, DigitalArchive.Guid as Guid, Resources.Content as Content, DigitalArchive.HashTag as HashTag, DigitalArchive.ExternalReferences as ExternalReferences, DigitalArchive.Extension as Extension from DigitalArchive
+                var dt = _currentDb.GetDataTable(@" select DigitalArchive.Name as Name, DigitalArchive.Guid as Guid, Resources.Content as Content, DigitalArchive.HashTag as HashTag, DigitalArchive.ExternalReferences as ExternalReferences, DigitalArchive.Extension as Extension from DigitalArchive
                                 inner join DigitalArchiveDirectory
                                 on DigitalArchiveDirectory.Path = DigitalArchive.Path
                                 inner join DatabaseResources as Resources
@@ -850,7 +849,7 @@ namespace RalnoRa.Data
                                     and
                                     DigitalArchiveDirectory.Name = @p_keyId
                                     and
-                                    DigitalArchive.HashTag like concat('%', @p_hashTag, '%')
+                                    (@p_hashTag is null or DigitalArchive.HashTag like concat('%', @p_hashTag, '%'))
                                     and
                                     (
                                         digitalarchivedirectory.PermissionType = 0 
