@@ -571,10 +571,9 @@ namespace RalnoRa.Data.Document
                                 // is paired with the i-th reference by position only. Both lists
                                 // come from GROUP_CONCAT over the same joined rows, but
                                 // GROUP_CONCAT skips NULLs per column, so a reference whose origin
-                                // body has no close date shifts the pairing, and a shorter date
-                                // list throws IndexOutOfRangeException, which lands in the catch
-                                // and makes the whole call return null.
-                                var orderdatestring = reader1.GetString(OrderDate).Split(',');
+                                // body has no close date would shift the pairing; when the two
+                                // counts differ, no dates are assigned.
+                                var orderdatestring = reader1.IsDBNull(OrderDate) ? new string[0] : reader1.GetString(OrderDate).Split(',');
 
                                 for (int i = 0; i < orginators.Length; i++)
                                 {
@@ -588,8 +587,9 @@ namespace RalnoRa.Data.Document
                                     var or = new OrderReference
                                     {
                                         OriginatingON = $"{externaldocument.KeyId} {externaldocument.Series}/{externaldocument.Number }",
-                                        OrderDate = Convert.ToDateTime(orderdatestring[i]),
                                     };
+                                    if (orderdatestring.Length == orginators.Length)
+                                        or.OrderDate = Convert.ToDateTime(orderdatestring[i]);
 
                                     if (be.OrderReferences == null)
                                         be.OrderReferences = new List<OrderReference>();
@@ -609,8 +609,9 @@ namespace RalnoRa.Data.Document
                                     var or = new OrderReference
                                     {
                                         OriginatingON = $"{originators[i]}",
-                                        OrderDate = Convert.ToDateTime(orderdatestring[i]),
                                     };
+                                    if (orderdatestring.Length == originators.Length)
+                                        or.OrderDate = Convert.ToDateTime(orderdatestring[i]);
 
                                     if (be.OrderReferences == null)
                                         be.OrderReferences = new List<OrderReference>();
