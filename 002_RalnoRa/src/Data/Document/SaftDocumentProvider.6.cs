@@ -683,8 +683,8 @@ namespace RalnoRa.Data.Document
 	                    xconfigdocumentsseries as xcds ON dh.Serieid = xcds.id
                     WHERE
 	                    br.Status = 2
-	                    AND Date(brh.MovimentationDate) >= @initialDate 
-	                    AND Date(brh.MovimentationDate) <= @finalDate
+	                    AND Date(brh.MovimentationDate) >= Date(@initialDate) 
+	                    AND Date(brh.MovimentationDate) <= Date(@finalDate)
 	                    AND xcds.sourcebilling <> @sourceBilling
 	                    AND xcds.CertificationNumber {(safeCertificationNumbers.Count == 1 ? " = " + (safeCertificationNumbers[0]) : " in (" + String.Join(",", safeCertificationNumbers) + ")") }
                     ORDER BY brh.MovimentationDate;";
