@@ -408,17 +408,21 @@ namespace RalnoRa.Data.Document {
                                 // Each comma-separated piece is handed to
                                 // ExternalDocumentPrimaryKey as ConcatenatedString. OriginatingON
                                 // is then rebuilt as "KeyId Series/Number". Every reference in
-                                // this branch takes its date from the OrderDate column as a whole,
-                                // through the current culture's date parsing. A value that does
-                                // not parse throws and ends the call with null.
+                                // this branch takes the matching comma-separated piece of the
+                                // OrderDate column through the current culture's date parsing.
+                                // GROUP_CONCAT skips NULL dates, so when the counts differ, or the
+                                // piece is empty, the date is left unset. A value that does not
+                                // parse throws and ends the call with null.
                                 string[] OriginDocReferenceSplit = currentSqlReader.GetString(OriginDocReferenceOrdinal).Split(',');
+                                string[] OrderDateParts = currentSqlReader["OrderDate"].ToString().Split(',');
                                 for (int i = 0; i < OriginDocReferenceSplit.Length; i++) {
                                     var partes = new RalnoRa.Entities.CommonStructures.ExternalDocumentPrimaryKey() {
                                         ConcatenatedString = OriginDocReferenceSplit[i].ToString()
                                     };
                                     var orderref = new RalnoRa.Entities.CommonStructures.OrderReference();
                                     orderref.OriginatingON = partes.KeyId + " " + partes.Series + "/" + partes.Number.ToString();
-                                    orderref.OrderDate = Convert.ToDateTime(currentSqlReader["OrderDate"].ToString());
+                                    if (OrderDateParts.Length == OriginDocReferenceSplit.Length && !String.IsNullOrEmpty(OrderDateParts[i]))
+                                        orderref.OrderDate = Convert.ToDateTime(OrderDateParts[i]);
                                     // OrderReferences is created only when the first reference is
                                     // found. A line without origin references keeps it null, not
                                     // an empty list.
@@ -433,7 +437,8 @@ namespace RalnoRa.Data.Document {
                                 for (int i = 0; i < OriginXDReferenceSplit.Length; i++) {
                                     var orderref = new RalnoRa.Entities.CommonStructures.OrderReference();
                                     orderref.OriginatingON = OriginXDReferenceSplit[i];
-                                    orderref.OrderDate = Convert.ToDateTime(OrderDateSplit[i]);
+                                    if (OrderDateSplit.Length == OriginXDReferenceSplit.Length)
+                                        orderref.OrderDate = Convert.ToDateTime(OrderDateSplit[i]);
                                     if (dbbelast.OrderReferences == null)
                                         dbbelast.OrderReferences = new List<RalnoRa.Entities.CommonStructures.OrderReference>();
                                     dbbelast.OrderReferences.Add(orderref);
