@@ -135,9 +135,13 @@ WHERE
                         Number = row.GetValueOrFallback<int>("Number"),
                     };
                     // The key is the id of the destination document. A second origin for the same
-                    // destination makes Add throw, and the catch then returns only the entries
-                    // added before that row.
-                    references.Add(row.GetValueOrFallback<int>("Id"), docId);
+                    // destination is skipped, so the first origin read is kept and later rows are
+                    // still read.
+                    var destinationId = row.GetValueOrFallback<int>("Id");
+                    if (!references.ContainsKey(destinationId))
+                    {
+                        references.Add(destinationId, docId);
+                    }
                 }
 
                
