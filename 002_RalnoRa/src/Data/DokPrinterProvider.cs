@@ -164,7 +164,7 @@ namespace RalnoRa.Data
 
         public int Save(DokPrinter printer)
         {
-            return Save(printer, printer.Id > 0);
+            return Save(printer, printer.Id <= 0);
         }
 
         /// <summary>
