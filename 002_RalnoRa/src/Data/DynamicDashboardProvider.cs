@@ -100,6 +100,22 @@ namespace RalnoRa.Data
             _currentDb = context;
         }
 
+        private class DashboardEntity : DynamicDashboardBase
+        {
+            public override string Guid { get; set; }
+            public override string Name { get; set; }
+            public override string Description { get; set; }
+            public override int UserId { get; set; }
+            public override int PermissionType { get; set; }
+        }
+
+        private static T CreateEntity()
+        {
+            if (typeof(T) == typeof(DynamicDashboardBase))
+                return (T)(object)new DashboardEntity();
+            return Activator.CreateInstance<T>();
+        }
+
         /// <summary>
         /// These names are pasted straight into SQL text, so they must stay fixed identifiers and
         /// never hold input values.
@@ -130,9 +146,9 @@ namespace RalnoRa.Data
                     {
                         try
                         {
-                            // T needs a public parameterless constructor, and an abstract T fails
-                            // here for every row.
-                            T Entity = Activator.CreateInstance<T>();
+                            // T needs a public parameterless constructor; DynamicDashboardBase is
+                            // created through a private concrete subclass.
+                            T Entity = CreateEntity();
                             if (dr != null)
                             {
                                 if (!dr.IsNull(_guid))
@@ -248,7 +264,7 @@ namespace RalnoRa.Data
             {
                 param[0] = _currentDb.CreateParameter("@p_guid", guid);
                 DataRow dr = _currentDb.GetDataRow(sql, param);
-                T obj = Activator.CreateInstance<T>();
+                T obj = CreateEntity();
                 if (dr != null)
                 {
                     if (!dr.IsNull(_guid))
@@ -337,7 +353,7 @@ namespace RalnoRa.Data
                     {
                         try
                         {
-                            T Entity = Activator.CreateInstance<T>();
+                            T Entity = CreateEntity();
                             if (!dr.IsNull(_guid))
                                 Entity.Guid = dr[_guid].ToString();
                             if (!dr.IsNull(_name))
