@@ -174,13 +174,13 @@ namespace RalnoRa.Data
             {
                 // The timeout bounds regex run time on long messages; exceeding it throws
                 // RegexMatchTimeoutException.
-                Regex r = new Regex("(\\[)\\S*(\\])", RegexOptions.None, TimeSpan.FromSeconds(5));
+                Regex r = new Regex("(\\[)\\S*?(\\])", RegexOptions.None, TimeSpan.FromSeconds(5));
 
                 for (Match match = r.Match(message); match.Success; match = match.NextMatch())
                 {
                     string strVar = match.Value.Replace("[", string.Empty).Replace("]", string.Empty);
-                    if (GlobalVars.GlobalDicUserVars.ContainsKey(strVar))
-                        strFormatMessage = strFormatMessage.Replace("[" + strVar.ToUpper() + "]", GetVarValue(GlobalVars.GlobalDicUserVars[strVar]));
+                    if (emailVars.ContainsKey(strVar))
+                        strFormatMessage = strFormatMessage.Replace("[" + strVar.ToUpper() + "]", GetVarValue(emailVars[strVar]));
                 }
             }
 
