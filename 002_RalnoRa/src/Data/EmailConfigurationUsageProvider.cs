@@ -113,7 +113,7 @@ namespace RalnoRa.Data
 		                (EntityTypeId = 1 AND (EntityId = @p_terminalId OR EntityId = 0)) OR -- Terminal
 		                EntityTypeId = 0  -- Geral
 	                )
-                ORDER BY EntityTypeId DESC
+                ORDER BY EntityTypeId DESC, (EntityId = 0) ASC
                 LIMIT 1;";
 
 
