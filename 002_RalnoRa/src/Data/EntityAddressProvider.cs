@@ -122,8 +122,8 @@ namespace RalnoRa.Data
         {
             DataRow dr;
             DbParameter[] parameters = new DbParameter[1];
-            // MunicipalCode is not selected, so an address loaded by id always keeps the default
-            // MunicipalCode.
+            // MunicipalCode is selected so that GetFromDataRow can read it for an address loaded
+            // by id.
             string SQLQUERY = @"SELECT  AddressType,
                                         EntityKeyId,
                                         AddressLine1,
@@ -134,6 +134,7 @@ namespace RalnoRa.Data
                                         Reference,
                                         City,
                                         State,
+                                        MunicipalCode,
                                         DeliveryRegionId,
                                         PostalCode,
                                         Country,
