@@ -79,7 +79,7 @@ namespace RalnoRa.Data
 			EntityContactsBE entityContact;
 			
 			const string sql = 
-				"Select         Id, CustomerKeyId, Name, Sex, BirthDate, Address, Phone1, Phone2, MobilePhone1, MobilePhone2, MobilePhone3    , Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, Latitude, Longitude, PicturePath, PictureId, ThumbId, SensitiveDataLevel, EntityConsentmentStatus, IdNumber    From CustomersContacts    Where        Id = @p_id;";
+				"Select         Id, CustomerKeyId, Name, Sex, BirthDate, Address, Phone1, Phone2, MobilePhone1, MobilePhone2, MobilePhone3    , Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, Latitude, Longitude, PicturePath, EntityType, PictureId, ThumbId, SensitiveDataLevel, EntityConsentmentStatus, IdNumber    From CustomersContacts    Where        Id = @p_id;";
 
 			try 
             {
@@ -120,9 +120,10 @@ namespace RalnoRa.Data
                     if (!dr.IsNull("FaceBook")) entityContact.FaceBook = dr["FaceBook"].ToString();
                     if (!dr.IsNull("LinkedIn")) entityContact.LinkedIn = dr["LinkedIn"].ToString();
                     if (!dr.IsNull("Skype")) entityContact.Skype = dr["Skype"].ToString();
-                    // Only Get and the insert and update paths handle PicturePath; the list
-                    // readers do not select it.
+                    // Get and the list readers all read PicturePath, so an update writes back the
+                    // stored value.
                     if (!dr.IsNull("PicturePath")) entityContact.PicturePath = dr["PicturePath"].ToString();
+                    if (!dr.IsNull("EntityType")) entityContact.EntityType = (EntityContactType)Convert.ToInt32(dr["EntityType"]);
                     // PictureId is parsed only when non-null and non-empty; any other text that is
                     // not a valid Guid makes the Guid constructor throw and the read fails.
                     if (!dr.IsNull("PictureId"))
@@ -179,7 +180,7 @@ namespace RalnoRa.Data
                 const string sql =
 					"Select " +
 					"		Id, CustomerKeyId, Name, Sex, BirthDate, Address, Phone1, Phone2, MobilePhone1, MobilePhone2, MobilePhone3" +
-					"	, Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, EntityType, PictureId, ThumbId, SensitiveDataLevel, " +
+					"	, Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, EntityType, PicturePath, PictureId, ThumbId, SensitiveDataLevel, " +
                     "     Latitude, Longitude, EntityConsentmentStatus, IdNumber " +
 					"	From CustomersContacts;";
 
@@ -217,9 +218,10 @@ namespace RalnoRa.Data
                     if (!dr.IsNull("FaceBook")) entityContact.FaceBook = dr["FaceBook"].ToString();
                     if (!dr.IsNull("LinkedIn")) entityContact.LinkedIn = dr["LinkedIn"].ToString();
                     if (!dr.IsNull("Skype")) entityContact.Skype = dr["Skype"].ToString();
-                    // Only GetAll selects EntityType; the other readers leave it at its default
-                    // unless they set it themselves.
+                    // GetAll, Get and GetEntityContactsByEntityKeyId select EntityType; the type
+                    // filter reader sets it from its argument.
                     if (!dr.IsNull("EntityType")) entityContact.EntityType = (EntityContactType)Convert.ToInt32(dr["EntityType"]);
+                    if (!dr.IsNull("PicturePath")) entityContact.PicturePath = dr["PicturePath"].ToString();
                     if (!dr.IsNull("PictureId"))
                         if (!string.IsNullOrEmpty(dr["PictureId"].ToString()))
                             entityContact.PictureId = new Guid(dr["PictureId"].ToString());
@@ -472,7 +474,7 @@ namespace RalnoRa.Data
                 const string sql =
 					"Select " +
 					"		Id, CustomerKeyId, Name, Sex, BirthDate, Address, Phone1, Phone2, MobilePhone1, MobilePhone2, MobilePhone3" +
-					"	, Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, PictureId, ThumbId, SensitiveDataLevel, " +
+					"	, Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, PicturePath, PictureId, ThumbId, SensitiveDataLevel, " +
                     "     Latitude, Longitude, EntityConsentmentStatus, IdNumber " +
 					"	From CustomersContacts" +
 					"	Where" +
@@ -491,6 +493,7 @@ namespace RalnoRa.Data
                     // EntityType is taken from the filter argument rather than a column, since the
                     // query selects only rows of that type and does not return the column.
                     entityContact.EntityType = entityContactType;
+                    if (!dr.IsNull("PicturePath")) entityContact.PicturePath = dr["PicturePath"].ToString();
                     if (!dr.IsNull("Id")) entityContact.Id = Convert.ToInt32(dr["Id"].ToString());
                     if (!dr.IsNull("CustomerKeyId")) entityContact.EntityKeyId = dr["CustomerKeyId"].ToString();
                     if (!dr.IsNull("Name")) entityContact.Name = dr["Name"].ToString();
@@ -557,7 +560,7 @@ namespace RalnoRa.Data
                 const string sql =
 					"Select " +
 					"		Id, CustomerKeyId, Name, Sex, BirthDate, Address, Phone1, Phone2, MobilePhone1, MobilePhone2, MobilePhone3" +
-					"	, Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, PictureId, ThumbId, SensitiveDataLevel, " +
+					"	, Email1, Email2, Email3, Obs, Title, PostalCode, State, Position, FaceBook, LinkedIn, Skype, EntityType, PicturePath, PictureId, ThumbId, SensitiveDataLevel, " +
                     "     Latitude, Longitude, EntityConsentmentStatus, IdNumber " +
 					"	From CustomersContacts" +
 					"	Where" +
@@ -582,6 +585,8 @@ namespace RalnoRa.Data
                     // EntityKeyId is taken from the argument rather than the CustomerKeyId column,
                     // since the query filters on it and every row carries that same key.
                     entityContact.EntityKeyId = entityKeyId;
+                    if (!dr.IsNull("EntityType")) entityContact.EntityType = (EntityContactType)Convert.ToInt32(dr["EntityType"]);
+                    if (!dr.IsNull("PicturePath")) entityContact.PicturePath = dr["PicturePath"].ToString();
                     if (!dr.IsNull("Name")) entityContact.Name = dr["Name"].ToString();
                     if (!dr.IsNull("Sex")) entityContact.Sex = DbUtil.GetBoolean(_currentDb.DbType, dr["Sex"]);
                     if (!dr.IsNull("BirthDate")) entityContact.BirthDate = Convert.ToDateTime(dr["BirthDate"].ToString());
