@@ -45,12 +45,12 @@ namespace RalnoRa.Data
 			try
 			{
 				// Backslashes and single quotes are doubled so the type name stays inside the
-				// quoted LIKE pattern; _ and % in it still act as wildcards.
-				string safeTypeName = (typeName ?? string.Empty).Replace("\\", "\\\\").Replace("'", "''");
+				// quoted LIKE pattern; _ and % in it are escaped so they match only themselves.
+				string safeTypeName = (typeName ?? string.Empty).Replace("\\", "\\\\").Replace("'", "''").Replace("_", "\\_").Replace("%", "\\%");
 				// Every table whose name ends in "_<type>_extrafields" is matched, and the same
 				// key values are deleted from each; a failure in one table is logged by
 				// DeleteFromTable and the loop goes on.
-				string t = "SHOW TABLES LIKE '%_" + safeTypeName + "_extrafields'";
+				string t = "SHOW TABLES LIKE '%\\_" + safeTypeName + "\\_extrafields'";
 
 				foreach (DataRow row in this._currentDb.GetDataTable(t).Rows)
 				{
@@ -245,10 +245,8 @@ namespace RalnoRa.Data
 						s = s + " WHERE";
 					}
 
-					// The last condition is picked by comparing the value with the last key value,
-					// not by index; if an earlier value equals the last one, that condition ends
-					// without AND and the next one is joined straight on.
-					if (keyValues[i].Equals(keyValues.Last()))
+					// The last condition is picked by index and ends without AND.
+					if (i == _entityKeys.Count - 1)
 					{
 						s = s + string.Format(" {0} = @p_{0}", key);
 					}
@@ -394,7 +392,7 @@ namespace RalnoRa.Data
 					var key = _entityKeys[i];
 					pars[i] = this._currentDb.CreateParameter("@p_" + key, keyValues[i]);
 
-					if (keyValues[i].Equals(keyValues.Last()))
+					if (i == _entityKeys.Count - 1)
 					{
 						s = s + string.Format(" {0} = @p_{0}", key);
 					}
@@ -509,8 +507,8 @@ namespace RalnoRa.Data
 
 		public bool Exists(int Id)
 		{
-			// This checks the appointment table, not this provider's table.
-			string s = "SELECT Id, Label, Status, AllDay, EventType, ResourceId, Subject, Location, EndTime, StartTime, Description, ReminderInfo, RecurrenceInfo FROM appointment WHERE Id = @p_id;";
+			// This checks this provider's table.
+			string s = "SELECT Id FROM " + this._tableName + " WHERE Id = @p_id;";
 
 			try
 			{
@@ -613,7 +611,7 @@ namespace RalnoRa.Data
 						var key = keys[i];
 						pars[i] = this._currentDb.CreateParameter("@p_" + key, keyValues[i]);
 
-						if (keyValues[i].Equals(keyValues.Last()))
+						if (i == keys.Count() - 1)
 						{
 							text += string.Format("{0} = @p_{0}", key);
 						}
