@@ -502,10 +502,13 @@ namespace RalnoRa.Data
                             // UserId and PermissionType, and bool for AllowInDocuments. AssetsType
                             // is not selected, so it keeps its default on these entities.
                             Entity.Guid = dr.GetString(dr.GetOrdinal("Guid"));
-                            Entity.Description = dr.GetString(dr.GetOrdinal("Description"));
-                            Entity.UserId = dr.GetInt32(dr.GetOrdinal("UserId"));
+                            if (!dr.IsDBNull(dr.GetOrdinal("Description")))
+                                Entity.Description = dr.GetString(dr.GetOrdinal("Description"));
+                            if (!dr.IsDBNull(dr.GetOrdinal("UserId")))
+                                Entity.UserId = dr.GetInt32(dr.GetOrdinal("UserId"));
                             Entity.PermissionType = dr.GetInt32(dr.GetOrdinal("PermissionType"));
-                            Entity.Data = dr.GetString(dr.GetOrdinal("Data"));
+                            if (!dr.IsDBNull(dr.GetOrdinal("Data")))
+                                Entity.Data = dr.GetString(dr.GetOrdinal("Data"));
                             Entity.AllowInDocuments = dr.GetBoolean(dr.GetOrdinal("AllowInDocuments"));
                             Entity.TypeName = dr.GetString(dr.GetOrdinal("TypeName"));
                             result.Add(Entity);
