@@ -580,8 +580,9 @@ namespace RalnoRa.Data
         }
 
         /// <summary>
-        /// Selects only rows whose IsPending is 1, in the same order as GetAll. An empty result
-        /// gives an empty list, and errors are logged and rethrown.
+        /// Selects only rows whose IsPending is 1 and whose NextMovementDate is not after
+        /// dataFinal, in the same order as GetAll. An empty result gives an empty list, and
+        /// errors are logged and rethrown.
         /// </summary>
         public List<FixedExpensesAndRevenues> GetFixedExpensesAndRevenuesPendingByDate(DateTime dataFinal)
         {
@@ -603,11 +604,14 @@ namespace RalnoRa.Data
                                 RecurrenceType, InitialDate, FinalDate, DailyValue, OnEach
                                 from FixedExpensesAndRevenues
                                 where IsPending = 1 
+                                and NextMovementDate <= @p_dataFinal
                                 Order by CreationDate, PaymentDate, BalanceType;";
 
             try
             {
-                dataTable = _currentDb.GetDataTable(sqlCommand);
+                DbParameter[] paramsDb = new DbParameter[1];
+                paramsDb[0] = _currentDb.CreateParameter("@p_dataFinal", 	dataFinal);
+                dataTable = _currentDb.GetDataTable(sqlCommand, paramsDb);
 
                 if(dataTable.Rows.Count > 0)
                 {
