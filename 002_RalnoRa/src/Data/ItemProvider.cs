@@ -639,13 +639,11 @@ namespace RalnoRa.Data {
             if (!dr.IsNull("Max_Value"))
                 result.MaxValue = Convert.ToDecimal(dr["Max_Value"].ToString());
             
-            // Convert.ToBoolean on text accepts only "True" or "False", ignoring case and
-            // surrounding spaces. Any other text, such as "1", throws a FormatException.
             if (!dr.IsNull("TaxInclude"))
-                result.TaxInclude = Convert.ToBoolean(dr["TaxInclude"].ToString());
+                result.TaxInclude = DbUtil.GetBoolean(_currentDb.DbType, dr["TaxInclude"]);
 
             if (!dr.IsNull("IsFavorite"))
-                result.IsFavorite = Convert.ToBoolean(dr["IsFavorite"].ToString());
+                result.IsFavorite = DbUtil.GetBoolean(_currentDb.DbType, dr["IsFavorite"]);
 
             // Item type 19 loads contract details by KeyId, with the same ordering rule and extra
             // query as composites.
