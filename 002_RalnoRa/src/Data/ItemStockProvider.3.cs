@@ -221,8 +221,9 @@ namespace RalnoRa.Data
                     _currentDb.ExecuteCommand(updatecurrentStock, parms);
                 }
 
-                // When nothing needs replaying, the totals written just above are already final.
-                if (dt.Rows.Count == 0)
+                // When nothing needs replaying, the totals written just above are already final. A
+                // single-item rebuild still goes on to refresh its cached item below.
+                if (dt.Rows.Count == 0 && string.IsNullOrEmpty(ItemKeyId))
                     return;
 
                 int progress = 0;
