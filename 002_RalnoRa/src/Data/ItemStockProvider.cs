@@ -200,10 +200,11 @@ namespace RalnoRa.Data
                             itemattributedetails as iad on db.documentGuid = iad.DocumentGuid and db.Guid = iad.detailguid
                         WHERE
                             db.ItemKeyId = @p_itemKeyId AND 
-                            DATE(db.TaxPointDate) <= DATE(@p_taxPointDate) AND
+                            (@p_noDateLimit = 1 OR DATE(db.TaxPointDate) <= DATE(@p_taxPointDate)) AND
                             (db.OriginWarehouse = @p_warehouseId OR db.DestinationWarehouse = @p_warehouseId) AND
                             db.StockFlow <> 0 AND
-                            db.TaxPointDate <= @p_taxPointDate AND
+                            db.DocumentGuid != @p_docguid AND
+                            (@p_noDateLimit = 1 OR db.TaxPointDate <= @p_taxPointDate) AND
                             iad.AttributeCode = @p_attributeCode
                         ORDER BY db.TaxPointDate DESC, db.Id DESC LIMIT 1;";
             // Parameters are matched by name. A parameter that the SQL text does not reference is
@@ -212,8 +213,9 @@ namespace RalnoRa.Data
             {
                 _currentDb.CreateParameter("@p_itemKeyId", keyId),
                 _currentDb.CreateParameter("@p_warehouseId", warehouseId),
-                _currentDb.CreateParameter("@_docguid", documentGuid),
+                _currentDb.CreateParameter("@p_docguid", documentGuid),
                 _currentDb.CreateParameter("@p_taxPointDate", taxPointDate),
+                _currentDb.CreateParameter("@p_noDateLimit", taxPointDate.Date.Equals(DateTime.MinValue.Date) ? 1 : 0),
                 _currentDb.CreateParameter("@p_attributeCode", ItemAttributeElement.GetKey(attributes))
             };
 
@@ -595,14 +597,18 @@ namespace RalnoRa.Data
                     itemStock.ItemKeyId = dr[0].ToString();
                     itemStock.WarehouseId = WarehouseId;
                     itemStock.AttributeCode = dr[1].ToString();
-                    // The sum is taken per document line, so when several lines share a key, only
-                    // the first row read is kept. The rows are not added together.
+                    // The sum is taken per document line, so when several lines share a key, the
+                    // rows are added together.
                     itemStock.AvailableQuantity = StringUtils.StringToDecimal(dr[2]);
                     key = itemStock.GetUniqueKey(false);
-                    // Duplicate keys are skipped instead of throwing.
+                    // A key already present gets this row's quantity added instead of throwing.
                     if (!retDict.ContainsKey(key))
                     {
                         retDict.Add(key, itemStock);
+                    }
+                    else
+                    {
+                        retDict[key].AvailableQuantity += itemStock.AvailableQuantity;
                     }
                 }
             }
@@ -647,12 +653,12 @@ namespace RalnoRa.Data
                                 AND itemstockorders.WarehouseId = DocumentsBodys.OriginWarehouse
                             WHERE
                                 itemstockorders.TaxPointDate < documentsbodys.TaxPointdate AND DocumentsBodys.DocumentGuid = @p_guid
-                            GROUP BY ItemKeyId, Attributecode) AS iso
+                            GROUP BY ItemKeyId, itemstockorders.WarehouseId, Attributecode) AS iso
                                 INNER JOIN
                             ItemStock ON iso.ItemKeyId = ItemStock.ItemKeyId
                                 AND iso.WarehouseId = ItemStock.WarehouseId
                                 AND IFNULL(iso.AttributeCode, '') = ItemStock.AttributeCode
-                        GROUP BY iso.ItemKeyId, iso.AttributeCode;";
+                        GROUP BY iso.ItemKeyId, iso.WarehouseId, iso.AttributeCode;";
             }
             else
             {
