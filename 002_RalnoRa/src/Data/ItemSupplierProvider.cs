@@ -276,14 +276,14 @@ namespace RalnoRa.Data
                 {
                     param = new DbParameter[19];
                     // An empty or null supplier item code keeps the stored one. The row is matched
-                    // on item, supplier, supplier item code and attributes, so a row with a null
-                    // ItemAttributes is not matched by this update.
+                    // on item, supplier, supplier item code and attributes, with a null
+                    // ItemAttributes treated as ''.
                     sqlCommandText = "UPDATE itemsupplier SET SupplierItemId = if(isnull(@p_supplierItemId) or @p_supplierItemId='',SupplierItemId,@p_supplierItemId) , " +
                         "NetPrice = @p_netPrice, RetailPrice = @p_retailPrice, CostPriceDate = @p_costPriceDate, CurrencyKeyId = @p_currencyKeyId, " +
                         "CurrencyRate = @p_currencyRate, Discount1 = @p_discount1, Discount2 = @p_discount2, Discount3 = @p_discount3, " +
                         "MinOrder = @p_minOrder, LastDocSeries = @p_lastDocSeries, LastDocType = @p_lastDocType, LastDocNumber = @p_lastDocNumber, " +
                         "LastQuantity = @p_lastQuantity, LastNetAmount = @p_lastNetAmount, UnitOfMeasure = @p_unitOfMeasure, ItemAttributes = @p_itemAttributes " +
-                        "WHERE ItemId = @p_itemId AND SupplierId = @p_supplierId AND SupplierItemId=@p_supplierItemId AND ItemAttributes = @p_itemAttributes";
+                        "WHERE ItemId = @p_itemId AND SupplierId = @p_supplierId AND SupplierItemId=@p_supplierItemId AND IFNULL(ItemAttributes, '') = IFNULL(@p_itemAttributes, '')";
 
                     param[0] = this._currentDb.CreateParameter("@p_itemId", Entity.ItemId);
                     param[1] = this._currentDb.CreateParameter("@p_supplierId", Entity.SupplierId);
@@ -426,10 +426,10 @@ namespace RalnoRa.Data
                     {
                         // Unit price after discounts, taken from the line totals. Example: a total
                         // net of 90.00 for 4 units gives 22.50 net, and with 20.70 tax it gives
-                        // 27.675 before rounding. A zero quantity throws DivideByZeroException
-                        // here, and that exception is not caught in this method.
-                        newNetPrice = detail.TotalNetAmount / detail.Quantity;
-                        newRetailPrice = (detail.TotalNetAmount + detail.TotalTaxAmount) / detail.Quantity;
+                        // 27.675 before rounding. A zero quantity falls back to the list prices
+                        // on the line.
+                        newNetPrice = detail.Quantity != 0 ? detail.TotalNetAmount / detail.Quantity : entity.NetPrice;
+                        newRetailPrice = detail.Quantity != 0 ? (detail.TotalNetAmount + detail.TotalTaxAmount) / detail.Quantity : entity.RetailPrice;
                     }
 
                     try
@@ -680,16 +680,15 @@ namespace RalnoRa.Data
 
             try
             {
-                // A plain equality on ItemAttributes is used here, so a null attributeKey or a
-                // null stored value never counts as existing. In that case the caller inserts
-                // again.
-                string sqlCommandText = "SELECT COUNT(ItemId) FROM ItemSupplier WHERE ItemId = @p_itemId AND SupplierId = @p_supplierId AND SupplierItemId = @p_supplierItemId AND ItemAttributes = @p_attributeKey";
+                // A null attributeKey or a null stored value is treated as '', so items without
+                // attributes match.
+                string sqlCommandText = "SELECT COUNT(ItemId) FROM ItemSupplier WHERE ItemId = @p_itemId AND SupplierId = @p_supplierId AND SupplierItemId = @p_supplierItemId AND IFNULL(ItemAttributes, '') = @p_attributeKey";
 
                 DbParameter[] param = new DbParameter[4];
                 param[0] = _currentDb.CreateParameter("@p_itemId", itemId);
                 param[1] = _currentDb.CreateParameter("@p_supplierId", supplierId);
                 param[2] = _currentDb.CreateParameter("@p_supplierItemId", supplierItemId);
-                param[3] = _currentDb.CreateParameter("@p_attributeKey", attributeKey);
+                param[3] = _currentDb.CreateParameter("@p_attributeKey", attributeKey ?? string.Empty);
 
                 DataRow row = this._currentDb.GetDataRow(sqlCommandText, param);
 
