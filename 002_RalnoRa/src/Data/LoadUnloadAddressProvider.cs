@@ -358,7 +358,7 @@ namespace RalnoRa.Data {
 		    @p_warehouseId,
 		    @p_latitude,
 		    @p_longitude
-            );select max(id) from LoadUnloadPlace;";
+            );" + (_currentDb.DbType == 2 ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
 
             try
             {
@@ -387,7 +387,8 @@ namespace RalnoRa.Data {
 
                 if(row != null)
                 {
-                        // The insert batch ends with a select of the highest Id, so the first
+                        // The insert batch ends with a select of the Id generated on this
+                        // connection by the insert, so the first
                         // column of the returned row is written back onto the entity. If no row
                         // comes back, the entity keeps the Id it had before the insert.
                         loadUnloadPlace.Id = Convert.ToInt32(row[0]);
