@@ -164,6 +164,7 @@ namespace RalnoRa.Data
                         if (!row.IsNull("Number")) { bankDetail.Number = Convert.ToInt32(row["Number"].ToString()); } // No checkings since no checkings are supposed to be needed...
                         if (!row.IsNull("SerieId")) { bankDetail.SerieId = Convert.ToInt32(row["SerieId"].ToString()); }
                         if (!row.IsNull("DocumentTypeId")) { bankDetail.DocumentTypeId = Convert.ToInt32(row["DocumentTypeId"].ToString()); }
+                        if (!row.IsNull("PaymenttypeId")) { bankDetail.PaymenTypeId = Convert.ToInt32(row["PaymenttypeId"].ToString()); }
                         if (!row.IsNull("PaymentMechanism")) { bankDetail.PaymentMechanism = row["PaymentMechanism"].ToString(); }
                         if (!row.IsNull("DeferredDate")) { bankDetail.DeferredDate = Convert.ToDateTime(row["DeferredDate"].ToString()); }
                         if (!row.IsNull("AccountNumber")) { bankDetail.AccountNumber = row["AccountNumber"].ToString(); }
