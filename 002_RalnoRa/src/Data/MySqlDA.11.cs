@@ -414,6 +414,7 @@ public partial class MySqlDA : ISqlDA
                 catch (Exception exc)
                 {
                     Log.Write(exc);
+                    FreeUpdateControl();
                     throw new Exception(Language.Translate(39231));
                 }
 
@@ -428,6 +429,7 @@ public partial class MySqlDA : ISqlDA
                 catch (Exception exc)
                 {
                     Log.Write(exc);
+                    FreeUpdateControl();
                     throw new Exception(Language.Translate(39232));
                 }
 
@@ -446,6 +448,7 @@ public partial class MySqlDA : ISqlDA
                 catch (Exception exc)
                 {
                     Log.Write(exc);
+                    FreeUpdateControl();
                     throw new Exception(Language.Translate(39233));
                 }
 
