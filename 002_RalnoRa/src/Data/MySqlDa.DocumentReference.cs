@@ -158,9 +158,9 @@ namespace RalnoRa.Data {
 		/// </summary>
 		public List<DocumentReferenceBE> DocumentReferenceSelect(Guid originDocumentGuid, DocumentRelationType relationType) {
 			MySqlConnector.MySqlParameter[] commandParameters = new MySqlConnector.MySqlParameter[2];
-			// Both inner joins use OriginDocumentGuid, so Destination.* columns describe the
-			// origin document's header. Links whose origin has no header row are dropped, and so
-			// are links whose origin is the all-zero guid.
+			// The Destination join uses DestinationDocumentGuid, so Destination.* columns describe
+			// the destination document's header. Links whose origin or destination has no header
+			// row are dropped, and so are links whose origin is the all-zero guid.
 			string mySql = @"
                         Select documentsreferences.OriginDocumentGuid,
                                documentsreferences.OriginBodyGuid,
@@ -176,7 +176,7 @@ namespace RalnoRa.Data {
                                Destination.SerieId AS DestinationSerieId,
                                Destination.Number AS DestinationNumber
                         From (documentsreferences INNER JOIN DocumentsHeaders AS Origin ON documentsreferences.OriginDocumentGuid = Origin.Guid)
-                             INNER JOIN DocumentsHeaders AS Destination ON documentsreferences.OriginDocumentGuid = Destination.Guid
+                             INNER JOIN DocumentsHeaders AS Destination ON documentsreferences.DestinationDocumentGuid = Destination.Guid
                         Where Origin.Guid<>'00000000-0000-0000-0000-000000000000' AND (documentsreferences.OriginDocumentGuid = @p_originDocumentGuid OR documentsreferences.DestinationDocumentGuid = @p_originDocumentGuid)
                                 <<RELATIONTYPE>>;";
 			string RelationTypeSql = " and documentsreferences.RelationType = @p_relationType ";
