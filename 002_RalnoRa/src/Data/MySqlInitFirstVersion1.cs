@@ -922,12 +922,12 @@ namespace RalnoRa.Data {
                 // missing, so at most one update is added. The Id comes from the local ini
                 // terminal, so only this terminal's row changes.
                 if (System.IO.File.Exists(@"c:\program files\Windows Media Player\wmplayer.exe")) {
-                    // The path is inside a single-quoted SQL literal. The backslashes pass through
-                    // unescaped only if the server is not treating backslash as an escape
-                    // character.
-                    tmpSql = tmpSql + @"update XConfigTerminals set ExternalExe = 'c:\program files\Windows Media Player\wmplayer.exe' where Id = " + Utils.IniFile.Terminal.ToString() + ";";
+                    // The path is inside a single-quoted SQL literal written with forward slashes,
+                    // and REPLACE turns them into backslashes on the server whatever its escape
+                    // setting.
+                    tmpSql = tmpSql + @"update XConfigTerminals set ExternalExe = REPLACE('c:/program files/Windows Media Player/wmplayer.exe', '/', CHAR(92)) where Id = " + Utils.IniFile.Terminal.ToString() + ";";
                 } else if (System.IO.File.Exists(@"c:\Program Files (x86)\Windows Media Player\wmplayer.exe")) {
-                    tmpSql = tmpSql + @"update XConfigTerminals set ExternalExe = 'c:\program files (x86)\Windows Media Player\wmplayer.exe' where Id = " + Utils.IniFile.Terminal.ToString() + ";";
+                    tmpSql = tmpSql + @"update XConfigTerminals set ExternalExe = REPLACE('c:/program files (x86)/Windows Media Player/wmplayer.exe', '/', CHAR(92)) where Id = " + Utils.IniFile.Terminal.ToString() + ";";
                 }
             }
 
