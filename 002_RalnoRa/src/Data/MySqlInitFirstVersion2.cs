@@ -60,7 +60,7 @@ namespace RalnoRa.Data
             AddDatabaseColumn(new DbTimeStamp("emailconfiguration", "SyncStamp"));
             AddDatabaseColumn(new DbText("emailconfiguration", "EmailSubject"));
             AddDatabaseColumn(new DbText("emailconfiguration", "EmailBody"));
-            AddDatabaseColumn(new DbText("emailconfiguration", "ClientType"));
+            AddDatabaseColumn(new DbInt("emailconfiguration", "ClientType"));
             // Shift is created as an int with a default of "1", so rows that already exist are not
             // left without a value.
             AddDatabaseColumn(new DbInt("XConfig", "Shift", true, "1"));
