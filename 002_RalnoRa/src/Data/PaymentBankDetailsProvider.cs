@@ -63,13 +63,12 @@ namespace RalnoRa.Data
                 {
                     entity = new PaymentBankDetail();
                     // Each column is copied only when it is not DBNull, so a null column leaves
-                    // the entity property at its default value. PaymenttypeId is selected but
-                    // never read back, so PaymenTypeId stays at its default on the returned
-                    // entity.
+                    // the entity property at its default value.
                     if (!row.IsNull("Guid")) entity.Guid = new Guid(row["Guid"].ToString());
                     if (!row.IsNull("Number")) entity.Number = Convert.ToInt32(row["Number"].ToString());
                     if (!row.IsNull("SerieId")) entity.SerieId = Convert.ToInt32(row["SerieId"].ToString());
                     if (!row.IsNull("DocumentTypeId")) entity.DocumentTypeId = Convert.ToInt32(row["DocumentTypeId"].ToString());
+                    if (!row.IsNull("PaymenttypeId")) entity.PaymenTypeId = Convert.ToInt32(row["PaymenttypeId"].ToString());
                     if (!row.IsNull("PaymentMechanism")) entity.PaymentMechanism = row["PaymentMechanism"].ToString();
                     if (!row.IsNull("DeferredDate")) entity.DeferredDate = Convert.ToDateTime(row["DeferredDate"].ToString());
                     if (!row.IsNull("AccountNumber")) entity.AccountNumber = row["AccountNumber"].ToString();
@@ -275,23 +274,23 @@ namespace RalnoRa.Data
                     for (var i = 0; i < table.Rows.Count; i++)
                     {
                         entity = new PaymentBankDetail();
-                        // Unlike Get, this loop reads every column without a null check. A DBNull
-                        // column becomes an empty string through ToString, so the Guid constructor
-                        // and Convert.ToInt32 throw for that row.
-                        entity.Guid = new Guid(table.Rows[i]["Guid"].ToString());
-                        entity.Number = Convert.ToInt32(table.Rows[i]["Number"].ToString());
-                        entity.SerieId = Convert.ToInt32(table.Rows[i]["SerieId"].ToString());
-                        entity.DocumentTypeId = Convert.ToInt32(table.Rows[i]["DocumentTypeId"].ToString());
+                        // As in Get, a NULL column that cannot be parsed leaves the property at its
+                        // default value, so the row is still read.
+                        if (!table.Rows[i].IsNull("Guid")) entity.Guid = new Guid(table.Rows[i]["Guid"].ToString());
+                        if (!table.Rows[i].IsNull("Number")) entity.Number = Convert.ToInt32(table.Rows[i]["Number"].ToString());
+                        if (!table.Rows[i].IsNull("SerieId")) entity.SerieId = Convert.ToInt32(table.Rows[i]["SerieId"].ToString());
+                        if (!table.Rows[i].IsNull("DocumentTypeId")) entity.DocumentTypeId = Convert.ToInt32(table.Rows[i]["DocumentTypeId"].ToString());
+                        if (!table.Rows[i].IsNull("PaymenttypeId")) entity.PaymenTypeId = Convert.ToInt32(table.Rows[i]["PaymenttypeId"].ToString());
                         entity.PaymentMechanism = table.Rows[i]["PaymentMechanism"].ToString();
-                        entity.DeferredDate = Convert.ToDateTime(table.Rows[i]["DeferredDate"].ToString());
+                        if (!table.Rows[i].IsNull("DeferredDate")) entity.DeferredDate = Convert.ToDateTime(table.Rows[i]["DeferredDate"].ToString());
                         entity.AccountNumber = table.Rows[i]["AccountNumber"].ToString();
                         entity.CheckSequenceNumber = table.Rows[i]["CheckSequenceNumber"].ToString();
                         entity.Amount = StringUtils.StringToDecimal(table.Rows[i]["Amount"].ToString());
                         entity.Observation = table.Rows[i]["Observation"].ToString();
-                        entity.ImageGuid = new Guid(table.Rows[i]["ImageGuid"].ToString());
+                        if (!table.Rows[i].IsNull("ImageGuid")) entity.ImageGuid = new Guid(table.Rows[i]["ImageGuid"].ToString());
                         entity.BankKeyId = table.Rows[i]["BankKeyId"].ToString();
                         entity.BankDescription = table.Rows[i]["BankDescription"].ToString();
-                        entity.BusinessAccountId = Convert.ToInt32(table.Rows[i]["BusinessAccountId"].ToString());
+                        if (!table.Rows[i].IsNull("BusinessAccountId")) entity.BusinessAccountId = Convert.ToInt32(table.Rows[i]["BusinessAccountId"].ToString());
                         entities.Add(entity);
                     }
                 }
@@ -299,6 +298,7 @@ namespace RalnoRa.Data
             catch (Exception ex)
             {
                 RalnoRa.Utils.Log.Write(ex);
+                throw;
             }
             return (entities);
         }
