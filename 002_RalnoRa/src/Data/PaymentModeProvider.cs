@@ -411,7 +411,7 @@ namespace RalnoRa.Data
 	 union all 
 	select Id from docheadersmanual where PaymentModeId = @p_id) as tab";
 
-                // This throws if no row is returned; the catch below then maps that to false.
+                // This throws if no row is returned; the catch below then maps that to true.
                 int total = Convert.ToInt32(_currentDb.GetDataRow(sqlQuery, parameters)[0].ToString());
                 if (total != 0)
                 {
@@ -420,10 +420,11 @@ namespace RalnoRa.Data
 
                 return false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // A failed query reports false, so an error reads as "no documents use this mode".
-                return false;
+                // A failed query reports true, so an error reads as "this mode is in use".
+                Log.Write(ex);
+                return true;
             }
 
             
