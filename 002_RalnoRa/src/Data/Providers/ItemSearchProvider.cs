@@ -37,8 +37,8 @@ namespace RalnoRa.Data.Providers
                 // entry; if either is missing, the checks below are tried in turn.
                 if (Values.Fields.Any(x => x.Name == "IsBarcode") && GlobalVars.GlobalDictionaryItemBarcodes.ContainsKey(Values.Id))
                 {
-                    // This returns the boxed bool from ContainsKey, not a barcode entity.
-                    return GlobalVars.GlobalDictionaryItemBarcodes.ContainsKey(Values.Id);
+                    // This returns the barcode entity from the barcode dictionary.
+                    return GlobalVars.GlobalDictionaryItemBarcodes[Values.Id];
                 }
                 else if (Values.Fields.Any(x => x.Name == "IsSerialNumber"))
                 {
