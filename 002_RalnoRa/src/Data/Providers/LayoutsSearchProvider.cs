@@ -18,14 +18,14 @@ namespace  RalnoRa.Data.Providers
 
         public object ConvertToEntity(EntityIndexData Values)
         {
-            // Hits are resolved only against the base list, so a hit on a layout that exists only
-            // in the database returns null.
+            // Hits are resolved first against the base list, then against the layout rows in the
+            // database.
             if (LayoutProvider.BaseLayoutList.Any(x => x.Guid.ToString() == Values.Id))
             {
                 return LayoutProvider.BaseLayoutList.FirstOrDefault(x => x.Guid.ToString() == Values.Id);
             }
             else
-                return null;
+                return new LayoutProvider().Get(new Guid(Values.Id));
         }
 
         public string GetEntityId(object entity)
