@@ -80,8 +80,8 @@ namespace RalnoRa.Data.Providers {
 
             // Params for query
             var sqlParams = new List<DbParameter>();
-            sqlParams.Add( _currentDb.CreateParameter( "@p_terminalId", IniFile.Terminal ) );
-            sqlParams.Add( _currentDb.CreateParameter( "@p_userId", SystemSettings.CurrentUser.Id ) );
+            sqlParams.Add( _currentDb.CreateParameter( "@p_terminalId", TerminalId ) );
+            sqlParams.Add( _currentDb.CreateParameter( "@p_userId", UserId ) );
 
             // TargetTypeId values are the integer NotificationTarget values written by Save. Id 1
             // matches every row, while 2 and 3 also require TargetValue to equal the terminal or
@@ -122,7 +122,7 @@ namespace RalnoRa.Data.Providers {
                 // subclass, not just BaseNotification.
                 Type tp = Type.GetType( dr["DataType"].ToString() );
 
-                res = (BaseNotification)JsonConvert.DeserializeObject( jsonStr, tp );
+                res = JsonConvert.DeserializeObject( jsonStr, tp ) as BaseNotification;
 
                 if( res != null ) {
                     // IsPersistent is excluded from the saved JSON, so it is set here to mark the
