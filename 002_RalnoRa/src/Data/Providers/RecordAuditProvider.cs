@@ -68,8 +68,7 @@ namespace RalnoRa.Data.Providers
                 if (!dr.IsNullOrNotExists("ObjectType")) obj.ObjectType = dr["ObjectType"].ToString();
                 if (!dr.IsNullOrNotExists("OperationType")) obj.OperationType = dr["OperationType"].ToString();
                 if (!dr.IsNullOrNotExists("MachineId")) obj.MachineId = dr["MachineId"].ToString();
-                // MachineIp is never read here, so an entity built from a row always has no
-                // MachineIp even when the column holds a value.
+                if (!dr.IsNullOrNotExists("MachineIp")) obj.MachineIp = dr["MachineIp"].ToString();
                 if (!dr.IsNullOrNotExists("TimeStamp")) obj.TimeStamp = Convert.ToDateTime(dr["TimeStamp"]);
 
                 return obj;
