@@ -173,7 +173,7 @@ namespace RalnoRa.Data.Providers
 
             //Filtro de la izquierda --> Que esté activa
             //Filtro de la derecha --> Que la fecha no haya vencido o que tenga fecha fin vacía.
-            var sql = "Select * from ScheduledTasks where active = 1 and starttime>= @p_ExecutionDate and (date(endDate) >= date(@p_ExecutionDate) or endDate is null);";
+            var sql = "Select * from ScheduledTasks where active = 1 and starttime<= @p_ExecutionDate and (date(endDate) >= date(@p_ExecutionDate) or endDate is null);";
             var parameters = new[] { _currentDb.CreateParameter("@p_ExecutionDate", executionDate) };
             var dt = _currentDb.GetDataTable(sql, parameters);
 
