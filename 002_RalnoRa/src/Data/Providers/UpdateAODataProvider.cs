@@ -33,7 +33,7 @@ namespace RalnoRa.Data.Providers
 
             if (orgentry == 0)
             {
-                return Convert.ToInt32(_currentDb.ExecuteScalarCommand("select max(ifnull(id, 0)) + 1 from xconfigtaxescodes;"));
+                return Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(id), 0) + 1 from xconfigtaxescodes;"));
             }
             return orgentry;
         }
@@ -47,7 +47,7 @@ namespace RalnoRa.Data.Providers
             {
                 string query = @"INSERT INTO xconfigtaxescodes(id, description) values(@p_taxCodeId1, @p_taxCodeDescription);";
 
-                orgentry = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select max(ifnull(id, 0)) + 1 from xconfigtaxescodes;"));
+                orgentry = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(id), 0) + 1 from xconfigtaxescodes;"));
 
                 _currentDb.ExecuteCommand(query
                     , _currentDb.CreateParameter("@p_taxCodeId1", orgentry)
@@ -160,6 +160,10 @@ namespace RalnoRa.Data.Providers
                 //taxes and regions ids
                 int nserencia = GetNextFreeTaxCodeId("Normal");
                 int nisento = GetNextFreeTaxCodeId("Isento");
+                if (nisento == nserencia)
+                {
+                    nisento++;
+                }
 
                 // Three consecutive ids are reserved from here: nregion for NS, nregion+1 for RT
                 // and nregion+2 for RG. The tax groups below rely on this order.
@@ -293,10 +297,13 @@ namespace RalnoRa.Data.Providers
                     (updateAOData.Tax == AOTaxRegime.NS) ? "NS" : (updateAOData.Tax == AOTaxRegime.Transitory) ? "RT" : (updateAOData.Tax == AOTaxRegime.Simplified) ? "RS" : "RG");
                 int ntax = 0;
                 
-                // Simplified has no case of its own and falls to the default, so it looks up an
-                // NS/NS 0% tax in the region found above.
+                // Simplified looks up the exempt IVA 0% tax that CreateSimplifiedTaxRegime_v2
+                // adds to its region.
                 switch (updateAOData.Tax)
                 {
+                    case AOTaxRegime.Simplified:
+                        ntax = GetTaxCodeId("IVA", "ISE", 0, countryRegionId);
+                        break;
                     case AOTaxRegime.NS:
                         ntax = GetTaxCodeId("NS", "NS", 0, countryRegionId);
                         break;
