@@ -240,7 +240,7 @@ namespace RalnoRa.Data
             {
                 p[0] = _currentDb.CreateParameter("@p_id", id);
                 DataTable table = _currentDb.GetDataTable(sql, p);
-                exists = table.Rows.Count > 0 ? false : true;
+                exists = table.Rows.Count > 0 ? true : false;
             }
             catch (Exception exc)
             {
