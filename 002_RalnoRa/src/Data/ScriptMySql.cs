@@ -361,12 +361,14 @@ namespace RalnoRa.Data
             string resultCmd = string.Empty;
 
             // ServiceOrderDetails tables from older definitions have no Guid. Adding it with FIRST
-            // as the PRIMARY KEY needs every row to get a unique non-null value. On a table with
-            // more than one existing row, each gets an empty string, which breaks the key's
-            // uniqueness, so this assumes an empty or single-row table.
+            // as the PRIMARY KEY needs every row to get a unique non-null value. The column is
+            // therefore added as nullable, each existing row is given its own UUID, and only then
+            // is it made NOT NULL and the primary key.
             if (!Database.ColumnExists("ServiceOrderDetails", "Guid"))
             {
-                resultCmd += "ALTER TABLE ServiceOrderDetails ADD COLUMN Guid VARCHAR(50) NOT NULL PRIMARY KEY FIRST;";
+                resultCmd += "ALTER TABLE ServiceOrderDetails ADD COLUMN Guid VARCHAR(50) NULL FIRST;";
+                resultCmd += "UPDATE ServiceOrderDetails SET Guid = UUID();";
+                resultCmd += "ALTER TABLE ServiceOrderDetails MODIFY COLUMN Guid VARCHAR(50) NOT NULL, ADD PRIMARY KEY (Guid);";
             }
 
             resultCmd += @"
