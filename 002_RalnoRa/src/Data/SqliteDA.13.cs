@@ -774,8 +774,10 @@ namespace RalnoRa.Data
                         {
                             body.TaxPointDate = Convert.ToDateTime(r["TaxPointDate"].ToString());
                         }
-                        // HeaderDiscountAmount is not read by this method, so it stays at its
-                        // default even when the column holds a value.
+                        if (r.IsNull("HeaderDiscountAmount") == false)
+                        {
+                            body.HeaderDiscountAmount = StringUtils.StringToDecimal(r["HeaderDiscountAmount"].ToString());
+                        }
                         if (r.IsNull("StockFlow") == false)
                         {
                             body.StockFlow = Convert.ToInt32(r["StockFlow"].ToString());
