@@ -517,7 +517,7 @@ namespace RalnoRa.Data
                                                         WHERE 
                                                             x.ItemType <> 4                                                         
                                                         AND 
-                                                            x.SortLevel = TmpDocumentsTables.SortLevel
+                                                            x.SortLevel = TmpDocumentsTables.SortLevel and x.SaleZoneAreaObjectId = " + boardNumber + @"
                                                         GROUP BY 
                                                             SortLevel 
                                                     ),
@@ -556,7 +556,7 @@ namespace RalnoRa.Data
                                                                 WHERE 
                                                                     x.ItemType <> 4
                                                                 AND 
-                                                                    x.SortLevel = TmpDocumentsTables.SortLevel
+                                                                    x.SortLevel = TmpDocumentsTables.SortLevel and x.SaleZoneAreaObjectId = " + boardNumber + @"
                                                                 GROUP BY 
                                                                     SortLevel 
                                                         ),
@@ -575,7 +575,7 @@ namespace RalnoRa.Data
                                                                             WHERE 
                                                                                     x.ItemType <> 4
                                                                             AND 
-                                                                                    x.SortLevel = TmpDocumentsTables.SortLevel
+                                                                                    x.SortLevel = TmpDocumentsTables.SortLevel and x.SaleZoneAreaObjectId = " + boardNumber + @"
                                                                             GROUP BY 
                                                                                     SortLevel 
                                                                         ),
@@ -600,9 +600,9 @@ namespace RalnoRa.Data
 			discountvalue = ifnull((SELECT
 			discountvalue
 			FROM
-			tmpdocumentstables
+			tmpdocumentstables x
 			WHERE
-			SortLevel = tmpdocumentstables.SortLevel
+			x.SortLevel = tmpdocumentstables.SortLevel
 			AND ItemType = 4
 			AND SalezoneAreaObjectId = " + boardNumber + @"),0)
 			WHERE
@@ -706,7 +706,7 @@ namespace RalnoRa.Data
                                                         WHERE 
                                                             x.ItemType <> 4                                                         
                                                         AND 
-                                                            x.SortLevel = TmpDocumentsTables.SortLevel
+                                                            x.SortLevel = TmpDocumentsTables.SortLevel and x.SaleZoneAreaObjectId = " + boardNumber + @"
                                                         GROUP BY 
                                                             SortLevel 
                                                     ),
@@ -745,7 +745,7 @@ namespace RalnoRa.Data
                                                                 WHERE 
                                                                     x.ItemType <> 4
                                                                 AND 
-                                                                    x.SortLevel = TmpDocumentsTables.SortLevel
+                                                                    x.SortLevel = TmpDocumentsTables.SortLevel and x.SaleZoneAreaObjectId = " + boardNumber + @"
                                                                 GROUP BY 
                                                                     SortLevel 
                                                         ),
@@ -764,7 +764,7 @@ namespace RalnoRa.Data
                                                                             WHERE 
                                                                                     x.ItemType <> 4
                                                                             AND 
-                                                                                    x.SortLevel = TmpDocumentsTables.SortLevel
+                                                                                    x.SortLevel = TmpDocumentsTables.SortLevel and x.SaleZoneAreaObjectId = " + boardNumber + @"
                                                                             GROUP BY 
                                                                                     SortLevel 
                                                                         ),
@@ -789,9 +789,9 @@ namespace RalnoRa.Data
 			discountvalue = ifnull((SELECT
 			discountvalue
 			FROM
-			tmpdocumentstables
+			tmpdocumentstables x
 			WHERE
-			SortLevel = tmpdocumentstables.SortLevel
+			x.SortLevel = tmpdocumentstables.SortLevel
 			AND ItemType = 4
 			AND SalezoneAreaObjectId = " + boardNumber + @"),0)
 			WHERE
