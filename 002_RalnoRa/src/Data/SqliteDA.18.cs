@@ -501,6 +501,8 @@ namespace RalnoRa.Data
 
                     if (!dr.IsNull("DocumentTypeId")) { bd.DocumentTypeId = Convert.ToInt32(dr["DocumentTypeId"].ToString()); }
 
+                    if (!dr.IsNull("PaymenttypeId")) { bd.PaymenTypeId = Convert.ToInt32(dr["PaymenttypeId"].ToString()); }
+
                     if (!dr.IsNull("PaymentMechanism")) { bd.PaymentMechanism = dr["PaymentMechanism"].ToString(); }
 
                     // Convert.ToDateTime parses the stored text with the current culture, so the
