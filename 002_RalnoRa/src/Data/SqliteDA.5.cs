@@ -515,8 +515,9 @@ namespace RalnoRa.Data
 
             // The query returns at most one row holding the constant 1, because of distinct, so
             // any row at all means a header or a line carries this type, series and number.
-            string query = @" select  distinct 1  from " + tableHeaders + ", " + tableBodys +"   where  "
-                + "  (  <<TABLEHEADERS>>.Number = @p_number and  <<TABLEHEADERS>>.DocumentTypeid = @p_documentTypeId and  <<TABLEHEADERS>>.SerieId = @p_serieId  )  or  "
+            string query = @" select  distinct 1  from " + tableHeaders + "   where  "
+                + "  (  <<TABLEHEADERS>>.Number = @p_number and  <<TABLEHEADERS>>.DocumentTypeid = @p_documentTypeId and  <<TABLEHEADERS>>.SerieId = @p_serieId  )  union  "
+                + "  select  distinct 1  from " + tableBodys + "   where  "
                 + "  (  <<TABLEBODYS>>.Number = @p_number and  <<TABLEBODYS>>.DocumentTypeid = @p_documentTypeId and  <<TABLEBODYS>>.SerieId = @p_serieId  ); ";
 
 
