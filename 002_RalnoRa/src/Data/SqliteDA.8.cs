@@ -374,9 +374,9 @@ namespace RalnoRa.Data
 		  
 		  try
 		  {
-				// The parameter is declared as DbType.Guid, while the update binds ParentGuid as a
-				// String.
-				parameters[0] = new SqliteParameter("@p_parentGuid", System.Data.DbType.Guid);
+				// The parameter is declared as DbType.String, the same way the update binds
+				// ParentGuid.
+				parameters[0] = new SqliteParameter("@p_parentGuid", System.Data.DbType.String);
 				// The parent's own Guid is bound here, so this removes the rows whose ParentGuid
 				// points at this line, never the line itself.
 				parameters[0].Value = documentBody.Guid;
