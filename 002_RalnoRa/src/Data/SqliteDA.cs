@@ -333,9 +333,12 @@ namespace RalnoRa.Data
 				}
 				else
 				{
-                    // Also reached when no transaction exists, in which case the counter can go
-                    // below zero and a later StartTransaction will not reach 1.
-                    this._transactionCounter = this._transactionCounter - 1;
+                    // Also reached when no transaction exists, in which case the counter stays
+                    // at zero so a later StartTransaction still reaches 1.
+                    if (this._transactionCounter > 0)
+                    {
+                        this._transactionCounter = this._transactionCounter - 1;
+                    }
                 }
 			}
 		}
