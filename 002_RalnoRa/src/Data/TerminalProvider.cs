@@ -307,7 +307,7 @@ namespace RalnoRa.Data
             // this query are not all the same as those of the base query; for example,
             // GridTextSize falls back to 0 here and to 1 there.
             var defdescr = XDLicence.XDProgram == XDProg.Fogo ? 1 : 0;
-            // StartWithTables, SkipWelcome, BackupSchedule, ShowLastSaleInformation and NumDocCX
+            // StartWithTables, SkipWelcome, BackupSchedule and ShowLastSaleInformation
             // are not selected here. Terminals read through this method get those values from the
             // TerminalBE defaults, not from the stored row.
             DataTable dt = _currentDb.GetDataTable(@"select Id,
@@ -385,7 +385,7 @@ namespace RalnoRa.Data
         {
             try
             {
-                DataTable TerminalsTable = _currentDb.GetDataTable("SELECT COUNT (Id) as QNT FROM XConfigTerminals;");
+                DataTable TerminalsTable = _currentDb.GetDataTable("SELECT COUNT(Id) as QNT FROM XConfigTerminals;");
                 // Returns 0 when the table is null or the query fails, the same as when no
                 // terminals exist.
                 if (TerminalsTable != null)
@@ -692,6 +692,7 @@ namespace RalnoRa.Data
             ent.InitialPage = dr.GetValueOrFallback("InitialPage", ent.InitialPage);
             ent.HasX64Device = dr.GetValueOrFallback("HasX64Device", ent.HasX64Device);
             ent.PrintSystemTimerTick = dr.GetValueOrFallback("PrintSystemTimerTick", ent.PrintSystemTimerTick);
+            ent.NumDocCX = dr.GetValueOrFallback("NumDocCX", ent.NumDocCX);
             ent.DrawerPort = dr.GetValueOrFallback("DrawerPort", ent.DrawerPort);
             ent.DisplayPort = dr.GetValueOrFallback("DisplayPort", ent.DisplayPort);
             ent.DrawerDriver = dr.GetValueOrFallback("DrawerDriver", ent.DrawerDriver);
