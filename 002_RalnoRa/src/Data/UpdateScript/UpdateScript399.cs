@@ -172,13 +172,11 @@ namespace RalnoRa.Data.UpdateScript {
                                         CREATE TABLE IF NOT EXISTS temp_customeraddress AS
                                         SELECT *
                                         FROM customeraddress
-                                        GROUP BY CustomerKeyId
-                                        HAVING COUNT(1) = 1
-                                        UNION
-                                        SELECT *
-                                        FROM customeraddress
-                                        GROUP BY CustomerKeyId
-                                        HAVING COUNT(1) > 1
+                                        WHERE Id IN (
+                                            SELECT MIN(Id)
+                                            FROM customeraddress
+                                            GROUP BY CustomerKeyId
+                                        )
                                         ORDER BY Id;";
 
         string DropTempTableQuery => "DROP TABLE IF EXISTS temp_customeraddress;";
