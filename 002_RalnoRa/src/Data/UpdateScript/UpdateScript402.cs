@@ -23,10 +23,10 @@ namespace RalnoRa.Data.UpdateScript {
 
         /// <summary>
         /// datetime with a time string as its modifier does not reset the day before adding it, so
-        /// SQLite behaves like the MySQL text only when Date is already at midnight.
+        /// Date is first cut to midnight with date() to behave like the MySQL text.
         /// </summary>
         private string UpdateEmployeeCheckingAddHoursToDateSqlLite => @"
                        UPDATE employeechecking SET
-                       Date = datetime(Date, time(Hours));";
+                       Date = datetime(date(Date), time(Hours));";
     }
 }
