@@ -146,17 +146,23 @@ namespace RalnoRa.Data.UserTasksDataSetTableAdapters
             // needs the task rows to find them. The resource row is matched on its original Id,
             // and ParentId and DaysPlanned must either be NULL in the database or still equal
             // their original values.
-            this._adapter.DeleteCommand.CommandText = @"DELETE FROM UserTaskResources 
+            this._adapter.DeleteCommand.CommandText = @"DELETE utd FROM UserTaskDependencies as utd
+                                                        LEFT JOIN UserTask as ut ON utd.Parent = ut.Id OR utd.Dependent = ut.Id
+                                                        WHERE ut.TaskResourceId = @p_original_Id AND EXISTS (SELECT 1 FROM UserTaskResources
+                                                        WHERE ((Id = @p_original_Id) AND 
+                                                              ((ParentId IS NULL) OR (ParentId = @p_original_ParentId)) AND 
+                                                              ((DaysPlanned IS NULL) OR (DaysPlanned = @p_original_DaysPlanned))));
+
+                                                        DELETE FROM UserTask
+                                                        WHERE TaskResourceId = @p_original_Id AND EXISTS (SELECT 1 FROM UserTaskResources
+                                                        WHERE ((Id = @p_original_Id) AND 
+                                                              ((ParentId IS NULL) OR (ParentId = @p_original_ParentId)) AND 
+                                                              ((DaysPlanned IS NULL) OR (DaysPlanned = @p_original_DaysPlanned))));
+
+                                                        DELETE FROM UserTaskResources 
                                                         WHERE ((Id = @p_original_Id) AND 
                                                               ((ParentId IS NULL) OR (ParentId = @p_original_ParentId)) AND 
                                                               ((DaysPlanned IS NULL) OR (DaysPlanned = @p_original_DaysPlanned)));
-                                                        
-                                                        DELETE utd FROM UserTaskDependencies as utd
-                                                        LEFT JOIN UserTask as ut ON utd.Parent = ut.Id OR utd.Dependent = ut.Id
-                                                        WHERE ut.TaskResourceId = @p_original_Id;
-
-                                                        DELETE FROM UserTask
-                                                        WHERE TaskResourceId = @p_original_Id;
                                                         ";
 			this._adapter.DeleteCommand.CommandType = global::System.Data.CommandType.Text;
 			// The named parameters match the @ names in the delete text and are filled from the
@@ -208,7 +214,7 @@ namespace RalnoRa.Data.UserTasksDataSetTableAdapters
 		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("MySql.Data.VisualStudio.Design.MySqlDataAdapterDesigner", "6.2.0.0")]
 		private void OpenConnection()
 		{
-			if (this._connection != null)
+			if (this.Connection != null)
 			{
 				// Only a closed connection is opened, so a connection that is already open or busy
 				// is used as it is.
