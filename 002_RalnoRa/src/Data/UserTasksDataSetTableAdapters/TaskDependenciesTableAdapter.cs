@@ -191,6 +191,7 @@ namespace RalnoRa.Data.UserTasksDataSetTableAdapters
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("MySql.Data.VisualStudio.Design.MySqlDataAdapterDesigner", "6.2.0.0")]
         private void OpenConnection()
         {
+            this.InitConnection();
             if (this._connection != null)
             {
                 if ((this._connection.State == global::System.Data.ConnectionState.Closed))
