@@ -1699,7 +1699,7 @@ namespace RalnoRa.Data {
             public System.DateTime StartTime {
                 get {
                     try {
-                        return ((this[this.tableTasks.StartTimeColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.StartTimeColumn].ToString()) : global::System.DateTime.MinValue);
+                        return ((this[this.tableTasks.StartTimeColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.StartTimeColumn]) : global::System.DateTime.MinValue);
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("Invalid cast for column \'StartTime\' in table \'UserTask\'.", e);
@@ -1714,7 +1714,7 @@ namespace RalnoRa.Data {
             public System.DateTime EndTime {
                 get {
                     try {
-                        return ((this[this.tableTasks.EndTimeColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.EndTimeColumn].ToString()) : global::System.DateTime.MinValue);
+                        return ((this[this.tableTasks.EndTimeColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.EndTimeColumn]) : global::System.DateTime.MinValue);
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("Invalid cast for column \'EndTime\' in table \'UserTask\'.", e);
@@ -1894,7 +1894,7 @@ namespace RalnoRa.Data {
             public System.DateTime CreateDate {
                 get {
                     try {
-                        return ((this[this.tableTasks.CreateDateColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.CreateDateColumn].ToString()) : global::System.DateTime.MinValue);
+                        return ((this[this.tableTasks.CreateDateColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.CreateDateColumn]) : global::System.DateTime.MinValue);
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("Invalid cast for column \'CreateDate\' in table \'UserTask\'.", e);
@@ -1924,7 +1924,7 @@ namespace RalnoRa.Data {
             public System.DateTime SyncStamp {
                 get {
                     try {
-                        return ((this[this.tableTasks.SyncStampColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.SyncStampColumn].ToString()) : global::System.DateTime.MinValue);
+                        return ((this[this.tableTasks.SyncStampColumn] != global::System.DBNull.Value) ? global::System.Convert.ToDateTime(this[this.tableTasks.SyncStampColumn]) : global::System.DateTime.MinValue);
                     }
                     catch (global::System.InvalidCastException e) {
                         throw new global::System.Data.StrongTypingException("Invalid cast for column \'SyncStamp\' in table \'UserTask\'.", e);
