@@ -572,6 +572,12 @@ namespace RalnoRa.Data
                             xconf.SignatureHashManualPT = reader.GetString(ordinal);
                         }
 
+                        ordinal = reader.GetOrdinal("ManualInvoiceCounter");
+                        if (!reader.IsDBNull(ordinal))
+                        {
+                            xconf.ManualInvoiceCounter = int.Parse(reader.GetString(ordinal));
+                        }
+
 
                         ordinal = reader.GetOrdinal("LastSessionClose");
                         if (!reader.IsDBNull(ordinal))
@@ -810,6 +816,12 @@ namespace RalnoRa.Data
                         if (!reader.IsDBNull(ordinal))
                         {
                             xconf.CancelRequestByBar = reader.GetBoolean(ordinal);
+                        }
+
+                        ordinal = reader.GetOrdinal("OnlineStock");
+                        if (!reader.IsDBNull(ordinal))
+                        {
+                            xconf.OnlineStock = reader.GetBoolean(ordinal);
                         }
 
                         ordinal = reader.GetOrdinal("ServiceTxTaxesId");
