@@ -61,6 +61,7 @@ namespace RalnoRa.DataSync.Syncers
                 return new List<MobileIntervention>(objInterventionProvider.GetAllForUser(userId).Select(c =>
                     new MobileIntervention()
                     {
+                        Id = c.Id,
                         Guid = c.Guid.ToString(),
                         ServiceOrderGuid = c.Guid.ToString(),
                         ServiceOrderNumber = c.ServiceOrderNumber,
@@ -77,7 +78,8 @@ namespace RalnoRa.DataSync.Syncers
                         DiscountTime = c.SpentHours,
                         Concluded = c.Concluded,
                         External = c.External,
-                        Problem = c.Problem
+                        Problem = c.Problem,
+                        Status = c.Status
                     }
                 ))
                 .ToList();
