@@ -32,17 +32,17 @@ namespace RalnoRa.DataSync.Syncers
                         CreationDate = c.CreationDate.ToUnix(c.CreationDate),
                         UserId = c.User.Id,
                         EntityKeyId = c.EntityKeyId,
-                        EquipmentId = c.Equipment.Id,
-                        EquipmentDescription = c.Equipment.Description,
+                        EquipmentId = c.Equipment?.Id ?? 0,
+                        EquipmentDescription = c.Equipment?.Description,
                         FormatEquipment = c.FormatEquipment,
                         BackupEquipment = c.BackupEquipment,
-                        UserResponsibleId = c.UserResponsible.Id,
-                        Priority = c.Priority.Description,
+                        UserResponsibleId = c.UserResponsible?.Id ?? 0,
+                        Priority = c.Priority?.Description,
                         DeliveryForecast = c.DeliveryForecast.ToUnix(c.DeliveryForecast),
                         BreakdownDescription = c.BreakdownDescription,
                         TechnicalReport = c.TechnicalReport,
                         AdditionalObs = c.AdditionalObs,
-                        AssistanceType = c.AssistanceType.Description,
+                        AssistanceType = c.AssistanceType?.Description,
                         Deleted = c.Deleted
                     }
                 ))
@@ -50,7 +50,7 @@ namespace RalnoRa.DataSync.Syncers
             }
             catch (Exception)
             {
-                return new List<MobileServiceOrder>();
+                throw;
             }
         }
 
@@ -70,17 +70,17 @@ namespace RalnoRa.DataSync.Syncers
                         CreationDate = c.CreationDate.ToUnix(c.CreationDate),
                         UserId = c.User.Id,
                         EntityKeyId =  c.EntityKeyId,
-                        EquipmentId = c.Equipment.Id,
-                        EquipmentDescription =c.Equipment.Description,
+                        EquipmentId = c.Equipment?.Id ?? 0,
+                        EquipmentDescription =c.Equipment?.Description,
                         FormatEquipment = c.FormatEquipment,
                         BackupEquipment = c.BackupEquipment,
-                        UserResponsibleId = c.UserResponsible.Id,
-                        Priority = c.Priority.Description,
+                        UserResponsibleId = c.UserResponsible?.Id ?? 0,
+                        Priority = c.Priority?.Description,
                         DeliveryForecast = c.DeliveryForecast.ToUnix(c.DeliveryForecast),
                         BreakdownDescription = c.BreakdownDescription,
                         TechnicalReport = c.TechnicalReport,
                         AdditionalObs = c.AdditionalObs,
-                        AssistanceType = c.AssistanceType.Description,
+                        AssistanceType = c.AssistanceType?.Description,
                         Deleted = c.Deleted
                     }
                 ))
@@ -88,7 +88,7 @@ namespace RalnoRa.DataSync.Syncers
             }
             catch (Exception)
             {
-                return new List<MobileServiceOrder>();
+                throw;
             }
         }
 
