@@ -16,9 +16,11 @@ namespace RalnoRa.DataSync.Syncers
     {
         private byte[] ImageToByteArray(System.Drawing.Image imageIn)
         {
-            var ms = new MemoryStream();
-            imageIn.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-            return ms.ToArray();
+            using (var ms = new MemoryStream())
+            {
+                imageIn.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                return ms.ToArray();
+            }
         }
 
         private string ImageToBase64(UserBE user)
@@ -29,14 +31,20 @@ namespace RalnoRa.DataSync.Syncers
             {
                 if (!Equals(user.ThumbId, Guid.Empty))
                 {
-                    Bitmap source = new Bitmap(PictureResourceManager.GetImageStream(user.PictureId));
-                    image = source.ResizeImage(300, 300, 0, 0);
-                    base64 = Convert.ToBase64String(ImageToByteArray(image));
+                    using (var stream = PictureResourceManager.GetImageStream(user.PictureId))
+                    using (Bitmap source = new Bitmap(stream))
+                    using (image = source.ResizeImage(300, 300, 0, 0))
+                    {
+                        base64 = Convert.ToBase64String(ImageToByteArray(image));
+                    }
                 }
                 else
                 {
-                    Bitmap source = new Bitmap(Resources.ResourceManager.GetStream("Images.login.avatarPre.jpg", "RalnoRa.Resources"));
-                    base64 = Convert.ToBase64String(ImageToByteArray(source));
+                    using (var stream = Resources.ResourceManager.GetStream("Images.login.avatarPre.jpg", "RalnoRa.Resources"))
+                    using (Bitmap source = new Bitmap(stream))
+                    {
+                        base64 = Convert.ToBase64String(ImageToByteArray(source));
+                    }
                 }
             }
             catch (Exception)
