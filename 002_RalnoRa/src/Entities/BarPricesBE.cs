@@ -12,7 +12,7 @@ namespace RalnoRa.Entities
         /// </summary>
         public BarPricesBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
         #region Properties
 
@@ -45,15 +45,27 @@ namespace RalnoRa.Entities
         }
 
         /// <summary>
-        /// Compares against the hash taken at construction. GetHashCode is not overridden here, so
-        /// the comparison depends on the default object hash rather than on the field values.
+        /// Compares against the hash taken at construction. The hash is computed from the
+        /// field values, so the comparison reflects edits to them.
         /// </summary>
         public bool HasChanges()
         {
-            if (this._initialHashCode != this.GetHashCode())
+            if (this._initialHashCode != this.ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + this._id;
+                hash = hash * 31 + this._barId;
+                hash = hash * 31 + this._priceId;
+                return hash;
+            }
         }
     }
 }
