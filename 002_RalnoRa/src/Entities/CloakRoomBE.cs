@@ -11,7 +11,7 @@ namespace RalnoRa.Entities
 
         public CloakRoomBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         private int _id;
@@ -73,10 +73,22 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + _cardNumber;
+                hash = hash * 31 + _employeeId;
+                hash = hash * 31 + _syncStamp.GetHashCode();
+                return hash;
+            }
         }
     }
 }
