@@ -425,7 +425,7 @@ namespace RalnoRa.Entities
         {
             get
             {
-                if (GlobalVars.GlobalDictionaryEntities.ContainsKey(_entityKeyId))
+                if (_entityKeyId != null && GlobalVars.GlobalDictionaryEntities.ContainsKey(_entityKeyId))
                 {
                     return GlobalVars.GlobalDictionaryEntities[_entityKeyId];
                 }
