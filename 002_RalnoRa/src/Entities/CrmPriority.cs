@@ -14,7 +14,7 @@ namespace RalnoRa.Entities
         {
             // Captured before any property is set, so it reflects the object in its
             // just-constructed state.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         public int Id { get { return _id; } set { _id = value; } }
@@ -30,10 +30,18 @@ namespace RalnoRa.Entities
         }
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                return (_id * 397) ^ (_priority == null ? 0 : _priority.GetHashCode());
+            }
         }
     }
 }
