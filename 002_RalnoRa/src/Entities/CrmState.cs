@@ -14,7 +14,7 @@ namespace RalnoRa.Entities
         {
             // Captured before any property is set, so it reflects the object in its
             // just-constructed state.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         public int Id { get { return _id; } set { _id = value; } }
@@ -28,9 +28,14 @@ namespace RalnoRa.Entities
         {
             return (CrmState)MemberwiseClone();
         }
+        private int ComputeStateHash()
+        {
+            return unchecked((_id * 397) ^ (_state == null ? 0 : _state.GetHashCode()));
+        }
+
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
 
             return false;
