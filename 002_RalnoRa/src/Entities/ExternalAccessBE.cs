@@ -11,8 +11,7 @@ namespace RalnoRa.Entities
         #region Private fields
 
         /// <summary>
-        /// This is the object's default hash code taken at construction. The class does not
-        /// override GetHashCode, so the value never changes when properties are set.
+        /// This is the hash code of the object's serialized state taken at construction.
         /// </summary>
         private int _initialHashCode;
         
@@ -35,7 +34,7 @@ namespace RalnoRa.Entities
         public ExternalAccessBE()
         {
             // Captures the hash code that HasChanges later compares against.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = Serialize().GetHashCode();
         }
 
         #endregion
@@ -229,9 +228,8 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool HasChanges()
         {
-            // This compares the default reference hash with the value captured in the constructor.
-            // Property changes do not affect the result, so it returns false on every call.
-            if (_initialHashCode != GetHashCode())
+            // This compares the hash of the current serialized state with the value captured in the constructor.
+            if (_initialHashCode != Serialize().GetHashCode())
                 return true;
             else
                 return false;
