@@ -219,7 +219,7 @@ namespace RalnoRa.Entities
             // returned connection is not opened.
             if (this.ConnType == ExtConnType.MySQL)
             {
-                rtn = new MySqlConnection(string.Format("server={0};port={1};uid={2};pwd={3};database={4};", this.Server, this.Port, this.User, this.Password, this.DbName));
+                rtn = new MySqlConnection(new MySqlConnectionStringBuilder { ["server"] = this.Server, ["port"] = this.Port, ["uid"] = this.User, ["pwd"] = this.Password, ["database"] = this.DbName }.ConnectionString);
             }
             else if (this.ConnType == ExtConnType.SQLServer)
             {
@@ -229,7 +229,7 @@ namespace RalnoRa.Entities
                 if (this._authenticationMode == AuthenticationMode.WindowsAuthentication)
                     connString = string.Format("Data Source={0};Initial Catalog={1};Integrated Security=SSPI", this.Server, this.DbName);
                 else
-                    connString = string.Format("Data Source={0};Initial Catalog={1};User id={2};Password={3}", this.Server, this.DbName, this.User, this.Password);
+                    connString = new SqlConnectionStringBuilder { ["Data Source"] = this.Server, ["Initial Catalog"] = this.DbName, ["User id"] = this.User, ["Password"] = this.Password }.ConnectionString;
 
                 rtn = new SqlConnection(connString);
             }
