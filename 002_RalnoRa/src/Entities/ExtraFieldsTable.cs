@@ -124,7 +124,7 @@ namespace RalnoRa.Entities
                 CustomField defaultField = new CustomField(_name + ".Id", typeof(int));
                 res.Add(defaultField);
                 Dictionary<string, EntityExtraField> extraFields = GlobalVars.GlobalDictionaryExtraFieldsByTable[this.GetFullTableName()];
-                if (_customFields == null || res.Count != extraFields.Values.Count)
+                if (_customFields == null || _customFields.Count != extraFields.Values.Count + 1)
                 {
                     foreach (EntityExtraField extraField in extraFields.Values)
                     {
