@@ -14,8 +14,7 @@ namespace RalnoRa.Entities
     {
 
         /// <summary>
-        /// Captured from the default hash, which does not depend on field values, so HasChanges
-        /// returns false unless GetHashCode is overridden.
+        /// Hash of the field values captured at construction, compared by HasChanges.
         /// </summary>
         private int _initialHashCode;
         private string _guid;
@@ -37,7 +36,7 @@ namespace RalnoRa.Entities
         /// </summary>
         public ExtraTablesAndFieldsSettings()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         /// <summary>
@@ -100,6 +99,25 @@ namespace RalnoRa.Entities
         /// <summary>
         /// Check if something has changed in object
         /// </summary>
-        public bool HasChanges() => (_initialHashCode == GetHashCode()) ? false : true;
+        public bool HasChanges() => (_initialHashCode == ComputeStateHash()) ? false : true;
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (_guid?.GetHashCode() ?? 0);
+                hash = hash * 31 + _userId.GetHashCode();
+                hash = hash * 31 + (_data?.GetHashCode() ?? 0);
+                hash = hash * 31 + (_typeName?.GetHashCode() ?? 0);
+                hash = hash * 31 + (_description?.GetHashCode() ?? 0);
+                hash = hash * 31 + _permissionType.GetHashCode();
+                hash = hash * 31 + _assetsType.GetHashCode();
+                hash = hash * 31 + _allowInDocuments.GetHashCode();
+                hash = hash * 31 + (_ownerType?.GetHashCode() ?? 0);
+                hash = hash * 31 + (Label?.GetHashCode() ?? 0);
+                return hash;
+            }
+        }
     }
 }
