@@ -17,7 +17,7 @@ namespace RalnoRa.Entities
 
             // Taken at construction, before any property is set, so HasChanges compares against
             // the state of a freshly constructed object.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         public string Function
@@ -52,12 +52,23 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (this._initialHashCode != this.GetHashCode())
+            if (this._initialHashCode != this.ComputeStateHash())
             {
                 return true;
             }
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (_function == null ? 0 : _function.GetHashCode());
+                hash = hash * 31 + (_password == null ? 0 : _password.GetHashCode());
+                return hash;
+            }
         }
     }
 }
