@@ -194,7 +194,7 @@ namespace RalnoRa.Entities
         /// </summary>
         public void Fill(GDPRSettings copy)
         {
-            _active=copy.Active;
+            Active=copy.Active;
             _useFunctionLog = copy.UseFunctionLog;
             _useOperationLog = copy.UseOperationLog;
             _useExportLog = copy.UseExportLog;
@@ -229,6 +229,7 @@ namespace RalnoRa.Entities
             set
             {
                 _active = value;
+                RaisePropertyChanged("ShowUIControls");
             }
         }
 
