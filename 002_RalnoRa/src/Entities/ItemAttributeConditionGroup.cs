@@ -54,7 +54,8 @@ namespace RalnoRa.Entities
                         // Each chosen value is looked up by Id in the global attribute's value
                         // list, so the text shows the current global value text.
                         var valueItem = GlobalVars.GlobalDicItemAttribute[_attributeId].Values.FirstOrDefault(x => x.Id == _values[i].Id);
-                        optionsList.Add("\"" + valueItem.Value + "\"");
+                        if (valueItem != null)
+                            optionsList.Add("\"" + valueItem.Value + "\"");
                     }
                     // For example, attribute "Size" with values M and L gives: Size = "M" ou "L".
                     return _attributeName + " = " + string.Join(" ou ", optionsList);
