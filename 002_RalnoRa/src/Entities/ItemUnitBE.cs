@@ -22,9 +22,25 @@ namespace RalnoRa.Entities
 
         public ItemUnitBE()
         {
-            _initialHashCode = GetHashCode();
             // Measures is created here so Formula has somewhere to read and write from the start.
             _measures = new ItemMeasures();
+            _initialHashCode = ComputeValueHash();
+        }
+
+        private int ComputeValueHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + _id;
+                hash = hash * 31 + (_description != null ? _description.GetHashCode() : 0);
+                hash = hash * 31 + (_shortName != null ? _shortName.GetHashCode() : 0);
+                hash = hash * 31 + (_useFormula ? 1 : 0);
+                string formula = Formula;
+                hash = hash * 31 + (formula != null ? formula.GetHashCode() : 0);
+                hash = hash * 31 + _decimalPlaces;
+                return hash;
+            }
         }
 
         [DisplayNameLocalized(36666)]
@@ -116,7 +132,7 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeValueHash())
                 return true;
 
             return false;
