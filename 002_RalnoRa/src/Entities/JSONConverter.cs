@@ -44,6 +44,11 @@ namespace RalnoRa.Entities
             bool hasRetailValue = false;
             bool hasRetailValueTax = false;
 
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             var name = "";
 
             while (reader.Read())
@@ -122,6 +127,11 @@ namespace RalnoRa.Entities
             bool hasPercentage2 = false;
             bool hasPercentage3 = false;
 
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             var name = "";
 
             while (reader.Read())
@@ -199,6 +209,11 @@ namespace RalnoRa.Entities
             bool hasNumber = false;
             bool hasSeries = false;
             bool hasType = false;
+
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
 
             var name = "";
 
