@@ -91,7 +91,7 @@ namespace RalnoRa.Entities
                     ListPrintConfig = new System.Collections.Generic.List<DocPrintConfig>();
                 }
 
-                _secundaryId = docPrintConfig.SecondaryId;
+                _secundaryId = docPrintConfig.SecondaryId ?? _secundaryId;
 
                 return true;
             }
