@@ -44,7 +44,7 @@ namespace RalnoRa.Entities
         public MenuCompositionBE() {
             // Only the parameterless constructor captures the initial hash. With the other
             // constructors it stays 0.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         /// <summary>
@@ -209,11 +209,27 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
             {
                 return true;
             }
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            object[] values = { _menuId, _menuImage, _menuQuantity, _lineHeader, _lineLevel, _linePosition,
+                _lineItems, _itemId, _itemDescription, _itemPrice, _itemRequired, _itemImage, _itemOrder,
+                _isFamiN, _isFamiNZeroPrice, _realItemPrice, _complementsList, OriginalRetailPrice };
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in values)
+                {
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                }
+                return hash;
+            }
         }
     }
 }
