@@ -99,6 +99,11 @@ namespace RalnoRa.Entities
         {
             // Clears the target in place when it already exists, so anyone holding that same
             // dictionary sees the change.
+            if (printJobsSource != null && ReferenceEquals(printJobsSource, printJobsTarget))
+            {
+                printJobsSource = new Dictionary<PrintJobDocumentType, MobileDevicePrintJobConfiguration>(printJobsSource);
+            }
+
             if (printJobsTarget == null)
             {
                 printJobsTarget = new Dictionary<PrintJobDocumentType, MobileDevicePrintJobConfiguration>();
