@@ -41,8 +41,35 @@ namespace RalnoRa.Entities
         public PaymentBankDetail()
         {
             // Taken after the object is created and before any property is set.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
             _businessAccountId = 0;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + _guid.GetHashCode();
+                hash = hash * 31 + _type;
+                hash = hash * 31 + _number;
+                hash = hash * 31 + _serieId;
+                hash = hash * 31 + _documentTypeId;
+                hash = hash * 31 + _paymenTypeId;
+                hash = hash * 31 + (_paymentMechanism == null ? 0 : _paymentMechanism.GetHashCode());
+                hash = hash * 31 + _deferredDate.GetHashCode();
+                hash = hash * 31 + (_accountNumber == null ? 0 : _accountNumber.GetHashCode());
+                hash = hash * 31 + (_checkSequenceNumber == null ? 0 : _checkSequenceNumber.GetHashCode());
+                hash = hash * 31 + _amount.GetHashCode();
+                hash = hash * 31 + (_observation == null ? 0 : _observation.GetHashCode());
+                hash = hash * 31 + _imageGuid.GetHashCode();
+                hash = hash * 31 + (_bankKeyId == null ? 0 : _bankKeyId.GetHashCode());
+                hash = hash * 31 + (_bankDescription == null ? 0 : _bankDescription.GetHashCode());
+                hash = hash * 31 + _businessAccountId;
+                hash = hash * 31 + EntityBusinessAccountId;
+                hash = hash * 31 + (_digitalArchive == null ? 0 : _digitalArchive.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>
@@ -211,11 +238,11 @@ namespace RalnoRa.Entities
         }
 
         /// <summary>
-        /// True when GetHashCode now differs from the value captured in the constructor.
+        /// True when the hash of the current field values differs from the value captured in the constructor.
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
