@@ -18,7 +18,7 @@ namespace RalnoRa.Entities
         [BrowsableFlags(BrowsableFlagTypes.InLists | BrowsableFlagTypes.InQuicksearches)]
         [ColumnWidth(100)]
         [DisplayNameLocalized(39963)]
-        [EntityLinkCellTemplate("DocumentTypeId", DocTypeField.Id, "SerieId", "Number")]
+        [EntityLinkCellTemplate("DocumentTypeId", DocTypeField.Id, "DocumentSerieId", "DocumentNumber")]
         public string DocumentIdentifier
         {
             get
@@ -89,12 +89,25 @@ namespace RalnoRa.Entities
 
             // The async call runs on a separate thread and is waited on with Join, so .Result does
             // not block on the caller's synchronization context.
+            Exception refundError = null;
             var xd = new Thread(() =>
             {
-                locationResponse = _apiManager.GenerateRefundPayment(refund).Result;
+                try
+                {
+                    locationResponse = _apiManager.GenerateRefundPayment(refund).Result;
+                }
+                catch (Exception ex)
+                {
+                    refundError = ex;
+                }
             });
             xd.Start();
             xd.Join();
+
+            if (refundError != null)
+            {
+                return refundError.GetBaseException().Message;
+            }
 
 
             if (locationResponse.ErrorMessage == null)
