@@ -18,7 +18,7 @@ namespace RalnoRa.Entities
 
         public PizzaConfigItemBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
 
@@ -74,10 +74,26 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + _id;
+                hash = hash * 31 + _pizzaConfigId;
+                hash = hash * 31 + (_itemKeyId == null ? 0 : _itemKeyId.GetHashCode());
+                hash = hash * 31 + (_itemDescription == null ? 0 : _itemDescription.GetHashCode());
+                hash = hash * 31 + (_description == null ? 0 : _description.GetHashCode());
+                hash = hash * 31 + _price.GetHashCode();
+                hash = hash * 31 + _type;
+                return hash;
+            }
         }
 
     }
