@@ -92,8 +92,7 @@ namespace RalnoRa.Entities
             mb.AddMessageParameter(Grammar.DATALIST_TOTALSIZE_PARAMETER, TotalSize.ToString());
             mb.AddMessageParameter(Grammar.DATALIST_PART_PARAMETER, Part.ToString());
             mb.AddMessageParameter(Grammar.DATALIST_LIMIT_PARAMETER, Limit.ToString());
-            // SYNCVERSION is written but never read back by ParseMessage, so a parsed message
-            // always has SyncVersion 0.
+            // SYNCVERSION is read back by ParseMessage into SyncVersion.
             mb.AddMessageParameter("SYNCVERSION", SyncVersion);
             _messageString = mb.ToString();
             obj.AddMessage(typeof(PostDataListMessage), this);
@@ -140,6 +139,9 @@ namespace RalnoRa.Entities
                             break;
                         case Grammar.DATALIST_LIMIT_PARAMETER:
                             postDataListMsg.Limit = int.Parse(keyValue[1]);
+                            break;
+                        case "SYNCVERSION":
+                            postDataListMsg.SyncVersion = int.Parse(keyValue[1]);
                             break;
                     }
                 }
