@@ -50,9 +50,8 @@ namespace RalnoRa.Entities
             messageBuilder.AddMessageParameter("USERID", Employee.ToString());
             messageBuilder.AddMessageParameter("TOKEN", Token);
             messageString = messageBuilder.ToString();
-            // Registered under the user message type rather than this class; whoever reads the
-            // deliverable sees that type.
-            deliverable.AddMessage(typeof(PostMobileUserMessage), this);
+            // Registered under this class; whoever reads the deliverable sees that type.
+            deliverable.AddMessage(typeof(PostMobileBoardMessage), this);
             return deliverable;
         }
 
