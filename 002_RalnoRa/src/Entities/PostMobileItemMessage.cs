@@ -48,7 +48,7 @@ namespace RalnoRa.Entities
         }
 
         /// <summary>
-        /// SERVERIDENTIFIER is never written here, although ParseMessage and DoWork rely on it.
+        /// SERVERIDENTIFIER is written here because ParseMessage and DoWork rely on it.
         /// </summary>
         public DeliverableMessage MakeDeliverable()
         {
@@ -58,6 +58,7 @@ namespace RalnoRa.Entities
             var messageBuilder = new NetworkMessageBuilder();
             messageBuilder.IdentifyMessage(Grammar.POST_MOBILEITEM_IDENTIFIER);
             messageBuilder.AddMessageParameter(Grammar.MOBILEITEM_PARAMETER, documentJSON);
+            messageBuilder.AddMessageParameter(Grammar.SERVER_IDENTIFIER, Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(Identifier))));
             messageBuilder.AddMessageParameter("USERID", UserId.ToString());
             messageBuilder.AddMessageParameter("TOKEN", Token);
             messageString = messageBuilder.ToString();
