@@ -83,8 +83,8 @@ namespace RalnoRa.Entities
         /// </summary>
         public ReceiptBodyBE()
         {
-            _initialHashCode = GetHashCode();
             _receiptTaxDetailList = new List<ReceiptTaxDetailBE>();
+            _initialHashCode = ComputeStateHash();
         }
 
         #endregion
@@ -515,10 +515,21 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] { _id, _idHeader, _documentTypeId, _serieId, _number, _creationDate, _documentTypeDescription, _currencyId, _currencyRate, _dueDate, _total, _dueValue, _netAmount, _receiptTaxDetailList, _toPayValueHolder, _signedToPayHolder, _totalIncome, _totalTaxes, _holdingTaxValue, _totalHoldingTaxes, _entityKeyId, _entityDescription, TaxDetailHolder, _documentGuid, _guid, _parentGuid, InvoiceGuid, TotalToPay, DocumentTypeShortDescriptionHolder, InvoiceTypeHolder, PaidHoldingTaxesAmount, ExtraDocReference, DocumentObs })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
         #endregion
     }
