@@ -57,13 +57,13 @@ namespace RalnoRa.Entities
         #region Construtor
         public ReceiptHeaderBE()
         {
-            // Records the starting hash for HasChanges before the other fields are set.
-            _initialHashCode = GetHashCode();
             _receiptBodyList = new List<ReceiptBodyBE>();
             _receiptPaymentDetailList = new List<ReceiptPaymentDetailBE>();
             // The ATCUD series code starts empty rather than null. ATCUD then falls back to "0"
             // until a series code is set.
             _atcud = string.Empty;
+            // Records the starting hash for HasChanges after the other fields are set.
+            _initialHashCode = ComputeStateHash();
         }
         #endregion
 
@@ -648,10 +648,31 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            object[] values =
+            {
+                _id, _documentTypeId, _serieId, _number, _osDate, _creationDate, _creationUserId,
+                _entityKeyId, _entityDescription, _entityAddressId, _entityAddress, _entityPostalCode,
+                _entityCity, _entityState, _entityVat, _currencyId, _currencyRate, _total, _obs,
+                _discountPercentage, _discountValue, _receiptBodyList, _receiptPaymentDetailList,
+                _receiptBodyList == null ? 0 : _receiptBodyList.Count,
+                _receiptPaymentDetailList == null ? 0 : _receiptPaymentDetailList.Count,
+                _deleted, _terminal, _numdoccx, _otherValues, _discountOnNetAmount, _totalIncome,
+                _totalTaxes, _statusReason, _atcud, _clientVat, _checkSum, _shift, _guid,
+                PaymentTypeHolder, DocumentTypeShortDescriptionHolder, InvoiceTypeHolder,
+                SourcePaymentHolder, NumberCopies, DocumentIdentifier
+            };
+            int hash = 17;
+            foreach (object value in values)
+                hash = unchecked(hash * 31 + (value == null ? 0 : value.GetHashCode()));
+            return hash;
         }
         #endregion
     }
