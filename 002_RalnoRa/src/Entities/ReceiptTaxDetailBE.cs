@@ -53,7 +53,7 @@ namespace RalnoRa.Entities
         public ReceiptTaxDetailBE()
         {
             // Records the starting hash for HasChanges.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         #endregion
@@ -373,10 +373,41 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + _id.GetHashCode();
+                hash = hash * 31 + _idBody.GetHashCode();
+                hash = hash * 31 + _taxId.GetHashCode();
+                hash = hash * 31 + _taxValue.GetHashCode();
+                hash = hash * 31 + _currencyId.GetHashCode();
+                hash = hash * 31 + _currencyRate.GetHashCode();
+                hash = hash * 31 + _totalIncome.GetHashCode();
+                hash = hash * 31 + _totalTaxes.GetHashCode();
+                hash = hash * 31 + _netAmount.GetHashCode();
+                hash = hash * 31 + _dueValue.GetHashCode();
+                hash = hash * 31 + _total.GetHashCode();
+                hash = hash * 31 + _secondTaxId.GetHashCode();
+                hash = hash * 31 + _secondTaxValue.GetHashCode();
+                hash = hash * 31 + _taxAmount.GetHashCode();
+                hash = hash * 31 + _secondTaxAmount.GetHashCode();
+                hash = hash * 31 + _documentGuid.GetHashCode();
+                hash = hash * 31 + _bodyGuid.GetHashCode();
+                hash = hash * 31 + _guid.GetHashCode();
+                hash = hash * 31 + (TaxTypeHolder == null ? 0 : TaxTypeHolder.GetHashCode());
+                hash = hash * 31 + (TaxCodeHolder == null ? 0 : TaxCodeHolder.GetHashCode());
+                hash = hash * 31 + (TaxExemptionReasonHolder == null ? 0 : TaxExemptionReasonHolder.GetHashCode());
+                hash = hash * 31 + (TaxExemptionReasonKeyIdHolder == null ? 0 : TaxExemptionReasonKeyIdHolder.GetHashCode());
+                return hash;
+            }
         }
         #endregion
     }
