@@ -212,7 +212,7 @@ namespace RalnoRa.Entities
                 this.RefreshRate = _loadedConfig.RefreshRate;
                 this.RefreshDivider = _loadedConfig.RefreshDivider;
                 this.ReportType = _loadedConfig.ReportType;
-
+                this.Description = _loadedConfig.Description;
 
                 this.DynamicReportDataGuid = _loadedConfig.DynamicReportDataGuid;
                 this.GridLayout = _loadedConfig.GridLayout;
