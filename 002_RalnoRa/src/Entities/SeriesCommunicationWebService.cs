@@ -366,7 +366,7 @@ namespace RalnoRa.Entities
 				finishSerieRequest += $"<tipoDoc>{SecurityElement.Escape(docNature.ATKeyId)}</tipoDoc>";
 				finishSerieRequest += $"<codValidacaoSerie>{atSerie.DocumentSeriesId}</codValidacaoSerie>";
 				//"O número do 1º documento emitido é o ZERO - Neste caso a tag seqUltimoDocEmitido será igual a ZERO"
-				finishSerieRequest += $"<seqUltimoDocEmitido>{((atSerie.Counter == 1) ? atSerie.Counter : atSerie.Counter - 1)}</seqUltimoDocEmitido>";
+				finishSerieRequest += $"<seqUltimoDocEmitido>{((atSerie.Counter <= 1) ? atSerie.Counter : atSerie.Counter - 1)}</seqUltimoDocEmitido>";
 				finishSerieRequest += $"<justificacao></justificacao>";
 				finishSerieRequest += $"</ns0:finalizarSerie>";
 				finishSerieRequest += "</S:Body>";
