@@ -279,7 +279,7 @@ namespace RalnoRa.Entities
 
             // Movement Type
             // GT,GR,GC,GA,GD
-            if (document.TypeEntity.InvoiceType.Equals("GT") || document.TypeEntity.InvoiceType.Equals("GTF") || document.TypeEntity.InvoiceType.Equals("NGT") || document.TypeEntity.InvoiceType.Equals("GDF"))
+            if (document.TypeEntity.InvoiceType.Equals("GT") || document.TypeEntity.InvoiceType.Equals("GTF") || document.TypeEntity.InvoiceType.Equals("NGT"))
             {
                 _stockMovement.MovementType = MovementType.GT;
             }
@@ -295,7 +295,7 @@ namespace RalnoRa.Entities
             {
                 _stockMovement.MovementType = MovementType.GC;
             }
-            else if (document.TypeEntity.InvoiceType.Equals("GD"))
+            else if (document.TypeEntity.InvoiceType.Equals("GD") || document.TypeEntity.InvoiceType.Equals("GDF"))
             {
                 _stockMovement.MovementType = MovementType.GD;
             }
