@@ -165,7 +165,7 @@ namespace RalnoRa.Framework
                     this._editableDefault = value;
                 }
                 this._editable = value;
-                OnPropertyChanged("Visible");
+                OnPropertyChanged("Editable");
             }
         }
 
