@@ -422,11 +422,12 @@ namespace RalnoRa.Framework
         }
 
         /// <summary>
-        /// Unlike the other members, this one does not check for a null dispatcher.
+        /// Like the other members, this one does nothing when no dispatcher is set.
         /// </summary>
         public static void Invoke(Action action)
         {
-            _dispatcher.Invoke(action); 
+            if (_dispatcher != null)
+                _dispatcher.Invoke(action); 
         }
     }
 }
