@@ -135,6 +135,25 @@ namespace RalnoRa.Framework
                 return true;
             }
         }
+        private MyAction TakeReadyWaitingAction()
+        {
+            MyAction ready = null;
+            int waiting = _waitingActions.Count;
+            for (int i = 0; i < waiting; i++)
+            {
+                var candidate = _waitingActions.Dequeue();
+                if (ready == null && AllFinish(candidate.DependsOn))
+                {
+                    ready = candidate;
+                }
+                else
+                {
+                    _waitingActions.Enqueue(candidate);
+                }
+            }
+            return ready;
+        }
+
         private void RunAction(MyAction action)
         {
             BackgroundWorker q = new BackgroundWorker();
@@ -158,6 +177,7 @@ namespace RalnoRa.Framework
                     // An action whose dependencies are unmet goes back to waiting without raising
                     // either event.
                     _waitingActions.Enqueue(toRun);
+                    e.Cancel = true;
                 }
                 else
                 {
@@ -202,7 +222,7 @@ namespace RalnoRa.Framework
             {
                 if (sender is BackgroundWorker)
                 {
-                    if(e.Result != null && e.Result is MyAction)
+                    if(!e.Cancelled && e.Result != null && e.Result is MyAction)
                     {
                          var done = (MyAction)e.Result;
                         if (!_idsCompleted.Contains(done.Id))
@@ -212,15 +232,20 @@ namespace RalnoRa.Framework
                             _idsCompleted.Add(done.Id);
                         }
                     }
-                    // Counts every worker that finishes, whether its action ran, failed or was put
+                    // Counts every worker whose action ran or failed, but not one that was put
                     // back.
-                    _count++;
-                    // Each finished worker starts at most one waiting action, in FIFO order.
+                    if (!e.Cancelled)
+                        _count++;
+                    // Each finished worker starts at most one waiting action whose dependencies
+                    // are met, the first in FIFO order.
                     if(_waitingActions.Count > 0 && _actions.Count < _maxCapacity)
                     {
-                        var toStart = _waitingActions.Dequeue();
-                        _actions.Enqueue(toStart);
-                        RunAction(toStart);
+                        var toStart = TakeReadyWaitingAction();
+                        if (toStart != null)
+                        {
+                            _actions.Enqueue(toStart);
+                            RunAction(toStart);
+                        }
                     }
   
                     if (_count == _countAllActions)
