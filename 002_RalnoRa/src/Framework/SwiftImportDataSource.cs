@@ -38,9 +38,9 @@ namespace RalnoRa.Framework
                 bool header = true;
                 foreach (string line in lines)
                 {
-                    // Trim also strips leading and trailing tabs, so an empty first or last cell
-                    // shifts or loses a column for that line.
-                    string l = line.Trim();
+                    // Only line-break characters are trimmed, so an empty first or last cell
+                    // keeps its column position.
+                    string l = line.TrimEnd('\r', '\n');
                     if (string.IsNullOrWhiteSpace(l))
                         continue;
                     if (l.EndsWith("\r"))
