@@ -44,16 +44,17 @@ namespace RalnoRa.HostUpdater
                     login.Pass = credential.Password;
                     login.AppType = (int)credential.Type;
 
-                    // With no active match, the credentials are registered and a new device entry
-                    // is built.
+                    // A new device entry is built before the registry calls, so the timer still has
+                    // one to publish when a call throws. With no active match, the credentials are
+                    // registered.
+                    deviceConfig = new MyXDMobileId();
+                    deviceConfig.Alias = "XD Web API for " + credential.Username;
+                    deviceConfig.ApplicationId = "4"; //XD Web api
+                    deviceConfig.ConfigurationId = credential.CredentialId;
+                    deviceConfig.CredentialsId = credential.CredentialId;
                     if (myXDManager.MatchActiveCredentials(login) == null)
                     {
                         myXDManager.AddCredentials(credential);
-                        deviceConfig = new MyXDMobileId();
-                        deviceConfig.Alias = "XD Web API for " + credential.Username;
-                        deviceConfig.ApplicationId = "4"; //XD Web api
-                        deviceConfig.ConfigurationId = credential.CredentialId;
-                        deviceConfig.CredentialsId = credential.CredentialId;
                     }
                     else
                     {
@@ -81,8 +82,8 @@ namespace RalnoRa.HostUpdater
             {
                 Log.Write(ex);
             }
-            // The timer is created even after an exception or with null credentials; the handler
-            // then does nothing on each tick.
+            // The timer is created even after an exception or with null credentials; with null
+            // credentials the handler does nothing on each tick.
             _timer = new Timer();
             // The interval comes from settings that ProcessDeviceId loaded. If that call was
             // skipped, it is the default of a new WebAPISettings.
