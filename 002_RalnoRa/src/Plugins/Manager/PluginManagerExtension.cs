@@ -140,7 +140,7 @@ namespace RalnoRa.Plugins.Manager
         public static FunctionResponse ConvertDocument(ItemTransactionDocument document)
         {
             // Starts as success and merges each plugin's response. If a plugin throws, the
-            // responses merged so far are returned and the failure itself is not reported.
+            // responses merged so far are returned and the response is marked as failed.
             var response = new FunctionResponse() { Success = true };
             try
             {
@@ -154,6 +154,7 @@ namespace RalnoRa.Plugins.Manager
             }
             catch
             {
+                response.Success = false;
             }
             return response;
         }
@@ -173,6 +174,7 @@ namespace RalnoRa.Plugins.Manager
             }
             catch
             {
+                response.Success = false;
             }
             return response;
         }
