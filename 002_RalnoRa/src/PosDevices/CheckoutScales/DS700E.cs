@@ -27,14 +27,15 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         full += OwnSerialPort.ReadExisting();
                         if (full.Contains("\r\n"))
                         {
-                            // The buffer is replaced by the line at the attempt's position.
-                            full = full.Split("\r\n".ToCharArray())[i];
+                            // The buffer is replaced by the last complete line received.
+                            string[] lines = full.Split(new[] { "\r\n" }, System.StringSplitOptions.None);
+                            full = lines[lines.Length - 2];
                             // Lines longer than 8 characters are logged and yield the seven
                             // characters from index 3. A line of exactly 7 is taken whole.
                             if (full.Length > 8)
                             {
                                 Log.Write(full);
-                                var readings = full.Substring(3, 7);
+                                var readings = full.Substring(3, System.Math.Min(7, full.Length - 3));
                                 if (readings.Length == 7)
                                 {
                                     textOutput = readings;
