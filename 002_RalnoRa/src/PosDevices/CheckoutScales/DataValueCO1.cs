@@ -33,6 +33,8 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         }
                     }
                     catch (System.IO.IOException) { }
+                    catch (System.IndexOutOfRangeException) { }
+                    catch (System.ArgumentOutOfRangeException) { }
                 }
                 OwnSerialPort.Close();
 
