@@ -27,7 +27,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         var readed = OwnSerialPort.ReadExisting();
 
                         //remove received button code
-                        readed = readed.Substring(2, 6);
+                        readed = readed.Length >= 8 ? readed.Substring(2, 6) : "";
                         // The reply's first two characters are skipped, and the next six are taken
                         // as the reading.
                         if (readed.Length == 6)
