@@ -55,8 +55,8 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         }
                         else
                         {
-                            // The gross digits are returned, not the net.
-                            output = splited[0];
+                            // The net weight is returned, padded to the width of the gross digits.
+                            output = (wholeWeight - tare).ToString().PadLeft(splited[0].Length, '0');
                         }
                     }
                     else
