@@ -48,7 +48,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                     {
                         Console.WriteLine("Sending Char..." + words[i]);
                         // A token that is not a number throws here, and the catch below stops the
-                        // rest of the script, including any later CLOSE.
+                        // rest of the script and closes the port itself.
                         char Dchar = (char)Convert.ToInt32(words[i]);
                         OwnSerialPort.Write(new char[] { Dchar }, 0, 1);
                     }
@@ -58,6 +58,10 @@ namespace RalnoRa.PosDevices.CheckoutScales
             {
                 Log.Write(ex);
                 Console.WriteLine(ex.Message.ToString());
+                if ((_ownSerialPort != null) && (_ownSerialPort.IsOpen))
+                {
+                    _ownSerialPort.Close();
+                }
             }
 
             // A minus sign anywhere in the raw reply means a negative weight, which is reported as
@@ -158,10 +162,9 @@ namespace RalnoRa.PosDevices.CheckoutScales
             else if (valueString.Length < IniFile.ScaleReadLen)
             {
                 int idx;
-                // This appends ScaleReadLen zeros rather than padding up to that length, so a
-                // short read ends longer than ScaleReadLen. For example, "12" with a length of 6
-                // becomes "12000000".
-                for (idx = 0; idx < IniFile.ScaleReadLen; idx++)
+                // This pads with zeros up to ScaleReadLen. For example, "12" with a length of 6
+                // becomes "120000".
+                for (idx = valueString.Length; idx < IniFile.ScaleReadLen; idx++)
                 {
                     valueString += "0";
                 }
