@@ -26,7 +26,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         // pairs. The entry at the attempt's position is checked.
                         var readings = OwnSerialPort.ReadExisting().Split("\r\n".ToCharArray());
 
-                        if (readings[i].Length == 7)
+                        if (i < readings.Length && readings[i].Length == 7)
                         {
                             output = readings[i];
                         }
