@@ -26,7 +26,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         var readings = OwnSerialPort.ReadExisting().Split('\n');
 
                         // An 8-character line yields its six inner characters.
-                        if (readings[i].Length == 8)
+                        if (i < readings.Length && readings[i].Length == 8)
                         {
                             output = readings[i].Substring(1, 6);
                         }
