@@ -35,6 +35,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         }
                     }
                     catch (System.IO.IOException) { }
+                    catch (System.IndexOutOfRangeException) { }
                 }
                 OwnSerialPort.Close();
 
