@@ -30,7 +30,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                         var readings = all_readings.Split(new string[] { "\r\r\n" }, System.StringSplitOptions.None);
 
                         // Only 7-character entries are taken.
-                        if (readings[i].Length == 7)
+                        if (i < readings.Length && readings[i].Length == 7)
                         {
                             output = readings[i];
                         }
