@@ -58,6 +58,7 @@ namespace RalnoRa.PosDevices
         }
 
         Thread thread;
+        string pending = "";
         public void StartListening()
         {
             // All four settings are required, and an empty string counts as missing.
@@ -86,7 +87,7 @@ namespace RalnoRa.PosDevices
                 while (port.IsOpen)
                 {
                     // The port is polled every 100 ms, and each read takes whatever has arrived,
-                    // so a frame split across two polls is handled as two separate chunks.
+                    // so a frame may arrive split across two polls.
                     Thread.Sleep(100);
                     if (port.IsOpen)
                     {
@@ -127,6 +128,8 @@ namespace RalnoRa.PosDevices
 
         private void Port_DataReceived(string data)
         {
+            data = pending + data;
+            pending = "";
             // The whole read must equal RemoveData exactly, so a removal frame that arrives in the
             // same read as other bytes is not reported.
             if (data.Equals(RemoveData))
@@ -137,6 +140,11 @@ namespace RalnoRa.PosDevices
             // Data that is neither the removal frame nor starts with PreAmble is dropped.
             if(data.StartsWith(PreAmble))
             {
+                if (!data.Contains(PostAmble))
+                {
+                    pending = data;
+                    return;
+                }
                 // Replace strips every occurrence, not just the ends; for PreAmble "K" and
                 // PostAmble "\r", "K1234\r" gives "1234".
                 string serial = data.Replace(PreAmble, "").Replace(PostAmble, "");
