@@ -378,21 +378,37 @@ namespace RalnoRa.PosDevices
                     }
                 }
 
-                // The queue file is closed only after Print returns, and it is then renamed with
-                // the printer id suffix, so a file without that suffix is one still being written.
+                // The queue file is renamed with the printer id suffix only after Print returns,
+                // so a file without that suffix is one not completed.
                 Print(openedFile);
                 if (_printToDb && GlobalVars.PrintQueueToFiles)
                 {
                     _printQueueFile.Close();
-                    // File.Move throws if the target name already exists, which can happen when
-                    // the same order and printer are printed twice.
-                    File.Move(_printQueueFileName, _printQueueFileName + "." + _printerOrder.PrinterId.ToString());
+                    // When the target name already exists, as when the same order and printer are
+                    // printed twice, the new lines are appended to it.
+                    string queueTargetName = _printQueueFileName + "." + _printerOrder.PrinterId.ToString();
+                    if (File.Exists(queueTargetName))
+                    {
+                        File.AppendAllText(queueTargetName, File.ReadAllText(_printQueueFileName));
+                        File.Delete(_printQueueFileName);
+                    }
+                    else
+                    {
+                        File.Move(_printQueueFileName, queueTargetName);
+                    }
                 }
 
             }
             catch (FileNotFoundException)
             {
                 throw new Exception(Language.Translate(44324));
+            }
+            finally
+            {
+                if (_printToDb && GlobalVars.PrintQueueToFiles && _printQueueFile != null)
+                {
+                    _printQueueFile.Dispose();
+                }
             }
         }
 
