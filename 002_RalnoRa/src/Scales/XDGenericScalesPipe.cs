@@ -19,6 +19,11 @@ namespace RalnoRa.Scales
 		public string SendMessage(string message)
 		{
 			string response = "";
+			if (Process.GetProcessesByName("RalnoRa.GenericScales").Length == 0)
+			{
+				return response;
+			}
+
 			Task.Run(async () => {
 				try
 				{
