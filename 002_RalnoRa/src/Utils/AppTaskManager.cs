@@ -69,6 +69,7 @@ namespace RalnoRa.Utils
 					{
 						_currentTask.Status = AppTaskStatus.Executed;
 						this._provider.Delete(_currentTask.TaskGuid.ToString());
+						this._tasks.Remove(_currentTask);
 						//se nel database non ci sono altre applicazioni che hanno preso il controllo della stessa task
 						//la rimuovo da tutti gli altri client
 						DataOperationsManager.OnDelete(_currentTask);
@@ -180,11 +181,12 @@ namespace RalnoRa.Utils
 						};
 
 						// The dialog and the action run on a single STA thread, which UI dialogs
-						// need; a new scheduler is created on every due task.
+						// need; a new scheduler is created on every due task and disposed when it ends.
 						this.sta = new StaTaskScheduler(1);
+						var scheduler = this.sta;
 
 						Task t1 = new Task(action);
-						t1.ContinueWith(completionAction);
+						t1.ContinueWith(completionAction).ContinueWith(c => scheduler.Dispose());
 						t1.Start(sta);
 					}
 				}
