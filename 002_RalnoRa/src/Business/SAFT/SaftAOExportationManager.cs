@@ -38,14 +38,14 @@ namespace RalnoRa.Business.SAFT
         }
 
         /// <summary>
-        /// Writes SAFT_AO_VENDAS_&lt;UTC time without zeros&gt;.xml in the export directory, the name
+        /// Writes SAFT_AO_VENDAS_&lt;UTC time&gt;.xml in the export directory, the name
         /// the scheduled export looks for. False when anything fails; the error is logged.
         /// </summary>
         public bool ExportSalesAuditFile()
         {
             try
             {
-                string fileName = "SAFT_AO_VENDAS_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss").Replace("0", "") + ".xml";
+                string fileName = "SAFT_AO_VENDAS_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss") + ".xml";
                 string path = Path.Combine(_directory ?? string.Empty, fileName);
 
                 var provider = new SaftDocumentProvider(_context);
