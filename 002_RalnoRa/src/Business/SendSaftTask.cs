@@ -102,15 +102,20 @@ namespace RalnoRa.Business
             {
                 if (_saftSettings.IsSendByEmailEnabled)
                 {
-                    response.Success = SendEmailSaft();
+                    response.Success &= SendEmailSaft();
                 }
                 
 
                 if (_saftSettings.IsCloudExportEnabled)
                 {
-                    response.Success = this.ExportSaftToTaltaNex().Result;
+                    response.Success &= this.ExportSaftToTaltaNex().Result;
                 }
 
+                return response;
+            }
+            catch (AggregateException ex)
+            {
+                response.AppendError(ex.InnerException != null ? ex.InnerException.Message : ex.Message);
                 return response;
             }
             catch (InvalidOperationException ex)
