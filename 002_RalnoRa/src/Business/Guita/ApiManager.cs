@@ -15,8 +15,8 @@ namespace RalnoRa.Business.Guita
     }
 
     /// <summary>
-    /// Holds the last response in a field and returns that same object, so a call can return the
-    /// previous call's result, with its error message overwritten, when it fails or is skipped.
+    /// Holds the last response in a field; each call starts a new one, so a call that fails or is
+    /// skipped returns an empty response, with only its error message set.
     /// </summary>
     public class ApiManager : IApiManager
     {
@@ -96,6 +96,7 @@ namespace RalnoRa.Business.Guita
 
         public async Task<LocationResponse> GenerateRefundPayment(GenerateRefund refundRequest)
         {
+            _locationData = new LocationResponse();
             try
             {
                 if (!string.IsNullOrEmpty(GetToken()))
@@ -172,6 +173,7 @@ namespace RalnoRa.Business.Guita
         /// </summary>
         public async Task<LocationResponse> TestGuitaConnection(string token)
         {
+            _locationData = new LocationResponse();
             try
             {
                 var headers = CreateHeaders(token);
