@@ -672,7 +672,7 @@ namespace RalnoRa.Business
                     var res = ex.Response as HttpWebResponse;
                     response.ResponseCode = (int)res.StatusCode;
                     response.Response = res.StatusDescription;
-
+                    res.Close();
                 }
                 response.ErrorDescription = ex.Message;
 
