@@ -132,7 +132,7 @@ namespace RalnoRa.Business.SMS
 
                         webRequest.BeginGetResponse(ResponseCallBack, requestState);
                         requestState.Done.WaitOne();
-                        response = JsonConvert.DeserializeObject<SmsCreditsResponse>(requestState.RequestData.ToString());
+                        response = JsonConvert.DeserializeObject<SmsCreditsResponse>(requestState.RequestData.ToString()) ?? response;
 
                         requestState.Response.Close();
                     }
@@ -188,7 +188,7 @@ namespace RalnoRa.Business.SMS
 
                         webRequest.BeginGetResponse(ResponseCallBack, requestState);
                         requestState.Done.WaitOne();
-                        response = JsonConvert.DeserializeObject<SmsGetMBRefsResponse>(requestState.RequestData.ToString());
+                        response = JsonConvert.DeserializeObject<SmsGetMBRefsResponse>(requestState.RequestData.ToString()) ?? response;
 
                         requestState.Response.Close();
                     }
@@ -297,7 +297,7 @@ namespace RalnoRa.Business.SMS
 
                         webRequest.BeginGetResponse(ResponseCallBack, requestState);
                         requestState.Done.WaitOne();
-                        response = JsonConvert.DeserializeObject<SmsSendResponse>(requestState.RequestData.ToString());
+                        response = JsonConvert.DeserializeObject<SmsSendResponse>(requestState.RequestData.ToString()) ?? response;
 
                         requestState.Response.Close();
                     }
@@ -350,7 +350,7 @@ namespace RalnoRa.Business.SMS
 
                 webRequest.BeginGetResponse(ResponseCallBack, requestState);
                 requestState.Done.WaitOne();
-                response = JsonConvert.DeserializeObject<SmsMBPaymentsResponse>(requestState.RequestData.ToString());
+                response = JsonConvert.DeserializeObject<SmsMBPaymentsResponse>(requestState.RequestData.ToString()) ?? response;
 
                 requestState.Response.Close();
             }
@@ -394,7 +394,7 @@ namespace RalnoRa.Business.SMS
 
                         webRequest.BeginGetResponse(ResponseCallBack, requestState);
                         requestState.Done.WaitOne();
-                        response = JsonConvert.DeserializeObject<SmsChangePasswordResponse>(requestState.RequestData.ToString());
+                        response = JsonConvert.DeserializeObject<SmsChangePasswordResponse>(requestState.RequestData.ToString()) ?? response;
 
                         requestState.Response.Close();
                     }
@@ -454,7 +454,7 @@ namespace RalnoRa.Business.SMS
 
                     webRequest.BeginGetResponse(ResponseCallBack, requestState);
                     requestState.Done.WaitOne();
-                    response = JsonConvert.DeserializeObject<SmsCreateAccountResponse>(requestState.RequestData.ToString());
+                    response = JsonConvert.DeserializeObject<SmsCreateAccountResponse>(requestState.RequestData.ToString()) ?? response;
 
                     requestState.Response.Close();
                 }
@@ -504,7 +504,7 @@ namespace RalnoRa.Business.SMS
 
                         webRequest.BeginGetResponse(ResponseCallBack, requestState);
                         requestState.Done.WaitOne();
-                        response = JsonConvert.DeserializeObject<SmsTransferCreditsResponse>(requestState.RequestData.ToString());
+                        response = JsonConvert.DeserializeObject<SmsTransferCreditsResponse>(requestState.RequestData.ToString()) ?? response;
 
                         requestState.Response.Close();
                     }
