@@ -58,7 +58,7 @@ namespace RalnoRa.BusinessAccountFlow.Operator
 
       // The cashier session is opened, or checked open, before posting; what that means depends on
       // which initiator was injected. Its response replaces the current one.
-      response = _cashierSessionInitiator.InitiateCashierSession(accountManualOperation.ToCashierAccountDestinationOpeningOperation());
+      response = _cashierSessionInitiator.InitiateCashierSession(accountManualOperation.ToCashierAccountDestinationOpeningOperation()) ?? response;
       if (response != null && !response.Success)
         return response;
 

@@ -168,7 +168,7 @@ namespace RalnoRa.BusinessAccountFlow.Operator
                 // different controls may be opened differently.
                 response = _cashierSessionInitiatorFactory
                     .Create(salesDocumentOperation.BusinessAccount.CashierControl)
-                    .InitiateCashierSession(salesDocumentOperation.ToCashierAccountDestinationOpeningOperation());
+                    .InitiateCashierSession(salesDocumentOperation.ToCashierAccountDestinationOpeningOperation()) ?? response;
 
                 if (response != null && !response.Success)
                 {
