@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using RalnoRa.Business;
 using RalnoRa.Entities.AirMenu;
@@ -19,7 +20,7 @@ namespace RalnoRa.Tests
         {
             const string response = @"{""orders"": {""12"": [{
                 ""title"": ""Mesa 12"", ""menuRelation"": ""family"", ""orderId"": 501, ""username"": ""ana"", ""firstName"": ""Ana"", ""lastName"": ""Silva"",
-                ""extraInfo"": [{""phone"": ""912000001"", ""address"": ""Rua A"", ""number"": ""7"", ""AM_PROVIDER_NAME"": ""Glovo"", ""AM_NOTE"": ""sem cebola""}],
+                ""extraInfo"": [{""phone"": ""912000001"", ""address"": ""Rua A"", ""number"": ""7"", ""AM_PROVIDER_NAME"": ""Glovo"", ""AM_NOTE"": ""sem cebola"", ""date"": ""2024-05-01"", ""time"": ""12:30""}],
                 ""childs"": [{""menuRelation"": ""complexItem"", ""plu"": ""M10"", ""title"": ""Menu almoco"", ""price"": 9.5, ""count"": 2,
                     ""childs"": [{""menuRelation"": ""item"", ""plu"": ""B1"", ""title"": ""Bolo"", ""price"": 0, ""childs"": []}]}]}]}}";
 
@@ -28,6 +29,7 @@ namespace RalnoRa.Tests
             Assert.Equal(new object[] { 501, "Delivery", 12 }, new object[] { order.OrderId, order.Table.Name, order.Table.Number });
             Assert.Equal(new object[] { "Ana Silva", "912000001", "Rua A", 7, "sem cebola", "Glovo" },
                 new object[] { order.ExtraInfo.Name, order.ExtraInfo.MobilePhone1, order.ExtraInfo.Address, order.ExtraInfo.DoorNumber, order.ExtraInfo.Obs, order.ExtraInfo.AM_PROVIDER_NAME });
+            Assert.Equal(new DateTime(2024, 5, 1, 12, 30, 0), order.ExtraInfo.DeliveryDate);
             var menu = (AmMenu)order.Table.AmFamilyList.Single().Childs.Single();
             var item = (AmItem)menu.Childs.Single();
             Assert.Equal(new[] { "Menu almoco 2", "Bolo 2" }, new[] { menu.Title + " " + menu.Count, item.Title + " " + item.Count });

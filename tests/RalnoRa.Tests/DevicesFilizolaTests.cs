@@ -32,6 +32,7 @@ namespace RalnoRa.Tests
             var provider = new ItemProvider(_db);
             Assert.True(provider.Save(new ItemBE { KeyId = key.ToString(), Description = word + " banana da Madeira ao quilo", ItemType = 1, RetailPrice1 = 12.5m }, true));
             Assert.True(provider.Save(new ItemBE { KeyId = (key + 1).ToString(), Description = word + " pao", ItemType = 0, RetailPrice1 = 0.35m }, true));
+            Assert.True(provider.Save(new ItemBE { KeyId = (key + 2).ToString(), Description = "M" + key + " ma\u00e7\u00e3", ItemType = 0, RetailPrice1 = 1m }, true));
             Assert.True(provider.Save(new ItemBE { KeyId = "9042", Description = word + " reserved", RetailPrice1 = 1m }, true));
             Assert.True(provider.Save(new ItemBE { KeyId = word, Description = word + " not numeric", RetailPrice1 = 1m }, true));
             GlobalVars.LoadListItems();
@@ -45,6 +46,8 @@ namespace RalnoRa.Tests
                     (key + 1).ToString("000000") + "U" + (word + " pao").PadRight(22) + "0000035" },
                     text.Split(new[] { "\r\n" }, StringSplitOptions.None).Where(line => line.Contains(word)));
                 Assert.EndsWith("\r\n", text);
+                // one byte a character, no byte-order mark: the record keeps its width
+                Assert.Contains((key + 2).ToString("000000") + "U" + ("M" + key + " ma\u00e7\u00e3").PadRight(22) + "0000100\r\n", System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(file)));
             }
             finally
             {
