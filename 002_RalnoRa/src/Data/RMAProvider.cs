@@ -443,8 +443,7 @@ namespace RalnoRa.Data
                 // above "10". On an empty table MAX is NULL and the first number is 1.
                 string sql = " Select ifnull(Max(" + DbUtil.CastToInt(_currentDb.DbType, "RmaId", 0) + ") + 1, 1) as Counter From rma;";
 
-                // This reads from the current global database, not from _currentDb.
-                return Db.CurrentDatabase.GetDataRow(sql)[0].ToString();
+                return _currentDb.GetDataRow(sql)[0].ToString();
             }
             catch (Exception)
             {
