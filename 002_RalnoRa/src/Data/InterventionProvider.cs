@@ -477,7 +477,7 @@ namespace RalnoRa.Data
 
             // A null table is turned into an exception here, while an empty table returns an empty
             // collection.
-            DataTable dataTable = Db.CurrentDatabase.GetDataTable(sqlQuery, parameters);
+            DataTable dataTable = _currentDb.GetDataTable(sqlQuery, parameters);
 
             if (dataTable != null)
             {
@@ -903,7 +903,7 @@ namespace RalnoRa.Data
                 string sqlQuery = GetSelect() + " WHERE Guid = @p_guid; " + GetDetailSelect();
 
                 // Get data
-                DataSet ds = Db.CurrentDatabase.GetDataSet(sqlQuery, parameters);
+                DataSet ds = _currentDb.GetDataSet(sqlQuery, parameters);
                 if (ds != null
                     && ds.Tables.Count > 0
                     && ds.Tables[0] != null
@@ -1430,8 +1430,8 @@ namespace RalnoRa.Data
                       from interventionhourslog
                       where ClosureTime IS NOT NULL and interventionGuid = @p_interventionGuid
                     ) as secondsdiffs ;";
-                parameters[0] = Db.CurrentDatabase.CreateParameter("@p_interventionGuid", InterventionGuid);
-                DataRow dr = Db.CurrentDatabase.GetDataRow(queryInterventions, parameters);
+                parameters[0] = _currentDb.CreateParameter("@p_interventionGuid", InterventionGuid);
+                DataRow dr = _currentDb.GetDataRow(queryInterventions, parameters);
                 if (dr != null && !dr.IsNull("TimeDiff"))
                 {
                     // On any error the method logs and returns a zero TimeSpan.
