@@ -163,9 +163,9 @@ namespace RalnoRa.Data
         private void Insert(UserGroupBE userGroup)
 	    {
             IDbDataParameter[] parameters = new IDbDataParameter[1];
-            // The new id is read back as the highest id in the table within the same transaction,
-            // so the permission rows and extended data below are tied to that value.
-            string commandText = @"Insert into UsersGroups (Description) values (@p_description); select max(id) from UsersGroups;";
+            // The new id is read back as this connection's last insert id, so the permission rows
+            // and extended data below are tied to that value.
+            string commandText = @"Insert into UsersGroups (Description) values (@p_description); select last_insert_id();";
             try
             {
                 parameters[0] = _currentDb.CreateParameter("@p_description", userGroup.Description);
