@@ -152,6 +152,7 @@ namespace RalnoRa.Tests
 
             Assert.Equal(new[] { "Mine", "Public" }, provider.GetEntityListByType(typeof(BankAccount), 7, 0).Select(d => d.Caption).ToArray());
             Assert.Equal(new[] { "Public" }, provider.GetEntityListByType(typeof(BankAccount), 9, 0).Select(d => d.Caption).ToArray());
+            Assert.Equal(new[] { "Public" }, provider.GetEntityList(typeof(BankAccount), "E7", 9, 0).Select(d => d.Caption).ToArray());
             var stored = provider.Get(mine.FolderIdentifier);
             stored.Caption = "Renamed";
             Assert.True(provider.Save(stored, false));

@@ -116,6 +116,7 @@ namespace RalnoRa.Tests
                 second.WeekDaysAvailability = WeekDay.Monday;
                 provider.Save(second, false);
                 var stored = provider.Get(second.Id.ToString());
+                Assert.Equal(second.Id, stored.Id);
                 Assert.Equal(0, stored.Order);
                 Assert.Equal(WeekDay.Monday, stored.WeekDaysAvailability);
                 Assert.Equal("2nd", provider.GetAll()[0].Description);

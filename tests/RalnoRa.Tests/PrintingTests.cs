@@ -93,6 +93,7 @@ namespace RalnoRa.Tests
             Assert.Contains("printNormal|1|1|2,000 X 12,30 = 24,60", slip);
             Assert.Contains("printNormal|1|1|3,000 X 12,30 = 36,90", slip);
             Assert.Contains("printNormal|1|1|Total 61,50", slip);
+            Assert.Equal("endNonFiscal|1", slip[slip.Length - 1]);
         }
     }
 }

@@ -51,6 +51,9 @@ namespace RalnoRa.Tests
                     Assert.True(other.UpdateCloudSyncStamp(pending, pending.Values[0], _db));
                     Assert.Equal(pending.Values.Count - 1, new CloudSyncTableConfigManager(other).Fill().Values.Count);
                 }
+                // a document currency is read again by its Id when it alone is synced
+                var currency = new DocumentCurrencyBE { Id = Convert.ToInt32(_db.ExecuteScalarCommand("select min(Id) from XConfigCurrency;")) };
+                Assert.Single(new CloudSyncTableConfigManager(new DocumentCurrencyCloudTableConfigProvider()).FillSingleEntity(currency).Values);
                 // a setting changed after it was sent is sent again (the stamps hold whole seconds)
                 System.Threading.Thread.Sleep(1000);
                 Assert.True(new ConfigProvider(_db).Save(new XConfigMisc { DeductibleTax = 1 }, false));
