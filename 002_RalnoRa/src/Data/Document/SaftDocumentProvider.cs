@@ -117,7 +117,7 @@ FROM
     documentsheaders AS dest ON dest.Guid = refs.DestinationDocumentGuid
 WHERE
     refs.relationType = @relationType
-        AND DATE(dest.CreationDate) BETWEEN @startDate AND @enddate;";
+        AND DATE(dest.CreationDate) BETWEEN DATE(@startDate) AND DATE(@enddate);";
             DbParameter[] prms = new DbParameter[] {
                 _currentDb.CreateParameter("@startDate", startDate),
                 _currentDb.CreateParameter("@enddate", endDate),
