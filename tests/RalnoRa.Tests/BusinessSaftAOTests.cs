@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using RalnoRa.Business;
+using RalnoRa.Business.SAFT;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Xunit;
@@ -47,6 +48,36 @@ namespace RalnoRa.Tests
                 Assert.Equal("B1", invoice.Element(Ns + "Line").Element(Ns + "ProductCode").Value);
                 Assert.Equal("2", invoice.Element(Ns + "Line").Element(Ns + "Quantity").Value);
                 Assert.Equal("24.60", invoice.Element(Ns + "DocumentTotals").Element(Ns + "GrossTotal").Value);
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
+        public void ALineFromALineAndFromAWholeDocumentListsBothOrderReferences()
+        {
+            var sales = new[] { NewSale(1), NewSale(2), NewSale(3) };
+            foreach (var sale in sales)
+                Assert.True(sale.Save());
+            Func<int, string> lineOf = i => _db.GetDataRow("select Guid from documentsbodys where DocumentGuid = @p_guid;", _db.CreateParameter("@p_guid", sales[i].CurrentDocument.Guid.ToString()))[0].ToString();
+            // the third sale's line comes from the first sale's line and from the second sale as a whole (no date of its own)
+            for (int i = 0; i < 2; i++)
+                _db.ExecuteCommand("insert into documentsreferences (DestinationBodyGuid, DestinationDocumentGuid, OriginBodyGuid, OriginDocumentGuid, RelationType) values (@p_line, @p_doc, @p_originLine, @p_origin, @p_type);",
+                    _db.CreateParameter("@p_line", lineOf(2)), _db.CreateParameter("@p_doc", sales[2].CurrentDocument.Guid.ToString()), _db.CreateParameter("@p_originLine", i == 0 ? lineOf(0) : null),
+                    _db.CreateParameter("@p_origin", sales[i].CurrentDocument.Guid.ToString()), _db.CreateParameter("@p_type", (int)DocumentRelationType.ReferenceOrigin));
+            string directory = Path.Combine(Path.GetTempPath(), "saftao_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            try
+            {
+                Assert.True(new SaftAOExportationManager(DateTime.Today, DateTime.Today, directory, "999999990").ExportSalesAuditFile());
+
+                var file = XDocument.Load(Directory.GetFiles(directory, "SAFT_AO_VENDAS_*.xml").Single());
+                var invoices = file.Root.Element(Ns + "SourceDocuments").Element(Ns + "SalesInvoices");
+                var line = invoices.Elements(Ns + "Invoice").Single(x => x.Element(Ns + "Line").Element(Ns + "Quantity").Value == "3").Element(Ns + "Line");
+                Assert.Equal(sales.Take(2).Select(x => x.CurrentDocument).Select(d => d.DocumentKeyId + " " + d.SerieId + "/" + d.Number),
+                    line.Elements(Ns + "OrderReferences").Select(x => x.Element(Ns + "OriginatingON").Value).OrderBy(x => x));
             }
             finally
             {

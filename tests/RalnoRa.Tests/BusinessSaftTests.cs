@@ -55,6 +55,40 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ALineFromALineAndFromAWholeDocumentListsBothOrderReferences()
+        {
+            var sales = new[] { NewSale(1), NewSale(2), NewSale(3) };
+            foreach (var sale in sales)
+                Assert.True(sale.Save());
+            var db = RalnoRa.Data.Db.CurrentDatabase;
+            Func<int, string> lineOf = i => db.GetDataRow("select Guid from documentsbodys where DocumentGuid = @p_guid;", db.CreateParameter("@p_guid", sales[i].CurrentDocument.Guid.ToString()))[0].ToString();
+            // the third sale's line comes from the first sale's line and from the second sale as a whole (no date of its own)
+            for (int i = 0; i < 2; i++)
+                db.ExecuteCommand("insert into documentsreferences (DestinationBodyGuid, DestinationDocumentGuid, OriginBodyGuid, OriginDocumentGuid, RelationType) values (@p_line, @p_doc, @p_originLine, @p_origin, @p_type);",
+                    db.CreateParameter("@p_line", lineOf(2)), db.CreateParameter("@p_doc", sales[2].CurrentDocument.Guid.ToString()), db.CreateParameter("@p_originLine", i == 0 ? lineOf(0) : null),
+                    db.CreateParameter("@p_origin", sales[i].CurrentDocument.Guid.ToString()), db.CreateParameter("@p_type", (int)RalnoRa.Entities.DocumentRelationType.ReferenceOrigin));
+            var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            string directory = Path.Combine(Path.GetTempPath(), "saft_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            try
+            {
+                var manager = new SaftExportationManager(false, SaftPTVersion.Version_1_04, false, null,
+                    month, month.AddMonths(1).AddDays(-1), directory, "999999990");
+                var messages = new List<string>();
+                Assert.True(manager.Export("0000", "saft.xml", messages, false), string.Join("\n", messages));
+
+                var invoices = XDocument.Load(Path.Combine(directory, "saft.xml")).Root.Element(Ns + "SourceDocuments").Element(Ns + "SalesInvoices");
+                var line = invoices.Elements(Ns + "Invoice").Single(x => x.Element(Ns + "Line").Element(Ns + "Quantity").Value == "3").Element(Ns + "Line");
+                Assert.Equal(sales.Take(2).Select(x => x.CurrentDocument).Select(d => d.DocumentKeyId + " " + d.SerieId + "/" + d.Number),
+                    line.Elements(Ns + "OrderReferences").Select(x => x.Element(Ns + "OriginatingON").Value).OrderBy(x => x));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
         public void ValidationListsAHeaderWithoutLines()
         {
             var db = RalnoRa.Data.Db.CurrentDatabase;
