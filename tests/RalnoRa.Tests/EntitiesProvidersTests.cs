@@ -143,6 +143,25 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void SuppliersContactReadAndSavedAgainStaysASuppliersContact()
+        {
+            var provider = new EntityContactsProvider(_db);
+            int id = provider.Save(new EntityContactsBE { EntityKeyId = "F7", Name = "Eva", EntityType = EntityContactType.Supplier, PicturePath = "eva.png", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true);
+
+            var listed = Assert.Single(provider.GetEntityContactsByEntityKeyId("F7"));
+            listed.Name = "Eva M.";
+            provider.Save(listed, false);
+            var read = provider.Get(id);
+            read.Email1 = "eva@x.pt";
+            provider.Save(read, false);
+
+            var stored = Assert.Single(provider.GetAllEntityContactsByEntityType(EntityContactType.Supplier), c => c.Id == id);
+            Assert.Equal("Eva M.", stored.Name);
+            Assert.Equal("eva@x.pt", stored.Email1);
+            Assert.Equal("eva.png", provider.Get(id).PicturePath);
+        }
+
+        [Fact]
         public void EquipmentProviderNumbersAndReadsOnTheDatabaseItWasGiven()
         {
             string other = "t_eq_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;
