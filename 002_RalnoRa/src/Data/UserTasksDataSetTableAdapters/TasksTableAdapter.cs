@@ -240,6 +240,7 @@ namespace RalnoRa.Data.UserTasksDataSetTableAdapters {
         }
         
         private void OpenConnection() {
+            this.InitConnection();
             if ((this._connection != null)) {                
                 if ((this._connection.State == System.Data.ConnectionState.Closed))
                     this._connection.Open();
