@@ -64,6 +64,21 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ACommitAfterAnInnerRollbackLeavesTheNextTransactionAtomic()
+        {
+            DbUniversal db = Open();
+            db.StartTransaction();
+            db.StartTransaction();
+            db.RollbackTransaction();
+            db.CommitTransaction();
+
+            db.StartTransaction();
+            db.ExecuteCommand("insert into Items (Id) values (3);");
+            db.RollbackTransaction();
+            Assert.Equal(0L, Convert.ToInt64(db.ExecuteScalarCommand("select count(*) from Items;")));
+        }
+
+        [Fact]
         public void AnswersTableAndIndexExists()
         {
             DbUniversal db = Open();
