@@ -113,5 +113,18 @@ namespace RalnoRa.Tests
                 GlobalVars.GlobalDictionaryEmailConfiguration = new Dictionary<Guid, EmailConfiguration>();
             }
         }
+
+        [Fact]
+        public void ConfigurationReadAndSavedBackKeepsItsManualInvoiceCounterAndOnlineStock()
+        {
+            var provider = new XConfigProvider(_db);
+            _db.ExecuteCommand("update XConfig set ManualInvoiceCounter = '12', OnlineStock = 0 where Id = 1;");
+            Assert.True(provider.Save(provider.Get(1), false));
+
+            XConfigBE read = provider.Get(1);
+            Assert.Equal(12, read.ManualInvoiceCounter);
+            Assert.False(read.OnlineStock);
+            Assert.Equal("12", _db.ExecuteScalarCommand("select ManualInvoiceCounter from XConfig where Id = 1;").ToString());
+        }
     }
 }
