@@ -79,6 +79,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void TheNumberOfADocumentWithoutLinesYetIsInUse()
+        {
+            DbUniversal db = Open();
+            db.ExecuteCommand("create table DocumentsHeaders (DocumentTypeId integer, SerieId integer, Number integer); create table DocumentsBodys (DocumentTypeId integer, SerieId integer, Number integer); insert into DocumentsHeaders values (1, 2, 3);");
+            var sqlite = (SqliteDA)db.Connection();
+            Assert.True(sqlite.DocumentAlreadyExistsInDatabase(1, 2, 3, "DocumentsHeaders"));
+            Assert.False(sqlite.DocumentAlreadyExistsInDatabase(1, 2, 4, "DocumentsHeaders"));
+        }
+
+        [Fact]
         public void AnswersTableAndIndexExists()
         {
             DbUniversal db = Open();
