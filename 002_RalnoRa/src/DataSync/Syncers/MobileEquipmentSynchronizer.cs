@@ -37,12 +37,12 @@ namespace RalnoRa.DataSync.Syncers
                 }
                 );
 
-                // Forces the lazy projection here, so mapping errors are caught below.
+                // Forces the lazy projection here, so mapping errors are thrown inside the try.
                 return new List<MobileEquipment>(items).ToList();
             }
             catch (Exception)
             {
-                return new List<MobileEquipment>();
+                throw;
             }
         }
 

@@ -49,7 +49,7 @@ namespace RalnoRa.DataSync.Syncers
             }
             catch (Exception)
             {
-                return new List<MobileIntervention>();
+                throw;
             }
         }
 
@@ -86,7 +86,7 @@ namespace RalnoRa.DataSync.Syncers
             }
             catch (Exception)
             {
-                return new List<MobileIntervention>();
+                throw;
             }
         }
 
