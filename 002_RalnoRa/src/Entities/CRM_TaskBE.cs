@@ -12,7 +12,7 @@ namespace RalnoRa.Entities
 
         public CRM_TaskBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         #region properties
@@ -50,12 +50,21 @@ namespace RalnoRa.Entities
         /// </returns>
         public bool HasChanges()
         {
-            // Only as reliable as GetHashCode; with the default object hash, property edits alone
-            // do not change the result.
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] { _id, _name })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
     }
 }

@@ -28,7 +28,7 @@ namespace RalnoRa.Entities
             CurrencyList = new List<DocumentCurrencyBE>();
             // Captured after the constructor has set SyncStamp and CurrencyList, so HasChanges
             // compares against this state.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         private int _id;
@@ -557,15 +557,31 @@ namespace RalnoRa.Entities
         }
 
         /// <summary>
-        /// Relies on GetHashCode. Unless a type overrides it, object.GetHashCode is identity-based
-        /// and does not change when properties are set.
+        /// Compares a hash of the field values with the one taken in the constructor.
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] {
+                    LicenseCompanyName, LicenseAdress, LicensePostalCode, LicenseCity, LicenseCountry,
+                    LicenseVat, _id, _customerKeyId, _customerName, _registerDate, _expirationDate, _serieId,
+                    _docNumber, _internalNumber, _description, _total, _type, _currencyId, _documentTypeId,
+                    _currencyRate, _itemkeyId, _quantity, _retailPrice, _terminalId, _userId, _syncStamp,
+                    _movementType, MovementDebt, MovementCredit, BalanceDebt, BalanceCredit, TotalMovementDebt,
+                    TotalMovementCredit, TotalBalanceDebt, TotalBalanceCredit, CurrencyList, DiscountValue })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
 
     }

@@ -17,8 +17,7 @@ namespace RalnoRa.Entities
         #region Members
 
         /// <summary>
-        /// Taken from the default hash, which stays the same when fields change, so HasChanges
-        /// cannot detect edits unless GetHashCode is overridden.
+        /// Hash of the field values taken at construction, compared by HasChanges.
         /// </summary>
         private int _initialHashCode;
         private string _guid;
@@ -37,7 +36,7 @@ namespace RalnoRa.Entities
         /// </summary>
         public FilterAndViewSettings()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         #region Public Methods
@@ -95,11 +94,24 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
 
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] {
+                    _guid, _description, _userId, _typeName, _permissionType, _filterAndViewData, _assetsType,
+                    _saveId })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace RalnoRa.Entities
         {
             // Only the parameterless constructor records the starting hash; the other leaves it at
             // zero.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         public int Id
@@ -55,15 +55,25 @@ namespace RalnoRa.Entities
         }
 
         /// <summary>
-        /// Compares the hash taken at construction with the current one; with the default object
-        /// hash this tracks identity, not field values.
+        /// Compares the hash of the field values taken at construction with the current one.
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] { _id, _description })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
     }
 }

@@ -121,7 +121,7 @@ namespace RalnoRa.Entities
         /// against it.
         /// </summary>
         public LoadUnloadPlaceBE() {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
             _syncStamp = DateTime.Now;
         }
         #endregion
@@ -140,11 +140,24 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
             {
                 return true;
             }
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] {
+                    _id, _description, _city, _postalCode, _country, _warehouseId, _latitude,
+                    _longitude })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace RalnoRa.Entities
         #region Constructors
         public LockedCardsBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
         #endregion
 
@@ -84,11 +84,22 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
             {
                 return true;
             }
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] { _id, _keyId, _description, _lockedDate })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
         #endregion
     }

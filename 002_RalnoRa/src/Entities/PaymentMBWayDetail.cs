@@ -23,7 +23,7 @@ namespace RalnoRa.Entities
         public PaymentMBWayDetail()
         {
             // Baseline hash for HasChanges, taken before any property is set.
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
             _businessAccountId = 0;
         }
 
@@ -77,9 +77,22 @@ namespace RalnoRa.Entities
 
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] {
+                    Guid, Type, Number, SerieId, DocumentTypeId, PaymentTypeId, PaymentMechanism,
+                    TransactionId, DocumentGuid, Date, PhoneNumber, Amount, BusinessAccountId })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
     }
 

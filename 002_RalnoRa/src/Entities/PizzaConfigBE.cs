@@ -32,7 +32,7 @@ namespace RalnoRa.Entities
 
         public PizzaConfigBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
        
@@ -154,15 +154,29 @@ namespace RalnoRa.Entities
         }
 
         /// <summary>
-        /// The hash is taken in the constructor; with the default object hash this compares
-        /// identity, not field values.
+        /// The hash of the field values is taken in the constructor.
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] {
+                    _id, _itemKeyId, _numberItems, _minimumPrice, _maximumItems, _sellingRules, _payBorder,
+                    _numberFreeItems, _free, _isTablet, _tabletTerminals, _closeAfterFlavor,
+                    _numberFreeIngredients, _groupIdForObservations, _pvpForObservations, _changeDescription,
+                    _listConfigItems })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
 
     }

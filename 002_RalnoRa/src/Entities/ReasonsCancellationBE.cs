@@ -32,7 +32,7 @@ namespace RalnoRa.Entities
         /// </summary>
         public ReasonsCancellationBE()
         {
-            _initialHashCode = GetHashCode();
+            _initialHashCode = ComputeStateHash();
         }
 
         /// <summary>
@@ -91,10 +91,21 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool HasChanges()
         {
-            if (_initialHashCode != GetHashCode())
+            if (_initialHashCode != ComputeStateHash())
                 return true;
             else
                 return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] { _id, _description })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
 
         #endregion

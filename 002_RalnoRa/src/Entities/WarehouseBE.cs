@@ -31,7 +31,7 @@ namespace RalnoRa.Entities
         {
             // This snapshot is the baseline for HasChanges. It is taken once, before any property
             // setter runs, so values assigned after construction count as changes.
-            this._initialHashCode = this.GetHashCode();
+            this._initialHashCode = this.ComputeStateHash();
         }
 
         [BrowsableFlags(BrowsableFlagTypes.InLists | BrowsableFlagTypes.InQuicksearches)]
@@ -119,12 +119,25 @@ namespace RalnoRa.Entities
             return (WarehouseBE)MemberwiseClone();
         }
 
-        // True only when the current GetHashCode differs from the value captured in the
+        // True only when the current hash of the fields differs from the value captured in the
         // constructor. Any change that leaves the hash equal reads as unchanged.
         public bool HasChanges()
         {
-            if (this._initialHashCode != this.GetHashCode()) return true;
+            if (this._initialHashCode != this.ComputeStateHash()) return true;
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in new object[] {
+                    _id, _description, _allowWarningMinStock, _allowNegativeStock, _showNegativeStockWarning,
+                    _autoFillBatches })
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
         }
     }
 }

@@ -18,7 +18,7 @@ namespace RalnoRa.Entities
     {
       // Taken after the base constructor and before any property is set, so values assigned
       // afterwards, including through an object initializer, count as changes.
-      this._initialHashCode = GetHashCode();
+      this._initialHashCode = ComputeStateHash();
     }
 
     // Baseline for HasChanges; set once in the constructor.
@@ -115,13 +115,23 @@ namespace RalnoRa.Entities
     /// </summary>
     public bool HasChanges()
     {
-      // Relies on GetHashCode reflecting the current field values. A hash that ignores them
-      // reports no change, and two different states with equal hashes also read as unchanged.
-      if (this._initialHashCode != this.GetHashCode())
+      // Two different states with equal hashes read as unchanged.
+      if (this._initialHashCode != this.ComputeStateHash())
       {
         return true;
       }
       return false;
+    }
+
+    private int ComputeStateHash()
+    {
+      unchecked
+      {
+        int hash = 17;
+        foreach (object value in new object[] { _id, _keyId, _shortDescription, _description, _countryBarCodePrefix })
+          hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+        return hash;
+      }
     }
 
 
