@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using RalnoRa.Data;
+using RalnoRa.DataSync.Syncers;
 using RalnoRa.Entities;
 using RalnoRa.Entities.CommonStructures;
 using RalnoRa.Utils;
@@ -97,6 +98,15 @@ namespace RalnoRa.Tests
             Assert.Equal(intervention.OpeningTime.AddMinutes(90), Assert.Single(read.HoursLog).ClosureTime);
             Assert.Equal(TimeSpan.FromMinutes(90), provider.InterventionHoursTotal(intervention.Guid));
             Assert.Contains(provider.GetAll(), i => i.Guid == intervention.Guid && i.Id == id);
+        }
+
+        [Fact]
+        public void AnOrderWithoutAResponsibleUserIsStillSentToTheHandheld()
+        {
+            var order = NewOrder(6, "Handheld");
+            Assert.True(new ServiceOrderProvider(_db).Save(order, true));
+            var sent = new MobileServiceOrderSynchronizer().GetList(1).Cast<MobileServiceOrder>();
+            Assert.Contains(sent, o => o.Guid == order.Guid.ToString() && o.UserResponsibleId == 0);
         }
 
         [Fact]
