@@ -49,7 +49,8 @@ namespace Stubs.CheckoutScale
             Send(_removeData);
         }
 
-        private void Send(string frame)
+        // Sends the bytes as they are, e.g. part of a frame, as a reader does when a frame comes in pieces.
+        public void Send(string frame)
         {
             // The master end reads the terminal's settings; c_lflag is the fourth 32-bit field.
             var termios = new byte[64];

@@ -50,6 +50,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AKeyWhoseFrameArrivesInTwoPiecesIsReadWhole()
+        {
+            _key.StartListening();
+            _reader.Send("K0000183A");
+            System.Threading.Thread.Sleep(300);
+            _reader.Send("5C2E01\r");
+            Assert.Equal("inserted 0000183A5C2E01", Next());
+        }
+
+        [Fact]
         public void TheReaderIsNotListenedToWithoutItsRemovalFrame()
         {
             var key = new DallasKey(_reader.PortName, "K", "\r", "", DallasKeyRemovalAction.NoAction);
