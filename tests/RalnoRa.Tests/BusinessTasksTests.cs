@@ -60,6 +60,26 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void DueTaskThatAnotherClientRanLeavesTheQueue()
+        {
+            var task = new UpdatePricesTask { TaskGuid = Guid.NewGuid(), Description = "prices run elsewhere", ExecutionDate = DateTime.Now, Status = AppTaskStatus.Executed };
+            new AppTaskProvider(Db.CurrentDatabase).Save(task, true);
+            var manager = new AppTaskManager { Tasks = new AppTaskProvider(Db.CurrentDatabase).GetAll().FindAll(t => t != null && t.TaskGuid == task.TaskGuid) };
+            manager.Start();
+            try
+            {
+                // the first tick comes after 30 seconds; the task must not stay at the head, where it would hold back every later one
+                for (int i = 0; i < 450 && manager.Tasks.Count > 0; i++)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                manager.Stop();
+            }
+            Assert.Empty(manager.Tasks);
+        }
+
+        [Fact]
         public void StoredRecurrentBackupTaskRunsOncePerOccurrence()
         {
             // the task schedulers the start hands ScheduledTaskProvider through MEF
