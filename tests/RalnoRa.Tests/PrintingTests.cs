@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Utils;
@@ -57,6 +58,27 @@ namespace RalnoRa.Tests
             Assert.False(File.Exists(Path.Combine(_dir, "lp2")));
         }
     
+        [Fact]
+        public void AnOrderPrintedTwiceToTheQueueFilesKeepsBothPrintsInItsPrintersFile()
+        {
+            string layout = Path.Combine(_dir, "order.dok"), server = Constant.PathServerDatabase;
+            File.WriteAllText(layout, "ORDER 7");
+            Constant.PathServerDatabase = _dir + Path.DirectorySeparatorChar;
+            GlobalVars.PrintQueueToFiles = true;
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                    using (var printer = new RalnoRa.CupponPrinting.CupponPrinter(new XConfigDocumentsPrintersBE { DriverId = 2, PrinterId = 3, Port = Path.Combine(_dir, "lp3") }) { PrintToDb = true })
+                        printer.PrintFromFile(layout, false, null, null);
+            }
+            finally
+            {
+                GlobalVars.PrintQueueToFiles = false;
+                Constant.PathServerDatabase = server;
+            }
+            Assert.Equal(2, File.ReadAllLines(Assert.Single(Directory.GetFiles(_dir, "*.3"))).Count(l => l.Contains("ORDER 7")));
+        }
+
         [Fact]
         public void FiscalReceiptIsACommandFileInTheFolderThePrinterSoftwareReads()
         {
