@@ -66,12 +66,18 @@ namespace Stubs.CheckoutScale
                 {
                     if (buffer[i] == 0x05)
                     {
-                        byte[] frame = Encoding.ASCII.GetBytes("\u0002S   " + ((long)(Weight * 1000)).ToString("00000000") + "\u0003\r");
+                        byte[] frame = Encoding.ASCII.GetBytes(Frame());
                         write(_master, frame, frame.Length);
                     }
                 }
             }
             close(_master);
+        }
+
+        // The DibaG frame; a scale of another kind that is asked the same way answers with its own.
+        protected virtual string Frame()
+        {
+            return "\u0002S   " + ((long)(Weight * 1000)).ToString("00000000") + "\u0003\r";
         }
 
         public void Dispose()

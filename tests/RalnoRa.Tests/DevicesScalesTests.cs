@@ -106,8 +106,8 @@ namespace RalnoRa.Tests
     }
 
     /// <summary>
-    /// A checkout scale on the terminal's trade balance port (WeighingScaleManager, scale type 5: DibaG), the port being
-    /// the pseudo-terminal of the checkout scale stand-in (stubs/CheckoutScale).
+    /// A checkout scale on the terminal's trade balance port (WeighingScaleManager, scale type 5: DibaG; 25: Filizola), the
+    /// port being the pseudo-terminal of the checkout scale stand-in (stubs/CheckoutScale).
     /// </summary>
     [Collection("IniFile")]
     public class DevicesScalesCheckoutTests : IDisposable
@@ -133,6 +133,16 @@ namespace RalnoRa.Tests
             Assert.Equal("001.250", new WeighingScaleManager().ReadWeight(5, 3));
             _scale.Weight = 12.345m;
             Assert.Equal("012.345", new WeighingScaleManager().ReadWeight(5, 3));
+        }
+
+        [Fact]
+        public void AFilizolaScaleGivesTheWeightLessTheTare()
+        {
+            using (var scale = new FilizolaScale(1.25m, 0.25m))
+            {
+                IniFile.TerminalConfiguration = new TerminalBE { TradeBalancePort = scale.PortName };
+                Assert.Equal("0001000", new WeighingScaleManager().ReadWeight(25, 1));
+            }
         }
     }
 }
