@@ -849,14 +849,11 @@ namespace RalnoRa.Data
 						}
 						if (!myReader.IsDBNull(myReader.GetOrdinal("TaxInclude")))
 						{
-							// This parses the text form with Convert.ToBoolean, which accepts only
-							// "True" or "False" in any case. A numeric value such as "1" throws,
-							// and the whole load then returns null.
-							be.TaxInclude = Convert.ToBoolean(myReader["TaxInclude"].ToString());
+							be.TaxInclude = DbUtil.GetBoolean(_currentDb.DbType, myReader["TaxInclude"]);
 						}
 						if (!myReader.IsDBNull(myReader.GetOrdinal("IsFavorite")))
 						{
-							be.IsFavorite = Convert.ToBoolean(myReader["IsFavorite"].ToString());
+							be.IsFavorite = DbUtil.GetBoolean(_currentDb.DbType, myReader["IsFavorite"]);
 						}
 						// ItemType 19 gets its contract details the same way as composite details:
 						// one extra load for each item while the reader is open.
