@@ -104,6 +104,7 @@ namespace RalnoRa.Tests
             Assert.True(stored.IsPeriodic);
             Assert.Equal(new DateTime(2026, 2, 8), stored.NextMovementDate);
             Assert.Equal("Rent", Assert.Single(provider.GetFixedExpensesAndRevenuesPendingByDate(new DateTime(2026, 12, 31))).Name);
+            Assert.Empty(provider.GetFixedExpensesAndRevenuesPendingByDate(new DateTime(2026, 1, 31)));   // not due yet
             Assert.Equal(2, provider.GetFixedExpensesAndRevenuesPendingByDate(3).Count);
             Assert.True(provider.Delete(stored));
             Assert.Null(provider.Get(rent.Id));
