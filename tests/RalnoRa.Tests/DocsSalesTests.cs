@@ -194,6 +194,32 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AReferenceNamesItsOriginAndItsDestinationDocument()
+        {
+            var origin = NewSale(2);
+            Assert.True(origin.Save());
+            var destination = NewSale(2);
+            Assert.True(destination.Save());
+            var o = origin.CurrentDocument;
+            var d = destination.CurrentDocument;
+            new DocumentReferenceProvider(_db).Save(new DocumentReferenceBE { OriginDocumentGuid = o.Guid, OriginBodyGuid = o.Details[0].Guid, Quantity = 2m,
+                DestinationDocumentGuid = d.Guid, DestinationBodyGuid = d.Details[0].Guid, RelationType = DocumentRelationType.Conversion });
+
+            var link = Assert.Single(((MySqlDA)_db.Connection()).DocumentReferenceSelect(o.Guid, DocumentRelationType.Unknown));
+            Assert.Equal(new[] { o.Number, d.Number }, new[] { link.OriginDocIdentifier.Number, link.DestinationDocIdentifier.Number });
+        }
+
+        [Fact]
+        public void ABankDetailKeepsItsPaymentTypeWhenReadBack()
+        {
+            var banks = new PaymentBankDetailsProvider(_db);
+            var cheque = new PaymentBankDetail { Guid = Guid.NewGuid(), Number = 1, SerieId = 1, DocumentTypeId = 1, PaymenTypeId = 3, PaymentMechanism = "CH", DeferredDate = new DateTime(2026, 2, 1), Amount = 20m };
+            Assert.True(banks.Save(cheque, true));
+            Assert.Equal(3, banks.Get(cheque.Guid).PaymenTypeId);
+            Assert.Equal(3, banks.GetAll().Single(b => b.Guid == cheque.Guid).PaymenTypeId);
+        }
+
+        [Fact]
         public void CountersBehindTheirLastDocumentAreRectifiableOnlyWhileItsChecksumHolds()
         {
             Assert.True(NewSale(1).Save());
