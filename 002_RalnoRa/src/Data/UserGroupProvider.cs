@@ -163,9 +163,9 @@ namespace RalnoRa.Data
         private void Insert(UserGroupBE userGroup)
 	    {
             IDbDataParameter[] parameters = new IDbDataParameter[1];
-            // The new id is read back as this connection's last insert id, so the permission rows
-            // and extended data below are tied to that value.
-            string commandText = @"Insert into UsersGroups (Description) values (@p_description); select last_insert_id();";
+            // The new id is read back as the id this connection's insert generated, so the
+            // permission rows and extended data below are tied to that value.
+            string commandText = @"Insert into UsersGroups (Description) values (@p_description); " + (_currentDb.DbType == 2 ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
             try
             {
                 parameters[0] = _currentDb.CreateParameter("@p_description", userGroup.Description);
