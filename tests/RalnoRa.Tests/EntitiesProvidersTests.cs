@@ -105,7 +105,7 @@ namespace RalnoRa.Tests
             copy.SmtpPort = 587;
             Assert.Equal(25, manager.Get(account.Id).SmtpPort);
             Assert.Null(manager.Get(Guid.Empty));
-            Assert.Throws<KeyNotFoundException>(() => manager.Get(Guid.NewGuid()));
+            Assert.Null(manager.Get(Guid.NewGuid()));
             GlobalVars.GlobalDictionaryEmailConfiguration = new Dictionary<Guid, EmailConfiguration>();
         }
 
@@ -140,6 +140,25 @@ namespace RalnoRa.Tests
             Assert.Equal(id, listed.Id);
             Assert.Equal("ana@x.pt", listed.Email1);
             Assert.Equal("Ana", provider.Get(id).Name);
+        }
+
+        [Fact]
+        public void SuppliersContactReadAndSavedAgainStaysASuppliersContact()
+        {
+            var provider = new EntityContactsProvider(_db);
+            int id = provider.Save(new EntityContactsBE { EntityKeyId = "F7", Name = "Eva", EntityType = EntityContactType.Supplier, PicturePath = "eva.png", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true);
+
+            var listed = Assert.Single(provider.GetEntityContactsByEntityKeyId("F7"));
+            listed.Name = "Eva M.";
+            provider.Save(listed, false);
+            var read = provider.Get(id);
+            read.Email1 = "eva@x.pt";
+            provider.Save(read, false);
+
+            var stored = Assert.Single(provider.GetAllEntityContactsByEntityType(EntityContactType.Supplier), c => c.Id == id);
+            Assert.Equal("Eva M.", stored.Name);
+            Assert.Equal("eva@x.pt", stored.Email1);
+            Assert.Equal("eva.png", provider.Get(id).PicturePath);
         }
 
         [Fact]

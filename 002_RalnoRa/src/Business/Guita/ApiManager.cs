@@ -15,8 +15,8 @@ namespace RalnoRa.Business.Guita
     }
 
     /// <summary>
-    /// Holds the last response in a field and returns that same object, so a call can return the
-    /// previous call's result, with its error message overwritten, when it fails or is skipped.
+    /// Holds the last response in a field; each call starts a new one, so a call that fails or is
+    /// skipped returns an empty response, with only its error message set.
     /// </summary>
     public class ApiManager : IApiManager
     {
@@ -41,10 +41,10 @@ namespace RalnoRa.Business.Guita
 
         public async Task<LocationResponse> CreateCheckout(GenerateCheckout checkoutRequest)
         {
+            _locationData = new LocationResponse();
             try
             {
-                // Without a token no request is sent and the previous response is returned
-                // unchanged.
+                // Without a token no request is sent and an empty response is returned.
                 if (!string.IsNullOrEmpty(GetToken()))
                 {
                     var headers = CreateHeaders();
@@ -70,6 +70,7 @@ namespace RalnoRa.Business.Guita
 
         public async Task<LocationResponse> GeneratePayment(GeneratePayment paymentRequest)
         {
+            _locationData = new LocationResponse();
             try
             {
                 if (!string.IsNullOrEmpty(GetToken()))
@@ -95,6 +96,7 @@ namespace RalnoRa.Business.Guita
 
         public async Task<LocationResponse> GenerateRefundPayment(GenerateRefund refundRequest)
         {
+            _locationData = new LocationResponse();
             try
             {
                 if (!string.IsNullOrEmpty(GetToken()))
@@ -171,6 +173,7 @@ namespace RalnoRa.Business.Guita
         /// </summary>
         public async Task<LocationResponse> TestGuitaConnection(string token)
         {
+            _locationData = new LocationResponse();
             try
             {
                 var headers = CreateHeaders(token);

@@ -117,7 +117,7 @@ FROM
     documentsheaders AS dest ON dest.Guid = refs.DestinationDocumentGuid
 WHERE
     refs.relationType = @relationType
-        AND DATE(dest.CreationDate) BETWEEN @startDate AND @enddate;";
+        AND DATE(dest.CreationDate) BETWEEN DATE(@startDate) AND DATE(@enddate);";
             DbParameter[] prms = new DbParameter[] {
                 _currentDb.CreateParameter("@startDate", startDate),
                 _currentDb.CreateParameter("@enddate", endDate),
@@ -135,9 +135,13 @@ WHERE
                         Number = row.GetValueOrFallback<int>("Number"),
                     };
                     // The key is the id of the destination document. A second origin for the same
-                    // destination makes Add throw, and the catch then returns only the entries
-                    // added before that row.
-                    references.Add(row.GetValueOrFallback<int>("Id"), docId);
+                    // destination is skipped, so the first origin read is kept and later rows are
+                    // still read.
+                    var destinationId = row.GetValueOrFallback<int>("Id");
+                    if (!references.ContainsKey(destinationId))
+                    {
+                        references.Add(destinationId, docId);
+                    }
                 }
 
                

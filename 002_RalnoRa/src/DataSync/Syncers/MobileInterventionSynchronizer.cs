@@ -49,7 +49,7 @@ namespace RalnoRa.DataSync.Syncers
             }
             catch (Exception)
             {
-                return new List<MobileIntervention>();
+                throw;
             }
         }
 
@@ -61,6 +61,7 @@ namespace RalnoRa.DataSync.Syncers
                 return new List<MobileIntervention>(objInterventionProvider.GetAllForUser(userId).Select(c =>
                     new MobileIntervention()
                     {
+                        Id = c.Id,
                         Guid = c.Guid.ToString(),
                         ServiceOrderGuid = c.Guid.ToString(),
                         ServiceOrderNumber = c.ServiceOrderNumber,
@@ -77,14 +78,15 @@ namespace RalnoRa.DataSync.Syncers
                         DiscountTime = c.SpentHours,
                         Concluded = c.Concluded,
                         External = c.External,
-                        Problem = c.Problem
+                        Problem = c.Problem,
+                        Status = c.Status
                     }
                 ))
                 .ToList();
             }
             catch (Exception)
             {
-                return new List<MobileIntervention>();
+                throw;
             }
         }
 
