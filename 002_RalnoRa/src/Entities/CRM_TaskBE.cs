@@ -1,3 +1,5 @@
+using RalnoRa.Utils;
+
 namespace RalnoRa.Entities
 {
     /// <summary>
@@ -58,13 +60,7 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] { _id, _name })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_id, _name);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
 {
@@ -569,19 +570,12 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] {
-                    LicenseCompanyName, LicenseAdress, LicensePostalCode, LicenseCity, LicenseCountry,
-                    LicenseVat, _id, _customerKeyId, _customerName, _registerDate, _expirationDate, _serieId,
-                    _docNumber, _internalNumber, _description, _total, _type, _currencyId, _documentTypeId,
-                    _currencyRate, _itemkeyId, _quantity, _retailPrice, _terminalId, _userId, _syncStamp,
-                    _movementType, MovementDebt, MovementCredit, BalanceDebt, BalanceCredit, TotalMovementDebt,
-                    TotalMovementCredit, TotalBalanceDebt, TotalBalanceCredit, CurrencyList, DiscountValue })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(LicenseCompanyName, LicenseAdress, LicensePostalCode, LicenseCity, LicenseCountry,
+                LicenseVat, _id, _customerKeyId, _customerName, _registerDate, _expirationDate, _serieId,
+                _docNumber, _internalNumber, _description, _total, _type, _currencyId, _documentTypeId,
+                _currencyRate, _itemkeyId, _quantity, _retailPrice, _terminalId, _userId, _syncStamp,
+                _movementType, MovementDebt, MovementCredit, BalanceDebt, BalanceCredit, TotalMovementDebt,
+                TotalMovementCredit, TotalBalanceDebt, TotalBalanceCredit, CurrencyList, DiscountValue);
         }
 
     }

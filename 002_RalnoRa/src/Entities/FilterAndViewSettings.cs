@@ -103,15 +103,8 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] {
-                    _guid, _description, _userId, _typeName, _permissionType, _filterAndViewData, _assetsType,
-                    _saveId })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_guid, _description, _userId, _typeName, _permissionType, _filterAndViewData, _assetsType,
+                _saveId);
         }
 
         #endregion

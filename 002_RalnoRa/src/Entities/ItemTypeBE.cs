@@ -67,13 +67,7 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] { _id, _description })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_id, _description);
         }
     }
 }

@@ -149,15 +149,8 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] {
-                    _id, _description, _city, _postalCode, _country, _warehouseId, _latitude,
-                    _longitude })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_id, _description, _city, _postalCode, _country, _warehouseId, _latitude,
+                _longitude);
         }
 
         /// <summary>

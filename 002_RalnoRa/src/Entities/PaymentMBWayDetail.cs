@@ -84,15 +84,8 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] {
-                    Guid, Type, Number, SerieId, DocumentTypeId, PaymentTypeId, PaymentMechanism,
-                    TransactionId, DocumentGuid, Date, PhoneNumber, Amount, BusinessAccountId })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(Guid, Type, Number, SerieId, DocumentTypeId, PaymentTypeId, PaymentMechanism,
+                TransactionId, DocumentGuid, Date, PhoneNumber, Amount, BusinessAccountId);
         }
     }
 

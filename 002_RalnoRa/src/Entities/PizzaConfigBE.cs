@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
 {
@@ -166,17 +167,10 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] {
-                    _id, _itemKeyId, _numberItems, _minimumPrice, _maximumItems, _sellingRules, _payBorder,
-                    _numberFreeItems, _free, _isTablet, _tabletTerminals, _closeAfterFlavor,
-                    _numberFreeIngredients, _groupIdForObservations, _pvpForObservations, _changeDescription,
-                    _listConfigItems })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_id, _itemKeyId, _numberItems, _minimumPrice, _maximumItems, _sellingRules, _payBorder,
+                _numberFreeItems, _free, _isTablet, _tabletTerminals, _closeAfterFlavor,
+                _numberFreeIngredients, _groupIdForObservations, _pvpForObservations, _changeDescription,
+                _listConfigItems);
         }
 
     }

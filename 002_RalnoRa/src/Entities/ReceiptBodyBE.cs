@@ -523,13 +523,7 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] { _id, _idHeader, _documentTypeId, _serieId, _number, _creationDate, _documentTypeDescription, _currencyId, _currencyRate, _dueDate, _total, _dueValue, _netAmount, _receiptTaxDetailList, _toPayValueHolder, _signedToPayHolder, _totalIncome, _totalTaxes, _holdingTaxValue, _totalHoldingTaxes, _entityKeyId, _entityDescription, TaxDetailHolder, _documentGuid, _guid, _parentGuid, InvoiceGuid, TotalToPay, DocumentTypeShortDescriptionHolder, InvoiceTypeHolder, PaidHoldingTaxesAmount, ExtraDocReference, DocumentObs })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_id, _idHeader, _documentTypeId, _serieId, _number, _creationDate, _documentTypeDescription, _currencyId, _currencyRate, _dueDate, _total, _dueValue, _netAmount, _receiptTaxDetailList, _toPayValueHolder, _signedToPayHolder, _totalIncome, _totalTaxes, _holdingTaxValue, _totalHoldingTaxes, _entityKeyId, _entityDescription, TaxDetailHolder, _documentGuid, _guid, _parentGuid, InvoiceGuid, TotalToPay, DocumentTypeShortDescriptionHolder, InvoiceTypeHolder, PaidHoldingTaxesAmount, ExtraDocReference, DocumentObs);
         }
         #endregion
     }

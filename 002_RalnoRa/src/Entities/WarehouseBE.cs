@@ -129,15 +129,8 @@ namespace RalnoRa.Entities
 
         private int ComputeStateHash()
         {
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in new object[] {
-                    _id, _description, _allowWarningMinStock, _allowNegativeStock, _showNegativeStockWarning,
-                    _autoFillBatches })
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                return hash;
-            }
+            return Hash.OfValues(_id, _description, _allowWarningMinStock, _allowNegativeStock, _showNegativeStockWarning,
+                _autoFillBatches);
         }
     }
 }

@@ -51,5 +51,20 @@ namespace RalnoRa.Utils
                 return sb.ToString();
             }
         }
+
+        /// <summary>
+        /// A hash of the given values (a null counts as 0) that changes when any of them does; an
+        /// entity keeps the one it was built with, and HasChanges compares it with the current one.
+        /// </summary>
+        public static int OfValues(params object[] values)
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (object value in values)
+                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
+                return hash;
+            }
+        }
     }
 }
