@@ -384,18 +384,7 @@ namespace RalnoRa.PosDevices
                 if (_printToDb && GlobalVars.PrintQueueToFiles)
                 {
                     _printQueueFile.Close();
-                    // When the target name already exists, as when the same order and printer are
-                    // printed twice, the new lines are appended to it.
-                    string queueTargetName = _printQueueFileName + "." + _printerOrder.PrinterId.ToString();
-                    if (File.Exists(queueTargetName))
-                    {
-                        File.AppendAllText(queueTargetName, File.ReadAllText(_printQueueFileName));
-                        File.Delete(_printQueueFileName);
-                    }
-                    else
-                    {
-                        File.Move(_printQueueFileName, queueTargetName);
-                    }
+                    MoveQueueFileToPrinter();
                 }
 
             }

@@ -449,17 +449,7 @@ namespace RalnoRa.PosDevices
 				{
 					_printQueueFile.Close();
 					//renomear ficheiro acabado de escrever, para ficar pronto a imprimir
-					// When the same order is printed twice on the same printer, the new lines are appended.
-					string queueTargetName = _printQueueFileName + "." + _printerOrder.PrinterId.ToString();
-					if (File.Exists(queueTargetName))
-					{
-						File.AppendAllText(queueTargetName, File.ReadAllText(_printQueueFileName));
-						File.Delete(_printQueueFileName);
-					}
-					else
-					{
-						File.Move(_printQueueFileName, queueTargetName);
-					}
+					MoveQueueFileToPrinter();
 				}
 				else
 				{

@@ -124,6 +124,24 @@ namespace RalnoRa.PosDevices
 		{
 			return Platform.IsMac;
 		}
+
+		/// <summary>
+		/// Renames the closed queue file with the printer id suffix. When that name already exists, as when
+		/// the same order is printed twice on the same printer, the new lines are appended to it.
+		/// </summary>
+		protected void MoveQueueFileToPrinter()
+		{
+			string queueTargetName = _printQueueFileName + "." + _printerOrder.PrinterId.ToString();
+			if (File.Exists(queueTargetName))
+			{
+				File.AppendAllText(queueTargetName, File.ReadAllText(_printQueueFileName));
+				File.Delete(_printQueueFileName);
+			}
+			else
+			{
+				File.Move(_printQueueFileName, queueTargetName);
+			}
+		}
 		#endregion
 
 		#region Variables
