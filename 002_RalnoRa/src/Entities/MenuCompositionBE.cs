@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using RalnoRa.Framework;
+using RalnoRa.Utils;
 
 namespace RalnoRa.Entities
 {
@@ -221,15 +222,7 @@ namespace RalnoRa.Entities
             object[] values = { _menuId, _menuImage, _menuQuantity, _lineHeader, _lineLevel, _linePosition,
                 _lineItems, _itemId, _itemDescription, _itemPrice, _itemRequired, _itemImage, _itemOrder,
                 _isFamiN, _isFamiNZeroPrice, _realItemPrice, _complementsList, OriginalRetailPrice };
-            unchecked
-            {
-                int hash = 17;
-                foreach (object value in values)
-                {
-                    hash = hash * 31 + (value == null ? 0 : value.GetHashCode());
-                }
-                return hash;
-            }
+            return Hash.OfValues(values);
         }
     }
 }

@@ -669,10 +669,7 @@ namespace RalnoRa.Entities
                 PaymentTypeHolder, DocumentTypeShortDescriptionHolder, InvoiceTypeHolder,
                 SourcePaymentHolder, NumberCopies, DocumentIdentifier
             };
-            int hash = 17;
-            foreach (object value in values)
-                hash = unchecked(hash * 31 + (value == null ? 0 : value.GetHashCode()));
-            return hash;
+            return Hash.OfValues(values);
         }
         #endregion
     }
