@@ -153,9 +153,9 @@ namespace RalnoRa.Utils
                 {
                     //go back one folder
                     int index = dbconfPath.LastIndexOf(Path.DirectorySeparatorChar);
-                    dbconfPath = dbconfPath.Substring(0, index);
+                    var confDir = dbconfPath.Substring(0, index);
                     var targetDir = "dbconf";
-                    zip.AddSelectedFiles("name != '*POS_COMBO_BOX_FUNCTION_BUTTON*'", dbconfPath, targetDir);
+                    zip.AddSelectedFiles("name != '*POS_COMBO_BOX_FUNCTION_BUTTON*'", confDir, targetDir);
                 }
 
                 zip.Save(zipFileName);
@@ -257,6 +257,8 @@ namespace RalnoRa.Utils
                     Process clientProcess = new Process() { StartInfo = startInfo };
                     clientProcess.Start();
                     clientProcess.WaitForExit();
+                    if (clientProcess.ExitCode != 0)
+                        throw new Exception("mysqldump exited with code " + clientProcess.ExitCode);
                 }
                 else
                 {
@@ -357,6 +359,16 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
+        /// Quote a value as one argument inside the generated batch or shell script
+        /// </summary>
+        private static string QuoteShellArgument(string value)
+        {
+            if (Platform.IsWindows)
+                return "\"" + (value ?? string.Empty).Replace("%", "%%").Replace("\"", "\"\"") + "\"";
+            return "'" + (value ?? string.Empty).Replace("'", "'\\''") + "'";
+        }
+
+        /// <summary>
         /// Full path of an archive entry under the given folder, or null if it lies outside it
         /// </summary>
         private static string ResolveEntryPath(string baseDir, string entryName, string suffix)
@@ -425,6 +437,7 @@ namespace RalnoRa.Utils
             var hasSQLFile = false;
             var hasDbFile = false;
             var arg4 = new ReturnCodeArgs();
+            var importPending = false;
 
             //Stop restore while terminal is offline
             if (GlobalVars.IsOffline)
@@ -445,6 +458,10 @@ namespace RalnoRa.Utils
                     //extrair para a pasta
                     using (var stream = new ZipInputStream(System.IO.File.OpenRead(filePath)))
                     {
+                        if (GlobalVars.GDPR.UseBackupPassword)
+                        {
+                            stream.Password = GlobalVars.GDPR.BackupPassword;
+                        }
 
                         ZipEntry entry;
                         while ((entry = stream.GetNextEntry()) != null)
@@ -604,10 +621,18 @@ namespace RalnoRa.Utils
                             //Drop database
                             try
                             {
-                                // Errors while dropping or recreating are caught below and only
-                                // logged, so the import still runs. It then works against whatever
-                                // database exists.
-                                Db.CurrentDatabase.ExecuteCommand("DROP DATABASE " + QuoteIdentifier(IniFile.DbName));
+                                // Errors while dropping are only logged, so the import still runs
+                                // on first setup. Errors while recreating stop the restore.
+                                try
+                                {
+                                    Db.CurrentDatabase.ExecuteCommand("DROP DATABASE " + QuoteIdentifier(IniFile.DbName));
+                                    importPending = true;
+                                }
+                                catch (Exception dropEx)
+                                {
+                                    Log.Write("Restore Exception dropping database: " + dropEx);
+                                    //ignore exception, normal on first setup
+                                }
                                 //recreate database using a different connection string as the old connection might not exist anymore and the query would fail
                                 MySqlConnection dbConnection = new MySqlConnection(Constant.MySQLConnectionString
                                     .Replace("<<SERVER>>", IniFile.DbServer)
@@ -652,8 +677,8 @@ namespace RalnoRa.Utils
                             }
                             catch (Exception e)
                             {
-                                Log.Write("Restore Exception dropping database: " + e);
-                                //ignore exception, normal on first setup
+                                Log.Write("Restore Exception recreating database: " + e);
+                                throw;
                             }
 
                             if (IniFile.BackupWithMySQLDump)
@@ -675,9 +700,9 @@ namespace RalnoRa.Utils
                                     IniFile.DbServer,
                                     IniFile.DbPort,
                                     IniFile.DbUser,
-                                    IniFile.DbPassword,
+                                    QuoteShellArgument(IniFile.DbPassword),
                                     IniFile.DbName,
-                                    Path.GetFullPath(sqlFilePath)
+                                    QuoteShellArgument(Path.GetFullPath(sqlFilePath))
 
                                ));
                                 if (Platform.IsWindows)
@@ -701,21 +726,35 @@ namespace RalnoRa.Utils
                                 File.WriteAllText(fileName, sb.ToString());                                    
 
                                 ProcessStartInfo startInfo = new ProcessStartInfo();
-                                startInfo.FileName = fileName;
+                                if (Platform.IsWindows)
+                                {
+                                    startInfo.FileName = fileName;
+                                }
+                                else
+                                {
+                                    startInfo.FileName = "/bin/bash";
+                                    startInfo.Arguments = QuoteArgument(Path.GetFullPath(fileName));
+                                }
                                 startInfo.CreateNoWindow = true;
                                 startInfo.UseShellExecute = false;
                                 startInfo.RedirectStandardInput = false;
                                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                                 Process clientProcess = new Process() { StartInfo = startInfo };
-                                clientProcess.Start();
-                                clientProcess.WaitForExit();
-                                // Waits until the dump can be opened exclusively and is non-empty.
-                                // A zero-length file never counts as ready.
-                                while (!IsFileReady(sqlFilePath))
+                                try
                                 {
-                                    Thread.Sleep(5000);
+                                    clientProcess.Start();
+                                    clientProcess.WaitForExit();
+                                    // Waits until the dump can be opened exclusively and is non-empty.
+                                    // A zero-length file never counts as ready.
+                                    while (!IsFileReady(sqlFilePath))
+                                    {
+                                        Thread.Sleep(5000);
+                                    }
                                 }
-                                File.Delete(fileName);
+                                finally
+                                {
+                                    File.Delete(fileName);
+                                }
                             }
                             
                             else
@@ -754,6 +793,7 @@ namespace RalnoRa.Utils
 
                     //----------------------------  
                     //-DELETE SQL AFTER RESTORE-
+                    importPending = false;
                     if (IniFile.DbType == (int)IniFile.DatabaseType.MySQL && File.Exists(sqlFilePath))
                     {
                         File.Delete(sqlFilePath);
@@ -762,7 +802,7 @@ namespace RalnoRa.Utils
                     //------------------------------
                     //-SAVE Backup restaured date-
                     // A program that has made no backup yet has no schedule: start one as the backup does,
-                    // or the restored database would be dropped by the catch below.
+                    // or the restore would fail here after the import.
                     if (GlobalVars.GlobalBackupSchedule == null)
                         GlobalVars.GlobalBackupSchedule = new BackupSchedule()
                         {
@@ -835,7 +875,17 @@ namespace RalnoRa.Utils
             catch (Exception ex)
             {
                 //Drop database
-                Db.CurrentDatabase.ExecuteCommand("DROP DATABASE " + QuoteIdentifier(IniFile.DbName));
+                if (importPending)
+                {
+                    try
+                    {
+                        Db.CurrentDatabase.ExecuteCommand("DROP DATABASE " + QuoteIdentifier(IniFile.DbName));
+                    }
+                    catch (Exception dropEx)
+                    {
+                        Log.Write(dropEx);
+                    }
+                }
                 throw ex;
             }
         }
