@@ -80,8 +80,15 @@ namespace RalnoRa.Utils.CloudSync
         public async Task Disconnect()
         {
             _keepAlive = false;
-            _websocketCancellationToken.Cancel();
-            await _clientWebSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Client requested to stop", CancellationToken.None);
+            _websocketCancellationToken?.Cancel();
+            try
+            {
+                if (_clientWebSocket != null)
+                {
+                    await _clientWebSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Client requested to stop", CancellationToken.None);
+                }
+            }
+            catch { }
 
             while (_sendRequests.TryTake(out _));
 
@@ -101,6 +108,7 @@ namespace RalnoRa.Utils.CloudSync
             {
                 var data = MessagePackSerializer.Serialize(GetCloudSyncEntityKind<T>(), CloudMessage.CloudMessageSerializerOptions);
                 var sessionId = Guid.NewGuid();
+                var syncToken = _websocketCancellationToken.Token;
 
                 var cloudRequest = new CloudMessage
                 {
@@ -122,7 +130,7 @@ namespace RalnoRa.Utils.CloudSync
                     _sendRequests.Add(cloudRequest);
                     do
                     {
-                        cloudRequest = receiveRequest.Take();
+                        cloudRequest = receiveRequest.Take(syncToken);
 
                         if(cloudRequest.MessageKind == CloudMessageKind.EntitiesSync)
                         {
@@ -153,10 +161,10 @@ namespace RalnoRa.Utils.CloudSync
                         }
                         messageKind = cloudRequest.MessageKind;
                     } while (messageKind == CloudMessageKind.SyncStarted && _clientWebSocket.State == WebSocketState.Open);
-                    _receiveRequests.TryRemove(sessionId, out _);
                 }
                 finally
                 {
+                    _receiveRequests.TryRemove(sessionId, out _);
                     receiveRequest?.Dispose();
                 }
             }
@@ -181,12 +189,13 @@ namespace RalnoRa.Utils.CloudSync
 
         async Task StartSendingCloudRequests()
         {
-            while (!_sendRequests.IsAddingCompleted && _clientWebSocket.State == WebSocketState.Open && _websocketCancellationToken.IsCancellationRequested == false)
+            var token = _websocketCancellationToken.Token;
+            while (!_sendRequests.IsAddingCompleted && _clientWebSocket.State == WebSocketState.Open && token.IsCancellationRequested == false)
             {
                 CloudMessage request = null;
                 try
                 {
-                    request = _sendRequests.Take();
+                    request = _sendRequests.Take(token);
                 }
                 catch { }
 
