@@ -370,6 +370,10 @@ namespace RalnoRa.Utils.Engines
                     // result.
                     outObj = (obj as IList)[index];
                 }
+                else
+                {
+                    outObj = obj;
+                }
             }
             else
             {
@@ -433,13 +437,13 @@ namespace RalnoRa.Utils.Engines
                     {
                         objValue = SystemSettings.CurrentUser;
                     }
-                    else if (props[0].Equals("Parameter", StringComparison.InvariantCultureIgnoreCase) && injectableData != null)
+                    else if (props[0].Equals("Parameter", StringComparison.InvariantCultureIgnoreCase))
                     {
                         Console.WriteLine();
 
                         // Matches on the last path segment, so <<Parameter.X>> finds the parameter
                         // whose Caption is X.
-                        objValue = injectableData.FirstOrDefault(x => x.Caption == props[props.Length - 1]);// properties in injectableData
+                        objValue = injectableData?.FirstOrDefault(x => x.Caption == props[props.Length - 1]);// properties in injectableData
                     }
                     else
                     {
