@@ -28,18 +28,17 @@ namespace RalnoRa.Utils
                 foreach (var item in provider.GetAll())
                 {
                     // The current user's map keeps the first permission seen for a task and skips
-                    // later duplicates, whereas the per-user map below throws on a duplicate task
-                    // for the same user.
-                    if (item.UserId == SystemSettings.CurrentUser.Id && !GlobalCurrentUserTaskPermissions.ContainsKey(item.TaskResourceId))
+                    // later duplicates, as does the per-user map below.
+                    if (SystemSettings.CurrentUser != null && item.UserId == SystemSettings.CurrentUser.Id && !GlobalCurrentUserTaskPermissions.ContainsKey(item.TaskResourceId))
                     {
                         GlobalCurrentUserTaskPermissions.Add(item.TaskResourceId, item.Permission);
                     }
 
                     if (GlobalUserTaskPermissions.ContainsKey(item.UserId))
                     {
-                        // A second row with the same user and task makes Add throw, and the catch
-                        // below then ends the load, leaving both maps partly filled.
-                        GlobalUserTaskPermissions[item.UserId].Add(item.TaskResourceId, item.Permission);
+                        // A second row with the same user and task is skipped; the first is kept.
+                        if (!GlobalUserTaskPermissions[item.UserId].ContainsKey(item.TaskResourceId))
+                            GlobalUserTaskPermissions[item.UserId].Add(item.TaskResourceId, item.Permission);
                     }
                     else
                     {
@@ -49,8 +48,7 @@ namespace RalnoRa.Utils
             }
             catch (Exception ex)
             {
-                // Any failure, including a null current user on the comparison above, is only
-                // logged; the method never rethrows.
+                // Any failure is only logged; the method never rethrows.
                 Log.Write(ex);
             }
         }
