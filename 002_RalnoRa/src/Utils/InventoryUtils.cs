@@ -295,6 +295,7 @@ namespace RalnoRa.Utils
                         // every row, so values from earlier rows are not counted twice.
                         dataToUpdate.PCMValueExisting= 0;
                         dataToUpdate.PCUValueExisting = 0;
+                        decimal positiveQuantity = 0;
                                                 
                         foreach (InfoAverageAndLastCostPrice infoAverageAndLastCostPrice in dataToUpdate.InfoAverageAndLastCostPriceByWarehouse.Values)
                         { 
@@ -305,6 +306,7 @@ namespace RalnoRa.Utils
                             if (infoAverageAndLastCostPrice.CurrentQuantity > 0)
                             {
                                 data.PCMValueExisting = infoAverageAndLastCostPrice.CurrentQuantity * infoAverageAndLastCostPrice.AverageCostPrice;
+                                positiveQuantity += infoAverageAndLastCostPrice.CurrentQuantity;
                             }
                             else
                             {
@@ -320,7 +322,7 @@ namespace RalnoRa.Utils
                         // units at 5, giving 30. That makes 70 / 10 = 7.
                         if (dataToUpdate.AvailableQuantity > 0)
                         {
-                            dataToUpdate.AverageCostPrice = dataToUpdate.PCMValueExisting / dataToUpdate.AvailableQuantity;
+                            dataToUpdate.AverageCostPrice = dataToUpdate.PCMValueExisting / positiveQuantity;
                         }
                         else
                         {
