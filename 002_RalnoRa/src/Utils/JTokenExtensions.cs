@@ -21,7 +21,7 @@ namespace RalnoRa.Utils
             bool ret = false;
             if (expected.Contains(expectedKey))
             {
-                ret = expected.Value<T>(expectedKey).Equals(expectedValue);
+                ret = object.Equals(expected.SelectToken(expectedKey).Value<T>(), expectedValue);
             }
             return ret;
         }
@@ -32,7 +32,7 @@ namespace RalnoRa.Utils
             if (expected.Contains(expectedKey))
             {
                 // The prefix match ignores case, using the invariant culture.
-                ret = expected.Value<string>(expectedKey).StartsWith(expectedValue, StringComparison.InvariantCultureIgnoreCase);
+                ret = expected.SelectToken(expectedKey).Value<string>()?.StartsWith(expectedValue, StringComparison.InvariantCultureIgnoreCase) == true;
             }
             return ret;
         }
