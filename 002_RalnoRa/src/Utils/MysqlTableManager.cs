@@ -116,7 +116,7 @@ namespace RalnoRa.Utils
             }
             // This builds the same column and key list as CreateTable but runs it without a
             // transaction. It has no trailing semicolon and no indexes.
-            string create_table = "ALTER TABLE " + tableArgs.TableName + " (" + create_sql + "," + primary_key_sql + ")";
+            string create_table = "ALTER TABLE " + tableArgs.TableName + " ADD (" + create_sql + "), ADD " + primary_key_sql;
             try
             {
                 return database.ExecuteCommand(create_table);
@@ -226,7 +226,7 @@ namespace RalnoRa.Utils
             // Only the quoted literal is escaped. In LIKE, % and _ inside the name still act as
             // wildcards.
             var sql = "SHOW TABLES LIKE '" + EscapeLiteral(tableName) + "'";
-            var dt = Db.CurrentDatabase.GetDataTable(sql);
+            var dt = database.GetDataTable(sql);
             if (dt.Rows.Count > 0)
             {
                 return true;
@@ -240,7 +240,7 @@ namespace RalnoRa.Utils
             var sql = "SHOW COLUMNS FROM " + tableName + " LIKE '" + EscapeLiteral(fieldName) + "'";
             try
             {
-                var dt = Db.CurrentDatabase.GetDataTable(sql);
+                var dt = database.GetDataTable(sql);
                 if (dt.Rows.Count > 0)
                 {
                     return true;
@@ -260,7 +260,7 @@ namespace RalnoRa.Utils
         {
             var columnsList = new List<string>();
             var sql = "SHOW COLUMNS FROM " + tableName;
-            var dt = Db.CurrentDatabase.GetDataTable(sql);
+            var dt = database.GetDataTable(sql);
             foreach (DataRow row in dt.Rows)
             {
                 // The first column of SHOW COLUMNS holds the column name.
