@@ -594,7 +594,7 @@ namespace RalnoRa.Utils
 
             pingSender.PingCompleted += (sender, pingCompletedEventArgs) =>
             {
-                if (pingCompletedEventArgs.Reply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                if (pingCompletedEventArgs.Error == null && pingCompletedEventArgs.Reply != null && pingCompletedEventArgs.Reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {
                     tcs.SetResult(ip.ToString());
                 }
