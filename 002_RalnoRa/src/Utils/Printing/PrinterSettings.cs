@@ -30,7 +30,7 @@ namespace RalnoRa.Utils.Printing
             get
             {
                 // A read-only stream is replaced by a writable copy of its text as UTF-16 bytes,
-                // two per character, left positioned at the end.
+                // two per character, positioned at the start.
                 if (_content != null && !_content.CanWrite && _content.CanRead)
                 {
                     var str = new StreamReader(_content).ReadToEnd();
@@ -40,6 +40,7 @@ namespace RalnoRa.Utils.Printing
                     {
                         _content = new MemoryStream();
                         _content.Write(bytes, 0, bytes.Length);
+                        _content.Position = 0;
                     }
                 }
                 return _content;
