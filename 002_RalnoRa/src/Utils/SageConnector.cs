@@ -42,10 +42,12 @@ namespace RalnoRa.Utils
         /// </summary>
         private PriceConfiguration priceConfig;
 
+        private DateTime? syncUntil;
+
         /// <summary>
         /// Pushes local customers whose SyncStamp is later than LastSync and whose KeyId is not yet
-        /// remote. Existing remote customers are never updated here. Errors are only logged, so the
-        /// caller cannot tell a failed push from a clean one.
+        /// remote. Existing remote customers are never updated here. Errors are logged and
+        /// rethrown to the caller.
         /// </summary>
         public void insertSageCustomers()
         {
@@ -64,6 +66,7 @@ namespace RalnoRa.Utils
             catch (Exception ex)
             {
                 Log.Write(ex);
+                throw ex;
             }
         }
 
@@ -509,7 +512,7 @@ namespace RalnoRa.Utils
 
             SageDatabase _sageDatabase = new SageDatabase(Config);
 
-            var headers = provider.GetAllHeaders(Config.LastSync, DateTime.Now);
+            var headers = provider.GetAllHeaders(Config.LastSync, syncUntil ?? DateTime.Now);
 
             foreach (var head in headers)
             {
@@ -666,6 +669,8 @@ namespace RalnoRa.Utils
                     // The pushes run before the pulls, so the LastSync filter still sees the
                     // previous run's stamp. Families are pulled before items because items take
                     // GroupId from FamilyID.
+                    syncUntil = DateTime.Now;
+
                     insertSageCustomers();
 
                     insertSageItems();
@@ -680,7 +685,7 @@ namespace RalnoRa.Utils
 
                     // LastSync is set and saved only after every step succeeds. If any step
                     // throws, the next run retries from the old stamp.
-                    Config.LastSync = DateTime.Now;
+                    Config.LastSync = syncUntil.Value;
 
                     ConfigProvider p = new ConfigProvider();
                     p.Save(Config, false);
