@@ -71,20 +71,21 @@ namespace RalnoRa.Utils
         {
             if (row.Table.Columns.Contains(columnName) && !row.IsNull(columnName))
             {
+                object raw = row[columnName];
                 if (typeof(T) == typeof(bool))
                 {
                     try
                     {
-                        string v = row[columnName].ToString();
-                        row[columnName] = v != "0" && !v.Equals("false", StringComparison.InvariantCultureIgnoreCase);
+                        string v = raw.ToString();
+                        raw = v != "0" && !v.Equals("false", StringComparison.InvariantCultureIgnoreCase);
                     }
                     catch
                     {
-                        row[columnName] = Convert.ToBoolean(row[columnName]);
+                        raw = Convert.ToBoolean(raw);
                     }
                 }
 
-                value = (T)Convert.ChangeType(row[columnName], typeof(T));
+                value = (T)Convert.ChangeType(raw, typeof(T));
             }
         }
 
@@ -92,20 +93,21 @@ namespace RalnoRa.Utils
         {
             if (!row.IsNull(columnIndex))
             {
+                object raw = row[columnIndex];
                 if (typeof(T) == typeof(bool))
                 {
                     try
                     {
-                        string v = row[columnIndex].ToString();
-                        row[columnIndex] = v != "0" && !v.Equals("false", StringComparison.InvariantCultureIgnoreCase);
+                        string v = raw.ToString();
+                        raw = v != "0" && !v.Equals("false", StringComparison.InvariantCultureIgnoreCase);
                     }
                     catch
                     {
-                        row[columnIndex] = Convert.ToBoolean(row[columnIndex]);
+                        raw = Convert.ToBoolean(raw);
                     }
                 }
 
-                value = (T)Convert.ChangeType(row[columnIndex], typeof(T));
+                value = (T)Convert.ChangeType(raw, typeof(T));
                 
             }
         }
