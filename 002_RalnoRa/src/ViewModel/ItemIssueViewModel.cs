@@ -303,8 +303,9 @@ namespace RalnoRa.ViewModel
         }
 
         /// <summary>
-        /// Returns null when an existing issue is refused by the stock rules or by
-        /// CanAddNewItemIssue; an unknown id gives a new issue with that id and warehouse.
+        /// Returns null when an existing issue is refused by the stock rules, or when an unknown id
+        /// is refused by CanAddNewItemIssue; otherwise an unknown id gives a new issue with that id
+        /// and warehouse.
         /// </summary>
         public ItemIssue Get(string itemKeyId, string issueId, int warehouseId)
         {
@@ -319,16 +320,17 @@ namespace RalnoRa.ViewModel
                     _itemIssue = null;
                     return _itemIssue;
                 }
-
+            }
+            else
+            {
                 //checks CanAddNewItemIssue
+                _isNew = true;
                 if (!CanAddNewItemIssue)
                 {
                     _itemIssue = null;
                     return _itemIssue;
                 }
-            }
-            else
-            {
+
                 NewEntity();
                 ItemIssue.IssueId = issueId;
                 ItemIssue.WarehouseId = warehouseId;
