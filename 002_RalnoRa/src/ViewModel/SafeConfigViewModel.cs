@@ -268,7 +268,7 @@ namespace RalnoRa.ViewModel
             try
             {
                 // This flag lets Run and CancelRunning tell that the account is being initialized
-                // and saved. Only the success path clears it.
+                // and saved. Both the success and error paths clear it.
                 _safeInitializing = true;
 
                 _manager.InitializeAccount(account.ResponseData);
@@ -278,6 +278,7 @@ namespace RalnoRa.ViewModel
             }
             catch (Exception e)
             {
+                _safeInitializing = false;
                 Log.Write(e);
                 MessageDispatcher.Show("Ocorreu um erro a obter certificados da conta SAFE. Por favor tente novamente!",
                     Constant.ApplicationName,
