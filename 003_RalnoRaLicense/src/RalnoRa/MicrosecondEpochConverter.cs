@@ -14,7 +14,9 @@ namespace RalnoRa
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            writer.WriteRawValue((((DateTime)value) - _epoch).TotalMilliseconds.ToString(CultureInfo.InvariantCulture));
+            DateTime dateTime = (DateTime)value;
+            if (dateTime.Kind == DateTimeKind.Local) { dateTime = dateTime.ToUniversalTime(); }
+            writer.WriteRawValue((dateTime - _epoch).TotalMilliseconds.ToString(CultureInfo.InvariantCulture));
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
