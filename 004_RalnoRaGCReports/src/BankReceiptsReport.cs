@@ -378,11 +378,11 @@ namespace RalnoRa.GC.Reports
                 bankReceipt.Document.Currency.Id = currencyId;
             }
 
-            // The rate is written onto the Currency object assigned just above. When that object
-            // comes from the global list, this may change the shared instance for every receipt
-            // using that currency.
+            // The rate is written onto a copy of the Currency object assigned just above, so the
+            // shared instance in the global list and other receipts keep their own rate.
             if (!dr.IsNull("CurrencyRate"))
             {
+                bankReceipt.Document.Currency = bankReceipt.Document.Currency.Clone();
                 bankReceipt.Document.Currency.EuroConvertionRate = Convert.ToDecimal(dr["CurrencyRate"].ToString());
             }
 
