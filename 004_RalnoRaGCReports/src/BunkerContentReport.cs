@@ -61,11 +61,12 @@ namespace RalnoRa.GC.Reports
             _values = new List<BunkerFile>();
             _grupedFiles = new Dictionary<string, List<BunkerFile>>();
             _dcManager = new FTPDocumentManager();
-            // Only .pdf and .xdd files are listed. A name without '_' or '-' parses to null, and
-            // docId.StringIdentifier then throws on that null.
+            // Only .pdf and .xdd files are listed. A name without '_' or '-' parses to null and
+            // is skipped.
             foreach (var fileName in _dcManager.GetDocumentList(new string[] { ".pdf", ".xdd" }))
             {
                 DocumentIdentifier docId = ParsFileNameAsDocIdentifier(fileName);
+                if (docId == null) continue;
                 if (!_grupedFiles.ContainsKey(docId.StringIdentifier))
                 {
                     _grupedFiles.Add(docId.StringIdentifier, new List<BunkerFile>());
@@ -126,11 +127,13 @@ namespace RalnoRa.GC.Reports
                 System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop),
                 filename,
                 "PDF | *.pdf");
+            if (string.IsNullOrEmpty(destinityPath)) return;
 
             // DownloadDocument takes only the file name, and the move that follows reads it from
-            // the current directory. A canceled save dialog is not checked before the download.
+            // the current directory. A canceled save dialog ends the action before the download.
             if (_dcManager.DownloadDocument(filename: filename))
             {
+                if (System.IO.File.Exists(destinityPath)) System.IO.File.Delete(destinityPath);
                 System.IO.File.Move(filename, destinityPath);
                 MessageDispatcher.ViewMessage("Download", Language.Translate(12211 /*Descargado con éxito*/));
                 return;
@@ -162,9 +165,9 @@ namespace RalnoRa.GC.Reports
             if (!fileName.Contains("-")) return null;
             string[] temp = fileName.Split(new char[] { '-', '_', '.' });
             string numberString = $"{temp[0]} {temp[1]}/{temp[2]}";
-            // Parts 3 to 5 are read as year, month and day and shown as "dd-mm-yyyy". With exactly
-            // five parts, temp[5] is out of range and throws.
-            if (temp.Length > 4)
+            // Parts 3 to 5 are read as year, month and day and shown as "dd-mm-yyyy". The date is
+            // added only when part 5 exists.
+            if (temp.Length > 5)
             {
                 numberString += $" {Language.Translate(45619/*Fecha*/)} {Convert.ToInt32(temp[5] ?? "").ToString("00")}-{Convert.ToInt32(temp[4]).ToString("00")}-{temp[3]}";
             }
