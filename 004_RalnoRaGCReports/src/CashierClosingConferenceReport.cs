@@ -183,8 +183,8 @@ namespace RalnoRa.GC.Reports
             // This setting is read on every query build, so a change applies at the next refresh.
             bool hideCashierOpeningValue = TerminalConfiguration.TerminalMisc.HideCashierOpeningValue;
 
-            // Returns one column from the first ledger entry with MovementType 6 and PaymentTypeId
-            // 0 inside the session's start and end. It is used both for the close date and for the
+            // Returns one column from the first ledger entry of the session's cashier with MovementType 6
+            // and PaymentTypeId 0 inside the session's start and end. It is used both for the close date and for the
             // terminal. With LIMIT 1 and no ORDER BY, the row picked among several is not fixed.
             var getMostSurelyTime = @"
                 SELECT
@@ -201,6 +201,7 @@ namespace RalnoRa.GC.Reports
                         WHERE c.Id = cxConference.SessionId
                     )
                 ) AND b.MovementType = 6 AND b.PaymentTypeId = 0
+                    AND b.BusinessAccountId = cxConference.BusinessAccountId
                 LIMIT 1
             ";
 
