@@ -531,7 +531,7 @@ namespace RalnoRa.GC.Reports.ChartReports
             else
             {
                 var ACC = GlobalVars.GlobalListBusinessAccount.FirstOrDefault(x => x.Id == _businessAccount.Value);
-                if (ACC != null && ACC != null && ACC.Password != null)
+                if (ACC != null && ACC != null && ACC.Password != null && ACC.AccountOwner != SystemSettings.CurrentUser.Id)
                 {
                     if (ACC.UserPermissions != null && ACC.UserPermissions != "[]")
                     {
@@ -563,7 +563,7 @@ namespace RalnoRa.GC.Reports.ChartReports
 
                 // Brackets the "or" list before appending the exclusions so "and" binds to the
                 // whole list.
-                whereClause = "( ( " + whereClause + " ) " + andClause + " ) ";
+                whereClause = "( ( " + ((whereClause != string.Empty) ? whereClause : "1 = 0") + " ) " + andClause + " ) ";
             }
             return whereClause;
         }
