@@ -671,7 +671,7 @@ namespace RalnoRa.GC.Reports.ChartReports
                 {
                     if (currBusinessAccount != null)
                     {
-                        if (currBusinessAccount.Password != null)
+                        if (currBusinessAccount.Password != null && currBusinessAccount.AccountOwner != SystemSettings.CurrentUser.Id)
                         {
                             if (currBusinessAccount.UserPermissions != null && currBusinessAccount.UserPermissions != "[]")
                             {
