@@ -14,8 +14,8 @@ using Language = RalnoRa.Utils.Localization.Language;
 namespace RalnoRa.GC.Reports.ChartReports
 {
     /// <summary>
-    /// One row of the yearly ranking. KeyId is never filled by GetValuesFromDataTable, because the
-    /// query selects no key column.
+    /// One row of the yearly ranking. KeyId is filled by GetValuesFromDataTable from the key column
+    /// the query selects.
     /// </summary>
     public class TopSuppliersYearData
     {
@@ -128,7 +128,8 @@ namespace RalnoRa.GC.Reports.ChartReports
 	                    		when xconfigdocumentstypes.CashierFlow = 1 then -round(documentsbodys.TotalNetAmount, 2)
 	                    		when xconfigdocumentstypes.CashierFlow = 2 then round(documentsbodys.TotalNetAmount, 2)
 	                    		else 0
-	                    		end) as Total
+	                    		end) as Total,
+	                    	entities.KeyId
 	                    from
 	                    	documentsbodys
 	                    		inner join 
@@ -146,7 +147,7 @@ namespace RalnoRa.GC.Reports.ChartReports
         }
 
         /// <summary>
-        /// Column 0 is entities.Name and column 1 is Total. Any change to the select list must keep
+        /// Column 0 is entities.Name, column 1 is Total and column 2 is entities.KeyId. Any change to the select list must keep
         /// this order.
         /// </summary>
         public override System.Collections.IList GetValuesFromDataTable(DataTable data)
@@ -172,6 +173,9 @@ namespace RalnoRa.GC.Reports.ChartReports
 
                     if (!row.IsNull(1))
                         value.Total = (decimal)row[1];
+
+                    if (!row.IsNull(2))
+                        value.KeyId = Convert.ToString(row[2]);
 
                     // Inserting at the front reverses the descending rows, so the rotated chart
                     // shows the top entity first.
