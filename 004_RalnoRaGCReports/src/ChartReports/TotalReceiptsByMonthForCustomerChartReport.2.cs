@@ -269,6 +269,7 @@ namespace RalnoRa.GC.Reports.ChartReports
                                 INNER JOIN xconfigdocumentstypes as xcdt on xcdt.id = dh.DocumentTypeId
                                 WHERE
                                     xcpt.SendToCheckingAccount = 0
+                                        AND dh.Deleted = 0
                                         AND xcdt.CashierFlow <> 0
                                         AND YEAR(dh.CreationDate) >= YEAR(NOW()) - 2 " + web + documentTypeQuery + @"
                                 GROUP BY year, month
