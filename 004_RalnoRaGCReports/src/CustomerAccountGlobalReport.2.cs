@@ -219,7 +219,7 @@ namespace RalnoRa.GC.Reports
 
 						customerAccountGlobalData.Description = Language.Translate(34302); //Saldo Transitado...
 						// These rows use currency rate 1 and the global currency, because
-						// GetBalance sums Total without any CurrencyRate conversion.
+						// GetBalance already converts Total by CurrencyRate before summing.
 						customerAccountGlobalData.RegisterDate = (DateTime)this._initialDate.Value;
 						customerAccountGlobalData.ExpirationDate = (DateTime)this._initialDate.Value;
 						customerAccountGlobalData.CustomerKeyId = dr[0].ToString();
@@ -370,15 +370,16 @@ namespace RalnoRa.GC.Reports
                     list.Add(customerAccountGlobalData);
 				}
 
-				// The header is only set when every row converts. Any exception is swallowed, and
-				// the method returns the rows built up to that point.
+				// The header is only set when every row converts. Any exception is logged and
+				// passed on to the caller.
 				_headerParam.Balance = movementAmountByBalance;
                 _headerParam.InitialDate = this._initialDate.Value;
 				_headerParam.FinalDate = this._finalDate.Value;
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-
+				Console.WriteLine(e);
+				throw;
 			}
 
 			return list;
@@ -393,15 +394,15 @@ namespace RalnoRa.GC.Reports
                      @"SELECT 
                                 CustomerKeyId,
                                 SUM(CASE
-                                    WHEN Type = 'C' THEN Total
-                                    ELSE (Total * (- 1))
+                                    WHEN Type = 'C' THEN (CheckingAccountCustomers.Total * CheckingAccountCustomers.CurrencyRate)
+                                    ELSE ((CheckingAccountCustomers.Total * CheckingAccountCustomers.CurrencyRate) * (- 1))
                                 END) AS CurrentTotal,
                                 SUM(CASE
-                                    WHEN Type = 'D' THEN Total
+                                    WHEN Type = 'D' THEN (CheckingAccountCustomers.Total * CheckingAccountCustomers.CurrencyRate)
                                     ELSE 0
                                 END) AS Debit,
                                 SUM(CASE
-                                    WHEN Type = 'C' THEN Total
+                                    WHEN Type = 'C' THEN (CheckingAccountCustomers.Total * CheckingAccountCustomers.CurrencyRate)
                                     ELSE 0
                                 END) AS Credit
                             FROM
