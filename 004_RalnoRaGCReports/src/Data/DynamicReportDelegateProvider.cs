@@ -196,8 +196,7 @@ namespace RalnoRa.GC.Reports.Data
         }
 
         /// <summary>
-        /// The context argument is not used. The provider is built without it, so the rows go to
-        /// whatever database it uses by default.
+        /// Writes the report references into the database of the given context.
         /// </summary>
         public static void InsertReportReference(DbUniversal context, List<KeyValuePair<Guid, string>> references)
         {
@@ -206,7 +205,7 @@ namespace RalnoRa.GC.Reports.Data
             {
                 datas.Add(new DynamicReportTypes { Guid = reference.Key, TypeName = reference.Value });
             }
-            DynamicReportTypesProvider provider = new DynamicReportTypesProvider();
+            DynamicReportTypesProvider provider = new DynamicReportTypesProvider(context);
             provider.Insert(datas);
         }
 
