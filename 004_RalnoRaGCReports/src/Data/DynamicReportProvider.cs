@@ -118,7 +118,7 @@ namespace RalnoRa.GC.Reports.Data
                 // them so each report appears once. The outer join back to the table then brings
                 // in the full columns. A report of type 2 with no group links never matches,
                 // because a.GroupId is null for it.
-                string sql = "SELECT * FROM " + _tableName + " AS T1    INNER JOIN    (Select distinct f." + _guid + "       From " + _tableName + " f left join assetsgrouppermissions a on f." + _guid + " = a.Guid        Where            f." + _reportType + " = @p_reportType and            (PermissionType = 0 or            (PermissionType = 1 and f." + _userId + " = @p_userId) or            (PermissionType = 2 and a.GroupId = @p_groupId))) AS GUIDS ON T1.Guid = Guids.Guid;";
+                string sql = "SELECT * FROM " + _tableName + " AS T1    INNER JOIN    (Select distinct f." + _guid + "       From " + _tableName + " f left join assetsgrouppermissions a on f." + _guid + " = a.Guid        Where            f." + _reportType + " = @p_reportType and            (PermissionType = 0 or            (PermissionType = 1 and f." + _userId + " = @p_userId) or            (PermissionType = 2 and a.GroupId = @p_groupId))) AS GUIDS ON T1.Guid = GUIDS.Guid;";
                 dbParamArray[0] = this._currentDb.CreateParameter("@p_reportType", reportType);
                 dbParamArray[1] = this._currentDb.CreateParameter("@p_userId", userId);
                 dbParamArray[2] = this._currentDb.CreateParameter("@p_groupId", groupId);
