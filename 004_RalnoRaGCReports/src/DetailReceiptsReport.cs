@@ -337,8 +337,8 @@ namespace RalnoRa.GC.Reports
 		{
 			List<DetailReceiptsReportData> orderedReceipts = new List<DetailReceiptsReportData>();
 
-			// Any exception while reading a row is swallowed and ends the loop, so the caller gets
-			// only the rows read up to that point.
+			// Any exception while reading a row ends the loop and is passed on to the caller, so a
+			// partial list is never returned as if it were complete.
 			try
 			{
 				DetailReceiptsReportData receipt;
@@ -457,7 +457,7 @@ namespace RalnoRa.GC.Reports
 
 						// The text form of the column is parsed, so Convert.ToBoolean accepts only
 						// "True" or "False" here; a numeric value such as "0" throws and ends the
-						// loop through the catch.
+						// read.
 						if (!dr.IsNull("Deleted"))
 							receipt.Deleted = Convert.ToBoolean(dr["Deleted"].ToString());
 
@@ -526,6 +526,7 @@ namespace RalnoRa.GC.Reports
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
 
 			return orderedReceipts;
