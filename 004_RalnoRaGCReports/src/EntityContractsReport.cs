@@ -441,6 +441,8 @@ namespace RalnoRa.GC.Reports
                             ec.observation,
                             ec.Canceled,
                             ec.TotalHours,
+                            ec.UsedHours,
+                            ec.AvailableHours,
                             ec.startdate,
                             ec.endDate";
 
@@ -568,6 +570,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
+                throw;
             }
             return lstResult;
         }
