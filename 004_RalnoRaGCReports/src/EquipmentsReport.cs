@@ -343,8 +343,8 @@ namespace RalnoRa.GC.Reports
                 HashSet<Guid> addedEqInts = null;
 
 
-                // If any conversion fails, the catch below stops the loop and returns only the
-                // items that were built before the failure.
+                // If any conversion fails, the catch below stops the loop and passes the
+                // exception on to the caller.
                 foreach (DataRow row in dataTable.Rows)
                 {
                     // A null Id would fail Convert.ToInt32, so the row is dropped instead.
@@ -450,7 +450,7 @@ namespace RalnoRa.GC.Reports
                     }
                 }
             }
-            catch { }
+            catch { throw; }
 
             return eqList;
         }
