@@ -178,8 +178,8 @@ namespace RalnoRa.GC.Reports
         #region Private methods
 
         /// <summary>
-        /// The groups reach ParameterGroups only at the end, so an exception anywhere in between,
-        /// swallowed by the catch, leaves the report with no parameters at all.
+        /// The groups reach ParameterGroups only at the end; an exception anywhere in between
+        /// is passed on to the caller rather than leaving a report with no parameters.
         /// </summary>
         private void SetupParams()
         {
@@ -309,7 +309,7 @@ namespace RalnoRa.GC.Reports
 
                
             }
-            catch { }
+            catch { throw; }
         }
         #endregion
     }
