@@ -613,7 +613,7 @@ namespace RalnoRa.GC.Reports
                         // Customers missing from the global dictionary leave EntityTypeHolder
                         // null. The key must not be null here, because Dictionary.ContainsKey
                         // throws on a null key.
-                        if (GlobalVars.GlobalDictionaryEntities.ContainsKey(receipt.EntityKeyId))
+                        if (receipt.EntityKeyId != null && GlobalVars.GlobalDictionaryEntities.ContainsKey(receipt.EntityKeyId))
                         {
                             Entity entity = GlobalVars.GlobalDictionaryEntities[receipt.EntityKeyId];
                             receipt.EntityTypeHolder = entity.TypeHolder;
