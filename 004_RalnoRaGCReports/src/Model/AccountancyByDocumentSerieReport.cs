@@ -153,9 +153,10 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch(Exception e)
             {
-                // A failing row ends the loop, and the rows read so far are still returned along
-                // with the summary below.
+                // A failing row ends the loop; the error is logged and passed on to the caller
+                // rather than returning a partial list.
                 Console.WriteLine(e);
+                throw;
             }
 
             // The header summary runs its own query, so it reflects the same filters but not the
