@@ -148,9 +148,9 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch(Exception e)
             {
-                // An exception stops reading further rows without failing the report; the partial
-                // list is returned.
+                // An exception is logged and passed on so that a partial list is never returned.
                 Console.WriteLine(e);
+                throw;
             }
             _accountancySummary = new AccountancySummary();
             // A series of 0 means no series filter inside Fill.
