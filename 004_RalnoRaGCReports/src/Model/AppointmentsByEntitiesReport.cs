@@ -365,15 +365,15 @@ FROM
 					{
 						appointment.LabelId = row.Field<long>("Label");
 						// Label is read as long and matched against SchedulerId. An id with no
-						// matching entry makes Find return null, and reading DisplayName then
-						// throws.
-						appointment.LabelDescr = _categories.Find(x => x.SchedulerId == appointment.LabelId).DisplayName;
+						// matching entry makes Find return null, and the description stays
+						// null.
+						appointment.LabelDescr = _categories.Find(x => x.SchedulerId == appointment.LabelId)?.DisplayName;
 					}
 
 					if (!row.IsNull("Status"))
 					{
 						appointment.StatusId = row.Field<int>("Status");
-						appointment.StatusDescr = _statuses.Find(x => x.SchedulerId == appointment.StatusId).DisplayName;
+						appointment.StatusDescr = _statuses.Find(x => x.SchedulerId == appointment.StatusId)?.DisplayName;
 					}
 
 					if (!row.IsNull("MobilePhone1"))
