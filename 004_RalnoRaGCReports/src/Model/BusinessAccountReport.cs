@@ -648,8 +648,8 @@ namespace RalnoRa.GC.Reports.Model
         public override ReportQuery GetQuery()
         {
             // BalanceType, AccountHeadingId and AccountCategoryId are referenced unqualified. In
-            // the outer WHERE they resolve to BusinessAccountLedger columns, because only the
-            // ledger side of the query is filtered.
+            // the outer WHERE they resolve to BusinessAccountLedger columns, because that WHERE
+            // filters only the ledger side; the documents union applies the balance type itself.
             string queryFilterBalanceType = this.balanceTypeSelected == balanceTypeFilter_AllType ? "" : " AND BalanceType = " + this._balanceType.ParamHolder;
             string queryFilterAccountHead = _accountHeading.Value == 0 ? " " : " AND AccountHeadingId = " + this._accountHeading.ParamHolder;
             string queryFilterAccountCat = _accountCategory.Value == 0 ? " " : " AND AccountCategoryId = " + this._accountCategory.ParamHolder;
@@ -707,6 +707,7 @@ namespace RalnoRa.GC.Reports.Model
              "\t\t                            Where   " +
 	         "\t\t                                (DocumentsHeaders." + filterByDate +" BETWEEN '"+ this._initialDate.ParamValue + "' AND '" + this._finalDate.ParamValue +"' )   " +
              "                                        and XConfigDocumentsTypes.CashierFlow <> 0 "+
+             (this.balanceTypeSelected == balanceTypeFilter_AllType ? "" : " and (case when XConfigDocumentsTypes.CashierFlow = 1 then 2 when XConfigDocumentsTypes.CashierFlow = 2 then 1 else 0 end) = " + this._balanceType.ParamHolder + " ") +
              "\t                            )" +
                  "                                ";
             }
@@ -1116,8 +1117,8 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Owners pass without a prompt. Accounts with no permission list, or an empty one, are not
-        /// prompted here. The permission list is matched against the MD5 hash of the user name, not
-        /// the user id used by getPasswordRestriction.
+        /// prompted here. The permission list is matched against the user id, as
+        /// getPasswordRestriction does.
         /// </summary>
         private void CheckPasswordProtection(BusinessAccount account)
         {
@@ -1130,7 +1131,7 @@ namespace RalnoRa.GC.Reports.Model
 
                 if (account.UserPermissions != null && account.UserPermissions != "[]")
                 {
-                    if (!Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(account.UserPermissions).Contains(Hash.GetHash(SystemSettings.CurrentUser.Name, Hash.HashType.MD5)))
+                    if (!Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(account.UserPermissions).Contains(SystemSettings.CurrentUser.Id.ToString()))
                     {
                         PasswordCurrentAccount(account);
                     }
