@@ -250,6 +250,8 @@ namespace RalnoRa.GC.Reports.Model
             {
                 // Exclusions are applied only when at least one exists. An all-excluded list still
                 // needs a non-empty OR group, or the result would begin with "and".
+                if (retorno == string.Empty)
+                    retorno = " ( 1 = 0 ) ";
                 retorno = "( ( " + retorno + " ) " + retornoTemp + " ) ";
             }
 
