@@ -169,7 +169,7 @@ namespace RalnoRa.GC.Reports.Model
 
                 WhereClause = " WHERE (it.StockControl = 1) AND " +
                               (_warehouse.Value != -1 ? "ItS.WarehouseId = " + _warehouse.ParamHolder + " AND " : "ItS.WarehouseId >= 0 AND ") +
-                              (_itemGroup.Value != -1 ? "IG.Id = " + _itemGroup.ParamHolder + " " : "IG.Id >= 0 "),
+                              (_itemGroup.Value != -1 ? "IG.Id = " + _itemGroup.ParamHolder + " " : "(IG.Id >= 0 OR IG.Id IS NULL) "),
 
                 DataTableName = nameof(CurrentStockReport),
             };
@@ -273,6 +273,7 @@ namespace RalnoRa.GC.Reports.Model
                 if (_warehouse.Value != -1) // se tem armazem selecionado
                 {
                     data.Cost = _withTaxes.Value ? GetTaxIncludedPrice(data.LastCostPrice, data.Item.TaxRate) : data.LastCostPrice;
+                    data.Inventory = data.CurrentStock * data.Cost;
                 }
                 else if (data.Item.AttributeInfo.AttributePriceInfo.PriceMode != ItemAttributePriceMode.None)
                 {
@@ -280,6 +281,7 @@ namespace RalnoRa.GC.Reports.Model
                     // mode None leaves the SQL cost in place.
                     var price = data.Item.AttributeInfo.AttributePriceInfo.GetPrice(0, ItemAttributeElement.FromKey(data.AttributeCode));
                     data.Cost = _withTaxes.Value ? price.TaxIncludedPrice : price.NetPrice;
+                    data.Inventory = data.CurrentStock * data.Cost;
                 }
             }
             return false;
