@@ -291,7 +291,7 @@ namespace RalnoRa.GC.Reports.Model
 
             rq.Sql = string.Format(@"SELECT 
                         cac.Type, 
-                        SUM(cac.Total) AS total 
+                        SUM(cac.Total * cac.CurrencyRate) AS total 
                     FROM 
                         CheckingAccountCustomers AS cac 
                     INNER JOIN  
