@@ -625,41 +625,41 @@ namespace RalnoRa.GC.Reports.Model
                     }
                     if (!row.IsNull(3))
                     {
-                        // These are direct unboxing casts, so the provider's column types must be
-                        // exactly int and decimal.
-                        customerAgeBalanceData.EntitySalesman = (int)row[3];
+                        // These are converting casts, so any numeric column type the provider
+                        // returns is accepted.
+                        customerAgeBalanceData.EntitySalesman = Convert.ToInt32(row[3]);
                     }
                     if (!row.IsNull(4))
                     {
-                        customerAgeBalanceData.Expired = (decimal)row[4];
+                        customerAgeBalanceData.Expired = Convert.ToDecimal(row[4]);
                     }
                     if (!row.IsNull(5))
                     {
-                        customerAgeBalanceData.Unexpired = (decimal)row[5];
+                        customerAgeBalanceData.Unexpired = Convert.ToDecimal(row[5]);
                     }
                     if (!row.IsNull(6))
                     {
-                        customerAgeBalanceData.Period1 = (decimal)row[6];
+                        customerAgeBalanceData.Period1 = Convert.ToDecimal(row[6]);
                     }
                     if (!row.IsNull(7))
                     {
-                        customerAgeBalanceData.Period2 = (decimal)row[7];
+                        customerAgeBalanceData.Period2 = Convert.ToDecimal(row[7]);
                     }
                     if (!row.IsNull(8))
                     {
-                        customerAgeBalanceData.Period3 = (decimal)row[8];
+                        customerAgeBalanceData.Period3 = Convert.ToDecimal(row[8]);
                     }
                     if (!row.IsNull(9))
                     {
-                        customerAgeBalanceData.Period4 = (decimal)row[9];
+                        customerAgeBalanceData.Period4 = Convert.ToDecimal(row[9]);
                     }
                     if (!row.IsNull(10))
                     {
-                        customerAgeBalanceData.Total = (decimal)row[10];
+                        customerAgeBalanceData.Total = Convert.ToDecimal(row[10]);
                     }
                     if (!row.IsNull(11))
                     {
-                        customerAgeBalanceData.InvoicedTotal = (decimal)row[11];
+                        customerAgeBalanceData.InvoicedTotal = Convert.ToDecimal(row[11]);
                     }
 
                     // The amount already paid is derived as invoiced minus the open balance. For
