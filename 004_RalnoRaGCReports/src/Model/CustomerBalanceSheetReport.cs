@@ -502,32 +502,32 @@ namespace RalnoRa.GC.Reports.Model
 
                     if (!row.IsNull(3))
                     {
-                        newData.MonthDebit = (decimal)row[3];
+                        newData.MonthCredit = (decimal)row[3];
                     }
 
                     if (!row.IsNull(4))
                     {
-                        newData.MonthCredit = (decimal)row[4];
+                        newData.MonthDebit = (decimal)row[4];
                     }
 
                     if (!row.IsNull(5))
                     {
-                        newData.YearDebit = (decimal)row[5];
+                        newData.YearCredit = (decimal)row[5];
                     }
 
                     if (!row.IsNull(6))
                     {
-                        newData.YearCredit = (decimal)row[6];
+                        newData.YearDebit = (decimal)row[6];
                     }
 
                     if (!row.IsNull(7))
                     {
-                        newData.TotalDebit = (decimal)row[7];
+                        newData.TotalCredit = (decimal)row[7];
                     }
 
                     if (!row.IsNull(8))
                     {
-                        newData.TotalCredit = (decimal)row[8];
+                        newData.TotalDebit = (decimal)row[8];
                     }
 
 
