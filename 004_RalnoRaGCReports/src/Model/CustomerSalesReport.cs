@@ -403,7 +403,7 @@ namespace RalnoRa.GC.Reports.Model
                                DocBodys.ItemDescription AS ItemDescription,
                                Sum( CASE 
                                         WHEN Doctype.CashierFlow = 1 THEN Round(DocBodys.Quantity,3) 
-                                        WHEN Doctype.CashierFlow = 2 THEN -Round(DocBodys.Quantity,2) 
+                                        WHEN Doctype.CashierFlow = 2 THEN -Round(DocBodys.Quantity,3) 
                                         ELSE 0 
                                     END )  AS Quantity,
                                Sum( CASE 
@@ -450,9 +450,9 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Columns are read by position and follow the SELECT order KeyId, Name, Vat, ItemKeyId,
-        /// ItemDescription, Quantity, Total, Terminal. The direct casts require the provider to
-        /// return exactly decimal and int types. A type mismatch ends the loop silently with a
-        /// partial list.
+        /// ItemDescription, Quantity, Total, Terminal. Quantity and Total are converted to decimal,
+        /// and the other columns use direct casts. A failure while reading is passed on to the
+        /// caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -470,8 +470,8 @@ namespace RalnoRa.GC.Reports.Model
                     if (!row.IsNull(2)) item.Vat = (string)row[2];
                     if (!row.IsNull(3)) item.ItemKeyId = (string)row[3];
                     if (!row.IsNull(4)) item.ItemDescription = (string)row[4];
-                    if (!row.IsNull(5)) item.Quantity = (decimal)row[5];
-                    if (!row.IsNull(6)) item.Total = (decimal)row[6];
+                    if (!row.IsNull(5)) item.Quantity = Convert.ToDecimal(row[5]);
+                    if (!row.IsNull(6)) item.Total = Convert.ToDecimal(row[6]);
                     // The value is unboxed as int and then widened into the decimal Terminal
                     // property.
                     if (!row.IsNull(7)) item.Terminal = (int)row[7];
@@ -481,6 +481,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return ret;
