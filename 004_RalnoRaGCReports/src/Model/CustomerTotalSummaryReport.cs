@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using RalnoRa.Entities;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.Utils;
@@ -171,7 +172,7 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Columns are mapped by position and cast directly; any exception is swallowed and the
+        /// Columns are mapped by position and converted to the property types; any exception is swallowed and the
         /// rows read so far are returned.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
@@ -185,10 +186,10 @@ namespace RalnoRa.GC.Reports.Model
                     DataRow dataRow = dataTable.Rows[pos];
                     CustomerTotalSummaryData prod = new CustomerTotalSummaryData();
 
-                    if (!dataRow.IsNull(0)) prod.EntityKeyId = (string)dataRow[0];
-                    if (!dataRow.IsNull(1)) prod.EntityDescription = (string)dataRow[1];
-                    if (!dataRow.IsNull(2)) prod.EntityVat = (string)dataRow[2];
-                    if (!dataRow.IsNull(3)) prod.Total = (decimal)dataRow[3];
+                    if (!dataRow.IsNull(0)) prod.EntityKeyId = Convert.ToString(dataRow[0], CultureInfo.InvariantCulture);
+                    if (!dataRow.IsNull(1)) prod.EntityDescription = Convert.ToString(dataRow[1], CultureInfo.InvariantCulture);
+                    if (!dataRow.IsNull(2)) prod.EntityVat = Convert.ToString(dataRow[2], CultureInfo.InvariantCulture);
+                    if (!dataRow.IsNull(3)) prod.Total = Convert.ToDecimal(dataRow[3], CultureInfo.InvariantCulture);
 
                     result.Add(prod);
                 }
