@@ -43,7 +43,7 @@ namespace RalnoRa.GC.Reports.Model
         private ReportParameterList<int> _terminal;
         private ReportParameterGroup _viewBy;
 
-        private int _terminalFilterSelected;
+        private int _terminalFilterSelected = terminalFilterType_AllTerminals;
 
         private ReportParameterList<int> _operationFlags;
         /// <summary>
@@ -428,9 +428,9 @@ namespace RalnoRa.GC.Reports.Model
             // before it goes into the SQL.
             var dataTypeQryPart = _dataTypes.Value != "0" ? (" and DataType = '" + (_dataTypes.Value ?? string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "' ") : string.Empty;
 
-            // This reads _terminalFilterSelected, which only the SelectionChanged handler sets.
-            // Until the user changes the list it stays 0 even though the list shows 3 (all
-            // terminals), so the last branch applies and filters on the local IniFile.Terminal.
+            // This reads _terminalFilterSelected, which only the SelectionChanged handler changes.
+            // Until the user changes the list it starts as 3 (all terminals), matching the list's
+            // displayed default. The last branch filters on the local IniFile.Terminal.
             var terminalsQryPart = _terminalFilterSelected == terminalFilterType_AllTerminals ? string.Empty :
                                       _terminalFilterSelected == terminalFilterType_ByTerminal ? " and Terminal = " + _terminal.Value + " " : " and Terminal = " + IniFile.Terminal + " ";
 
