@@ -484,7 +484,7 @@ namespace RalnoRa.GC.Reports.Model
                     	    END as TotalTaxAmount,
                     	    CASE
                     	        WHEN doctype.CashierFlow = 2 THEN {minusCashierPositive}(DocBody.TotalAmount * DocBody.CurrencyRate)
-                    	        ELSE DocBody.TotalAmount * DocBody.CurrencyRate
+                    	        ELSE {quantityPositive}(DocBody.TotalAmount * DocBody.CurrencyRate)
                     	    END as TotalAmount,
                     	    CASE
                     	        WHEN Doctype.CashierFlow = 2 THEN {minusCashierPositive}round(DocBody.Total * DocBody.CurrencyRate, 2)
@@ -708,6 +708,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch
             {
+                throw;
             }
 
             // Extra fields are loaded only when the user asked for them and an extra table exists
@@ -742,25 +743,27 @@ namespace RalnoRa.GC.Reports.Model
                     $" AND (documentsbodys.EntityKeyId >= {_initialCustomer.ParamHolder}) AND (documentsbodys.EntityKeyId <= {_finalCustomer.ParamHolder})");
 
             stringBuilder.Append(
-                $" AND (documentsbodys.CloseUserId >= {_initialUser}) AND" +
-                $"(documentsbodys.CloseUserId <= {_finalUser}) AND (documentsbodys.ItemKeyId >= {_initialItem.ParamHolder} AND documentsbodys.ItemKeyId <= {_finalItem.ParamHolder})");
+                $" AND (documentsbodys.CloseUserId >= {_initialUser.ParamHolder}) AND" +
+                $"(documentsbodys.CloseUserId <= {_finalUser.ParamHolder}) AND (documentsbodys.ItemKeyId >= {_initialItem.ParamHolder} AND documentsbodys.ItemKeyId <= {_finalItem.ParamHolder})");
 
             // Only positive ids filter here. Both 0 and -1 add no document type condition, unlike
             // the main query where -1 restricts InvoiceType.
             if (_docs.Value > 0)
                 stringBuilder.Append(" AND documentsbodys.DocumentTypeId = " + _docs.Value);
 
-            if (!_showCommentTypeItems.Value)
+            if (_showCommentTypeItems.Value)
             {
                 stringBuilder.Append(" AND documentsbodys.ItemType <> 12 ");
             }
             
-            // Only the date and item parameters are always created. Customer parameters are
+            // Only the date, user and item parameters are always created. Customer parameters are
             // appended below only when the customer clause was written.
             parameters = new[]
             {
                 Db.CurrentDatabase.CreateParameter(_initialDate.ParamHolder, _initialDate.Value.DateTimeValue),
                 Db.CurrentDatabase.CreateParameter(_finalDate.ParamHolder, _finalDate.Value.DateTimeValue),
+                Db.CurrentDatabase.CreateParameter(_initialUser.ParamHolder, _initialUser.Value),
+                Db.CurrentDatabase.CreateParameter(_finalUser.ParamHolder, _finalUser.Value),
                 Db.CurrentDatabase.CreateParameter(_initialItem.ParamHolder, _initialItem.Value),
                 Db.CurrentDatabase.CreateParameter(_finalItem.ParamHolder, _finalItem.Value)
             };
