@@ -249,8 +249,8 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Maps each row to DetailedCommissionData. An exception stops the loop and is written to
-        /// the console, so the caller gets the rows built up to that point with no error.
+        /// Maps each row to DetailedCommissionData. An exception stops the loop, is written to
+        /// the console and is rethrown to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -306,7 +306,7 @@ namespace RalnoRa.GC.Reports.Model
                     {
                         data.CreationUserId = currentRow.Field<int>("CreationUserId");
                         // SingleOrDefault throws if two employees share an Id; the catch below
-                        // then cuts the list short at this row.
+                        // then writes it to the console and rethrows it.
                         user = GlobalVars.GlobalListEmployee.SingleOrDefault(x => x.Id == data.CreationUserId);
                         if (user != null)
                         {
@@ -399,6 +399,7 @@ namespace RalnoRa.GC.Reports.Model
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                throw;
             }
 
             return toRet;
