@@ -381,6 +381,8 @@ namespace RalnoRa.GC.Reports.Model
                 for (int i = 0; i < report.Parameters.Count; i++)
                 {
                     DynamicReportParameter currentParam = report.Parameters[i];
+                    if (GetReportParameter(currentParam) == null)
+                        continue;
                     if (currentParam.EntityType != null)
                     {
                         // Groups are matched by caption text, so two types sharing a display name
@@ -415,8 +417,8 @@ namespace RalnoRa.GC.Reports.Model
             }
         }
         /// <summary>
-        /// Maps a report parameter to a typed UI parameter. Unlisted type names give null, and that
-        /// null is still added to the group by the caller.
+        /// Maps a report parameter to a typed UI parameter. Unlisted type names give null, and the
+        /// caller skips such parameters.
         /// </summary>
         private ReportParameter GetReportParameter(DynamicReportParameter param)
         {
