@@ -598,7 +598,7 @@ namespace RalnoRa.GC.Reports.Model
                                     Dynamic = false,
                                     ShowOnWidget = true
                                 };
-                                if ((DefaultValueType != ParamDefaultValue.SpecifyValue) && (DefaultValue != null))
+                                if ((DefaultValueType == ParamDefaultValue.SpecifyValue) && (DefaultValue != null))
                                 {
                                     try
                                     {
