@@ -96,7 +96,7 @@ namespace RalnoRa.GC.Reports.Model
 
         public override IList Values
         {
-            get { return _values.Values.ToList(); }
+            get { return _values != null ? _values.Values.ToList() : new List<ElectronicInvoiceData>(); }
         }
 
         public override Type ValuesType
@@ -119,7 +119,7 @@ namespace RalnoRa.GC.Reports.Model
             _finalDate.ParamValue = _finalDate.Value.ToString("yyyy-MM-dd");
             
             DataTable dtData = ReportDataProvider.GetInstance().ExecuteQuery(GetQuery(), ParameterGroups);
-            // A null table leaves _values null, and Values would then throw when read; the cloud
+            // A null table leaves _values null, and Values then yields an empty list; the cloud
             // lookup below is skipped in that case.
             if(dtData != null)
                 _values = GetDictionaryFromDataTable(dtData);
