@@ -206,7 +206,7 @@ namespace RalnoRa.GC.Reports.Model {
 							DocBody.ItemKeyId,
 							DocBody.ItemDescription,
 							sum(DocBody.Quantity) as TotalTime,
-							DocBody.TotalNetAmount,
+							sum(DocBody.TotalNetAmount) as TotalNetAmount,
 							DocBody.CurrencyId
                     	from 
                     		" + _bodyTable.Value + @" as DocBody
