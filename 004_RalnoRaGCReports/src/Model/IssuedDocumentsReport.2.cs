@@ -63,7 +63,7 @@ namespace RalnoRa.GC.Reports.Model
     }
 
     [ClassTranslation(39132)]
-    [ReportDataType(typeof(IssuedSalesData))]
+    [ReportDataType(typeof(IssuedStocksData))]
     public class IssuedStocksReport : IssuedDocumentsReport<IssuedStocksData>
     {
         public IssuedStocksReport() : base(EDocumentType.Internal)
