@@ -519,20 +519,22 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Uses the DocumentsHeaders name rather than the DocHeader alias. Only the two dates and
-        /// the two customer bounds are bound as parameters.
+        /// Uses the DocumentsHeaders name rather than the DocHeader alias. The two dates, the two
+        /// customer bounds and the two user bounds are bound as parameters.
         /// </summary>
         private string GetExtraTableWereClause(out DbParameter[] parameters)
         {
             var query = $@"DATE(DocumentsHeaders.CreationDate) >= DATE({this._initialDate.ParamHolder}) AND DATE(DocumentsHeaders.CreationDate) <= DATE({this._finalDate.ParamHolder}) AND
                            DocumentsHeaders.EntityKeyId >= {this._initialCustomer.ParamHolder} AND DocumentsHeaders.EntityKeyId <= {this._finalCustomer.ParamHolder} AND
-                           DocumentsHeaders.CloseUserId >= {this._initialUser} AND DocumentsHeaders.CloseUserId <= {this._finalUser};";
+                           DocumentsHeaders.CloseUserId >= {this._initialUser.ParamHolder} AND DocumentsHeaders.CloseUserId <= {this._finalUser.ParamHolder};";
 
-            parameters = new DbParameter[4];
+            parameters = new DbParameter[6];
             parameters[0] = new MySqlConnector.MySqlParameter(this._initialDate.ParamHolder, this._initialDate.Value.DateTimeValue);
             parameters[1] = new MySqlConnector.MySqlParameter(this._finalDate.ParamHolder, this._finalDate.Value.DateTimeValue);
             parameters[2] = new MySqlConnector.MySqlParameter(this._initialCustomer.ParamHolder, this._initialCustomer.Value);
             parameters[3] = new MySqlConnector.MySqlParameter(this._finalCustomer.ParamHolder, this._finalCustomer.Value);
+            parameters[4] = new MySqlConnector.MySqlParameter(this._initialUser.ParamHolder, this._initialUser.Value);
+            parameters[5] = new MySqlConnector.MySqlParameter(this._finalUser.ParamHolder, this._finalUser.Value);
 
             return query;
         }
