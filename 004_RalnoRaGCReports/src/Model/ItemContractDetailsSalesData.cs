@@ -250,6 +250,16 @@ namespace RalnoRa.GC.Reports.Model
 
         public override ReportQuery GetQuery()
         {
+            string documentIdentifier;
+            if (IniFile.DbType == 2)
+            {
+                documentIdentifier = "(docTypes.KeyId || ' ' || bodies.SerieId || '/' || bodies.Number)";
+            }
+            else
+            {
+                documentIdentifier = "CONCAT(docTypes.KeyId, ' ', bodies.SerieId, '/', bodies.Number)";
+            }
+
             var dataTableName = new ReportQuery();
 
             dataTableName.DataTableName = "ItemContractDetailRecord";
@@ -288,7 +298,7 @@ namespace RalnoRa.GC.Reports.Model
                             contract.Max_Value as ContractMaxValue,
                             contract.TotalValue as ContractSpentAmount,
                             contract.TaxInclude as TaxInclude,
-	                        CONCAT(docTypes.KeyId, ' ', bodies.SerieId, '/', bodies.Number) AS DocumentIdentifier,
+	                        " + documentIdentifier + @" AS DocumentIdentifier,
 	                        bodies.DocumentTypeId AS DocumentTypeId,
 	                        bodies.SerieId AS SerieId,
 	                        bodies.Number AS Number,
@@ -580,7 +590,7 @@ namespace RalnoRa.GC.Reports.Model
         {
             string documentIdentifier;
             // When DbType is 2 the || concatenation form is used. For any other value CONCAT is
-            // used. The base variant always uses CONCAT.
+            // used. The base variant makes the same choice.
             if (IniFile.DbType == 2)
             {
                 documentIdentifier = "(docTypes.KeyId || ' ' || bodies.SerieId || '/' || bodies.Number)";
