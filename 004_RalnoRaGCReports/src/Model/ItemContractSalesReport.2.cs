@@ -262,7 +262,7 @@ namespace RalnoRa.GC.Reports.Model
             // Cost is the sum of cost price times quantity over the bodies linked through relation
             // type 16. Profit is TotalNetAmount minus that cost. For example, a net of 100 with
             // two linked lines costing 10 x 3 and 5 x 2 gives a cost of 40 and a profit of 60.
-            // Rows are grouped per document header.
+            // Rows are grouped per contract record.
             reportQuery.Sql =
                     @"  Select 
 	                            ItemContractRec.Guid,          
@@ -293,7 +293,7 @@ namespace RalnoRa.GC.Reports.Model
 	                            left join documentsreferences as refs on refs.OriginDocumentGuid = ItemContractRec.Guid and refs.RelationType = 16
 	                            left join DocumentsBodys as DocBodies on DocBodies.Guid = refs.DestinationBodyGuid
 
-                        " + reportQuery.WhereClause + @" group by DocHeaders.Guid order by DocHeaders.creationDate  ;";
+                        " + reportQuery.WhereClause + @" group by ItemContractRec.Guid order by DocHeaders.creationDate  ;";
 
             return reportQuery;
         }
