@@ -311,10 +311,10 @@ namespace RalnoRa.GC.Reports.Model
                 {
                     return ItemContractDetailState.Full;
                 }
-                // The tolerance scales with the limit. With 2 decimal places and LimitAmount 50,
-                // error = 0.01 * 50 = 0.5, so a spent amount above 49.5 already counts as
+                // The tolerance is one unit of the last decimal place. With 2 decimal places and
+                // LimitAmount 50, error = 0.01, so a spent amount above 49.99 already counts as
                 // FullValue.
-                decimal error = ((Decimal)(Math.Pow(10, -GlobalVars.GlobalCurrency.DecimalItemPlaces)) * LimitAmount);
+                decimal error = (Decimal)(Math.Pow(10, -GlobalVars.GlobalCurrency.DecimalItemPlaces));
                 if (LimitAmount != 0 && SpentAmount + error > LimitAmount)
                 {
                     return ItemContractDetailState.FullValue;
