@@ -389,7 +389,8 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-                Console.WriteLine(e);
+                Log.Write(e);
+                throw;
             }
 
 
