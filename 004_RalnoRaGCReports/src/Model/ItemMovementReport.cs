@@ -396,7 +396,7 @@ namespace RalnoRa.GC.Reports.Model
                 if (_attributes.Parameters != null && _attributes.Parameters.Count > 0)
                 {
                     List<ItemAttributeElement> elems = new List<ItemAttributeElement>();
-                    // Unlike GetQuery, unselected attributes (value 0) stay in the key here, and
+                    // As in GetQuery, unselected attributes (value 0) are left out of the key, and
                     // the flag switches to a LIKE pattern.
                     bool hasNotSelectedAttribute = false;
                     foreach (ReportParameter<int> param in _attributes.Parameters)
@@ -407,15 +407,22 @@ namespace RalnoRa.GC.Reports.Model
                             {
                                 hasNotSelectedAttribute = true;
                             }
-                            elems.Add(new ItemAttributeElement() { ItemAttributeId = (int)param.Tag, ItemAttributeValueId = param.Value });
+                            else
+                            {
+                                elems.Add(new ItemAttributeElement() { ItemAttributeId = (int)param.Tag, ItemAttributeValueId = param.Value });
+                            }
                         }
                     }
 
-                    string attribute = ItemAttributeElement.GetKey(elems);
-                    join = @" INNER JOIN ItemAttributeDetails AS iad ON iso.detailguid = iad.detailguid";
-                    if (hasNotSelectedAttribute)
+                    string attribute = elems.Count > 0 ? ItemAttributeElement.GetKey(elems) : string.Empty;
+                    join = elems.Count > 0 ? @" INNER JOIN ItemAttributeDetails AS iad ON iso.detailguid = iad.detailguid" : string.Empty;
+                    if (elems.Count == 0)
                     {
-                        where = @" AND iad.StockAttributeCode like '" + attribute.Replace('0', '%') + "'";
+                        where = string.Empty;
+                    }
+                    else if (hasNotSelectedAttribute)
+                    {
+                        where = @" AND iad.StockAttributeCode like '%" + attribute.Replace(';', '%') + "%'";
                     }
                     else
                     {
