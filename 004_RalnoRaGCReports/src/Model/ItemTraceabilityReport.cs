@@ -304,9 +304,8 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Turns each row into ItemTraceabilityData. Null columns leave the property at its
-        /// default. Any exception is caught and written to the console, and whatever rows were
-        /// built before it are returned, so a bad row truncates the result without an error
-        /// reaching the caller.
+        /// default. Any exception is written to the console and then rethrown to the caller, so
+        /// no partial result is returned.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -450,6 +449,7 @@ namespace RalnoRa.GC.Reports.Model
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
 
             return aux;
