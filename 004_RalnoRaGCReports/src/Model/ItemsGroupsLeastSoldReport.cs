@@ -141,6 +141,7 @@ namespace RalnoRa.GC.Reports.Model
                     left join documentsbodys on
 	                    (ItemsGroups.Id = documentsbodys.ItemGroupId or documentsbodys.ItemGroupId = null)
 	                    and (Date(documentsbodys.CloseDate) > Date('" + this._dateLimit.ParamValue + @"') or documentsbodys.CloseDate =null)
+	                    and documentsbodys.DocumentTypeId in (select SaleType.Id from xconfigdocumentstypes SaleType where SaleType.DocumentType = 0 and SaleType.CashierFlow <> 0)
                     left join xconfigdocumentstypes DocType ON 
 	                    (DocType.Id = documentsbodys.DocumentTypeId )
 	                    and (DocType.DocumentType = 0 )
