@@ -202,7 +202,8 @@ namespace RalnoRa.GC.Reports.Model
                         from 
 	                        items
                         left join documentsbodys on
-	                        (items.KeyId = documentsbodys.ItemKeyId and Date(documentsbodys.CloseDate) > Date('" + this._dateLimit.ParamValue + @"') )
+	                        (items.KeyId = documentsbodys.ItemKeyId and Date(documentsbodys.CloseDate) > Date('" + this._dateLimit.ParamValue + @"')
+	                        and documentsbodys.DocumentTypeId in (select DT.Id from xconfigdocumentstypes DT where DT.DocumentType = 0 and DT.CashierFlow <> 0) )
                         left join xconfigdocumentstypes DocType ON 
 	                        (DocType.Id = documentsbodys.DocumentTypeId )
 	                        and DocType.DocumentType = 0 
