@@ -373,8 +373,8 @@ namespace RalnoRa.GC.Reports.Model
         else 0
     end) as TotalCost,
     sum(case
-        when xconfigdocumentstypes.CashierFlow = 1 then round(" + amountField + @" - (documentsbodys.Quantity * " + priceField + @"), 2)
-        when xconfigdocumentstypes.CashierFlow = 2 then round((documentsbodys.Quantity * " + priceField + @") - " + amountField + @", 2)
+        when xconfigdocumentstypes.CashierFlow = 1 then round((documentsbodys.Quantity * " + priceField + @") - " + amountField + @", 2)
+        when xconfigdocumentstypes.CashierFlow = 2 then round(" + amountField + @" - (documentsbodys.Quantity * " + priceField + @"), 2)
         else 0
     end) as ProfitValue
 from 
