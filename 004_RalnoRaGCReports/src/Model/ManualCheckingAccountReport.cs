@@ -23,7 +23,7 @@ namespace RalnoRa.GC.Reports.Model
     public class ManualCheckingAccountReport : ReportBase
     {
         /// <summary>
-        /// Overwritten on every Refresh that returns rows. Customer is taken from the
+        /// Overwritten on every Refresh. Customer is taken from the
         /// initial-customer parameter only, even when a range of customers is selected.
         /// </summary>
         private CustomerAccountSummary _customerSummmaryData = new CustomerAccountSummary();
@@ -229,9 +229,11 @@ namespace RalnoRa.GC.Reports.Model
                 _values = (List<ManualCheckingAccountData>)GetValuesFromDataTable(clientCCData);
 
 
-            // An empty result skips the rebuild, so the summary keeps its earlier figures.
+            // An empty result still rebuilds the summary, so it shows zero figures.
             if (_values.Count > 0)
                 _values = RebuildExtractList(_values, _initialDate.Value, _finalDate.Value);
+            else
+                RebuildExtractList(_values, _initialDate.Value, _finalDate.Value);
 
             // Raised after _values and the summary have been updated, so handlers see the new
             // data.
