@@ -471,7 +471,7 @@ namespace RalnoRa.GC.Reports.Model
                        INNER JOIN users ON users.Id = receiptsheaders.CreationUserId
 					   WHERE DocumentGuid NOT IN (SELECT DocumentGuid FROM businessaccountledger)
                        And receiptsheaders.EntityKeyId= EntityKeyIds AND users.Id = Ids
-                       And xconfigdocumentstypes.CashierFlow = 1 
+                       And receiptsheaders.DocumentTypeId IN (SELECT Id FROM xconfigdocumentstypes WHERE CashierFlow = 1) 
                        AND receiptsheaders.Deleted= 0 
                         And PayBank.BusinessAccountId != 0 
                              AND YEAR(receiptsheaders.CreationDate) = year(now()) - " + _year.Value.ToString() + " AND(LPAD(receiptsheaders.EntityKeyId, 25, '#') >= LPAD(" + _initialCustomer.ParamHolder + @", 25, '#'))
@@ -487,9 +487,9 @@ namespace RalnoRa.GC.Reports.Model
                       INNER JOIN receiptspaymentdetails RecPay ON RecPay.DocumentGuid= receiptsheaders.Guid
                       INNER JOIN businessaccountledger PayBank ON RecPay.DocumentGuid = PayBank.DocumentGuid
                       INNER JOIN businessaccounts Bank ON Bank.Id = PayBank.BusinessAccountId
-                      INNER JOIN receiptsbodys RecBodys ON RecBodys.DocumentGuid = receiptsheaders.Guid
+                      INNER JOIN (SELECT DISTINCT DocumentGuid FROM receiptsbodys) RecBodys ON RecBodys.DocumentGuid = receiptsheaders.Guid
                            " + ReportQuery.WHERE_CLAUSE + @"
-                        	GROUP BY CONCAT(entities.Id, users.Id),Bank.Name",
+                        	GROUP BY entities.Id, users.Id, Bank.Name",
                 WhereClause = "WHERE PayBank.BusinessAccountId != 0 And xconfigdocumentstypes.CashierFlow = 1 " +
                                 @"AND receiptsheaders.Deleted= 0
                                 AND YEAR(receiptsheaders.CreationDate) = year(now()) - " + _year.Value.ToString() + " AND(LPAD(receiptsheaders.EntityKeyId, 25, '#') >= LPAD(" + _initialCustomer.ParamHolder + @", 25, '#'))
@@ -510,14 +510,14 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Turns the flat result into one MasterData per ConcatKeys value. Each database row adds
+        /// Turns the flat result into one MasterData per customer and user pair. Each database row adds
         /// one BankData entry to that item's Document list.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
-            // This is keyed by the integer form of ConcatKeys. That value is the customer Id and
-            // user Id written side by side, so entity 12 with user 3 gives 123.
-            Dictionary<int, MasterData> returnedValues = new Dictionary<int, MasterData>();
+            // This is keyed by the customer key and the user Id, joined with a separator so that
+            // distinct pairs never share a key.
+            Dictionary<string, MasterData> returnedValues = new Dictionary<string, MasterData>();
 
             // Any exception while reading rows ends the loop. The items merged before the failing
             // row are still returned.
@@ -531,6 +531,7 @@ namespace RalnoRa.GC.Reports.Model
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
                     DataRow dr = dataTable.Rows[i];
+                    string rowKey = Convert.ToString(dr["EntityKeyIds"]) + "|" + Convert.ToString(dr["Ids"]);
 
                     BankData _subReceipts = new BankData();
 
@@ -658,13 +659,13 @@ namespace RalnoRa.GC.Reports.Model
                     // The first row for a key becomes the item. Every later row for the same key
                     // only adds its bank entry, so month values and OtherPayments come from the
                     // first row seen.
-                    if (!returnedValues.ContainsKey(item.ConcatKeys))
+                    if (!returnedValues.ContainsKey(rowKey))
                     {
-                        returnedValues.Add(item.ConcatKeys, item);
+                        returnedValues.Add(rowKey, item);
                     }
                     else
                     {
-                        returnedValues[item.ConcatKeys].Document.Add(_subReceipts);
+                        returnedValues[rowKey].Document.Add(_subReceipts);
                     }
                 }
             }
