@@ -745,7 +745,7 @@ namespace RalnoRa.GC.Reports.Model
             // customer, user and item ranges as the main query.
             sb.Append(string.Format("DATE(documentsbodys.CloseDate) >= DATE({0}) AND DATE(documentsbodys.CloseDate) <= DATE({1})", this._initialDate.ParamHolder, this._finalDate.ParamHolder));
             sb.Append(string.Format(" AND (documentsbodys.EntityKeyId >= {0}) AND (documentsbodys.EntityKeyId <= {1})", this._initialCustomer.ParamHolder, this._finalCustomer.ParamHolder));
-            sb.Append(string.Format(" AND (documentsbodys.CloseUserId >= {0}) AND(documentsbodys.CloseUserId <= {1}) AND (documentsbodys.ItemKeyId >= {2} AND documentsbodys.ItemKeyId <= {3})", this._initialUser, this._finalUser, this._initialItem.ParamHolder, this._finalItem.ParamHolder));
+            sb.Append(string.Format(" AND (documentsbodys.CloseUserId >= {0}) AND(documentsbodys.CloseUserId <= {1}) AND (documentsbodys.ItemKeyId >= {2} AND documentsbodys.ItemKeyId <= {3})", this._initialUser.ParamHolder, this._finalUser.ParamHolder, this._initialItem.ParamHolder, this._finalItem.ParamHolder));
 
             // Only positive ids add a type filter here, so both 0 and -1 leave document types
             // unfiltered.
@@ -759,15 +759,17 @@ namespace RalnoRa.GC.Reports.Model
                 sb.Append(" AND documentsbodys.ItemType <> 12 ");
             }
 
-            // The six parameters match the date, customer and item placeholders used in the
+            // The eight parameters match the date, customer, item and user placeholders used in the
             // clause. Dates are passed as DateTime values instead of formatted text.
-            parameters = new DbParameter[6];
+            parameters = new DbParameter[8];
             parameters[0] = new MySqlParameter(this._initialDate.ParamHolder, this._initialDate.Value.DateTimeValue);
             parameters[1] = new MySqlParameter(this._finalDate.ParamHolder, this._finalDate.Value.DateTimeValue);
             parameters[2] = new MySqlParameter(this._initialCustomer.ParamHolder, this._initialCustomer.Value);
             parameters[3] = new MySqlParameter(this._finalCustomer.ParamHolder, this._finalCustomer.Value);
             parameters[4] = new MySqlParameter(this._initialItem.ParamHolder, this._initialItem.Value);
             parameters[5] = new MySqlParameter(this._finalItem.ParamHolder, this._finalItem.Value);
+            parameters[6] = new MySqlParameter(this._initialUser.ParamHolder, this._initialUser.Value);
+            parameters[7] = new MySqlParameter(this._finalUser.ParamHolder, this._finalUser.Value);
 
 
 
