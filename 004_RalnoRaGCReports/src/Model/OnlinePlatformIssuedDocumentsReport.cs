@@ -891,7 +891,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-                //ignored
+                throw;
             }
 
             // Extra fields are filled after all rows exist, in one call for the whole list, using
