@@ -199,11 +199,11 @@ namespace RalnoRa.GC.Reports.Model
         [AmountCellTemplate]
         public decimal ItemTotalCost
         {
-            // The unit price is multiplied by the production quantity and not by
-            // TotalDetailQuantity, so a Quantity other than 1 is not reflected in this cost.
+            // The unit price is multiplied by TotalDetailQuantity, so the per-unit Quantity is
+            // reflected in this cost.
             get
             {
-                return ItemUnitPrice * ProductionQuantity;
+                return ItemUnitPrice * TotalDetailQuantity;
             }
         }
 
