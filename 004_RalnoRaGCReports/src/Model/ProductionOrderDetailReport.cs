@@ -514,9 +514,9 @@ namespace RalnoRa.GC.Reports.Model
             {
                 ProductionOrder productionOrder = new ProductionOrder();
 
-                if (!dr.IsNull("Guid"))
+                if (!dr.IsNull("ProductionOrderGuid"))
                 {
-                    productionOrder.Guid = Guid.Parse(dr["Guid"].ToString());
+                    productionOrder.Guid = Guid.Parse(dr["ProductionOrderGuid"].ToString());
                 }
 
                 if (!dr.IsNull("Number"))
