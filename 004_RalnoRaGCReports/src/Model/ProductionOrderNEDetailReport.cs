@@ -392,6 +392,7 @@ namespace RalnoRa.GC.Reports.Model
                             stockList.Add(its.GetUniqueKey(false), its);
                         }
 
+                        its = stockList[its.GetUniqueKey(false)];
                         component.ActualStock = its.AvailableQuantity;
                         component.MinimumStock = its.MinimumQuantity;
                         component.RestockStock = its.RestockQuantity;
