@@ -194,7 +194,8 @@ namespace RalnoRa.GC.Reports.Model
                                     Items.NetPrice4,
                                     Items.RetailPrice4,
                                     Items.NetPrice5,
-                                    Items.RetailPrice5
+                                    Items.RetailPrice5,
+                                    Items.Discontinued
                                 From
                                     Items
                                         Left Join
