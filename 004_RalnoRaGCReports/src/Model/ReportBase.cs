@@ -344,10 +344,11 @@ namespace RalnoRa.GC.Reports.Model
                         {
                             // Framework Date parameters are converted as DateTime.
                             var parameterType = reportParameter.ParameterType == typeof(RalnoRa.Framework.Date) ? typeof(DateTime) : reportParameter.ParameterType;
+                            parameterType = Nullable.GetUnderlyingType(parameterType) ?? parameterType;
                             if (reportParameter.ParamValue != null)
                             {
                                 reportPrintParameters.Add(new ReportPrintParameter(reportParameter.Caption.Trim(new[] { ' ', ':' }),
-                                    Convert.ChangeType(reportParameter.ParamValue, parameterType)));
+                                    parameterType.IsEnum ? Enum.Parse(parameterType, reportParameter.ParamValue) : Convert.ChangeType(reportParameter.ParamValue, parameterType)));
                             }
                             else
                             {
