@@ -60,14 +60,15 @@ namespace RalnoRa.GC.Reports.Model
         {
             if (this != null)
             {
-                // Date values are written as short strings, and this replaces them in the live
-                // configs, not only in the JSON.
-                foreach(var c in _configs.Values)
+                // Date values are written as short strings; this is done on a copy, so the live
+                // configs keep their Date values.
+                ReportParametersConfig copy = Clone();
+                foreach(var c in copy.Configs.Values)
                 {
                     if (c.ParameterType == typeof(Date) && c.Value is Date)
                         c.Value = ((Date)c.Value).ToShortString();
                 }
-                return JsonConvert.SerializeObject(this);
+                return JsonConvert.SerializeObject(copy);
             }
             return string.Empty;
         }
