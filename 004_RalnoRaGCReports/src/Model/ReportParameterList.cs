@@ -66,14 +66,13 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Caption of the entry whose key equals Value; empty when none matches. Reads the field
-        /// directly, so it throws until ValueList has been read or set once.
+        /// Caption of the entry whose key equals Value; empty when none matches.
         /// </summary>
         public override string ValueHolder
         {
             get
             {
-                var value = this._values.FirstOrDefault(x => x.Key.Equals(base.Value));
+                var value = ValueList.FirstOrDefault(x => x.Key.Equals(base.Value));
 
                 return value.Value ?? string.Empty;
             }
