@@ -81,9 +81,9 @@ namespace RalnoRa.GC.Reports.Model
             String query = _sql;
 
             if (query.Contains(WHERE_CLAUSE))
-                query = query.Replace(WHERE_CLAUSE, " " + _whereClause);
+                query = query.Replace(WHERE_CLAUSE, " " + _whereClause + " ");
             if (query.Contains(OTHER_CLAUSES))
-                query = query.Replace(OTHER_CLAUSES, " " + _otherClauses);
+                query = query.Replace(OTHER_CLAUSES, " " + _otherClauses + " ");
 
             return query;
         }
