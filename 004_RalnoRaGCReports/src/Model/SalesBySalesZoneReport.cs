@@ -419,7 +419,7 @@ namespace RalnoRa.GC.Reports.Model
 					// Margins are computed here, and only when the divisor is nonzero, so an empty
 					// cost or sales total leaves that margin at its default. The SQL margin
 					// columns are not read.
-					data.TotalProfit = totalProfit - data.TotalCost;
+					data.TotalProfit = totalProfit;
 					if (data.TotalCost != new decimal(0))
 					{
 						data.CostMargin = data.TotalProfit / data.TotalCost * 100;
