@@ -88,7 +88,7 @@ namespace RalnoRa.GC.Reports.Model
                     Name = "_SalesmanId",
                     Caption = Language.Translate(33091),
                     FieldName = "SalesmanId",
-                    Area = PivotFieldArea.ColumnArea
+                    Area = PivotFieldArea.RowArea
                 },
                 new PivotGridField()
                 {
