@@ -210,14 +210,13 @@ namespace RalnoRa.GC.Reports.Model
 			ORDER BY 
 				View1.CloseUserId;
 			";
-            // The date and time conditions are applied separately. A row must be on or after the
-            // start time and on or before the end time on every day, not just on the boundary
-            // days.
+            // The time bounds apply only on the boundary days. An end time of midnight (a date-only
+            // end value) includes the whole end day.
             query.WhereClause = @"WHERE 
                 ( 
-           	DATE( View1.CloseDate ) >= DATE(" + this._initialDate.ParamHolder + ") AND TIME( View1.CloseDate ) >= TIME(" + this._initialTime.ParamHolder + @") 
+           	( DATE( View1.CloseDate ) > DATE(" + this._initialDate.ParamHolder + ") OR ( DATE( View1.CloseDate ) = DATE(" + this._initialDate.ParamHolder + ") AND TIME( View1.CloseDate ) >= TIME(" + this._initialTime.ParamHolder + @") ) ) 
            	AND 
-           	DATE( View1.CloseDate ) <= DATE(" + this._finalDate.ParamHolder + ") AND TIME( View1.CloseDate ) <= TIME(" + this._finalTime.ParamHolder + "))";
+           	( DATE( View1.CloseDate ) < DATE(" + this._finalDate.ParamHolder + ") OR ( DATE( View1.CloseDate ) = DATE(" + this._finalDate.ParamHolder + ") AND ( TIME(" + this._finalTime.ParamHolder + ") = TIME('00:00:00') OR TIME( View1.CloseDate ) <= TIME(" + this._finalTime.ParamHolder + ") ) ) ))";
             query.DataTableName = "ServiceTaxReport";
             return query;
         }
