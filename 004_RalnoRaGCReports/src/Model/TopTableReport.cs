@@ -143,14 +143,13 @@ namespace RalnoRa.GC.Reports.Model
    LEFT JOIN XConfigDocumentsTypes AS DocType
           ON DocType.Id = View1.DocumentTypeId " + ReportQuery.WHERE_CLAUSE + @"
  GROUP by SaleZoneAreaObjectId; ";
-            // Date and time are compared separately, so a close time must lie between the two
-            // times on every day. With 08:00 to 22:00, a sale at 23:00 on a middle day is
-            // excluded.
-            query.WhereClause = @" WHERE (DATE( CloseDate ) >= DATE(" + _initialDate.ParamHolder + ") " +
-                                  "AND TIME( CloseDate ) >= TIME(" + _initialTime.ParamHolder + ") " +
+            // The initial time applies only on the initial day and the final time only on the
+            // final day; a final time of midnight (a date-only value) includes the whole final day.
+            query.WhereClause = @" WHERE ((DATE( CloseDate ) > DATE(" + _initialDate.ParamHolder + ") " +
+                                  "OR (DATE( CloseDate ) = DATE(" + _initialDate.ParamHolder + ") AND TIME( CloseDate ) >= TIME(" + _initialTime.ParamHolder + "))) " +
                                   "AND " +
-                                  "DATE( CloseDate ) <= DATE(" + _finalDate.ParamHolder + ") " +
-                                  "AND TIME( CloseDate ) <= TIME(" + _finalTime.ParamHolder + "))";
+                                  "(DATE( CloseDate ) < DATE(" + _finalDate.ParamHolder + ") " +
+                                  "OR (DATE( CloseDate ) = DATE(" + _finalDate.ParamHolder + ") AND (TIME( CloseDate ) <= TIME(" + _finalTime.ParamHolder + ") OR TIME(" + _finalTime.ParamHolder + ") = '00:00:00'))))";
             query.DataTableName = "TopTableReport";
             return query;
         }
