@@ -584,7 +584,7 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Columns are read by position, so their order must match the SELECT. Any exception stops
-        /// the read and returns only the rows converted so far.
+        /// the read and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -601,7 +601,7 @@ namespace RalnoRa.GC.Reports.Model
                     TotalByGroupData total = new TotalByGroupData();
 
                     if (!row.IsNull(0))
-                        total.GroupId = (int)row[0];
+                        total.GroupId = Convert.ToInt32(row[0]);
 
                     if (!row.IsNull(1))
                         total.GroupDescription = (string)row[1];
@@ -662,6 +662,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return values;
