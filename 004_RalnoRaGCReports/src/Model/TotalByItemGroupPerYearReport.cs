@@ -36,11 +36,9 @@ namespace RalnoRa.GC.Reports.Model
         private ReportParameter<DateTime> _finalTime;
         private ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// Defaults to 0, which matches none of the three filter types until the selection event
-        /// fires, so GetQuery then adds no terminal filter, no terminal grouping, and uses the
-        /// terminal column instead of 0.
+        /// Starts as General, matching the list's default value, until the selection event fires.
         /// </summary>
-        private int terminalFilterSelected;
+        private int terminalFilterSelected = terminalFilterType_General;
         private ReportParameterList<int> _terminal;
         private ReportParameterGroup _viewBy;
         private ObservableCollection<Column> _columns;
