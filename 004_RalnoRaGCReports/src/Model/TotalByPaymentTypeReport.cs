@@ -239,6 +239,7 @@ namespace RalnoRa.GC.Reports.Model
             /* Fim parte do ponto de venda */
 
             anualTotalsTypeSelectionChanged(null, null);
+            terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
@@ -345,8 +346,8 @@ namespace RalnoRa.GC.Reports.Model
         private ReportParameter<RalnoRa.Framework.Date> _finalDate;
         private ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// This starts at 0, which matches no mode until terminalFilterTypeSelectionChanged runs.
-        /// At 0, GetQuery adds no filter and no grouping but selects tabx.Terminal.
+        /// Set by terminalFilterTypeSelectionChanged, which the setup calls once so the default
+        /// mode applies before any user change.
         /// </summary>
         private int terminalFilterSelected;
         private ReportParameterList<int> _terminal;
