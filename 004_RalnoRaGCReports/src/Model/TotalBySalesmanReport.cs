@@ -441,14 +441,14 @@ namespace RalnoRa.GC.Reports.Model
                                         WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                 Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                         ELSE
-                                                Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {0})
+                                                Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {0})
                                       END";
             else
                 TotalDiscountsA = @"CASE
                                         WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                 Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                         ELSE
-                                                Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {0})
+                                                Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                       END";
 
             // Without taxes, the payment-division discount is divided by (1 + TaxValue/100) to
@@ -544,7 +544,7 @@ namespace RalnoRa.GC.Reports.Model
             // totalWithoutTaxes is declared outside the loop and is not reset, so a row whose
             // column 10 is null reuses the previous row's value.
             decimal totalWithoutTaxes = new decimal();
-            // On an exception the rows converted so far are returned and the rest are dropped.
+            // On an exception the conversion stops and the exception is passed on to the caller.
             try
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -578,7 +578,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-
+                throw;
             }
             return list;
         }
