@@ -324,22 +324,22 @@ namespace RalnoRa.GC.Reports.Model {
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {1})
+                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {1})
                                       END", rounding, rounding);
             } else {
                 sumVolume = string.Format(@"CASE
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {1})
+                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {1})
                                       END", rounding, rounding);
             }
 
             // Without taxes the payment discount is taken off the tax rate. For example, a Total
             // of 122 with a 10% payment discount at 22% tax gives 12.2 / 1.22 = 10.
             var paymentDiscount = _withTaxes ? 
-                @"db.Total * db.PaymentDivisionDiscount / 100" : 
-                @"db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+                @"db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : 
+                @"db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // sumVolume has no placeholders left after the format above, so this call returns it
             // unchanged.
