@@ -525,7 +525,7 @@ namespace RalnoRa.GC.Reports.Model
                     {
                         dataItem.CreationUserId = item.Field<int>("CreationUserId");
                         // SingleOrDefault throws if two employees share an id. The catch below
-                        // then returns only the rows read up to that point.
+                        // then passes the error on to the caller.
                         user = GlobalVars.GlobalListEmployee.SingleOrDefault(x => x.Id == dataItem.CreationUserId);
                         if (user != null)
                         {
@@ -584,8 +584,9 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception ex)
             {
-                // On any error, the rows already built are still returned.
+                // On any error, the error is written out and passed on to the caller.
                 Console.WriteLine(ex);
+                throw;
             }
             return data;
         }
