@@ -159,12 +159,12 @@ namespace RalnoRa.GC.Reports.Model
                       "          DiscountValue, " +
                       "          OfferMethod;"
             };
-            // Date and time are tested independently, so only lines whose time of day lies between
-            // the two times are kept on every day, not just the first and last. Lines are kept
+            // Times bound only the first and last days; a final time of midnight keeps the whole
+            // final day. Lines are kept
             // when flagged as an offer or fully discounted.
-            query.WhereClause = " WHERE (DATE( CloseDate ) >= DATE(" + _initialDate.ParamHolder + ") AND TIME( CloseDate ) >= TIME(" + _initialTime.ParamHolder + ")" +
+            query.WhereClause = " WHERE ((DATE( CloseDate ) > DATE(" + _initialDate.ParamHolder + ") OR (DATE( CloseDate ) = DATE(" + _initialDate.ParamHolder + ") AND TIME( CloseDate ) >= TIME(" + _initialTime.ParamHolder + ")))" +
                 "       AND " +
-                "       DATE( CloseDate ) <= DATE(" + _finalDate.ParamHolder + ") AND TIME( CloseDate ) <= TIME(" + _finalTime.ParamHolder + ")" +
+                "       (DATE( CloseDate ) < DATE(" + _finalDate.ParamHolder + ") OR (DATE( CloseDate ) = DATE(" + _finalDate.ParamHolder + ") AND (TIME( CloseDate ) <= TIME(" + _finalTime.ParamHolder + ") OR TIME(" + _finalTime.ParamHolder + ") = '00:00:00')))" +
                 "       AND " +
                 "       (IsOffer = 1 OR DiscountValue = 100) )";
             query.DataTableName = "TotalOfferReport";
