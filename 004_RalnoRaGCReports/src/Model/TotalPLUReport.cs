@@ -293,6 +293,7 @@ namespace RalnoRa.GC.Reports.Model
 
             //Setup Anual Totals
             anualTotalsTypeSelectionChanged(null, null);
+            terminalFilterTypeSelectionChanged(null, null);
 
             var itemCategoriesOptions = new ItemCategoriesProvider().GetAll().Select(x =>
             {
@@ -486,9 +487,8 @@ namespace RalnoRa.GC.Reports.Model
             // An advanced flag switches the cost basis between the average cost price and the last
             // cost price.
             string lastCost = FlagSettingsManager.HasFlag(AdvancedFlags.PLUReportWithAverageCost) ? "db.CurrencyRate * db.AverageCostPrice" : "db.CurrencyRate * db.LastCostPrice";
-            // This cost is half of the chosen cost, and the currency rate is applied again on top
-            // of the rate already inside lastCost.
-            string overCost = " db.CurrencyRate * (" + lastCost + "/2) ";
+            // This cost is half of the chosen cost, which already includes the currency rate.
+            string overCost = " (" + lastCost + "/2) ";
             string taxAmount = String.Empty;
             if (_withTaxes)
             {
@@ -514,9 +514,8 @@ namespace RalnoRa.GC.Reports.Model
             string cyclicTax = this._withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
             taxAmount = String.Format(taxAmount, roundDecimals);
 
-            // terminalFilterSelected starts at 0 and changes only in the selection handler. At 0
-            // there is no terminal condition and no extra grouping, but db.Terminal is still
-            // selected.
+            // terminalFilterSelected is set only in the selection handler, which the setup calls
+            // once for the default mode.
             string terminalFilter = terminalFilterSelected == terminalFilterType_ByTerminal ? " AND db.TERMINAL = " + _terminal.ParamHolder : "";
             // Only the all-terminals mode splits each item into one row per terminal. The other
             // modes group by item alone.
