@@ -137,12 +137,12 @@ namespace RalnoRa.GC.Reports.Model
   LEFT JOIN XConfigDocumentsTypes AS DocType
          ON DocType.Id = View1.DocumentTypeId " + ReportQuery.WHERE_CLAUSE + " GROUP BY DATE(CloseDate) ,BS.Id  ORDER BY DATE(CloseDate), ifnull( BS.Id, 99 ); ";
 
-            // Date and time are checked separately, so only rows whose time of day lies between
-            // the two time parameters are included, on every day of the range.
+            // The initial time applies only on the initial day and the final time only on the final day;
+            // a final time of midnight includes the whole final day.
             query.WhereClause = " WHERE ( " +
-                    "    DATE( CloseDate ) >= DATE(" + _initialDate.ParamHolder + ") AND TIME( CloseDate ) >= TIME(" + _initialTime.ParamHolder + ") " +
+                    "    ( DATE( CloseDate ) > DATE(" + _initialDate.ParamHolder + ") OR ( DATE( CloseDate ) = DATE(" + _initialDate.ParamHolder + ") AND TIME( CloseDate ) >= TIME(" + _initialTime.ParamHolder + ") ) ) " +
                     "    AND " +
-                    "     DATE( CloseDate ) <= DATE(" + _finalDate.ParamHolder + ") AND TIME( CloseDate ) <= TIME(" + _finalTime.ParamHolder + "))";
+                    "     ( DATE( CloseDate ) < DATE(" + _finalDate.ParamHolder + ") OR ( DATE( CloseDate ) = DATE(" + _finalDate.ParamHolder + ") AND ( TIME( CloseDate ) <= TIME(" + _finalTime.ParamHolder + ") OR TIME(" + _finalTime.ParamHolder + ") = '00:00:00' ) ) ))";
             query.DataTableName = "TotalPerZoneReport";
 
             return query;
