@@ -254,12 +254,12 @@ namespace RalnoRa.GC.Reports.Model
             // Syncs the date range to the default year, the current year, so the query dates match
             // the year selection before any user change.
             this.anualTotalsTypeSelectionChanged(null, null);
+            this.terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
-        /// Keeps terminalFilterSelected in step with the list for GetQuery. It starts at 0, which
-        /// matches no mode, so until this fires no terminal column mode applies and the query reads
-        /// DocBodys.Terminal ungrouped.
+        /// Keeps terminalFilterSelected in step with the list for GetQuery. SetupParams calls it
+        /// once so the default mode applies before any user change.
         /// </summary>
         private void terminalFilterTypeSelectionChanged(object sender, EventArgs e)
         {
@@ -402,7 +402,7 @@ namespace RalnoRa.GC.Reports.Model
                                                 else 0.000
                                             end) AS TotalDiscounts,
                                         sum(case
-                                                when DocType.CashierFlow = 2 then ", discountCaculation, taxesClause, 0, 0, discountCaculation, discountCaculation, taxesClause, 0, 0, discountCaculation) + retailTypeClause + @"
+                                                when DocType.CashierFlow = 2 then ", discountCaculation, taxesClause, gcOps, gcOps, discountCaculation, discountCaculation, taxesClause, gcOps, gcOps, discountCaculation) + retailTypeClause + @"
                                                 when DocType.CashierFlow = 1 then -1 * " + retailTypeClause + @"
                                                 else 0.000
                                             end) AS Total,
