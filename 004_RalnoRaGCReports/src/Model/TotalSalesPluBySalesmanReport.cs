@@ -44,11 +44,10 @@ namespace RalnoRa.GC.Reports.Model
 
         ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// Set only by terminalFilterTypeSelectionChanged, so it stays 0 until the user changes the
-        /// filter; GetQuery then matches none of the three modes and adds neither a terminal filter
-        /// nor a terminal grouping column.
+        /// Starts in the merged mode, matching the default of the filter list, and is updated by
+        /// terminalFilterTypeSelectionChanged when the user changes the filter.
         /// </summary>
-        int terminalFilterSelected;
+        int terminalFilterSelected = terminalFilterType_General;
         ReportParameterList<int> _terminal;
 
         ReportParameterGroup _viewBy;
@@ -409,10 +408,10 @@ namespace RalnoRa.GC.Reports.Model
             int monetaryDecimalPlaces = GlobalVars.GlobalCurrency.DecimalPlaces;
 
             // Fórmula para obter os Totais sem IVA
-            string totalsWithoutTaxesFormula = @" (db.CurrencyRate * (db.TotalNetAmount + round(db.TotalIncome * db.PaymentDivisionDiscount / 100))) ";
+            string totalsWithoutTaxesFormula = @" (db.CurrencyRate * (db.TotalNetAmount + round(db.TotalIncome * db.PaymentDivisionDiscount / 100, {0}))) ";
 
             //setup the ValueFormula
-            string totalFormula = _withTaxes ? @" (db.CurrencyRate * (db.TotalAmount + round(db.Total * db.PaymentDivisionDiscount / 100))) " : totalsWithoutTaxesFormula;
+            string totalFormula = _withTaxes ? @" (db.CurrencyRate * (db.TotalAmount + round(db.Total * db.PaymentDivisionDiscount / 100, {0}))) " : totalsWithoutTaxesFormula;
 
             //setup the CostPriceFormula
             string costPriceFormula = FlagSettingsManager.HasFlag<AdvancedFlags>(AdvancedFlags.UseAverageCostPriceForDocuments) ? "db.CurrencyRate * db.AverageCostPrice" : "db.CurrencyRate * db.LastCostPrice";  // Preço custo médio ponderado ou último preço custo, conforme as preferências de empresa
@@ -530,8 +529,8 @@ namespace RalnoRa.GC.Reports.Model
         public override ObservableCollection<Column> Columns { get { return _columns; } }
 
         /// <summary>
-        /// Maps rows by column position; a value of the wrong type ends the loop through the empty
-        /// catch, so only the rows read before it are returned.
+        /// Maps rows by column position; a value of the wrong type ends the loop and the exception
+        /// is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -638,6 +637,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return list;
