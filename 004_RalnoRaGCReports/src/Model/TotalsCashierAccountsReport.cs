@@ -351,13 +351,10 @@ namespace RalnoRa.GC.Reports.Model
                         TotalLedgerData.BalanceType = 1;
 
                     }
-                    // The opening row is removed and added again on each earlier-dated row, so
-                    // only one copy ever stays in the list. This works only because pre-range rows
-                    // come before in-range ones under the query's CreationDate order. If the sort
-                    // key or the comparison date changes, RemoveAt(0) could drop a real entry
-                    // instead.
-                    if (docReportList.Count > 0) docReportList.RemoveAt(0);
-                    docReportList.Add(TotalLedgerData);
+                    // The opening row is removed and inserted again at the top on each
+                    // earlier-dated row, so only one copy ever stays in the list.
+                    docReportList.Remove(TotalLedgerData);
+                    docReportList.Insert(0, TotalLedgerData);
                 }
 
 
@@ -701,8 +698,8 @@ namespace RalnoRa.GC.Reports.Model
             // The cost is halved for TaxOverProfit child lines and, with taxes selected, grossed
             // up by TaxValue percent. For example, a cost of 10 at 23% gives 5 * 1.23 = 6.15.
             var costQuery = _withTaxes
-                            ? String.Format(@" round(DocBodys.CurrencyRate * ({0} /2) * (1 + DocBodys.TaxValue / 100),{1}) ", avaregeCostPrice, decimalsPrecision)
-                            : " DocBodys.CurrencyRate * (" + avaregeCostPrice + "/2) ";
+                            ? String.Format(@" round(({0} /2) * (1 + DocBodys.TaxValue / 100),{1}) ", avaregeCostPrice, decimalsPrecision)
+                            : " (" + avaregeCostPrice + "/2) ";
             return new ReportQuery
             {
                 Sql = @"SELECT 
