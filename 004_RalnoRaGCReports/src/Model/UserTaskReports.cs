@@ -490,8 +490,8 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Any exception stops the loop and returns the rows converted so far, so a bad row
-        /// truncates the report without an error.
+        /// Any exception stops the loop and is passed on to the caller, so a bad row fails the
+        /// conversion instead of truncating the report.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable data)
         {
@@ -622,6 +622,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return returnData;
