@@ -270,7 +270,8 @@ namespace RalnoRa.GC.Reports.Model
                 Entity doc = null;
                 // DCP document types are read through the points discount provider by type, series
                 // and number; every other type is read as a sales document.
-                if(GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == voucher.DocTypeId).InvoiceType == "DCP")
+                var docType = GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == voucher.DocTypeId);
+                if(docType != null && docType.InvoiceType == "DCP")
                 {
                     var dr = new PointsDiscountDocumentProvider();
                     doc = dr.Get(voucher.DocTypeId, voucher.DocSerieId, voucher.DocNumber).Entity;
