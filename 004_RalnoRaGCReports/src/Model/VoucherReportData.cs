@@ -36,9 +36,9 @@ namespace RalnoRa.GC.Reports.Model
             get
             {
                 // FirstOrDefault returns null when DocTypeId is not in the global document type
-                // list, and reading KeyId then throws. Example: type key "FT", series 2, number 15
+                // list, and the type key is then left empty. Example: type key "FT", series 2, number 15
                 // gives "FT 2/15".
-                return GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == DocTypeId).KeyId + " " + DocSerieId + "/" + DocNumber;
+                return GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == DocTypeId)?.KeyId + " " + DocSerieId + "/" + DocNumber;
             }
         }
 
