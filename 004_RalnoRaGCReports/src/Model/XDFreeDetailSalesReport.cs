@@ -348,6 +348,10 @@ namespace RalnoRa.GC.Reports.Model
             _finalUser.ParamValue = _finalUser.Value.ToString() ?? "";
             _initialItem.ParamValue = _initialItem.Value;
             _finalItem.ParamValue = _finalItem.Value;
+            _tableId.ParamValue = _tableId.Value;
+            _xdfreeId01.ParamValue = _xdfreeId01.Value.ToString();
+            _xdfreeId02.ParamValue = _xdfreeId02.Value.ToString();
+            _xdfreeId03.ParamValue = _xdfreeId03.Value.ToString();
 
 
             var data = ReportDataProvider.GetInstance()
@@ -413,7 +417,7 @@ namespace RalnoRa.GC.Reports.Model
                         ExtraTableRef.BaseTypeName,
                         ExtraTableRef.ExtraFieldRegistryId,
                         IF(saleszone.Description IS NULL, 'Sem Zona',saleszone.Description) AS SalesZoneName
-					FROM " + _bodyTable + @" AS db
+					FROM " + _bodyTable.Value + @" AS db
                     LEFT JOIN xconfigdocumentstypes AS DocType
                            ON DocType.Id = db.DocumentTypeId
 					LEFT JOIN Users AS CreationUser
@@ -441,7 +445,7 @@ namespace RalnoRa.GC.Reports.Model
                             AND
                             (db.EntityKeyId >= " + _initialCustomer.ParamHolder + ") AND (db.EntityKeyId <= " + _finalCustomer.ParamHolder + @")
                             AND
-                            (db.CloseUserId >= " + _initialUser + ") AND (db.CloseUserId <= " + _finalUser + @")
+                            (db.CloseUserId >= " + _initialUser.ParamHolder + ") AND (db.CloseUserId <= " + _finalUser.ParamHolder + @")
                             AND
                             (db.ItemKeyId >= " + _initialItem.ParamHolder + @" AND db.ItemKeyId <= " + _finalItem.ParamHolder + @")
                             <<BASETYPE>> <<ID>>";
@@ -485,18 +489,24 @@ namespace RalnoRa.GC.Reports.Model
 
             string innerJoin;
 
-            // Line-level mode joins references on both DocumentGuid and the line Guid, so a line
-            // with several references yields several rows; the GROUP BY on type, series, number
-            // and line Guid folds them back to one row per line, and the totals are summed for
-            // that reason.
+            // Line-level mode joins references on both DocumentGuid and the line Guid, limited to
+            // the selected table and record, so a line with several references yields several rows;
+            // the GROUP BY on type, series, number and line Guid folds them back to one row per
+            // line, and the totals are taken once per line for that reason.
             if (_referenceType.Value == 0)
             {
-                innerJoin = "LEFT JOIN documentextrafieldreference AS ExtraTableRef ON ExtraTableRef.DocGuid = db.DocumentGuid AND ExtraTableRef.DetailGuid = db.Guid";
-                reportQuery.Sql = reportQuery.Sql.Replace("<<TOTALS>>", @"sum(db.Total) AS Total,
-                                                                          sum(db.TotalNetAmount) AS TotalNetAmount,
-                                                                          sum(db.TotalTaxAmount) AS TotalTaxAmount,
-                                                                          sum(db.TotalAmount) AS TotalAmount,
-                                                                          sum(db.TotalAmount + db.TotalDiscounts) AS TotalGrossAmount,");
+                innerJoin = "LEFT JOIN documentextrafieldreference AS ExtraTableRef ON ExtraTableRef.DocGuid = db.DocumentGuid AND ExtraTableRef.DetailGuid = db.Guid AND ExtraTableRef.BaseTypeName = " + _tableId.ParamHolder;
+                if (_tableId.Value == "XDfree01" && _xdfreeId01.Value != 0)
+                    innerJoin += " AND ExtraTableRef.ExtraFieldRegistryId = " + _xdfreeId01.ParamHolder;
+                else if (_tableId.Value == "XDfree02" && _xdfreeId02.Value != 0)
+                    innerJoin += " AND ExtraTableRef.ExtraFieldRegistryId = " + _xdfreeId02.ParamHolder;
+                else if (_tableId.Value == "XDfree03" && _xdfreeId03.Value != 0)
+                    innerJoin += " AND ExtraTableRef.ExtraFieldRegistryId = " + _xdfreeId03.ParamHolder;
+                reportQuery.Sql = reportQuery.Sql.Replace("<<TOTALS>>", @"MAX(db.Total) AS Total,
+                                                                          MAX(db.TotalNetAmount) AS TotalNetAmount,
+                                                                          MAX(db.TotalTaxAmount) AS TotalTaxAmount,
+                                                                          MAX(db.TotalAmount) AS TotalAmount,
+                                                                          MAX(db.TotalAmount + db.TotalDiscounts) AS TotalGrossAmount,");
                 reportQuery.Sql = reportQuery.Sql.Replace("<<GROUPBY>>", " GROUP BY db.DocumentTypeId, db.SerieId, db.number, db.Guid");
             }
             else
