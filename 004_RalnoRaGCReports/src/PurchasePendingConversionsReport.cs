@@ -255,10 +255,11 @@ namespace RalnoRa.GC.Reports
             }
             _docs.Value = 0;
 
-            // The series list is offered to the user, but GetQuery adds no series condition.
+            // The series list is offered to the user; key 0 means "all" and GetQuery then skips the series filter.
             _series = new Model.ReportParameterList<int>();
             _series.Caption = RalnoRa.Utils.Localization.Language.Translate(37875);
             _series.ValueList.Add(new KeyValuePair<int, string>(0, RalnoRa.Utils.Localization.Language.Translate(33093)));
+            _series.ParamHolder = "@p_series";
 
             foreach (Entities.XConfigDocumentsSeriesBE serie in GlobalVars.GlobalListXConfigDocumentsSeries)
             {
@@ -359,6 +360,11 @@ namespace RalnoRa.GC.Reports
             if (_docs.Value != 0)
             {
                 query.WhereClause += " AND documentsheaders.DocumentTypeId = " + _docs.Value.ToString();
+            }
+
+            if (_series.Value != 0)
+            {
+                query.WhereClause += " AND documentsheaders.SerieId = " + _series.ParamHolder;
             }
 
             // Closed documents are left out unless the user ticks the show-closed option.
