@@ -361,8 +361,8 @@ namespace RalnoRa.GC.Reports.Reports
 				        }
 				    }
 
-				    // Called on the parameter object, not its Value.
-				    _dates.ItemKeyId = _item.ToString();
+				    // Taken from the parameter's Value.
+				    _dates.ItemKeyId = _item.Value;
 
 			    }
 			}
