@@ -174,11 +174,11 @@ namespace RalnoRa.GC.Reports.Reports
                         else
                         {
                             item.EntityContactType = Language.Translate(38817);
-                            // For contact rows the contact name column is only checked for null;
-                            // the value shown is the entity's name.
+                            // For contact rows the contact name column holds the contact
+                            // person's own name.
                             if (!row.IsNull("EntityContactName"))
                             {
-                                item.EntityContactName = item.EntityName;
+                                item.EntityContactName = row["EntityContactName"].ToString();
                             }
                         }
                         if (!row.IsNull("EntityPhone1"))
@@ -232,12 +232,12 @@ namespace RalnoRa.GC.Reports.Reports
 
                         }
 
-                        // EntityContactEmail is not part of this test, so a row whose only address
-                        // is in that column is left out of the report.
+                        // A row is kept when at least one phone or e-mail column has a value.
                         if (!string.IsNullOrWhiteSpace(item.EntityPhone1) || !string.IsNullOrWhiteSpace(item.EntityPhone2) ||
                             !string.IsNullOrWhiteSpace(item.EntityPhone3) || !string.IsNullOrWhiteSpace(item.EntityPhone4) ||
                             !string.IsNullOrWhiteSpace(item.EntityMobilePhone1) || !string.IsNullOrWhiteSpace(item.EntityMobilePhone2) ||
-                            !string.IsNullOrWhiteSpace(item.EntityMobilePhone3) || !string.IsNullOrWhiteSpace(item.EntityEmail1) || !string.IsNullOrWhiteSpace(item.EntityEmail2))
+                            !string.IsNullOrWhiteSpace(item.EntityMobilePhone3) || !string.IsNullOrWhiteSpace(item.EntityEmail1) || !string.IsNullOrWhiteSpace(item.EntityEmail2) ||
+                            !string.IsNullOrWhiteSpace(item.EntityContactEmail))
                             values.Add(item);
 
                     }
