@@ -247,6 +247,7 @@ namespace RalnoRa.GC.Reports.Reports
 
         _initialUser.ParamValue = _initialUser.Value.ToString();
         _finalUser.ParamValue = _finalUser.Value.ToString();
+        _terminal.ParamValue = _terminal.Value.ToString();
 
         // GetQuery reads _dateI and _dateF, so it must be called after they are rebuilt above;
         // otherwise the previous bounds would be used.
