@@ -407,7 +407,7 @@ ORDER BY ii.ReturnYear, ii.ReturnWeek;",
 
             // A return document can have only one supplier. Items with no default supplier, or
             // with "0", are left out of the grouping.
-            var frnItems = _values.Select(x => x.Item).Where(x => !string.IsNullOrWhiteSpace(x.DefaultSupplierKeyId) && x.DefaultSupplierKeyId != "0").GroupBy(x => x.DefaultSupplierKeyId);
+            var frnItems = _values.Select(x => x.Item).Where(x => x != null && !string.IsNullOrWhiteSpace(x.DefaultSupplierKeyId) && x.DefaultSupplierKeyId != "0").GroupBy(x => x.DefaultSupplierKeyId);
 
             if (frnItems.Count() > 1)
             {
@@ -425,9 +425,9 @@ ORDER BY ii.ReturnYear, ii.ReturnWeek;",
             }
 
             var itemIssueProvider = new ItemIssueProvider();
-            // Only positive stock becomes document lines. Zero and negative quantities are
-            // skipped.
-            foreach (var item in _values.Where(x => x.AvailableQuantity > 0))
+            // Only positive stock of a known item becomes document lines. Zero and negative
+            // quantities are skipped.
+            foreach (var item in _values.Where(x => x.AvailableQuantity > 0 && x.Item != null))
             {
                 salesDetailManager.Init(false, false);
                 salesDetailManager.SetItem(item.Item);
