@@ -954,6 +954,7 @@ namespace RalnoRa.GC.Reports.Reports
                     bool failToConnect = false;
                     bool noPaymentsReceived = false;
                     bool failToSyncValidation = false;
+                    bool showSyncValidation = false;
                     BackgroundWorker worker = new BackgroundWorker();
 
                     worker.DoWork += (object o, DoWorkEventArgs e) =>
@@ -1157,13 +1158,13 @@ namespace RalnoRa.GC.Reports.Reports
 
                             // The sync-result column is shown only after a sync; Refresh and other
                             // reloads remove it again.
-                            refreshData(true);
+                            showSyncValidation = true;
                         }
                     };
 
                     // Runs after the worker ends, whether it succeeded or failed. It releases the
                     // refresh lock, closes the waiting dialog and reports at most one problem,
-                    // connection failure taking precedence over the others.
+                    // an unexpected error taking precedence, then connection failure.
                     worker.RunWorkerCompleted += (object o, RunWorkerCompletedEventArgs e) =>
                     {
                         LockRefreshing = false;
@@ -1173,7 +1174,17 @@ namespace RalnoRa.GC.Reports.Reports
                             cancelToken.Dispose();
                         }
 
-                        if (failToConnect)
+                        if (e.Error == null && showSyncValidation)
+                        {
+                            refreshData(true);
+                        }
+
+                        if (e.Error != null)
+                        {
+                            Log.Write(e.Error);
+                            MessageDispatcher.ViewMessage(ViewMessageImage.Error, Language.Translate(33101), Language.Translate(33130) + e.Error.Message);
+                        }
+                        else if (failToConnect)
                         {
                             MessageDispatcher.Show(Language.Translate(43223), Language.Translate(41905), MessageButton.OK, MessageImage.Warning);
                         }
