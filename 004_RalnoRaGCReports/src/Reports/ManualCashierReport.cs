@@ -240,12 +240,13 @@ namespace RalnoRa.GC.Reports.Reports
                         SELECT c.StartDate 
                         FROM cashieraccountsession c 
                         WHERE c.Id = sales.SessionId
-                    ) AND (
+                    ) AND COALESCE((
                         SELECT c.EndDate 
                         FROM cashieraccountsession c 
                         WHERE c.Id = sales.SessionId
-                    )
+                    ), b.CreationDate)
                 ) AND b.MovementType = 5 AND b.PaymentTypeId != 0
+                    AND b.BusinessAccountId = sales.CashierAccountId
                 LIMIT 1
             ";
 
