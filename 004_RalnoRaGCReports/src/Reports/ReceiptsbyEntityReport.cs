@@ -420,7 +420,7 @@ namespace RalnoRa.GC.Reports.Reports {
 			                    INNER JOIN businessaccountledger Busines ON  Busines.DocumentGuid  = receiptsheaders.Guid 
 			                    INNER JOIN businessaccounts Bank ON Bank.Id = Busines.BusinessAccountId
                                 INNER JOIN entities  entity  ON entity.KeyId = receiptsheaders.EntityKeyId 
-                                INNER JOIN receiptsbodys RecBodys ON RecBodys.DocumentGuid = receiptsheaders.Guid 
+                                INNER JOIN (SELECT DISTINCT DocumentGuid FROM receiptsbodys) RecBodys ON RecBodys.DocumentGuid = receiptsheaders.Guid 
 			                    " + ReportQuery.WHERE_CLAUSE + @" GROUP BY users.Id, receiptsheaders.EntityKeyId'); PREPARE stmt FROM @sql; EXECUTE stmt "
             };
 
@@ -503,6 +503,7 @@ namespace RalnoRa.GC.Reports.Reports {
             }
             catch (Exception)
             {
+                throw;
             }
             return data; 
         }
@@ -522,7 +523,7 @@ namespace RalnoRa.GC.Reports.Reports {
                     if (!dr.IsNull(dtColumns.Columns[r].ColumnName.ToString()))
                     {
                         col = Convert.ToDecimal(dr[dtColumns.Columns[r].ColumnName]);
-                        data.GetType().GetProperty(propInfo).SetValue(data, col);
+                        data.GetType().GetProperty(propInfo)?.SetValue(data, col);
                     }
                     r++;
                     p++;
