@@ -251,13 +251,15 @@ namespace RalnoRa.GC.Reports.Reports
 
         public override List<PivotGridField> Fields => _fields;
         /// <summary>
-        /// The customer lookup list is always loaded between "0" and "999999999", whatever the sort
-        /// setting. It is built twice, once for each bound.
+        /// The customer lookup list follows the sort setting: numeric keys up to "999999999", or
+        /// every key up to "ZZZZZZZZZ" compared as text. It is built twice, once for each bound.
         /// </summary>
         public List<Entity> GetListEntity()
         {
             var rp = new EntityProvider();
-            return rp.GetCustomersBetween("0", "999999999", true);
+            return GlobalVars.GlobalXConfigBE.SortConfiguration.SortCustomerKeyIdAsNumber
+                ? rp.GetCustomersBetween("0", "999999999", true)
+                : rp.GetCustomersBetween("0", "ZZZZZZZZZ", false);
         }
 
         public override string Name => Language.Translate(45842);
