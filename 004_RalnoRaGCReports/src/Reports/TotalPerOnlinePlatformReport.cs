@@ -463,8 +463,8 @@ namespace RalnoRa.GC.Reports.Reports
             // Only By Terminal adds a terminal condition. General and All Terminals both read
             // every terminal.
             string terminalFilter = terminalFilterSelected == terminalFilterType_ByTerminal ? " AND db.TERMINAL = " + _terminal.ParamHolder : "";
-            // All Terminals splits each day into one row per terminal. The other modes give one
-            // row per day.
+            // All Terminals splits each day and platform into one row per terminal. The other
+            // modes give one row per day and platform.
             string groupBy = terminalFilterSelected == terminalFilterType_AllTerminals ? " , db.terminal "  : " ";
             // General returns a constant 0 terminal, so rows are never split by terminal. By
             // Terminal returns the column, which here is always the single selected terminal.
@@ -524,7 +524,7 @@ namespace RalnoRa.GC.Reports.Reports
                                 LEFT JOIN 
                              DocumentsReferences AS docRef ON docRef.DestinationBodyGuid = db.Guid AND docRef.RelationType = 19 -- OnlinePlatform
                         " + ReportQuery.WHERE_CLAUSE + @"
-                        GROUP BY DATE(db.CloseDate)" + groupBy + @"
+                        GROUP BY DATE(db.CloseDate), docRef.Tag" + groupBy + @"
                         ORDER BY DATE(db.CloseDate)", decPlaces);
 
             // The date bounds compare only the calendar date, so both the first and the last day
