@@ -481,11 +481,10 @@ namespace RalnoRa.GC.Reports.Reports
 			// their children's amounts would have nowhere to go.
 			AddMissingParentItems(returnList);
 
-			// Each parent adds its direct children's totals as stored at that moment in list
-			// order, so a grandchild only reaches the grandparent if its parent was processed
-			// first. Variations are recomputed after each child; a zero base keeps the previous
-			// percentage.
-			foreach (var TYRD in returnList)
+			// Rows are processed deepest first, so each parent adds its direct children's totals
+			// after those children have absorbed their own descendants. Variations are recomputed
+			// after each child; a zero base keeps the previous percentage.
+			foreach (var TYRD in returnList.OrderByDescending(r => GetFamilyDepth(r, returnList)))
 			{
 				foreach (var TYFRD in returnList)
 				{
@@ -520,6 +519,21 @@ namespace RalnoRa.GC.Reports.Reports
 			}
 
 			return returnList;
+		}
+
+		private static int GetFamilyDepth(TotalYearlyByFamilyReportData item, List<TotalYearlyByFamilyReportData> values)
+		{
+			int depth = 0;
+			var current = item;
+			while (current.ParentId != 0 && depth < values.Count)
+			{
+				int parentId = current.ParentId;
+				current = values.FirstOrDefault(v => v.ItemGroupId == parentId);
+				if (current == null)
+					break;
+				depth++;
+			}
+			return depth;
 		}
 
 		/// <summary>
