@@ -339,8 +339,8 @@ namespace RalnoRa.GC.Reports
             string tmp = "";
             string from = "";
             // The flags here must match the ones GetValuesFromDataTable reads. Reading an
-            // Equipment or It column that was never selected throws inside the swallowed catch,
-            // and the rows read so far are returned.
+            // Equipment or It column that was never selected throws, and the exception is passed
+            // on to the caller.
             if (_showServiceOrderEquipmentData.Value)
             {
                 tmp += "so.EquipmentId as EquipmentId, so.EquipmentDescription as EquipmentDescription, so.EquipmentType as EquipmentType, so.EquipmentBrand as EquipmentBrand, so.EquipmentModel as EquipmentModel, so.EquipmentSerialNumber as EquipmentSerialNumber, so.EquipmentImei as EquipmentImei, ";
@@ -351,7 +351,7 @@ namespace RalnoRa.GC.Reports
                 from += "left join intervention as it " +
                                 "     on it.ServiceOrderGuid = so.Guid " +
                             "left join users as itUser " +
-                                "     on itUser.Id = so.UserId " +
+                                "     on itUser.Id = it.UserId " +
                             "left join entities as itEntity " +
                                 "     on itEntity.KeyId = it.EntityKeyId ";
 
@@ -518,7 +518,7 @@ namespace RalnoRa.GC.Reports
 
 
             }
-            catch { }
+            catch { throw; }
 
             return values;
         }
