@@ -223,7 +223,7 @@ namespace RalnoRa.GC.Reports.Utils
                     break;
                 case GCReportType.DynamicData:
                 case GCReportType.DynamicChart:
-                    _viewModelBase.ReportSettings.EntityReports.RemoveAll(x => (x.ReportGuid.Equals(guid)));
+                    _viewModelBase.ReportSettings.EntityReports.RemoveAll(x => (string.Equals(x.ReportGuid, guid)));
                     break;
                 default:
                     break;
@@ -264,9 +264,9 @@ namespace RalnoRa.GC.Reports.Utils
                     break;
                 case GCReportType.DynamicData:
                 case GCReportType.DynamicChart:
-                    // This calls Equals on ReportGuid for every entry, so a settings entry with a
-                    // null ReportGuid here would throw.
-                    EntityReport repDetailgu = _viewModelBase.ReportSettings.EntityReports.FirstOrDefault(x => (x.ReportGuid.Equals(guid)));
+                    // This compares ReportGuid for every entry, so a settings entry with a
+                    // null ReportGuid here never matches.
+                    EntityReport repDetailgu = _viewModelBase.ReportSettings.EntityReports.FirstOrDefault(x => (string.Equals(x.ReportGuid, guid)));
                     if (repDetailgu != null)
                     {
                         repDetailgu.CreationMode = mode;
