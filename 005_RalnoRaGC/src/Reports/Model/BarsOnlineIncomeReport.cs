@@ -113,14 +113,13 @@ namespace RalnoRa.GC.Reports.Model
 
 			for (var i = 0; i < data.Rows.Count; i++)
 			{
-				// Columns are read by name; a null cell gives an empty string and
-				// Convert.ToDecimal throws on it.
+				// Columns are read by name; a null amount cell is read as zero.
 				var objData = new TotalPerBarData
 				{
 					BarId = data.Rows[i]["Bar"].ToString(),
-					TotalInternal = Math.Round(Convert.ToDecimal(data.Rows[i]["TotalInternal"].ToString()), 2),
-					TotalOffers = Math.Round(Convert.ToDecimal(data.Rows[i]["TotalOffers"].ToString()), 2),
-					Total = Math.Round(Convert.ToDecimal(data.Rows[i]["Total"].ToString()), 2)
+					TotalInternal = data.Rows[i].IsNull("TotalInternal") ? 0m : Math.Round(Convert.ToDecimal(data.Rows[i]["TotalInternal"].ToString()), 2),
+					TotalOffers = data.Rows[i].IsNull("TotalOffers") ? 0m : Math.Round(Convert.ToDecimal(data.Rows[i]["TotalOffers"].ToString()), 2),
+					Total = data.Rows[i].IsNull("Total") ? 0m : Math.Round(Convert.ToDecimal(data.Rows[i]["Total"].ToString()), 2)
 				};
 
 				result.Add(objData);
