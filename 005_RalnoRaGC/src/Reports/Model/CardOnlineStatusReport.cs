@@ -175,18 +175,17 @@ namespace RalnoRa.GC.Reports.Model
 				TotalIncome = 0
 			};
 
-			// Indexes follow the query order, but labels and tables do not line up one to one:
-			// index 4 reads the signed view under the consumptions label, and the remaining labels
-			// shift accordingly.
+			// Indexes follow the query order; each label reads its own view. The consumptions
+			// label reads the internal consumptions view, the last of the batch.
 			FillCardTotals(data, 0, ref entrances);
 			FillCardTotals(data, 1, ref paid);
 			FillCardTotals(data, 2, ref notPaid);
 			FillCardTotals(data, 3, ref lockedCards);
-			FillCardTotals(data, 4, ref consumptions);
-			FillCardTotals(data, 5, ref signedCards);
-			FillCardTotals(data, 6, ref minConsumptions);
-			FillCardTotals(data, 7, ref paidEntrances);
-			FillCardTotals(data, 8, ref cloakCards);
+			FillCardTotals(data, 8, ref consumptions);
+			FillCardTotals(data, 4, ref signedCards);
+			FillCardTotals(data, 5, ref minConsumptions);
+			FillCardTotals(data, 6, ref paidEntrances);
+			FillCardTotals(data, 7, ref cloakCards);
 
 			result.Add(entrances);
 			result.Add(paid);
