@@ -140,7 +140,8 @@ namespace RalnoRa.GC.Widgets
                     record.card_average = 0;
 
                 _values.Add(record);
-                // Each call appends another entry to WidgetValues.
+                // Each call replaces the entry in WidgetValues with the current summary.
+                WidgetValues.Clear();
                 WidgetValues.Add(record.ToDictionary());
             }
             return _values;
