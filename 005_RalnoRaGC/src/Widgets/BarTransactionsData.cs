@@ -14,8 +14,8 @@ namespace RalnoRa.GC.Widgets
 		public decimal TotalOffers { get; set; }
 		public decimal Total { get; set; }
 		/// <summary>
-		/// TotalNet is Total minus TotalInternal minus TotalOffers, computed in code rather than
-		/// read from the query.
+		/// TotalNet is Total minus TotalOffers (Total already leaves internal lines out), computed
+		/// in code rather than read from the query.
 		/// </summary>
 		public decimal TotalNet { get; set; }
 		/// <summary>

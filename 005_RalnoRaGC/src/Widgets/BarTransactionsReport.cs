@@ -65,8 +65,8 @@ namespace RalnoRa.GC.Widgets
 		/// <summary>
 		/// Unions three sources, TmpDocumentsTables, DocumentsBodysOpen and DocumentsBodys, then
 		/// groups by bar. Lines under internal consumption count only toward TotalInternal; other
-		/// lines count toward Total and TotalOffers. The listed item keys are left out. The
-		/// TmpDocumentsTables branch has no date filter.
+		/// lines count toward Total and TotalOffers. The listed item keys are left out. Each
+		/// branch is filtered to the session date.
 		/// </summary>
 		public override ReportQuery GetQuery()
 		{
@@ -115,6 +115,8 @@ namespace RalnoRa.GC.Widgets
 		                        db.SaleZoneAreaObjectId = lc.KeyId
 	                        left join XConfig on
 		                        XConfig.Id = 1
+	                        where
+		                        date(db.creationdate) = date(@sessiondate)
                         union all
                         select
 	                        db.SaleZoneAreaObjectId,
@@ -242,9 +244,9 @@ namespace RalnoRa.GC.Widgets
 				if(!itemDataRow.IsNull(nameof(BarTransactionsData.Total))){
 					var total = itemDataRow.Field<decimal>(nameof(BarTransactionsData.Total));
 					transactionData.Total = total;
-					// This needs TotalInternal and TotalOffers already set, so it must stay after
-					// their reads. Example: Total 100, internal 10, offers 5 gives TotalNet 85.
-					transactionData.TotalNet = total - transactionData.TotalInternal - transactionData.TotalOffers;
+					// This needs TotalOffers already set, so it must stay after its read. Total
+					// already excludes internal lines. Example: Total 100, offers 5 gives TotalNet 95.
+					transactionData.TotalNet = total - transactionData.TotalOffers;
 
 					// Only rows with a non-null Total add to the grand total used for the ratios.
 					totalBarsPrice += transactionData.Total;
