@@ -30,8 +30,8 @@ namespace RalnoRa.GC.Widgets
         {
             var paramGroup = new ReportParameterGroup("SessionDate");
 
-            // Defaults to today. ParamHolder must match the "@sessiondate" placeholder used twice
-            // in the SQL.
+            // Defaults to today. ParamHolder must match the "@sessiondate" placeholder used three
+            // times in the SQL.
             _sessionDate = new ReportParameter<Date>() { Value = (Date)DateTime.Now.Date, ParamHolder = "@sessiondate", Caption = Language.Translate(45300), IsVisibleOnWidget = true, Name = "sessiondate" };
 
             paramGroup.Parameters = new List<ReportParameter>(new ReportParameter[] { _sessionDate });
@@ -114,7 +114,7 @@ namespace RalnoRa.GC.Widgets
                     "                                                THEN ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2)\r\n" +
                     "\r\n" +
                     "                                                WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount > 0\r\n" +
-                    "                                                THEN - ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2) - ROUND(db.Total * db.PaymentDivisionDiscount / 100, 2)\r\n" +
+                    "                                                THEN - ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2) + ROUND(db.Total * db.PaymentDivisionDiscount / 100, 2)\r\n" +
                     "\r\n" +
                     "                                                WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount <= 0\r\n" +
                     "                                                THEN - ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2)\r\n" +
@@ -132,7 +132,7 @@ namespace RalnoRa.GC.Widgets
                     "                                            THEN ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2)\r\n" +
                     "\r\n" +
                     "                                            WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount > 0\r\n" +
-                    "                                            THEN - ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2) - ROUND(db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)\r\n" +
+                    "                                            THEN - ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2) + ROUND(db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)\r\n" +
                     "\r\n" +
                     "                                            WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount <= 0\r\n" +
                     "                                            THEN - ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2)\r\n" +
@@ -140,10 +140,7 @@ namespace RalnoRa.GC.Widgets
                     "                                            ELSE 0.000\r\n" +
                     "                                        END\r\n" +
                     "                                    END AS TotalDiscounts,\r\n" +
-                    "                                    CASE\r\n" +
-                    "                                        WHEN dh.cashierflow = 1 THEN dh.NumberPersons\r\n" +
-                    "                                        ELSE 0\r\n" +
-                    "                                    END AS NumberPersons,\r\n" +
+                    "                                    0 AS NumberPersons,\r\n" +
                     "                                    dh.Terminal AS Terminal\r\n" +
                     "                            FROM\r\n" +
                     "                                documentsbodys AS db\r\n" +
@@ -152,6 +149,22 @@ namespace RalnoRa.GC.Widgets
                     "                            WHERE\r\n" +
                     "                                xcdt.documenttype = 0\r\n" +
                     "                                    AND DATE(dh.Creationdate) = DATE(@sessiondate) UNION ALL SELECT \r\n" +
+                    "                                1 AS Sales,\r\n" +
+                    "                                    0 AS Quantity,\r\n" +
+                    "                                    0 AS TotalNetAmount,\r\n" +
+                    "                                    0 AS TotalTaxamount,\r\n" +
+                    "                                    0 AS TotalAmount,\r\n" +
+                    "                                    0 AS TotalDiscounts,\r\n" +
+                    "                                    CASE\r\n" +
+                    "                                        WHEN dh.cashierflow = 1 THEN dh.NumberPersons\r\n" +
+                    "                                        ELSE 0\r\n" +
+                    "                                    END AS NumberPersons,\r\n" +
+                    "                                    dh.Terminal AS Terminal\r\n" +
+                    "                            FROM\r\n" +
+                    "                                documentsheaders AS dh\r\n" +
+                    "                            WHERE\r\n" +
+                    "                                DATE(dh.Creationdate) = DATE(@sessiondate)\r\n" +
+                    "                                    AND EXISTS (SELECT 1 FROM documentsbodys AS db INNER JOIN xconfigdocumentstypes AS xcdt ON xcdt.id = db.DocumentTypeId WHERE db.DocumentGuid = dh.Guid AND xcdt.documenttype = 0) UNION ALL SELECT \r\n" +
                     "                                0 AS tmpSales,\r\n" +
                     "                                    Quantity,\r\n" +
                     "                                    TotalNetAmount,\r\n" +
