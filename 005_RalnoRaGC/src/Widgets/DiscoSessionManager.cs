@@ -662,7 +662,14 @@ namespace RalnoRa.GC.Widgets
             catch (Exception ex)
             {
                 Log.Write(ex);
-                CurrentDb.RollbackTransaction();
+                try
+                {
+                    CurrentDb?.RollbackTransaction();
+                }
+                catch (Exception rollbackEx)
+                {
+                    Log.Write(rollbackEx);
+                }
                 return false;
             }
 
