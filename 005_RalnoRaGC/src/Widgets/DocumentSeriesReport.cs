@@ -44,10 +44,9 @@ namespace RalnoRa.GC.Widgets
         public override IList Values => this._values;
 
         /// <summary>
-        /// ValuesType names BarTransactionsData while Values holds DocumentSeriesData items, so
-        /// anything that reads ValuesType gets the first type.
+        /// ValuesType names DocumentSeriesData, the type of the items that Values holds.
         /// </summary>
-        public override Type ValuesType => typeof(BarTransactionsData);
+        public override Type ValuesType => typeof(DocumentSeriesData);
 
         private List<Dictionary<string, object>> _widgetValues = new List<Dictionary<string, object>>();
 
