@@ -132,8 +132,10 @@ namespace RalnoRa.GC.Widgets
             {
                 List<List<IWidgetValueConfiguration>> rtn = new List<List<IWidgetValueConfiguration>>();
 
-                // The same type check as in Values; here a null Values throws instead of returning
-                // null.
+                // The same type check as in Values; here a null Values gives an empty list instead
+                // of null.
+                if (this._report.Values == null) return rtn;
+
                 if (this._report.Values.GetType().GetGenericArguments().Single() == typeof(ChartSeries))
                 {
                     foreach (var serie in _report.Values as IEnumerable<ChartSeries>)
