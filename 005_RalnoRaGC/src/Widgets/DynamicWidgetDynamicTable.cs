@@ -27,8 +27,8 @@ namespace RalnoRa.GC.Widgets
 
             List<WidgetParameterConfiguration> parametersConfiguration = new List<WidgetParameterConfiguration>();
 
-            // _report is dereferenced here even when the provider found no report, so an unknown
-            // GUID throws a NullReferenceException.
+            // When the provider found no report, the widget is built without parameters.
+            if (_report != null)
             foreach (ReportParameterGroup parameterGroup in _report.ParameterGroups)
             {
                 foreach (ReportParameter widgetParameter in parameterGroup.Parameters)
@@ -152,7 +152,9 @@ namespace RalnoRa.GC.Widgets
         /// </summary>
         private WidgetValueDataKind WidgetValueDataKindFromDynamicReportField(DynamicReportField reportField)
         {
-            // Called with null when no field matched, so FieldType is read on a null reference.
+            // Called with null when no field matched; that falls back to String.
+            if (reportField == null)
+                return WidgetValueDataKind.String;
             if (reportField.FieldType.IsNumeric())
                 return WidgetValueDataKind.Integer;
             if (reportField.FieldType == typeof(DateTime))
