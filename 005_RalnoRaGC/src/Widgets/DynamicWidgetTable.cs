@@ -81,7 +81,7 @@ namespace RalnoRa.GC.Widgets
 						// A lookup replaces a value only when the stored code is an exact key.
 						// Keys are boxed ids, so a long or short code never matches an int key,
 						// and unknown codes pass through unchanged.
-						if (this._columnsConfig.ContainsKey(rProperty.Name) && this._columnsConfig[rProperty.Name].ContainsKey(value))
+						if (value != null && this._columnsConfig.ContainsKey(rProperty.Name) && this._columnsConfig[rProperty.Name].ContainsKey(value))
 							value = this._columnsConfig[rProperty.Name][value];
 						if (this._cellConfig.ContainsKey(rProperty.Name))
 						{
