@@ -258,8 +258,8 @@ namespace RalnoRa.GC.Widgets
             List<MonthAnalysisData> homologyValues;
             _values = new List<MonthAnalysisData>();
 
-            MonthAnalysisData actualData = new MonthAnalysisData();
-            MonthAnalysisData homologyData = new MonthAnalysisData();
+            MonthAnalysisData actualData = new MonthAnalysisData { NumberDays = 1 };
+            MonthAnalysisData homologyData = new MonthAnalysisData { NumberDays = 1 };
 
             // The bounds must be reset here because a previous Refresh left them on the
             // year-earlier month.
@@ -313,8 +313,8 @@ namespace RalnoRa.GC.Widgets
                 homologyData.start_date = homologDate;
                 
                 // Every ratio below divides by a year-earlier value, and only TotalAmount is
-                // tested for zero; zero transactions, items or daily averages there would still
-                // throw.
+                // tested for zero, and the daily averages are checked where they are used; zero
+                // transactions or items there would still throw.
                 if (homologyData.TotalAmount != 0)
                 {
                     homologyData.v_sales = actualData.TotalAmount - homologyData.TotalAmount;
@@ -324,9 +324,9 @@ namespace RalnoRa.GC.Widgets
                     homologyData.v_items = actualData.total_items - homologyData.total_items;
                     homologyData.v_items_ratio = actualData.total_items / homologyData.total_items - 1;
                     homologyData.v_daily_trans = actualData.dailyTransactions - homologyData.dailyTransactions;
-                    homologyData.v_daily_trans_ratio = (decimal)actualData.dailyTransactions / (decimal)homologyData.dailyTransactions - 1;
+                    homologyData.v_daily_trans_ratio = homologyData.dailyTransactions != 0 ? (decimal)actualData.dailyTransactions / (decimal)homologyData.dailyTransactions - 1 : 0;
                     homologyData.v_daily_items = actualData.dailyItems - homologyData.dailyItems;
-                    homologyData.v_daily_items_ratio = (decimal)actualData.dailyItems / (decimal)homologyData.dailyItems - 1;
+                    homologyData.v_daily_items_ratio = homologyData.dailyItems != 0 ? (decimal)actualData.dailyItems / (decimal)homologyData.dailyItems - 1 : 0;
 
                     // Always true here, since the bounds were just set from SessionDate one year
                     // back.
@@ -339,7 +339,7 @@ namespace RalnoRa.GC.Widgets
                         // A month already finished keeps its actual total; otherwise the
                         // month-to-date total is scaled linearly, e.g. 3000 over 10 days in a
                         // 30-day month forecasts 9000.
-                        decimal salesPrediction = SessionDate.Month < DateTime.Now.Month && SessionDate.Year <= DateTime.Now.Year 
+                        decimal salesPrediction = SessionDate.Year < DateTime.Now.Year || (SessionDate.Year == DateTime.Now.Year && SessionDate.Month < DateTime.Now.Month)
                             ? actualData.TotalAmount 
                             : (actualData.TotalAmount / SessionDate.Day) * Convert.ToDecimal(numberDaysMonth);
                         homologyData.v_prediction = salesPrediction - homologyData.TotalAmount;
