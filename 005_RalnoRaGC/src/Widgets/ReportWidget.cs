@@ -28,7 +28,7 @@ namespace RalnoRa.GC.Widgets
             // timer is created just below from config.RefreshRate.
             Configuration = config;
             timer = new System.Timers.Timer();
-            timer.Interval = config.RefreshRate;
+            timer.Interval = config.RefreshRate == 0 ? 1800000 : config.RefreshRate;
             timer.Elapsed += timer_Elapsed;
             timer.Start();
         }
