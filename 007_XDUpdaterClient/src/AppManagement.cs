@@ -18,8 +18,10 @@ namespace XDUpdaterClient
                 ServiceController sc = new ServiceController("XDWebAPI");
                 if (sc.Status.Equals(ServiceControllerStatus.Running))
                 {
-                    // Stop only asks the service to stop and returns before it has stopped.
+                    // Stop only asks the service to stop, so wait (a minute at most) until it has
+                    // stopped and its files are free.
                     sc.Stop();
+                    sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(1));
                 }
 
                 sc.Refresh();
