@@ -217,17 +217,16 @@ namespace RalnoRa.Business
                         args = new DropboxOperationArgs();
                         args.OperationDescription = Language.Translate(40286);
                         OnSetCurrentOperation(this, args);
-                        // Cuts the file name off the settings path to get its folder. The field is
-                        // overwritten, so a second call on the same instance trims it again.
+                        // Cuts the file name off the settings path to get its folder.
                         var indx = dbconfPath.LastIndexOf(Path.DirectorySeparatorChar);
-                        dbconfPath = dbconfPath.Substring(0, indx);
+                        var confDir = dbconfPath.Substring(0, indx);
                         var directoryName = "dbconf";
 
-                        if (System.IO.Directory.Exists(dbconfPath))
+                        if (System.IO.Directory.Exists(confDir))
                         {
                             // Adds the whole settings folder under "dbconf", except files whose
                             // name matches the POS_COMBO_BOX_FUNCTION_BUTTON pattern.
-                            zip.AddSelectedFiles("name != '*POS_COMBO_BOX_FUNCTION_BUTTON*'", dbconfPath, directoryName);
+                            zip.AddSelectedFiles("name != '*POS_COMBO_BOX_FUNCTION_BUTTON*'", confDir, directoryName);
                         }                        
                     }
 
