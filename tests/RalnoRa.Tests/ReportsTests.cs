@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalnoRa.Data;
+using RalnoRa.Entities;
 using RalnoRa.Framework;
 using RalnoRa.GC.Reports.ChartReports;
 using RalnoRa.GC.Reports.Data;
@@ -112,6 +113,21 @@ namespace RalnoRa.Tests
             var row = Assert.Single(report.Values.Cast<CustomerDueDocumentsData>());
             Assert.Equal("0", row.Customer.KeyId);
             Assert.Equal(50m, row.TotalAmount);
+        }
+
+        [Fact]
+        public void InventoryAverageCostWeighsOnlyTheWarehousesWithStock()
+        {
+            // 10 bought at 5 into warehouse 1, 4 sold from warehouse 2 which had none: 6 left, still at 5 each
+            Sql("insert into Items (KeyId, Description, ItemType, StockControl) values ('V1', 'Stocked', 0, 1);");
+            Sql("insert into DocumentsBodys (Guid, TaxPointDate, AverageCostPrice, LastCostPrice) values ('v1', '2023-01-02', 5, 5), ('v2', '2023-01-03', 5, 5);");
+            Sql("insert into ItemStockOrders (ItemKeyId, WarehouseId, DocumentGuid, DetailGuid, Quantity, StockFlow, TaxPointDate) values " +
+                "('V1', 1, 'd1', 'v1', 10, 1, '2023-01-02'), ('V1', 2, 'd2', 'v2', 4, 2, '2023-01-03');");
+            var report = new InventoryGlobalExistenceReport();
+            report.Refresh();
+            var row = Assert.Single(report.Values.Cast<InventoryGlobalExistenceData>(), x => x.ItemKeyId == "V1");
+            Assert.Equal(6m, row.AvailableQuantity);
+            Assert.Equal(5m, row.AverageCostPrice);
         }
 
         [Fact]
