@@ -72,6 +72,10 @@ namespace RalnoRa.Tests
             var filled = Engine.Process(documents, layout, new List<ReportPrintParameter> { new ReportPrintParameter("Store", "Lisboa") });
             Assert.Equal(new[] { "Invoice 7", "Invoice 8" }, documents.Select(d => filled[d].Subject));
             Assert.Equal(new[] { "Dear Ana, from Lisboa.", "Dear Rui, from Lisboa." }, documents.Select(d => filled[d].Content));
+
+            // printed without parameters, the parameter marker is left empty rather than filled from the document
+            var unparameterised = Engine.Process(documents, layout);
+            Assert.Equal(new[] { "Dear Ana, from .", "Dear Rui, from ." }, documents.Select(d => unparameterised[d].Content));
         }
     }
 }
