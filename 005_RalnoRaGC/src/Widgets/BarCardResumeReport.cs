@@ -82,7 +82,7 @@ namespace RalnoRa.GC.Widgets
 
         public override Type ValuesType
         {
-            get { return typeof(DaySalesmanTransactionData); }
+            get { return typeof(BarCardResumeData); }
 
         }
 
