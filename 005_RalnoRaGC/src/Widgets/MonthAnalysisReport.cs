@@ -212,7 +212,7 @@ namespace RalnoRa.GC.Widgets
                                     END) AS TotalDiscounts,
                                     CASE
                                         WHEN documentsheaders.cashierflow = 1 THEN documentsheaders.NumberPersons
-                                        WHEN documentsheaders.cashierflow = 2 THEN documentsheaders.NumberPersons
+                                        WHEN documentsheaders.cashierflow = 2 THEN (- 1) * documentsheaders.NumberPersons
                                         ELSE 0
                                     END AS NumberPersons,
                                     1 AS transactions,
