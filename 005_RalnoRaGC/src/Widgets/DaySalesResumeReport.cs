@@ -230,10 +230,7 @@ namespace RalnoRa.GC.Widgets
                                         ELSE 0.000
                                     END
                                 END AS TotalDiscounts,
-                                CASE
-                                    WHEN dh.cashierflow = 1 THEN dh.NumberPersons
-                                    ELSE 0
-                                END AS NumberPersons
+                                0 AS NumberPersons
                         FROM
                             documentsbodys AS db
                         INNER JOIN documentsheaders AS dh ON dh.guid = db.DocumentGuid
@@ -241,13 +238,31 @@ namespace RalnoRa.GC.Widgets
                         WHERE
                             xconfigdocumentstypes.documenttype = 0
                                 AND DATE(dh.Creationdate) = DATE(@sessiondate) UNION ALL SELECT 
+                            1 AS Sales,
+                                0 AS Quantity,
+                                0 AS TotalNetAmount,
+                                0 AS TotalTaxamount,
+                                0 AS TotalAmount,
+                                0 AS TotalDiscounts,
+                                CASE
+                                    WHEN dh.cashierflow = 1 THEN dh.NumberPersons
+                                    ELSE 0
+                                END AS NumberPersons
+                        FROM
+                            documentsheaders AS dh
+                        WHERE
+                            DATE(dh.Creationdate) = DATE(@sessiondate)
+                                AND EXISTS (SELECT 1 FROM documentsbodys AS db INNER JOIN xconfigdocumentstypes ON xconfigdocumentstypes.id = db.DocumentTypeId WHERE db.DocumentGuid = dh.Guid AND xconfigdocumentstypes.documenttype = 0) UNION ALL SELECT 
                             0 AS tmpSales,
                                 Quantity,
                                 TotalNetAmount,
                                 TotalTaxamount,
                                 TotalAmount,
                                 TotalDiscounts,
-                                xconfigsalezonesareaobjects.NumberPersons AS NumberPersons
+                                CASE
+                                    WHEN tmpdocumentstables.Id = (SELECT MIN(t.Id) FROM tmpdocumentstables AS t WHERE t.SaleZoneAreaObjectId = tmpdocumentstables.SaleZoneAreaObjectId AND DATE(t.creationdate) = DATE(@sessiondate)) THEN xconfigsalezonesareaobjects.NumberPersons
+                                    ELSE 0
+                                END AS NumberPersons
                         FROM
                             tmpdocumentstables
                         LEFT JOIN xconfigsalezonesareaobjects ON xconfigsalezonesareaobjects.id = tmpdocumentstables.SaleZoneAreaObjectId

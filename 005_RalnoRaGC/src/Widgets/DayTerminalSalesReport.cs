@@ -30,7 +30,7 @@ namespace RalnoRa.GC.Widgets
         {
             var paramGroup = new ReportParameterGroup("SessionDate");
 
-            // Defaults to today. ParamHolder must match the "@sessiondate" placeholder used three
+            // Defaults to today. ParamHolder must match the "@sessiondate" placeholder used four
             // times in the SQL.
             _sessionDate = new ReportParameter<Date>() { Value = (Date)DateTime.Now.Date, ParamHolder = "@sessiondate", Caption = Language.Translate(45300), IsVisibleOnWidget = true, Name = "sessiondate" };
 
@@ -171,7 +171,10 @@ namespace RalnoRa.GC.Widgets
                     "                                    TotalTaxamount,\r\n" +
                     "                                    TotalAmount,\r\n" +
                     "                                    TotalDiscounts,\r\n" +
-                    "                                    xconfigsalezonesareaobjects.NumberPersons AS NumberPersons,\r\n" +
+                    "                                    CASE\r\n" +
+                    "                                        WHEN tmpdocumentstables.Id = (SELECT MIN(t.Id) FROM tmpdocumentstables AS t WHERE t.SaleZoneAreaObjectId = tmpdocumentstables.SaleZoneAreaObjectId AND DATE(t.creationdate) = DATE(@sessiondate)) THEN xconfigsalezonesareaobjects.NumberPersons\r\n" +
+                    "                                        ELSE 0\r\n" +
+                    "                                    END AS NumberPersons,\r\n" +
                     "                                    tmpdocumentstables.Terminal AS Terminal\r\n" +
                     "                            FROM\r\n" +
                     "                                tmpdocumentstables\r\n" +
