@@ -76,9 +76,11 @@ namespace RalnoRa.Tests
         }
 
         /// <summary>
-        /// A closed sales document of one line: total with tax, its net part and the tax.
+        /// A closed sales document of one line (or of several equal lines): total with tax, its net part and the tax;
+        /// a discount takes that amount off the price, and a division discount is its percent of the line total.
         /// </summary>
-        void EnterDocument(DateTime date, int cashierFlow, decimal total, decimal net, int persons = 0)
+        void EnterDocument(DateTime date, int cashierFlow, decimal total, decimal net, int persons = 0,
+            int lines = 1, decimal quantity = 1, decimal discount = 0, decimal divisionDiscount = 0, bool taxIncluded = true)
         {
             string guid = Guid.NewGuid().ToString();
             var p = new[]
@@ -87,18 +89,21 @@ namespace RalnoRa.Tests
                 _db.CreateParameter("@p_type", DocumentType(cashierFlow)), _db.CreateParameter("@p_flow", cashierFlow),
                 _db.CreateParameter("@p_total", total), _db.CreateParameter("@p_net", net),
                 _db.CreateParameter("@p_tax", total - net), _db.CreateParameter("@p_persons", persons),
-                _db.CreateParameter("@p_number", ++_number),
+                _db.CreateParameter("@p_number", ++_number), _db.CreateParameter("@p_quantity", quantity),
+                _db.CreateParameter("@p_price", (total + discount) / quantity), _db.CreateParameter("@p_netprice", (net + discount) / quantity),
+                _db.CreateParameter("@p_division", divisionDiscount), _db.CreateParameter("@p_taxincluded", taxIncluded),
             };
             _db.ExecuteCommand(
                 "insert into documentsheaders (Terminal, NumDocCx, Session, Shift, SaleZoneAreaObjectId, SerieId, Number, OsDate, CreationDate, CreationUserId, " +
                 "EntityKeyId, CurrencyId, CurrencyRate, PaymentType, DocumentTypeId, Guid, CashierFlow, Total, TotalNetAmount, TotalTaxAmount, NumberPersons, HasTaxIncludedPrices) " +
-                "values (1, 1, 1, 1, 0, 1, @p_number, @p_date, @p_date, 1, '0', 1, 1, 1, @p_type, @p_guid, @p_flow, @p_total, @p_net, @p_tax, @p_persons, 1);", p);
-            _db.ExecuteCommand(
-                "insert into documentsbodys (DocumentGuid, DocumentTypeId, Session, Shift, Terminal, NumDocCX, SaleZoneAreaObjectId, SerieId, Number, SessionDate, " +
-                "CreationUserId, CreationDate, CloseUserId, EntityKeyId, ItemGroupId, TaxId, PaymentType, ItemType, ParentGuid, Quantity, RetailPrice, NetPrice, " +
-                "CurrencyRate, Total, TotalAmount, TotalNetAmount, TotalTaxAmount, DiscountValue, PaymentDivisionDiscount, TaxValue) " +
-                "values (@p_guid, @p_type, 1, 1, 1, 1, 0, 1, @p_number, @p_date, 1, @p_date, 1, '0', 1, 1, 1, 0, '00000000-0000-0000-0000-000000000000', 1, @p_total, @p_net, " +
-                "1, @p_total, @p_total, @p_net, @p_tax, 0, 0, 23);", p);
+                "values (1, 1, 1, 1, 0, 1, @p_number, @p_date, @p_date, 1, '0', 1, 1, 1, @p_type, @p_guid, @p_flow, @p_total, @p_net, @p_tax, @p_persons, @p_taxincluded);", p);
+            for (int line = 0; line < lines; line++)
+                _db.ExecuteCommand(
+                    "insert into documentsbodys (DocumentGuid, DocumentTypeId, Session, Shift, Terminal, NumDocCX, SaleZoneAreaObjectId, SerieId, Number, SessionDate, " +
+                    "CreationUserId, CreationDate, CloseUserId, EntityKeyId, ItemGroupId, TaxId, PaymentType, ItemType, ParentGuid, Quantity, RetailPrice, NetPrice, " +
+                    "CurrencyRate, Total, TotalAmount, TotalNetAmount, TotalTaxAmount, DiscountValue, PaymentDivisionDiscount, TaxValue) " +
+                    "values (@p_guid, @p_type, 1, 1, 1, 1, 0, 1, @p_number, @p_date, 1, @p_date, 1, '0', 1, 1, 1, 0, '00000000-0000-0000-0000-000000000000', @p_quantity, @p_price, @p_netprice, " +
+                    "1, @p_total, @p_total, @p_net, @p_tax, 0, @p_division, 23);", p);
         }
 
         internal static ICloudWidget Compute(ICloudWidget widget, string sessionDate)
@@ -147,6 +152,40 @@ namespace RalnoRa.Tests
         class SavedSales : DocsSalesDatabase
         {
             public SalesDocumentManager Sale(decimal quantity) => NewSale(quantity);
+        }
+
+        [Fact]
+        public void DaySalesWidgetsCountADocumentsPersonsOnceAndAReturnTakesBackItsDiscount()
+        {
+            // a receipt of two lines for 2 persons, 2.00 off each line of which 10% of the line total is the division's
+            // share, and its return; then a receipt and its return without tax in the prices
+            var day = new DateTime(2026, 4, 2, 13, 0, 0);
+            EnterDocument(day, 1, 12.30m, 10.00m, 2, lines: 2, discount: 2.00m, divisionDiscount: 10);
+            EnterDocument(day, 2, 12.30m, 10.00m, 2, lines: 2, discount: 2.00m, divisionDiscount: 10);
+            EnterDocument(day, 1, 12.30m, 10.00m, discount: 2.00m, divisionDiscount: 10, taxIncluded: false);
+            EnterDocument(day, 2, 12.30m, 10.00m, discount: 2.00m, divisionDiscount: 10, taxIncluded: false);
+
+            foreach (var widget in new[] { new DaySalesResumeFactory().CreateWidgetData(null), new DayTerminalSalesFactory().CreateWidgetData(null) })
+            {
+                var values = Compute(widget, "2026-04-02").Values.Single();
+                Assert.Equal(2m, values["customers"]);
+                Assert.Equal(0m, values["discounts_applied"]);
+            }
+        }
+
+        [Fact]
+        public void MonthAnalysisForecastsAFinishedMonthAsItsTotalAndBearsUnderOneItemADayAYearEarlier()
+        {
+            int year = DateTime.Now.Year - 1;
+            EnterDocument(new DateTime(year, 12, 10, 12, 0, 0), 1, 100.00m, 81.30m);
+            // 0.3 kg sold on one day a year earlier: under one item a day
+            EnterDocument(new DateTime(year - 1, 12, 5, 12, 0, 0), 1, 50.00m, 40.65m, quantity: 0.3m);
+
+            // the row compared with the year-earlier month, seen from the 15th of the finished month
+            var values = Compute(new MonthAnalysisFactory().CreateWidgetData(null), year + "-12-15").Values.Single();
+
+            Assert.Equal(50.00m, values["v_prediction"]);
+            Assert.Equal(0m, values["v_daily_items_ratio"]);
         }
 
         [Fact]
@@ -225,6 +264,27 @@ namespace RalnoRa.Tests
             Assert.True(NewSale(2).Save());
             var bar = WidgetsTests.Compute(new BarsOnlineIncomeFactory().CreateWidgetData(null), DateTime.Today.ToString("yyyy-MM-dd")).Values.Single();
             Assert.Equal(new object[] { "2", 36.90m }, new[] { bar["BarId"], bar["Total"] });
+        }
+
+        [Fact]
+        public void CardOnlineStatusShowsEachViewOfTheBatchUnderItsOwnRow()
+        {
+            // the batch's nine tables in query order: entrances, paid, not paid, locked, signed, minimum consumptions,
+            // paid entrances, cloaks, internal consumptions; table i holds i + 1 cards
+            var batch = new System.Data.DataSet();
+            for (int i = 0; i < 9; i++)
+            {
+                var table = batch.Tables.Add();
+                table.Columns.Add("cardcount", typeof(long));
+                table.Columns.Add("total", typeof(decimal));
+                table.Rows.Add(i + 1L, 10m * (i + 1));
+            }
+
+            var rows = new CardOnlineStatusReport().GetValuesFromDataSet(batch).Cast<StatusCards>().ToList();
+
+            // rows: entrances, paid, not paid, locked, consumptions, signed, minimum consumptions, paid entrances, cloaks
+            Assert.Equal(new[] { 1, 2, 3, 4, 9, 5, 6, 7, 8 }, rows.Select(r => r.TotalCards));
+            Assert.Equal(50m, rows[5].TotalIncome);
         }
     }
 }
