@@ -702,7 +702,7 @@ namespace RalnoRa.GC.Reports.ChartReports
             if (notQuery != string.Empty)
             {
                 // Combines the form ((a or b) and id<>x and id<>y).
-                resultQuery = "( ( " + resultQuery + " ) " + notQuery + " ) ";
+                resultQuery = "( ( " + ((resultQuery != string.Empty) ? resultQuery : "1 = 0") + " ) " + notQuery + " ) ";
             }
 
             
