@@ -444,8 +444,8 @@ namespace RalnoRa.GC.Reports
         public override System.Collections.ObjectModel.ObservableCollection<Framework.Column> Columns => _columns;
 
         /// <summary>
-        /// This maps the query rows to report items. Any exception stops the mapping, and the rows
-        /// converted up to that point are returned.
+        /// This maps the query rows to report items. Any exception stops the mapping and is passed
+        /// on to the caller, so a partial list is never returned as if it were complete.
         /// </summary>
         public override System.Collections.IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -625,6 +625,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
+                throw;
             }
             return items;
         }
