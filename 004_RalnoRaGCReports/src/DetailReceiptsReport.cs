@@ -511,9 +511,9 @@ namespace RalnoRa.GC.Reports
                         }
 
 						// The dictionary is checked before indexing because a receipt may refer to
-						// an entity that isn't loaded. A row with a null EntityKeyId leaves the
-						// key null, which makes ContainsKey throw and ends the loop.
-						if (GlobalVars.GlobalDictionaryEntities.ContainsKey(receipt.EntityKeyId))
+						// an entity that isn't loaded. A row with a null EntityKeyId is not looked
+						// up, because ContainsKey throws on a null key.
+						if (receipt.EntityKeyId != null && GlobalVars.GlobalDictionaryEntities.ContainsKey(receipt.EntityKeyId))
 						{
 							Entity entity = GlobalVars.GlobalDictionaryEntities[receipt.EntityKeyId];
 
