@@ -71,8 +71,8 @@ namespace RalnoRa.GC.Reports
         #region private methods
 
         /// <summary>
-        /// Builds the parameter groups in display order; any exception leaves the groups added so
-        /// far and skips the rest, and GetQuery would then fail on the unset parameters.
+        /// Builds the parameter groups in display order; any exception is passed on to the caller
+        /// rather than leaving the rest of the parameters unset.
         /// </summary>
         private void SetupParams()
         {
@@ -317,7 +317,7 @@ namespace RalnoRa.GC.Reports
                 };
                 ParameterGroups.Add(flagsParams);
             }
-            catch { }
+            catch { throw; }
         }
 
         #endregion

@@ -102,8 +102,8 @@ namespace RalnoRa.GC.Reports
         }
 
         /// <summary>
-        /// The failure of any lookup here (for example a provider GetAll) is swallowed. Parameters
-        /// created after that point then stay null, and GetQuery would throw.
+        /// The failure of any lookup here (for example a provider GetAll) is passed on to the caller
+        /// rather than leaving a report whose later parameters stay null.
         /// </summary>
         private void SetupParams()
         {
@@ -216,7 +216,7 @@ namespace RalnoRa.GC.Reports
                 };
                 ParameterGroups.Add(paramGroup4);
             }
-            catch { }
+            catch { throw; }
         }
 
         public override string ColumnGenerator => "columnGeneratorStyleWithWidth";
