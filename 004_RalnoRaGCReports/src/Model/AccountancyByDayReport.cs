@@ -140,9 +140,10 @@ namespace RalnoRa.GC.Reports.Model
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
             // The summary header is refilled on every read, from the current dates, document type
-            // and terminal, even if reading rows failed.
+            // and terminal.
             _accountancySummary = new AccountancySummary();
             _accountancySummary.Fill(this._initialDate.Value, this._finalDate.Value, this._documentType.Value, 0, this._terminal.Value);
             return valuesToReturn;

@@ -143,14 +143,13 @@ namespace RalnoRa.GC.Reports.Model {
                         accounting.EntityName = row.Field<string>("EntityName");
                     }
 
-                    // Fills the amount columns from the shared select; this runs before the guid
-                    // parse so amounts are kept even if that parse throws.
+                    // Fills the amount columns from the shared select.
                     GetValuesFromDataRow(row, accounting);
 
 
                     if (!row.IsNull("DocumentGuid")) {
-                        // Throws on a string that is not a guid, and the catch below then drops
-                        // this row and every row after it.
+                        // Throws on a string that is not a guid, and the catch below passes the
+                        // error on to the caller.
                         accounting.DocumentGuid = new Guid(row.Field<string>("DocumentGuid"));
                     }
 
@@ -171,6 +170,7 @@ namespace RalnoRa.GC.Reports.Model {
             }
             catch (Exception ex) {
                 Console.WriteLine(ex);
+                throw;
             }
 
             // The summary is rebuilt on every load and needs all five parameters set, since .Value
