@@ -4,6 +4,7 @@ using System.Linq;
 using RalnoRa.Data;
 using RalnoRa.Entities;
 using RalnoRa.Framework;
+using RalnoRa.GC.Reports;
 using RalnoRa.GC.Reports.ChartReports;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
@@ -47,6 +48,63 @@ namespace RalnoRa.Tests
             report.ParameterGroups.Add(new ReportParameterGroup("") { Parameters = new List<ReportParameter> { entity } });
             report.Refresh();
             Assert.Equal("B2", Assert.Single(report.Values.Cast<CustomerBalanceData>()).CustomerKeyId);
+        }
+
+        private static void Set<T>(ReportBase report, string name, T value)
+        {
+            ((ReportParameter<T>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == name)).Value = value;
+        }
+
+        [Fact]
+        public void CustomerAccountGlobalCarriesTheEarlierBalanceOverAtItsRate()
+        {
+            Sql("insert into CheckingAccountCustomers (CustomerKeyId, CustomerName, RegisterDate, ExpirationDate, DocNumber, SerieId, DocumentTypeId, Total, Type, CurrencyId, CurrencyRate) values " +
+                "('G1', 'Eva', '2021-06-01', '2021-06-01', 1, 1, 1, 100, 'D', 1, 2), ('G1', 'Eva', '2022-02-01', '2022-02-01', 2, 1, 1, 10, 'D', 1, 2);");
+            var report = new CustomerAccountGlobalReport();
+            Set(report, "InitialEntity", "G1");
+            Set(report, "FinalEntity", "G1");
+            Set(report, "InicialDate", new Date(2022, 1, 1));
+            Set(report, "FinalDate", new Date(2022, 12, 31));
+            report.Refresh();
+            // the carried-over line and the movement, both at the rate of 2
+            var rows = report.Values.Cast<CustomerAccountGlobalData>().ToList();
+            Assert.Equal(new[] { -200m, -20m }, rows.Select(x => x.Total));
+            Assert.Equal(220m, rows.Last().BalanceDebt);
+        }
+
+        [Fact]
+        public void BankReceiptsKeepTheRateOfTheirDocumentAndLeaveTheCachedCurrencyAlone()
+        {
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, SerieId, Number, EntityKeyId, CurrencyId, CurrencyRate, CreationDate, DueDate, Total) values " +
+                "('b4000000-0000-0000-0000-000000000001', 1, 1, 401, '0', 1, 1.1, '2022-03-01', '2022-03-01', 100), ('b4000000-0000-0000-0000-000000000002', 1, 1, 402, '0', 1, 1.2, '2022-03-02', '2022-03-02', 200); " +
+                "insert into BankReceipt (Document, Status, DirectDebitId) values ('b4000000-0000-0000-0000-000000000001', 0, ''), ('b4000000-0000-0000-0000-000000000002', 0, '');");
+            decimal cached = GlobalVars.GlobalCurrencyList.Single(c => c.Id == 1).EuroConvertionRate;
+            var report = new BankReceiptsReport();
+            Set(report, "InitialDate", new Date(2022, 3, 1));
+            Set(report, "FinalDate", new Date(2022, 3, 31));
+            report.Refresh();
+            Assert.Equal(new[] { 1.1m, 1.2m }, report.Values.Cast<BankReceipt>().Select(r => r.Document.Currency.EuroConvertionRate));
+            Assert.Equal(cached, GlobalVars.GlobalCurrencyList.Single(c => c.Id == 1).EuroConvertionRate);
+        }
+
+        [Fact]
+        public void CashierClosingConferenceTakesTheCloseOfEachCashiersOwnSession()
+        {
+            // two tills whose sessions overlap, each closed on its own terminal
+            Sql("insert into XConfigTerminals (Id, Description) values (62, 'T62'); " +
+                "insert into BusinessAccounts (Id, Name, Description, Type) values (61, 'Till A', '', 1), (62, 'Till B', '', 1); " +
+                "insert into CashierAccountSession (Guid, StartDate, EndDate, SalesmanId, CashierAccountId, IsSessionOwner, Balance) values " +
+                "('s61', '2022-04-10 08:00', '2022-04-10 20:00', 1, 61, 1, 0), ('s62', '2022-04-10 09:00', '2022-04-10 21:00', 1, 62, 1, 0); " +
+                "insert into BusinessAccountLedger (Amount, BalanceType, BusinessAccountId, CreationDate, CurrencyId, CurrencyRate, Terminal, PaymentTypeId, MovementType) values " +
+                "(30, 2, 61, '2022-04-10 10:00', 1, 1, 1, 1, 2), (40, 2, 62, '2022-04-10 11:00', 1, 1, 62, 1, 2), " +
+                "(0, 2, 61, '2022-04-10 19:00', 1, 1, 1, 0, 6), (0, 2, 62, '2022-04-10 20:30', 1, 1, 62, 0, 6);");
+            var report = new CashierClosingConferenceReport();
+            Set(report, "InicialDate", new Date(2022, 4, 10));
+            Set(report, "FinalDate", new Date(2022, 4, 10));
+            report.Refresh();
+            var rows = report.Values.Cast<CashierClosingConferenceData>().OrderBy(x => x.BusinessAccountId).ToList();
+            Assert.Equal(new[] { "1", "62" }, rows.Select(x => x.Terminal));
+            Assert.Equal(new DateTime?[] { new DateTime(2022, 4, 10, 19, 0, 0), new DateTime(2022, 4, 10, 20, 30, 0) }, rows.Select(x => x.CloseDate));
         }
 
         [Fact]
