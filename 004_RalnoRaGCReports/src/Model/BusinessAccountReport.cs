@@ -1109,7 +1109,9 @@ namespace RalnoRa.GC.Reports.Model
             }
             // Example with open accounts 1 and 2 and excluded account 3: "( ( ( BusinessAccountId
             // = 1 ) or ( BusinessAccountId = 2 ) ) AND ( BusinessAccountId <> 3 ) ) ", ignoring
-            // spacing.
+            // spacing. An all-excluded list still needs a non-empty OR group before the "AND".
+            if (result == string.Empty && aux != string.Empty)
+                result = " ( 1 = 0 ) ";
             result = result != string.Empty ? " ( " + result + " ) " : string.Empty;
             result = aux != string.Empty ? "( " + result + " AND " + aux + " ) " : result;
             return result;
