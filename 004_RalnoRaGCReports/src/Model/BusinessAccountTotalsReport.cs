@@ -211,12 +211,11 @@ namespace RalnoRa.GC.Reports.Model
                             }
                             else if (ba.UserPermissions != null && ba.UserPermissions != "[]")
                             {
-                                // The permission list holds SHA1 hashes of user names, so the
-                                // current name is hashed before comparing, and the same hash is
-                                // matched against CreatedBy.
+                                // The permission list holds user ids as strings; CreatedBy is
+                                // matched against the SHA1 hash of the user name.
                                 var permission = (List<String>) JsonConvert.DeserializeObject(ba.UserPermissions, typeof(List<String>));
                                 String userName = Hash.GetHash(SystemSettings.CurrentUser.Name, Hash.HashType.SHA1);
-                                if (permission.Contains(userName))
+                                if (permission.Contains(SystemSettings.CurrentUser.Id.ToString()))
                                 {
                                     retorno += (retorno != string.Empty)
                                                    ? " or ( CreatedBy = '" + userName + "' and  BusinessAccountId = " + ba.Id.ToString() + " )"
