@@ -457,7 +457,7 @@ namespace RalnoRa.GC.Reports.Model
                     	    ItemsGroups.Description as ItemGroupDescription,
                     	    DocBody.ItemType,
                     	    CASE
-                    	    	WHEN Doctype.CashierFlow = 2 THEN {minusCashierPositive}round(DocBody.Quantity, 2)
+                    	    	WHEN Doctype.CashierFlow = 2 THEN {minusCashierPositive}round(DocBody.Quantity, 3)
                     	    	ELSE {quantityPositive}round(DocBody.Quantity, 3)
                     	    END as Quantity,
                     	    (DocBody.RetailPrice * DocBody.CurrencyRate) as RetailPrice ,

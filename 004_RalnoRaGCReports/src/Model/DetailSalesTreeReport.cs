@@ -401,7 +401,7 @@ namespace RalnoRa.GC.Reports.Model
                             ItemsGroups.IdParent as ItemGroupIdParent,
                     	    ItemsGroups.Description as ItemGroupDescription,
                     	    CASE
-                    	    	WHEN Doctype.CashierFlow = 2 THEN " + cashierFlowExpression + @"round(DocBody.Quantity, 2)
+                    	    	WHEN Doctype.CashierFlow = 2 THEN " + cashierFlowExpression + @"round(DocBody.Quantity, 3)
                     	    	ELSE " + cashierFlow + @"round(DocBody.Quantity, 3)
                     	    END as Quantity,
                     	    CASE

@@ -194,7 +194,7 @@ namespace RalnoRa.GC.Reports.Model
                 Sql = @"SELECT
                             CONCAT(DATE_FORMAT(DocBody.CloseDate,'%H'),':','00') AS DateFormat,
                             docRef.Tag as Platform,
-                            SUM(CASE WHEN docType.CashierFlow = 2 THEN -round(DocBody.Quantity, 2) ELSE round(DocBody.Quantity, 3) END) as Quantity,
+                            SUM(CASE WHEN docType.CashierFlow = 2 THEN -round(DocBody.Quantity, 3) ELSE round(DocBody.Quantity, 3) END) as Quantity,
                             SUM(CASE WHEN docType.CashierFlow = 2 THEN -DocBody.TotalAmount ELSE DocBody.TotalAmount END) as TotalAmount
                         FROM DocumentsBodys as DocBody
                         INNER JOIN XConfigDocumentsTypes as docType 
