@@ -305,8 +305,7 @@ namespace RalnoRa.GC.Reports.Model
             string cashierFlow = string.Empty;
             // With the defaults, rows whose CashierFlow is 2 get a leading minus and all other
             // rows keep their sign. For purchase invoices this swaps, so the other rows are
-            // negated instead. TotalAmount has no minus in its ELSE branch, so it is never negated
-            // there.
+            // negated instead.
             string cashierFlowExpression = "-";
             string resaleFilter = string.Empty;
             string pendingFilter = string.Empty;
@@ -410,7 +409,7 @@ namespace RalnoRa.GC.Reports.Model
                     	    END as TotalNetAmount,
                     	    CASE
                     	        WHEN doctype.CashierFlow = 2 THEN " + cashierFlowExpression + @"DocBody.TotalAmount
-                    	        ELSE DocBody.TotalAmount
+                    	        ELSE " + cashierFlow + @"DocBody.TotalAmount
                     	    END as TotalAmount,
                     	    DocBody.DocumentTypeId,
                             Header.DueValue
