@@ -259,9 +259,8 @@ namespace RalnoRa.GC.Reports.Reports
         }
 
         /// <summary>
-        /// The terminal list is shown only for ByTerminal. terminalFilterSelected starts at 0 until
-        /// the first change, so before that no terminal branch in GetQuery applies and Terminal is
-        /// selected as a plain column.
+        /// The terminal list is shown only for ByTerminal. terminalFilterSelected starts as General,
+        /// matching the list's displayed default.
         /// </summary>
         private void terminalFilterTypeSelectionChanged(object sender, EventArgs e)
         {
@@ -590,7 +589,7 @@ namespace RalnoRa.GC.Reports.Reports
 
         private ReportParameter<Date> _initialDate;
         private ReportParameter<Date> _finalDate;
-        private int terminalFilterSelected;
+        private int terminalFilterSelected = terminalFilterType_General;
         private ReportParameterGroup _viewBy;
         private ReportParameterList<int> _terminalFilterType;
         private ReportParameterList<int> _terminal;
