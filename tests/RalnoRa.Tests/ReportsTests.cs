@@ -108,6 +108,59 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void CustomerBalanceSheetPutsDebitsAndCreditsInTheirColumns()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            Sql("insert into CheckingAccountCustomers (CustomerKeyId, CustomerName, RegisterDate, DocNumber, Total, Type) values " +
+                "('S1', 'Sara', '" + today + "', 1, 100, 'D'), ('S1', 'Sara', '" + today + "', 2, 30, 'C');");
+            var report = new CustomerBalanceSheetReport();
+            report.Refresh();
+            var row = report.Values.Cast<CustomerBalanceSheetData>().Single(x => x.KeyId == "S1");
+            Assert.Equal(new[] { 100m, 30m, 100m, 30m, 100m, 30m }, new[] { row.MonthDebit, row.MonthCredit, row.YearDebit, row.YearCredit, row.TotalDebit, row.TotalCredit });
+            Assert.Equal(-70m, row.Balance);
+            Assert.Equal("D", row.BalanceType);
+        }
+
+        [Fact]
+        public void CurrentStockListsItemsOfNoGroup()
+        {
+            Sql("insert into Items (KeyId, Description, GroupId, StockControl) values ('S2', 'Loose', 0, 1);");
+            Sql("insert into ItemStock (ItemKeyId, WarehouseId, AvailableQuantity) values ('S2', 1, 5);");
+            var report = new CurrentStockReport();
+            report.Refresh();
+            Assert.Equal(5m, report.Values.Cast<CurrentStockData>().Single(x => x.KeyId == "S2").CurrentStock);
+        }
+
+        [Fact]
+        public void BusinessAccountTotalsShowTheAccountsTheUserIsListedOnAndRunWhenAllAreLeftOut()
+        {
+            UserBE previous = SystemSettings.CurrentUser;
+            try
+            {
+                SystemSettings.CurrentUser = new UserProvider().Get(1);
+                // a protected account of another owner that does not list the user: left out, yet the report runs
+                Sql("insert into BusinessAccounts (Id, Name, Password, UserPermissions, AccountOwner) values (951, 'Safe', 'x', '[\"2\"]', 2);");
+                Sql("insert into BusinessAccountLedger (BusinessAccountId, BalanceType, Amount, PaymentDate) values (951, 2, 40, '2024-01-01');");
+                GlobalVars.LoadListBusinessAccount();
+                var report = new BusinessAccountTotalsReport();
+                report.Refresh();
+                Assert.Equal(0m, report.Values.Cast<BusinessAccountData>().Single(x => x.Name == "Safe").EffectiveBalance);
+
+                // one that lists the user by id: the entries the user created (CreatedBy, the SHA1 of the name) count
+                string me = SystemSettings.CurrentUser.Name.GetHash(Hash.HashType.SHA1);
+                Sql("insert into BusinessAccounts (Id, Name, Password, UserPermissions, AccountOwner) values (952, 'Till', 'x', '[\"1\"]', 2);");
+                Sql("insert into BusinessAccountLedger (BusinessAccountId, BalanceType, Amount, PaymentDate, CreatedBy) values (952, 2, 50, '2024-01-01', '" + me + "'), (952, 2, 20, '2024-01-01', 'other');");
+                GlobalVars.LoadListBusinessAccount();
+                report.Refresh();
+                Assert.Equal(50m, report.Values.Cast<BusinessAccountData>().Single(x => x.Name == "Till").EffectiveBalance);
+            }
+            finally
+            {
+                SystemSettings.CurrentUser = previous;
+            }
+        }
+
+        [Fact]
         public void SalesByMonthChartHasOnePointPerMonthOfTheLastYear()
         {
             Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (901, 'T01', 0, 'T sale', 1, 2, 0, 1), (902, 'T02', 0, 'T credit', 2, 1, 0, 2);");
