@@ -453,7 +453,7 @@ namespace RalnoRa.GC.Reports.Model
 
             // Without taxes, the payment-division discount is divided by (1 + TaxValue/100) to
             // strip tax. With TaxValue 23 and a 12.30 discount this gives 10.00.
-            var TotalDiscountsB = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            var TotalDiscountsB = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
             
             // TotalDiscountsA is a plain string with {0} placeholders, so the decimal places are
             // filled here, before it is interpolated into the SQL.
