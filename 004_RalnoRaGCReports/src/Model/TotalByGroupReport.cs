@@ -477,7 +477,7 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     {0}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {1})
                                             ELSE
-                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {3})
+                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {3})
                                       END", reverseValuesOnRefund, decimalPlaces, reverseValuesOnRefund, decimalPlaces);
             }
             else
@@ -486,13 +486,13 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     {0}Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {1})
                                             ELSE
-                                                    {2}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {3})
+                                                    {2}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {3})
                                       END", reverseValuesOnRefund, decimalPlaces, reverseValuesOnRefund, decimalPlaces);
             }
 
             // Without taxes, the payment-division discount amount is divided by (1 +
             // TaxValue/100). For example, 12.30 at 23% tax gives 10.00.
-            string totalWithoutTaxes = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string totalWithoutTaxes = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // totalDiscounts has no "{0}" left after the first Format, so this call returns it
             // unchanged; it would fail if the text ever held other braces.
