@@ -496,7 +496,7 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                    {0}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {1})
                                             ELSE
-                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {3})
+                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {3})
                                       END", withSignal, roundDecimals, withSignal, roundDecimals);
             }
             else
@@ -505,13 +505,13 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     {0}Round(ROUND(db.CurrencyRate * db.NetPrice * db.quantity,2) - (db.CurrencyRate * db.TotalNetAmount), {1})
                                             ELSE
-                                                    {2}Round(ROUND(db.CurrencyRate * db.RetailPrice * db.quantity,2) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {3})
+                                                    {2}Round(ROUND(db.CurrencyRate * db.RetailPrice * db.quantity,2) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {3})
                                       END", withSignal, roundDecimals, withSignal, roundDecimals);
             }
 
             // Without taxes, the discount share is taken out of the tax-inclusive Total. For
             // example, Total 100, discount 10% and tax 23% give 10 / 1.23 ≈ 8.13.
-            string cyclicTax = this._withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string cyclicTax = this._withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
             taxAmount = String.Format(taxAmount, roundDecimals);
 
             // terminalFilterSelected is set only in the selection handler, which the setup calls
