@@ -449,19 +449,19 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     " + resultSignal + @"Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                             ELSE
-                                                    " + resultSignal + @"Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
+                                                    " + resultSignal + @"Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                       END";
             else
                 ItemDescountString += @"CASE
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     " + resultSignal + @"Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                             ELSE
-                                                    " + resultSignal + @"Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
+                                                    " + resultSignal + @"Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                       END";
 
             // Without taxes the payment division discount is taken off tax by dividing by 1 plus
             // the tax rate.
-            string SalesTotalAmount = _withTaxes ? resultSignal + "db.Total * db.PaymentDivisionDiscount / 100" : resultSignal + "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string SalesTotalAmount = _withTaxes ? resultSignal + "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : resultSignal + "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // The discount text has no format placeholders, so this call leaves it as it is.
             ItemDescountString = string.Format( ItemDescountString, GlobalVars.GlobalCurrency.DecimalPlaces );
