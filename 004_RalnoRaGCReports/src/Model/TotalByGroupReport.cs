@@ -253,12 +253,12 @@ namespace RalnoRa.GC.Reports.Model
             // user changes anything, because Value = ... in an initializer does not raise
             // SelectionChanged.
             AnualTotalsTypeSelectionChanged(null, null);
+            TerminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
-        /// terminalFilterSelected only changes through this handler. Until the user picks an option
-        /// it stays 0, which matches none of the three modes, so GetQuery selects db.Terminal and
-        /// neither filters nor groups by terminal.
+        /// terminalFilterSelected only changes through this handler, which the setup calls once so
+        /// the default mode applies before the user picks an option.
         /// </summary>
         private void TerminalFilterTypeSelectionChanged(object sender, EventArgs e)
         {
