@@ -239,6 +239,7 @@ namespace RalnoRa.GC.Reports.Model
             // Seeds the date range from the default year and month before any selection event
             // fires; with the default monthly mode this covers the current month.
             anualTotalsTypeSelectionChanged( null, null );
+            terminalFilterTypeSelectionChanged( null, null );
 
             _initialEntity = new ReportParameterLookup<string, Entity>
             {
