@@ -42,8 +42,8 @@ namespace RalnoRa.GC.Reports.Model
         private ReportParameter<DateTime> _finalTime;
         private ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// Starts at 0 and is set only when the terminal filter selection changes. With 0, GetQuery
-        /// neither filters nor groups by terminal but still selects db.Terminal.
+        /// Set when the terminal filter selection changes, and once by the setup for the default
+        /// mode.
         /// </summary>
         private int terminalFilterSelected;
         private ReportParameterList<Int32> _terminal;
@@ -311,6 +311,7 @@ namespace RalnoRa.GC.Reports.Model
             // 1, the range is the current month. For example, month 2 of a leap year gives days 1
             // to 29.
             anualTotalsTypeSelectionChanged(null, null);
+            terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
