@@ -260,11 +260,12 @@ namespace RalnoRa.GC.Reports.Model
             // This runs the year handler once so the dates start on the current month, because
             // Totais defaults to 1, meaning monthly.
             this.anualTotalsTypeSelectionChanged(null, null);
+            this.terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
         /// This stores the filter mode that GetQuery reads. The mode only changes through this
-        /// handler, so until a selection is made it stays 0, which matches none of the three modes.
+        /// handler, which the setup calls once so the default mode applies before any selection.
         /// </summary>
         void terminalFilterTypeSelectionChanged(object sender, EventArgs e)
         {
