@@ -184,11 +184,11 @@ namespace RalnoRa.GC.Reports.Reports
                 : $"DocBodys.CurrencyRate * DocBodys.LastCostPrice";
             // This expression applies to lines with a parent whose item has TaxOverProfit = 1. It
             // takes half the cost and, when taxes are included, grosses it up by the line's tax
-            // rate. For example, a cost of 10 with 21% tax gives 5 * 1.21 = 6.05 before the outer
-            // CurrencyRate.
+            // rate. For example, a cost of 10 with 21% tax gives 5 * 1.21 = 6.05; totalCost already
+            // holds the CurrencyRate.
             string mainTotalCost = _withTaxes
-                ? $" round(DocBodys.CurrencyRate * ({totalCost} /2) * (1 + DocBodys.TaxValue / 100),{decimals}) "
-                : $" DocBodys.CurrencyRate * ({totalCost}/2) ";
+                ? $" round(({totalCost} /2) * (1 + DocBodys.TaxValue / 100),{decimals}) "
+                : $" ({totalCost}/2) ";
 
             // CashierFlow 1 adds and CashierFlow 2 subtracts, so returns net against sales.
             // TotalWithoutTaxes is always computed without tax, so profit excludes tax even when
