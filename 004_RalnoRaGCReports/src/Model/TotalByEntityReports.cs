@@ -432,11 +432,12 @@ namespace RalnoRa.GC.Reports.Model
                 }
             }
 
-            // Net amount plus the share of TotalIncome given by PaymentDivisionDiscount. For
-            // example, 100 income at 10% adds round(10) = 10, all times CurrencyRate. The same
-            // expression is the Total whenever tax is excluded.
-            string grossProfit = " " + valueMultiplier + @"(documentsbodys.CurrencyRate * (documentsbodys.TotalNetAmount + round(documentsbodys.TotalIncome * documentsbodys.PaymentDivisionDiscount / 100))) ";
-            string total = _withTaxes ? " " + valueMultiplier + "(documentsbodys.CurrencyRate * (documentsbodys.TotalAmount + round(documentsbodys.Total * documentsbodys.PaymentDivisionDiscount / 100))) " : grossProfit;
+            // Net amount plus the share of TotalIncome given by PaymentDivisionDiscount, rounded to
+            // the currency's decimal places. For example, 100 income at 10% adds round(10, 2) = 10,
+            // all times CurrencyRate. The same expression is the Total whenever tax is excluded.
+            int decimalPlaces = Utils.GlobalVars.GlobalCurrency.DecimalPlaces;
+            string grossProfit = " " + valueMultiplier + @"(documentsbodys.CurrencyRate * (documentsbodys.TotalNetAmount + round(documentsbodys.TotalIncome * documentsbodys.PaymentDivisionDiscount / 100, " + decimalPlaces + "))) ";
+            string total = _withTaxes ? " " + valueMultiplier + "(documentsbodys.CurrencyRate * (documentsbodys.TotalAmount + round(documentsbodys.Total * documentsbodys.PaymentDivisionDiscount / 100, " + decimalPlaces + "))) " : grossProfit;
             // The flag chooses average or last cost. The cost is converted by CurrencyRate like
             // the amounts.
             string costPrice = FlagSettingsManager.HasFlag(AdvancedFlags.UseAverageCostPrice) ? "documentsbodys.CurrencyRate * documentsbodys.AverageCostPrice" : "documentsbodys.CurrencyRate * documentsbodys.LastCostPrice";
