@@ -458,7 +458,7 @@ namespace RalnoRa.GC.Reports.Model
                     {
                         data.CreationUserId = row.Field<int>("CreationUserId");
                         // SingleOrDefault throws if two employees share an Id. That exception is
-                        // caught below and the rows built so far are returned.
+                        // passed on to the caller.
                         user = GlobalVars.GlobalListEmployee.SingleOrDefault(x => x.Id == data.CreationUserId);
                         if (user != null)
                             data.CreationUserName = user.Name;
@@ -483,8 +483,9 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-                // A conversion error ends the loop early; the partial list is still returned.
+                // A conversion error ends the loop; it is written out and passed on to the caller.
                 Console.WriteLine(e);
+                throw;
             }
 
             return values;
