@@ -242,6 +242,60 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void TableAndServiceTaxTotalsCountTheSalesOfEveryTimeOfDay()
+        {
+            // a sale closed at 12:30 and one at midnight; the date parameters carry no time of day
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (911, 'T11', 0, 'T hours', 1, 2, 0, 1);");
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, Number, CloseDate, SaleZoneAreaObjectId, Total) values ('w1', 911, 1, '2019-04-10 12:30:00', 77, 10), ('w2', 911, 2, '2019-04-11 00:00:00', 77, 7);");
+            Sql("insert into DocumentsBodys (DocumentGuid, DocumentTypeId, ItemKeyId, CloseDate, CloseUserId, Total) values ('w1', 911, 'W1', '2019-04-10 12:30:00', 1, 10), ('w2', 911, 'W1', '2019-04-11 00:00:00', 1, 7);");
+
+            var tables = new TopTableReport();
+            Set(tables, "InitialDate", new Date(2019, 4, 1));
+            Set(tables, "EndDate", new Date(2019, 4, 30));
+            tables.Refresh();
+            Assert.Equal(17m, tables.Values.Cast<TopTableData>().Single(x => x.TableId == 77).Total);
+
+            var serviceTax = new ServiceTaxReport();
+            Set(serviceTax, "InitialDate", new Date(2019, 4, 10));
+            Set(serviceTax, "EndDate", new Date(2019, 4, 11));
+            serviceTax.Refresh();
+            Assert.Equal(new[] { 10m, 7m }, serviceTax.Values.Cast<ServiceTaxReportData>().Select(x => x.SalesTotal));
+        }
+
+        [Fact]
+        public void SalesByZoneProfitIsTheSalesLessTheCost()
+        {
+            Sql("insert into SalesZone (Id, Description) values (61, 'Norte');");
+            Sql("insert into Entities (KeyId, EntityType, Name, SalesZoneId) values ('Z1', 0, 'Zona', 61);");
+            Sql("insert into Items (KeyId, Description, PurchaseNetPrice) values ('Z1', 'Item', 4);");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (912, 'T12', 0, 'T zone', 1, 2, 0, 1);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, EntityKeyId, ItemKeyId, CloseDate, Quantity, TotalNetAmount, CurrencyRate) values (912, 'Z1', 'Z1', '2018-06-05', 2, 20, 1);");
+            var report = new SalesBySalesZoneReport();
+            Set(report, "InitialDate", new Date(2018, 6, 1));
+            Set(report, "EndDate", new Date(2018, 6, 30));
+            report.Refresh();
+            var zone = report.Values.Cast<SalesBySalesZoneData>().Single(x => x.SaleZoneId == 61);
+            Assert.Equal(new[] { 20m, 8m, 12m, 150m, 60m }, new[] { zone.TotalSales, zone.TotalCost, zone.TotalProfit, zone.CostMargin, zone.SalesMargin });
+        }
+
+        [Fact]
+        public void TerminalDiscountsOfAForeignCurrencySaleAreConvertedByItsRate()
+        {
+            Sql("insert into Items (KeyId, Description, InformativeTax, TaxOverProfit) values ('F1', 'Item', 0, 0);");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (913, 'T13', 0, 'T foreign', 1, 2, 0, 1);");
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, Number, CloseDate, Terminal, HasTaxIncludedPrices) values ('f1', 913, 1, '2017-02-10', 7, 1);");
+            // 2 at 12.30 with 23% tax, 10% off (22.14, 4.14 of it tax), 5% off the payment, at a rate of 2:
+            // (2 * 24.60 - 2 * 4.14 - 2 * 18.00) - 2 * 22.14 * 5% / 1.23 = 4.92 - 1.80
+            Sql("insert into DocumentsBodys (DocumentGuid, DocumentTypeId, ItemKeyId, CloseDate, Quantity, RetailPrice, TaxValue, DiscountValue, PaymentDivisionDiscount, Total, TotalNetAmount, TotalTaxAmount, TotalAmount, CurrencyRate, ParentGuid) " +
+                "values ('f1', 913, 'F1', '2017-02-10', 2, 12.30, 23, 10, 5, 22.14, 18, 4.14, 22.14, 2, '00000000-0000-0000-0000-000000000000');");
+            var report = new TotalByTerminalReport();
+            Set(report, "InitialDate", new Date(2017, 2, 1));
+            Set(report, "EndDate", new Date(2017, 2, 28));
+            report.Refresh();
+            Assert.Equal(3.12m, report.Values.Cast<TotalByTerminalData>().Single(x => x.Terminal == 7).TotalDiscounts);
+        }
+
+        [Fact]
         public void UserDefinedChartStoredWithItsSettingsIsListedAndRunsItsReportsQuery()
         {
             Sql("insert into XConfigDocumentsTypes (Id, KeyId, Description) values (931, 'C01', 'C one'), (932, 'C02', 'C two');");
