@@ -258,7 +258,9 @@ namespace RalnoRa.GC.Reports.Reports {
 
             EntityProvider entity = new EntityProvider();
 
-            return entity.GetCustomersBetween("0", "99999999", true);
+            return GlobalVars.GlobalXConfigBE.SortConfiguration.SortCustomerKeyIdAsNumber
+                ? entity.GetCustomersBetween("0", "99999999", true)
+                : entity.GetCustomersBetween("0", "ZZZZZZZZZ", false);
         }
 
         public override string Name {
