@@ -351,6 +351,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
+                throw;
             }
 
             return resultValues;

@@ -546,6 +546,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
+                throw;
             }
 
             return data;

@@ -461,6 +461,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
+                throw;
             }
 
             return values;

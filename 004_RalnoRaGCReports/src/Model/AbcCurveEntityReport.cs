@@ -544,6 +544,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return list;

@@ -508,6 +508,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return valuesToReturn;

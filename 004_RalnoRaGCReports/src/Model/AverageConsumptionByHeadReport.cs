@@ -271,8 +271,7 @@ namespace RalnoRa.GC.Reports.Model
                     AverageConsumptionByHeadData data = new AverageConsumptionByHeadData();
 
                     // The casts require MySQL to return YEAR/MONTH as Int32 and both SUMs as
-                    // Decimal; a cast that throws ends the loop and the rows read so far are
-                    // returned.
+                    // Decimal; a cast that throws ends the loop and is passed on to the caller.
                     if (!dr.IsNull(0))
                     {
                         data.Year = (Int32)dr[0];
@@ -301,6 +300,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
             return items;
         }

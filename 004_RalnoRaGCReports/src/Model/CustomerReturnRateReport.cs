@@ -195,8 +195,7 @@ namespace RalnoRa.GC.Reports.Model
         public override IList GetValuesFromDataTable(DataTable data)
         {
             var ret = new List<CustomerReturnRateData>();
-            // Any conversion failure ends the loop silently, and the rows read so far are
-            // returned.
+            // Any conversion failure ends the loop and is passed on to the caller.
             try
             {
                 for (var i = 0; i < data.Rows.Count; i++)
@@ -213,6 +212,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
             return ret;
         }

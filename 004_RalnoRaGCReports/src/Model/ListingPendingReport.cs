@@ -291,8 +291,7 @@ ORDER BY DATE(CreationDate) , DATE(DueDate);
             List<ListingPendingData> values = new List<ListingPendingData>(dataTable.Rows.Count);
             _listingPendingSummary = new ListingPendingSummary();
             Dictionary<string, decimal> _invoiceTotal = new Dictionary<string, decimal>();
-            // Any exception ends the loop without notice. Rows read before the failure are still
-            // returned, together with the partial summary.
+            // Any exception ends the loop and is passed on to the caller.
             try
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -383,6 +382,7 @@ ORDER BY DATE(CreationDate) , DATE(DueDate);
             }
             catch (Exception)
             {
+                throw;
             }
             // With no rows the summary is null, so ReportSummaryData shows nothing instead of
             // zeros.

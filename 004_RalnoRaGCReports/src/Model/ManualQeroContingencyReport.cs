@@ -288,8 +288,8 @@ namespace RalnoRa.GC.Reports.Model
         public override IList GetValuesFromDataTable(DataTable data)
         {
             var returnData = new List<QeroContingencyData>(data.Rows.Count);
-            // The catch is empty, so any failed conversion, such as a malformed Guid, ends the
-            // loop without a message. Only the rows read before the failure are returned.
+            // Any failed conversion, such as a malformed Guid, ends the loop and is passed on to
+            // the caller.
             try
             {
                 for (int i = 0; i < data.Rows.Count; i++)
@@ -313,6 +313,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
             return returnData;
         }

@@ -306,7 +306,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-
+                throw;
             }
 			return values;
 		}

@@ -174,8 +174,8 @@ namespace RalnoRa.GC.Reports.Model
                     DataRow row = dataTable.Rows[i];
                     TopCustomersData data = new TopCustomersData();
 
-                    // Positional, exact-type casts. A type mismatch ends the loop silently through
-                    // the empty catch.
+                    // Positional, exact-type casts. A type mismatch ends the loop and is passed on
+                    // to the caller.
                     if (!row.IsNull(0)) { data.CustomerKeyId = (string)row[0]; }
                     if (!row.IsNull(1)) { data.CustomerName = (string)row[1]; }
                     if (!row.IsNull(2)) { data.TotalNetAmount = (decimal)row[2]; }
@@ -184,6 +184,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch
             {
+                throw;
             }
 
             return values;

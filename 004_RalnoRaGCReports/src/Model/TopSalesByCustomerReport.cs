@@ -452,6 +452,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return values;

@@ -95,8 +95,7 @@ namespace RalnoRa.GC.Reports.Model
             // Columns are read by position: 0 KeyId, 1 Name, 2 Total, matching the select order.
             var values = new List<TopSuppliersData>(dataTable.Rows.Count);
 
-            // A bad cast stops the loop silently, so only the rows read before the failure are
-            // returned.
+            // A bad cast stops the loop and is passed on to the caller.
             try
             {
                 for (var i = 0; i < dataTable.Rows.Count; i++)
@@ -109,7 +108,7 @@ namespace RalnoRa.GC.Reports.Model
                     values.Add(entry);
                 }
             }
-            catch { }
+            catch { throw; }
 
             return values;
         }

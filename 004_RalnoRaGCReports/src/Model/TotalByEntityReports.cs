@@ -491,8 +491,8 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Reads by column index, not by name. Any failure stops reading and returns the rows
-        /// already read.
+        /// Reads by column index, not by name. Any failure stops reading and is passed on to the
+        /// caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -553,6 +553,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return values;

@@ -187,8 +187,7 @@ namespace RalnoRa.GC.Reports.Model
         {
             List<TotalCustomerHoldingTaxesData> values = new List<TotalCustomerHoldingTaxesData>(dataTable.Rows.Count);
 
-            // Any cast failure stops the loop and returns only the rows read so far, with no error
-            // raised.
+            // Any cast failure stops the loop and is passed on to the caller.
             try
             {
                 for (int i = 0; i < dataTable.Rows.Count; ++i) 
@@ -218,7 +217,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-
+                throw;
             }
 
             return values;

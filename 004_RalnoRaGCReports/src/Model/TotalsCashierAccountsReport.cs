@@ -789,6 +789,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return totalTableCustData;

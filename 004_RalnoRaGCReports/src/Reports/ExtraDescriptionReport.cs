@@ -157,6 +157,7 @@ namespace RalnoRa.GC.Reports.Reports
       }
       catch (Exception)
       {
+        throw;
       }
       return toReturn;
     }

@@ -350,6 +350,7 @@ namespace RalnoRa.GC.Reports.Reports
             }
             catch (Exception)
             {
+                throw;
             }
             return functionLogReportDataList;
         }

@@ -271,7 +271,7 @@ namespace RalnoRa.GC.Reports.Reports
             // has no rows.
             var valuesFromDataTable = new List<TotalPurchasesAndSalesData>(dataTable.Rows.Count);
 
-			// Any exception stops the loop silently and returns the rows read so far.
+			// Any exception stops the loop and is passed on to the caller.
 			try
 			{
 				for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -348,6 +348,7 @@ namespace RalnoRa.GC.Reports.Reports
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 
 			return valuesFromDataTable;
