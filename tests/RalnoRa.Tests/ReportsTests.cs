@@ -8,6 +8,7 @@ using RalnoRa.GC.Reports;
 using RalnoRa.GC.Reports.ChartReports;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Model;
+using RalnoRa.GC.Reports.Reports;
 using RalnoRa.GC.Reports.Utils;
 using RalnoRa.Utils;
 using Xunit;
@@ -338,6 +339,53 @@ namespace RalnoRa.Tests
                 Db.CurrentDatabase = first;
                 first.ExecuteCommand("drop database if exists `" + second.Database + "`;");
             }
+        }
+
+        [Fact]
+        public void XDFreeDetailSalesCountsALineWithSeveralReferencesOnceAndKeepsItForEachRecord()
+        {
+            string doc = Guid.NewGuid().ToString();
+            Sql("insert into DocumentsBodys (Guid, DocumentGuid, DocumentTypeId, SerieId, Number, ItemKeyId, CloseDate, EntityKeyId, Total) values ('xl1', '" + doc + "', 1, 1, 61, 'X1', NOW(), '0', 100);");
+            Sql("insert into DocumentExtraFieldReference (BaseTypeName, DetailGuid, DocGuid, ExtraFieldRegistryId) values " +
+                "('XDfree02', 'xl1', '" + doc + "', 9), ('XDfree01', 'xl1', '" + doc + "', 5), ('XDfree01', 'xl1', '" + doc + "', 7);");
+            var report = new XDFreeDetailSalesReport();
+            // any record of the first table, then record 7 of it: the line once, with its own total
+            foreach (int record in new[] { 0, 7 })
+            {
+                Set(report, "xdfreeid01", record);
+                report.Refresh();
+                Assert.Equal(100m, Assert.Single(report.Values.Cast<XDFreeDetailSalesData>(), x => x.Number == 61).Total);
+            }
+        }
+
+        [Fact]
+        public void YearlySalesByFamilyAddAGrandchildFamilyToItsRoot()
+        {
+            Sql("insert into ItemsGroups (Id, IdParent, Description) values (801, 0, 'Root'), (802, 801, 'Child'), (803, 802, 'Grandchild');");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, DocumentType, CashierFlow) values (905, 'T05', 0, 'T sale', 0, 1);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, ItemGroupId, CloseDate, Total, TotalNetAmount, CurrencyRate) values (905, 801, CURDATE(), 10, 10, 1), (905, 803, CURDATE(), 5, 5, 1);");
+            GlobalVars.LoadListItemGroups();
+            var report = new TotalYearlyByFamilySalesReport();
+            report.Refresh();
+            var rows = report.Values.Cast<TotalYearlyByFamilyReportData>().Where(x => x.ItemGroupId > 800).OrderBy(x => x.ItemGroupId);
+            Assert.Equal(new[] { 15m, 5m, 5m }, rows.Select(x => x.Year_n));
+        }
+
+        [Fact]
+        public void ReceiptsByEntityCountAPaymentOnceWhateverTheLinesOfItsReceipt()
+        {
+            string receipt = Guid.NewGuid().ToString();
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, DocumentType, CashierFlow) values (906, 'T06', 1, 'T receipt', 2, 1);");
+            Sql("insert into Entities (KeyId, Name, EntityType) values ('R5', 'Rita', 1);");
+            Sql("insert into BusinessAccounts (Id, Name, Type) values (811, 'Bank R', 2);");
+            Sql("insert into ReceiptsHeaders (Guid, DocumentTypeId, SerieId, EntityKeyId, CreationUserId, CreationDate, CurrencyRate) " +
+                "select '" + receipt + "', 906, min(Id), 'R5', 1, NOW(), 1 from XConfigDocumentsSeries;");
+            Sql("insert into ReceiptsBodys (DocumentGuid) values ('" + receipt + "'), ('" + receipt + "');");
+            Sql("insert into ReceiptsPaymentDetails (DocumentGuid, NetAmount, CurrencyRate, PaymentTypeId) select '" + receipt + "', 40, 1, min(Id) from XConfigPaymentTypes;");
+            Sql("insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId, Amount) values ('" + receipt + "', 811, 40);");
+            var report = new ReceiptsbyEntityReport();
+            report.Refresh();
+            Assert.Equal(40m, Assert.Single(report.Values.Cast<ReceiptsEntityData>(), x => x.EntityKeyIds == "R5").Total);
         }
     }
 }
