@@ -381,8 +381,7 @@ namespace RalnoRa.GC.Reports
         /// </summary>
         public override IList GetValuesFromDataTable(System.Data.DataTable dataTable)
         {
-            // A conversion error stops the loop and is swallowed, so the rows read before the bad
-            // one are still returned and the rest are dropped.
+            // A conversion error stops the loop and is passed on to the caller.
             List<PurchasePendingReportData> list = new List<PurchasePendingReportData>(dataTable.Rows.Count); try
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -441,7 +440,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
-
+                throw;
             }
             return list;
         }

@@ -300,8 +300,7 @@ namespace RalnoRa.GC.Reports.Reports
     public override IList GetValuesFromDataTable(DataTable dataTable)
     {
       List<ExportLogReportData> toReturn = new List<ExportLogReportData>(dataTable.Rows.Count);
-      // A conversion error ends the loop quietly, so the rows converted so far are returned and
-      // the rest are dropped without any log.
+      // A conversion error ends the loop and is passed on to the caller.
       try
       {
         for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -340,6 +339,7 @@ namespace RalnoRa.GC.Reports.Reports
       }
       catch (Exception)
       {
+        throw;
       }
       return toReturn;
 
