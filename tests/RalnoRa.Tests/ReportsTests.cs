@@ -372,6 +372,23 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void TotalPerOnlinePlatformGivesEachPlatformOfADayItsOwnRow()
+        {
+            string doc = Guid.NewGuid().ToString();
+            Sql("insert into Items (KeyId, Description, InformativeTax) values ('P1', 'Pizza', 0);");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, DocumentType, CashierFlow) values (907, 'T07', 0, 'T sale', 0, 1);");
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, Number, CloseDate) values ('" + doc + "', 907, 1, NOW());");
+            Sql("insert into DocumentsBodys (Guid, DocumentGuid, DocumentTypeId, ItemKeyId, CloseDate, Quantity, ParentGuid) values " +
+                "('op1', '" + doc + "', 907, 'P1', NOW(), 1, '" + Guid.Empty + "'), ('op2', '" + doc + "', 907, 'P1', NOW(), 2, '" + Guid.Empty + "');");
+            Sql("insert into DocumentsReferences (DestinationBodyGuid, RelationType, Tag) values ('op1', 19, 'Glovo'), ('op2', 19, 'Uber');");
+            var report = new TotalPerOnlinePlatformReport();
+            report.Refresh();
+            var rows = report.Values.Cast<TotalPerOnlinePlatformData>().OrderBy(x => x.Plataform).ToList();
+            Assert.Equal(new[] { "Glovo", "Uber" }, rows.Select(x => x.Plataform));
+            Assert.Equal(new[] { 1m, 2m }, rows.Select(x => x.Qnt));
+        }
+
+        [Fact]
         public void ReceiptsByEntityCountAPaymentOnceWhateverTheLinesOfItsReceipt()
         {
             string receipt = Guid.NewGuid().ToString();
