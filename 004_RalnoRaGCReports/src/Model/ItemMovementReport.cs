@@ -652,9 +652,10 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-                // Errors are only written to the console, so the caller receives whatever rows
-                // were built before the failure.
+                // Errors are written to the console and passed on, so no partial list is
+                // returned.
                 Console.WriteLine(e);
+                throw;
             }
 
             return itemMovementOrderList;

@@ -412,8 +412,7 @@ order By TotalSales desc";
 		{
 			var values =
 				new List<TopPurchasesBySupplierData>( dataTable.Rows.Count );
-			// If any conversion fails, reading stops and only the rows converted before that point
-			// are returned.
+			// If any conversion fails, reading stops and the error is passed on to the caller.
 			try
 			{
 				for ( var i = 0 ; i < dataTable.Rows.Count ; i++ )
@@ -449,7 +448,7 @@ order By TotalSales desc";
 			}
 			catch ( Exception )
 			{
-
+				throw;
 			}
 
 

@@ -327,7 +327,7 @@ namespace RalnoRa.GC.Reports.Model
                 
         /// <summary>
         /// Maps each row to a ManualCheckingAccountData, skipping null columns so their defaults
-        /// remain. An exception stops the loop, and only the rows converted before it are returned.
+        /// remain. An exception stops the loop and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -421,7 +421,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-                //ignored
+                throw;
             }
 
             return values;

@@ -473,9 +473,8 @@ namespace RalnoRa.GC.Reports.Model
             var _valuesDictionary = new Dictionary<string, OnlinePlatformIssuedDocumentsDetailsReportData>();
             try
             {
-                // Any exception is caught below, so rows read before the failure are still
-                // returned and the rest are dropped. A null Guid would raise such an exception
-                // when used as a dictionary key.
+                // Any exception is passed on to the caller, so no partial list is returned. A
+                // null Guid would raise such an exception when used as a dictionary key.
                 for (int i = 0; i < data.Rows.Count; i++)
                 {
                     int tempDocTypeId = -1;
@@ -721,7 +720,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-
+                throw;
             }
             // Extra fields are loaded only when the user asked for them and extra tables are
             // registered for this data type.

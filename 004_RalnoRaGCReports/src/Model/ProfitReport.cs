@@ -285,8 +285,7 @@ namespace RalnoRa.GC.Reports.Model
 			// The capacity is preset to the row count, since at most one entry is added per row.
 			List<ProfitReportData> values = new List<ProfitReportData>(dataTable.Rows.Count);
 			
-            // Any failure while reading rows ends the loop, and only the rows read so far are
-            // returned.
+            // Any failure while reading rows ends the loop and is passed on to the caller.
             try
             {
                 // Columns are read by position, not by name. The SELECT order must stay KeyId,
@@ -361,7 +360,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-                
+                throw;
             }            
 
             return values;
