@@ -394,11 +394,10 @@ namespace RalnoRa.GC.Reports
             }
             catch
             {
-                //Simple exception
+                throw;
             }
 
-            // Any exception ends the mapping early and returns the rows collected up to that
-            // point.
+            // Any exception ends the mapping early and is passed on to the caller.
             return _data;
         }
 

@@ -237,8 +237,8 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Reads columns by position, so the SELECT order (Date, Hours, EmployeeId, MovementType,
-        /// Id, EmployeeName) must be kept; a cast failure stops reading and returns the rows
-        /// already converted.
+        /// Id, EmployeeName) must be kept; a cast failure stops reading and is passed on to the
+        /// caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -273,7 +273,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-                // ignored
+                throw;
             }
 
             return list;

@@ -269,7 +269,7 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Maps query rows to data objects and skips null columns, so each field keeps its default.
-        /// An exception stops the loop, and the rows converted so far are still returned.
+        /// An exception stops the loop and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -390,9 +390,8 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-                // The error is only written to the console, so a partly filled list can reach the
-                // report without any visible failure.
                 Console.WriteLine(e);
+                throw;
             }
             return values;
         }

@@ -250,8 +250,8 @@ namespace RalnoRa.GC.Reports.Model
         }
 
         /// <summary>
-        /// Maps rows to report rows and entities. One bad row stops the loop, and the rows read so
-        /// far are still returned.
+        /// Maps rows to report rows and entities. One bad row stops the loop, and the exception
+        /// is passed on to the caller.
         /// </summary>
         public override System.Collections.IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -379,9 +379,8 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception ex)
             {
-                // Exceptions only reach the console; the caller gets a partial list with no error
-                // shown.
                 Console.WriteLine(ex);
+                throw;
             }
 
             return data;

@@ -500,8 +500,8 @@ namespace RalnoRa.GC.Reports.Model
         /// <summary>
         /// Maps query rows to report rows. Each column is read only when it is not DBNull,
         /// otherwise the property keeps its default. Stock flow is reinterpreted against the
-        /// originating document line. Any exception stops the loop, and the rows read so far are
-        /// returned.
+        /// originating document line. Any exception stops the loop and is passed on to the
+        /// caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -762,9 +762,8 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-                // Errors are only written to the console. The caller receives whatever rows were
-                // collected before the failure.
                 Console.WriteLine(e);
+                throw;
             }
 
             return result;

@@ -569,7 +569,7 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Maps query rows to report rows by column index. Rows with zero net quantity are dropped.
-        /// Any exception stops the read and returns the rows built so far.
+        /// Any exception stops the read and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable( DataTable dataTable )
         {
@@ -674,6 +674,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch( Exception )
             {
+                throw;
             }
 
             return values;

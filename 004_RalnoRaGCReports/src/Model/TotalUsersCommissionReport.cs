@@ -325,7 +325,7 @@ namespace RalnoRa.GC.Reports.Model
                     {
                         data.CloseorCreationUserId = row.Field<int>(columnName);
                         // SingleOrDefault throws if two employees share an Id; the catch below
-                        // then ends the loop, returning only the rows read so far.
+                        // then writes it to the console and passes it on.
                         user = GlobalVars.GlobalListEmployee.SingleOrDefault(x => x.Id == data.CloseorCreationUserId);
                         if (user != null)
                         data.CreationUserName= user.Name;
@@ -353,6 +353,7 @@ namespace RalnoRa.GC.Reports.Model
             catch(Exception ex)
             {
                 Console.WriteLine(ex);
+                throw;
             }
         return values;
 

@@ -295,8 +295,8 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// This method rebuilds the header summaries and returns one row per customer, with one
-        /// YearData per year in the selected range. Any exception is written to the console, and
-        /// the rows built so far are returned.
+        /// YearData per year in the selected range. Any exception is written to the console and
+        /// passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -376,8 +376,8 @@ namespace RalnoRa.GC.Reports.Model
                             }
                         }
                         // The indexer throws KeyNotFoundException when the row's year is outside
-                        // the pre-filled range or empty. The catch below then ends the loop, and
-                        // the list keeps only the entities built before that row.
+                        // the pre-filled range or empty. The catch below then passes it on to the
+                        // caller.
                         SetMonthValue(dateMonth, quantity, dictionary[entityKeyId][dateYear]);
                     }
                 }
@@ -406,6 +406,7 @@ namespace RalnoRa.GC.Reports.Model
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                throw;
             }
 
 

@@ -573,8 +573,8 @@ namespace RalnoRa.GC.Reports.Model
                         data.SalesZoneId = Convert.ToInt32(row["SaleszoneId"]);
                     if (!row.IsNull("SalesZoneName"))
                         data.SalesZoneName = row["SalesZoneName"].ToString();
-                    // Guid is read as a string; a non-string column or malformed text throws and
-                    // ends the loop early.
+                    // Guid is read as a string; a non-string column or malformed text throws, and
+                    // the exception is passed on to the caller.
                     if (!row.IsNull("Guid"))
                         data.Guid = new Guid(row.Field<string>("Guid"));
                     if (!row.IsNull("DocumentTypeId"))

@@ -305,8 +305,8 @@ namespace RalnoRa.GC.Reports.Reports
         
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
-            // If any row fails to convert, the exception is written to the console and an empty
-            // list is returned rather than a partial one.
+            // If any row fails to convert, the exception is written to the console and passed on
+            // to the caller.
             List<ItemBatchStockData> envolvedItemBatches = new List<ItemBatchStockData>();
 
             try
@@ -326,6 +326,7 @@ namespace RalnoRa.GC.Reports.Reports
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                throw;
             }
 
             return envolvedItemBatches;

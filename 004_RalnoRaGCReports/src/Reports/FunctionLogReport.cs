@@ -324,8 +324,8 @@ namespace RalnoRa.GC.Reports.Reports
         /// </returns>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
-            // Any conversion error ends the loop without a message, and the rows read up to that
-            // point are returned. Null columns keep the type's default.
+            // Any conversion error ends the loop and is passed on to the caller. Null columns keep
+            // the type's default.
             List<FunctionLogReportData> functionLogReportDataList = new List<FunctionLogReportData>(dataTable.Rows.Count);
             try
             {

@@ -164,8 +164,8 @@ namespace RalnoRa.GC.Reports.Reports
         public override IList GetValuesFromDataTable(System.Data.DataTable dataTable)
         {
             List<ItemIssueReportData> retList = new List<ItemIssueReportData>();
-            // On any failure the rows read so far are still returned, so a bad row truncates the
-            // list rather than failing the refresh.
+            // On any failure the exception is passed on, so a bad row fails the refresh rather
+            // than truncating the list.
             try
             {
                 foreach (System.Data.DataRow dataRow in dataTable.Rows)
@@ -182,7 +182,7 @@ namespace RalnoRa.GC.Reports.Reports
                     retList.Add(retValue);
                 }
             }
-            catch (Exception exc) { Console.WriteLine(exc); }
+            catch (Exception exc) { Console.WriteLine(exc); throw; }
             return retList;
         }
     }

@@ -344,6 +344,7 @@ ORDER BY iiso.TaxPointDate, iiso.StockFlow;",
             {
 
                 System.Console.WriteLine(x);
+                throw;
             }
 
             return list;

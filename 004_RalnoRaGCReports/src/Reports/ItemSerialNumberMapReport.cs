@@ -338,8 +338,8 @@ ORDER BY TaxPointDate, DocumentTypeId, SerieId, Number;",
         {
             var list = new List<ItemSerialNumberStockData>();
 
-            // Errors while building the list are written to the console and an empty or partial
-            // list is returned, so the report shows no data instead of failing.
+            // Errors while building the list are written to the console and passed on to the
+            // caller.
             try
             {
                 if (dataTable != null)
@@ -353,6 +353,7 @@ ORDER BY TaxPointDate, DocumentTypeId, SerieId, Number;",
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                throw;
             }
             return list;
         }

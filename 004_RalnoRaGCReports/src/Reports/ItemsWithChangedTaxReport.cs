@@ -324,8 +324,8 @@ namespace RalnoRa.GC.Reports.Reports
                         GroupId = row.GetValueOrFallback<int>("ItemGroupId"),
                         GroupDescription =  row.GetValueOrFallback<string>("GroupDescription"),
                     };
-                    // A null ItemKeyId would throw here; the catch below then ends the loop and
-                    // returns only the rows built so far.
+                    // A null ItemKeyId would throw here; the exception is passed on to the
+                    // caller.
                     if (GlobalVars.GlobalDictionaryItems.TryGetValue(val.ItemKeyId, out var item))
                     {
                         val.Item = item;
@@ -335,7 +335,7 @@ namespace RalnoRa.GC.Reports.Reports
             }
             catch
             {
-                // ignored
+                throw;
             }
             return result;
         }

@@ -544,8 +544,8 @@ namespace RalnoRa.GC.Reports.Reports
             List<SummaryMapData> values = new List<SummaryMapData>();
             try
             {
-                // When a row fails to convert, the catch below stops the loop and returns only the
-                // rows read before the failure.
+                // When a row fails to convert, the exception stops the loop and is passed on to
+                // the caller.
                 for (int i = 0; i < data.Rows.Count; i++)
                 {
                     if (data != null)
@@ -589,9 +589,9 @@ namespace RalnoRa.GC.Reports.Reports
             }
             catch (System.Exception)
             {
+                throw;
             }
-            // Always non-null; on any conversion error the partial list is returned and the error
-            // is swallowed.
+            // Always non-null; a conversion error is passed on to the caller instead.
             return values;
         }
 

@@ -229,8 +229,7 @@ namespace RalnoRa.GC.Reports.Reports
         {
             //Iniciar valores               
             Dictionary<int, TotalItemsPerTableData> _result = new Dictionary<int, TotalItemsPerTableData> ();
-            // Any exception during conversion is swallowed, and the rows grouped so far are still
-            // returned.
+            // Any exception during conversion is passed on to the caller.
             try
             {
                 if ( dataTable == null ) return new List<TotalItemsPerTableData> ();
@@ -271,6 +270,7 @@ namespace RalnoRa.GC.Reports.Reports
             }
             catch ( Exception )
             {
+                throw;
             }
             return _result.Values.ToList ();
         }
