@@ -404,5 +404,75 @@ namespace RalnoRa.Tests
             report.Refresh();
             Assert.Equal(40m, Assert.Single(report.Values.Cast<ReceiptsEntityData>(), x => x.EntityKeyIds == "R5").Total);
         }
+
+        [Fact]
+        public void ProfitWithCompositionCostAddsTheComponentsCostAndLeavesOutDiscontinuedItems()
+        {
+            Sql("insert into Items (KeyId, Description, ItemType, PurchasePrice, PurchaseNetPrice, RetailPrice1, Discontinued) values " +
+                "('PF1', 'Cake', 0, 10, 8, 25, 0), ('PF2', 'Flour', 0, 2, 1.5, 0, 0), ('PF3', 'Old', 0, 1, 1, 2, 1);" +
+                "insert into ItemsComposition (ItemKeyId, CompositionKeyId, Quantity) values ('PF1', 'PF2', 3);");
+            var report = new ProfitReport();
+            ((ReportParameter<bool>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "IncludeCompositionCost")).Value = true;
+            report.Refresh();
+            var rows = report.Values.Cast<ProfitReportData>().Where(x => x.KeyId.StartsWith("PF")).ToList();
+            Assert.Equal(new[] { "PF1", "PF2" }, rows.Select(x => x.KeyId));
+            Assert.Equal(16m, rows[0].Cost);
+        }
+
+        [Fact]
+        public void LeastSoldItemsAndGroupsCountOnlyTheSaleLines()
+        {
+            Sql("insert into ItemsGroups (Id, Description) values (951, 'Least');" +
+                "insert into Items (KeyId, Description, ItemType, GroupId) values ('LS1', 'Sold', 0, 951), ('LS2', 'Bought', 0, 951);" +
+                "insert into DocumentsBodys (DocumentTypeId, CloseDate, ItemKeyId, ItemGroupId, Quantity) values " +
+                "(1, now(), 'LS1', 951, 2), (6, now(), 'LS1', 951, 7), (15, now(), 'LS2', 951, 4);");
+            var items = new ItemsLeastSoldReport();
+            var groups = new ItemsGroupsLeastSoldReport();
+            foreach (ReportBase report in new ReportBase[] { items, groups })
+            {
+                ((ReportParameter<DateTime>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "NoSalesDate")).Value = DateTime.Today.AddMonths(-1);
+                report.Refresh();
+            }
+            // the invoice (FAC) counts, the delivery note (GR) and the purchase (FTF) do not
+            Assert.Equal(new[] { 2m, 0m }, items.Values.Cast<ItemsLeastSoldData>().Where(x => x.ItemKeyId.StartsWith("LS")).OrderBy(x => x.ItemKeyId).Select(x => x.Quantity));
+            Assert.Equal(2m, groups.Values.Cast<ItemsGroupsLeastSoldData>().Single(x => x.ItemGroupId == 951).Quantity);
+        }
+
+        [Fact]
+        public void MasterReportKeepsEachCustomerAndUserApartAndCountsAReceiptOnce()
+        {
+            // entity 1 ('0') with user 23 and entity 12 with user 3 both write "123" side by side
+            Sql("insert into Users (Id, Name) values (3, 'U3'), (23, 'U23'); insert into Entities (Id, KeyId, EntityType, Name) values (12, '12', 0, 'Twelve');" +
+                "insert into BusinessAccounts (Id, Name, Description) values (1, 'B1', 'Bank one');" +
+                "insert into ReceiptsHeaders (DocumentTypeId, SerieId, Number, CreationDate, CreationUserId, EntityKeyId, Deleted, Guid) values " +
+                "(9, 1, 1, now(), 23, '0', 0, 'mr1'), (9, 1, 2, now(), 3, '12', 0, 'mr2'), (22, 1, 3, now(), 3, '12', 0, 'mr3');" +
+                "insert into ReceiptsPaymentDetails (DocumentGuid, NetAmount, CurrencyRate, PaymentTypeId) values ('mr1', 10, 1, 1), ('mr2', 20, 1, 1), ('mr3', 5, 1, 1);" +
+                "insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId) values ('mr1', 1), ('mr2', 1);" +
+                "insert into ReceiptsBodys (DocumentGuid, CurrencyId) values ('mr1', 1), ('mr2', 1), ('mr2', 1), ('mr3', 1);");
+            var report = new MasterReport();
+            ((ReportParameter<string>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "InitialEntity")).Value = "0";
+            ((ReportParameter<string>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "FinalEntity")).Value = "12";
+            report.Refresh();
+            var rows = report.Values.Cast<MasterData>().OrderBy(x => x.EntityKeyId).ToList();
+            Assert.Equal(new[] { 0, 12 }, rows.Select(x => x.EntityKeyId));
+            // the receipt of two lines counts once; the supplier payment (REF) is no other payment of the customer
+            Assert.Equal(new[] { 10m, 20m }, rows.Select(x => x.Document.Single().TotalBank));
+            Assert.Equal(new[] { 0m, 0m }, rows.Select(x => x.OtherPayments));
+        }
+
+        [Fact]
+        public void ItemContractSalesListsEachContractOfADocument()
+        {
+            Sql("insert into Items (KeyId, Description, ItemType) values ('KC1', 'Care plan', 0);" +
+                "insert into DocumentsHeaders (Guid, DocumentTypeId, DocumentKeyId, SerieId, Number, CreationDate, EntityKeyId, Total, TotalNetAmount, InvoiceType) values " +
+                "('6c0b2f0e-0000-4000-8000-000000000001', 1, 'FAC', 1, 61, now(), '0', 120, 100, 'FT');" +
+                "insert into ItemContractRecord (Guid, ItemKeyId, EntityKeyId, DocumentGuid, DocumentDetailGuid, RecordDate, ExpiredDate, Max_Value, TaxInclude, Credited, FullyCharged, Inactive) values " +
+                "('6c0b2f0e-0000-4000-8000-000000000002', 'KC1', '0', '6c0b2f0e-0000-4000-8000-000000000001', 'l1', now(), now() + interval 1 year, 50, 1, 0, 1, 0), " +
+                "('6c0b2f0e-0000-4000-8000-000000000003', 'KC1', '0', '6c0b2f0e-0000-4000-8000-000000000001', 'l2', now(), now() + interval 1 year, 70, 1, 0, 1, 0);");
+            GlobalVars.LoadListItems();
+            var report = new ItemContractSalesReport();
+            report.Refresh();
+            Assert.Equal(new[] { 50m, 70m }, report.Values.Cast<ItemContractSalesData>().Where(x => x.ItemKeyId == "KC1").Select(x => x.MaxValue).OrderBy(x => x));
+        }
     }
 }
