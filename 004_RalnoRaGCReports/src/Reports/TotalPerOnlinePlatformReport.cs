@@ -439,7 +439,7 @@ namespace RalnoRa.GC.Reports.Reports
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {0})
+                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {0})
                                       END";
             }
             else
@@ -448,12 +448,12 @@ namespace RalnoRa.GC.Reports.Reports
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {0})
+                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                       END";
             }
             // Without taxes, the payment-division discount is taken out of the tax rate, so it is
             // on the same net basis as TotalNetAmount.
-            string totalLocalDiscount = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string totalLocalDiscount = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // These two strings must be formatted here. Inside the main format string their braces
             // would not be processed again, because they are joined into it by concatenation.
