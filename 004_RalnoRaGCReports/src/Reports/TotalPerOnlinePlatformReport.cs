@@ -50,9 +50,8 @@ namespace RalnoRa.GC.Reports.Reports
         private ReportParameter<DateTime> _finalTime;
         private ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// Set only by terminalFilterTypeSelectionChanged. It stays 0 until the list raises that
-        /// event, and 0 behaves as a mode in which every terminal is read with no per-terminal
-        /// grouping.
+        /// Set only by terminalFilterTypeSelectionChanged, which the setup calls once so the
+        /// default mode applies before the user picks an option.
         /// </summary>
         private int terminalFilterSelected;
         private ReportParameterList<int> _terminal; 
@@ -271,6 +270,7 @@ namespace RalnoRa.GC.Reports.Reports
             // Called directly to set the initial range. With Monthly as the default, this is the
             // current month of the current year.
             anualTotalsTypeSelectionChanged(null, null);
+            terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
