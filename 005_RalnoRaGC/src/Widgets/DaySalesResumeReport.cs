@@ -183,7 +183,7 @@ namespace RalnoRa.GC.Widgets
                                                 dh.CashierFlow = 1
                                                     AND db.PaymentDivisionDiscount > 0
                                             THEN
-                                                ROUND((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), 2) - ROUND(db.Total * db.PaymentDivisionDiscount / 100, 2)
+                                                ROUND((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), 2) - ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100, 2)
                                             WHEN
                                                 dh.CashierFlow = 1
                                                     AND db.PaymentDivisionDiscount <= 0
@@ -193,7 +193,7 @@ namespace RalnoRa.GC.Widgets
                                                 dh.CashierFlow = 2
                                                     AND db.PaymentDivisionDiscount > 0
                                             THEN
-                                                - ROUND((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), 2) + ROUND(db.Total * db.PaymentDivisionDiscount / 100, 2)
+                                                - ROUND((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), 2) + ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100, 2)
                                             WHEN
                                                 dh.CashierFlow = 2
                                                     AND db.PaymentDivisionDiscount <= 0
@@ -211,7 +211,7 @@ namespace RalnoRa.GC.Widgets
                                             dh.CashierFlow = 1
                                                 AND db.PaymentDivisionDiscount > 0
                                         THEN
-                                            ROUND((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), 2) - ROUND(db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)
+                                            ROUND((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), 2) - ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)
                                         WHEN
                                             dh.CashierFlow = 1
                                                 AND db.PaymentDivisionDiscount <= 0
@@ -221,7 +221,7 @@ namespace RalnoRa.GC.Widgets
                                             dh.CashierFlow = 2
                                                 AND db.PaymentDivisionDiscount > 0
                                         THEN
-                                            - ROUND((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), 2) + ROUND(db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)
+                                            - ROUND((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), 2) + ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)
                                         WHEN
                                             dh.CashierFlow = 2
                                                 AND db.PaymentDivisionDiscount <= 0
