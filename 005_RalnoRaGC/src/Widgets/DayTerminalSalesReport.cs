@@ -108,13 +108,13 @@ namespace RalnoRa.GC.Widgets
                     "                                                THEN 0\r\n" +
                     "\r\n" +
                     "                                                WHEN dh.CashierFlow = 1 AND db.PaymentDivisionDiscount > 0\r\n" +
-                    "                                                THEN ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2) - ROUND(db.Total * db.PaymentDivisionDiscount / 100, 2)\r\n" +
+                    "                                                THEN ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2) - ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100, 2)\r\n" +
                     "\r\n" +
                     "                                                WHEN dh.CashierFlow = 1 AND db.PaymentDivisionDiscount <= 0\r\n" +
                     "                                                THEN ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2)\r\n" +
                     "\r\n" +
                     "                                                WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount > 0\r\n" +
-                    "                                                THEN - ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2) + ROUND(db.Total * db.PaymentDivisionDiscount / 100, 2)\r\n" +
+                    "                                                THEN - ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2) + ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100, 2)\r\n" +
                     "\r\n" +
                     "                                                WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount <= 0\r\n" +
                     "                                                THEN - ROUND(ROUND((db.CurrencyRate * db.RetailPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalAmount), 2)\r\n" +
@@ -126,13 +126,13 @@ namespace RalnoRa.GC.Widgets
                     "                                            THEN 0\r\n" +
                     "\r\n" +
                     "                                            WHEN dh.CashierFlow = 1 AND db.PaymentDivisionDiscount > 0\r\n" +
-                    "                                            THEN ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2) - ROUND(db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)\r\n" +
+                    "                                            THEN ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2) - ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)\r\n" +
                     "\r\n" +
                     "                                            WHEN dh.CashierFlow = 1 AND db.PaymentDivisionDiscount <= 0\r\n" +
                     "                                            THEN ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2)\r\n" +
                     "\r\n" +
                     "                                            WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount > 0\r\n" +
-                    "                                            THEN - ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2) + ROUND(db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)\r\n" +
+                    "                                            THEN - ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2) + ROUND(db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1 + (db.TaxValue / 100)), 2)\r\n" +
                     "\r\n" +
                     "                                            WHEN dh.CashierFlow = 2 AND db.PaymentDivisionDiscount <= 0\r\n" +
                     "                                            THEN - ROUND(ROUND((db.CurrencyRate * db.NetPrice * db.quantity), 2) - (db.CurrencyRate * db.TotalNetAmount), 2)\r\n" +
