@@ -209,7 +209,7 @@ namespace RalnoRa.GC.Reports.Model
 								 month(DocBodys.closeDate) AS month, 
 								 Sum( CASE 
 									  WHEN Doctype.CashierFlow = 1 THEN( Round(DocBodys.Quantity,3) ) 
-									  WHEN Doctype.CashierFlow = 2 THEN( ( -1 ) * Round( DocBodys.Quantity,2) ) 
+									  WHEN Doctype.CashierFlow = 2 THEN( ( -1 ) * Round( DocBodys.Quantity,3) ) 
 									  ELSE 0 
 								 END ) AS Quantity, 
 								 Sum( CASE 
