@@ -589,7 +589,7 @@ namespace RalnoRa.GC.Reports.Model
 
                 WhereClause = "WHERE db.ItemKeyId <> '9000' AND DocType.DocumentType = " + ((int)_docType).ToString()
                 +" AND DocType.CashierFlow <> 0 AND items.InformativeTax = 0 AND "
-                +(_itemGroup.Value != -1 ? "ItemsGroups.Id = "+_itemGroup.ParamHolder+" " : "ItemsGroups.Id >= 0")
+                +(_itemGroup.Value != -1 ? "ItemsGroups.Id = "+_itemGroup.ParamHolder+" " : "(ItemsGroups.Id >= 0 OR ItemsGroups.Id IS NULL)")
                 +" AND (DATE( db.CloseDate ) >= DATE(" + _initialDate.ParamHolder + ") AND  DATE( db.CloseDate ) <= DATE(" + this._finalDate.ParamHolder + ")" + terminalFilter + ")",
                 DataTableName = "TotalPLUReport"
             };
