@@ -523,7 +523,10 @@ namespace RalnoRa.GC.Reports.Model
                 }
             }
             // Wraps the OR list so that the AND added at line 469, or the one added in GetQuery,
-            // applies to the whole list. For example, "(A or B) AND (C)".
+            // applies to the whole list. For example, "(A or B) AND (C)". An all-excluded list still
+            // needs a non-empty OR group before the "AND".
+            if (conds == String.Empty && excludeQry != String.Empty)
+                conds = " ( 1 = 0 ) ";
             conds = conds != String.Empty ? " ( " + conds + " ) " : String.Empty;
             conds = excludeQry != String.Empty ? @"( " + conds + " AND " + excludeQry + " ) " : conds;
             return conds;
