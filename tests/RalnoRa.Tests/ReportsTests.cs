@@ -372,6 +372,19 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void TotalPLUOfAllGroupsKeepsTheLinesOfAnItemWithNoGroup()
+        {
+            Sql("insert into Items (KeyId, Description, InformativeTax) values ('NG1', 'No group', 0);");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, DocumentType, CashierFlow) values (914, 'T14', 0, 'T sale', 0, 1);");
+            Sql("insert into DocumentsHeaders (Guid, DocumentTypeId, Number, CloseDate) values ('ng1', 914, 1, CURDATE());");
+            Sql("insert into DocumentsBodys (DocumentGuid, DocumentTypeId, ItemKeyId, ItemGroupId, CloseDate, Quantity, TotalAmount, CurrencyRate, ParentGuid) " +
+                "values ('ng1', 914, 'NG1', 0, CURDATE(), 2, 5, 1, '" + Guid.Empty + "');");
+            var report = new TotalSalesPLUReport();
+            report.Refresh();
+            Assert.Equal(2m, Assert.Single(report.Values.Cast<TotalPLUData>(), x => x.ItemKeyId == "NG1").Quantity);
+        }
+
+        [Fact]
         public void TotalPerOnlinePlatformGivesEachPlatformOfADayItsOwnRow()
         {
             string doc = Guid.NewGuid().ToString();
