@@ -102,8 +102,8 @@ namespace RalnoRa.GC.Reports
         }
 
         /// <summary>
-        /// The failure of any lookup here (for example a provider GetAll) is swallowed. Parameters
-        /// created after that point then stay null, and GetQuery would throw.
+        /// The failure of any lookup here (for example a provider GetAll) is passed on to the caller
+        /// rather than leaving a report whose later parameters stay null.
         /// </summary>
         private void SetupParams()
         {
@@ -216,7 +216,7 @@ namespace RalnoRa.GC.Reports
                 };
                 ParameterGroups.Add(paramGroup4);
             }
-            catch { }
+            catch { throw; }
         }
 
         public override string ColumnGenerator => "columnGeneratorStyleWithWidth";
@@ -343,8 +343,8 @@ namespace RalnoRa.GC.Reports
                 HashSet<Guid> addedEqInts = null;
 
 
-                // If any conversion fails, the catch below stops the loop and returns only the
-                // items that were built before the failure.
+                // If any conversion fails, the catch below stops the loop and passes the
+                // exception on to the caller.
                 foreach (DataRow row in dataTable.Rows)
                 {
                     // A null Id would fail Convert.ToInt32, so the row is dropped instead.
@@ -450,7 +450,7 @@ namespace RalnoRa.GC.Reports
                     }
                 }
             }
-            catch { }
+            catch { throw; }
 
             return eqList;
         }

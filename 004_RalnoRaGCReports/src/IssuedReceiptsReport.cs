@@ -444,8 +444,8 @@ namespace RalnoRa.GC.Reports
         public override System.Collections.ObjectModel.ObservableCollection<Framework.Column> Columns => _columns;
 
         /// <summary>
-        /// This maps the query rows to report items. Any exception stops the mapping, and the rows
-        /// converted up to that point are returned.
+        /// This maps the query rows to report items. Any exception stops the mapping and is passed
+        /// on to the caller, so a partial list is never returned as if it were complete.
         /// </summary>
         public override System.Collections.IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -613,7 +613,7 @@ namespace RalnoRa.GC.Reports
                         // Customers missing from the global dictionary leave EntityTypeHolder
                         // null. The key must not be null here, because Dictionary.ContainsKey
                         // throws on a null key.
-                        if (GlobalVars.GlobalDictionaryEntities.ContainsKey(receipt.EntityKeyId))
+                        if (receipt.EntityKeyId != null && GlobalVars.GlobalDictionaryEntities.ContainsKey(receipt.EntityKeyId))
                         {
                             Entity entity = GlobalVars.GlobalDictionaryEntities[receipt.EntityKeyId];
                             receipt.EntityTypeHolder = entity.TypeHolder;
@@ -625,6 +625,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
+                throw;
             }
             return items;
         }

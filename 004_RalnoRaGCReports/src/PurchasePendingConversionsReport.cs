@@ -255,10 +255,11 @@ namespace RalnoRa.GC.Reports
             }
             _docs.Value = 0;
 
-            // The series list is offered to the user, but GetQuery adds no series condition.
+            // The series list is offered to the user; key 0 means "all" and GetQuery then skips the series filter.
             _series = new Model.ReportParameterList<int>();
             _series.Caption = RalnoRa.Utils.Localization.Language.Translate(37875);
             _series.ValueList.Add(new KeyValuePair<int, string>(0, RalnoRa.Utils.Localization.Language.Translate(33093)));
+            _series.ParamHolder = "@p_series";
 
             foreach (Entities.XConfigDocumentsSeriesBE serie in GlobalVars.GlobalListXConfigDocumentsSeries)
             {
@@ -361,6 +362,11 @@ namespace RalnoRa.GC.Reports
                 query.WhereClause += " AND documentsheaders.DocumentTypeId = " + _docs.Value.ToString();
             }
 
+            if (_series.Value != 0)
+            {
+                query.WhereClause += " AND documentsheaders.SerieId = " + _series.ParamHolder;
+            }
+
             // Closed documents are left out unless the user ticks the show-closed option.
             if (_showClosedTransactions.Value == false)
                 query.WhereClause += @" AND documentsheaders.Closed = 0 ";
@@ -375,8 +381,7 @@ namespace RalnoRa.GC.Reports
         /// </summary>
         public override IList GetValuesFromDataTable(System.Data.DataTable dataTable)
         {
-            // A conversion error stops the loop and is swallowed, so the rows read before the bad
-            // one are still returned and the rest are dropped.
+            // A conversion error stops the loop and is passed on to the caller.
             List<PurchasePendingReportData> list = new List<PurchasePendingReportData>(dataTable.Rows.Count); try
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -435,7 +440,7 @@ namespace RalnoRa.GC.Reports
             }
             catch (Exception)
             {
-
+                throw;
             }
             return list;
         }

@@ -671,7 +671,7 @@ namespace RalnoRa.GC.Reports.ChartReports
                 {
                     if (currBusinessAccount != null)
                     {
-                        if (currBusinessAccount.Password != null)
+                        if (currBusinessAccount.Password != null && currBusinessAccount.AccountOwner != SystemSettings.CurrentUser.Id)
                         {
                             if (currBusinessAccount.UserPermissions != null && currBusinessAccount.UserPermissions != "[]")
                             {
@@ -702,7 +702,7 @@ namespace RalnoRa.GC.Reports.ChartReports
             if (notQuery != string.Empty)
             {
                 // Combines the form ((a or b) and id<>x and id<>y).
-                resultQuery = "( ( " + resultQuery + " ) " + notQuery + " ) ";
+                resultQuery = "( ( " + ((resultQuery != string.Empty) ? resultQuery : "1 = 0") + " ) " + notQuery + " ) ";
             }
 
             

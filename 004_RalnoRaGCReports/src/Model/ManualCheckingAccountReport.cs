@@ -23,7 +23,7 @@ namespace RalnoRa.GC.Reports.Model
     public class ManualCheckingAccountReport : ReportBase
     {
         /// <summary>
-        /// Overwritten on every Refresh that returns rows. Customer is taken from the
+        /// Overwritten on every Refresh. Customer is taken from the
         /// initial-customer parameter only, even when a range of customers is selected.
         /// </summary>
         private CustomerAccountSummary _customerSummmaryData = new CustomerAccountSummary();
@@ -229,9 +229,11 @@ namespace RalnoRa.GC.Reports.Model
                 _values = (List<ManualCheckingAccountData>)GetValuesFromDataTable(clientCCData);
 
 
-            // An empty result skips the rebuild, so the summary keeps its earlier figures.
+            // An empty result still rebuilds the summary, so it shows zero figures.
             if (_values.Count > 0)
                 _values = RebuildExtractList(_values, _initialDate.Value, _finalDate.Value);
+            else
+                RebuildExtractList(_values, _initialDate.Value, _finalDate.Value);
 
             // Raised after _values and the summary have been updated, so handlers see the new
             // data.
@@ -325,7 +327,7 @@ namespace RalnoRa.GC.Reports.Model
                 
         /// <summary>
         /// Maps each row to a ManualCheckingAccountData, skipping null columns so their defaults
-        /// remain. An exception stops the loop, and only the rows converted before it are returned.
+        /// remain. An exception stops the loop and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -419,7 +421,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
-                //ignored
+                throw;
             }
 
             return values;

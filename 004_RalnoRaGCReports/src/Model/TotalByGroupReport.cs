@@ -253,12 +253,12 @@ namespace RalnoRa.GC.Reports.Model
             // user changes anything, because Value = ... in an initializer does not raise
             // SelectionChanged.
             AnualTotalsTypeSelectionChanged(null, null);
+            TerminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
-        /// terminalFilterSelected only changes through this handler. Until the user picks an option
-        /// it stays 0, which matches none of the three modes, so GetQuery selects db.Terminal and
-        /// neither filters nor groups by terminal.
+        /// terminalFilterSelected only changes through this handler, which the setup calls once so
+        /// the default mode applies before the user picks an option.
         /// </summary>
         private void TerminalFilterTypeSelectionChanged(object sender, EventArgs e)
         {
@@ -477,7 +477,7 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     {0}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {1})
                                             ELSE
-                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {3})
+                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {3})
                                       END", reverseValuesOnRefund, decimalPlaces, reverseValuesOnRefund, decimalPlaces);
             }
             else
@@ -486,13 +486,13 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     {0}Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {1})
                                             ELSE
-                                                    {2}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {3})
+                                                    {2}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {3})
                                       END", reverseValuesOnRefund, decimalPlaces, reverseValuesOnRefund, decimalPlaces);
             }
 
             // Without taxes, the payment-division discount amount is divided by (1 +
             // TaxValue/100). For example, 12.30 at 23% tax gives 10.00.
-            string totalWithoutTaxes = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string totalWithoutTaxes = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // totalDiscounts has no "{0}" left after the first Format, so this call returns it
             // unchanged; it would fail if the text ever held other braces.
@@ -584,7 +584,7 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Columns are read by position, so their order must match the SELECT. Any exception stops
-        /// the read and returns only the rows converted so far.
+        /// the read and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -601,7 +601,7 @@ namespace RalnoRa.GC.Reports.Model
                     TotalByGroupData total = new TotalByGroupData();
 
                     if (!row.IsNull(0))
-                        total.GroupId = (int)row[0];
+                        total.GroupId = Convert.ToInt32(row[0]);
 
                     if (!row.IsNull(1))
                         total.GroupDescription = (string)row[1];
@@ -662,6 +662,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return values;

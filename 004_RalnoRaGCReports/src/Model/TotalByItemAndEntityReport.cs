@@ -239,6 +239,7 @@ namespace RalnoRa.GC.Reports.Model
             // Seeds the date range from the default year and month before any selection event
             // fires; with the default monthly mode this covers the current month.
             anualTotalsTypeSelectionChanged( null, null );
+            terminalFilterTypeSelectionChanged( null, null );
 
             _initialEntity = new ReportParameterLookup<string, Entity>
             {
@@ -449,19 +450,19 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     " + resultSignal + @"Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                             ELSE
-                                                    " + resultSignal + @"Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
+                                                    " + resultSignal + @"Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                       END";
             else
                 ItemDescountString += @"CASE
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     " + resultSignal + @"Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                             ELSE
-                                                    " + resultSignal + @"Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
+                                                    " + resultSignal + @"Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), " + GlobalVars.GlobalCurrency.DecimalPlaces + @")
                                       END";
 
             // Without taxes the payment division discount is taken off tax by dividing by 1 plus
             // the tax rate.
-            string SalesTotalAmount = _withTaxes ? resultSignal + "db.Total * db.PaymentDivisionDiscount / 100" : resultSignal + "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string SalesTotalAmount = _withTaxes ? resultSignal + "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : resultSignal + "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // The discount text has no format placeholders, so this call leaves it as it is.
             ItemDescountString = string.Format( ItemDescountString, GlobalVars.GlobalCurrency.DecimalPlaces );
@@ -568,7 +569,7 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Maps query rows to report rows by column index. Rows with zero net quantity are dropped.
-        /// Any exception stops the read and returns the rows built so far.
+        /// Any exception stops the read and is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable( DataTable dataTable )
         {
@@ -673,6 +674,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch( Exception )
             {
+                throw;
             }
 
             return values;

@@ -441,19 +441,19 @@ namespace RalnoRa.GC.Reports.Model
                                         WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                 Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                         ELSE
-                                                Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {0})
+                                                Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {0})
                                       END";
             else
                 TotalDiscountsA = @"CASE
                                         WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                 Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                         ELSE
-                                                Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {0})
+                                                Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                       END";
 
             // Without taxes, the payment-division discount is divided by (1 + TaxValue/100) to
             // strip tax. With TaxValue 23 and a 12.30 discount this gives 10.00.
-            var TotalDiscountsB = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            var TotalDiscountsB = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
             
             // TotalDiscountsA is a plain string with {0} placeholders, so the decimal places are
             // filled here, before it is interpolated into the SQL.
@@ -544,7 +544,7 @@ namespace RalnoRa.GC.Reports.Model
             // totalWithoutTaxes is declared outside the loop and is not reset, so a row whose
             // column 10 is null reuses the previous row's value.
             decimal totalWithoutTaxes = new decimal();
-            // On an exception the rows converted so far are returned and the rest are dropped.
+            // On an exception the conversion stops and the exception is passed on to the caller.
             try
             {
                 for (int i = 0; i < dataTable.Rows.Count; i++)
@@ -578,7 +578,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception e)
             {
-
+                throw;
             }
             return list;
         }

@@ -293,6 +293,7 @@ namespace RalnoRa.GC.Reports.Model
 
             //Setup Anual Totals
             anualTotalsTypeSelectionChanged(null, null);
+            terminalFilterTypeSelectionChanged(null, null);
 
             var itemCategoriesOptions = new ItemCategoriesProvider().GetAll().Select(x =>
             {
@@ -486,9 +487,8 @@ namespace RalnoRa.GC.Reports.Model
             // An advanced flag switches the cost basis between the average cost price and the last
             // cost price.
             string lastCost = FlagSettingsManager.HasFlag(AdvancedFlags.PLUReportWithAverageCost) ? "db.CurrencyRate * db.AverageCostPrice" : "db.CurrencyRate * db.LastCostPrice";
-            // This cost is half of the chosen cost, and the currency rate is applied again on top
-            // of the rate already inside lastCost.
-            string overCost = " db.CurrencyRate * (" + lastCost + "/2) ";
+            // This cost is half of the chosen cost, which already includes the currency rate.
+            string overCost = " (" + lastCost + "/2) ";
             string taxAmount = String.Empty;
             if (_withTaxes)
             {
@@ -496,7 +496,7 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                    {0}Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {1})
                                             ELSE
-                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {3})
+                                                    {2}Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {3})
                                       END", withSignal, roundDecimals, withSignal, roundDecimals);
             }
             else
@@ -505,18 +505,17 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     {0}Round(ROUND(db.CurrencyRate * db.NetPrice * db.quantity,2) - (db.CurrencyRate * db.TotalNetAmount), {1})
                                             ELSE
-                                                    {2}Round(ROUND(db.CurrencyRate * db.RetailPrice * db.quantity,2) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {3})
+                                                    {2}Round(ROUND(db.CurrencyRate * db.RetailPrice * db.quantity,2) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {3})
                                       END", withSignal, roundDecimals, withSignal, roundDecimals);
             }
 
             // Without taxes, the discount share is taken out of the tax-inclusive Total. For
             // example, Total 100, discount 10% and tax 23% give 10 / 1.23 ≈ 8.13.
-            string cyclicTax = this._withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string cyclicTax = this._withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
             taxAmount = String.Format(taxAmount, roundDecimals);
 
-            // terminalFilterSelected starts at 0 and changes only in the selection handler. At 0
-            // there is no terminal condition and no extra grouping, but db.Terminal is still
-            // selected.
+            // terminalFilterSelected is set only in the selection handler, which the setup calls
+            // once for the default mode.
             string terminalFilter = terminalFilterSelected == terminalFilterType_ByTerminal ? " AND db.TERMINAL = " + _terminal.ParamHolder : "";
             // Only the all-terminals mode splits each item into one row per terminal. The other
             // modes group by item alone.
@@ -590,7 +589,7 @@ namespace RalnoRa.GC.Reports.Model
 
                 WhereClause = "WHERE db.ItemKeyId <> '9000' AND DocType.DocumentType = " + ((int)_docType).ToString()
                 +" AND DocType.CashierFlow <> 0 AND items.InformativeTax = 0 AND "
-                +(_itemGroup.Value != -1 ? "ItemsGroups.Id = "+_itemGroup.ParamHolder+" " : "ItemsGroups.Id >= 0")
+                +(_itemGroup.Value != -1 ? "ItemsGroups.Id = "+_itemGroup.ParamHolder+" " : "(ItemsGroups.Id >= 0 OR ItemsGroups.Id IS NULL)")
                 +" AND (DATE( db.CloseDate ) >= DATE(" + _initialDate.ParamHolder + ") AND  DATE( db.CloseDate ) <= DATE(" + this._finalDate.ParamHolder + ")" + terminalFilter + ")",
                 DataTableName = "TotalPLUReport"
             };

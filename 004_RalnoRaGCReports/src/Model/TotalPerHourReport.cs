@@ -260,11 +260,12 @@ namespace RalnoRa.GC.Reports.Model
             // This runs the year handler once so the dates start on the current month, because
             // Totais defaults to 1, meaning monthly.
             this.anualTotalsTypeSelectionChanged(null, null);
+            this.terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
         /// This stores the filter mode that GetQuery reads. The mode only changes through this
-        /// handler, so until a selection is made it stays 0, which matches none of the three modes.
+        /// handler, which the setup calls once so the default mode applies before any selection.
         /// </summary>
         void terminalFilterTypeSelectionChanged(object sender, EventArgs e)
         {
@@ -416,7 +417,7 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {0})
+                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {0})
                                       END";
             }
             else //incluir taxas - OA
@@ -427,13 +428,13 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {0})
+                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                       END";
             }
 
             // Division discount portion. When tax is excluded it is divided by (1 + TaxValue/100).
             // For example, 12.30 at 23% becomes 10.00.
-            string sumDiscountsSL1 = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string sumDiscountsSL1 = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // This must run after the branch above has picked the CASE text, because both texts
             // contain the {0} placeholder.

@@ -44,11 +44,10 @@ namespace RalnoRa.GC.Reports.Model
 
         ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// Set only by terminalFilterTypeSelectionChanged, so it stays 0 until the user changes the
-        /// filter; GetQuery then matches none of the three modes and adds neither a terminal filter
-        /// nor a terminal grouping column.
+        /// Starts in the merged mode, matching the default of the filter list, and is updated by
+        /// terminalFilterTypeSelectionChanged when the user changes the filter.
         /// </summary>
-        int terminalFilterSelected;
+        int terminalFilterSelected = terminalFilterType_General;
         ReportParameterList<int> _terminal;
 
         ReportParameterGroup _viewBy;
@@ -409,10 +408,10 @@ namespace RalnoRa.GC.Reports.Model
             int monetaryDecimalPlaces = GlobalVars.GlobalCurrency.DecimalPlaces;
 
             // Fórmula para obter os Totais sem IVA
-            string totalsWithoutTaxesFormula = @" (db.CurrencyRate * (db.TotalNetAmount + round(db.TotalIncome * db.PaymentDivisionDiscount / 100))) ";
+            string totalsWithoutTaxesFormula = @" (db.CurrencyRate * (db.TotalNetAmount + round(db.TotalIncome * db.PaymentDivisionDiscount / 100, {0}))) ";
 
             //setup the ValueFormula
-            string totalFormula = _withTaxes ? @" (db.CurrencyRate * (db.TotalAmount + round(db.Total * db.PaymentDivisionDiscount / 100))) " : totalsWithoutTaxesFormula;
+            string totalFormula = _withTaxes ? @" (db.CurrencyRate * (db.TotalAmount + round(db.Total * db.PaymentDivisionDiscount / 100, {0}))) " : totalsWithoutTaxesFormula;
 
             //setup the CostPriceFormula
             string costPriceFormula = FlagSettingsManager.HasFlag<AdvancedFlags>(AdvancedFlags.UseAverageCostPriceForDocuments) ? "db.CurrencyRate * db.AverageCostPrice" : "db.CurrencyRate * db.LastCostPrice";  // Preço custo médio ponderado ou último preço custo, conforme as preferências de empresa
@@ -428,19 +427,19 @@ namespace RalnoRa.GC.Reports.Model
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {0})
+                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {0})
                                       END";
             } else {
                 discountFormula = @"CASE
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {0})
+                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                       END";
             }
 
             // Fórmula para obter os descontos dos créditos de consumidor final
-            string paymentDivisionFormula = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string paymentDivisionFormula = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
             // Fills {0} with the currency decimal places before the formula is embedded in the
             // main query, which is formatted again with the same value.
             discountFormula = string.Format(discountFormula, monetaryDecimalPlaces);
@@ -530,8 +529,8 @@ namespace RalnoRa.GC.Reports.Model
         public override ObservableCollection<Column> Columns { get { return _columns; } }
 
         /// <summary>
-        /// Maps rows by column position; a value of the wrong type ends the loop through the empty
-        /// catch, so only the rows read before it are returned.
+        /// Maps rows by column position; a value of the wrong type ends the loop and the exception
+        /// is passed on to the caller.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
@@ -638,6 +637,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return list;

@@ -258,7 +258,9 @@ namespace RalnoRa.GC.Reports.Reports {
 
             EntityProvider entity = new EntityProvider();
 
-            return entity.GetCustomersBetween("0", "99999999", true);
+            return GlobalVars.GlobalXConfigBE.SortConfiguration.SortCustomerKeyIdAsNumber
+                ? entity.GetCustomersBetween("0", "99999999", true)
+                : entity.GetCustomersBetween("0", "ZZZZZZZZZ", false);
         }
 
         public override string Name {
@@ -420,7 +422,7 @@ namespace RalnoRa.GC.Reports.Reports {
 			                    INNER JOIN businessaccountledger Busines ON  Busines.DocumentGuid  = receiptsheaders.Guid 
 			                    INNER JOIN businessaccounts Bank ON Bank.Id = Busines.BusinessAccountId
                                 INNER JOIN entities  entity  ON entity.KeyId = receiptsheaders.EntityKeyId 
-                                INNER JOIN receiptsbodys RecBodys ON RecBodys.DocumentGuid = receiptsheaders.Guid 
+                                INNER JOIN (SELECT DISTINCT DocumentGuid FROM receiptsbodys) RecBodys ON RecBodys.DocumentGuid = receiptsheaders.Guid 
 			                    " + ReportQuery.WHERE_CLAUSE + @" GROUP BY users.Id, receiptsheaders.EntityKeyId'); PREPARE stmt FROM @sql; EXECUTE stmt "
             };
 
@@ -503,6 +505,7 @@ namespace RalnoRa.GC.Reports.Reports {
             }
             catch (Exception)
             {
+                throw;
             }
             return data; 
         }
@@ -522,7 +525,7 @@ namespace RalnoRa.GC.Reports.Reports {
                     if (!dr.IsNull(dtColumns.Columns[r].ColumnName.ToString()))
                     {
                         col = Convert.ToDecimal(dr[dtColumns.Columns[r].ColumnName]);
-                        data.GetType().GetProperty(propInfo).SetValue(data, col);
+                        data.GetType().GetProperty(propInfo)?.SetValue(data, col);
                     }
                     r++;
                     p++;

@@ -50,9 +50,8 @@ namespace RalnoRa.GC.Reports.Reports
         private ReportParameter<DateTime> _finalTime;
         private ReportParameterList<int> _terminalFilterType;
         /// <summary>
-        /// Set only by terminalFilterTypeSelectionChanged. It stays 0 until the list raises that
-        /// event, and 0 behaves as a mode in which every terminal is read with no per-terminal
-        /// grouping.
+        /// Set only by terminalFilterTypeSelectionChanged, which the setup calls once so the
+        /// default mode applies before the user picks an option.
         /// </summary>
         private int terminalFilterSelected;
         private ReportParameterList<int> _terminal; 
@@ -271,6 +270,7 @@ namespace RalnoRa.GC.Reports.Reports
             // Called directly to set the initial range. With Monthly as the default, this is the
             // current month of the current year.
             anualTotalsTypeSelectionChanged(null, null);
+            terminalFilterTypeSelectionChanged(null, null);
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace RalnoRa.GC.Reports.Reports
                                             WHEN dh.HasTaxIncludedPrices = 1 THEN
                                                     Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + db.TotalTaxAmount - (db.CurrencyRate * db.TotalAmount), {0})
+                                                    Round((db.CurrencyRate * db.NetPrice * db.quantity) + (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalAmount), {0})
                                       END";
             }
             else
@@ -448,12 +448,12 @@ namespace RalnoRa.GC.Reports.Reports
                                             WHEN dh.HasTaxIncludedPrices = 0 THEN
                                                     Round((db.CurrencyRate * db.NetPrice * db.quantity) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                             ELSE
-                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - db.TotalTaxAmount - (db.CurrencyRate * db.TotalNetAmount), {0})
+                                                    Round((db.CurrencyRate * db.RetailPrice * db.quantity) - (db.CurrencyRate * db.TotalTaxAmount) - (db.CurrencyRate * db.TotalNetAmount), {0})
                                       END";
             }
             // Without taxes, the payment-division discount is taken out of the tax rate, so it is
             // on the same net basis as TotalNetAmount.
-            string totalLocalDiscount = _withTaxes ? "db.Total * db.PaymentDivisionDiscount / 100" : "db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
+            string totalLocalDiscount = _withTaxes ? "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100" : "db.CurrencyRate * db.Total * db.PaymentDivisionDiscount / 100 / (1+ (db.TaxValue/100))";
 
             // These two strings must be formatted here. Inside the main format string their braces
             // would not be processed again, because they are joined into it by concatenation.
@@ -463,8 +463,8 @@ namespace RalnoRa.GC.Reports.Reports
             // Only By Terminal adds a terminal condition. General and All Terminals both read
             // every terminal.
             string terminalFilter = terminalFilterSelected == terminalFilterType_ByTerminal ? " AND db.TERMINAL = " + _terminal.ParamHolder : "";
-            // All Terminals splits each day into one row per terminal. The other modes give one
-            // row per day.
+            // All Terminals splits each day and platform into one row per terminal. The other
+            // modes give one row per day and platform.
             string groupBy = terminalFilterSelected == terminalFilterType_AllTerminals ? " , db.terminal "  : " ";
             // General returns a constant 0 terminal, so rows are never split by terminal. By
             // Terminal returns the column, which here is always the single selected terminal.
@@ -524,7 +524,7 @@ namespace RalnoRa.GC.Reports.Reports
                                 LEFT JOIN 
                              DocumentsReferences AS docRef ON docRef.DestinationBodyGuid = db.Guid AND docRef.RelationType = 19 -- OnlinePlatform
                         " + ReportQuery.WHERE_CLAUSE + @"
-                        GROUP BY DATE(db.CloseDate)" + groupBy + @"
+                        GROUP BY DATE(db.CloseDate), docRef.Tag" + groupBy + @"
                         ORDER BY DATE(db.CloseDate)", decPlaces);
 
             // The date bounds compare only the calendar date, so both the first and the last day
