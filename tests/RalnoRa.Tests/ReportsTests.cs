@@ -425,7 +425,7 @@ namespace RalnoRa.Tests
                 "('PF1', 'Cake', 0, 10, 8, 25, 0), ('PF2', 'Flour', 0, 2, 1.5, 0, 0), ('PF3', 'Old', 0, 1, 1, 2, 1);" +
                 "insert into ItemsComposition (ItemKeyId, CompositionKeyId, Quantity) values ('PF1', 'PF2', 3);");
             var report = new ProfitReport();
-            ((ReportParameter<bool>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "IncludeCompositionCost")).Value = true;
+            Set(report, "IncludeCompositionCost", true);
             report.Refresh();
             var rows = report.Values.Cast<ProfitReportData>().Where(x => x.KeyId.StartsWith("PF")).ToList();
             Assert.Equal(new[] { "PF1", "PF2" }, rows.Select(x => x.KeyId));
@@ -443,7 +443,7 @@ namespace RalnoRa.Tests
             var groups = new ItemsGroupsLeastSoldReport();
             foreach (ReportBase report in new ReportBase[] { items, groups })
             {
-                ((ReportParameter<DateTime>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "NoSalesDate")).Value = DateTime.Today.AddMonths(-1);
+                Set(report, "NoSalesDate", DateTime.Today.AddMonths(-1));
                 report.Refresh();
             }
             // the invoice (FAC) counts, the delivery note (GR) and the purchase (FTF) do not
@@ -463,8 +463,8 @@ namespace RalnoRa.Tests
                 "insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId) values ('mr1', 1), ('mr2', 1);" +
                 "insert into ReceiptsBodys (DocumentGuid, CurrencyId) values ('mr1', 1), ('mr2', 1), ('mr2', 1), ('mr3', 1);");
             var report = new MasterReport();
-            ((ReportParameter<string>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "InitialEntity")).Value = "0";
-            ((ReportParameter<string>)report.ParameterGroups.SelectMany(g => g.Parameters).Single(p => p.Name == "FinalEntity")).Value = "12";
+            Set(report, "InitialEntity", "0");
+            Set(report, "FinalEntity", "12");
             report.Refresh();
             var rows = report.Values.Cast<MasterData>().OrderBy(x => x.EntityKeyId).ToList();
             Assert.Equal(new[] { 0, 12 }, rows.Select(x => x.EntityKeyId));
