@@ -1,5 +1,5 @@
 // Stand-in for ceTe DynamicPDF's PDF signer (ceTe.DynamicPDF.PDFSigner.PDFSign), which no package registry here
-// serves. It has only the members 001_RalnoRaPDFSigning/src/SignPDF.cs calls. The document is signed by PDFsharp
+// serves. It has only the members RalnoRa.PDFSigning/src/SignPDF.cs calls. The document is signed by PDFsharp
 // (it saves the document again with a signature field) and the PKCS#7 detached signature over the ByteRange is made by
 // BouncyCastle, so it runs under Mono without the platform's CMS support.
 using System;
