@@ -252,7 +252,7 @@ namespace RalnoRa.Data
             if (criteria.TypeId != null)
                 conditions.Add($"DocumentTypeId={criteria.TypeId}");
             if (criteria.DocumentType != null)
-                conditions.Add($"ifnull(DocumentType,0) = {(int)criteria.DocumentType.Value}");
+                conditions.Add($"ifnull(DocumentType,0) = {criteria.DocumentType.Value}");
 
             if (criteria.SeriesId != null)
                 conditions.Add($"SerieId={criteria.SeriesId}");
