@@ -585,8 +585,7 @@ namespace RalnoRa.Data
             // the catch, and any error is logged and reported to the caller as null.
             try
             {
-                DataTable Documents = GetDataTable(selectDocuments);
-                return Documents;
+                return GetDataTable(selectDocuments);
             }
             catch (Exception exn)
             {
