@@ -108,7 +108,7 @@ namespace RalnoRa.Data
                 _currentDb.ExecuteCommand(msql, parameters);
                 // Extra extended data is removed only on MySQL; other database types delete
                 // only the AccountType row.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)Utils.IniFile.DatabaseType.MySQL)
                 {
                     Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE> extendableObjectDataProvider = new Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE>(_currentDb);
                     extendableObjectDataProvider.Delete(Entity);
@@ -157,7 +157,7 @@ namespace RalnoRa.Data
                 }
                 // On MySQL the extended data is saved after the AccountType row is written,
                 // for both insert and update.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)Utils.IniFile.DatabaseType.MySQL)
                 {
                     Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE> extendableObjectDataProvider = new Data.Providers.ExtendableObjectDataProvider<Entities.AccountTypeBE>(_currentDb);
                     extendableObjectDataProvider.Save(Entity, false);

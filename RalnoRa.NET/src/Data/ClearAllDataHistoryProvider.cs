@@ -457,7 +457,7 @@ namespace RalnoRa.Data
             {
                 // DbType 1 selects the definitions with the InnoDB engine clause. Every other
                 // value uses the NOCASE definitions.
-                if(_currentDb.DbType == 1)
+                if(_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     // Header and line tables are created as separate statements without a
                     // transaction. If the line table fails, the header table may already exist,

@@ -613,7 +613,7 @@ namespace RalnoRa.Data
 
             try
             {
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<CRM_HistoryBE>(_currentDb).Delete(Entity);
                 }
@@ -689,7 +689,7 @@ namespace RalnoRa.Data
                 {
                     cRM_Histor.Id = Convert.ToInt32(dataRow["Id"]);
                 }
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<CRM_HistoryBE>(_currentDb).Save(cRM_Histor, false);
                 }
@@ -729,7 +729,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_endtime", cRM_Histor.EndTime),
                 };
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<CRM_HistoryBE>(_currentDb).Save(cRM_Histor, false);
                 }

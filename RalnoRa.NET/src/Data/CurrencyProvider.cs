@@ -231,7 +231,7 @@ namespace RalnoRa.Data
             {
                 // On MySQL the extended data is removed first. An exception there
                 // leaves the local row in place.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     var extendableprovider = new Providers.ExtendableObjectDataProvider<DocumentCurrencyBE>(_currentDb);
                     extendableprovider.Delete(Entity);
@@ -323,7 +323,7 @@ namespace RalnoRa.Data
 
                 // The extended data is saved only after the Id has been read back, so it carries the
                 // stored Id. If that save throws, the row is already inserted.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     var extendableprovider = new Providers.ExtendableObjectDataProvider<DocumentCurrencyBE>(_currentDb);
                     extendableprovider.Save(documentCurrency, false);
@@ -365,7 +365,7 @@ namespace RalnoRa.Data
 
                 // The extended data is written before the update. If it throws, the row
                 // stays unchanged while the extended data may already hold the new values.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     var extendableprovider = new Providers.ExtendableObjectDataProvider<DocumentCurrencyBE>(_currentDb);
                     extendableprovider.Save(documentCurrency, false);

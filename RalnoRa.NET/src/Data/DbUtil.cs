@@ -98,7 +98,7 @@ namespace RalnoRa.Data
             {
                 if (Db.CurrentDatabase != null)
                 {
-                    object value = Db.CurrentDatabase.ExecuteScalarCommand(Db.CurrentDatabase.DbType == 2 ? "select datetime('now','localtime');" : "select now();");
+                    object value = Db.CurrentDatabase.ExecuteScalarCommand(Db.CurrentDatabase.DbType == (int)IniFile.DatabaseType.SQLite ? "select datetime('now','localtime');" : "select now();");
                     if (value != null && value != DBNull.Value)
                         return Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                 }

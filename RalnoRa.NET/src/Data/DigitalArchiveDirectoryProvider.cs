@@ -286,7 +286,7 @@ namespace RalnoRa.Data
             try
             {
                 // On MySQL the extension data is removed first, before the folder row.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<DigitalArchiveDirectory> dataProvider =
                         new ExtendableObjectDataProvider<DigitalArchiveDirectory>(_currentDb);
@@ -355,7 +355,7 @@ namespace RalnoRa.Data
                 parameters[7] = _currentDb.CreateParameter("@p_caption", Entity.Caption);
 
                 // On MySQL the extension data is saved before the folder row is written.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<DigitalArchiveDirectory> dataProvider = new ExtendableObjectDataProvider<DigitalArchiveDirectory>(_currentDb);
                     dataProvider.Save(Entity, false);
@@ -399,7 +399,7 @@ namespace RalnoRa.Data
                 parameters[7] = _currentDb.CreateParameter("@p_permissionType", Entity.PermissionType);
                 parameters[8] = _currentDb.CreateParameter("@p_caption", Entity.Caption);
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<DigitalArchiveDirectory> dataProvider = new ExtendableObjectDataProvider<DigitalArchiveDirectory>(_currentDb);
                     dataProvider.Save(Entity, false);

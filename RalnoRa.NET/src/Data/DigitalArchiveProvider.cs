@@ -90,7 +90,7 @@ namespace RalnoRa.Data
             {
                 // On MySQL the extendable-object data goes first, inside the same transaction, so
                 // it is rolled back together with the rest.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     new ExtendableObjectDataProvider<DigitalArchive>(_currentDb).Delete(Entity);
 
                 pars[0] = _currentDb.CreateParameter("@p_guid", Entity.Guid);
@@ -163,7 +163,7 @@ namespace RalnoRa.Data
                 // Dictionary<string,string> in GetFromDataRow.
                 pars[11] = _currentDb.CreateParameter("@p_externalReferences", JsonConvert.SerializeObject(Entity.ExternalReferences));
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     new ExtendableObjectDataProvider<DigitalArchive>(_currentDb).Save(Entity, false);
 
                 _currentDb.ExecuteCommand(sql, pars);
@@ -227,7 +227,7 @@ namespace RalnoRa.Data
 
                 // Update also calls Save with false on the extendable-object provider, the same
                 // call Insert makes.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     new ExtendableObjectDataProvider<DigitalArchive>(_currentDb).Save(Entity, false);
 
                 _currentDb.ExecuteCommand(sql, pars);

@@ -284,7 +284,7 @@ namespace RalnoRa.Data
             // MySQL cannot read the table it is inserting into from a subquery in the same INSERT.
             // So on MySQL the next DocumentOrder is put into a session variable first, and ifnull
             // makes an empty table start at 1.
-            if (_currentDb.DbType == 1)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 SQL = SQL.Replace("<<SETVARIABLE>>", "set @maxDocOrder = (select ifnull(max(DocumentOrder),0) + 1 from XConfigDocumentsTypes);");
                 SQL = SQL.Replace("<<MAXDOCORDER>>", "@maxDocOrder");

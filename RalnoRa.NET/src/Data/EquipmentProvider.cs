@@ -152,7 +152,7 @@ namespace RalnoRa.Data
 
                     // The extra fields exist only on MySQL and are filled after all
                     // rows are loaded.
-                    if (_currentDb.DbType == 1)
+                    if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     {
                         ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                         xProvider.FillAll(equipmentsById);
@@ -192,7 +192,7 @@ namespace RalnoRa.Data
                 _currentDb.ExecuteCommand(_query, _params);
                 
                 // The extra fields are deleted after the main row, and outside any transaction.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                     xProvider.Delete(Entity);
@@ -283,7 +283,7 @@ namespace RalnoRa.Data
 
                 // The extra fields go through the same database object after the transaction has
                 // started. The catch rolls back the transaction when either write throws.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                     xProvider.Save(entity, false);
@@ -356,7 +356,7 @@ namespace RalnoRa.Data
 
                 // The extra fields are saved first, and then the main row is updated inside the
                 // same transaction.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                     xProvider.Save(entity, false);
@@ -547,7 +547,7 @@ namespace RalnoRa.Data
 
                     // The extra fields are loaded here one row at a time, and only when asked for.
                     // GetAll passes false and fills all rows in a single batch afterwards.
-                    if (loadExtraFields && _currentDb.DbType == 1)
+                    if (loadExtraFields && _currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     {
                         ExtendableObjectDataProvider<Equipment> xProvider = new ExtendableObjectDataProvider<Equipment>(_currentDb);
                         xProvider.Fill(ref entity);

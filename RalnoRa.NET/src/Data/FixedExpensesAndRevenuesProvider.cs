@@ -320,7 +320,7 @@ namespace RalnoRa.Data
                 // On DbType 1 the extension record is removed before the main row. If that step
                 // throws, the main DELETE is skipped and false is returned, so the two stores stay
                 // matched. Moving this block below the DELETE would change that.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<FixedExpensesAndRevenues> extendableObjectDataProvider = new ExtendableObjectDataProvider<FixedExpensesAndRevenues>(_currentDb);
                     extendableObjectDataProvider.Delete(Entity);
@@ -525,7 +525,7 @@ namespace RalnoRa.Data
                 // The extension store is written only after the main INSERT or UPDATE succeeds,
                 // and only on DbType 1. If the mirror save throws, the main row is already written
                 // and the method still returns false.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<FixedExpensesAndRevenues> extendableObjectDataProvider = new ExtendableObjectDataProvider<FixedExpensesAndRevenues>(_currentDb);
                     // false is passed as isNew on both paths, so the extension provider is not

@@ -792,7 +792,7 @@ namespace RalnoRa.Data
 
             // Extended fields are saved before the main row, and only on MySQL. Other database
             // types skip them on insert.
-            if (_currentDb.DbType == 1)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 ExtendableObjectDataProvider<Intervention> extendableObjectDataProvider = new ExtendableObjectDataProvider<Entities.Intervention>(_currentDb);
                 extendableObjectDataProvider.Save(intervention, false);
@@ -876,7 +876,7 @@ namespace RalnoRa.Data
             parameters[25] = _currentDb.CreateParameter("@p_entityContractId", intervention.EntityContractId);
             parameters[26] = _currentDb.CreateParameter("@p_toScheduler", intervention.ToScheduler);
 
-            if (_currentDb.DbType == 1)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 ExtendableObjectDataProvider<Intervention> extendableObjectDataProvider = new ExtendableObjectDataProvider<Entities.Intervention>(_currentDb);
                 extendableObjectDataProvider.Save(intervention, false);

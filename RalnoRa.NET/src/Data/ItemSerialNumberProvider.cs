@@ -43,7 +43,7 @@ namespace RalnoRa.Data
                 arParms[0] = this._currentDb.CreateParameter("@p_guid", Entity.Guid);
 
                 // On MySQL, the extension data for the entity is removed before the main row.
-                if(this._currentDb.DbType == 1)
+                if(this._currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Delete(Entity);
                 }
@@ -333,7 +333,7 @@ namespace RalnoRa.Data
             arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
             // On MySQL, the extension data is saved before the main statement runs.
-            if (this._currentDb.DbType == 1)
+            if (this._currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
             }
@@ -366,7 +366,7 @@ namespace RalnoRa.Data
             arParms[6] = this._currentDb.CreateParameter("@p_attributeCode", itemSerialNumber.AttributeCode);
             arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
-            if (this._currentDb.DbType == 1)
+            if (this._currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
             }
@@ -411,7 +411,7 @@ namespace RalnoRa.Data
                 arParms[6] = this._currentDb.CreateParameter("@p_attributeCode", itemSerialNumber.AttributeCode);
                 arParms[7] = this._currentDb.CreateParameter("@p_batchGuid", itemSerialNumber.BatchGuid);
 
-                if (this._currentDb.DbType == 1)
+                if (this._currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Save(itemSerialNumber, false);
                 }
@@ -1460,7 +1460,7 @@ namespace RalnoRa.Data
             itemSerialNumber.IsNew = false;
 
             // On MySQL, extension fields are loaded after the base columns.
-            if(this._currentDb.DbType == 1)
+            if(this._currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
             {
                 new ExtendableObjectDataProvider<ItemSerialNumber>(this._currentDb).Fill(ref itemSerialNumber);
             }
@@ -1890,7 +1890,7 @@ namespace RalnoRa.Data
         {
             // MySQL needs CONCAT. The other database type uses the || operator to build the "type
             // series/number" text.
-            var documentIdentifier = IniFile.DbType == 1
+            var documentIdentifier = IniFile.DbType == (int)IniFile.DatabaseType.MySQL
                 ? @"
                                 Concat(xconfigdocumentstypes.KeyId, ' ', documentsBodys.SerieId, '/', documentsBodys.Number) "
                 : "xconfigdocumentstypes.KeyId || ' ' || documentsBodys.SerieId || '/' || documentsBodys.Number ";

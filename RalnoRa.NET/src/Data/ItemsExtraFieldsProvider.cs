@@ -356,7 +356,7 @@ namespace RalnoRa.Data
             // clause. With it, inserting a key that already exists overwrites the twenty property
             // columns and SyncStamp instead of failing. Other values of DbType send a plain
             // INSERT.
-            if(IniFile.DbType == 1){
+            if(IniFile.DbType == (int)IniFile.DatabaseType.MySQL){
                 // The closing parenthesis of VALUES comes directly before this clause. The SQL
                 // still parses without a space there.
                 sql.Append("ON DUPLICATE KEY UPDATE ");

@@ -251,7 +251,7 @@ namespace RalnoRa.Data {
 				//Custom Delete procedure code before deletion command  - start
 				//Custom Delete procedure code before deletion command  - end
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     // Effacer les notes liée
                     ExtendableObjectDataProvider<LoadUnloadPlaceBE> LoadUnloadPlaceBENotesProvider = new ExtendableObjectDataProvider<LoadUnloadPlaceBE>(_currentDb);
@@ -358,7 +358,7 @@ namespace RalnoRa.Data {
 		    @p_warehouseId,
 		    @p_latitude,
 		    @p_longitude
-            );" + (_currentDb.DbType == 2 ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
+            );" + (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
 
             try
             {
@@ -397,7 +397,7 @@ namespace RalnoRa.Data {
                 // Notes are saved only when the database is MySQL, and only after the Id has
                 // been written back, so the notes are keyed to the new row rather than to the Id
                 // the entity arrived with.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     // Enregistrer les notes
                     ExtendableObjectDataProvider<LoadUnloadPlaceBE> LoadUnloadPlaceBENotesProvider = new ExtendableObjectDataProvider<LoadUnloadPlaceBE>(_currentDb);
@@ -460,7 +460,7 @@ namespace RalnoRa.Data {
                 
                  // On MySQL the notes are saved before the row itself is updated. If the update
                  // command then throws, the notes stay saved while the row keeps its old values.
-                 if (_currentDb.DbType == 1)
+                 if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     // Enregistrer les notes
                     ExtendableObjectDataProvider<LoadUnloadPlaceBE> LoadUnloadPlaceBENotesProvider = new ExtendableObjectDataProvider<LoadUnloadPlaceBE>(_currentDb);

@@ -203,7 +203,7 @@ namespace RalnoRa.Data
 
                 // The extra properties are removed only on MySQL, and before the main row. If the
                 // main delete then fails, the properties are already gone.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<PaymentModeBE> propertiesProvider = new ExtendableObjectDataProvider<PaymentModeBE>(_currentDb);
                     propertiesProvider.Delete(paymentMode);
@@ -275,7 +275,7 @@ namespace RalnoRa.Data
 
                 // On MySQL the extra properties are written before the payment mode row itself. If
                 // the insert fails, they stay behind.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<PaymentModeBE> propertiesProvider = new ExtendableObjectDataProvider<PaymentModeBE>(_currentDb);
                     // Save is called with isNew false even on insert.
@@ -319,7 +319,7 @@ namespace RalnoRa.Data
                 parameters[6] = _currentDb.CreateParameter("@p_paymentDay", paymentMode.PaymentDay);
 
                 // As with insert, the extra properties are saved before the main update runs.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<PaymentModeBE> propertiesProvider = new ExtendableObjectDataProvider<PaymentModeBE>(_currentDb);
                     propertiesProvider.Save(paymentMode, false);

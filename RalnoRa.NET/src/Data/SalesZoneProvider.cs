@@ -101,7 +101,7 @@ namespace RalnoRa.Data
             {
                 // On DbType 1 the extra fields are removed before the SalesZone row itself is
                 // deleted.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<SalesZone> _extendableObjectDataProvider = new ExtendableObjectDataProvider<SalesZone>(_currentDb);
                     _extendableObjectDataProvider.Delete(Entity);
@@ -160,7 +160,7 @@ namespace RalnoRa.Data
 
                 _currentDb.ExecuteCommand(sql, p);
                 // Save is passed false here because the row was written just above.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<SalesZone> _extendableObjectDataProvider = new ExtendableObjectDataProvider<SalesZone>(_currentDb);
                     _extendableObjectDataProvider.Save(Entity, false);

@@ -747,7 +747,7 @@ namespace RalnoRa.Data
 
                 // On MySQL the extension data is saved before the main row. An exception at
                 // either step aborts the caller's transaction.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<ServiceOrder> extendableDataProvider = new ExtendableObjectDataProvider<ServiceOrder>(_currentDb);
                     extendableDataProvider.Save(entity, false);
@@ -868,7 +868,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_entityContractId", entity.EntityContractId)
                 };
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<ServiceOrder> extendableDataProvider = new ExtendableObjectDataProvider<ServiceOrder>(_currentDb);
                     extendableDataProvider.Save(entity, false);
@@ -921,7 +921,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_deletedDate", dateTime)
                 };
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     ExtendableObjectDataProvider<ServiceOrder> extendableDataProvider = new ExtendableObjectDataProvider<ServiceOrder>(_currentDb);
                     extendableDataProvider.Delete(entity);

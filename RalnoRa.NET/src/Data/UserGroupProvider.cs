@@ -123,7 +123,7 @@ namespace RalnoRa.Data
                 // The extended data, group row and permission rows are removed in one transaction;
                 // any failure rolls all of them back and rethrows.
                 _currentDb.StartTransaction();
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     // The extended data is related with the group by a constraint. We have to delete old data first.
                     new RalnoRa.Data.Providers.ExtendableObjectDataProvider<UserGroupBE>(_currentDb).Delete(userGroup);
@@ -165,7 +165,7 @@ namespace RalnoRa.Data
             IDbDataParameter[] parameters = new IDbDataParameter[1];
             // The new id is read back as the id this connection's insert generated, so the
             // permission rows and extended data below are tied to that value.
-            string commandText = @"Insert into UsersGroups (Description) values (@p_description); " + (_currentDb.DbType == 2 ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
+            string commandText = @"Insert into UsersGroups (Description) values (@p_description); " + (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
             try
             {
                 parameters[0] = _currentDb.CreateParameter("@p_description", userGroup.Description);
@@ -186,7 +186,7 @@ namespace RalnoRa.Data
 
                 // Extended data is written only on MySQL and only after Id holds
                 // the new value.
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     new RalnoRa.Data.Providers.ExtendableObjectDataProvider<UserGroupBE>(_currentDb).Save(userGroup, false);
 
                 _currentDb.CommitTransaction();
@@ -213,7 +213,7 @@ namespace RalnoRa.Data
 
                 _currentDb.StartTransaction();
 
-                if (_currentDb.DbType == 1)
+                if (_currentDb.DbType == (int)IniFile.DatabaseType.MySQL)
                     new RalnoRa.Data.Providers.ExtendableObjectDataProvider<UserGroupBE>(_currentDb).Save(userGroup, false);
 
                 // Permission rows are replaced wholesale: all rows of the group are removed, then

@@ -137,7 +137,7 @@ namespace RalnoRa.Data.Providers
                 return "TINYINT(1)";
             if (type == typeof(DateTime))
                 return "DATETIME";
-            return _currentDb.DbType == 2 ? "TEXT" : "LONGTEXT";
+            return _currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "TEXT" : "LONGTEXT";
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace RalnoRa.Data.Providers
             string tableName = table.GetFullTableName();
             if (!_currentDb.TableExists(tableName))
             {
-                string idColumn = _currentDb.DbType == 2 ? "Id INTEGER PRIMARY KEY AUTOINCREMENT" : "Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY";
+                string idColumn = _currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "Id INTEGER PRIMARY KEY AUTOINCREMENT" : "Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY";
                 _currentDb.ExecuteCommand("CREATE TABLE IF NOT EXISTS `" + tableName + "` (" + idColumn + ", `" + KeyColumn + "` VARCHAR(255) NULL)");
             }
 
@@ -255,7 +255,7 @@ namespace RalnoRa.Data.Providers
                         // The new Id is read in the same command: outside a transaction each
                         // command may run on another pooled connection.
                         object id = _currentDb.ExecuteScalarCommand("INSERT INTO `" + tableName + "` (" + columns + ") VALUES (" + values + ");" +
-                            (_currentDb.DbType == 2 ? "SELECT last_insert_rowid();" : "SELECT LAST_INSERT_ID();"), parameters.ToArray());
+                            (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "SELECT last_insert_rowid();" : "SELECT LAST_INSERT_ID();"), parameters.ToArray());
                         entity[table.Name + ".Id"] = Convert.ToInt32(id);
                     }
                     else
@@ -445,7 +445,7 @@ namespace RalnoRa.Data.Providers
         {
             if (keyFields.Length == 1)
                 return baseTable + "." + keyFields[0];
-            if (_currentDb.DbType == 2)
+            if (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite)
                 return string.Join(" || '|' || ", keyFields.Select(f => "IFNULL(" + baseTable + "." + f + ", '')"));
             return "CONCAT_WS('|', " + string.Join(", ", keyFields.Select(f => "IFNULL(" + baseTable + "." + f + ", '')")) + ")";
         }

@@ -23,7 +23,7 @@ namespace RalnoRa.Data.Providers
         {
             var id = _currentDb.ExecuteScalarCommand(
                 "INSERT INTO PrinterQueue (PrinterOrderId, PrintText) VALUES (@p_printerOrderId, @p_printText); " +
-                (_currentDb.DbType == 2 ? "SELECT last_insert_rowid();" : "SELECT LAST_INSERT_ID();"),
+                (_currentDb.DbType == (int)Utils.IniFile.DatabaseType.SQLite ? "SELECT last_insert_rowid();" : "SELECT LAST_INSERT_ID();"),
                 _currentDb.CreateParameter("@p_printerOrderId", printerQueue.PrinterOrderId),
                 _currentDb.CreateParameter("@p_printText", printerQueue.PrintText));
 
