@@ -163,7 +163,7 @@ namespace RalnoRa.Data
 
             dt    = _currentDb.GetDataTable(sqlQuery);
 
-            List<CrmQuery> llocalitiesCrmQueries = new List<CrmQuery>();
+            List<CrmQuery> crmQueries = new List<CrmQuery>();
             if (dt.Rows.Count > 0)
             {
                 CrmQuery entity;
@@ -184,10 +184,10 @@ namespace RalnoRa.Data
                     entity.Description  = dt.Rows[i]["Description"].ToString();
                     entity.Query        = dt.Rows[i]["Query"].ToString();
 
-                    llocalitiesCrmQueries.Add(entity);
+                    crmQueries.Add(entity);
                 }
             }
-            return llocalitiesCrmQueries;            
+            return crmQueries;            
         }
 
         public List<CrmQuery> GetAllCustomerQueries()
@@ -197,7 +197,7 @@ namespace RalnoRa.Data
                                   "      WHERE Type = 0;";
 
             dt    = _currentDb.GetDataTable(sqlCustomers);
-            List<CrmQuery> llocalitiesCrmQueries = new List<CrmQuery>();
+            List<CrmQuery> crmQueries = new List<CrmQuery>();
 
             if (dt.Rows.Count > 0)
             {
@@ -211,10 +211,10 @@ namespace RalnoRa.Data
                     entity.Description = dt.Rows[i]["Description"].ToString();
                     entity.Query       = dt.Rows[i]["Query"].ToString();
 
-                    llocalitiesCrmQueries.Add(entity);
+                    crmQueries.Add(entity);
                 }
             }
-            return llocalitiesCrmQueries;
+            return crmQueries;
         }
 
         public List<CrmQuery> GetAllCrmQueries()
@@ -225,7 +225,7 @@ namespace RalnoRa.Data
                             "      WHERE Type = 1;";
 
             dt   = _currentDb.GetDataTable(sqlCrm);
-            List<CrmQuery> llocalitiesCrmQueries = new List<CrmQuery>();
+            List<CrmQuery> crmQueries = new List<CrmQuery>();
             if (dt.Rows.Count > 0)
             {
                 CrmQuery entity;
@@ -238,10 +238,10 @@ namespace RalnoRa.Data
                     entity.Description = dt.Rows[i]["Description"].ToString();
                     entity.Query       = dt.Rows[i]["Query"].ToString();
 
-                    llocalitiesCrmQueries.Add(entity);
+                    crmQueries.Add(entity);
                 }
             }
-            return llocalitiesCrmQueries;
+            return crmQueries;
         }
 
         public bool Delete(CrmQuery Entity)

@@ -53,7 +53,7 @@ namespace RalnoRa.Data
         /// <summary>SQL casting a column (or expression) to an integer, with a default for NULL.</summary>
         public static string CastToInt(int dbType, string column, int defaultValue)
         {
-            if (dbType == 2)
+            if (dbType == (int)IniFile.DatabaseType.SQLite)
                 return "cast(ifnull(" + column + ", " + defaultValue.ToString(CultureInfo.InvariantCulture) + ") as integer)";
             return "cast(ifnull(" + column + ", " + defaultValue.ToString(CultureInfo.InvariantCulture) + ") as signed)";
         }
