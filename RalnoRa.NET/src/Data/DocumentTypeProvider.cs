@@ -228,8 +228,8 @@ namespace RalnoRa.Data
                     // The extra table is only allowed for invoice type DI with DocumentType 0, or
                     // DIF with DocumentType 1. Any other type that asks for it has the flag turned
                     // off before it is stored.
-                    if ((Entity.DocumentType == 0 && Entity.InvoiceType == "DI") ||
-                        (Entity.DocumentType == 1 && Entity.InvoiceType == "DIF"))
+                    if ((Entity.DocumentType == (int)EDocumentType.Sales && Entity.InvoiceType == "DI") ||
+                        (Entity.DocumentType == (int)EDocumentType.Purchase && Entity.InvoiceType == "DIF"))
                     {
                         // Ok
                     }
@@ -565,7 +565,7 @@ namespace RalnoRa.Data
             {
                 // Uses the same three values CreateDefaultInventoryDocuments gives the INV type:
                 // invoice type DIS, DocumentType 3, StockFlow 5.
-                if (list[i].InvoiceType == "DIS" && list[i].DocumentType == 3 && list[i].StockFlow == 5)
+                if (list[i].InvoiceType == "DIS" && list[i].DocumentType == (int)EDocumentType.Stock && list[i].StockFlow == (int)StockFlow.inventory)
                 {
                     filtered.Add(list[i]);
                 }
@@ -589,34 +589,34 @@ namespace RalnoRa.Data
             while (!ready)
             {
                 // Try to get the inventory document type
-                XConfigDocumentsTypesBE sealDocumentType = Get(inventoryId);
+                XConfigDocumentsTypesBE inventoryDocumentType = Get(inventoryId);
 
                 // Create the inventory document type
-                if (sealDocumentType == null)
+                if (inventoryDocumentType == null)
                 {
-                    sealDocumentType = new XConfigDocumentsTypesBE();
-                    sealDocumentType.KeyId = inventoryId;
-                    sealDocumentType.DocumentType = 3;
+                    inventoryDocumentType = new XConfigDocumentsTypesBE();
+                    inventoryDocumentType.KeyId = inventoryId;
+                    inventoryDocumentType.DocumentType = (int)EDocumentType.Stock;
                     // The description comes from the translation table, so it follows the current
                     // language at the moment of creation.
-                    sealDocumentType.Description = Language.Translate(20322);
-                    sealDocumentType.CheckingAccountFlow = 0;
-                    sealDocumentType.StockFlow = 5;
-                    sealDocumentType.CashierFlow = 0;
-                    sealDocumentType.InvoiceType = "DIS";
-                    sealDocumentType.LimitValue = Convert.ToDecimal(9999999); // Limite Valor A Dinheiro Sem NIF
-                    sealDocumentType.NifLimit = Convert.ToDecimal(9999999); // Limite Valor A Dinheiro Sem NIF
-                    sealDocumentType.FullInfoLimit = Convert.ToDecimal(9999999); // Limite Valor A Dinheiro Sem NIF
-                    sealDocumentType.IsValued = true;
-                    Save(sealDocumentType, true);
+                    inventoryDocumentType.Description = Language.Translate(20322);
+                    inventoryDocumentType.CheckingAccountFlow = 0;
+                    inventoryDocumentType.StockFlow = (int)StockFlow.inventory;
+                    inventoryDocumentType.CashierFlow = 0;
+                    inventoryDocumentType.InvoiceType = "DIS";
+                    inventoryDocumentType.LimitValue = Convert.ToDecimal(9999999); // Limite Valor A Dinheiro Sem NIF
+                    inventoryDocumentType.NifLimit = Convert.ToDecimal(9999999); // Limite Valor A Dinheiro Sem NIF
+                    inventoryDocumentType.FullInfoLimit = Convert.ToDecimal(9999999); // Limite Valor A Dinheiro Sem NIF
+                    inventoryDocumentType.IsValued = true;
+                    Save(inventoryDocumentType, true);
 
                     // Reload Tipos de Documento
-                    GlobalVars.GlobalListXConfigDocumentsTypes.Add(sealDocumentType);
+                    GlobalVars.GlobalListXConfigDocumentsTypes.Add(inventoryDocumentType);
                     ready = true;
                 }
 
                 // Existing Document name already exist, but it is a different one
-                else if (sealDocumentType.StockFlow != 5 || sealDocumentType.InvoiceType != "DIS")
+                else if (inventoryDocumentType.StockFlow != (int)StockFlow.inventory || inventoryDocumentType.InvoiceType != "DIS")
                 {
                     tryNumbr = tryNumbr + 1;
                     inventoryId = "IV" + tryNumbr;
