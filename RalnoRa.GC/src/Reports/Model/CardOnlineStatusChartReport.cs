@@ -156,7 +156,7 @@ namespace RalnoRa.GC.Reports.Model
 			}
 
 			card.TotalCards = totalCards;
-			card.TotalIncome = Math.Round((decimal)total, 2, MidpointRounding.AwayFromZero);
+			card.TotalIncome = Math.Round(total, 2, MidpointRounding.AwayFromZero);
 		}
 
 		public override void SetValues(IList values)

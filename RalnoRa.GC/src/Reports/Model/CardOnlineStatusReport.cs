@@ -232,7 +232,7 @@ namespace RalnoRa.GC.Reports.Model
 			card.TotalCards = totalCards;
 			// Away-from-zero rounding: 12.345 becomes 12.35, where the default banker's rounding
 			// would give 12.34.
-			card.TotalIncome = Math.Round((decimal)total, 2, MidpointRounding.AwayFromZero);
+			card.TotalIncome = Math.Round(total, 2, MidpointRounding.AwayFromZero);
 		}
 
 		public override void SetValues(IList values)
