@@ -192,21 +192,21 @@ namespace RalnoRa.GC.Widgets
         private void FillCardCount(BarCardResumeData record, DataTable dataTable)
         {
 
-            double unpaindCards;
+            double totalItems;
 
 
             if (dataTable.Rows.Count > 0)
             {
                 // SUM over no rows returns NULL, which ends up as 0 items here.
-                if (!double.TryParse(dataTable.Rows[0][0].ToString(), out unpaindCards)) unpaindCards = 0;
+                if (!double.TryParse(dataTable.Rows[0][0].ToString(), out totalItems)) totalItems = 0;
 
             }
             else
             {
-                unpaindCards = 0;
+                totalItems = 0;
             }
 
-            record.total_items = unpaindCards;
+            record.total_items = totalItems;
         }
 
         /// <summary>

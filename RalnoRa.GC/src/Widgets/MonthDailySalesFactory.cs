@@ -11,9 +11,9 @@ namespace RalnoRa.GC.Widgets
     {
         public ICloudWidget CreateWidgetData(DashboardWidget widget)
         {
-            var salesByTerminal = new MonthDailySales();
-            salesByTerminal.FillWidgetParamValues(widget, false);
-            return salesByTerminal;
+            var monthDailySales = new MonthDailySales();
+            monthDailySales.FillWidgetParamValues(widget, false);
+            return monthDailySales;
         }
     }
 }
