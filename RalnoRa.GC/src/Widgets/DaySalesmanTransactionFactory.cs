@@ -7,9 +7,9 @@ namespace RalnoRa.GC.Widgets
         /// </summary>
         public ICloudWidget CreateWidgetData(DashboardWidget widget)
         {
-            var cw = new DaySalesmanTransaction();
-            cw.FillWidgetParamValues(widget, false);
-            return cw;
+            var cloudWidget = new DaySalesmanTransaction();
+            cloudWidget.FillWidgetParamValues(widget, false);
+            return cloudWidget;
         }
     }
 }

@@ -475,16 +475,16 @@ namespace RalnoRa.GC.Widgets
 					{
 						// This throws if the row type lacks the named property. The catch then
 						// returns an empty string for the cell.
-						var i = item.GetType().GetProperty(parameters.CurrencyField);
-						if (i.PropertyType == typeof(DocumentCurrencyBE))
+						var currencyProperty = item.GetType().GetProperty(parameters.CurrencyField);
+						if (currencyProperty.PropertyType == typeof(DocumentCurrencyBE))
 						{
 							// A null value here makes the later Decimal*Places read throw, which
 							// also ends in an empty cell.
-							currencyBE = (DocumentCurrencyBE)i.GetValue(item, null);
+							currencyBE = (DocumentCurrencyBE)currencyProperty.GetValue(item, null);
 						}
-						else if (i.PropertyType == typeof(int))
+						else if (currencyProperty.PropertyType == typeof(int))
 						{
-							int currencyId = (int)i.GetValue(item, null);
+							int currencyId = (int)currencyProperty.GetValue(item, null);
 							foreach (DocumentCurrencyBE c in GlobalVars.GlobalCurrencyList)
 							{
 								if (c.Id == currencyId)

@@ -83,7 +83,7 @@ namespace RalnoRa.GC.Widgets
             }
             foreach (DataRow row in data.Rows)
             {
-                var tmp = new SaleZoneAreaData();
+                var item = new SaleZoneAreaData();
 
                 // The query already maps NULL to 0 for most columns, so these null checks matter
                 // mainly for Id, Description, Status, the dates, InitialUser, Terminal and
@@ -93,110 +93,110 @@ namespace RalnoRa.GC.Widgets
                     // Values go through ToString before conversion so that any numeric or string
                     // column type the provider returns is accepted; a non-numeric text value
                     // throws a FormatException and aborts the whole refresh.
-                    tmp.Id = Convert.ToInt32(row["Id"].ToString());
+                    item.Id = Convert.ToInt32(row["Id"].ToString());
                 }
 
                 // Every row is given area id 1 here; the query reads no area column.
-                tmp.SaleZoneAreaId = 1;
+                item.SaleZoneAreaId = 1;
 
                 if (!row.IsNull("DefaultSerieId"))
                 {
-                    tmp.DefaultSerieId = Convert.ToInt32(row["DefaultSerieId"].ToString());
+                    item.DefaultSerieId = Convert.ToInt32(row["DefaultSerieId"].ToString());
                 }
 
                 if (!row.IsNull("DefaultDocumentTypeId"))
                 {
-                    tmp.DefaultDocumentTypeId = Convert.ToInt32(row["DefaultDocumentTypeId"].ToString());
+                    item.DefaultDocumentTypeId = Convert.ToInt32(row["DefaultDocumentTypeId"].ToString());
                 }
 
                 if (!row.IsNull("Description"))
                 {
-                    tmp.Description = row["Description"].ToString();
+                    item.Description = row["Description"].ToString();
                 }
 
                 if (!row.IsNull("Status"))
                 {
-                    tmp.Status = Convert.ToInt32(row["Status"].ToString());
+                    item.Status = Convert.ToInt32(row["Status"].ToString());
                 }
 
                 if (!row.IsNull("Total"))
                 {
-                    tmp.Total = Convert.ToDecimal(row["Total"].ToString());
+                    item.Total = Convert.ToDecimal(row["Total"].ToString());
                 }
 
                 if (!row.IsNull("Discount"))
                 {
-                    tmp.Discount = Convert.ToDecimal(row["Discount"].ToString());
+                    item.Discount = Convert.ToDecimal(row["Discount"].ToString());
                 }
 
                 if (!row.IsNull("NumberPersons"))
                 {
-                    tmp.NumberPersons = Convert.ToInt32(row["NumberPersons"].ToString());
+                    item.NumberPersons = Convert.ToInt32(row["NumberPersons"].ToString());
                 }
 
                 if (!row.IsNull("FreeTable"))
                 {
-                    tmp.FreeTable = DbUtil.GetBoolean(row["FreeTable"].ToString());
+                    item.FreeTable = DbUtil.GetBoolean(row["FreeTable"].ToString());
                 }
 
                 if (!row.IsNull("ServiceTxCanceled"))
                 {
-                    tmp.ServiceTxCanceled = DbUtil.GetBoolean(row["ServiceTxCanceled"].ToString());
+                    item.ServiceTxCanceled = DbUtil.GetBoolean(row["ServiceTxCanceled"].ToString());
                 }
 
                 if (!row.IsNull("LoginDate"))
                 {
                     // The text conversion uses the current culture, so the stored date format must
                     // match it or Convert.ToDateTime throws.
-                    tmp.LoginDate = Convert.ToDateTime(row["LoginDate"].ToString());
+                    item.LoginDate = Convert.ToDateTime(row["LoginDate"].ToString());
                 }
 
                 if (!row.IsNull("LogoutDate"))
                 {
-                    tmp.LogoutDate = Convert.ToDateTime(row["LogoutDate"].ToString());
+                    item.LogoutDate = Convert.ToDateTime(row["LogoutDate"].ToString());
                 }
 
                 if (!row.IsNull("CardSerieId"))
                 {
-                    tmp.CardSerieId = Convert.ToInt32(row["CardSerieId"].ToString());
+                    item.CardSerieId = Convert.ToInt32(row["CardSerieId"].ToString());
                 }
 
                 if (!row.IsNull("Inactive"))
                 {
-                    tmp.Inactive = DbUtil.GetBoolean(row["Inactive"].ToString());
+                    item.Inactive = DbUtil.GetBoolean(row["Inactive"].ToString());
                 }
 
                 // DataRow column lookup ignores case, so "InitialUser" finds the lower-case
                 // initialuser column in the query.
                 if (!row.IsNull("InitialUser"))
                 {
-                    tmp.InitialUser = Convert.ToInt32(row["InitialUser"].ToString());
+                    item.InitialUser = Convert.ToInt32(row["InitialUser"].ToString());
                 }
 
                 if (!row.IsNull("ServiceTxSuspended"))
                 {
-                    tmp.ServiceTxSuspended = DbUtil.GetBoolean(row["ServiceTxSuspended"].ToString());
+                    item.ServiceTxSuspended = DbUtil.GetBoolean(row["ServiceTxSuspended"].ToString());
                 }
 
                 if (!row.IsNull("Terminal"))
                 {
-                    tmp.Terminal = Convert.ToInt32(row["Terminal"].ToString());
+                    item.Terminal = Convert.ToInt32(row["Terminal"].ToString());
                 }
 
                 if (!row.IsNull("CustomerKeyId"))
                 {
-                    tmp.CustomerKeyId = row["CustomerKeyId"].ToString();
+                    item.CustomerKeyId = row["CustomerKeyId"].ToString();
                 }
 
                 if (!row.IsNull("NumberPersons"))
                 {
-                    tmp.NumberPersons = Convert.ToInt32(row["NumberPersons"].ToString());
+                    item.NumberPersons = Convert.ToInt32(row["NumberPersons"].ToString());
                 }
 
-                _values.Add(tmp);
+                _values.Add(item);
                 // Each typed row is also flattened to a dictionary, which is the shape the widget
                 // exposes through WidgetValues.
-                _widgetValues.Add(tmp.ToDictionary());
+                _widgetValues.Add(item.ToDictionary());
             }
 
 

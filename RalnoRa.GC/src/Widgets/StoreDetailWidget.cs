@@ -129,16 +129,16 @@ namespace RalnoRa.GC.Widgets
 
             // Keys must match the Name values in ValuesConfiguration and the lookup in
             // StoreDetail.Name.
-            var kvp = new Dictionary<string, object>();
-            kvp.Add("name", readValue.name);
-            kvp.Add("sales", readValue.sales);
-            kvp.Add("cashier", readValue.cashier);
-            kvp.Add("startDate", readValue.startDate);
-            kvp.Add("syncDate", readValue.syncDate);
-            kvp.Add("online", readValue.online);
-            kvp.Add("storeId", readValue.storeId);
+            var widgetValue = new Dictionary<string, object>();
+            widgetValue.Add("name", readValue.name);
+            widgetValue.Add("sales", readValue.sales);
+            widgetValue.Add("cashier", readValue.cashier);
+            widgetValue.Add("startDate", readValue.startDate);
+            widgetValue.Add("syncDate", readValue.syncDate);
+            widgetValue.Add("online", readValue.online);
+            widgetValue.Add("storeId", readValue.storeId);
 
-            _widgetValues.Add(kvp);
+            _widgetValues.Add(widgetValue);
 
             return _values;
         }
@@ -151,16 +151,16 @@ namespace RalnoRa.GC.Widgets
             _widgetValues = new List<Dictionary<string, object>>();
             foreach (StoreDetailWidgetData readValue in values)
             {
-                var kvp = new Dictionary<string, object>();
-                kvp.Add("name", readValue.name);
-                kvp.Add("sales", readValue.sales);
-                kvp.Add("cashier", readValue.cashier);
-                kvp.Add("startDate", readValue.startDate);
-                kvp.Add("syncDate", readValue.syncDate);
-                kvp.Add("online", readValue.online);
-                kvp.Add("storeId", readValue.storeId);
+                var widgetValue = new Dictionary<string, object>();
+                widgetValue.Add("name", readValue.name);
+                widgetValue.Add("sales", readValue.sales);
+                widgetValue.Add("cashier", readValue.cashier);
+                widgetValue.Add("startDate", readValue.startDate);
+                widgetValue.Add("syncDate", readValue.syncDate);
+                widgetValue.Add("online", readValue.online);
+                widgetValue.Add("storeId", readValue.storeId);
 
-                _widgetValues.Add(kvp);
+                _widgetValues.Add(widgetValue);
             }
         }
 
