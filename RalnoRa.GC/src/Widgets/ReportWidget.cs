@@ -64,9 +64,9 @@ namespace RalnoRa.GC.Widgets
                 timer.Stop();
                 timer = new System.Timers.Timer();
                 // The hard cast throws if Configuration holds a different config type.
-                var rrate = ((ReportWidgetConfig)Configuration).RefreshRate;
-                if (rrate == 0) rrate = 1800000;
-                timer.Interval = rrate;
+                var refreshRate = ((ReportWidgetConfig)Configuration).RefreshRate;
+                if (refreshRate == 0) refreshRate = 1800000;
+                timer.Interval = refreshRate;
                 timer.Elapsed += timer_Elapsed;
                 timer.Start();
             }

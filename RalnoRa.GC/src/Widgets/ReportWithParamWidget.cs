@@ -50,9 +50,9 @@ namespace RalnoRa.GC.Widgets
             {
                 timer.Stop();
                 timer = new System.Timers.Timer();
-                var rrate = ((ReportWithParamWidgetConfig)Configuration).RefreshRate;
-                if (rrate == 0) rrate = 1800000;
-                timer.Interval = rrate;
+                var refreshRate = ((ReportWithParamWidgetConfig)Configuration).RefreshRate;
+                if (refreshRate == 0) refreshRate = 1800000;
+                timer.Interval = refreshRate;
                 timer.Elapsed += timer_Elapsed;
                 timer.Start();
             }
