@@ -95,12 +95,10 @@ namespace RalnoRa.GC.Reports.Model
 							where
 								date(SessionDate) = date('{_sessionDate.Value:yyyy-MM-dd}')";
 
-			var query = new ReportQuery
+			return new ReportQuery
 			{
 				Sql = sql
 			};
-
-			return query;
 		}
 
 		public override IList GetValuesFromDataTable(DataTable data)
@@ -232,12 +230,10 @@ namespace RalnoRa.GC.Reports.Model
 							where
 								date(SessionDate) = date('{_sessionDate.Value:yyyy-MM-dd}')";
 
-			var query = new ReportQuery
+			return new ReportQuery
 			{
 				Sql = sql
 			};
-
-			return query;
 		}
 
 		public override IList GetValuesFromDataTable(DataTable data)
