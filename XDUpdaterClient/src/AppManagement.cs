@@ -1,5 +1,6 @@
 using System;
 using System.ServiceProcess;
+using XDUpdaterLibrary;
 
 namespace XDUpdaterClient
 {
@@ -49,7 +50,7 @@ namespace XDUpdaterClient
 
         public static void KillApp(int app)
         {
-            if (app == 1)
+            if (app == (int)AppDescriptor.XDWebAPI)
             {
                 KillXDWebAPI();
             }
@@ -57,7 +58,7 @@ namespace XDUpdaterClient
 
         public static void StartApp(int app)
         {
-            if (app == 1)
+            if (app == (int)AppDescriptor.XDWebAPI)
             {
                 StartXDWebAPI();
             }
