@@ -131,8 +131,8 @@ namespace RalnoRa.Start
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalSalesDocumentOperationListener());
             RalnoRa.Framework.DataOperationsManager.Register(new AccumulatedTotalDocumentHeaderBEOperationListener());
 
-            // Terminals of one shop talk over the network, unless they sync through the database (SyncType 1).
-            if (GlobalVars.GlobalXConfigBE.OtherConfigurations.SyncType != 1)
+            // Terminals of one shop talk over the network, unless they sync through the database.
+            if (GlobalVars.GlobalXConfigBE.OtherConfigurations.SyncType != (int)SyncType.Database)
             {
                 _dataSync = new DataSyncService(new RalnoRa.Business.IPSyncServer());
                 _dataSync.Start();
