@@ -9,7 +9,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Accounting export (J31): ContaPlusExportationManager writing the journal of a period's sales
+    /// Accounting export: ContaPlusExportationManager writing the journal of a period's sales
     /// documents, and AccountingValidatorBO checking the documents of the session day, on the
     /// program's own schema (the widgets' database).
     /// </summary>

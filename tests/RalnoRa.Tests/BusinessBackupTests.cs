@@ -8,7 +8,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Backup (J33): the database dump BackupUtilCLR writes before zipping, and the restore of its
+    /// Backup: the database dump BackupUtilCLR writes before zipping, and the restore of its
     /// archive, of the program's own schema made the current database by the widgets' fixture.
     /// </summary>
     [Collection("Widgets")]

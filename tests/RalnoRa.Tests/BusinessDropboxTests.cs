@@ -11,7 +11,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// The Dropbox backup (J33) of the database the start made, against the Dropbox API stand-in on port 47450. The
+    /// The Dropbox backup of the database the start made, against the Dropbox API stand-in on port 47450. The
     /// account's access token and the API's addresses are stored in the DropboxBackupConfig, as the sign-in leaves them.
     /// </summary>
     [Collection("IniFile")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// SAF-T (AO) export (J26): the licence is invalid here (country code 0, not 351), so the scheduled
+    /// SAF-T (AO) export: the licence is invalid here (country code 0, not 351), so the scheduled
     /// SendSaftTask takes its Angola path (SaftAOExportationManager) with no licence check passed. Sales are
     /// entered through SalesDocumentManager on the program's own schema.
     /// </summary>

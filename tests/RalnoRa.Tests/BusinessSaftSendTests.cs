@@ -8,7 +8,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Sending a SAF-T file to the tax authority (J26) through AutoSendSaft, which runs `java -jar sendSaft.jar`
+    /// Sending a SAF-T file to the tax authority through AutoSendSaft, which runs `java -jar sendSaft.jar`
     /// from the working folder: here the stand-in stubs/SaftSender, copied next to the tests, with the account
     /// the test sets (SENDSAFT_ACCOUNTS).
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// SAF-T (PT) export to a file (J26) through SaftExportationManager and SaftDocumentProvider on the
+    /// SAF-T (PT) export to a file through SaftExportationManager and SaftDocumentProvider on the
     /// program's own schema, with sales entered through SalesDocumentManager.
     /// </summary>
     [Collection("IniFile")]

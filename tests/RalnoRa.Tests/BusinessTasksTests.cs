@@ -14,7 +14,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Background tasks (J25) on the program's own schema, made the current database by the widgets' fixture.
+    /// Background tasks on the program's own schema, made the current database by the widgets' fixture.
     /// </summary>
     [Collection("Widgets")]
     public class BusinessTasksTests

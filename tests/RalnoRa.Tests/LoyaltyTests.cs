@@ -11,7 +11,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Loyalty points, campaigns and advanced discounts (J21): PointSystemManager giving a document its points
+    /// Loyalty points, campaigns and advanced discounts: PointSystemManager giving a document its points
     /// from the point rules in GlobalVars, MobileCampaignsManager finding the campaign of an item,
     /// AdvancedDiscountProvider on the program's own schema.
     /// </summary>

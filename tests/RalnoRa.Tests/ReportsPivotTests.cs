@@ -54,7 +54,7 @@ namespace RalnoRa.Tests
                 new object[] { row.ItemKeyId, row.ItemDescription, row.SalesmanId, row.SalesmanName, row.Year, row.Quarter, row.Month });
             Assert.Equal(new[] { 5m, 61.5m, 50m, 11.5m }, new[] { (decimal)row.Quantity, row.Total, row.TotalNetAmount, row.TotalTaxAmount });
 
-            // the pending list (J05, all entity types) shows the customer's two unpaid sales
+            // the pending list (all entity types) shows the customer's two unpaid sales
             var pending = new ListingPendingReport();
             pending.Refresh();
             Assert.Equal(new[] { 24.6m, 36.9m }, pending.Values.Cast<ListingPendingData>().Where(x => x.KeyId == "C1").Select(x => x.DueValue).OrderBy(x => x));

@@ -189,7 +189,7 @@ namespace RalnoRa.Tests
             var report = new DynamicReport(new DynamicReportProvider<DynamicReportData>().Get(data.Guid));
             report.Refresh();
             Assert.Equal("0", report.ValuesTable.Rows.Cast<System.Data.DataRow>().Single()["KeyId"]);
-            // the export of the user reports (J08) lists it
+            // the export of the user reports lists it
             Assert.Contains(ExportDelegates.GetDynamicReports(), r => r.Guid == data.Guid);
         }
 

@@ -8,7 +8,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// The SAFE signature account read from a signed-in citizen's attributes (J29) through the program's own
+    /// The SAFE signature account read from a signed-in citizen's attributes through the program's own
     /// Autenticacao.gov client, FAutenticacaoClient, against the stand-in stubs/AutenticacaoGov on the port the
     /// App.config names (the steps SafeConfigViewModel takes once the sign-in gave its access token).
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace RalnoRa.Tests
 {
     /// <summary>
-    /// Support bundle (J37): SupportUtilities zips the database dump, the settings and the error logs, uploads the zip
+    /// Support bundle: SupportUtilities zips the database dump, the settings and the error logs, uploads the zip
     /// to the support FTP server and mails the ticket, here to the stand-in on the ports App.config names, which knows
     /// the code's own users and passwords. The widgets' fixture gives the current database.
     /// </summary>
