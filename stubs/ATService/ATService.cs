@@ -1,4 +1,4 @@
-// Stand-in for the tax authority's SOAP web services that 002 calls: the series service (SeriesWSService, called by
+// Stand-in for the tax authority's SOAP web services that RalnoRa.NET calls: the series service (SeriesWSService, called by
 // Entities/SeriesCommunicationWebService.cs) and the transport documents service (sgdtws/documentosTransporte, called
 // by Entities/TransportationWebService.cs). It listens on 127.0.0.1 only, over plain HTTP: point the application
 // settings ATSeriesServiceUrl and ATTransportServiceUrl (and their *TestUrl pair) at

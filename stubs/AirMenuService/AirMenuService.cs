@@ -1,4 +1,4 @@
-// Stand-in for the AirMenu online ordering service (its address is not in the code) that 002's
+// Stand-in for the AirMenu online ordering service (its address is not in the code) that RalnoRa.NET's
 // Entities/AirMenu/AirMenuAPI.cs calls. It listens on 127.0.0.1 only and keeps the accounts of a file
 // ACCOUNTS, one a line: "user password enterpriseId tableCount [enterpriseId tableCount ...]".
 //   POST /login            {"username","password"}        -> {"sessionId"}; a wrong login gets {"sessionId":null}

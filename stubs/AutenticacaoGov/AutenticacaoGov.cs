@@ -1,5 +1,5 @@
 // Stand-in for the attribute manager of the Autenticacao.gov identity service (the code's
-// https://autenticacao.gov.pt/oauthresourceserver/api/AttributeManager) that 002's Service/FA/FAutenticacaoClient.cs
+// https://autenticacao.gov.pt/oauthresourceserver/api/AttributeManager) that RalnoRa.NET's Service/FA/FAutenticacaoClient.cs
 // asks for a signed-in citizen's attributes, among them the SAFE signature account created for a company.
 // It listens on 127.0.0.1 only; point the application setting AutenticacaoGovAttributeManagerUri at
 // http://127.0.0.1:<port>/oauthresourceserver/api/AttributeManager. The sign-in itself (the browser's OAuth step)

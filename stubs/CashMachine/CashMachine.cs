@@ -1,4 +1,4 @@
-// Stand-in for the cash machine's connector (the local program the machine ships with; 002's PosDevices/Cashlogy.cs
+// Stand-in for the cash machine's connector (the local program the machine ships with; RalnoRa.NET's PosDevices/Cashlogy.cs
 // launches it from CashlogyConfig.ConnectorPath and talks to it over TCP at CashlogyConfig.IP:Port). It listens on
 // 127.0.0.1 only and keeps the cash levels it was given: a count of pieces for each denomination in cents that the
 // machine recycles (gives as change). A denomination without a level goes to the stacker and is never given back.

@@ -1,4 +1,4 @@
-// Stand-in for a checkout scale of the DibaG kind on a serial port (002's PosDevices/CheckoutScales/DibaG.cs, scale
+// Stand-in for a checkout scale of the DibaG kind on a serial port (RalnoRa.NET's PosDevices/CheckoutScales/DibaG.cs, scale
 // type 5 of WeighingScaleManager): a pseudo-terminal whose other end, PortName, the driver opens as the terminal's
 // trade balance port. Each ENQ (0x05) it reads is answered with a 15-character frame: STX, 'S', three blanks, the
 // weight now on the scale in grams as 8 digits, ETX, CR. Weight is the load put on it (kilograms).

@@ -1,4 +1,4 @@
-// Stand-in for a Dallas key reader on a serial port (002's PosDevices/DallasKey.cs): a pseudo-terminal whose other
+// Stand-in for a Dallas key reader on a serial port (RalnoRa.NET's PosDevices/DallasKey.cs): a pseudo-terminal whose other
 // end, PortName, DallasKey opens. Present(serial) sends what the reader sends when a key touches it (the preamble,
 // the key's serial number, the postamble); Remove() sends the removal frame. Both wait until the port is opened and set
 // up (its line settings no longer canonical), so nothing sent is lost or translated before the program reads it.

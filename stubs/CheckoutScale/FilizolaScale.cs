@@ -1,4 +1,4 @@
-// Stand-in for a Filizola checkout scale (002's PosDevices/CheckoutScales/Filizola.cs, scale type 25) on the
+// Stand-in for a Filizola checkout scale (RalnoRa.NET's PosDevices/CheckoutScales/Filizola.cs, scale type 25) on the
 // pseudo-terminal of CheckoutScale: each ENQ is answered with STX, the gross weight (Weight, the load put on the scale)
 // and the tare, in grams as 7 digits each and separated by a blank, then ETX.
 namespace Stubs.CheckoutScale

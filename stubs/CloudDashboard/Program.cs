@@ -1,6 +1,6 @@
 // Stand-in for the cloud dashboard server (the real one is not available).
 //
-// It plays the server side of 002's CloudRequestManagerBase and CloudWebSocketRequestManager on
+// It plays the server side of RalnoRa.NET's CloudRequestManagerBase and CloudWebSocketRequestManager on
 // 127.0.0.1 only:
 //   POST /api/account/login      JSON {account, password}; answers a session cookie (or 401)
 //   GET  /api/sync/connect       WebSocket upgrade, for a holder of that cookie (409 while the

@@ -1,4 +1,4 @@
-// Stand-in for the Glovo business (B2B) API (https://api.glovoapp.com in the code) that 002's
+// Stand-in for the Glovo business (B2B) API (https://api.glovoapp.com in the code) that RalnoRa.NET's
 // Business/Glovo/GlovoComunication.cs calls to price, post, read, list and cancel courier orders for a store.
 // It listens on 127.0.0.1 only; point the application setting GlovoServiceUri at http://127.0.0.1:<port>.
 // Every call must carry the store's key and secret as HTTP Basic credentials (401 otherwise); refusals are

@@ -1,5 +1,5 @@
 // Stand-in for the Dropbox HTTP API v2 (https://api.dropboxapi.com/2/ and https://content.dropboxapi.com/2/ in the code)
-// that 002's Business/DropboxManager.cs calls at the addresses of DropboxBackupConfig (ApiUrl, ContentUrl): point both
+// that RalnoRa.NET's Business/DropboxManager.cs calls at the addresses of DropboxBackupConfig (ApiUrl, ContentUrl): point both
 // at http://127.0.0.1:<port>/2/. It listens on 127.0.0.1 only, keeps the account's files under the folder it is given
 // (a Dropbox path "/Backup/a.zip" is FOLDER/Backup/a.zip) and answers only "Authorization: Bearer <its access token>"
 // (else 401 invalid_access_token). Every call is a POST; errors are 409 {error_summary, error} as Dropbox sends them.

@@ -1,5 +1,5 @@
 // Stand-in for the FE-AP e-invoicing access point (https://svc.feap.gov.pt/Doc.WebApi.Services/api in the code, and
-// its testing twin https://ppr-svc.feap.gov.pt/...) that 002's Service/Jallanor/JallanorClient.cs calls to send a
+// its testing twin https://ppr-svc.feap.gov.pt/...) that RalnoRa.NET's Service/Jallanor/JallanorClient.cs calls to send a
 // UBL document and read how its processing ended. It listens on 127.0.0.1 only; point the application settings
 // JallanorServiceUri and JallanorTestingServiceUri at http://127.0.0.1:<port>/Doc.WebApi.Services/api.
 // Replies are JSON {CorrelationId, IsValid, Errors [{Code, Field, Values}], Data}.

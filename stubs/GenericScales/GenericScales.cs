@@ -1,11 +1,11 @@
 // Stand-in for the generic scales helper process (RalnoRa.GenericScales) that runs each generic scale's driver and
-// answers 002's Scales/XDGenericScalesPipe over the named pipe "XDGenericScalesService" (under Mono a Unix socket in
+// answers RalnoRa.NET's Scales/XDGenericScalesPipe over the named pipe "XDGenericScalesService" (under Mono a Unix socket in
 // the temp folder: nothing goes over the network). One connection carries one line each way:
 //   {ScaleExternalSettings as JSON}, ExecutionType 2 (ReadWeight)
 //        -> {"Success":true,"ResponseData":"<weight>"} for a scale it was given, else {"Success":false,"ErrorList":[...]}
 //   QUIT -> no reply; the process ends.
 // The scales and the weights on them are its state, given on the command line as SCALEGUID=WEIGHT.
-// Prints "listening" once the pipe is open. 002 looks for the helper by its process name, which Mono gives as the
+// Prints "listening" once the pipe is open. RalnoRa.NET looks for the helper by its process name, which Mono gives as the
 // name of the runtime's executable, so run it through a copy of the runtime named RalnoRa.GenericScales:
 //   cp "$(readlink -f "$(command -v mono)")" /tmp/RalnoRa.GenericScales
 //   /tmp/RalnoRa.GenericScales bin/Debug/net48/RalnoRa.GenericScales.exe 6f9619ff-8b86-d011-b42d-00cf4fc964ff=01.2340

@@ -1,5 +1,5 @@
 // Stand-in for an online shop's client plug-in: an IOnlineShopClient, which the program finds through MEF in its
-// plugins folder and 002's OnlineShopViewModel syncs from (the shops' own plug-ins are not in the code).
+// plugins folder and RalnoRa.NET's OnlineShopViewModel syncs from (the shops' own plug-ins are not in the code).
 // The shop is a folder (the application setting OnlineShopFolder, default "onlineshop"): each order is a file
 // <OrderId>.json holding an OnlineShopOrder. GetOrders gives the orders not yet acknowledged (by date: those
 // created in [start, end)); AcknowledgeOrder writes the document's Guid to <OrderId>.ack, so the order is not

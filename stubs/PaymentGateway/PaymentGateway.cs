@@ -1,5 +1,5 @@
 // Stand-in for the SIBS payment gateway (https://spg.example/api, test mode https://spg-test.example/api in the code)
-// that 002's Business/SIBS/SIBSPaymentAPI calls for SIBSPaymentManager, for MB WAY payments of a shop's account.
+// that RalnoRa.NET's Business/SIBS/SIBSPaymentAPI calls for SIBSPaymentManager, for MB WAY payments of a shop's account.
 // It listens on 127.0.0.1 only; point the application settings SIBSServiceUri / SIBSTestServiceUri at
 // http://127.0.0.1:<port>/api. Every call carries "Authorization: Bearer <token>" of an account the gateway knows
 // (401 otherwise) and, where it has a body, that account's UserId. Replies are {Success, Data, StatusCode}; refusals
@@ -13,7 +13,7 @@
 //                                          Currency}} -> {PaymentStatus "Success", ...}; at most what was paid and not refunded
 // The customer paying on the phone is the owner's call Pay(transactionId), or the line "pay TRANSACTIONID" on the console.
 // It stands in as well for the Guita wallet service (setting GuitaServiceUri, default https://guita.example/api) that
-// 002's Business/Guita/GuitaPaymentAPI calls for ApiManager, with the same accounts' tokens. Each POST /api/transactions
+// RalnoRa.NET's Business/Guita/GuitaPaymentAPI calls for ApiManager, with the same accounts' tokens. Each POST /api/transactions
 // {service "wallet", type, ...} makes a request and answers 201 {location: its id}; GET /api/requests/{id} gives it with
 // its status and status_reason (GT_2000 done, GT_4015 waiting, GT_4040 parent not found, GT_4007 parent already done,
 // GT_1000/GT_1001 bad mobile/amount, GT_2002 wrong code). An "authorization" {mobile, amount} waits until a

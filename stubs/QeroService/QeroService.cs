@@ -1,4 +1,4 @@
-// Stand-in for the Qero loyalty service (https://public-api-qero-saas.e-goi.com/v1/ in the code) that 002's
+// Stand-in for the Qero loyalty service (https://public-api-qero-saas.e-goi.com/v1/ in the code) that RalnoRa.NET's
 // Business/QeroCommunication.cs calls for a store's clients, who are addressed by mobile number ("tele-<mobile>").
 // It listens on 127.0.0.1 only; point the application setting QeroServiceUri at http://127.0.0.1:<port>/v1/.
 // Every call must carry the store's key in the APIKEY header (401 otherwise); refusals are JSON {status, detail}.

@@ -1,4 +1,4 @@
-// Stand-in for the tax authority's SAF-T sender, sendSaft.jar, that 002's Utils/AutoSendSaft.cs runs as
+// Stand-in for the tax authority's SAF-T sender, sendSaft.jar, that RalnoRa.NET's Utils/AutoSendSaft.cs runs as
 //   java -jar sendSaft.jar [-t] -n USER -p PASSWORD -a YEAR -m MONTH -op enviar -i SAFT.xml -o RESPONSE.xml
 // It calls no service: it plays the tax authority on this machine and writes the answer to RESPONSE.xml as
 // <response code="200"><name>value</name>...</response>, or <response code="-N"><errors><error>-N:text</error>...

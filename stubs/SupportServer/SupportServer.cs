@@ -1,4 +1,4 @@
-// Stand-in for the support servers that 002's Utils/SupportUtilities.cs sends a support bundle to: the FTP server
+// Stand-in for the support servers that RalnoRa.NET's Utils/SupportUtilities.cs sends a support bundle to: the FTP server
 // (files.example:21 in the code) that Upload stores the zip on, and the mail server (mail.example:25) that SendEmail
 // hands the ticket to. It listens on 127.0.0.1 only; point the application settings SupportFtpServer at
 // 127.0.0.1:<port> and SupportSmtpServer/SupportSmtpPort at 127.0.0.1 and <port + 2>. Both refuse a sign-in other than

@@ -1,4 +1,4 @@
-// Stand-in for the update server (https://updater.example/api in the code) that 002's XDUpdateManager and
+// Stand-in for the update server (https://updater.example/api in the code) that RalnoRa.NET's XDUpdateManager and
 // XDUpdaterTools and the updater's XDUpdaterLibrary call. It listens on 127.0.0.1 only and serves, from a folder
 // laid out as ROOT/<app or product id>/<version>/<files, in their folders under the base path>:
 //   GET /api/version/current/{app}                      the highest version, as a plain number (0 when none)

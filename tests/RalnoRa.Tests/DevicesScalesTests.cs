@@ -18,7 +18,7 @@ namespace RalnoRa.Tests
     /// Scale type 30 of WeighingScaleManager: the terminal's generic scales (GenericScalesOrderConfig in the Config table
     /// of the program's own schema step) read through the generic scales helper stand-in (stubs/GenericScales) over the
     /// pipe XDGenericScalesService. The helper runs as a copy of the Mono runtime named RalnoRa.GenericScales, the process
-    /// name 002 looks for, and every test starts only once it listens (the pipe's ConnectAsync would wait forever).
+    /// name RalnoRa.NET looks for, and every test starts only once it listens (the pipe's ConnectAsync would wait forever).
     /// </summary>
     [Collection("IniFile")]
     public class DevicesScalesTests : IDisposable

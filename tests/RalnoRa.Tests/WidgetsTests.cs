@@ -53,7 +53,7 @@ namespace RalnoRa.Tests
     }
 
     /// <summary>
-    /// The cloud widgets of 005 computing their values from documents entered in the database.
+    /// The cloud widgets of RalnoRa.GC computing their values from documents entered in the database.
     /// </summary>
     [Collection("Widgets")]
     public class WidgetsTests
