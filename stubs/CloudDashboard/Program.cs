@@ -314,9 +314,9 @@ namespace Stubs.CloudDashboard
             {
                 if (answer.MessageKind == CloudMessageKind.SendEntity)
                 {
-                    var kind = MessagePackSerializer.Deserialize<(CloudEntityKind, object)>(answer.Data, Options);
-                    if (kind.Item1 == CloudEntityKind.Widget)
-                        Console.WriteLine(JToken.Parse((string)kind.Item2).ToString());
+                    var entity = MessagePackSerializer.Deserialize<(CloudEntityKind, object)>(answer.Data, Options);
+                    if (entity.Item1 == CloudEntityKind.Widget)
+                        Console.WriteLine(JToken.Parse((string)entity.Item2).ToString());
                     else
                         Console.WriteLine(JToken.Parse(MessagePackSerializer.ConvertToJson(answer.Data, Options)).ToString());
                 }
