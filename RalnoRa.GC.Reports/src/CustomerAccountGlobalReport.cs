@@ -269,7 +269,7 @@ namespace RalnoRa.GC.Reports
 
 						if (GlobalVars.GlobalDictionaryEntities.ContainsKey(customerAccountGlobalData.CustomerKeyId))
 						{
-							customerAccountGlobalData.Entity = (Entity)GlobalVars.GlobalDictionaryEntities[customerAccountGlobalData.CustomerKeyId];
+							customerAccountGlobalData.Entity = GlobalVars.GlobalDictionaryEntities[customerAccountGlobalData.CustomerKeyId];
 							customerAccountGlobalData.CustomerTypesHolder = customerAccountGlobalData.Entity.TypeHolder;
 							customerAccountGlobalData.CustomerName = ((Account)customerAccountGlobalData.Entity).Name;
 						}
@@ -363,7 +363,7 @@ namespace RalnoRa.GC.Reports
 
 					if (GlobalVars.GlobalDictionaryEntities.ContainsKey(customerAccountGlobalData.CustomerKeyId))
 					{
-						customerAccountGlobalData.Entity = (Entity)GlobalVars.GlobalDictionaryEntities[customerAccountGlobalData.CustomerKeyId];
+						customerAccountGlobalData.Entity = GlobalVars.GlobalDictionaryEntities[customerAccountGlobalData.CustomerKeyId];
 						customerAccountGlobalData.CustomerTypesHolder = customerAccountGlobalData.Entity.TypeHolder;
 					}
 

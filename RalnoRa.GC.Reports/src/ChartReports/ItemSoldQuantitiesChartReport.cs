@@ -100,7 +100,7 @@ namespace RalnoRa.GC.Reports.ChartReports
         {
             get
             {
-                return ((Type)ValuesType).GetColumns();
+                return ValuesType.GetColumns();
             }
         }
 

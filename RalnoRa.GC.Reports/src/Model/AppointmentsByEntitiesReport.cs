@@ -328,17 +328,17 @@ FROM
 
 					if (!row.IsNull("StartTime"))
 					{
-						appointment.StartDate = (DateTime)row.Field<DateTime>("StartTime");
+						appointment.StartDate = row.Field<DateTime>("StartTime");
 					}
 
 					if (!row.IsNull("EndTime"))
 					{
-						appointment.EndDate = (DateTime)row.Field<DateTime>("EndTime");
+						appointment.EndDate = row.Field<DateTime>("EndTime");
 					}
 
 					if (!row.IsNull("EventType"))
 					{
-						appointment.EventType = (int)row.Field<int>("EventType");
+						appointment.EventType = row.Field<int>("EventType");
 					}
 
 					if (!row.IsNull("RecurrenceInfo"))

@@ -166,7 +166,7 @@ namespace RalnoRa.GC.Reports.Model
             _returnValues.Add(new KeyValuePair<int, string>(0, Language.Translate(Words.AllAccounts)));
             foreach (var item in GlobalVars.GlobalListBusinessAccount)
             {
-                _returnValues.Add(new KeyValuePair<int, string>((int)item.Id, item.Name));
+                _returnValues.Add(new KeyValuePair<int, string>(item.Id, item.Name));
             }
             return _returnValues;
         }

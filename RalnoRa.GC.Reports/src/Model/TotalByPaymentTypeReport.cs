@@ -543,7 +543,7 @@ namespace RalnoRa.GC.Reports.Model
                     // The flag may arrive as text, because the IFNULL fallback is '0', so it goes
                     // through GetBoolean rather than a direct cast.
                     if (!row.IsNull(2))
-                        data.SendToCheckingAccount = (bool)row[2].GetBoolean();
+                        data.SendToCheckingAccount = row[2].GetBoolean();
                     if (!row.IsNull(3))
                         data.Total = Convert.ToDecimal(row[3]);
                     if (!row.IsNull(4))

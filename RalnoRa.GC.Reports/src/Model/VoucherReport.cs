@@ -284,7 +284,7 @@ namespace RalnoRa.GC.Reports.Model
                     var salesDoc = dr.Get<SalesDocument>(voucher.DocGuid);
 
                     if (salesDoc == null)
-                        salesDoc = dr.Get<SalesDocument>((int)voucher.DocTypeId, voucher.DocSerieId, voucher.DocNumber);
+                        salesDoc = dr.Get<SalesDocument>(voucher.DocTypeId, voucher.DocSerieId, voucher.DocNumber);
 
                     if (salesDoc == null)
                         return;

@@ -467,7 +467,7 @@ namespace RalnoRa.GC.Reports.Reports
 				}
 
 				// Families not found in the global list keep ParentId 0 and so appear as roots.
-				ItemGroupBE itemGroup = (ItemGroupBE)GlobalVars.GlobalListItemGroups.FirstOrDefault(x => x.Id == data.ItemGroupId);
+				ItemGroupBE itemGroup = GlobalVars.GlobalListItemGroups.FirstOrDefault(x => x.Id == data.ItemGroupId);
 				if (itemGroup != null)
 				{
 					data.ItemGroupDescription = itemGroup.Description;
