@@ -154,8 +154,8 @@ namespace RalnoRa.GC.Reports
             if (fileName == null) return null;
             if (!fileName.Contains("_")) return null;
             if (!fileName.Contains("-")) return null;
-            string[] temp = fileName.Split(new char[]{'-', '_', '.'});
-            return new DocumentIdentifier($"{temp[0]} {temp[1]}/{temp[2]}");
+            string[] parts = fileName.Split(new char[]{'-', '_', '.'});
+            return new DocumentIdentifier($"{parts[0]} {parts[1]}/{parts[2]}");
         }
 
         private string ParsFileNameWithDate(string fileName)
@@ -163,13 +163,13 @@ namespace RalnoRa.GC.Reports
             if (fileName == null) return null;
             if (!fileName.Contains("_")) return null;
             if (!fileName.Contains("-")) return null;
-            string[] temp = fileName.Split(new char[] { '-', '_', '.' });
-            string numberString = $"{temp[0]} {temp[1]}/{temp[2]}";
+            string[] parts = fileName.Split(new char[] { '-', '_', '.' });
+            string numberString = $"{parts[0]} {parts[1]}/{parts[2]}";
             // Parts 3 to 5 are read as year, month and day and shown as "dd-mm-yyyy". The date is
             // added only when part 5 exists.
-            if (temp.Length > 5)
+            if (parts.Length > 5)
             {
-                numberString += $" {Language.Translate(45619/*Fecha*/)} {Convert.ToInt32(temp[5] ?? "").ToString("00")}-{Convert.ToInt32(temp[4]).ToString("00")}-{temp[3]}";
+                numberString += $" {Language.Translate(45619/*Fecha*/)} {Convert.ToInt32(parts[5] ?? "").ToString("00")}-{Convert.ToInt32(parts[4]).ToString("00")}-{parts[3]}";
             }
             return numberString;
         }

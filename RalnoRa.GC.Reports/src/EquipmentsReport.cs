@@ -92,7 +92,7 @@ namespace RalnoRa.GC.Reports
         /// This is the sentinel key for the "all" choice in the type, make and model lists. It is
         /// compared by value in GetQuery.
         /// </summary>
-        private string tmpId = Guid.Empty.ToString();
+        private string allChoiceId = Guid.Empty.ToString();
 
         public EquipmentsReport()
         {
@@ -134,7 +134,7 @@ namespace RalnoRa.GC.Reports
 
                 // The "all" entry must stay first, because the default Value below is taken from
                 // index 0.
-                List<KeyValuePair<string, string>> typeValueList = new List<KeyValuePair<string, string>>() { new KeyValuePair<string, string>(tmpId, "Todos") };
+                List<KeyValuePair<string, string>> typeValueList = new List<KeyValuePair<string, string>>() { new KeyValuePair<string, string>(allChoiceId, "Todos") };
                 typeValueList.AddRange(new SimpleObjectProvider<EquipmentType>().GetAll().Select(x => new KeyValuePair<string, string>(x.KeyId, x.Description)));
 
                 _equipmentType = new ReportParameterList<string>()
@@ -155,7 +155,7 @@ namespace RalnoRa.GC.Reports
 
                 ParameterGroups.Add(paramGroup2);
 
-                List<KeyValuePair<string, string>> equipmentBrandValueList = new List<KeyValuePair<string, string>>() { new KeyValuePair<string, string>(tmpId, "Todas") };
+                List<KeyValuePair<string, string>> equipmentBrandValueList = new List<KeyValuePair<string, string>>() { new KeyValuePair<string, string>(allChoiceId, "Todas") };
                 equipmentBrandValueList.AddRange(new SimpleObjectProvider<EquipmentBrand>().GetAll().Select(x => new KeyValuePair<string, string>(x.KeyId, x.Description)));
 
                 _make = new ReportParameterList<string>()
@@ -169,7 +169,7 @@ namespace RalnoRa.GC.Reports
                     Dynamic = false
                 };
 
-                List<KeyValuePair<string, string>> equipmentModelValueList = new List<KeyValuePair<string, string>>() { new KeyValuePair<string, string>(tmpId, "Todos") };
+                List<KeyValuePair<string, string>> equipmentModelValueList = new List<KeyValuePair<string, string>>() { new KeyValuePair<string, string>(allChoiceId, "Todos") };
                 equipmentModelValueList.AddRange(new SimpleObjectProvider<EquipmentModel>().GetAll().Select(x => new KeyValuePair<string, string>(x.KeyId, x.Description)));
                 _model = new ReportParameterList<string>()
                 {
@@ -309,17 +309,17 @@ namespace RalnoRa.GC.Reports
                      DataTableName = "EquipmentsReport"
             };
             rq = query;
-            // tmpId is the value of the "all" entry that opens each list. While it is selected, no
+            // allChoiceId is the value of the "all" entry that opens each list. While it is selected, no
             // filter is added for that dimension.
-            if (_equipmentType.Value != tmpId)
+            if (_equipmentType.Value != allChoiceId)
             {
                 rq.Sql += "AND (eqt.KeyId = " + _equipmentType.ParamHolder + ") ";
             }
-            if (_make.Value != tmpId)
+            if (_make.Value != allChoiceId)
             {
                 rq.Sql += "AND (eqb.KeyId = " + _make.ParamHolder + ") ";
             }
-            if (_model.Value != tmpId)
+            if (_model.Value != allChoiceId)
             {
                 rq.Sql += "AND (eqm.KeyId = " + _model.ParamHolder + ") ";
             }

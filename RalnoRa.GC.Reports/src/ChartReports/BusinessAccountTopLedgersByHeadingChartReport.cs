@@ -346,7 +346,7 @@ namespace RalnoRa.GC.Reports.ChartReports
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable data)
         {
-            List<TopLedgersByHeadingData> temp = new List<TopLedgersByHeadingData>();
+            List<TopLedgersByHeadingData> values = new List<TopLedgersByHeadingData>();
             _series = new List<ChartSeries>();
 
 
@@ -362,7 +362,7 @@ namespace RalnoRa.GC.Reports.ChartReports
                 for (int i = 0; i < data.Rows.Count; i++)
                 {
                     DataRow row = data.Rows[i];
-                    TopLedgersByHeadingData temp1 = new TopLedgersByHeadingData();
+                    TopLedgersByHeadingData headingData = new TopLedgersByHeadingData();
 
                     int HeadingId = 0;
                     if (!row.IsNull(0))
@@ -372,20 +372,20 @@ namespace RalnoRa.GC.Reports.ChartReports
 
                     // Rows whose heading is not in the global heading list are skipped, so fewer
                     // than topCount headings may be shown.
-                    AccountHeadingBE temp3 = RalnoRa.Utils.GlobalVars.GlobalListAccountHeading.Where(x => x.Id == HeadingId).FirstOrDefault();
-                    if (temp3 != null)
+                    AccountHeadingBE heading = RalnoRa.Utils.GlobalVars.GlobalListAccountHeading.Where(x => x.Id == HeadingId).FirstOrDefault();
+                    if (heading != null)
                     {
-                        if (temp3 != null)
+                        if (heading != null)
                         {
-                            temp1.KeyId = temp3.Name;
+                            headingData.KeyId = heading.Name;
 
                             if (!row.IsNull(1))
                             {
-                                temp1.Total = (decimal)row[1];
+                                headingData.Total = (decimal)row[1];
                             }
 
-                            series.Values.Add(temp1);
-                            temp.Add(temp1);
+                            series.Values.Add(headingData);
+                            values.Add(headingData);
 
                             // The cutoff compares the row index, not the number of headings added.
                             // A skipped row therefore still uses up one of the top slots.
@@ -403,18 +403,18 @@ namespace RalnoRa.GC.Reports.ChartReports
                 // topCount 3 and 5 rows, rows 3 and 4 form that slice.
                 if ( Convert.ToInt32(this._topCount.ParamValue) < data.Rows.Count)
                 {
-                    TopLedgersByHeadingData temp2 = new TopLedgersByHeadingData();
-                    temp2.KeyId = Language.Translate(37166);
+                    TopLedgersByHeadingData others = new TopLedgersByHeadingData();
+                    others.KeyId = Language.Translate(37166);
 
                     for (int i = Convert.ToInt32(this._topCount.ParamValue); i < data.Rows.Count; i++)
                     {
                         DataRow row = data.Rows[i];
                         // This cast has no null check, unlike the top rows, so it expects SUM to
                         // be non-null for every grouped heading.
-                        temp2.Total += (decimal)row[1];
+                        others.Total += (decimal)row[1];
                     }
 
-                    series.Values.Add(temp2);
+                    series.Values.Add(others);
                 }
 
                 _series.Add(series);
@@ -428,7 +428,7 @@ namespace RalnoRa.GC.Reports.ChartReports
                 throw (ex);
             }
 
-            return temp;
+            return values;
         }
 
         private void SetupParams()

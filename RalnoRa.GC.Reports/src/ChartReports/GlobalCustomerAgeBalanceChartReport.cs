@@ -262,7 +262,7 @@ namespace RalnoRa.GC.Reports.ChartReports
         public override IList GetValuesFromDataTable(DataTable data)
         {
 
-            List<GlobalCustomerAgeBalanceData> temp = new List<GlobalCustomerAgeBalanceData>();
+            List<GlobalCustomerAgeBalanceData> values = new List<GlobalCustomerAgeBalanceData>();
             _series = new List<ChartSeries>();
 
             try
@@ -277,50 +277,50 @@ namespace RalnoRa.GC.Reports.ChartReports
                 // Expects the aggregate query to return exactly one row. An empty table throws
                 // here.
                 DataRow row = data.Rows[0];
-                GlobalCustomerAgeBalanceData temp1;
+                GlobalCustomerAgeBalanceData ageBalance;
                 if (!row.IsNull(0))
                 {
-                    temp1 = new GlobalCustomerAgeBalanceData();
-                    temp1.Description = Language.Translate(35176);
-                    temp1.Value = (decimal)row[0];
-                    series.Values.Add(temp1);
-                    temp.Add(temp1);
+                    ageBalance = new GlobalCustomerAgeBalanceData();
+                    ageBalance.Description = Language.Translate(35176);
+                    ageBalance.Value = (decimal)row[0];
+                    series.Values.Add(ageBalance);
+                    values.Add(ageBalance);
                 }
 
                 if (!row.IsNull(1))
                 {
-                    temp1 = new GlobalCustomerAgeBalanceData();
-                    temp1.Description = Language.Translate(35178);
-                    temp1.Value = (decimal)row[1];
-                    series.Values.Add(temp1);
-                    temp.Add(temp1);
+                    ageBalance = new GlobalCustomerAgeBalanceData();
+                    ageBalance.Description = Language.Translate(35178);
+                    ageBalance.Value = (decimal)row[1];
+                    series.Values.Add(ageBalance);
+                    values.Add(ageBalance);
                 }
 
                 if (!row.IsNull(2))
                 {
-                    temp1 = new GlobalCustomerAgeBalanceData();
-                    temp1.Description = Language.Translate(35179);
-                    temp1.Value = (decimal)row[2];
-                    series.Values.Add(temp1);
-                    temp.Add(temp1);
+                    ageBalance = new GlobalCustomerAgeBalanceData();
+                    ageBalance.Description = Language.Translate(35179);
+                    ageBalance.Value = (decimal)row[2];
+                    series.Values.Add(ageBalance);
+                    values.Add(ageBalance);
                 }
 
                 if (!row.IsNull(3))
                 {
-                    temp1 = new GlobalCustomerAgeBalanceData();
-                    temp1.Description = Language.Translate(35180);
-                    temp1.Value = (decimal)row[3];
-                    series.Values.Add(temp1);
-                    temp.Add(temp1);
+                    ageBalance = new GlobalCustomerAgeBalanceData();
+                    ageBalance.Description = Language.Translate(35180);
+                    ageBalance.Value = (decimal)row[3];
+                    series.Values.Add(ageBalance);
+                    values.Add(ageBalance);
                 }
 
                 if (!row.IsNull(4))
                 {
-                    temp1 = new GlobalCustomerAgeBalanceData();
-                    temp1.Description = Language.Translate(35181);
-                    temp1.Value = (decimal)row[4];
-                    series.Values.Add(temp1);
-                    temp.Add(temp1);
+                    ageBalance = new GlobalCustomerAgeBalanceData();
+                    ageBalance.Description = Language.Translate(35181);
+                    ageBalance.Value = (decimal)row[4];
+                    series.Values.Add(ageBalance);
+                    values.Add(ageBalance);
                 }
 
                 _series.Add(series);
@@ -332,7 +332,7 @@ namespace RalnoRa.GC.Reports.ChartReports
                 throw (ex);
             }
             
-            return temp;
+            return values;
         }
 
         public override string ReportGuid

@@ -356,8 +356,8 @@ namespace RalnoRa.GC.Reports.Model
                     // batch attributesHolder
                     if (!row.IsNull("AttributeCode"))
                     {
-                        String aux2 = row.Field<String>("AttributeCode");
-                        if (!String.IsNullOrEmpty(aux2))
+                        String attributeCode = row.Field<String>("AttributeCode");
+                        if (!String.IsNullOrEmpty(attributeCode))
                         {
                             // Parses the attribute key into attribute and value id pairs. A pair
                             // whose attribute or value is not in GlobalDicItemAttribute is skipped
