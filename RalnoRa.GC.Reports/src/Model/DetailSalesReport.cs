@@ -633,9 +633,7 @@ namespace RalnoRa.GC.Reports.Model
                         // the report filters and sorts by CloseDate.
                         if (!row.IsNull("CreationDate"))
                         {
-                            var myDateTime = Convert.ToDateTime(row["CreationDate"]);
-                            var sqlFormattedDate = myDateTime.TimeOfDay;
-                            detail.Time = sqlFormattedDate;
+                            detail.Time = Convert.ToDateTime(row["CreationDate"]).TimeOfDay;
                         }
                         if (!row.IsNull("PaymentTypeId")) detail.PaymentTypeId = Convert.ToInt32(row["PaymentTypeId"]);
                         if (!row.IsNull("PaymentTypeDescription")) detail.PaymentTypeDescription = row["PaymentTypeDescription"].ToString();

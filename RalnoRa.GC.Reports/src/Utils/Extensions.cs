@@ -83,8 +83,7 @@ namespace RalnoRa.GC.Reports.Utils
         {
             // Returns each property at most once, however many matching attributes it has.
             // Inherited attributes count.
-            List<PropertyInfo> res = (report.ValuesType.GetProperties()).Where(p => p.GetCustomAttributes(typeof(EntityType), true).Where(ca => (((EntityType)ca).Type.Equals(t))).Any()).ToList();
-            return res;
+            return (report.ValuesType.GetProperties()).Where(p => p.GetCustomAttributes(typeof(EntityType), true).Where(ca => (((EntityType)ca).Type.Equals(t))).Any()).ToList();
         }
 
 
