@@ -253,7 +253,7 @@ namespace RalnoRa.GC.Reports.Model
                 Caption = Language.Translate(32994),
                 ParamHolder = "@terminalsFilterType",
                 CaptionWidth = 75,
-                Value = 3,
+                Value = terminalFilterType_AllTerminals,
                 Dynamic = false,
                 ValueList = new List<KeyValuePair<int, string>>()
                 {
@@ -360,17 +360,17 @@ namespace RalnoRa.GC.Reports.Model
             {
                 case terminalFilterType_General:
                     _terminal.IsVisible = false;
-                    _terminalFilterSelected = 1;
+                    _terminalFilterSelected = terminalFilterType_General;
                     break;
 
                 case terminalFilterType_ByTerminal:
                     _terminal.IsVisible = true;
-                    _terminalFilterSelected = 2;
+                    _terminalFilterSelected = terminalFilterType_ByTerminal;
                     break;
 
                 case terminalFilterType_AllTerminals:
                     _terminal.IsVisible = false;
-                    _terminalFilterSelected = 3;
+                    _terminalFilterSelected = terminalFilterType_AllTerminals;
                     break;
             }
         }

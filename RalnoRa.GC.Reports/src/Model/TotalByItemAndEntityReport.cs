@@ -188,13 +188,13 @@ namespace RalnoRa.GC.Reports.Model
                 Caption = Language.Translate( 32994 ),
                 ParamHolder = "@terminalsFilterType",
                 CaptionWidth = 75,
-                Value = 1,
+                Value = terminalFilterType_General,
                 Dynamic = false,
                 ValueList = new List<KeyValuePair<int, string>>
                 {
-                    new KeyValuePair<int, string>( 1, Language.Translate( 32995 ) ),//geral
-                    new KeyValuePair<int, string>( 2, Language.Translate( 32996 ) ),//por Dispositivo
-                    new KeyValuePair<int, string>( 3, Language.Translate( 32997 ) ),//todos Dispositivos
+                    new KeyValuePair<int, string>( terminalFilterType_General, Language.Translate( 32995 ) ),//geral
+                    new KeyValuePair<int, string>( terminalFilterType_ByTerminal, Language.Translate( 32996 ) ),//por Dispositivo
+                    new KeyValuePair<int, string>( terminalFilterType_AllTerminals, Language.Translate( 32997 ) ),//todos Dispositivos
                 },
                 ValueWidth = 130,
                 ValueHeight = 53,
@@ -293,19 +293,19 @@ namespace RalnoRa.GC.Reports.Model
         {
             switch( _terminalFilterType.Value )
             {
-                case 1:
+                case terminalFilterType_General:
                     _terminal.IsVisible = false;
                     // GetQuery reads this field, not the list value, so any other value leaves the
                     // previous choice in force.
-                    terminalFilterSelected = 1;
+                    terminalFilterSelected = terminalFilterType_General;
                     break;
-                case 2:
+                case terminalFilterType_ByTerminal:
                     _terminal.IsVisible = true;
-                    terminalFilterSelected = 2;
+                    terminalFilterSelected = terminalFilterType_ByTerminal;
                     break;
-                case 3:
+                case terminalFilterType_AllTerminals:
                     _terminal.IsVisible = false;
-                    terminalFilterSelected = 3;
+                    terminalFilterSelected = terminalFilterType_AllTerminals;
                     break;
                 default:
                     break;
@@ -469,9 +469,9 @@ namespace RalnoRa.GC.Reports.Model
 
             // Terminal mode 2 filters on the chosen terminal, mode 3 adds the terminal to the
             // grouping, and mode 1 reports every row as terminal 0.
-            string terminalMainQuery = terminalFilterSelected == 2 ? " AND db.TERMINAL = " + _terminal.ParamHolder : string.Empty;
-            string terminalInnerGroup = terminalFilterSelected == 3 ? ", db.terminal " : string.Empty;
-            string terminalIdn = terminalFilterSelected == 1 ? " 0 AS Terminal " : " db.Terminal ";
+            string terminalMainQuery = terminalFilterSelected == terminalFilterType_ByTerminal ? " AND db.TERMINAL = " + _terminal.ParamHolder : string.Empty;
+            string terminalInnerGroup = terminalFilterSelected == terminalFilterType_AllTerminals ? ", db.terminal " : string.Empty;
+            string terminalIdn = terminalFilterSelected == terminalFilterType_General ? " 0 AS Terminal " : " db.Terminal ";
 
             var query = new ReportQuery();
             // Column order is fixed: GetValuesFromDataTable reads by index, 0 item through 14

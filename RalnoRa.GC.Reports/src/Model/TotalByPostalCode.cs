@@ -155,11 +155,11 @@ namespace RalnoRa.GC.Reports.Model
 
             // Mode 2 filters by one terminal, mode 3 adds the terminal to the grouping, and mode 1
             // reports every row with terminal 0.
-            String terminalConditionAux = terminalFilterSelected == 2 ? " AND db.TERMINAL = " + _terminal.ParamHolder : "";
+            String terminalConditionAux = terminalFilterSelected == terminalFilterType_ByTerminal ? " AND db.TERMINAL = " + _terminal.ParamHolder : "";
             // In mode 3, ", db.terminal" is appended straight after the GROUP BY placeholder, so
             // that placeholder must always expand to a GROUP BY clause.
-            String terminalColumnGroup = terminalFilterSelected == 3 ? " , db.terminal " : " ";
-            String terminalColumn = terminalFilterSelected == 1 ? " 0 AS Terminal, " : " db.Terminal, ";
+            String terminalColumnGroup = terminalFilterSelected == terminalFilterType_AllTerminals ? " , db.terminal " : " ";
+            String terminalColumn = terminalFilterSelected == terminalFilterType_General ? " 0 AS Terminal, " : " db.Terminal, ";
 
             // Column order is part of the contract: GetValuesFromDataTable reads columns 0 to 9 by
             // position. Quantity and cost only count lines with ItemType 15 or an all-zero
@@ -487,13 +487,13 @@ namespace RalnoRa.GC.Reports.Model
 				Caption = Language.Translate(32994),
 				ParamHolder = "@terminalsFilterType",
 				CaptionWidth = 75.0,
-				Value = 1,
+				Value = terminalFilterType_General,
 				Dynamic = false,
 				ValueList = new List<KeyValuePair<int, string>>()
 					{
-					new KeyValuePair<int, string>(1, Language.Translate(32995)),
-					new KeyValuePair<int, string>(2, Language.Translate(32996)),
-					new KeyValuePair<int, string>(3, Language.Translate(32997))
+					new KeyValuePair<int, string>(terminalFilterType_General, Language.Translate(32995)),
+					new KeyValuePair<int, string>(terminalFilterType_ByTerminal, Language.Translate(32996)),
+					new KeyValuePair<int, string>(terminalFilterType_AllTerminals, Language.Translate(32997))
 				},
 				ValueWidth = 130.0,
 				ValueHeight = 53.0,
@@ -571,22 +571,22 @@ namespace RalnoRa.GC.Reports.Model
 		{
 			switch (_terminalFilterType.Value)
 			{
-				case 1:
+				case terminalFilterType_General:
 				{
 					_terminal.IsVisible = false;
-						terminalFilterSelected = 1;
+						terminalFilterSelected = terminalFilterType_General;
 					break;
 				}
-				case 2:
+				case terminalFilterType_ByTerminal:
 				{
 					_terminal.IsVisible = true;
-						terminalFilterSelected = 2;
+						terminalFilterSelected = terminalFilterType_ByTerminal;
 						break;
 				}
-					case 3:
+					case terminalFilterType_AllTerminals:
 					{
 						_terminal.IsVisible = false;
-						terminalFilterSelected = 3;
+						terminalFilterSelected = terminalFilterType_AllTerminals;
 						break;
 					}
 				}

@@ -205,13 +205,13 @@ namespace RalnoRa.GC.Reports.Model
                 Caption = Language.Translate(32994),/*Terminais*/
                 ParamHolder = "@terminalsFilterType",
                 CaptionWidth = 75,
-                Value = 1,
+                Value = terminalFilterType_General,
                 Dynamic = false,
                 ValueList = new List<KeyValuePair<int, string>>
                 {
-                    new KeyValuePair<int, string>(1, Language.Translate(32995)), /*Geral*/
-                    new KeyValuePair<int, string>(2, Language.Translate(32996)), /*Por Terminal*/
-                    new KeyValuePair<int, string>(3, Language.Translate(32997)) /*Todos os Terminais*/
+                    new KeyValuePair<int, string>(terminalFilterType_General, Language.Translate(32995)), /*Geral*/
+                    new KeyValuePair<int, string>(terminalFilterType_ByTerminal, Language.Translate(32996)), /*Por Terminal*/
+                    new KeyValuePair<int, string>(terminalFilterType_AllTerminals, Language.Translate(32997)) /*Todos os Terminais*/
                 },
                 ValueWidth = 130,
                 ValueHeight = 53,
@@ -273,17 +273,17 @@ namespace RalnoRa.GC.Reports.Model
             {
                 case terminalFilterType_General:
                     this._terminal.IsVisible = false;
-                    terminalFilterSelected = 1;
+                    terminalFilterSelected = terminalFilterType_General;
                     break;
 
                 case terminalFilterType_ByTerminal:
                     this._terminal.IsVisible = true;
-                    terminalFilterSelected = 2;
+                    terminalFilterSelected = terminalFilterType_ByTerminal;
                     break;
 
                 case terminalFilterType_AllTerminals:
                     this._terminal.IsVisible = false;
-                    terminalFilterSelected = 3;
+                    terminalFilterSelected = terminalFilterType_AllTerminals;
                     break;
             }
         }

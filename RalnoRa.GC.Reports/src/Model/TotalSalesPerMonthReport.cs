@@ -261,15 +261,15 @@ namespace RalnoRa.GC.Reports.Model
             {
                 case terminalFilterType_ByTerminal:
                     _terminal.IsVisible = true;
-                    terminalFilterSelected = 2;
+                    terminalFilterSelected = terminalFilterType_ByTerminal;
                     break;
                 case terminalFilterType_AllTerminals:
                     _terminal.IsVisible = false;
-                    terminalFilterSelected = 3;
+                    terminalFilterSelected = terminalFilterType_AllTerminals;
                     break;
                 case terminalFilterType_General:
                     _terminal.IsVisible = false;
-                    terminalFilterSelected = 1;
+                    terminalFilterSelected = terminalFilterType_General;
                     break;
             }
         }

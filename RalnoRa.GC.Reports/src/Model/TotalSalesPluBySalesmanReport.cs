@@ -228,7 +228,7 @@ namespace RalnoRa.GC.Reports.Model
                 Caption = Language.Translate(32994),
                 ParamHolder = "@terminalsFilterType",
                 CaptionWidth = 75,
-                Value = 1,
+                Value = terminalFilterType_General,
                 Dynamic = false,
                 ValueList = new List<KeyValuePair<int, string>>()
                 {

@@ -145,9 +145,9 @@ namespace RalnoRa.GC.Reports.Reports
         Dynamic = false,
         ValueList = new List<KeyValuePair<int, string>>()
         {
-          new KeyValuePair<int, string>(1, Language.Translate(32995)),
-          new KeyValuePair<int, string>(2, Language.Translate(32996)),
-          new KeyValuePair<int, string>(3, Language.Translate(32997))
+          new KeyValuePair<int, string>(terminalFilterType_General, Language.Translate(32995)),
+          new KeyValuePair<int, string>(terminalFilterType_ByTerminal, Language.Translate(32996)),
+          new KeyValuePair<int, string>(terminalFilterType_AllTerminals, Language.Translate(32997))
         },
         ValueWidth = 130,
         ValueHeight = 53,

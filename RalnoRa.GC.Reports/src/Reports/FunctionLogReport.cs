@@ -164,14 +164,14 @@ namespace RalnoRa.GC.Reports.Reports
                 Caption = Language.Translate(32994),
                 ParamHolder = "@terminalsFilterType",
                 CaptionWidth = 75,
-                Value = 1,
+                Value = terminalFilterType_General,
                 Dynamic = false,
                 ValueList =
                     new List<KeyValuePair<int, string>>
                     {
-                        new KeyValuePair<int, string>(1, Language.Translate(32995)),
-                        new KeyValuePair<int, string>(2, Language.Translate(32996)),
-                        new KeyValuePair<int, string>(3, Language.Translate(32997))
+                        new KeyValuePair<int, string>(terminalFilterType_General, Language.Translate(32995)),
+                        new KeyValuePair<int, string>(terminalFilterType_ByTerminal, Language.Translate(32996)),
+                        new KeyValuePair<int, string>(terminalFilterType_AllTerminals, Language.Translate(32997))
                     },
                 ValueWidth = 130.0,
                 ValueHeight = 53.0,
@@ -215,17 +215,17 @@ namespace RalnoRa.GC.Reports.Reports
             {
                 case terminalFilterType_General:
                     _terminal.IsVisible = false;
-                    terminalFilterSelected = 1;
+                    terminalFilterSelected = terminalFilterType_General;
                     break;
 
                 case terminalFilterType_ByTerminal:
                     _terminal.IsVisible = true;
-                    terminalFilterSelected = 2;
+                    terminalFilterSelected = terminalFilterType_ByTerminal;
                     break;
 
                 case terminalFilterType_AllTerminals:
                     _terminal.IsVisible = false;
-                    terminalFilterSelected = 3;
+                    terminalFilterSelected = terminalFilterType_AllTerminals;
                     break;
          
                 default:

@@ -209,7 +209,7 @@ namespace RalnoRa.GC.Reports.Reports
                 Caption = Language.Translate(32994),  //"Terminals",
                 ParamHolder = "@terminalsFilterType",
                 CaptionWidth = 75,
-                Value = 1,
+                Value = terminalFilterType_General,
                 Dynamic = false,
                 ValueList = new List<KeyValuePair<int, string>>
                 {
