@@ -492,7 +492,6 @@ namespace RalnoRa.GC.Reports.Reports
                 DataTableName = "SummaryMapReport",
             };
 
-            // regra pedida na task 31512
             string quarters = string.Empty;
             // Quarter columns are built only outside Portugal; the constructor with an entity type
             // removes the matching grid columns under the same country test, so the two checks
