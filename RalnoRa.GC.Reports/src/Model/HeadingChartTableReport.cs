@@ -291,7 +291,7 @@ namespace RalnoRa.GC.Reports.Model
         {                    
             // A value of 0 means "All accounts" and adds no filter. Any other value is
             // concatenated into the SQL as text.
-            string _businessAccount1 = this._businessAccount.Value == 0 ? " " : " AND BusinessAccountId = " + this._businessAccount.ParamValue + "";
+            string businessAccountFilter = this._businessAccount.Value == 0 ? " " : " AND BusinessAccountId = " + this._businessAccount.ParamValue + "";
 
                 var _query = new ReportQuery()
                 {
@@ -309,7 +309,7 @@ namespace RalnoRa.GC.Reports.Model
                         Month(CreationDate)",
                 WhereClause =
                     " where(" +
-                    " ( AccountHeadingId = " + this._accountHeading.ParamValue + " )" + _businessAccount1 +
+                    " ( AccountHeadingId = " + this._accountHeading.ParamValue + " )" + businessAccountFilter +
                     " )",
                 DataTableName = "businessAccountLedger"
             };
