@@ -8,7 +8,7 @@ using RalnoRa.Entities;
 namespace RalnoRa.Utils
 {
     /// <summary>
-    /// Session properties over the fields declared in GlobalVars.4, the requests the screens
+    /// Session properties over the fields declared in GlobalVars.Fields, the requests the screens
     /// answer (printing, exporting, dialogs), and the loading of the configuration caches.
     /// </summary>
     public static partial class GlobalVars
