@@ -418,7 +418,7 @@ namespace RalnoRa.Data
         /// </summary>
         public List<StockOperation> GetItemsWithPosteriorTransactions(Guid documentGuid)
         {
-            List<StockOperation> lac = new List<StockOperation>();
+            List<StockOperation> operations = new List<StockOperation>();
             string query = @"SELECT DISTINCT
                             iso.ItemKeyId, iso.WarehouseId, iso.taxPointDate, items.attributeCode
                         FROM
@@ -443,15 +443,15 @@ namespace RalnoRa.Data
                              AND iso.documentGuid <> @p_documentGuid;";
             // The Guid is passed as text, so it must match the stored text form of DocumentGuid.
             DbParameter[] myArgs = { _currentDb.CreateParameter("@p_documentGuid", documentGuid.ToString()) };
-            using (DataTable dtdo = _currentDb.GetDataTable(query, myArgs))
+            using (DataTable dt = _currentDb.GetDataTable(query, myArgs))
             {
-                for (int i = 0; i < dtdo.Rows.Count; i++)
+                for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    StockOperation so = new StockOperation { ItemKeyId = dtdo.Rows[i][0].ToString(), WarehouseId = dtdo.Rows[i].Field<int>(1), OperationDate = dtdo.Rows[i].Field<DateTime>(2), AttributeCode = dtdo.Rows[i][3].ToString() };
-                    lac.Add(so);
+                    StockOperation so = new StockOperation { ItemKeyId = dt.Rows[i][0].ToString(), WarehouseId = dt.Rows[i].Field<int>(1), OperationDate = dt.Rows[i].Field<DateTime>(2), AttributeCode = dt.Rows[i][3].ToString() };
+                    operations.Add(so);
                 }
             }
-            return lac;
+            return operations;
         }
 
         /// <summary>

@@ -354,13 +354,13 @@ namespace RalnoRa.Data.Document {
                             if (!currentSqlReader.IsDBNull(NetPriceOrdinal))
                                 dbbelast.NetPrice = currentSqlReader.GetDecimal(NetPriceOrdinal);
 
-                            int WarEh = currentSqlReader.GetOrdinal("OriginWarehouse");
-                            if (!currentSqlReader.IsDBNull(WarEh))
-                                dbbelast.OriginWarehouse = currentSqlReader.GetInt32(WarEh);
+                            int sOriginWarehouseColumn = currentSqlReader.GetOrdinal("OriginWarehouse");
+                            if (!currentSqlReader.IsDBNull(sOriginWarehouseColumn))
+                                dbbelast.OriginWarehouse = currentSqlReader.GetInt32(sOriginWarehouseColumn);
 
-                            int WarSc = currentSqlReader.GetOrdinal("DestinationWarehouse");
-                            if (!currentSqlReader.IsDBNull(WarSc))
-                                dbbelast.DestinationWarehouse = currentSqlReader.GetInt32(WarSc);
+                            int sDestinationWarehouseColumn = currentSqlReader.GetOrdinal("DestinationWarehouse");
+                            if (!currentSqlReader.IsDBNull(sDestinationWarehouseColumn))
+                                dbbelast.DestinationWarehouse = currentSqlReader.GetInt32(sDestinationWarehouseColumn);
 
                             int TotalNetAmountOrdinal = currentSqlReader.GetOrdinal("TotalNetAmount");
                             if (!currentSqlReader.IsDBNull(TotalNetAmountOrdinal))

@@ -557,7 +557,7 @@ namespace RalnoRa.Data.Document
                             if (!reader1.IsDBNull(ProductDescription)) be.ProductDescription = reader1["ProductDescription"].ToString();
 
                             var OriginDocReference = reader1.GetOrdinal("OriginDocReference");
-                            var OriginonDocReference = reader1.GetOrdinal("OriginXDReference");
+                            var OriginXDReference = reader1.GetOrdinal("OriginXDReference");
                             var OrderDate = reader1.GetOrdinal("OrderDate");
 
                             // The origin header path wins when it has any text once commas are
@@ -597,12 +597,12 @@ namespace RalnoRa.Data.Document
                                     be.OrderReferences.Add(or);
                                 }
                             }
-                            else if (!reader1.IsDBNull(OriginonDocReference) && !reader1.IsDBNull(OrderDate))
+                            else if (!reader1.IsDBNull(OriginXDReference) && !reader1.IsDBNull(OrderDate))
                             {
                                 // The composed reference has the form "KeyId Serie/Number". It is
                                 // split on commas, so a key containing a comma would be cut into
                                 // two entries.
-                                var originators = reader1.GetString(OriginonDocReference).Split(',');
+                                var originators = reader1.GetString(OriginXDReference).Split(',');
                                 var orderdatestring = reader1.GetString(OrderDate).Split(',');
                                 for (int i = 0; i < originators.Length; i++)
                                 {

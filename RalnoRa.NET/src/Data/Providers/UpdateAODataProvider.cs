@@ -28,33 +28,33 @@ namespace RalnoRa.Data.Providers
 
         private int GetNextFreeTaxCodeId(string description)
         {
-            int orgentry = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(ifnull(id, 0)),0) from xconfigtaxescodes where description like @p_description;",
+            int taxCodeId = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(ifnull(id, 0)),0) from xconfigtaxescodes where description like @p_description;",
                 _currentDb.CreateParameter("@p_description", description)));
 
-            if (orgentry == 0)
+            if (taxCodeId == 0)
             {
                 return Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(id), 0) + 1 from xconfigtaxescodes;"));
             }
-            return orgentry;
+            return taxCodeId;
         }
 
         private int GetOrCreateTaxCodeId(string description)
         {
-            int orgentry = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(ifnull(id, 0)),0) from xconfigtaxescodes where description like @p_description;",
+            int taxCodeId = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(ifnull(id, 0)),0) from xconfigtaxescodes where description like @p_description;",
                 _currentDb.CreateParameter("@p_description", description)));
 
-            if (orgentry == 0)
+            if (taxCodeId == 0)
             {
                 string query = @"INSERT INTO xconfigtaxescodes(id, description) values(@p_taxCodeId1, @p_taxCodeDescription);";
 
-                orgentry = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(id), 0) + 1 from xconfigtaxescodes;"));
+                taxCodeId = Convert.ToInt32(_currentDb.ExecuteScalarCommand("select ifnull(max(id), 0) + 1 from xconfigtaxescodes;"));
 
                 _currentDb.ExecuteCommand(query
-                    , _currentDb.CreateParameter("@p_taxCodeId1", orgentry)
+                    , _currentDb.CreateParameter("@p_taxCodeId1", taxCodeId)
                     , _currentDb.CreateParameter("@p_taxCodeDescription", description));
             }
 
-            return orgentry;
+            return taxCodeId;
         }
 
         private int GetNextFreeTaxRegion()
@@ -158,11 +158,11 @@ namespace RalnoRa.Data.Providers
                 _currentDb.ExecuteCommand(query, parameter);
 
                 //taxes and regions ids
-                int nserencia = GetNextFreeTaxCodeId("Normal");
-                int nisento = GetNextFreeTaxCodeId("Isento");
-                if (nisento == nserencia)
+                int normalTaxCodeId = GetNextFreeTaxCodeId("Normal");
+                int exemptTaxCodeId = GetNextFreeTaxCodeId("Isento");
+                if (exemptTaxCodeId == normalTaxCodeId)
                 {
-                    nisento++;
+                    exemptTaxCodeId++;
                 }
 
                 // Three consecutive ids are reserved from here: nregion for NS, nregion+1 for RT
@@ -216,7 +216,7 @@ namespace RalnoRa.Data.Providers
                 // code. GetNextFreeTaxId is evaluated per call, so each call sees the row the
                 // previous call inserted and gets a new tax id.
                 _currentDb.ExecuteCommand(query,
-                    _currentDb.CreateParameter("@p_taxCodeId1", nisento),
+                    _currentDb.CreateParameter("@p_taxCodeId1", exemptTaxCodeId),
                     _currentDb.CreateParameter("@p_taxCodeDescription", "Isento"),
                     _currentDb.CreateParameter("@p_taxId1", GetNextFreeTaxId()),
                     _currentDb.CreateParameter("@p_taxDescription", "Não Sujeito"),
@@ -228,7 +228,7 @@ namespace RalnoRa.Data.Providers
                     _currentDb.CreateParameter("@p_regionId", nregion));
 
                 _currentDb.ExecuteCommand(query,
-                    _currentDb.CreateParameter("@p_taxCodeId1", nserencia),
+                    _currentDb.CreateParameter("@p_taxCodeId1", normalTaxCodeId),
                     _currentDb.CreateParameter("@p_taxCodeDescription", "Normal"),
                     _currentDb.CreateParameter("@p_taxId1", GetNextFreeTaxId()),
                     _currentDb.CreateParameter("@p_taxDescription", "Não Sujeito"),
@@ -240,7 +240,7 @@ namespace RalnoRa.Data.Providers
                     _currentDb.CreateParameter("@p_regionId", nregion));
 
                 _currentDb.ExecuteCommand(query, 
-                    _currentDb.CreateParameter("@p_taxCodeId1", nisento),
+                    _currentDb.CreateParameter("@p_taxCodeId1", exemptTaxCodeId),
                     _currentDb.CreateParameter("@p_taxCodeDescription", "Isento"),
                     _currentDb.CreateParameter("@p_taxId1", GetNextFreeTaxId()),
                     _currentDb.CreateParameter("@p_taxDescription", "Transitório"),
@@ -252,7 +252,7 @@ namespace RalnoRa.Data.Providers
                     _currentDb.CreateParameter("@p_regionId", nregion + 1));
 
                 _currentDb.ExecuteCommand(query,
-                    _currentDb.CreateParameter("@p_taxCodeId1", nserencia),
+                    _currentDb.CreateParameter("@p_taxCodeId1", normalTaxCodeId),
                     _currentDb.CreateParameter("@p_taxCodeDescription", "Normal"),
                     _currentDb.CreateParameter("@p_taxId1", GetNextFreeTaxId()),
                     _currentDb.CreateParameter("@p_taxDescription", "Transitório"),
@@ -266,7 +266,7 @@ namespace RalnoRa.Data.Providers
                 // Only the general regime (RG) differs by code: "Isento" maps to a 0% exempt tax
                 // and "Normal" maps to the 14% rate.
                 _currentDb.ExecuteCommand(query,
-                    _currentDb.CreateParameter("@p_taxCodeId1", nisento),
+                    _currentDb.CreateParameter("@p_taxCodeId1", exemptTaxCodeId),
                     _currentDb.CreateParameter("@p_taxCodeDescription", "Isento"),
                     _currentDb.CreateParameter("@p_taxId1", GetNextFreeTaxId()),
                     _currentDb.CreateParameter("@p_taxDescription", "Isento"),
@@ -278,7 +278,7 @@ namespace RalnoRa.Data.Providers
                     _currentDb.CreateParameter("@p_regionId", nregion + 2));
 
                 _currentDb.ExecuteCommand(query,
-                    _currentDb.CreateParameter("@p_taxCodeId1", nserencia),
+                    _currentDb.CreateParameter("@p_taxCodeId1", normalTaxCodeId),
                     _currentDb.CreateParameter("@p_taxCodeDescription", "Normal"),
                     _currentDb.CreateParameter("@p_taxId1", GetNextFreeTaxId()),
                     _currentDb.CreateParameter("@p_taxDescription", "Normal"),
