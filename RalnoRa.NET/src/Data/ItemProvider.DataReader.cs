@@ -831,7 +831,7 @@ namespace RalnoRa.Data
 						// ItemType 18 gets its composite details from a separate load for each
 						// such item, keyed by KeyId. This runs while the main reader is still
 						// open, so the connection must allow that.
-						if (be.ItemType == 18)
+						if (be.ItemType == (int)ItemType.Composite)
 						{
 							be.CompositeDetails = LoadItemCompositeDetails(be.KeyId);
 						}
@@ -857,7 +857,7 @@ namespace RalnoRa.Data
 						}
 						// ItemType 19 gets its contract details the same way as composite details:
 						// one extra load for each item while the reader is open.
-						if (be.ItemType == 19)
+						if (be.ItemType == (int)ItemType.Contract)
 						{
 							be.ItemContractDetails = LoadItemContractDetails(be.KeyId);
 						}

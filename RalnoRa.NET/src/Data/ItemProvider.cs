@@ -625,7 +625,7 @@ namespace RalnoRa.Data {
                 result.BarcodeAttributeMaskId = Convert.ToInt32(dr["BarcodeAttributeMaskId"].ToString());
             // Item type 18 loads its composite details with a separate query by KeyId. This needs
             // KeyId to be set first, and it costs one extra round trip for each composite item.
-            if (result.ItemType == 18)
+            if (result.ItemType == (int)ItemType.Composite)
                 result.CompositeDetails = LoadItemCompositeDetails(_currentDb, result.KeyId);
             // CONTRACT MODULE
             if (!dr.IsNull("ExpireTimeUnit"))
@@ -647,7 +647,7 @@ namespace RalnoRa.Data {
 
             // Item type 19 loads contract details by KeyId, with the same ordering rule and extra
             // query as composites.
-            if (result.ItemType == 19)
+            if (result.ItemType == (int)ItemType.Contract)
                 result.ItemContractDetails = LoadItemContractDetails(_currentDb, result.KeyId);
             // CONTRACT MODULE
 

@@ -198,7 +198,7 @@ namespace RalnoRa.Data
                     {
                         // Item type 12 lines are left out of the tax totals. They still go through
                         // the detail loop below.
-                        if (detailContainer.ItemType == 12)
+                        if (detailContainer.ItemType == (int)ItemType.comment)
                             continue;
 
                         var detailsList = new List<DocumentBodyBE>();
@@ -495,7 +495,7 @@ namespace RalnoRa.Data
                                 // item key and get their own attributes, batches and serial
                                 // numbers. Their batches and serial numbers are also tagged, so
                                 // that they can be traced back to the parent.
-                                if (documentDetail.Item.ItemType == 18 && documentDetail.HasComponents)
+                                if (documentDetail.Item.ItemType == (int)ItemType.Composite && documentDetail.HasComponents)
                                 {
                                     foreach (var component in documentDetail.Components)
                                     {
@@ -626,12 +626,12 @@ namespace RalnoRa.Data
                             // eco-tax lines go to additions when positive and to deductions
                             // otherwise, with the absolute value used, so a zero total is counted
                             // as a deduction.
-                            if (documentDetail.Item.ItemType == 10)
+                            if (documentDetail.Item.ItemType == (int)ItemType.ShipmentCosts)
                             {
                                 document.ShipmentCosts += documentDetail.TotalAmount;
                                 document.ShipmentNetCosts += documentDetail.TotalNetAmount;
                             }
-                            else if (documentDetail.Item.ItemType == 13 || documentDetail.Item.IsUndeductableEcoTax())
+                            else if (documentDetail.Item.ItemType == (int)ItemType.ReturnablePackage || documentDetail.Item.IsUndeductableEcoTax())
                             {
                                 if (documentDetail.TotalAmount > 0)
                                 {
@@ -652,7 +652,7 @@ namespace RalnoRa.Data
                                 document.GrossTotalAmount += Math.Round(documentDetail.Price.TaxIncludedPrice * documentDetail.Quantity, 2, MidpointRounding.AwayFromZero);
                             }
 
-                            if (documentDetail.Item.ItemType == 9)
+                            if (documentDetail.Item.ItemType == (int)ItemType.Advance)
                             {
                                 document.AdvancementNetAmount += detail.TotalNetAmount;
                                 document.AdvancementTaxIncludedAmount += detail.Total;
