@@ -10,7 +10,7 @@ namespace RalnoRa.Business
         /// Only DbType 1 counts as MySQL. Every other value, including an unset one, takes the
         /// non-MySQL insert syntax.
         /// </summary>
-        private readonly bool _isMySQL = IniFile.DbType == 1;
+        private readonly bool _isMySQL = IniFile.DbType == (int)IniFile.DatabaseType.MySQL;
         private readonly string _insertCommand;
         private static DemoDataBO _instance;
         /// <summary>

@@ -23,7 +23,7 @@ namespace RalnoRa.Data
             TaxPointDate = new DateTime(TaxPointDate.Year, TaxPointDate.Month, TaxPointDate.Day, TaxPointDate.Hour, TaxPointDate.Minute, TaxPointDate.Second);
             // The SQLite path returns here, before the in-memory CurrentStock reset below, so only
             // the MySQL path touches the cached items.
-            if (IniFile.DbType == 2) //SQLITE
+            if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite) //SQLITE
             {
                 RebuildItemStockOrdersSQLITE(TaxPointDate);
                 return;

@@ -521,7 +521,7 @@ namespace RalnoRa.Data
             // for database type 1, since the update-join syntax is not valid in SQLite.
             if (GlobalVars.GlobalXConfigBE.OtherConfigurations.CalculateItemAveragePriceByComposition)
             {
-                if (IniFile.DbType == 1)
+                if (IniFile.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     string queryitemaverageprice = @"
 							update items iu

@@ -22,7 +22,7 @@ namespace RalnoRa.Utils
         public static void ConvertBitmapsToJpgStreams()
         {
             // With this database type, no conversion is done and the version is left as it is.
-            if (IniFile.DbType == 2)
+            if (IniFile.DbType == (int)IniFile.DatabaseType.SQLite)
                 return;
             var args = new IncrementSplashArgs();
             var prov = new ConfigProvider();
