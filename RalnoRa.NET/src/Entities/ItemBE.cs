@@ -79,14 +79,14 @@ namespace RalnoRa.Entities
         /// </summary>
         public bool IsInformativeEcoTax()
         {
-            return this.ItemType == 15 && this.EcoTaxValue == 0;
+            return this.ItemType == (int)RalnoRa.Utils.ItemType.EcoTax && this.EcoTaxValue == 0;
         }
         /// <summary>
         /// An eco-tax item charged with its own value, which takes no discount.
         /// </summary>
         public bool IsUndeductableEcoTax()
         {
-            return this.ItemType == 15 && this.EcoTaxValue != 0;
+            return this.ItemType == (int)RalnoRa.Utils.ItemType.EcoTax && this.EcoTaxValue != 0;
         }
         public List<ItemContractDetail> ItemContractDetails { get; set; }
         public ItemGroupBE ItemGroup { get; set; }

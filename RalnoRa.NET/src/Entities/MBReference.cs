@@ -218,10 +218,10 @@ namespace RalnoRa.Entities
 
             switch (XDLicence.ClientCountryCode)
             {
-                case 244:
+                case (int)CountryCode.Angola:
                     currencySymbol = "Kz";
                     break;
-                case 351:
+                case (int)CountryCode.Portugal:
                     currencySymbol = "€";
                     break;
                 default:

@@ -301,9 +301,9 @@ namespace RalnoRa.Entities
             }
 
 
-            // DocumentType 1 makes the entity VAT go out as SupplierTaxID instead of
+            // A purchase document type makes the entity VAT go out as SupplierTaxID instead of
             // CustomerTaxID.
-            isSupplier = document.TypeEntity.DocumentType == 1;
+            isSupplier = document.TypeEntity.DocumentType == (int)EDocumentType.Purchase;
 
             _stockMovement.CustomerName = document.Entity.Name;
             if (string.IsNullOrEmpty(document.Entity.Vat))
@@ -357,9 +357,9 @@ namespace RalnoRa.Entities
             {
                 var _line = new Line();
 
-                // Items of type 12 are skipped without advancing i, so the array keeps null slots
+                // Comment items are skipped without advancing i, so the array keeps null slots
                 // at the end. The XML loop skips null lines.
-                if (detail.Item.ItemType == 12)
+                if (detail.Item.ItemType == (int)ItemType.comment)
                     continue;
 
                 _line.ProductDescription = detail.Item.Description;

@@ -832,9 +832,9 @@ namespace RalnoRa.Utils
                     }
 
                     var backupPath = backupDir + Path.DirectorySeparatorChar + "BackupSettings.json";
-                    // Unlike backup, the restore writes the schedule file only for this country
-                    // code. The file is created empty first if it does not exist.
-                    if(XDLicence.ClientCountryCode == 351)
+                    // Unlike backup, the restore writes the schedule file only for Portugal.
+                    // The file is created empty first if it does not exist.
+                    if(XDLicence.ClientCountryCode == (int)CountryCode.Portugal)
                     {
                         if (!File.Exists(backupPath))
                         {

@@ -213,7 +213,7 @@ namespace RalnoRa.Utils
                 var entities = new ItemProvider().GetAll();
                 foreach (var entity in entities)
                 {
-                    if (entity.SyncStamp > Config.LastSync && entity.ItemType != 15 && !_sageDatabase.ItemExists(entity.KeyId))
+                    if (entity.SyncStamp > Config.LastSync && entity.ItemType != (int)ItemType.EcoTax && !_sageDatabase.ItemExists(entity.KeyId))
                         _sageDatabase.AddItem(entity);
                 }
             }

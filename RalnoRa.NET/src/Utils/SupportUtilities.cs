@@ -158,9 +158,9 @@ namespace RalnoRa.Utils
                     zip.Save(zipFilename);
                 }
 
-                // Only the main dump is removed, and only for database type 1; the offline dump
+                // Only the main dump is removed, and only for a MySQL database; the offline dump
                 // and db.lic stay on disk.
-                if (IniFile.DbType == 1)
+                if (IniFile.DbType == (int)IniFile.DatabaseType.MySQL)
                 {
                     if (File.Exists(dumpFilename))
                     {
@@ -365,9 +365,9 @@ namespace RalnoRa.Utils
                 string password;
                 string bussinesActivated;
 
-                // Country code 34 sends to the Spanish support address with extra copies; all
+                // Spain sends to the Spanish support address with extra copies; all
                 // others go to the main address.
-                if (XDLicence.ClientCountryCode == 34)
+                if (XDLicence.ClientCountryCode == (int)CountryCode.Espanha)
                 {
                     //Espanha
                     to = "soporte@support-es.example";
@@ -400,7 +400,7 @@ namespace RalnoRa.Utils
                 // Both copies go to the To list; a null cc or bcc would make Add throw, which is
                 // why each branch sets the ones it adds.
                 mssg.To.Add(cc);
-                if(XDLicence.ClientCountryCode == 34)
+                if(XDLicence.ClientCountryCode == (int)CountryCode.Espanha)
                 {
                     mssg.To.Add(bcc);
                 }
