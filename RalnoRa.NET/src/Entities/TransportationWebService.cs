@@ -450,8 +450,7 @@ namespace RalnoRa.Entities
                 // turn our request string into a byte stream
                 request.ContentType = "text/xml; charset=utf-8";
                 request.Accept = "text/xml";
-                var Request = this.oRequest;
-                byte[] postBytes = Encoding.UTF8.GetBytes(Request);
+                byte[] postBytes = Encoding.UTF8.GetBytes(this.oRequest);
                 // this is important - make sure you specify type this way
                 request.ContentLength = postBytes.Length;
                 Stream requestStream = request.GetRequestStream();
@@ -490,7 +489,7 @@ namespace RalnoRa.Entities
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
                     string resposta = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                    Log.Write("Failed Response: " + (string)resposta);
+                    Log.Write("Failed Response: " + resposta);
                     // "FAIL" has no space after it, so the caller strips exactly four characters
                     // to recover the fault XML.
                     return "FAIL" + resposta;
