@@ -38,8 +38,7 @@ namespace RalnoRa.Entities
         {
             // This is a shallow copy, so the strings are shared. String immutability means that
             // sharing cannot leak changes between copies.
-            BillingData myObject = (BillingData)this.MemberwiseClone();
-            return myObject;
+            return (BillingData)this.MemberwiseClone();
         }
 
         public bool IsEquals(object obj)

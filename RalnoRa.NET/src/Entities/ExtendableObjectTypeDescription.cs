@@ -32,8 +32,7 @@ namespace RalnoRa.Entities
 
             if (instance != null)
             {
-                ICustomTypeDescriptor customCD = new ExtendableObjectCustomTypeDescriptor(originalCD, instance);
-                return customCD;
+                return new ExtendableObjectCustomTypeDescriptor(originalCD, instance);
             }
 
             // Falls back to the plain descriptor when no instance can be made, for example for an

@@ -18,8 +18,7 @@ namespace RalnoRa.Entities
         public Guid Guid { get; set; }
         public ItemSerialNumberStock Clone()
         {
-            var clone = (ItemSerialNumberStock)this.MemberwiseClone();
-            return clone;
+            return (ItemSerialNumberStock)this.MemberwiseClone();
         }
         public string Identifier1 { get; set; }
         public string Identifier2 { get; set; }

@@ -20,8 +20,7 @@ namespace RalnoRa.Entities
         /// </summary>
         public MenuAuxiliaryData Clone()
         {
-            MenuAuxiliaryData clone = (MenuAuxiliaryData)this.MemberwiseClone();
-            return clone;
+            return (MenuAuxiliaryData)this.MemberwiseClone();
         }
     }
 }

@@ -204,8 +204,7 @@ namespace RalnoRa.Entities
         /// Shallow copy. The clone shares ComplementsList with the original.
         /// </summary>
         public MenuCompositionBE Clone() {
-            MenuCompositionBE clone = (MenuCompositionBE)this.MemberwiseClone();
-            return clone;
+            return (MenuCompositionBE)this.MemberwiseClone();
         }
 
         public bool HasChanges()

@@ -159,8 +159,7 @@ namespace RalnoRa.Entities
 				request.Accept = "text/xml";
 
 				// Write XML request to webservice
-				string soapXml = _oRequest;
-				byte[] soapXmlBytes = Encoding.UTF8.GetBytes(soapXml);
+				byte[] soapXmlBytes = Encoding.UTF8.GetBytes(_oRequest);
 
 				request.ContentLength = soapXmlBytes.Length;
 

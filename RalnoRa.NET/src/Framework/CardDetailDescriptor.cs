@@ -30,8 +30,7 @@ namespace RalnoRa.Framework
         /// </summary>
         public override object Clone()
         {
-            var returnValue = (CardDetailDescriptor)this.MemberwiseClone();
-            return returnValue;
+            return this.MemberwiseClone();
         }
 
         public override DetailDescriptorTypes DetailDescriptorType

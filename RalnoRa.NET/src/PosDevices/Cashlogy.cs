@@ -47,8 +47,7 @@ namespace RalnoRa.PosDevices
 		{
 			get
 			{
-				var startupOperation = new BasicCommand(Initialize);
-				return startupOperation;
+				return new BasicCommand(Initialize);
 			}
 		}
 
@@ -56,8 +55,7 @@ namespace RalnoRa.PosDevices
 		{
 			get
 			{
-				var exitOperation = new BasicCommand(RequestExit);
-				return exitOperation;
+				return new BasicCommand(RequestExit);
 			}
 		}
 

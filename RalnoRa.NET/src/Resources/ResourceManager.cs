@@ -51,8 +51,7 @@ namespace RalnoRa.Resources
                 var resourcesAssembly = GetResourcesAssembly();
                 if (resourcesAssembly != null)
                 {
-                    var stm = resourcesAssembly.GetManifestResourceStream("RalnoRa.Resources." + name);
-                    return stm;
+                    return resourcesAssembly.GetManifestResourceStream("RalnoRa.Resources." + name);
                 }
                 else
                     return null;
@@ -63,8 +62,7 @@ namespace RalnoRa.Resources
                 Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().SingleOrDefault(loaded => loaded.GetName().Name == assemblyName);
                 if (assembly == null)
                     return null;
-                var stm = assembly.GetManifestResourceStream(assemblyName + "." + name);
-                return stm;
+                return assembly.GetManifestResourceStream(assemblyName + "." + name);
             }
         }
 

@@ -1035,8 +1035,7 @@ namespace RalnoRa.Utils
             {
                 var convertedValueId = Convert.ChangeType(valueId, _valueProp.PropertyType);
 
-                var strValue = string.Empty;
-                return strValue;
+                return string.Empty;
             }
             catch (Exception)
             {
