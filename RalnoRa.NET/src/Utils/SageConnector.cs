@@ -286,8 +286,8 @@ namespace RalnoRa.Utils
                         // zeroes only that price pair and the item is still saved.
                         try
                         {
-                            entity.PurchasePrice = totals[(int)priceConfig.Price0];
-                            entity.PurchaseNetPrice = nets[(int)priceConfig.Price0];
+                            entity.PurchasePrice = totals[priceConfig.Price0];
+                            entity.PurchaseNetPrice = nets[priceConfig.Price0];
                         }
                         catch (Exception)
                         {
@@ -297,8 +297,8 @@ namespace RalnoRa.Utils
 
                         try
                         {
-                            entity.RetailPrice1 = totals[(int)priceConfig.Price1];
-                            entity.NetPrice1 = nets[(int)priceConfig.Price1];
+                            entity.RetailPrice1 = totals[priceConfig.Price1];
+                            entity.NetPrice1 = nets[priceConfig.Price1];
                         }
                         catch (Exception)
                         {
@@ -308,8 +308,8 @@ namespace RalnoRa.Utils
 
                         try
                         {
-                            entity.RetailPrice2 = totals[(int)priceConfig.Price2];
-                            entity.NetPrice2 = nets[(int)priceConfig.Price2];
+                            entity.RetailPrice2 = totals[priceConfig.Price2];
+                            entity.NetPrice2 = nets[priceConfig.Price2];
                         }
                         catch (Exception)
                         {
@@ -319,8 +319,8 @@ namespace RalnoRa.Utils
 
                         try
                         {
-                            entity.RetailPrice3 = totals[(int)priceConfig.Price3];
-                            entity.NetPrice3 = nets[(int)priceConfig.Price3];
+                            entity.RetailPrice3 = totals[priceConfig.Price3];
+                            entity.NetPrice3 = nets[priceConfig.Price3];
                         }
                         catch (Exception)
                         {
@@ -330,8 +330,8 @@ namespace RalnoRa.Utils
 
                         try
                         {
-                            entity.RetailPrice4 = totals[(int)priceConfig.Price4];
-                            entity.NetPrice4 = nets[(int)priceConfig.Price4];
+                            entity.RetailPrice4 = totals[priceConfig.Price4];
+                            entity.NetPrice4 = nets[priceConfig.Price4];
                         }
                         catch (Exception)
                         {
