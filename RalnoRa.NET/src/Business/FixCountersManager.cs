@@ -6,6 +6,7 @@ using System.Linq;
 
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Enumerations;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 
@@ -197,7 +198,7 @@ namespace RalnoRa.Business
         /// </summary>
         public List<Tuple<string, string>> CheckDocumentsCounters()
         {
-            if (XDLicence.ClientCountryCode != 351)
+            if (XDLicence.ClientCountryCode != (int)XDGlobalCode.Portugal)
                 return new List<Tuple<string, string>>();
 
 
@@ -619,7 +620,7 @@ namespace RalnoRa.Business
             else
             {
                 // Outside country code 351, a mismatch ends silently with no document updated.
-                if (XDLicence.ClientCountryCode == 351)
+                if (XDLicence.ClientCountryCode == (int)XDGlobalCode.Portugal)
                 {
                     throw new LicenseMismatchException(Language.Translate(44089));
                 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using RalnoRa.Business.SAFT;
 using RalnoRa.Entities;
+using RalnoRa.Enumerations;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 
@@ -177,7 +178,7 @@ namespace RalnoRa.Business
                 // Reset on every run so files from earlier runs are never e-mailed again.
                 _allXmlFiles = new List<string>();
 
-                if (XDLicence.ClientCountryCode != 351)
+                if (XDLicence.ClientCountryCode != (int)XDGlobalCode.Portugal)
                 {
                     response = this.ExportSaftAO();
                 }
@@ -212,7 +213,7 @@ namespace RalnoRa.Business
                 if (response.Success)
                 {
                     response =
-                        XDLicence.ClientCountryCode == 351
+                        XDLicence.ClientCountryCode == (int)XDGlobalCode.Portugal
                             ? SendOrSubmitForPortugal()
                             : SendOrSubmitForAngola();
 

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Web;
 using Newtonsoft.Json;
 using RalnoRa.Entities.SMS;
+using RalnoRa.Enumerations;
 using RalnoRa.Utils;
 using Localization = RalnoRa.Utils.Localization;
 
@@ -230,7 +231,7 @@ namespace RalnoRa.Business.SMS
                         {
                             var n = number;
 
-                            if (XDLicence.ClientCountryCode == 244 && !number.StartsWith("244") && !number.StartsWith("+244"))
+                            if (XDLicence.ClientCountryCode == (int)XDGlobalCode.Angola && !number.StartsWith("244") && !number.StartsWith("+244"))
                             {
                                 n = "244" + number;
                             }
