@@ -237,7 +237,7 @@ namespace RalnoRa.Business
 
                 // Document types with InvoiceType "DI" or DocumentType 4, and series with
                 // SourceBilling 4, are never checked.
-                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == 4))
+                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == (int)EDocumentType.BankRemittance))
                 {
                     continue;
                 }
@@ -362,7 +362,7 @@ namespace RalnoRa.Business
                     documentSerie = allDocumentSeries.FirstOrDefault(x => x.Id == counter.SerieId);
                 }
 
-                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == 4))
+                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == (int)EDocumentType.BankRemittance))
                 {
                     continue;
                 }

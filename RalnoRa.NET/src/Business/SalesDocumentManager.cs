@@ -115,7 +115,7 @@ namespace RalnoRa.Business
             {
                 // Holding tax type 3 is what marks a public entity; any other value clears the
                 // flag.
-                _document.ExtraInfo.IsPublicEntity = tempCustomer.HoldingTaxType == 3 ? true : false;
+                _document.ExtraInfo.IsPublicEntity = tempCustomer.HoldingTaxType == (int)HoldingTaxTypes.PublicEntity ? true : false;
 
                 // Only a related entity that is itself a customer becomes the invoice entity;
                 // anything else clears a previous one, so switching customers cannot leave the old

@@ -180,13 +180,13 @@ namespace RalnoRa.Business
                             { Id = _checkBoxGCId, CaptionPosition = LabelPosition.Left, ItemSize = DataRequestItemHeight.Normal });
                     }
 
-                    if (GlobalVars.GlobalListXConfigDocumentsSeries.Exists(x => x.CertificationNumber.Equals(1522)))
+                    if (GlobalVars.GlobalListXConfigDocumentsSeries.Exists(x => x.CertificationNumber.Equals((int)CertificationApplication.XDRest_Disco)))
                     {
                         contentAplicationList.Add(new RequestItem<bool>("XDRest/Disco", settings.XDRest)
                             { Id = _checkBoxRestId, CaptionPosition = LabelPosition.Left, ItemSize = DataRequestItemHeight.Normal });
                     }
 
-                    if (GlobalVars.GlobalListXConfigDocumentsSeries.Exists(x => x.CertificationNumber.Equals(1523)))
+                    if (GlobalVars.GlobalListXConfigDocumentsSeries.Exists(x => x.CertificationNumber.Equals((int)CertificationApplication.XDPos)))
                     {
                         contentAplicationList.Add(new RequestItem<bool>("XDPos", settings.XDPos)
                             { Id = _checkBoxPosId, CaptionPosition = LabelPosition.Left, ItemSize = DataRequestItemHeight.Normal });

@@ -129,7 +129,7 @@ namespace RalnoRa.Business
                         // digits, ended by CRLF.
                         conteudo.Append(tmp.ToString("000000"));
 
-                        if (item.ItemType == 1)
+                        if (item.ItemType == (int)ItemType.Weight)
                         {
                             conteudo.Append("P");
                         }

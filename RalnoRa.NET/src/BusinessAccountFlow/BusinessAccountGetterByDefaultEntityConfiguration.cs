@@ -73,12 +73,12 @@ namespace RalnoRa.BusinessAccountFlow
             var defaultAccountId = 0;
             // Cashier flow 1 uses the payment's cashier account and flow 2 uses its business
             // account. Any other flow yields null.
-            if (cashierPayment.DocumentType.CashierFlow == 1 &&
+            if (cashierPayment.DocumentType.CashierFlow == (int)TypeEntityBE.CashierFlowEnum.In &&
                 cashierPayment.Payment.CashierAccountId != 0)
             {
                 defaultAccountId = cashierPayment.Payment.CashierAccountId;
             }
-            else if (cashierPayment.DocumentType.CashierFlow == 2 &&
+            else if (cashierPayment.DocumentType.CashierFlow == (int)TypeEntityBE.CashierFlowEnum.Out &&
                 cashierPayment.Payment.BusinessAccountId != 0)
             {
                 defaultAccountId = cashierPayment.Payment.BusinessAccountId;
