@@ -29,7 +29,7 @@ namespace RalnoRa.Business {
 
             // Queries compare date(column) with date('yyyy-MM-dd'), so only the calendar day
             // counts and the time of day is ignored.
-            var d1 = sessionDate.ToString("yyyy-MM-dd");
+            var sessionDay = sessionDate.ToString("yyyy-MM-dd");
 
             // Groups the lines per document key and keeps a document only when header and line sum
             // differ by more than 0.01. For example, header 10.00 against lines 9.985 differs by
@@ -50,7 +50,7 @@ namespace RalnoRa.Business {
 						           AND
 						           dh.documenttypeid = db.documenttypeid
 
-					 WHERE date( dh.CloseDate ) = date( '" + d1 + @"' ) 
+					 WHERE date( dh.CloseDate ) = date( '" + sessionDay + @"' ) 
 				     GROUP BY db.number,
 				              db.documenttypeid,
 				              db.serieid 
@@ -75,7 +75,7 @@ namespace RalnoRa.Business {
                                     LEFT JOIN 
                                 xconfigdocumentstypes AS xdt ON xdt.id = dh.documenttypeid 
                                 WHERE db.Number IS NULL  
-                                    AND date(DH.CreationDate) = date( '" + d1 + @"' ) 
+                                    AND date(DH.CreationDate) = date( '" + sessionDay + @"' ) 
                                     AND xdt.InvoiceType <> 'RE'
                                     AND xdt.InvoiceType <> 'REF'
                                     AND xdt.InvoiceType <> 'DCP'
@@ -95,7 +95,7 @@ namespace RalnoRa.Business {
                                 xconfigdocumentstypes AS xdt ON xdt.id = dh.documenttypeid 
                                 WHERE 
                                     db.Number IS NULL  
-                                    AND date(DH.CreationDate) = date( '" + d1 + @"' ) 
+                                    AND date(DH.CreationDate) = date( '" + sessionDay + @"' ) 
                                     AND xdt.InvoiceType <> 'RE'
                                     AND xdt.InvoiceType <> 'REF'
                                     AND xdt.InvoiceType <> 'DCP'
@@ -116,7 +116,7 @@ namespace RalnoRa.Business {
                                     xconfigdocumentstypes AS xdt ON xdt.id = dh.documenttypeid 
                                 WHERE 
                                     db.Number IS NULL  
-                                    AND date(DH.CreationDate) = date('"+d1+@"')
+                                    AND date(DH.CreationDate) = date('"+sessionDay+@"')
                                     AND xdt.InvoiceType <> 'RE' 
                                     AND xdt.InvoiceType <> 'DCP'
                                     AND xdt.InvoiceType <> 'REF';";
@@ -143,7 +143,7 @@ namespace RalnoRa.Business {
                         DocumentsBodys
                     where
 						(RetailPrice < 0 or TotalIncome < 0 or TotalTaxes < 0 or TotalDiscounts < 0 or Total < 0) and
-						date(CloseDate) = date('"+d1+@"')
+						date(CloseDate) = date('"+sessionDay+@"')
 					union all
 					select
 						'DocumentsBodysSub' as Tabela,
@@ -161,7 +161,7 @@ namespace RalnoRa.Business {
                         DocumentsBodysSub
                     where
 						(RetailPrice < 0 or TotalIncome < 0 or TotalTaxes < 0 or TotalDiscounts < 0 or Total < 0) and
-						date(CloseDate) = date('"+d1+@"')
+						date(CloseDate) = date('"+sessionDay+@"')
 						union all
 					select
 						'DocBodysManual' as Tabela,
@@ -178,7 +178,7 @@ namespace RalnoRa.Business {
 						from DocBodysManual
                     where
 						(RetailPrice < 0 or TotalIncome < 0 or TotalTaxes < 0 or TotalDiscounts < 0 or Total < 0) and
-						date(CloseDate) = date('"+d1+@"')
+						date(CloseDate) = date('"+sessionDay+@"')
 						union all
 					select
 						'DocBodysCanceled' as Tabela,
@@ -196,7 +196,7 @@ namespace RalnoRa.Business {
                         DocBodysCanceled
                     where
 						(RetailPrice < 0 or TotalIncome < 0 or TotalTaxes < 0 or TotalDiscounts < 0 or Total < 0) and
-						date(CloseDate) = date('"+d1+@"')) Tabx;";
+						date(CloseDate) = date('"+sessionDay+@"')) Tabx;";
 
 
             // Headers with Total < 0 from the open, cancelled and sub header tables, in type,
@@ -223,7 +223,7 @@ namespace RalnoRa.Business {
 									from 
                                         DocumentsHeaders
                                     where
-							        date(CreationDate) = date('" + d1 + @"') and Total < 0
+							        date(CreationDate) = date('" + sessionDay + @"') and Total < 0
 										union all
 									select
 										OsDate,
@@ -238,7 +238,7 @@ namespace RalnoRa.Business {
 								    from 
                                         DocHeadersCanceled
                                     where
-							        date(CreationDate) = date('" + d1 + @"') and Total < 0
+							        date(CreationDate) = date('" + sessionDay + @"') and Total < 0
 										union all
 									select
 										OsDate,
@@ -253,7 +253,7 @@ namespace RalnoRa.Business {
 									from 
                                         DocumentsHeadersSub
                                     where
-							        date(CreationDate) = date('" + d1 + @"') and Total < 0
+							        date(CreationDate) = date('" + sessionDay + @"') and Total < 0
 							) Tabx
 							left join XConfigDocumentsTypes on
 								Tabx.DocumentTypeId = XConfigDocumentsTypes.Id

@@ -22,7 +22,7 @@ namespace RalnoRa.Business
         private readonly Guid _directoryPathId = new Guid("C876A201-90BF-48A1-8A30-39047D318C63");
         private readonly Guid _checkBoxRestId = new Guid("2321A1B4-67AA-412E-B957-4F56271E6B4B");
         private readonly Guid _checkBoxPosId = new Guid("F1BF51D8-8492-4643-9158-482F1E47403C");
-        private readonly Guid _checkBoxRestailId = new Guid("9285CDAC-40A6-40F4-85BF-055CFB862385");
+        private readonly Guid _checkBoxRetailId = new Guid("9285CDAC-40A6-40F4-85BF-055CFB862385");
         private readonly Guid _checkBoxGCId = new Guid("F0E9DC24-9D66-48D9-9EC8-2D1E9CE18FCA");
 
         private readonly Guid _groupAplicationId = new Guid("824580DA-119A-4275-9462-0B3B573D58C8");
@@ -105,7 +105,7 @@ namespace RalnoRa.Business
                     sendSaftSettings.XDPos = (item as RequestItem<bool>).Value;
 
                 }
-                else if (item.Id == _checkBoxRestailId)
+                else if (item.Id == _checkBoxRetailId)
                 {
                     sendSaftSettings.XDRetail = (item as RequestItem<bool>).Value;
 
@@ -194,7 +194,7 @@ namespace RalnoRa.Business
                     if (GlobalVars.GlobalListXConfigDocumentsSeries.Exists(x => x.CertificationNumber.Equals(2611)))
                     {
                         contentAplicationList.Add(new RequestItem<bool>("XD Retail", settings.XDRetail)
-                            { Id = _checkBoxRestailId, CaptionPosition = LabelPosition.Left, ItemSize = DataRequestItemHeight.Normal });
+                            { Id = _checkBoxRetailId, CaptionPosition = LabelPosition.Left, ItemSize = DataRequestItemHeight.Normal });
                     }
                 }
             }

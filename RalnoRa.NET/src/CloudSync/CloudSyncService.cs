@@ -404,20 +404,20 @@ namespace RalnoRa.CloudSync
             }
 
             var configProvider = new ConfigProvider(db);
-            var config0 = new CloudSyncFiniteConfig();
+            var finiteConfig = new CloudSyncFiniteConfig();
 
             // Under a debugger a fresh default config is saved first, so the Get below reads back
             // those defaults instead of the stored values.
             if (System.Diagnostics.Debugger.IsAttached)
             {
-                configProvider.Save(config0);
+                configProvider.Save(finiteConfig);
             }
 
-            configProvider.Get(config0);
+            configProvider.Get(finiteConfig);
 
             // Entities are still marked for the date range when the config is invalid, so they go
             // out with the next regular sync instead.
-            if (config0.Valid)
+            if (finiteConfig.Valid)
             {
                 foreach (var provider in configProviders)
                     await _entitiesSyncManager.Value.FullEntitySyncAction(provider);

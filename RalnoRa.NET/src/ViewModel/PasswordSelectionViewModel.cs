@@ -200,10 +200,10 @@ namespace RalnoRa.ViewModel
             {
                 return errorInfo;
             }
-            var errorInfo1 = GetErrorInfoOnNewInputPassword();
-            if (!string.IsNullOrEmpty(errorInfo1))
+            var newPasswordErrorInfo = GetErrorInfoOnNewInputPassword();
+            if (!string.IsNullOrEmpty(newPasswordErrorInfo))
             {
-                return errorInfo1;
+                return newPasswordErrorInfo;
             }
             return string.Empty;
         }

@@ -30,12 +30,12 @@ namespace RalnoRa.Business.SAFT
             get { return _context.DbType == (int)IniFile.DatabaseType.SQLite; }
         }
 
-        /// <summary>SQL naming a document as "KEY serie/number" from the columns of alias a.</summary>
-        private string Identifier(string a)
+        /// <summary>SQL naming a document as "KEY serie/number" from the columns of the given alias.</summary>
+        private string Identifier(string alias)
         {
             return IsSqlite
-                ? a + ".DocumentKeyId || ' ' || " + a + ".SerieId || '/' || " + a + ".Number"
-                : "concat(" + a + ".DocumentKeyId, ' ', " + a + ".SerieId, '/', " + a + ".Number)";
+                ? alias + ".DocumentKeyId || ' ' || " + alias + ".SerieId || '/' || " + alias + ".Number"
+                : "concat(" + alias + ".DocumentKeyId, ' ', " + alias + ".SerieId, '/', " + alias + ".Number)";
         }
 
         private IDbDataParameter[] Period()

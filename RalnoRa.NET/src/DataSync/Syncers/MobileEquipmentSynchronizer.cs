@@ -24,9 +24,9 @@ namespace RalnoRa.DataSync.Syncers
             {
                 var prov = new EquipmentProvider();
 
-                var tcomp = prov.GetAll();
+                var equipments = prov.GetAll();
 
-                var items = tcomp.Select(c =>
+                var items = equipments.Select(c =>
                 new MobileEquipment()
                 {
                     Id = c.Id,
