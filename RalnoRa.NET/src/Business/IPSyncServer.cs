@@ -89,9 +89,7 @@ namespace RalnoRa.Business
                             serverIdentifier.Port = Convert.ToInt32(networkAddress[1]);
                         }
                         IPSyncClient ipSyncClient = new IPSyncClient();
-                        AddMeMessage message1 = new AddMeMessage();
-                        DeliverableMessage message2 = message1.MakeDeliverable();
-                        ipSyncClient.SendIndividualMessage(serverIdentifier, message2, false);
+                        ipSyncClient.SendIndividualMessage(serverIdentifier, new AddMeMessage().MakeDeliverable(), false);
                     }
 
                     Thread.Sleep(10);

@@ -374,8 +374,7 @@ namespace RalnoRa.Business
             if (response == null || response.ResponseCode != 200)
                 throw new QeroCommunicationException(response?.ErrorDescription ?? "Can not obtain response from server!");
 
-            bool qeroResponse = true;
-            return qeroResponse;
+            return true;
         }
 
         public bool SetPointsManually(string secondaryId, QeroManualPoints manualPoints, bool hasContingency)
@@ -413,8 +412,7 @@ namespace RalnoRa.Business
                 throw new QeroCommunicationException(response?.ErrorDescription ?? "Can not obtain response from server!");
             }
 
-            bool qeroResponse = true;
-            return qeroResponse;
+            return true;
         }
 
         /// <summary>

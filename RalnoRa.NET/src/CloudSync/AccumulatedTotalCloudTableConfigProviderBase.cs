@@ -26,8 +26,7 @@ namespace RalnoRa.CloudSync
             get
             {
                 // The terminal parameter comes from the ini file each time this property is read.
-                var parameters = new System.Data.Common.DbParameter[] { Db.CurrentDatabase.CreateParameter("@p_terminal", Utils.IniFile.Terminal) };
-                return parameters;
+                return new System.Data.Common.DbParameter[] { Db.CurrentDatabase.CreateParameter("@p_terminal", Utils.IniFile.Terminal) };
             }
         }
         public List<TableRelation> TableRelations => new List<TableRelation>();

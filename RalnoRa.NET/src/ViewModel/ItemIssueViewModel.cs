@@ -67,8 +67,7 @@ namespace RalnoRa.ViewModel
         /// </summary>
         private void FillOriginBodyGuid()
         {
-            DocumentDetail detailBE = _detail;
-            SalesDocumentDetail sddetail = detailBE as SalesDocumentDetail;
+            SalesDocumentDetail sddetail = _detail as SalesDocumentDetail;
 
             if (sddetail != null)
             {
