@@ -109,17 +109,17 @@ namespace RalnoRa.Business
             // The "vat" key overrides "nif" when present even if empty, while
             // "AM_TAX_PAYER_NUMBER" overrides only when it has non-blank text, so the last one
             // wins.
-            var tempVat1 = extraInfoJToken.Value<string>("vat");
-            currentExtraInfo.Vat = tempVat1 is null ? currentExtraInfo.Vat : tempVat1;
-            var tempVat2 = extraInfoJToken.Value<string>("AM_TAX_PAYER_NUMBER");
-            currentExtraInfo.Vat = string.IsNullOrWhiteSpace(tempVat2) ? currentExtraInfo.Vat : tempVat2;
+            var vat = extraInfoJToken.Value<string>("vat");
+            currentExtraInfo.Vat = vat is null ? currentExtraInfo.Vat : vat;
+            var taxPayerNumber = extraInfoJToken.Value<string>("AM_TAX_PAYER_NUMBER");
+            currentExtraInfo.Vat = string.IsNullOrWhiteSpace(taxPayerNumber) ? currentExtraInfo.Vat : taxPayerNumber;
 
             // Notes keep the first non-empty "obs" across entries, but a non-blank "AM_NOTE"
             // always replaces them.
-            var tempObs1 = extraInfoJToken.Value<string>("obs");
-            currentExtraInfo.Obs = string.IsNullOrEmpty(currentExtraInfo.Obs) ? tempObs1 : currentExtraInfo.Obs;
-            var tempObs2 = extraInfoJToken.Value<string>("AM_NOTE");
-            currentExtraInfo.Obs = string.IsNullOrWhiteSpace(tempObs2) ? currentExtraInfo.Obs : tempObs2;
+            var obs = extraInfoJToken.Value<string>("obs");
+            currentExtraInfo.Obs = string.IsNullOrEmpty(currentExtraInfo.Obs) ? obs : currentExtraInfo.Obs;
+            var note = extraInfoJToken.Value<string>("AM_NOTE");
+            currentExtraInfo.Obs = string.IsNullOrWhiteSpace(note) ? currentExtraInfo.Obs : note;
 
             DateTime.TryParse(extraInfoJToken.Value<string>("date"), out DateTime dateResult);
             currentExtraInfo.DeliveryDate = GetExpectedValue(currentExtraInfo.DeliveryDate, dateResult);
@@ -354,12 +354,12 @@ namespace RalnoRa.Business
 
         private string GetPLUMessageByAmRelation(AmRelation amRelation)
         {
-            var eCode = $"Sem PLU indicado!";
+            var message = $"Sem PLU indicado!";
             if (amRelation is AmMenu)
             {
-                eCode += " Tipo menu ignora niveis superiores!";
+                message += " Tipo menu ignora niveis superiores!";
             }
-            return eCode;
+            return message;
         }
 
         private void SetupCurrentAmRelation(List<AmRelation> familyList, AmRelation root, AmRelation currentAmRelation)

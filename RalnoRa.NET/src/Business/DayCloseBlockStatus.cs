@@ -33,11 +33,11 @@ namespace RalnoRa.Business
 
             foreach (var printer in allDayClosePrinters)
             {
-                string tmp = printer.Report.ToLower();
+                string reportKey = printer.Report.ToLower();
 
                 // A printer whose report name, lowercased, has no entry in the document dictionary
                 // contributes no flags.
-                if (GlobalVars.GlobalDictDok.TryGetValue(tmp, out string regionName))
+                if (GlobalVars.GlobalDictDok.TryGetValue(reportKey, out string regionName))
                 {
                     List<DokRegionBE> dokRegions = PrinterFixedBO.GetInstance().GetRegionList(regionName);
 

@@ -86,14 +86,14 @@ namespace RalnoRa.Business
             {
 
 
-                var booleanchair = GlobalVars.GlobalListBoardsBD.FirstOrDefault(o => o.Id == GlobalVars.GlobalBoardNumber);
+                var board = GlobalVars.GlobalListBoardsBD.FirstOrDefault(o => o.Id == GlobalVars.GlobalBoardNumber);
 
                 // The name placeholders are added only when the table number is found in the
                 // loaded list.
-                if (booleanchair != null)
+                if (board != null)
                 {
-                    VarsDictionary.Add("[$BOARDNAME]", booleanchair.Description);
-                    VarsDictionary.Add("[$CHAIRNAME]", booleanchair.Description);
+                    VarsDictionary.Add("[$BOARDNAME]", board.Description);
+                    VarsDictionary.Add("[$CHAIRNAME]", board.Description);
                 }
             }
 

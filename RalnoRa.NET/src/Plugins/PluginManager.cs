@@ -50,18 +50,18 @@ namespace RalnoRa.Plugins
         public List<PluginIdentifier> GetAllMergedPlugins()
         {
             var allPlugins = GetAllPluginNamesFromFile();
-            var cPlugins = GetAllPluginsFromConfiguration();
+            var configuredPlugins = GetAllPluginsFromConfiguration();
             foreach (var plugin in allPlugins)
             {
                 // Unlike PluginChecker, this key comparison is case-sensitive. Keys that differ
                 // only in case appear twice.
-                if (!cPlugins.Exists(x => x.Key == plugin))
+                if (!configuredPlugins.Exists(x => x.Key == plugin))
                 {
-                    cPlugins.Add(new PluginIdentifier() { Key = plugin, Value = true });
+                    configuredPlugins.Add(new PluginIdentifier() { Key = plugin, Value = true });
                 }
             }
 
-            return cPlugins;
+            return configuredPlugins;
         }
 
         public void SaveAll(List<PluginIdentifier> dic)

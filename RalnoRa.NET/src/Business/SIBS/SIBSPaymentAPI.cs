@@ -105,15 +105,15 @@ namespace RalnoRa.Business.SIBS
             try
             {
                 var errors = JsonConvert.DeserializeObject<ErrorResponse>(content)?.Report?.Select(report => report.Message);
-                var errorS = "";
+                var errorText = "";
                 if (errors != null && errors.Any())
                 {
 
                     foreach (var error in errors)
                     {
-                        errorS += Environment.NewLine + error;
+                        errorText += Environment.NewLine + error;
                     }
-                    throw new Exception(errorS);
+                    throw new Exception(errorText);
                 }
                 throw new Exception(content);
             }
