@@ -33,12 +33,12 @@ namespace RalnoRa.Business.B2B
 
         protected override bool SetItem(SalesDocumentDetail detail)
         {
-            var dm = _documentManager.DetailManager;
+            var detailManager = _documentManager.DetailManager;
             var flags = validate | updateStock | force;
             string keyFormat = null;
-            var item = dm.HandleItemKeyId(detail.Item.KeyId, ref keyFormat, false);
+            var item = detailManager.HandleItemKeyId(detail.Item.KeyId, ref keyFormat, false);
             // The barcode is tried only when the code lookup fails and a barcode is present.
-            if (item == null && !string.IsNullOrWhiteSpace(detail.Item.Barcode)) item = dm.HandleItemKeyId(detail.Item.Barcode, ref keyFormat, true);
+            if (item == null && !string.IsNullOrWhiteSpace(detail.Item.Barcode)) item = detailManager.HandleItemKeyId(detail.Item.Barcode, ref keyFormat, true);
             if (item == null && _documentManager.AllowItemAutoCreation)
             {
                 // The new item keeps the partner's code, description and barcode so later
@@ -51,7 +51,7 @@ namespace RalnoRa.Business.B2B
             }
             // Returns false when no item was found and auto-creation is off.
             if (item == null) return false;
-            else return dm.SetItem(item, ItemAttributeElement.FromKey(keyFormat), flags).Success;
+            else return detailManager.SetItem(item, ItemAttributeElement.FromKey(keyFormat), flags).Success;
         }
     }
 }
