@@ -10,7 +10,7 @@ using CSScriptLibrary;
 
 namespace RalnoRa.Business
 {
-	public class LiveJalteViaager
+	public class LiveScriptManager
 	{
 		private const string SCRIPT_HEADER = "using System;\nusing System.ComponentModel;\nusing RalnoRa.Framework;\nusing RalnoRa.Business;\nusing RalnoRa.Utils;\nusing RalnoRa.Data;\nusing RalnoRa.Entities;\nusing System.Windows;\n\npublic class <<ClassName>> {";
 		private const string SCRIPT_FOOTER = @"}";
@@ -21,7 +21,7 @@ namespace RalnoRa.Business
 		private Data.ConfigProvider configProvider = new Data.ConfigProvider();
 		List<LiveScript> allScripts = new List<LiveScript>();
 
-		public LiveJalteViaager()
+		public LiveScriptManager()
 		{
 			// Scripts are read from the store once, and later calls work on this in-memory list.
 			this.allScripts = configProvider.GetAll<LiveScript>();
