@@ -354,13 +354,13 @@ namespace RalnoRa.Data.Document {
                             if (!currentSqlReader.IsDBNull(NetPriceOrdinal))
                                 dbbelast.NetPrice = currentSqlReader.GetDecimal(NetPriceOrdinal);
 
-                            int sOriginWarehouseColumn = currentSqlReader.GetOrdinal("OriginWarehouse");
-                            if (!currentSqlReader.IsDBNull(sOriginWarehouseColumn))
-                                dbbelast.OriginWarehouse = currentSqlReader.GetInt32(sOriginWarehouseColumn);
+                            int OriginWarehouseOrdinal = currentSqlReader.GetOrdinal("OriginWarehouse");
+                            if (!currentSqlReader.IsDBNull(OriginWarehouseOrdinal))
+                                dbbelast.OriginWarehouse = currentSqlReader.GetInt32(OriginWarehouseOrdinal);
 
-                            int sDestinationWarehouseColumn = currentSqlReader.GetOrdinal("DestinationWarehouse");
-                            if (!currentSqlReader.IsDBNull(sDestinationWarehouseColumn))
-                                dbbelast.DestinationWarehouse = currentSqlReader.GetInt32(sDestinationWarehouseColumn);
+                            int DestinationWarehouseOrdinal = currentSqlReader.GetOrdinal("DestinationWarehouse");
+                            if (!currentSqlReader.IsDBNull(DestinationWarehouseOrdinal))
+                                dbbelast.DestinationWarehouse = currentSqlReader.GetInt32(DestinationWarehouseOrdinal);
 
                             int TotalNetAmountOrdinal = currentSqlReader.GetOrdinal("TotalNetAmount");
                             if (!currentSqlReader.IsDBNull(TotalNetAmountOrdinal))
