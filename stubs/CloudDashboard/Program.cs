@@ -1,6 +1,6 @@
 // Stand-in for the cloud dashboard server (the real one is not available).
 //
-// It plays the server side of 002's CloudRequestManagerBase and CloudWebSocketRequestManager on
+// It plays the server side of RalnoRa.NET's CloudRequestManagerBase and CloudWebSocketRequestManager on
 // 127.0.0.1 only:
 //   POST /api/account/login      JSON {account, password}; answers a session cookie (or 401)
 //   GET  /api/sync/connect       WebSocket upgrade, for a holder of that cookie (409 while the
@@ -314,9 +314,9 @@ namespace Stubs.CloudDashboard
             {
                 if (answer.MessageKind == CloudMessageKind.SendEntity)
                 {
-                    var kind = MessagePackSerializer.Deserialize<(CloudEntityKind, object)>(answer.Data, Options);
-                    if (kind.Item1 == CloudEntityKind.Widget)
-                        Console.WriteLine(JToken.Parse((string)kind.Item2).ToString());
+                    var entity = MessagePackSerializer.Deserialize<(CloudEntityKind, object)>(answer.Data, Options);
+                    if (entity.Item1 == CloudEntityKind.Widget)
+                        Console.WriteLine(JToken.Parse((string)entity.Item2).ToString());
                     else
                         Console.WriteLine(JToken.Parse(MessagePackSerializer.ConvertToJson(answer.Data, Options)).ToString());
                 }

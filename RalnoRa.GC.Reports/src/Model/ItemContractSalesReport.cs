@@ -1,498 +1,74 @@
+#region Usings
+
+using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Data;
 using System.Linq;
-
-using Newtonsoft.Json;
-
-using RalnoRa.Entities;
-using RalnoRa.Utils;
-using RalnoRa.Utils.Localization;
 using RalnoRa.Data;
-using RalnoRa.Business;
-
+using RalnoRa.Entities;
+using RalnoRa.Framework;
 using RalnoRa.GC.Reports.Data;
 using RalnoRa.GC.Reports.Utils;
+using RalnoRa.Utils;
+using RalnoRa.Utils.Localization;
 
-using RalnoRa.Framework;
+#endregion Usings
 
 namespace RalnoRa.GC.Reports.Model
 {
-    #region "Report Data Types"
     /// <summary>
-    /// One row per contract. Cost and profit figures come from the report query, and Details is
-    /// filled per contract from the detail provider.
+    /// Report listing item contracts sold in a period, with their usage details, sales value, costs
+    /// and profit, plus a summary of whichever contract or detail row is selected.
     /// </summary>
-    public class ItemContractSalesBaseData
+    [ReportDataType(typeof(ItemContractSalesData))]
+    [ClassTranslation(40000)]
+    public class ItemContractSalesReport : ReportBase
     {
-        /// <summary>
-        /// Record Guid
-        /// </summary>
-        [Browsable(false)]
-        public Guid RecordGuid { get; set; }
+        #region Properties
 
-        /// <summary>
-        /// ItemKeyId entity reference
-        /// </summary>
-        [DisplayNameLocalized(39403)]
-        [EntityType(typeof(ItemBE), "ItemContractRec.ItemKeyId", true)]
-        [EntityLinkCellTemplate(typeof(ItemBE), "ItemKeyId")]
-        [ColumnWidth(140)]
-        public string ItemKeyId { get; set; }
-
-        /// <summary>
-        /// Item Description
-        /// </summary>
-        [DisplayNameLocalized(40000)]
-        [ColumnWidth(140)]
-        public string ItemDescription { get; set; }
-
-        /// <summary>
-        /// Contract State
-        /// </summary>
-        [DisplayNameLocalized(40001)]
-        [EnumCellTemplate(typeof(ItemContractState), false)]
-        [ColumnWidth(100)]
-        public ItemContractState ItemContractState
-        {
-            get
-            {
-                // The state is derived on every read, never stored, so it follows the current
-                // values of expiry, charge flags, inactive flag, max value and spent amount.
-                return ItemContractManagerHelper.ContractState(ExpiredDate, FullyCharged, Inactive, MaxValue, SpentAmount);
-            }
-        }
-
-        /// <summary>
-        /// EntityKeyId entity reference
-        /// </summary>
-        [Browsable(false)]
-        [EntityType(typeof(Entity), "ItemContractRec.EntityKeyId", true)]
-        [EntityLinkCellTemplate(typeof(Entity), "EntityKeyId")]
-        public string EntityKeyId { get; set; }
-
-        /// <summary>
-        /// Record Date
-        /// </summary>
-        [DisplayNameLocalized(10427)]
-        [ColumnWidth(100)]
-        public DateTime RecordDate { get; set; }
-
-        /// <summary>
-        /// ExpireTimeUnit
-        /// </summary>
-        [Browsable(false)]
-        public PeriodicityUnity ExpireTimeUnit { get; set; }
-
-        /// <summary>
-        /// ExpireTime
-        /// </summary>
-        [Browsable(false)]
-        public int ExpireTime { get; set; }
-
-        /// <summary>
-        /// Expire Time
-        /// </summary>
-        [DisplayNameLocalized(40002)]
-        [ColumnWidth(140)]
-        public string ExpireTimeHolder
-        {
-            get
-            {
-                // With no expiry date (DateTime.MinValue), the translated placeholder text is
-                // shown instead of a date.
-                string expire = Language.Translate(40003);
-                if (ExpiredDate != DateTime.MinValue)
-                {
-                    expire = ExpiredDate.ToString("dd/MM/yy H:mm:ss");
-                }
-                return expire;
-            }
-        }
-
-        /// <summary>
-        /// MaxValue
-        /// </summary>
-        [Browsable(false)]
-        public decimal MaxValue { get; set; }
-
-        /// <summary>
-        /// TaxInclude
-        /// </summary>
-        [Browsable(false)]
-        public bool TaxInclude { get; set; }
-
-        /// <summary>
-        /// Max Value
-        /// </summary>
-        [DisplayNameLocalized(40004)]
-        [ColumnWidth(100)]
-        public string Value
-        {
-            get
-            {
-                // A MaxValue of zero is treated as "no limit" and shows the translated
-                // placeholder, not 0.00.
-                string maxValue = Language.Translate(40005);
-                if (MaxValue != 0)
-                {
-                    maxValue = MaxValue.ToString(GlobalVars.CurrencyMaskFormat);
-                }
-                return maxValue;
-            }
-        }
-
-        /// <summary>
-        /// SpentAmount
-        /// </summary>
-        [DisplayNameLocalized(40236)]
-        [AmountCellTemplate]
-        [ColumnWidth(100)]
-        public decimal SpentAmount { get; set; }
-
-        /// <summary>
-        /// DocumentGuid
-        /// </summary>
-        [Browsable(false)]
-        public Guid DocumentGuid { get; set; }
-
-        /// <summary>
-        /// DocumentIdentifier
-        /// </summary>
-        [DisplayNameLocalized(32029)]
-        [EntityLinkCellTemplate
-        (
-            "DocumentTypeId",
-            DocTypeField.Value,
-            "SerieId",
-            "Number"
-        )]
-        [ColumnWidth(140)]
-        public string DocumentIdentifier { get; set; }
-
-        /// <summary>
-        /// DocumentTypeId
-        /// </summary>
-        [Browsable(false)]
-        public int DocumentTypeId { get; set; }
-
-        /// <summary>
-        /// SerieId
-        /// </summary>
-        [Browsable(false)]
-        public int SerieId { get; set; }
-
-        /// <summary>
-        /// Number
-        /// </summary>
-        [Browsable(false)]
-        public int Number { get; set; }
-
-        /// <summary>
-        /// ExpiredDate
-        /// </summary>
-        [Browsable(false)]
-        public DateTime ExpiredDate { get; set; }
-
-        /// <summary>
-        /// FullyCharged
-        /// </summary>
-        [Browsable(false)]
-        public bool FullyCharged
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// Credited
-        /// </summary>
-        [Browsable(false)]
-        public bool Credited
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// Inactive
-        /// </summary>
-        [Browsable(false)]
-        public bool Inactive
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
-        /// Stays null until the report fills it, and the report always assigns a list, even an
-        /// empty one.
-        /// </summary>
-        public List<ItemContractDetailData> Details { get; set; }
-
-        /// <summary>
-        /// Contract Sales Price
-        /// </summary>
-        [DisplayNameLocalized(40298)]
-        [AmountCellTemplate]
-        public decimal ContractSalesPrice { get; set; }
-
-        /// <summary>
-        /// PCUCost
-        /// </summary>
-        [DisplayNameLocalized(40237)]
-        [AmountCellTemplate]
-        public decimal PCUCost { get; set; }
-
-        /// <summary>
-        /// PCUProfit
-        /// </summary>
-        [DisplayNameLocalized(40238)]
-        [AmountCellTemplate]
-        public decimal PCUProfit { get; set; }
-
-        /// <summary>
-        /// PCMCost
-        /// </summary>
-        [DisplayNameLocalized(40239)]
-        [AmountCellTemplate]
-        public decimal PCMCost { get; set; }
-
-        /// <summary>
-        /// PCMProfit
-        /// </summary>
-        [DisplayNameLocalized(40240)]
-        [AmountCellTemplate]
-        public decimal PCMProfit { get; set; }
-    }
-
-    /// <summary>
-    /// One detail line of a contract: a component with optional quantity and amount limits. A limit
-    /// of zero means unlimited.
-    /// </summary>
-    public class ItemContractDetailData
-    {
-        /// <summary>
-        /// Detail Type
-        /// </summary>
-        [DisplayNameLocalized(40006)]
-        [EnumCellTemplate(typeof(ItemContractDetailType), false)]
-        [ColumnWidth(140)]
-        public ItemContractDetailType DetailType { get; set; }
-        /// <summary>
-        /// Detail Item
-        /// </summary>
-        [DisplayNameLocalized(14181)]
-        [ColumnWidth(140)]
-        public string ItemDetailKeyId { get; set; }
-        /// <summary>
-        /// Detail Description
-        /// </summary>
-        [DisplayNameLocalized(40007)]
-        [ColumnWidth(140)]
-        public string ItemDescription { get; set; }
-
-        /// <summary>
-        /// Detail State
-        /// </summary>
-        [DisplayNameLocalized(40008)]
-        [EnumCellTemplate(typeof(ItemContractDetailState), false)]
-        [ColumnWidth(100)]
-        public ItemContractDetailState DetailState
-        {
-            get
-            {
-                // The quantity check runs first, so a line that has hit both limits reports Full,
-                // not FullValue.
-                if (LimitQuantity != 0 && SpentQuantity >= LimitQuantity)
-                {
-                    return ItemContractDetailState.Full;
-                }
-                // The tolerance is one unit of the last decimal place. With 2 decimal places and
-                // LimitAmount 50, error = 0.01, so a spent amount above 49.99 already counts as
-                // FullValue.
-                decimal error = (Decimal)(Math.Pow(10, -GlobalVars.GlobalCurrency.DecimalItemPlaces));
-                if (LimitAmount != 0 && SpentAmount + error > LimitAmount)
-                {
-                    return ItemContractDetailState.FullValue;
-                }
-                return ItemContractDetailState.Available;
-            }
-        }
-
-        /// <summary>
-        /// Spent Quantity
-        /// </summary>
-        [DisplayNameLocalized(40009)]
-        [QuantityCellTemplate]
-        [ColumnWidth(100)]
-        public decimal SpentQuantity { get; set; }
-
-        /// <summary>
-        /// Limit Quantity
-        /// </summary>
-        [DisplayNameLocalized(40010)]
-        [QuantityCellTemplate]
-        [ColumnWidth(140)]
-        public decimal LimitQuantity { get; set; }
-
-        /// <summary>
-        /// Spent Amount
-        /// </summary>
-        [DisplayNameLocalized(10153)]
-        [AmountCellTemplate]
-        [ColumnWidth(100)]
-        public decimal SpentAmount { get; set; }
-
-        /// <summary>
-        /// Limit Amount
-        /// </summary>
-        [DisplayNameLocalized(31795)]
-        [AmountCellTemplate]
-        [ColumnWidth(100)]
-        public decimal LimitAmount { get; set; }
-
-        /// <summary>
-        /// Record Guid
-        /// </summary>
-        [Browsable(false)]
-        public Guid RecordGuid { get; set; }
-    }
-
-    /// <summary>
-    /// Per-contract figures for the summary panel, keyed by contract Guid in the report's summary
-    /// dictionary.
-    /// </summary>
-    public class ItemContractSalesReportSummary
-    {
-        /// <summary>
-        /// Contract Guid
-        /// </summary>
-        private Guid _contractGuid;
-        public Guid ContractGuid
-        {
-            get { return _contractGuid; }
-            set { _contractGuid = value; }
-        }
-
-        /// <summary>
-        /// Expire Time
-        /// </summary>
-        private string _expireTimeHolder;
-        public string ExpireTimeHolder
-        {
-            get { return _expireTimeHolder; }
-            set { _expireTimeHolder = value; }
-        }
-
-        /// <summary>
-        /// State
-        /// </summary>
-        private ItemContractState _state;
-        public ItemContractState State
-        {
-            get { return _state; }
-            set { _state = value; }
-        }
-
-        /// <summary>
-        /// TaxInclude
-        /// </summary>
-        private bool _taxInclude;
-        public bool TaxInclude
-        {
-            get { return _taxInclude; }
-            set { _taxInclude = value; }
-        }
-
-        /// <summary>
-        /// Max Value
-        /// </summary>
-        private decimal _maxValue;
-        public decimal MaxValue
-        {
-            get { return _maxValue; }
-            set { _maxValue = value; }
-        }
-
-        /// <summary>
-        /// SpentAmount
-        /// </summary>
-        private decimal _spentAmount;
-        public decimal SpentAmount
-        {
-            get { return _spentAmount; }
-            set { _spentAmount = value; }
-        }
-
-        /// <summary>
-        /// MaxQuantity
-        /// </summary>
-        private decimal _maxQuantity;
-        public decimal MaxQuantity
-        {
-            get { return _maxQuantity; }
-            set { _maxQuantity = value; }
-        }
-
-        /// <summary>
-        /// SpentQuantity
-        /// </summary>
-        private decimal _spentQuantity;
-        public decimal SpentQuantity
-        {
-            get { return _spentQuantity; }
-            set { _spentQuantity = value; }
-        }
-    }
-    #endregion
-
-    [ReportDataType(typeof(ItemContractSalesBaseData))]
-    [ClassTranslation(39999)]
-    public class ItemContractSalesByCustomerReport : ReportBase
-    {
-        /// <summary>
-        /// Grid column definitions built by reflection from the attributes on the row types.
-        /// </summary>
         private ObservableCollection<Column> _columns;
         private List<ObservableCollection<Column>> _detailColumns;
-        private List<ItemContractSalesBaseData> _values;
+        private List<ItemContractSalesData> _values;
         private ObservableCollection<DetailDescriptor> _bindingDetailDescriptor;
-
-        private ReportParameter<Framework.Date> _initialDate;
-        private ReportParameter<Framework.Date> _finalDate;
-        private ReportParameterLookup<string, RalnoRa.Entities.Entity> _customer;
+        private ReportParameter<Date> _initialDate;
+        private ReportParameter<Date> _finalDate;
+        private ReportParameterLookup<string, Entity> _customer;
         private ReportParameterList<int> _state;
         /// <summary>
-        /// Rebuilt on each data load. Holds a summary for every returned contract, including ones
-        /// the state filter drops.
+        /// Keyed by contract RecordGuid and rebuilt on every GetValuesFromDataTable call, so it
+        /// always matches the rows of the last query.
         /// </summary>
         private Dictionary<Guid, ItemContractSalesReportSummary> _summaries;
-
         private object _selectedItem;
-        /// <summary>
-        /// Keeps the menu button returned when the menu options are built.
-        /// </summary>
-        object _inactive;
 
-        #region "Constructor"
-        public ItemContractSalesByCustomerReport()
+        private MenuButton _inactive;
+
+        #endregion Properties
+
+        #region Report & Param Management
+
+        public ItemContractSalesReport() : base()
         {
-            SetupParams();
-            _columns = RalnoRa.Utils.Extensions.GetColumns(typeof(ItemContractSalesBaseData));
-            _detailColumns = new List<ObservableCollection<Column>>()
+            this.SetupParams();
+            this.AutoGenerate = true;
+
+            // Columns come from the row types' own attributes, so adding or removing a displayed
+            // field is done on ItemContractSalesData or ItemContractDetailData, not here.
+            this._columns = typeof(ItemContractSalesData).GetColumns();
+            this._detailColumns = new List<ObservableCollection<Column>>
             {
-                RalnoRa.Utils.Extensions.GetColumns(typeof (ItemContractDetailData)),
+                typeof(ItemContractDetailData).GetColumns()
             };
         }
 
         private void SetupParams()
         {
-            // The range defaults to January 1 of the current year through today.
-            _initialDate = new ReportParameter<Framework.Date>
+            // Defaults to the first of January of the current year, so a fresh report covers the
+            // year to date.
+            this._initialDate = new ReportParameter<Date>
             {
                 Name = "InitialDate",
                 Description = Language.Translate(32989),
@@ -503,7 +79,9 @@ namespace RalnoRa.GC.Reports.Model
                 ShowOnWidget = true
             };
 
-            _finalDate = new ReportParameter<Framework.Date>
+            // Today's date with no time part; the query compares dates with Date(), so records
+            // from any hour of this day are included.
+            this._finalDate = new ReportParameter<Date>
             {
                 Name = "EndDate",
                 Description = Language.Translate(32990),
@@ -514,7 +92,9 @@ namespace RalnoRa.GC.Reports.Model
                 ShowOnWidget = true
             };
 
-            _customer = new ReportParameterLookup<string, Entities.Entity>
+            // An empty value means no customer filter; GetQuery only adds the EntityKeyId
+            // condition when ParamValue is not empty.
+            this._customer = new ReportParameterLookup<string, Entity>
             {
                 Name = "Customer",
                 Caption = Language.Translate(33025),
@@ -524,9 +104,9 @@ namespace RalnoRa.GC.Reports.Model
                 ShowOnWidget = true
             };
 
-            // -1 is the "all states" sentinel added by LoadStateValuesParams. The state filter is
-            // applied in memory after the query, not in SQL.
-            _state = new ReportParameterList<int>
+            // -1 stands for all states. The state filter is not applied in SQL but in
+            // GetValuesFromDataTable, after each contract's state is known.
+            this._state = new ReportParameterList<int>
             {
                 Name = "State",
                 Description = Language.Translate(40011),
@@ -535,42 +115,39 @@ namespace RalnoRa.GC.Reports.Model
                 ParamHolder = "@p_state",
                 Dynamic = false,
                 ShowOnWidget = true,
-                ValueList = LoadStateValuesParams()
+                ValueList = this.LoadStateValuesParams()
             };
 
-            // The groups are passed to the query executor, which binds each ParamHolder in the
-            // SQL.
             this.ParameterGroups.Add(new ReportParameterGroup(Language.Translate(4235))
             {
-                Parameters = new List<ReportParameter>(1) { _customer }
+                Parameters = new List<ReportParameter>(1) { this._customer }
             });
+
             this.ParameterGroups.Add(new ReportParameterGroup(Language.Translate(30336))
             {
-                Parameters = new List<ReportParameter>(1) { _state }
+                Parameters = new List<ReportParameter>(1) { this._state }
             });
+
             this.ParameterGroups.Add(new ReportParameterGroup(Language.Translate(32908))
             {
-                Parameters = new List<ReportParameter>(2) { _initialDate, _finalDate }
+                Parameters = new List<ReportParameter>(2) { this._initialDate, this._finalDate }
             });
         }
 
-        /// <summary>
-        /// Returns the "all" entry (-1) followed by every ItemContractState value in declaration
-        /// order.
-        /// </summary>
         private List<KeyValuePair<int, string>> LoadStateValuesParams()
         {
-            List<KeyValuePair<int, string>> result = new List<KeyValuePair<int, string>>();
-            result.Add(new KeyValuePair<int, string>(-1, Language.Translate(14412)));
-            foreach (ItemContractState enumValue in Enum.GetValues(typeof(ItemContractState)))
-            {
-                result.Add(new KeyValuePair<int, string>((int)enumValue, EnumExtensions.GetEnumDisplayName(enumValue)));
-            }
-            return result;
-        }
-        #endregion
+            List<KeyValuePair<int, string>> paramValues = new List<KeyValuePair<int, string>>();
+            // The -1 entry must stay first and must not collide with any ItemContractState value,
+            // because GetValuesFromDataTable treats -1 as no filter.
+            paramValues.Add(new KeyValuePair<int, string>(-1, Language.Translate(14412)));
 
-        #region Public Members
+            foreach (ItemContractState state in Enum.GetValues(typeof(ItemContractState)))
+            {
+                paramValues.Add(new KeyValuePair<int, string>((int) state, state.GetEnumDisplayName()));
+            }
+
+            return paramValues;
+        }
 
         public override string Name
         {
@@ -579,48 +156,54 @@ namespace RalnoRa.GC.Reports.Model
 
         public override ObservableCollection<DetailDescriptor> BindingDetailDescriptor
         {
-            get { return _bindingDetailDescriptor; }
+            get
+            {
+                return this._bindingDetailDescriptor;
+            }
             set
             {
-                _bindingDetailDescriptor = value;
+                this._bindingDetailDescriptor = value;
                 this.RaiseViewModelPropertyChanged("BindingDetailDescriptor");
             }
         }
 
         public override IList Values
         {
-            get { return _values; }
+            get
+            {
+                return this._values;
+            }
         }
 
         public override Type ValuesType
         {
-            get { return typeof(ItemContractSalesBaseData); }
+            get { return typeof(ItemContractSalesData); }
         }
 
+        /// <summary>
+        /// Order matters: ParamValue must be set before GetQuery runs, because GetQuery reads
+        /// ParamValue and not Value.
+        /// </summary>
         public override void Refresh()
         {
-            // The detail descriptor must be bound before the values, so the grid knows about the
-            // Details child grid.
-            BuildDetaildescriptor();
+            this.BuildDetaildescriptor();
+            this._customer.ParamValue = this._customer.Value;
+            // The dates are formatted as yyyy-MM-dd because GetQuery writes them straight into the
+            // SQL text as quoted literals.
+            this._initialDate.ParamValue = this._initialDate.Value.ToString("yyyy-MM-dd");
+            this._finalDate.ParamValue = this._finalDate.Value.ToString("yyyy-MM-dd");
 
-            // ParamValue is what gets bound to SQL. Value is what the user edits, so each refresh
-            // copies Value across.
-            _customer.ParamValue = _customer.Value;
-
-            // Dates are sent as yyyy-MM-dd strings to match the Date(RecordDate) comparison in the
-            // where clause.
-            _initialDate.ParamValue = _initialDate.Value.ToString("yyyy-MM-dd");
-            _finalDate.ParamValue = _finalDate.Value.ToString("yyyy-MM-dd");
-
-            DataTable tabledetail = ReportDataProvider.GetInstance().ExecuteQuery(this.GetQuery(), this.ParameterGroups);
-
-            if (tabledetail != null)
+            DataTable userData = ReportDataProvider.GetInstance().ExecuteQuery(this.GetQuery(), this.ParameterGroups);
+            // When the query returns null, the values from the previous refresh stay in place and
+            // listeners are still told the report refreshed.
+            if(userData != null)
             {
-                // When the query returns no table, the previous values stay in place, but
-                // ReportRefreshed still fires.
-                SetValues((List<ItemContractSalesBaseData>)GetValuesFromDataTable(tabledetail));
+                // The cast holds because GetValuesFromDataTable always returns a
+                // List<ItemContractSalesData>, even when it is empty.
+                this.SetValues(this.GetValuesFromDataTable(userData) as List<ItemContractSalesData>);
             }
-            if (this.ReportRefreshed != null)
+
+            if(this.ReportRefreshed != null)
             {
                 this.ReportRefreshed(this, EventArgs.Empty);
             }
@@ -628,37 +211,60 @@ namespace RalnoRa.GC.Reports.Model
 
         private void BuildDetaildescriptor()
         {
-            var details = new ObservableCollection<DetailDescriptor>();
-            // The "Details" name must match the ItemContractSalesBaseData.Details property that
-            // the child grid binds to.
-            var transactionDetails = new GridDetailDescriptor(
-                "Details",
-                typeof(ItemContractDetailData),
-                Language.Translate(42984),
-                true);
+            ObservableCollection < DetailDescriptor > detailDescriptors = new ObservableCollection<DetailDescriptor>();
 
-            details.Add(transactionDetails);
-
-            this.BindingDetailDescriptor = details;
+            detailDescriptors.Add(new GridDetailDescriptor("Details", typeof(ItemContractDetailData), Language.Translate(13539), true));
+            this.BindingDetailDescriptor = detailDescriptors;
         }
+
+        #endregion Report & Param Management
+
+        #region Query & Datamanipulation
 
         public override ReportQuery GetQuery()
         {
-            ReportQuery query = new ReportQuery();
+            string documentIdentifierHolder;
+            string valueCalc;
 
-            query.DataTableName = "ItemContractRecord";
-            // An empty customer drops the entity condition, so every customer is included.
-            var entityClause = (_customer.ParamValue != string.Empty) ? " ItemContractRec.EntityKeyId = @p_customer and " : " ";
-            // Rows whose document header has InvoiceType 'NC' are excluded. Because of that test,
-            // contracts without a matching document header are filtered out as well.
-            query.WhereClause = " where " + entityClause + " Date(ItemContractRec.RecordDate) between @initialDate and @finalDate and DocHeaders.InvoiceType != 'NC' ";
-            
-            // The left join to references with RelationType 16 feeds the cost sums. Costs are
-            // quantity times the average or last cost price of the linked body lines, and profit
-            // is the header net amount minus that cost. Grouping by Guid collapses the joined body
-            // lines back to one row per contract.
-            query.Sql =
-                @"  Select 
+            // DbType 2 takes the || concatenation and CASE form, and any other type takes concat()
+            // and if(). Both branches must produce the same two columns.
+            if (IniFile.DbType == 2)
+            {
+                documentIdentifierHolder = "(DocHeaders.DocumentKeyId || ' ' || DocHeaders.SerieId || '/' || DocHeaders.Number)";
+                valueCalc = @"case when ItemContractRec.TaxInclude = 1 then DocHeaders.Total else DocHeaders.TotalIncome end";
+            }
+            else
+            {
+                documentIdentifierHolder = "concat(DocHeaders.DocumentKeyId, ' ', DocHeaders.SerieId, '/', DocHeaders.Number)";
+                valueCalc = "if(ItemContractRec.TaxInclude, DocHeaders.Total, DocHeaders.TotalIncome)";
+            }
+
+            ReportQuery reportQuery = new ReportQuery();
+            reportQuery.DataTableName = "ItemContractRecord";
+            string customer = "";
+
+            // When a customer is set, the fragment ends in "and" so it can join the date condition
+            // that follows.
+            if (this._customer.ParamValue != string.Empty)
+            {
+                customer = " ItemContractRec.EntityKeyId = @p_customer and ";
+            }
+            else
+            {
+                customer = " ";
+            }
+
+            // Credit notes ('NC') are left out, so a credited sale still shows only its original
+            // invoice.
+            reportQuery.WhereClause = " where " + customer +
+                                 " Date(ItemContractRec.RecordDate) between '" + this._initialDate.ParamValue + "' and '" + this._finalDate.ParamValue + "' and DocHeaders.InvoiceType != 'NC'  ";
+
+            // Cost is the sum of cost price times quantity over the bodies linked through relation
+            // type 16. Profit is TotalNetAmount minus that cost. For example, a net of 100 with
+            // two linked lines costing 10 x 3 and 5 x 2 gives a cost of 40 and a profit of 60.
+            // Rows are grouped per contract record.
+            reportQuery.Sql =
+                    @"  Select 
 	                            ItemContractRec.Guid,          
 	                            ItemContractRec.ExpireTimeUnit,
 	                            ItemContractRec.ExpireTime,
@@ -673,11 +279,11 @@ namespace RalnoRa.GC.Reports.Model
                                 ItemContractRec.Credited,
                                 ItemContractRec.Inactive,
                                 ItemContractRec.ExpiredDate,
-	                            CONCAT(DocHeaders.DocumentKeyId, ' ', DocHeaders.SerieId, '/', DocHeaders.Number) AS DocumentIdentifier,
+	                            " + documentIdentifierHolder + @" AS DocumentIdentifier,
 	                            DocHeaders.DocumentTypeId AS DocumentTypeId,
 	                            DocHeaders.SerieId AS SerieId,
 	                            DocHeaders.Number AS Number,
-                                if(ItemContractRec.TaxInclude, DocHeaders.Total, DocHeaders.TotalIncome) AS ContractSalesPrice,
+                                "+ valueCalc + @" AS ContractSalesPrice,
                                 sum(ifnull(DocBodies.AverageCostPrice,0) * ifnull(refs.Quantity,0)) as TotalAverageCostPrice,
 	                            sum(ifnull(DocBodies.LastCostPrice, 0) * ifnull(refs.Quantity,0)) as TotalCostPrice,
                                 (DocHeaders.TotalNetAmount - sum(ifnull(DocBodies.AverageCostPrice,0) * ifnull(refs.Quantity,0))) as ProfitAverageCostPrice,
@@ -686,257 +292,275 @@ namespace RalnoRa.GC.Reports.Model
 	                            left join DocumentsHeaders as DocHeaders on ItemContractRec.DocumentGuid = DocHeaders.Guid 
 	                            left join documentsreferences as refs on refs.OriginDocumentGuid = ItemContractRec.Guid and refs.RelationType = 16
 	                            left join DocumentsBodys as DocBodies on DocBodies.Guid = refs.DestinationBodyGuid
-                        " + query.WhereClause + @" group by Guid order by DocHeaders.creationDate ; ";
 
-            return query;
+                        " + reportQuery.WhereClause + @" group by ItemContractRec.Guid order by DocHeaders.creationDate  ;";
+
+            return reportQuery;
         }
 
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
-            List<ItemContractSalesBaseData> result = new List<ItemContractSalesBaseData>();
-            // Summaries are rebuilt from scratch on every load, so stale entries never carry over
-            // between refreshes.
+            List < ItemContractSalesData > contracts = new List<ItemContractSalesData>();
+            // A new dictionary on each load, so summaries from a previous query never remain.
             this._summaries = new Dictionary<Guid, ItemContractSalesReportSummary>();
-            // Any failure is logged and the rows built so far are returned, so a bad row silently
-            // cuts the list short.
+
             try
             {
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    ItemContractSalesBaseData contractSales = new ItemContractSalesBaseData();
-                    if (!row.IsNull("Guid"))
+                    ItemContractSalesData contract = new ItemContractSalesData();
+
+                    if (row.IsNull("Guid") == false)
                     {
-                        contractSales.RecordGuid = Guid.Parse(row["Guid"].ToString());
-                    }
-                    if (!row.IsNull("RecordDate"))
-                    {
-                        contractSales.RecordDate = Convert.ToDateTime(row["RecordDate"].ToString());
-                    }
-                    if (!row.IsNull("ExpireTimeUnit"))
-                    {
-                        contractSales.ExpireTimeUnit = (PeriodicityUnity)Convert.ToInt32(row["ExpireTimeUnit"].ToString());
-                    }
-                    if (!row.IsNull("ExpireTime"))
-                    {
-                        contractSales.ExpireTime = Convert.ToInt32(row["ExpireTime"].ToString());
-                    }
-                    if (!row.IsNull("Max_Value"))
-                    {
-                        contractSales.MaxValue = Convert.ToDecimal(row["Max_Value"].ToString());
-                    }
-                    if (!row.IsNull("TaxInclude"))
-                    {
-                        contractSales.TaxInclude = Convert.ToBoolean(row["TaxInclude"].ToString());
-                    }
-                    if (!row.IsNull("DocumentGuid"))
-                    {
-                        contractSales.DocumentGuid = Guid.Parse(row["DocumentGuid"].ToString());
-                    }
-                    if (!row.IsNull("DocumentIdentifier"))
-                    {
-                        contractSales.DocumentIdentifier = row["DocumentIdentifier"].ToString();
-                    }
-                    if (!row.IsNull("DocumentTypeId"))
-                    {
-                        contractSales.DocumentTypeId = Convert.ToInt32(row["DocumentTypeId"].ToString());
-                    }
-                    if (!row.IsNull("SerieId"))
-                    {
-                        contractSales.SerieId = Convert.ToInt32(row["SerieId"].ToString());
-                    }
-                    if (!row.IsNull("Number"))
-                    {
-                        contractSales.Number = Convert.ToInt32(row["Number"].ToString());
-                    }
-                    if (!row.IsNull("ItemKeyId"))
-                    {
-                        contractSales.ItemKeyId = row["ItemKeyId"].ToString();
-                    }
-                    if (!row.IsNull("EntityKeyId"))
-                    {
-                        contractSales.EntityKeyId = row["EntityKeyId"].ToString();
-                    }
-                    if (!row.IsNull("TotalValue"))
-                    {
-                        // The record's TotalValue is the contract's spent amount, not its price.
-                        // The price comes from ContractSalesPrice.
-                        contractSales.SpentAmount = Convert.ToDecimal(row["TotalValue"].ToString());
-                    }
-                    if (!row.IsNull("FullyCharged"))
-                    {
-                        contractSales.FullyCharged = Convert.ToBoolean(row["FullyCharged"].ToString());
-                    }
-                    if (!row.IsNull("Credited"))
-                    {
-                        contractSales.Credited = Convert.ToBoolean(row["Credited"].ToString());
-                    }
-                    if (!row.IsNull("Inactive"))
-                    {
-                        contractSales.Inactive = Convert.ToBoolean(row["Inactive"].ToString());
-                    }
-                    if (!row.IsNull("ExpiredDate"))
-                    {
-                        contractSales.ExpiredDate = Convert.ToDateTime(row["ExpiredDate"].ToString());
+                        contract.RecordGuid = Guid.Parse(row["Guid"].ToString());
                     }
 
-                    // This runs one detail query per contract row.
-                    ItemContractDetailRecordProvider detailProvider = new ItemContractDetailRecordProvider();
-                    List<ItemContractDetailRecord> allDetails = detailProvider.GetAll(contractSales.RecordGuid.ToString());
-
-                    contractSales.Details = new List<ItemContractDetailData>();
-                    foreach (ItemContractDetailRecord detail in allDetails)
+                    if (row.IsNull("RecordDate") == false)
                     {
-                        contractSales.Details.Add(new ItemContractDetailData
+                        contract.RecordDate = Convert.ToDateTime(row["RecordDate"].ToString());
+                    }
+                    
+
+                    if (row.IsNull("ExpireTimeUnit") == false)
+                    {
+                        contract.ExpireTimeUnit = (PeriodicityUnity)Convert.ToInt32(row["ExpireTimeUnit"].ToString());
+                    }
+
+                    if (row.IsNull("ExpireTime") == false)
+                    {
+                        contract.ExpireTime = Convert.ToInt32(row["ExpireTime"].ToString());
+                    }
+                    
+
+                    if (row.IsNull("Max_Value") == false)
+                    {
+                        contract.MaxValue = Convert.ToDecimal(row["Max_Value"].ToString());
+                    }
+
+                    if (row.IsNull("TaxInclude") == false)
+                    {
+                        contract.TaxInclude = Convert.ToBoolean(row["TaxInclude"].ToString());
+                    }
+                    
+                    
+                    if (row.IsNull("DocumentGuid") == false)
+                    {
+                        contract.DocumentGuid = Guid.Parse(row["DocumentGuid"].ToString());
+                    }
+
+                    if (row.IsNull("DocumentIdentifier") == false)
+                    {
+                        contract.DocumentIdentifier = row["DocumentIdentifier"].ToString();
+                    }
+
+                    if (row.IsNull("DocumentTypeId") == false)
+                    {
+                        contract.DocumentTypeId = Convert.ToInt32(row["DocumentTypeId"].ToString());
+                    }
+
+                    if (row.IsNull("SerieId") == false)
+                    {
+                        contract.SerieId = Convert.ToInt32(row["SerieId"].ToString());
+                    }
+
+                    if (row.IsNull("Number") == false)
+                    {
+                        contract.Number = Convert.ToInt32(row["Number"].ToString());
+                    }
+                    
+
+                    if (row.IsNull("ItemKeyId") == false)
+                    {
+                        contract.ItemKeyId = row["ItemKeyId"].ToString();                        
+                    }
+                    
+
+                    if (row.IsNull("EntityKeyId") == false)
+                    {
+                        contract.EntityKeyId = row["EntityKeyId"].ToString();
+                    }
+                    
+
+                    if (row.IsNull("TotalValue") == false)
+                    {
+                        contract.SpentAmount = Convert.ToDecimal(row["TotalValue"].ToString());
+                    }
+                    
+
+                    if (row.IsNull("FullyCharged") == false)
+                    {
+                        contract.FullyCharged = Convert.ToBoolean(row["FullyCharged"].ToString());
+                    }
+
+                    if (row.IsNull("Credited") == false)
+                    {
+                        contract.Credited = Convert.ToBoolean(row["Credited"].ToString());
+                    }
+
+                    if (row.IsNull("Inactive") == false)
+                    {
+                        contract.Inactive = Convert.ToBoolean(row["Inactive"].ToString());
+                    }
+
+                    if (row.IsNull("ExpiredDate") == false)
+                    {
+                        contract.ExpiredDate = Convert.ToDateTime(row["ExpiredDate"].ToString());
+                    }
+
+
+                    // Each contract triggers its own detail query, so the number of database calls
+                    // grows with the number of rows returned.
+                    if (contract.RecordGuid != null)
+                    {
+                        List<ItemContractDetailRecord> details = new ItemContractDetailRecordProvider().GetAll(contract.RecordGuid.ToString());
+                        contract.Details = new List<ItemContractDetailData>();
+                        foreach (ItemContractDetailRecord detail in details)
                         {
-                            SpentAmount = detail.TotalValue,
-                            SpentQuantity = detail.TotalQuantity,
-                            LimitQuantity = detail.MaxQuantity,
-                            LimitAmount = detail.MaxValue,
-                            DetailType = detail.DetailType,
-                            ItemDetailKeyId = detail.ComponentKeyId,
-                            ItemDescription = detail.ComponentStringHolder,
-                            RecordGuid = detail.RecordGuid
-                        });
+                            contract.Details.Add(new ItemContractDetailData()
+                            {
+                                SpentAmount = detail.TotalValue,
+                                SpentQuantity = detail.TotalQuantity,
+                                LimitQuantity = detail.MaxQuantity,
+                                LimitAmount = detail.MaxValue,
+                                DetailType = detail.DetailType,
+                                ItemDetailKeyId = detail.ComponentKeyId,
+                                ItemDescription = detail.ComponentStringHolder,
+                                RecordGuid = detail.RecordGuid
+                            });
+                        }
                     }
 
-                    // Throws if the item key is missing from the global item dictionary, which
-                    // ends the load through the catch below.
-                    if (contractSales.ItemKeyId != null)
+                    if (contract.ItemKeyId != null)
                     {
-                        contractSales.ItemDescription = GlobalVars.GlobalDictionaryItems[contractSales.ItemKeyId].Description;
-                    }
-                    // The object is added to the result before the cost fields below are set. That
-                    // still works because the same object is later updated in place.
-                    if (_state.Value == -1 || (int)contractSales.ItemContractState == _state.Value)
-                    {
-                        result.Add(contractSales);
+                        // The item description is looked up in the global item dictionary by key.
+                        contract.ItemDescription = GlobalVars.GlobalDictionaryItems[contract.ItemKeyId].Description;
                     }
 
-                    if (!row.IsNull("ContractSalesPrice"))
+                    // This check runs after the details are loaded, because the state used here
+                    // may depend on them. Rows filtered out here still get a summary below.
+                    if (this._state.Value == -1 || (int)contract.ItemContractState == this._state.Value)
                     {
-                        contractSales.ContractSalesPrice = Convert.ToDecimal(row["ContractSalesPrice"].ToString());
+                        contracts.Add(contract);
                     }
 
-                    if (!row.IsNull("TotalAverageCostPrice"))
+                    // These values are set after the contract has been added to the list. That
+                    // still works because the list holds the same object.
+                    if (row.IsNull("ContractSalesPrice") == false)
                     {
-                        contractSales.PCMCost = Convert.ToDecimal(row["TotalAverageCostPrice"].ToString());
+                        contract.ContractSalesPrice = Convert.ToDecimal(row["ContractSalesPrice"].ToString());
                     }
 
-                    if (!row.IsNull("TotalCostPrice"))
+                    if (row.IsNull("TotalAverageCostPrice") == false)
                     {
-                        contractSales.PCUCost = Convert.ToDecimal(row["TotalCostPrice"].ToString());
+                        contract.PCMCost = Convert.ToDecimal(row["TotalAverageCostPrice"].ToString());
                     }
 
-                    if (!row.IsNull("ProfitAverageCostPrice"))
+                    if (row.IsNull("TotalCostPrice") == false)
                     {
-                        contractSales.PCMProfit = Convert.ToDecimal(row["ProfitAverageCostPrice"].ToString());
+                        contract.PCUCost = Convert.ToDecimal(row["TotalCostPrice"].ToString());
                     }
 
-                    if (!row.IsNull("ProfitCostPrice"))
+                    if (row.IsNull("ProfitAverageCostPrice") == false)
                     {
-                        contractSales.PCUProfit = Convert.ToDecimal(row["ProfitCostPrice"].ToString());
+                        contract.PCMProfit = Convert.ToDecimal(row["ProfitAverageCostPrice"].ToString());
                     }
 
-                    // Dictionary.Add throws on a duplicate contract Guid, and that ends the load
-                    // through the catch block.
-                    _summaries.Add(contractSales.RecordGuid, new ItemContractSalesReportSummary()
+                    if (row.IsNull("ProfitCostPrice") == false)
                     {
-                        ContractGuid = contractSales.RecordGuid,
-                        ExpireTimeHolder = contractSales.ExpireTimeHolder,
-                        MaxQuantity = contractSales.Details.Sum(d => d.LimitQuantity),
-                        MaxValue = contractSales.MaxValue,
-                        SpentAmount = contractSales.SpentAmount,
-                        SpentQuantity = contractSales.Details.Sum(d => d.SpentQuantity),
-                        State = contractSales.ItemContractState,
-                        TaxInclude = contractSales.TaxInclude
-                    });
-                }
+                        contract.PCUProfit = Convert.ToDecimal(row["ProfitCostPrice"].ToString());
+                    }
+
+                    // Dictionary.Add throws when a RecordGuid appears twice. The catch below then
+                    // logs the error and returns only the rows read so far.
+                    this._summaries.Add(contract.RecordGuid, new ItemContractSalesReportSummary()
+                    {
+                        ContractGuid = contract.RecordGuid,
+                        ExpireTimeHolder = contract.ExpireTimeHolder,
+                        MaxQuantity = contract.Details.Sum(d => d.LimitQuantity),
+                        MaxValue = contract.MaxValue,
+                        SpentAmount = contract.SpentAmount,
+                        SpentQuantity = contract.Details.Sum(d => d.SpentQuantity),
+                        State = contract.ItemContractState,
+                        TaxInclude = contract.TaxInclude
+                    });                    
+                }    
             }
-            catch (System.Exception ex)
+            catch(Exception ex)
             {
                 Log.Write(ex);
             }
-            return result;
+
+            return contracts;
         }
 
         public override void SetValues(IList values)
         {
-            this._values = (List<ItemContractSalesBaseData>)values;
+            this._values = values as List<ItemContractSalesData>;
         }
 
         public override string ReportGuid
         {
-            get { return "187C0D37-D399-4DFD-B4B2-F2BA99216252"; }
+            get => "187C0D37-D399-4DFD-B4B2-F2BA99216253";
         }
 
+        #endregion Query & Datamanipulation
+
+        #region Summary Logic
+
+        /// <summary>
+        /// Changing the selection raises ReportSummaryData so that the summary panel reloads the
+        /// matching contract.
+        /// </summary>
         [JsonIgnore]
         public override object SelectedItem
         {
-            get
-            {
-                return _selectedItem;
-            }
+            get { return this._selectedItem; }
             set
             {
-                _selectedItem = value;
-                // Raises ReportSummaryData, not SelectedItem, so the summary panel re-reads
-                // SelectedSummary.
+                this._selectedItem = value;
                 this.RaisePropertyChanged("ReportSummaryData");
             }
         }
 
         /// <summary>
-        /// Returns null until data is loaded. With no selection, it selects the first row as a side
-        /// effect and still returns null on that call, and the summary appears on the next read.
+        /// Both a contract row and a detail row resolve to their contract's summary through
+        /// RecordGuid.
         /// </summary>
         public ItemContractSalesReportSummary SelectedSummary
         {
-
             get
             {
-                if (_values == null)
+                if (this._values == null)
+                {
                     return null;
-
-                ItemContractSalesReportSummary result = null;
-
-                if (_summaries != null && SelectedItem != null)
-                {
-
-                    if (SelectedItem is ItemContractSalesBaseData
-                        && _summaries.ContainsKey((SelectedItem as ItemContractSalesBaseData).RecordGuid))
-                    {
-
-                        result = _summaries[(SelectedItem as ItemContractSalesBaseData).RecordGuid];
-                    }
-                    else if (SelectedItem is ItemContractDetailData
-                        && _summaries.ContainsKey((SelectedItem as ItemContractDetailData).RecordGuid))
-                    {
-
-                        // A detail line's RecordGuid is its own record Guid. It only finds a
-                        // summary if that Guid is also a contract key.
-                        result = _summaries[(SelectedItem as ItemContractDetailData).RecordGuid];
-                    }
-                }
-                else if (_values.Count > 0)
-                {
-                    SelectedItem = _values[0];
                 }
 
-                return result;
+                ItemContractSalesReportSummary data = null;
+                if (this._summaries != null && this.SelectedItem != null)
+                {
+                    if (this.SelectedItem is ItemContractSalesData && this._summaries.ContainsKey((this.SelectedItem as ItemContractSalesData).RecordGuid))
+                    {
+                        data = this._summaries[(this.SelectedItem as ItemContractSalesData).RecordGuid];
+                    }
+                    else if (this.SelectedItem is ItemContractDetailData && this._summaries.ContainsKey((this.SelectedItem as ItemContractDetailData).RecordGuid))
+                    {
+                        data = this._summaries[(this.SelectedItem as ItemContractDetailData).RecordGuid];
+                    }
+                }
+                else if (this._values.Count > 0)
+                {
+                    this.SelectedItem = this._values[0];
+                }
+
+                return data;
             }
         }
 
-        public override object ReportSummaryData
-        {
-            get
-            {
-                return this.SelectedSummary;
-            }
-        }
+        public override object ReportSummaryData => this.SelectedSummary;
 
-        #endregion
+        #endregion Summary Logic
 
-        #region "Menu Methods"
+        #region Menu Options
 
         public override bool HasMenuOptions
         {
@@ -948,94 +572,91 @@ namespace RalnoRa.GC.Reports.Model
 
         public override MenuGroup GetMenuOptions(string viewId)
         {
-            MenuGroup result = new MenuGroup("ItemContractSalesReportOptions", Language.Translate(4185));
-            _inactive = result.AppendMenuButton(
-                viewId: viewId,
-                name: "lockTransaction",
-                caption: Language.Translate(42986),
-                parameter: new CommandParameter("lock"),
-                imagePath16: "16x16/document-lock.png",
-                imagePath32: "32x32/document-lock.png",
-                execute: this.InactivateSelectedContract,
-                buttonStyleContext: null,
-                canExecute: this.CanExecute);
+          
+            MenuGroup menuGroup = new MenuGroup("ItemContractSalesReportOptions", Language.Translate(4185));
 
-            return result;
+            this._inactive = RalnoRa.GC.Reports.Utils.Extensions.AppendMenuButton(
+                 menuGroup, viewId, "lockTransaction", Language.Translate(42991),
+                 new CommandParameter("lock"), "16x16/document-lock.png", "32x32/document-lock.png",
+                 this.InactivateSelectedContract,
+                 null,
+                 this.CanExecute
+            );
+
+            return menuGroup;
         }
 
         /// <summary>
-        /// The command needs either a single selection or a non-empty multi-selection. It is
-        /// disabled only when the single selected contract is already inactive.
+        /// Disabled only when nothing is selected or when the single selected contract is already
+        /// inactive. A multiple selection is not checked.
         /// </summary>
         private bool CanExecute(CommandParameter obj)
         {
-
+            //check if selectedItem or if selectedItems not null count > 0
             if (this.SelectedItem == null)
-            {
                 if (this.SelectedItems == null || this.SelectedItems.Count == 0)
-                {
                     return false;
-                }
-            }
-            if (this.SelectedItem is ItemContractSalesBaseData && (this.SelectedItem as ItemContractSalesBaseData).Inactive == true)
+            
+            if(this.SelectedItem is ItemContractSalesBaseData && (this.SelectedItem as ItemContractSalesBaseData).Inactive == true)
             {
                 return false;
             }
+
             return true;
         }
 
         private void InactivateSelectedContract(CommandParameter obj)
         {
+            //check if selectedItem or if selectedItems not null count > 0
             if (this.SelectedItem == null)
-            {
                 if (this.SelectedItems == null || this.SelectedItems.Count == 0)
-                {
                     return;
-                }
-            }
 
-            ItemContractRecordProvider itemContractProvider = new ItemContractRecordProvider();
-            List<Guid> updated = new List<Guid>();
-            // With more than one row selected, each contract in the selection is set inactive.
-            // Non-contract items are skipped. Only the list returned by the last call decides
-            // which message is shown.
+            ItemContractRecordProvider contractProvider = new ItemContractRecordProvider();
+
+            List<Guid> visitedGuids = new List<Guid>();
+
+            // With more than one selected row, each one is cast to ItemContractSalesData. Only the
+            // list returned for the last item remains in visitedGuids and decides which message is
+            // shown.
             if (this.SelectedItems != null && this.SelectedItems.Count > 1)
             {
-                foreach (object selected in this.SelectedItems)
+                foreach (object item in this.SelectedItems)
                 {
-                    var salesData = selected as ItemContractSalesBaseData;
-                    if (salesData != null)
-                    {
-                        updated = itemContractProvider.SetInactiveContract(salesData.RecordGuid, false);
-                    }
+                    ItemContractSalesData data = item as ItemContractSalesData;
+
+                    visitedGuids = contractProvider.SetInactiveContract(data.RecordGuid, false);
                 }
             }
             else if (this.SelectedItem != null)
             {
                 if (this.SelectedItem is ItemContractSalesBaseData)
                 {
-                    var record = this.SelectedItem as ItemContractSalesBaseData;
-                    updated = itemContractProvider.SetInactiveContract(record.RecordGuid, false);
+
+                    ItemContractSalesBaseData data = this.SelectedItem as ItemContractSalesBaseData;
+
+                    visitedGuids = contractProvider.SetInactiveContract(data.RecordGuid, false);
                 }
                 else if (this.SelectedItem is ItemContractDetailData)
                 {
-                    var record = this.SelectedItem as ItemContractDetailData;
-                    updated = itemContractProvider.SetInactiveContract(record.RecordGuid, false);
+                    ItemContractDetailData data = this.SelectedItem as ItemContractDetailData;
+
+                    visitedGuids = contractProvider.SetInactiveContract(data.RecordGuid, false);
                 }
             }
 
-            // display message
-            if (updated.Count > 0)
+            // An empty result from the provider shows the info message instead of the success
+            // message.
+            if (visitedGuids.Count > 0)
             {
-                MessageDispatcher.ViewMessage(ViewMessageImage.Info, Language.Translate(42987), Language.Translate(42988));
-                this.Refresh();
+                MessageDispatcher.ViewMessage(ViewMessageImage.Ok, Language.Translate(42992), Language.Translate(42993));
             }
             else
             {
-                MessageDispatcher.ViewMessage(ViewMessageImage.Warning, Language.Translate(42987), Language.Translate(42990));
+                MessageDispatcher.ViewMessage(ViewMessageImage.Info, Language.Translate(42992), Language.Translate(42994));
             }
-
         }
-        #endregion
+
+        #endregion Menu Options
     }
 }

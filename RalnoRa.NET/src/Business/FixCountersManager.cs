@@ -6,6 +6,7 @@ using System.Linq;
 
 using RalnoRa.Data;
 using RalnoRa.Entities;
+using RalnoRa.Enumerations;
 using RalnoRa.Utils;
 using RalnoRa.Utils.Localization;
 
@@ -197,7 +198,7 @@ namespace RalnoRa.Business
         /// </summary>
         public List<Tuple<string, string>> CheckDocumentsCounters()
         {
-            if (XDLicence.ClientCountryCode != 351)
+            if (XDLicence.ClientCountryCode != (int)XDGlobalCode.Portugal)
                 return new List<Tuple<string, string>>();
 
 
@@ -236,7 +237,7 @@ namespace RalnoRa.Business
 
                 // Document types with InvoiceType "DI" or DocumentType 4, and series with
                 // SourceBilling 4, are never checked.
-                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == 4))
+                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == (int)EDocumentType.BankRemittance))
                 {
                     continue;
                 }
@@ -361,7 +362,7 @@ namespace RalnoRa.Business
                     documentSerie = allDocumentSeries.FirstOrDefault(x => x.Id == counter.SerieId);
                 }
 
-                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == 4))
+                if (documentType != null && (documentTypesExcluded.Contains(documentType.InvoiceType) || documentType.DocumentType == (int)EDocumentType.BankRemittance))
                 {
                     continue;
                 }
@@ -619,7 +620,7 @@ namespace RalnoRa.Business
             else
             {
                 // Outside country code 351, a mismatch ends silently with no document updated.
-                if (XDLicence.ClientCountryCode == 351)
+                if (XDLicence.ClientCountryCode == (int)XDGlobalCode.Portugal)
                 {
                     throw new LicenseMismatchException(Language.Translate(44089));
                 }

@@ -53,7 +53,7 @@ namespace RalnoRa.Data
         /// <summary>SQL casting a column (or expression) to an integer, with a default for NULL.</summary>
         public static string CastToInt(int dbType, string column, int defaultValue)
         {
-            if (dbType == 2)
+            if (dbType == (int)IniFile.DatabaseType.SQLite)
                 return "cast(ifnull(" + column + ", " + defaultValue.ToString(CultureInfo.InvariantCulture) + ") as integer)";
             return "cast(ifnull(" + column + ", " + defaultValue.ToString(CultureInfo.InvariantCulture) + ") as signed)";
         }
@@ -98,7 +98,7 @@ namespace RalnoRa.Data
             {
                 if (Db.CurrentDatabase != null)
                 {
-                    object value = Db.CurrentDatabase.ExecuteScalarCommand(Db.CurrentDatabase.DbType == 2 ? "select datetime('now','localtime');" : "select now();");
+                    object value = Db.CurrentDatabase.ExecuteScalarCommand(Db.CurrentDatabase.DbType == (int)IniFile.DatabaseType.SQLite ? "select datetime('now','localtime');" : "select now();");
                     if (value != null && value != DBNull.Value)
                         return Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                 }

@@ -301,9 +301,9 @@ namespace RalnoRa.Entities
             }
 
 
-            // DocumentType 1 makes the entity VAT go out as SupplierTaxID instead of
+            // A purchase document type makes the entity VAT go out as SupplierTaxID instead of
             // CustomerTaxID.
-            isSupplier = document.TypeEntity.DocumentType == 1;
+            isSupplier = document.TypeEntity.DocumentType == (int)EDocumentType.Purchase;
 
             _stockMovement.CustomerName = document.Entity.Name;
             if (string.IsNullOrEmpty(document.Entity.Vat))
@@ -357,9 +357,9 @@ namespace RalnoRa.Entities
             {
                 var _line = new Line();
 
-                // Items of type 12 are skipped without advancing i, so the array keeps null slots
+                // Comment items are skipped without advancing i, so the array keeps null slots
                 // at the end. The XML loop skips null lines.
-                if (detail.Item.ItemType == 12)
+                if (detail.Item.ItemType == (int)ItemType.comment)
                     continue;
 
                 _line.ProductDescription = detail.Item.Description;
@@ -450,8 +450,7 @@ namespace RalnoRa.Entities
                 // turn our request string into a byte stream
                 request.ContentType = "text/xml; charset=utf-8";
                 request.Accept = "text/xml";
-                var Request = this.oRequest;
-                byte[] postBytes = Encoding.UTF8.GetBytes(Request);
+                byte[] postBytes = Encoding.UTF8.GetBytes(this.oRequest);
                 // this is important - make sure you specify type this way
                 request.ContentLength = postBytes.Length;
                 Stream requestStream = request.GetRequestStream();
@@ -490,7 +489,7 @@ namespace RalnoRa.Entities
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
                     string resposta = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                    Log.Write("Failed Response: " + (string)resposta);
+                    Log.Write("Failed Response: " + resposta);
                     // "FAIL" has no space after it, so the caller strips exactly four characters
                     // to recover the fault XML.
                     return "FAIL" + resposta;

@@ -354,13 +354,13 @@ namespace RalnoRa.Data.Document {
                             if (!currentSqlReader.IsDBNull(NetPriceOrdinal))
                                 dbbelast.NetPrice = currentSqlReader.GetDecimal(NetPriceOrdinal);
 
-                            int WarEh = currentSqlReader.GetOrdinal("OriginWarehouse");
-                            if (!currentSqlReader.IsDBNull(WarEh))
-                                dbbelast.OriginWarehouse = currentSqlReader.GetInt32(WarEh);
+                            int OriginWarehouseOrdinal = currentSqlReader.GetOrdinal("OriginWarehouse");
+                            if (!currentSqlReader.IsDBNull(OriginWarehouseOrdinal))
+                                dbbelast.OriginWarehouse = currentSqlReader.GetInt32(OriginWarehouseOrdinal);
 
-                            int WarSc = currentSqlReader.GetOrdinal("DestinationWarehouse");
-                            if (!currentSqlReader.IsDBNull(WarSc))
-                                dbbelast.DestinationWarehouse = currentSqlReader.GetInt32(WarSc);
+                            int DestinationWarehouseOrdinal = currentSqlReader.GetOrdinal("DestinationWarehouse");
+                            if (!currentSqlReader.IsDBNull(DestinationWarehouseOrdinal))
+                                dbbelast.DestinationWarehouse = currentSqlReader.GetInt32(DestinationWarehouseOrdinal);
 
                             int TotalNetAmountOrdinal = currentSqlReader.GetOrdinal("TotalNetAmount");
                             if (!currentSqlReader.IsDBNull(TotalNetAmountOrdinal))
