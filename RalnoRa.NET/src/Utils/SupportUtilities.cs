@@ -381,7 +381,7 @@ namespace RalnoRa.Utils
                 }
                 
 
-                password = "<SMTP_PASSWORD>";
+                password = System.Configuration.ConfigurationManager.AppSettings["SupportSmtpPassword"];
                 port = System.Configuration.ConfigurationManager.AppSettings["SupportSmtpPort"] ?? "25";
                 
                 if(XDLicence.BusinessModel == XDBusinessModels.CloseNavigation)
