@@ -143,6 +143,27 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ContactsInsertedAtOnceByTwoCallersEachGetTheirOwnId()
+        {
+            int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            var callers = new[] { "Pia", "Teo" }.Select(name => System.Threading.Tasks.Task.Run(() =>
+            {
+                var db = new DbUniversal(1, "root", "", _db.Database, "127.0.0.1", port, "", "");
+                db.Open();
+                try
+                {
+                    var caller = new EntityContactsProvider(db);
+                    return Enumerable.Range(1, 40).Select(i => Tuple.Create(name + i, caller.Save(new EntityContactsBE { EntityKeyId = "C4", Name = name + i, PicturePath = "", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true))).ToList();
+                }
+                finally { db.Close(); }
+            })).ToArray();
+
+            var provider = new EntityContactsProvider(_db);
+            foreach (var saved in callers.SelectMany(c => c.Result))
+                Assert.Equal(saved.Item1, provider.Get(saved.Item2).Name);
+        }
+
+        [Fact]
         public void SuppliersContactReadAndSavedAgainStaysASuppliersContact()
         {
             var provider = new EntityContactsProvider(_db);
