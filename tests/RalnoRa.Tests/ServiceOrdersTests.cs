@@ -101,6 +101,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void InterventionsFilteredByNoCriteriaAreAllListed()
+        {
+            var provider = new InterventionProvider(_db);
+            var intervention = NewIntervention("Check battery");
+            Assert.True(provider.Save(intervention, true));
+
+            Assert.Contains(provider.GetFiltered(new InterventionSelectionCriteria()), i => i.Guid == intervention.Guid);
+        }
+
+        [Fact]
         public void AnOrderWithoutAResponsibleUserIsStillSentToTheHandheld()
         {
             var order = NewOrder(6, "Handheld");
