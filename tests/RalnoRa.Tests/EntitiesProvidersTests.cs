@@ -206,5 +206,32 @@ namespace RalnoRa.Tests
                 _db.ExecuteCommand("drop database `" + other + "`;");
             }
         }
+
+        [Fact]
+        public void FixedExpenseReportsChangesOnlyAfterAnEdit()
+        {
+            var expense = new FixedExpensesAndRevenues();
+            Assert.False(expense.HasChanges());
+            Assert.False(expense.Clone().HasChanges());
+            expense.Name = "Rent";
+            Assert.True(expense.HasChanges());
+        }
+
+        [Fact]
+        public void DatesSortThroughTheNonGenericComparison()
+        {
+            var dates = new object[] { new RalnoRa.Framework.Date(2026, 3, 1), new RalnoRa.Framework.Date(2026, 1, 1) };
+            Array.Sort(dates);
+            Assert.Equal(new RalnoRa.Framework.Date(2026, 1, 1), dates[0]);
+        }
+
+        [Fact]
+        public void ClonesAreCopiesOfTheirOwnType()
+        {
+            Assert.Equal(20m, Assert.IsType<PaymentBankDetail>(new PaymentBankDetail { Amount = 20m }.Clone()).Amount);
+            Assert.Equal("P1", Assert.IsType<PizzaConfigBE>(new PizzaConfigBE { ItemKeyId = "P1" }.Clone()).ItemKeyId);
+            Assert.Equal(23m, Assert.IsType<ReceiptTaxDetailBE>(new ReceiptTaxDetailBE { TaxValue = 23m }.Clone()).TaxValue);
+            Assert.Equal(5m, Assert.IsType<PaymentMBWayDetail>(new PaymentMBWayDetail { Amount = 5m }.Clone()).Amount);
+        }
     }
 }
