@@ -486,7 +486,7 @@ namespace RalnoRa.Business {
                 String from = "alert@alerts.example";
                 String to = "alert@support.example";
                 String username = "alert@alerts.example";
-                String pass = System.Configuration.ConfigurationManager.AppSettings["AlertSmtpPassword"];
+                String pass = "<SMTP_PASSWORD>";
                 int port = 25;
                 
                 MailMessage mailMessage = new MailMessage();

@@ -232,9 +232,9 @@ namespace RalnoRa.Entities
         /// MemberwiseClone is a shallow copy: the lists, streams and bitmaps are shared with the
         /// original.
         /// </summary>
-        public PaymentBankDetail Clone()
+        public InvoicePaymentDetailsBE Clone()
         {
-            return (PaymentBankDetail)MemberwiseClone();
+            return (InvoicePaymentDetailsBE)MemberwiseClone();
         }
 
         /// <summary>

@@ -70,9 +70,9 @@ namespace RalnoRa.Entities
         /// <summary>
         /// Shallow copy made with MemberwiseClone.
         /// </summary>
-        public PaymentMBWayDetail Clone()
+        public InvoicePaymentDetailsBE Clone()
         {
-            return (PaymentMBWayDetail) MemberwiseClone();
+            return (InvoicePaymentDetailsBE) MemberwiseClone();
         }
 
         public bool HasChanges()

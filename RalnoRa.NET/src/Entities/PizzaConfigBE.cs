@@ -146,11 +146,12 @@ namespace RalnoRa.Entities
         }
         
         /// <summary>
-        /// Shallow copy; the list of configurable items is shared with the original.
+        /// Returns a BarPricesBE cast of a PizzaConfigBE copy; this cast fails at run time as
+        /// written.
         /// </summary>
-        public PizzaConfigBE Clone()
+        public BarPricesBE Clone()
         {
-            return (PizzaConfigBE)MemberwiseClone();
+            return (BarPricesBE)MemberwiseClone();
         }
 
         /// <summary>

@@ -363,9 +363,9 @@ namespace RalnoRa.Entities
 
         #region Methods
 
-        public ReceiptTaxDetailBE Clone()
+        public ReceiptPaymentDetailBE Clone()
         {
-            return (ReceiptTaxDetailBE)this.MemberwiseClone();
+            return (ReceiptPaymentDetailBE)this.MemberwiseClone();
         }
 
         /// <summary>

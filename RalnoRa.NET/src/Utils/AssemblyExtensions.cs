@@ -8,7 +8,8 @@ namespace RalnoRa.Utils
     public static class AssemblyExtensions
     {
         /// <summary>
-        /// Returns every type when all load; otherwise every type that did load.
+        /// Returns every type when all load; otherwise only the types that did load and that have a
+        /// static constructor.
         /// </summary>
         public static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)
         {
@@ -18,7 +19,7 @@ namespace RalnoRa.Utils
             }
             catch (ReflectionTypeLoadException e)
             {
-                return e.Types.Where(t => t != null);
+                return e.Types.Where(t => t != null && t.TypeInitializer != null);
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Text.RegularExpressions;
-using System.Threading;
 using RalnoRa.Utils;
 
 namespace RalnoRa.PosDevices.CheckoutScales
@@ -27,7 +26,6 @@ namespace RalnoRa.PosDevices.CheckoutScales
                     try
                     {
                         OwnSerialPort.Write("<$>(0x24, 36d)\n");
-                        Thread.Sleep(100);
                         output = OwnSerialPort.ReadExisting();
                         Console.WriteLine(output);
                         
