@@ -64,15 +64,33 @@ namespace Stubs.CheckoutScale
                 }
                 for (int i = 0; i < count; i++)
                 {
-                    if (buffer[i] == 0x05)
+                    if (buffer[i] == Request)
                     {
                         byte[] frame = Encoding.ASCII.GetBytes(Frame());
-                        write(_master, frame, frame.Length);
+                        if (CharacterTime == 0)
+                        {
+                            write(_master, frame, frame.Length);
+                        }
+                        else
+                        {
+                            foreach (byte character in frame)
+                            {
+                                write(_master, new[] { character }, 1);
+                                Thread.Sleep(CharacterTime);
+                            }
+                        }
                     }
                 }
             }
             close(_master);
         }
+
+        // What the driver sends to ask for the weight: ENQ, as DibaG does.
+        protected virtual byte Request => 0x05;
+
+        // Milliseconds between the characters of a frame, as a real line takes (about 1 at 9600 baud); a
+        // pseudo-terminal has no line speed, so 0 sends the frame at once.
+        protected virtual int CharacterTime => 0;
 
         // The DibaG frame; a scale of another kind that is asked the same way answers with its own.
         protected virtual string Frame()

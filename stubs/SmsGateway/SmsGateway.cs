@@ -1,4 +1,4 @@
-// Stand-in for the SMS gateway (http://203.0.113.10/sms/ in the code) and its panel (http://smspanel.example/) that
+// Stand-in for the SMS gateway (https://203.0.113.10/sms/ in the code) and its panel (https://smspanel.example/) that
 // RalnoRa.NET's Business/SMS/SmsManager.cs calls, and for the page NetworkUtils.CheckForInternetConnection asks. It listens on
 // 127.0.0.1 only; point the application settings SmsGatewayUrl at http://127.0.0.1:<port>/sms/, SmsPanelUrl and
 // InternetCheckUrl at http://127.0.0.1:<port>/. Every call is a form POST and gets JSON {Result, ErrorCode, ErrorDesc, ...}

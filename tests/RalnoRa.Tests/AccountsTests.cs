@@ -100,6 +100,21 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void DigitalArchiveReadsBackItsLastChangeAndLastUserChangeApart()
+        {
+            var provider = new DigitalArchiveProvider(_db);
+            var folder = new DigitalArchiveDirectoryProvider(_db).CreateFolderWithParent<Entity>("Customer C6", null, "C6");
+            var file = new DigitalArchive { Guid = Guid.NewGuid(), Name = "memo", Extension = ".txt", Path = folder.Path, HashTag = "", CreationDate = new DateTime(2026, 3, 1), LastChange = new DateTime(2026, 3, 2), LastUserChange = new DateTime(2026, 3, 3), CreationUserId = 1 };
+            provider.Save(file, true);
+
+            var expected = new[] { new DateTime(2026, 3, 2), new DateTime(2026, 3, 3) };
+            var stored = provider.Get(file.Guid);
+            Assert.Equal(expected, new[] { stored.LastChange, stored.LastUserChange });
+            var listed = Assert.Single(provider.GetAllFilesAndFolders(1, 0).Item2, f => f.Guid == file.Guid);
+            Assert.Equal(expected, new[] { listed.LastChange, listed.LastUserChange });
+        }
+
+        [Fact]
         public void DayCloseSetsTheDeclaredCashAgainstTheMovementsOfTheTerminal()
         {
             var ledger = new BusinessAccountLedgerProvider(_db);

@@ -8,6 +8,7 @@ using RalnoRa.Data;
 using RalnoRa.Data.Providers;
 using RalnoRa.Entities;
 using RalnoRa.Extendable_Interfaces;
+using RalnoRa.Framework;
 using RalnoRa.Utils;
 using Xunit;
 
@@ -115,6 +116,24 @@ namespace RalnoRa.Tests
                 IniFile.TerminalConfiguration = previous;
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public void BackgroundActionsUpToTheCapacityRunSideBySide()
+        {
+            // two actions that each wait for the other get through only when both run at once
+            var actions = new MultiBackgroundActions(2) { CountAllActions = 2 };
+            var started = new CountdownEvent(2);
+            var met = new bool[2];
+            var completed = new ManualResetEventSlim();
+            actions.AllActionsCompleted += (sender, e) => completed.Set();
+            for (int i = 0; i < 2; i++)
+            {
+                actions.AddAction<int>(n => { started.Signal(); met[n] = started.Wait(TimeSpan.FromSeconds(5)); }, i, "action " + i);
+            }
+
+            Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(new[] { true, true }, met);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace RalnoRa.Tests
     }
 
     /// <summary>
-    /// A checkout scale on the terminal's trade balance port (WeighingScaleManager, scale type 5: DibaG; 25: Filizola), the
+    /// A checkout scale on the terminal's trade balance port (WeighingScaleManager, scale type 5: DibaG; 25: Filizola; 1: Asep30), the
     /// port being the pseudo-terminal of the checkout scale stand-in (stubs/CheckoutScale).
     /// </summary>
     [Collection("IniFile")]
@@ -142,6 +142,16 @@ namespace RalnoRa.Tests
             {
                 IniFile.TerminalConfiguration = new TerminalBE { TradeBalancePort = scale.PortName };
                 Assert.Equal("0001000", new WeighingScaleManager().ReadWeight(25, 1));
+            }
+        }
+
+        [Fact]
+        public void AnAsep30ScaleIsGivenTheTimeToAnswer()
+        {
+            using (var scale = new Asep30Scale(1.25m))
+            {
+                IniFile.TerminalConfiguration = new TerminalBE { TradeBalancePort = scale.PortName };
+                Assert.Equal("001.250\r", new WeighingScaleManager().ReadWeight(1, 3));
             }
         }
     }

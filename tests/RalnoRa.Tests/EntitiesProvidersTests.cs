@@ -143,6 +143,27 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ContactsInsertedAtOnceByTwoCallersEachGetTheirOwnId()
+        {
+            int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            var callers = new[] { "Pia", "Teo" }.Select(name => System.Threading.Tasks.Task.Run(() =>
+            {
+                var db = new DbUniversal(1, "root", "", _db.Database, "127.0.0.1", port, "", "");
+                db.Open();
+                try
+                {
+                    var caller = new EntityContactsProvider(db);
+                    return Enumerable.Range(1, 40).Select(i => Tuple.Create(name + i, caller.Save(new EntityContactsBE { EntityKeyId = "C4", Name = name + i, PicturePath = "", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true))).ToList();
+                }
+                finally { db.Close(); }
+            })).ToArray();
+
+            var provider = new EntityContactsProvider(_db);
+            foreach (var saved in callers.SelectMany(c => c.Result))
+                Assert.Equal(saved.Item1, provider.Get(saved.Item2).Name);
+        }
+
+        [Fact]
         public void SuppliersContactReadAndSavedAgainStaysASuppliersContact()
         {
             var provider = new EntityContactsProvider(_db);
@@ -184,6 +205,33 @@ namespace RalnoRa.Tests
             {
                 _db.ExecuteCommand("drop database `" + other + "`;");
             }
+        }
+
+        [Fact]
+        public void FixedExpenseReportsChangesOnlyAfterAnEdit()
+        {
+            var expense = new FixedExpensesAndRevenues();
+            Assert.False(expense.HasChanges());
+            Assert.False(expense.Clone().HasChanges());
+            expense.Name = "Rent";
+            Assert.True(expense.HasChanges());
+        }
+
+        [Fact]
+        public void DatesSortThroughTheNonGenericComparison()
+        {
+            var dates = new object[] { new RalnoRa.Framework.Date(2026, 3, 1), new RalnoRa.Framework.Date(2026, 1, 1) };
+            Array.Sort(dates);
+            Assert.Equal(new RalnoRa.Framework.Date(2026, 1, 1), dates[0]);
+        }
+
+        [Fact]
+        public void ClonesAreCopiesOfTheirOwnType()
+        {
+            Assert.Equal(20m, Assert.IsType<PaymentBankDetail>(new PaymentBankDetail { Amount = 20m }.Clone()).Amount);
+            Assert.Equal("P1", Assert.IsType<PizzaConfigBE>(new PizzaConfigBE { ItemKeyId = "P1" }.Clone()).ItemKeyId);
+            Assert.Equal(23m, Assert.IsType<ReceiptTaxDetailBE>(new ReceiptTaxDetailBE { TaxValue = 23m }.Clone()).TaxValue);
+            Assert.Equal(5m, Assert.IsType<PaymentMBWayDetail>(new PaymentMBWayDetail { Amount = 5m }.Clone()).Amount);
         }
     }
 }

@@ -77,5 +77,17 @@ namespace RalnoRa.Tests
             var unparameterised = Engine.Process(documents, layout);
             Assert.Equal(new[] { "Dear Ana, from .", "Dear Rui, from ." }, documents.Select(d => unparameterised[d].Content));
         }
+
+        [Fact]
+        public void LayoutContentReadFromAReadOnlyStreamKeepsItsBytes()
+        {
+            // a layout's content as a file or a database blob hands it over: a stream that can be read but not written
+            byte[] stored = { 0x50, 0x4B, 0x03, 0x04, 0x00, 0xFF, 0xC3, 0xA1 };
+            var layout = new Layout { Content = new MemoryStream(stored, false) };
+            Assert.Equal(stored, ((MemoryStream)layout.Content).ToArray());
+
+            var sms = new Layout(LayoutTypes.SMS) { Content = new MemoryStream(Encoding.UTF8.GetBytes("Ol\u00e1 <<Doc.Number>>"), false) };
+            Assert.Equal("Ol\u00e1 <<Doc.Number>>", sms.ToString());
+        }
     }
 }

@@ -487,5 +487,30 @@ namespace RalnoRa.Tests
             report.Refresh();
             Assert.Equal(new[] { 50m, 70m }, report.Values.Cast<ItemContractSalesData>().Where(x => x.ItemKeyId == "KC1").Select(x => x.MaxValue).OrderBy(x => x));
         }
+
+        [Fact]
+        public void ReportMenuFindsAButtonOfAPluginGroupByItsCommand()
+        {
+            // a report plug-in's group as ReportExtensions.GetMenuOptions gathers it: buttons straight in the group and one in a nested group
+            var group = new MenuGroup("plugin", "Plug-in");
+            var send = new MenuButton("send", "Send", "SendCmd");
+            var export = new SplitMenuButton("export", "Export", "ExportCmd") { HaveMainButton = true };
+            var pdf = new MenuButton("pdf", "PDF", "PdfCmd");
+            var nested = new MenuGroup("more", "More");
+            var print = new MenuButton("print", "Print", "PrintCmd");
+            export.Items.Add(pdf);
+            nested.Items.Add(print);
+            group.Items.Add(send);
+            group.Items.Add(export);
+            group.Items.Add(nested);
+            var menu = new MenuGroups();
+            menu.Items.Add(group);
+
+            Assert.Same(send, menu.FindButton("SendCmd"));
+            Assert.Same(export, menu.FindButton("ExportCmd"));
+            Assert.Same(pdf, menu.FindButton("PdfCmd"));
+            Assert.Same(print, menu.FindButton("PrintCmd"));
+            Assert.Null(menu.FindButton("NoCmd"));
+        }
     }
 }

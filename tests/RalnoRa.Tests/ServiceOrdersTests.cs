@@ -101,6 +101,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void InterventionsFilteredByNoCriteriaAreAllListed()
+        {
+            var provider = new InterventionProvider(_db);
+            var intervention = NewIntervention("Check battery");
+            Assert.True(provider.Save(intervention, true));
+
+            Assert.Contains(provider.GetFiltered(new InterventionSelectionCriteria()), i => i.Guid == intervention.Guid);
+        }
+
+        [Fact]
         public void AnOrderWithoutAResponsibleUserIsStillSentToTheHandheld()
         {
             var order = NewOrder(6, "Handheld");
@@ -139,6 +149,38 @@ namespace RalnoRa.Tests
             finally
             {
                 _db.ExecuteCommand("drop database `" + other + "`;");
+            }
+        }
+
+        [Fact]
+        public void UpgradeKeepsTheEquipmentThatOldOrdersAndRmasNamedByKey()
+        {
+            string old = "t_so3_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;
+            _db.ExecuteCommand("create database `" + old + "`;");
+            try
+            {
+                foreach (string table in new[] { "serviceorder", "rma", "equipments", "returnreasons", "returntypes", "interventiontype", "interventionstatus" })
+                    _db.ExecuteCommand("create table `" + old + "`." + table + " like `" + main + "`." + table + ";");
+                // The older shape: orders and RMAs name their equipment by EquipmentKeyId.
+                _db.ExecuteCommand("alter table `" + old + "`.serviceorder drop column EquipmentId, add column EquipmentKeyId VARCHAR(50);"
+                    + "alter table `" + old + "`.rma add column EquipmentKeyId VARCHAR(50) DEFAULT NULL;"
+                    + "insert into `" + old + "`.equipments (Id, Description) values (5, 'Laptop'), (6, 'Phone');"
+                    + "insert into `" + old + "`.serviceorder (Guid, Number, Serie, Status, CreationDate, UserId, EquipmentDescription, EquipmentType, EntityDescription, Closed, EquipmentKeyId)"
+                    + " values ('a', 1, 1, '1', '2026-05-04', 1, 'Phone', 'PC', 'Ana', 0, '6'), ('b', 2, 1, '1', '2026-05-04', 1, 'Old', 'PC', 'Ana', 0, 'X1');"
+                    + "insert into `" + old + "`.rma (Guid, RmaId, EquipmentKeyId) values ('r', 'R1', '5');");
+                var db = new DbUniversal(1, "root", "", old, "127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306"), "", "");
+                db.Open();
+                var da = (MySqlDA)db.Connection();
+                foreach (DatabaseInitializerBase init in new DatabaseInitializerBase[] { new MySqlInitFirstVersion11(da), new MySqlInitFirstVersion12(da) })
+                    db.ExecuteCommand(init.GetPostExecuteCommands());
+
+                Assert.False(db.ColumnExists("ServiceOrder", "EquipmentKeyId"));
+                Assert.Equal("6 0 5", db.ExecuteScalarCommand("select concat((select EquipmentId from serviceorder where Guid = 'a'), ' ', (select EquipmentId from serviceorder where Guid = 'b'), ' ', (select EquipmentId from rma where Guid = 'r'));").ToString());
+                db.Close();
+            }
+            finally
+            {
+                _db.ExecuteCommand("drop database `" + old + "`;");
             }
         }
     }

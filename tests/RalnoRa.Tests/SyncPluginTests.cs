@@ -1,7 +1,10 @@
 using System;
+using System.CodeDom.Compiler;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Microsoft.CSharp;
 using RalnoRa.Business;
 using RalnoRa.Data;
 using RalnoRa.Entities;
@@ -120,6 +123,23 @@ namespace RalnoRa.Tests
             {
                 Db.CurrentDatabase.ExecuteCommand("drop database if exists `" + database + "`;");
             }
+        }
+
+        [Fact]
+        public void PluginWithAMissingDependencyStillGivesEveryTypeThatLoaded()
+        {
+            // a plug-in DLL built against a library that is not installed with it
+            var compiler = new CSharpCodeProvider();
+            var library = compiler.CompileAssemblyFromSource(new CompilerParameters { GenerateExecutable = false, OutputAssembly = Path.Combine(_dir, "shared.dll") }, "public class SharedForm { }");
+            Assert.False(library.Errors.HasErrors);
+            var plugin = compiler.CompileAssemblyFromSource(new CompilerParameters(new[] { library.PathToAssembly }) { GenerateExecutable = false, OutputAssembly = Path.Combine(_dir, "plugins", "partial.dll") },
+                "public class PluginForm : SharedForm { } public class PluginHelper { } public class PluginSettings { static PluginSettings() { } }");
+            Assert.False(plugin.Errors.HasErrors);
+            File.Delete(library.PathToAssembly);
+
+            var types = Assembly.LoadFrom(plugin.PathToAssembly).GetLoadableTypes();
+
+            Assert.Equal(new[] { "PluginHelper", "PluginSettings" }, types.Select(t => t.Name).OrderBy(n => n));
         }
     }
 }

@@ -11,7 +11,7 @@ namespace RalnoRa.Tests
     /// <summary>
     /// Support bundle: SupportUtilities zips the database dump, the settings and the error logs, uploads the zip
     /// to the support FTP server and mails the ticket, here to the stand-in on the ports App.config names, which knows
-    /// the code's own users and passwords. The widgets' fixture gives the current database.
+    /// the code's own users and the passwords App.config sets. The widgets' fixture gives the current database.
     /// </summary>
     [Collection("Widgets")]
     public class UtilsSupportTests

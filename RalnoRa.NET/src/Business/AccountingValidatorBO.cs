@@ -486,7 +486,7 @@ namespace RalnoRa.Business {
                 String from = "alert@alerts.example";
                 String to = "alert@support.example";
                 String username = "alert@alerts.example";
-                String pass = "<SMTP_PASSWORD>";
+                String pass = System.Configuration.ConfigurationManager.AppSettings["AlertSmtpPassword"];
                 int port = 25;
                 
                 MailMessage mailMessage = new MailMessage();

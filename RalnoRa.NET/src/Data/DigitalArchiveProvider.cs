@@ -318,9 +318,7 @@ namespace RalnoRa.Data
 
                     if (!dr.IsNull("CreationDate")) digitalArchive.CreationDate = Convert.ToDateTime(dr["CreationDate"]);
                     if (!dr.IsNull("LastChange")) { digitalArchive.LastChange = Convert.ToDateTime(dr["LastChange"]); }
-                    // LastUserChange is read into LastChange, so when both columns are non-null
-                    // the LastUserChange value is the one kept on the entity.
-                    if (!dr.IsNull("LastUserChange")) { digitalArchive.LastChange = Convert.ToDateTime(dr["LastUserChange"]); }
+                    if (!dr.IsNull("LastUserChange")) { digitalArchive.LastUserChange = Convert.ToDateTime(dr["LastUserChange"]); }
                     if (!dr.IsNull("HashTag")) { digitalArchive.HashTag = dr["HashTag"].ToString(); }
                     if (!dr.IsNull("CreationUserId")) { digitalArchive.CreationUserId = Convert.ToInt32(dr["CreationUserId"]); }
                     if (!dr.IsNull("SystemArchive")) { digitalArchive.SystemArchive = Convert.ToBoolean(dr["SystemArchive"]); }
@@ -738,10 +736,8 @@ namespace RalnoRa.Data
 
                     if (!dr.IsNull("archive_LastChange"))
                         archiveTemp.LastChange = Convert.ToDateTime(dr["archive_LastChange"]);
-                    // LastUserChange is read into LastChange, so when both columns are non-null
-                    // the LastUserChange value is the one kept on the entity.
                     if (!dr.IsNull("archive_LastUserChange"))
-                        archiveTemp.LastChange = Convert.ToDateTime(dr["archive_LastUserChange"]);
+                        archiveTemp.LastUserChange = Convert.ToDateTime(dr["archive_LastUserChange"]);
                     if (!dr.IsNull("archive_HashTag"))
                         archiveTemp.HashTag = dr["archive_HashTag"].ToString();
                     if (!dr.IsNull("archive_CreationUserId"))

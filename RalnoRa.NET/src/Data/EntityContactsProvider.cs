@@ -364,11 +364,9 @@ namespace RalnoRa.Data
                     this._currentDb.CreateParameter("@p_entityConsentmentStatus", entityContact.EntityConsentmentStatus),
                     this._currentDb.CreateParameter("@p_idNumber", entityContact.IdNumber)
 				};
-                _currentDb.ExecuteCommand(sql, parameters);
-                // The new id is read back as the largest Id in the table rather than from the
-                // insert itself, so it only matches this row if no other insert lands between the
-                // two statements.
-                entityContact.Id = EntityContactsSelectId();
+                // The new id is read in the same command as the insert, so it is this row's id
+                // even when another caller inserts a contact at the same time.
+                entityContact.Id = Convert.ToInt32(_currentDb.ExecuteScalarCommand(sql + (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "SELECT last_insert_rowid();" : "SELECT LAST_INSERT_ID();"), parameters));
 
 				//Attach Extendable Atributes
 				Providers.ExtendableObjectDataProvider<EntityContactsBE> exObjDataProvider = new Providers.ExtendableObjectDataProvider<EntityContactsBE>(this._currentDb);

@@ -250,7 +250,7 @@ namespace RalnoRa.Data
                 }              
 
                 // Build sql query
-                var sqlQuery = GetSelect() + $" WHERE {String.Join(" AND ", filters.ToArray())}";
+                var sqlQuery = GetSelect() + (filters.Count > 0 ? $" WHERE {String.Join(" AND ", filters.ToArray())}" : "");
 
                 // Get data
                 DataTable dt = _currentDb.GetDataTable(sqlQuery, parameters.ToArray());

@@ -278,14 +278,20 @@ namespace RalnoRa.Data
             }
             if (Database.ColumnExists("ServiceOrder", "EquipmentKeyId"))
             {
-                // Older schemas identify the equipment by EquipmentKeyId. The integer EquipmentId
-                // is added in the same statement that drops the key column, so the table keeps an
-                // equipment reference throughout. NOT NULL with Default 0 lets the column be added
-                // to existing rows, and every one of those rows gets 0, because the old key values
-                // are not carried over.
+                // Older schemas identify the equipment by EquipmentKeyId, the equipment's Id as
+                // text. NOT NULL with Default 0 lets the integer EquipmentId be added to existing
+                // rows; each row whose key names an existing equipment then takes that equipment's
+                // Id, and only then is the key column dropped. A row whose key names no equipment
+                // keeps 0, as do all rows where Equipments is not there yet (MySqlInitFirstVersion12,
+                // which runs after this step, creates it).
                 resultCmd += @"ALTER TABLE ServiceOrder 
-                            ADD COLUMN EquipmentId INT NOT NULL Default 0 AFTER UserId,
-                            DROP COLUMN EquipmentKeyId; ";
+                            ADD COLUMN EquipmentId INT NOT NULL Default 0 AFTER UserId; ";
+                if (Database.TableExists("Equipments"))
+                {
+                    resultCmd += @"UPDATE ServiceOrder so INNER JOIN Equipments eq ON so.EquipmentKeyId = CAST(eq.Id AS CHAR)
+                            SET so.EquipmentId = eq.Id; ";
+                }
+                resultCmd += "ALTER TABLE ServiceOrder DROP COLUMN EquipmentKeyId; ";
             }
 
             return resultCmd; 
@@ -621,8 +627,10 @@ namespace RalnoRa.Data
             var resultCmd = string.Empty;
             // The RMA table created above still declares EquipmentKeyId, and the dictionary adds
             // EquipmentId in its place. This drop therefore also runs on a freshly created table.
+            // Rows of an older table first take the Id of the equipment their key names.
             if (Database.ColumnExists("RMA", "EquipmentKeyId") )
             {
+                resultCmd += "UPDATE RMA r INNER JOIN Equipments eq ON r.EquipmentKeyId = CAST(eq.Id AS CHAR) SET r.EquipmentId = eq.Id;";
                 resultCmd += "ALTER TABLE RMA DROP COLUMN EquipmentKeyId;";
             }
             // Each step is guarded by ColumnExists, so a second run adds no duplicate column and

@@ -10,8 +10,7 @@ namespace RalnoRa.Entities
     [ClassTranslation(35325)]
     public class FixedExpensesAndRevenues : ExtendableObject
     {
-        // Never assigned in this class, so it stays 0 unless set elsewhere; HasChanges compares
-        // against it.
+        // Hash of the field values taken in the constructor; HasChanges compares against it.
         private int _initialHashCode;
 
         private int _id;
@@ -47,6 +46,11 @@ namespace RalnoRa.Entities
         private DateTime _finalDate;
         private int _dailyValue;
         private int _onEach;
+
+        public FixedExpensesAndRevenues()
+        {
+            _initialHashCode = ComputeStateHash();
+        }
 
         [BrowsableFlags(BrowsableFlagTypes.InQuicksearches)]
         [DisplayNameLocalized(14264)]
@@ -256,15 +260,23 @@ namespace RalnoRa.Entities
             return (FixedExpensesAndRevenues)this.MemberwiseClone();
         }
 
-        // Reports a change whenever the current hash code differs from the stored initial one.
+        // Reports a change whenever the current hash of the field values differs from the stored initial one.
         public bool HasChanges()
         {
-            if (this._initialHashCode != this.GetHashCode())
+            if (this._initialHashCode != this.ComputeStateHash())
             {
                 return true;
             }
 
             return false;
+        }
+
+        private int ComputeStateHash()
+        {
+            return Hash.OfValues(_id, _businessAccountId, _name, _creationDate, _paymentDate, _entityType, _entityKeyId,
+                _accountHeadingId, _accountCategoryId, _balanceType, _amount, _currencyId, _currencyRate, _docReferences,
+                _documentTypeId, _documentSerieId, _documentNumber, _isPending, _hasDocument, _isPaused, _isPeriodic,
+                _lastMovementDate, _nextMovementDate, _recurrenceType, _initialDate, _finalDate, _dailyValue, _onEach);
         }
     }
 }

@@ -324,7 +324,7 @@ namespace RalnoRa.Framework
 
         public int CompareTo(object value)
         {
-            return _dt.CompareTo(value);
+            return _dt.CompareTo(value is Date ? ((Date)value)._dt : value);
         }
 
         public static int DaysInMonth(int year, int month)

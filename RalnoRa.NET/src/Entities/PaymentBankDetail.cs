@@ -232,9 +232,9 @@ namespace RalnoRa.Entities
         /// MemberwiseClone is a shallow copy: the lists, streams and bitmaps are shared with the
         /// original.
         /// </summary>
-        public InvoicePaymentDetailsBE Clone()
+        public PaymentBankDetail Clone()
         {
-            return (InvoicePaymentDetailsBE)MemberwiseClone();
+            return (PaymentBankDetail)MemberwiseClone();
         }
 
         /// <summary>

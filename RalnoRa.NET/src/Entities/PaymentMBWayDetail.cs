@@ -70,9 +70,9 @@ namespace RalnoRa.Entities
         /// <summary>
         /// Shallow copy made with MemberwiseClone.
         /// </summary>
-        public InvoicePaymentDetailsBE Clone()
+        public PaymentMBWayDetail Clone()
         {
-            return (InvoicePaymentDetailsBE) MemberwiseClone();
+            return (PaymentMBWayDetail) MemberwiseClone();
         }
 
         public bool HasChanges()

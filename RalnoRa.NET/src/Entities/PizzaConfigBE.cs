@@ -146,12 +146,11 @@ namespace RalnoRa.Entities
         }
         
         /// <summary>
-        /// Returns a BarPricesBE cast of a PizzaConfigBE copy; this cast fails at run time as
-        /// written.
+        /// Shallow copy; the list of configurable items is shared with the original.
         /// </summary>
-        public BarPricesBE Clone()
+        public PizzaConfigBE Clone()
         {
-            return (BarPricesBE)MemberwiseClone();
+            return (PizzaConfigBE)MemberwiseClone();
         }
 
         /// <summary>

@@ -363,9 +363,9 @@ namespace RalnoRa.Entities
 
         #region Methods
 
-        public ReceiptPaymentDetailBE Clone()
+        public ReceiptTaxDetailBE Clone()
         {
-            return (ReceiptPaymentDetailBE)this.MemberwiseClone();
+            return (ReceiptTaxDetailBE)this.MemberwiseClone();
         }
 
         /// <summary>

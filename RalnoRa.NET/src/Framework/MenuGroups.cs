@@ -50,8 +50,8 @@ namespace RalnoRa.Framework
         /// <returns>Найденная кнопка или null</returns>
         public MenuButton FindButton(string commandId)
         {
-            // Only buttons inside nested groups are found; buttons placed directly in a top-level
-            // group are skipped.
+            // Finds buttons placed directly in a top-level group and those in a group nested one
+            // level inside it.
             for (int i = 0; i < _items.Count; i++)
             {
                 for (int j = 0; j < _items[i].Items.Count; j++)
@@ -87,6 +87,27 @@ namespace RalnoRa.Framework
                             }
                         }
                     }
+                    else if (_items[i].Items[j] is SplitMenuButton)
+                    {
+                        SplitMenuButton sb = (SplitMenuButton)_items[i].Items[j];
+                        if (sb.HaveMainButton && sb.CommandID == commandId)
+                            return sb;
+                        for (int k = 0; k < sb.Items.Count; k++)
+                        {
+                            if (sb.Items[k] is MenuButton)
+                            {
+                                MenuButton b = (MenuButton)sb.Items[k];
+                                if (b.CommandID == commandId)
+                                    return b;
+                            }
+                        }
+                    }
+                    else if (_items[i].Items[j] is MenuButton)
+                    {
+                        MenuButton b = (MenuButton)_items[i].Items[j];
+                        if (b.CommandID == commandId)
+                            return b;
+                    }
                 }
             }
             return null;
@@ -99,7 +120,7 @@ namespace RalnoRa.Framework
         /// <returns>Найденная кнопка или null</returns>
         public MenuButton FindButtonByKey(string key)
         {
-            // Unlike FindButton, this also checks buttons placed directly in a top-level group.
+            // Like FindButton, this also checks buttons placed directly in a top-level group.
             for (int i = 0; i < _items.Count; i++)
             {
                 for (int j = 0; j < _items[i].Items.Count; j++)

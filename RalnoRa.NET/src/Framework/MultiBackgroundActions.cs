@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Threading;
 
 namespace RalnoRa.Framework
 {
@@ -66,8 +67,8 @@ namespace RalnoRa.Framework
                     if (depends)
                     {
                         _actions.Enqueue(toStart);
-                        // The action is enqueued before it starts, because OnDoWork reads the head
-                        // of _actions.
+                        // The action is enqueued before it starts, so _actions counts it while it
+                        // runs.
                         RunAction(toStart);
                     }
                     else
@@ -165,12 +166,12 @@ namespace RalnoRa.Framework
 
         private void OnDoWork(object sender, DoWorkEventArgs e)
         {
-            // The whole action runs inside the lock, so actions run one at a time even when
-            // several workers are active.
+            // The bookkeeping runs inside the lock and the action itself outside it, so up to
+            // maxCapacity actions run at the same time.
             lock (_lock)
             {
-                // Takes the head of the queue, not the action passed to this worker.
-                var toRun = _actions.Peek();
+                // Takes the action passed to this worker; _actions only counts the running ones.
+                var toRun = (MyAction)e.Argument;
                 if (toRun.DependsOn != null && !AllFinish(toRun.DependsOn))
                 {
                     _actions.Dequeue();
@@ -184,7 +185,15 @@ namespace RalnoRa.Framework
                     OnBackgroundActionStarted(_count, toRun.Description, _countAllActions);
                     try
                     {
-                        toRun.Invoke();
+                        Monitor.Exit(_lock);
+                        try
+                        {
+                            toRun.Invoke();
+                        }
+                        finally
+                        {
+                            Monitor.Enter(_lock);
+                        }
                         _actions.Dequeue();
                         e.Result = toRun;
                     }

@@ -8,8 +8,7 @@ namespace RalnoRa.Utils
     public static class AssemblyExtensions
     {
         /// <summary>
-        /// Returns every type when all load; otherwise only the types that did load and that have a
-        /// static constructor.
+        /// Returns every type when all load; otherwise every type that did load.
         /// </summary>
         public static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)
         {
@@ -19,7 +18,7 @@ namespace RalnoRa.Utils
             }
             catch (ReflectionTypeLoadException e)
             {
-                return e.Types.Where(t => t != null && t.TypeInitializer != null);
+                return e.Types.Where(t => t != null);
             }
         }
     }

@@ -699,8 +699,8 @@ namespace RalnoRa.Utils
         }
 
         /// <summary>
-        /// Pulls salesmen as users with an empty password, a forced password change and full
-        /// supervisor, manager and admin rights.
+        /// Pulls salesmen as users with an empty password and a forced password change, so each sets
+        /// a password at first login. They get no supervisor, manager or admin rights.
         /// </summary>
         public void insertXDUsers()
         {
@@ -753,9 +753,9 @@ namespace RalnoRa.Utils
                     entity.Commission = StringUtils.StringToDecimal(row["ComissionOnSale"].ToString());
                     entity.Password = string.Empty;
                     entity.ChangePassword = 1;
-                    entity.Supervisor = true;
-                    entity.Manager = true;
-                    entity.IsAdmin = true;
+                    entity.Supervisor = false;
+                    entity.Manager = false;
+                    entity.IsAdmin = false;
 
                     // Insert is tried first, and any exception, not only a duplicate key, turns
                     // the save into an update.

@@ -280,7 +280,7 @@ namespace RalnoRa.Utils
 
             string ftpPath = System.Configuration.ConfigurationManager.AppSettings["SupportFtpServer"] ?? "files.example:21";
             string user = "suporte@files.example";
-            string password = "<FTP_PASSWORD>";
+            string password = System.Configuration.ConfigurationManager.AppSettings["SupportFtpPassword"];
             string folder = "/";
 
             FileInfo ufileInfo = new FileInfo(filename);
@@ -381,7 +381,7 @@ namespace RalnoRa.Utils
                 }
                 
 
-                password = "<SMTP_PASSWORD>";
+                password = System.Configuration.ConfigurationManager.AppSettings["SupportSmtpPassword"];
                 port = System.Configuration.ConfigurationManager.AppSettings["SupportSmtpPort"] ?? "25";
                 
                 if(XDLicence.BusinessModel == XDBusinessModels.CloseNavigation)

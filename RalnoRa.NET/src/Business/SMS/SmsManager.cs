@@ -20,8 +20,8 @@ namespace RalnoRa.Business.SMS
         private static string _apiKey = "YOUR_API_KEY";
 
         // The gateway's and the panel's addresses are the application settings "SmsGatewayUrl" and "SmsPanelUrl" when set.
-        private static string _gatewayUrl = ConfigurationManager.AppSettings["SmsGatewayUrl"] ?? "http://203.0.113.10/sms/";
-        private static string _panelUrl = ConfigurationManager.AppSettings["SmsPanelUrl"] ?? "http://smspanel.example/";
+        private static string _gatewayUrl = ConfigurationManager.AppSettings["SmsGatewayUrl"] ?? "https://203.0.113.10/sms/";
+        private static string _panelUrl = ConfigurationManager.AppSettings["SmsPanelUrl"] ?? "https://smspanel.example/";
 
         private static string _checkApiUrl = _panelUrl + "WLAPI/getAPIKey.php?";
         private static string _createAccountUrl = _gatewayUrl + "API/createSubUser.php?";
@@ -254,7 +254,7 @@ namespace RalnoRa.Business.SMS
                         string request = string.Format("account={0}&licensekey={1}&phoneNumber={2}&messageText={3}",
                                                        XDLicence.Number,
                                                        _clientAPIKey,
-                                                       numbers,
+                                                       HttpUtility.UrlEncode(numbers),
                                                        messageText);
 
                         if (sms.TTL > 0)

@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Text.RegularExpressions;
+using System.Threading;
 using RalnoRa.Utils;
 
 namespace RalnoRa.PosDevices.CheckoutScales
@@ -26,6 +27,7 @@ namespace RalnoRa.PosDevices.CheckoutScales
                     try
                     {
                         OwnSerialPort.Write("<$>(0x24, 36d)\n");
+                        Thread.Sleep(100);
                         output = OwnSerialPort.ReadExisting();
                         Console.WriteLine(output);
                         

@@ -210,13 +210,10 @@ namespace RalnoRa.Utils.Printing
                 // later writes and Position resets work on the same object that is returned.
                 if (_content != null && !_content.CanWrite && _content.CanRead)
                 {
-                    // The reader decodes the stream as text, so the copy holds the characters
-                    // rather than the original bytes.
-                    var str = new StreamReader(_content).ReadToEnd();
-                    // Each char is copied as its two UTF-16 bytes, so the new stream is twice the
-                    // character count: "AB" becomes 4 bytes.
-                    var bytes = new byte[str.Length * 2];
-                    Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
+                    // The bytes are copied as they are, so text and binary content stay unchanged.
+                    var copy = new MemoryStream();
+                    _content.CopyTo(copy);
+                    var bytes = copy.ToArray();
                     if (bytes != null)
                     {
                         _content = new MemoryStream();
