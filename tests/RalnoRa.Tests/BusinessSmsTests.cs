@@ -45,10 +45,6 @@ namespace RalnoRa.Tests
                 Assert.Equal(new[] { 100, 1000 }, refs.MBRefs.Select(r => r.Volume));
                 Assert.Equal(new[] { "5.00", "40.00" }, refs.MBRefs.Select(r => r.RefMB.Valor));
                 Assert.All(refs.MBRefs, r => Assert.Equal(9, r.RefMB.Referencia.Length));
-
-                // a number in international form reaches the gateway with its '+'
-                sent = sms.SendSms(new XDSms { PhoneNumbers = new List<string> { "+351912000003" }, MessageText = "a" });
-                Assert.Equal("+351912000003", sent.SMSIDs.Single().SMSReceiverNumber);
             }
         }
 

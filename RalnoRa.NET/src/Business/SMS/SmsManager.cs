@@ -254,7 +254,7 @@ namespace RalnoRa.Business.SMS
                         string request = string.Format("account={0}&licensekey={1}&phoneNumber={2}&messageText={3}",
                                                        XDLicence.Number,
                                                        _clientAPIKey,
-                                                       HttpUtility.UrlEncode(numbers),
+                                                       numbers,
                                                        messageText);
 
                         if (sms.TTL > 0)
