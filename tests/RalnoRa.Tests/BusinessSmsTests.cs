@@ -45,6 +45,11 @@ namespace RalnoRa.Tests
                 Assert.Equal(new[] { 100, 1000 }, refs.MBRefs.Select(r => r.Volume));
                 Assert.Equal(new[] { "5.00", "40.00" }, refs.MBRefs.Select(r => r.RefMB.Valor));
                 Assert.All(refs.MBRefs, r => Assert.Equal(9, r.RefMB.Referencia.Length));
+
+                // a number in international form keeps its '+', and a text with a space leaves the settings as they are
+                sent = sms.SendSms(new XDSms { PhoneNumbers = new List<string> { "+351912000003" }, MessageText = "a b" });
+                Assert.Equal("+351912000003", sent.SMSIDs.Single().SMSReceiverNumber);
+                Assert.NotNull(System.Configuration.ConfigurationManager.AppSettings["SmsGatewayUrl"]);
             }
         }
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
-using System.Web;
 using Newtonsoft.Json;
 using RalnoRa.Entities.SMS;
 using RalnoRa.Enumerations;
@@ -249,12 +248,12 @@ namespace RalnoRa.Business.SMS
 
                     if (!string.IsNullOrEmpty(numbers))
                     {
-                        string messageText = HttpUtility.UrlEncode(sms.MessageText);
+                        string messageText = WebUtility.UrlEncode(sms.MessageText);
 
                         string request = string.Format("account={0}&licensekey={1}&phoneNumber={2}&messageText={3}",
                                                        XDLicence.Number,
                                                        _clientAPIKey,
-                                                       numbers,
+                                                       WebUtility.UrlEncode(numbers),
                                                        messageText);
 
                         if (sms.TTL > 0)
@@ -264,13 +263,13 @@ namespace RalnoRa.Business.SMS
 
                         if (!string.IsNullOrEmpty(sms.AlfaSender))
                         {
-                            request += string.Format("&alfaSender={0}", HttpUtility.UrlEncode(sms.AlfaSender));
+                            request += string.Format("&alfaSender={0}", WebUtility.UrlEncode(sms.AlfaSender));
                         }
                         else
                         {
                             if (GlobalVars.GlobalSMSConfig != null && !string.IsNullOrEmpty(GlobalVars.GlobalSMSConfig.AlfaSender))
                             {
-                                request += string.Format("&alfaSender={0}", HttpUtility.UrlEncode(GlobalVars.GlobalSMSConfig.AlfaSender));
+                                request += string.Format("&alfaSender={0}", WebUtility.UrlEncode(GlobalVars.GlobalSMSConfig.AlfaSender));
                             }
                         }
 
@@ -376,7 +375,7 @@ namespace RalnoRa.Business.SMS
                     if (!string.IsNullOrEmpty(_clientAPIKey))
                     {
                         string request = "";
-                        request = string.Format("username={0}&licensekey={1}&password={2}", XDLicence.Number, HttpUtility.UrlEncode(_clientAPIKey), HttpUtility.UrlEncode(password));
+                        request = string.Format("username={0}&licensekey={1}&password={2}", XDLicence.Number, WebUtility.UrlEncode(_clientAPIKey), WebUtility.UrlEncode(password));
 
                         var webRequest = (HttpWebRequest)WebRequest.Create(_changePasswordUrl);
                         webRequest.Method = "POST";
@@ -430,13 +429,13 @@ namespace RalnoRa.Business.SMS
                 if (NetworkUtils.CheckForInternetConnection())
                 {
                     string request = string.Format("account={0}&licensekey={1}&username={2}&name={3}&nif={4}&address={5}&password={6}",
-                                                   HttpUtility.UrlEncode(_account),
-                                                   HttpUtility.UrlEncode(_apiKey),
-                                                   HttpUtility.UrlEncode(userName),
-                                                   HttpUtility.UrlEncode(XDLicence.ClientComercialName),
-                                                   HttpUtility.UrlEncode(XDLicence.ClientVat),
-                                                   HttpUtility.UrlEncode(XDLicence.ClientAddress),
-                                                   HttpUtility.UrlEncode(password));
+                                                   WebUtility.UrlEncode(_account),
+                                                   WebUtility.UrlEncode(_apiKey),
+                                                   WebUtility.UrlEncode(userName),
+                                                   WebUtility.UrlEncode(XDLicence.ClientComercialName),
+                                                   WebUtility.UrlEncode(XDLicence.ClientVat),
+                                                   WebUtility.UrlEncode(XDLicence.ClientAddress),
+                                                   WebUtility.UrlEncode(password));
 
                     var webRequest = (HttpWebRequest)WebRequest.Create(_createAccountUrl);
                     webRequest.Method = "POST";
@@ -486,7 +485,7 @@ namespace RalnoRa.Business.SMS
                     if (!string.IsNullOrEmpty(_clientAPIKey))
                     {
                         string request = "";
-                        request = string.Format("account={0}&licensekey={1}&username={2}&packageID={3}", XDLicence.Number, HttpUtility.UrlEncode(_clientAPIKey), HttpUtility.UrlEncode(subUser), packageID);
+                        request = string.Format("account={0}&licensekey={1}&username={2}&packageID={3}", XDLicence.Number, WebUtility.UrlEncode(_clientAPIKey), WebUtility.UrlEncode(subUser), packageID);
 
                         var webRequest = (HttpWebRequest)WebRequest.Create(_transferCreditsUrl);
                         webRequest.Method = "POST";
