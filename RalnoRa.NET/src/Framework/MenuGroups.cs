@@ -51,62 +51,38 @@ namespace RalnoRa.Framework
         public MenuButton FindButton(string commandId)
         {
             // Finds buttons placed directly in a top-level group and those in a group nested one
-            // level inside it.
+            // level inside it; an item placed directly in the group is searched as a list of its own.
             for (int i = 0; i < _items.Count; i++)
             {
                 for (int j = 0; j < _items[i].Items.Count; j++)
                 {
-                    if (_items[i].Items[j] is MenuGroup)
+                    List<MenuItem> items = _items[i].Items[j] is MenuGroup ? ((MenuGroup)_items[i].Items[j]).Items : new List<MenuItem> { _items[i].Items[j] };
+                    for (int l = 0; l < items.Count; l++)
                     {
-                        MenuGroup group = (MenuGroup)_items[i].Items[j];
-                        for (int l = 0; l < group.Items.Count; l++)
+                        if (items[l] is SplitMenuButton)
                         {
-                            if (group.Items[l] is SplitMenuButton)
-                            {
-                                SplitMenuButton sb = (SplitMenuButton)group.Items[l];
+                            SplitMenuButton sb = (SplitMenuButton)items[l];
 
-                                // A split button's own command is matched only when it has a main
-                                // button, so its command id does not shadow one of its children.
-                                if (sb.HaveMainButton && sb.CommandID == commandId)
-                                    return sb;
-                                for (int k = 0; k < sb.Items.Count; k++)
+                            // A split button's own command is matched only when it has a main
+                            // button, so its command id does not shadow one of its children.
+                            if (sb.HaveMainButton && sb.CommandID == commandId)
+                                return sb;
+                            for (int k = 0; k < sb.Items.Count; k++)
+                            {
+                                if (sb.Items[k] is MenuButton)
                                 {
-                                    if (sb.Items[k] is MenuButton)
-                                    {
-                                        MenuButton b = (MenuButton)sb.Items[k];
-                                        if (b.CommandID == commandId)
-                                            return b;
-                                    }
+                                    MenuButton b = (MenuButton)sb.Items[k];
+                                    if (b.CommandID == commandId)
+                                        return b;
                                 }
                             }
-                            else if (group.Items[l] is MenuButton)
-                            {
-                                MenuButton b = (MenuButton)group.Items[l];
-                                if (b.CommandID == commandId)
-                                    return b;
-                            }
                         }
-                    }
-                    else if (_items[i].Items[j] is SplitMenuButton)
-                    {
-                        SplitMenuButton sb = (SplitMenuButton)_items[i].Items[j];
-                        if (sb.HaveMainButton && sb.CommandID == commandId)
-                            return sb;
-                        for (int k = 0; k < sb.Items.Count; k++)
+                        else if (items[l] is MenuButton)
                         {
-                            if (sb.Items[k] is MenuButton)
-                            {
-                                MenuButton b = (MenuButton)sb.Items[k];
-                                if (b.CommandID == commandId)
-                                    return b;
-                            }
+                            MenuButton b = (MenuButton)items[l];
+                            if (b.CommandID == commandId)
+                                return b;
                         }
-                    }
-                    else if (_items[i].Items[j] is MenuButton)
-                    {
-                        MenuButton b = (MenuButton)_items[i].Items[j];
-                        if (b.CommandID == commandId)
-                            return b;
                     }
                 }
             }
