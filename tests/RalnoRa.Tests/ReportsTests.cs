@@ -175,6 +175,19 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void SalesByYearChartReachesTheDashboardAsOneBarPerYearOnItsXYDiagram()
+        {
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (916, 'T16', 0, 'T year', 1, 2, 0, 1);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, CloseDate, TotalNetAmount) values (916, '2001-03-01', 40), (916, '2001-09-01', 2);");
+            var widget = new RalnoRa.GC.Widgets.DynamicWidgetChart(typeof(TotalSalesByYearChartReport), null);
+            widget.Refresh();
+            Assert.Equal(42m, widget.Values.Single(v => (string)v["Year"] == "2001")["Total"]);
+            var configuration = (RalnoRa.GC.Widgets.ChartWidgetConfiguration)widget.Configuration;
+            Assert.Equal(new object[] { RalnoRa.Framework.Charts.DiagramType.XYDiagram2D, RalnoRa.Framework.Charts.SeriesType.Bar },
+                new object[] { configuration.DiagramType, configuration.SeriesType });
+        }
+
+        [Fact]
         public void UserDefinedReportSavedThroughItsProviderRunsWithItsParameter()
         {
             var data = new DynamicReportData

@@ -65,7 +65,7 @@ namespace RalnoRa.GC.Reports.ChartReports
             get { return _diagramType; }
         }
 
-        SeriesType _seriesType = SeriesType.Pie;
+        SeriesType _seriesType = SeriesType.Bar;
 
         public override SeriesType SeriesType
         {
