@@ -23,14 +23,10 @@ namespace RalnoRa.GC.Reports
         [DisplayNameLocalized(46408 /*Nombre cuenta cajero*/)]
         public string AccountName { get; set; }
 
-        /// <summary>
-        /// This shares caption 46408 with AccountName, so the grid header reads the same for the
-        /// name, date and user columns.
-        /// </summary>
-        [DisplayNameLocalized(46408 /*Nombre cuenta cajero*/)]
+        [DisplayNameLocalized(35103 /*Fecha*/)]
         public DateTime CorrectedDate { get; set; }
 
-        [DisplayNameLocalized(46408 /*Nombre cuenta cajero*/)]
+        [DisplayNameLocalized(32044 /*Usuario*/)]
         public string CorrectedUser { get; set; }
 
         /// <summary>

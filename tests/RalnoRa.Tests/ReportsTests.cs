@@ -188,6 +188,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void GridColumnsTakeTheirOwnCaptionsAndTheProductionCustomerSortsAsInItsDeliveries()
+        {
+            // the correction's date and user are not captioned as the cashier account
+            var captions = new CashierDeclarationCorrectionReport().Columns.Select(c => c.FieldCaption).ToList();
+            Assert.Equal(captions, captions.Distinct());
+            Func<ReportBase, ColumnCustomSort.ColumnCustomSortMode> customerSort = r => r.Columns.Single(c => c.FieldName == "EntityKeyId").CustomSortMode;
+            Assert.Equal(customerSort(new ProductionOrderNEDetailDeliveryReport()), customerSort(new ProductionOrderNEDetailReport()));
+        }
+
+        [Fact]
         public void UserDefinedReportSavedThroughItsProviderRunsWithItsParameter()
         {
             var data = new DynamicReportData

@@ -27,7 +27,7 @@ namespace RalnoRa.GC.Reports.Model
 
         [EntityType(typeof(Entity), "EntityKeyId", true)]
         [EntityLinkCellTemplate(typeof(Entity))]
-        [ColumnCustomSort(ColumnCustomSortMode.NonDeterministic)]
+        [ColumnCustomSort(ColumnCustomSortMode.CustomSort)]
         [DisplayNameLocalized(StringId.TRXEntity)]
         [ColumnWidth(60D)]
         public String EntityKeyId { get; set; }
