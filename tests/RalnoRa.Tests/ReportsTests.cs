@@ -497,6 +497,29 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AReceiptPaidTwoWaysGivesEachPaymentTypeOnlyItsOwnBankAndAmount()
+        {
+            // 30 in cash to the till, 70 by cheque to the bank, the cheque with its bank details
+            Sql("insert into XConfigPaymentTypes (Id, Description, PaymentMechanism) values (931, 'Cheque T', 'CH');" +
+                "insert into Entities (KeyId, Name, EntityType) values ('P7', 'Paula', 1);" +
+                "insert into BusinessAccounts (Id, Name, Type) values (821, 'Bank P', 2), (822, 'Till P', 1);" +
+                "insert into ReceiptsHeaders (Guid, DocumentTypeId, SerieId, Number, EntityKeyId, EntityDescription, CreationUserId, CreationDate, Total, Deleted) values ('rp2', 9, 1, 4601, 'P7', 'Paula', 1, now(), 100, 0);" +
+                "insert into ReceiptsPaymentDetails (DocumentGuid, NetAmount, CurrencyRate, PaymentTypeId) values ('rp2', 30, 1, 1), ('rp2', 70, 1, 931);" +
+                "insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId, Amount, PaymentTypeId) values ('rp2', 822, 30, 1), ('rp2', 821, 70, 931);" +
+                "insert into PaymentBankDetails (Guid, DocumentTypeId, SerieId, Number, PaymenttypeId, BankKeyId, Amount) values ('rp2-ch', 9, 1, 4601, 931, 'BKP', 70);");
+            var pivot = new ReceptorPivotReport();
+            Set(pivot, "InitialCustomer", "P7");
+            Set(pivot, "FinalCustomer", "P7");
+            pivot.Refresh();
+            Assert.Equal(new[] { "Bank P 70", "Till P 30" }, pivot.Values.Cast<ReceptorPivotData>().Select(x => x.Description + " " + x.Total.ToString("0")).OrderBy(x => x));
+
+            var issued = new ReceiptsIssuedByDatesReport();
+            issued.Refresh();
+            Assert.Equal(new[] { "Cheque T BKP 70", "Dinheiro  0" }, issued.Values.Cast<ReceiptsIssuedByDatesData>().Where(x => x.Number == 4601)
+                .Select(x => x.PaymentDescription + " " + x.BankKeyId + " " + x.Amount.ToString("0")).OrderBy(x => x));
+        }
+
+        [Fact]
         public void ItemContractSalesListsEachContractOfADocument()
         {
             Sql("insert into Items (KeyId, Description, ItemType) values ('KC1', 'Care plan', 0);" +

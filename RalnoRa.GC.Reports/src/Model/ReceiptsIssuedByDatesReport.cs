@@ -142,8 +142,8 @@ namespace RalnoRa.GC.Reports.Model
 		public override ReportQuery GetQuery()
 		{
             // The inner query yields one row per receipt and payment type, so a receipt paid in
-            // two ways gives two rows. Every bank detail row with the same series, number and
-            // document type then repeats that row again.
+            // two ways gives two rows. Every bank detail row with the same series, number,
+            // document type and payment type then repeats that row again.
             string queryCommand = @"select 
 					Tabx.EntityKeyID as EntityKeyID,
 					Concat(xconfigdocumentstypes.keyid,' ', tabx.SerieId, '/', tabx.Number) as Receipt,
@@ -171,7 +171,8 @@ namespace RalnoRa.GC.Reports.Model
 							ReceiptsHeaders.CreationDate as CreationDate,
 							ReceiptsHeaders.Total as Total,
 							ReceiptsHeaders.Obs as Obs,
-							xconfigpaymenttypes.Description as Description
+							xconfigpaymenttypes.Description as Description,
+							receiptspaymentdetails.PaymentTypeId as PaymentTypeId
 					FROM
 						ReceiptsHeaders						
 					left join receiptspaymentdetails ON receiptspaymentdetails.DocumentGuid = ReceiptsHeaders.Guid
@@ -182,6 +183,7 @@ namespace RalnoRa.GC.Reports.Model
 					paymentbankdetails ON paymentbankdetails.SerieId = tabx.SerieId
 						and paymentbankdetails.Number = tabx.Number
 						and paymentbankdetails.DocumentTypeId = tabx.DocumentTypeId
+						and paymentbankdetails.PaymentTypeId = tabx.PaymentTypeId
 						left join
 					xconfigdocumentstypes ON xconfigdocumentstypes.id = tabx.DocumentTypeId";
 
