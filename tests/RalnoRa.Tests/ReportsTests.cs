@@ -490,10 +490,21 @@ namespace RalnoRa.Tests
             Set(report, "FinalEntity", "12");
             report.Refresh();
             var rows = report.Values.Cast<MasterData>().OrderBy(x => x.EntityKeyId).ToList();
-            Assert.Equal(new[] { 0, 12 }, rows.Select(x => x.EntityKeyId));
+            Assert.Equal(new[] { "0", "12" }, rows.Select(x => x.EntityKeyId));
             // the receipt of two lines counts once; the supplier payment (REF) is no other payment of the customer
             Assert.Equal(new[] { 10m, 20m }, rows.Select(x => x.Document.Single().TotalBank));
             Assert.Equal(new[] { 0m, 0m }, rows.Select(x => x.OtherPayments));
+
+            // an alphanumeric customer key, in the range the report offers when keys are not sorted as numbers
+            Sql("insert into Entities (Id, KeyId, EntityType, Name) values (13, 'C13', 0, 'Letters');" +
+                "insert into ReceiptsHeaders (DocumentTypeId, SerieId, Number, CreationDate, CreationUserId, EntityKeyId, Deleted, Guid) values (9, 1, 4, now(), 3, 'C13', 0, 'mr4');" +
+                "insert into ReceiptsPaymentDetails (DocumentGuid, NetAmount, CurrencyRate, PaymentTypeId) values ('mr4', 7, 1, 1);" +
+                "insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId) values ('mr4', 1);" +
+                "insert into ReceiptsBodys (DocumentGuid, CurrencyId) values ('mr4', 1);");
+            Set(report, "InitialEntity", "A");
+            Set(report, "FinalEntity", "ZZZZZZZZZ");
+            report.Refresh();
+            Assert.Equal(7m, report.Values.Cast<MasterData>().Single(x => x.EntityKeyId == "C13").Document.Single().TotalBank);
         }
 
         [Fact]

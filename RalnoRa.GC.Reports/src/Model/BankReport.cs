@@ -18,7 +18,7 @@ namespace RalnoRa.GC.Reports.Model
         [BrowsableFlags(BrowsableFlagTypes.AdvancedGridView | BrowsableFlagTypes.AdvancedGridBoundColumn)]
         [DisplayNameLocalized(44635)]//"Id Vto."
         [EntityLinkCellTemplate(typeof(ReceiptHeaderBE))]
-        public Int32 EntityKeyId { get; set; }
+        public String EntityKeyId { get; set; }
 
         /// <summary>
         /// Browsable(false) keeps ConcatKeys out of ordinary property views, while the flags still

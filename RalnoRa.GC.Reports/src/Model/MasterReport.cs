@@ -519,8 +519,8 @@ namespace RalnoRa.GC.Reports.Model
             // distinct pairs never share a key.
             Dictionary<string, MasterData> returnedValues = new Dictionary<string, MasterData>();
 
-            // Any exception while reading rows ends the loop. The items merged before the failing
-            // row are still returned.
+            // Any exception while reading rows ends the loop and is passed on to the caller, so the
+            // items merged before the failing row are never returned as if they were complete.
             try
             {
                 if (dataTable == null)
@@ -564,7 +564,7 @@ namespace RalnoRa.GC.Reports.Model
 
                         if (!dr.IsNull("EntityKeyIds"))
                         {
-                            item.EntityKeyId = Convert.ToInt32(dr["EntityKeyIds"]);
+                            item.EntityKeyId = dr["EntityKeyIds"].ToString();
                         }
 
                         if (!dr.IsNull("UserName"))
@@ -672,6 +672,7 @@ namespace RalnoRa.GC.Reports.Model
 
             catch (Exception)
             {
+                throw;
             }
 
             return returnedValues.Values.ToList();
