@@ -440,7 +440,7 @@ FROM
 				}
 			}
 			catch (Exception ex)
-			{ Console.WriteLine(ex); }
+			{ Console.WriteLine(ex); throw; }
 
 			// Sorting by StartDate interleaves the expanded occurrences with single appointments.
 			if (recurrentAppointments != null && recurrentAppointments.Count > 0)

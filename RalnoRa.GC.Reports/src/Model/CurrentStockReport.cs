@@ -202,8 +202,8 @@ namespace RalnoRa.GC.Reports.Model
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable dataTable)
         {
-            // An exception in any row ends the loop silently, and the rows converted so far are
-            // still returned.
+            // An exception in any row ends the loop and is passed on to the caller, so the rows
+            // converted so far are never returned as if they were complete.
             var values = new List<CurrentStockData>(dataTable.Rows.Count);
 
             try
@@ -251,7 +251,7 @@ namespace RalnoRa.GC.Reports.Model
                 }
             }
             catch (Exception)
-            { }
+            { throw; }
 
             return values;
         }

@@ -448,7 +448,8 @@ namespace RalnoRa.GC.Reports.Model
         {
             List<TotalByItemGroupPerYearData> values = new List<TotalByItemGroupPerYearData>(dataTable.Rows.Count);
 
-            // Any conversion error ends the loop silently, returning only the rows read before it.
+            // Any conversion error ends the loop and is passed on to the caller, so the rows read
+            // before it are never returned as if they were complete.
             try
             {
                 const int indexGroupId = 0;
@@ -511,6 +512,7 @@ namespace RalnoRa.GC.Reports.Model
             }
             catch (Exception)
             {
+                throw;
             }
 
             return values;
