@@ -408,6 +408,30 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void TotalItemsPerTableListsTheItemsOfATableAndGathersTheRowsOfNoTable()
+        {
+            Sql("insert into Items (KeyId, Description) values ('TB1', 'Soup'), ('TB2', 'Cheese');");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, DocumentType, CashierFlow) values (915, 'T15', 0, 'T sale', 0, 1);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, ItemKeyId, SaleZoneAreaObjectId, CreationDate, Quantity, CurrencyRate, ParentGuid) values " +
+                "(915, 'TB1', 71, CURDATE(), 2, 1, '" + Guid.Empty + "'), (915, 'TB2', 71, CURDATE(), 0.5, 1, '" + Guid.Empty + "');");
+            var report = new TotalItemsPerTableReport();
+            report.Refresh();
+            var table = Assert.Single(report.Values.Cast<TotalItemsPerTableData>(), x => x.Id == 71);
+            Assert.Equal(new[] { "TB1", "TB2" }, table.Document.Select(x => x.ItemKeyId));
+            Assert.Equal(new[] { 2m, 0.5m }, table.Document.Select(x => x.Quantity));
+
+            // two rows of no table (a null table id) go together under table 0
+            var rows = new System.Data.DataTable();
+            foreach (string column in new[] { "Id", "ItemKeyId", "Description", "Quantity", "TotalAmount", "Cost" })
+                rows.Columns.Add(column);
+            rows.Rows.Add(DBNull.Value, "TB1", "Soup", "1", "5", "2");
+            rows.Rows.Add(DBNull.Value, "TB2", "Cheese", "1", "6", "3");
+            var none = Assert.Single(report.GetValuesFromDataTable(rows).Cast<TotalItemsPerTableData>());
+            Assert.Equal(new[] { "TB1", "TB2" }, none.Document.Select(x => x.ItemKeyId));
+            Assert.Equal(11m, none.Total);
+        }
+
+        [Fact]
         public void TotalPerOnlinePlatformGivesEachPlatformOfADayItsOwnRow()
         {
             string doc = Guid.NewGuid().ToString();

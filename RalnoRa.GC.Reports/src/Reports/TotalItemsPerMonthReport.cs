@@ -497,7 +497,7 @@ namespace RalnoRa.GC.Reports.Reports
     public class ItemsData
     {
         [DisplayNameLocalized(20182)]
-        public int ItemKeyId { get; set; }
+        public string ItemKeyId { get; set; }
 
         [DisplayNameLocalized(30129)]
         [ColumnWidth(250)]

@@ -241,16 +241,16 @@ namespace RalnoRa.GC.Reports.Reports
                     TotalItemsPerTableData dataMesa = new TotalItemsPerTableData ();
 
                     #region Identificar Mesa (Id)
-                    // A row with a null Id keeps table Id 0 and Document null, so a second such
-                    // row throws at the Add below and ends the loop.
+                    // A row with a null Id keeps table Id 0, so its items are listed under
+                    // table 0.
                     if ( !dr.IsNull ( "Id" ) )
                     {
                         dataMesa.Id = Convert.ToInt32 ( dr["Id"] );
-                        data = Fill ( dr );
-
-                        dataMesa.Document = new List<ItemsData> ();
-                        dataMesa.Document.Add ( data );
                     }
+                    data = Fill ( dr );
+
+                    dataMesa.Document = new List<ItemsData> ();
+                    dataMesa.Document.Add ( data );
                     #endregion
                     #region Unicas e duplicadas Mesa
 
@@ -282,7 +282,7 @@ namespace RalnoRa.GC.Reports.Reports
             {
                 if ( !dr.IsNull ( "ItemKeyId" ) )
                 {
-                    entity.ItemKeyId = Convert.ToInt32 ( dr["ItemKeyId"] );
+                    entity.ItemKeyId = dr["ItemKeyId"].ToString ();
                 }
                 if ( !dr.IsNull ( "Description" ) )
                 {
@@ -290,9 +290,7 @@ namespace RalnoRa.GC.Reports.Reports
                 }
                 if ( !dr.IsNull ( "Quantity" ) )
                 {
-                    // Quantity is converted to an integer, so fractional quantities are rounded to
-                    // the nearest whole number.
-                    entity.Quantity = Convert.ToInt32 ( dr["Quantity"] );
+                    entity.Quantity = Convert.ToDecimal ( dr["Quantity"] );
                 }
                 if ( !dr.IsNull ( "TotalAmount" ) )
                 {
