@@ -432,6 +432,19 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void EntityCommunicationLogShowsARowWithNoDescriptor()
+        {
+            var rows = new System.Data.DataTable();
+            foreach (string column in new[] { "KeyId", "ComunicationDescriptor", "Subject" })
+                rows.Columns.Add(column);
+            rows.Rows.Add("C1", DBNull.Value, "Hello");
+            rows.Rows.Add("C1", "SalesDocument 7", "Invoice");
+            var log = new EntityCommunicationLogReport().GetValuesFromDataTable(rows).Cast<EntityCommunicationLogData>().ToList();
+            Assert.Equal(new[] { null, "Documento Venda" }, log.Select(x => x.CommunicationDescriptor));
+            Assert.Equal(new[] { "Hello", "Invoice" }, log.Select(x => x.Subject));
+        }
+
+        [Fact]
         public void TotalPerOnlinePlatformGivesEachPlatformOfADayItsOwnRow()
         {
             string doc = Guid.NewGuid().ToString();

@@ -153,8 +153,13 @@ namespace RalnoRa.GC.Reports.Reports
         /// </summary>
         private string ParseCommunicationDescription(string communicationDescriptor)
         {
-            // Called with the raw column value, so a null descriptor throws here rather than
-            // falling through.
+            // Called with the column value, which is null when the column is null or missing; a
+            // null descriptor is shown as it is.
+            if (communicationDescriptor == null)
+            {
+                return null;
+            }
+
             if (communicationDescriptor.StartsWith("CheckingAccountDocument"))
             {
                 return "Documento Conta Corrente";
