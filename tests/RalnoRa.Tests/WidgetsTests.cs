@@ -216,6 +216,13 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void DynamicTableWidgetHolderKeepsTheSessionDateItIsGiven()
+        {
+            var holder = new DynamicWidgetTableReport { SessionDate = new DateTime(2026, 3, 15) };
+            Assert.Equal(new DateTime(2026, 3, 15), holder.SessionDate);
+        }
+
+        [Fact]
         public void GetDashboardsPutsTheDefaultFirstUntilAStoredOneHasOwnerZero()
         {
             GlobalVars.LoadListEmployees();

@@ -12,11 +12,11 @@ namespace RalnoRa.GC.Widgets
     /// </summary>
     public class DynamicWidgetTableReport : ICloudWidgetDataHolder
     {
-        private ReportParameter<Date> _sessionDate;
+        private ReportParameter<Date> _sessionDate = new ReportParameter<Date> { Value = DateTime.Now.Date };
 
         /// <summary>
-        /// Converts between DateTime and the framework Date on each access; _sessionDate must be
-        /// set before use.
+        /// Converts between DateTime and the framework Date on each access; the session date starts
+        /// as today.
         /// </summary>
         public DateTime SessionDate { get => (DateTime)_sessionDate.Value; set => _sessionDate.Value = (Date)value; }
 
