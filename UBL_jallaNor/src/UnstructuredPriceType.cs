@@ -11,12 +11,12 @@ namespace UBL_jallaNor {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class UnstructuredPriceType {
 
-        private IdentifierType priceAmountField;
+        private AmountType priceAmountField;
 
         private TextType timeAmountField;
 
         [System.Xml.Serialization.XmlElementAttribute("PriceAmount", Namespace="urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2")]
-        public IdentifierType PriceAmount {
+        public AmountType PriceAmount {
             get {
                 return this.priceAmountField;
             }

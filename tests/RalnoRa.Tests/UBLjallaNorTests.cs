@@ -125,5 +125,19 @@ namespace RalnoRa.Tests
             Assert.Equal(4.20m, second.Price.PriceAmount.Value);
             Assert.Equal("EUR", second.Price.PriceAmount.CurrencyID);
         }
+
+        [Fact]
+        public void UnstructuredPriceKeepsTheCurrencyOfItsAmount()
+        {
+            const string xml = @"<UnstructuredPrice xmlns=""urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2"" xmlns:cbc=""urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2"">
+  <cbc:PriceAmount currencyID=""EUR"">12.50</cbc:PriceAmount><cbc:TimeAmount>per hour</cbc:TimeAmount></UnstructuredPrice>";
+            var serializer = new XmlSerializer(typeof(UnstructuredPriceType));
+            var written = new StringWriter();
+            serializer.Serialize(written, serializer.Deserialize(new StringReader(xml)));
+
+            Assert.Contains(@"<PriceAmount currencyID=""EUR""", written.ToString());
+            Assert.Contains(">12.50</PriceAmount>", written.ToString());
+            Assert.Contains(">per hour</TimeAmount>", written.ToString());
+        }
     }
 }
