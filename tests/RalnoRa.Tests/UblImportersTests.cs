@@ -61,6 +61,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void InvoiceWithoutTheOptionalDueDateImportsWithTheDueDateUnset()
+        {
+            var doc = Import(UBLjallaNorTests.InvoiceWithVat("501234560").Replace("<cbc:DueDate>2024-04-04</cbc:DueDate>", ""));
+
+            Assert.Equal(default(DateTime), doc.DueDate);
+            Assert.Equal(new DateTime(2024, 3, 5), doc.CreationDate);
+            Assert.Equal(2, doc.Details.Count);
+        }
+
+        [Fact]
         public void PartyIdentificationFindsSupplierWhenTaxSchemeVatIsUnknown()
         {
             var xml = UBLjallaNorTests.InvoiceWithVat("501234560").Replace("<cbc:CompanyID>PT501234560", "<cbc:CompanyID>PT500000000");

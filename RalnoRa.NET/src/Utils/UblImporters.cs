@@ -46,7 +46,8 @@ namespace RalnoRa.Utils
             {
                 var xmlDoc = serializer.Deserialize(reader) as UBL_jallaNor.InvoiceType;
                 // Deserialization throws for a root of another type, and the member chains
-                // below throw if the supplier party, due date or an item identification is absent.
+                // below throw if the supplier party or an item identification is absent; a missing
+                // due date leaves DueDate unset.
                 var accountingSupllierParty = xmlDoc.AccountingSupplierParty.Party;
 
                 var document = new Business.Document.ImportedDocumentInfo()
@@ -54,7 +55,7 @@ namespace RalnoRa.Utils
                     Entity = GetEntityFromVat(accountingSupllierParty.PartyTaxScheme.FirstOrDefault()?.CompanyID?.Value),
                     DocumentNumber = xmlDoc.ID.Value,
                     CreationDate = xmlDoc.IssueDate.Value,
-                    DueDate = xmlDoc.DueDate.Value,
+                    DueDate = xmlDoc.DueDate?.Value ?? default(DateTime),
                     Details = new List<ItemDetailImport>()
                 };
 
