@@ -226,6 +226,14 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ReceiptBodyInACurrencyNotInTheListHasNoCurrencyKey()
+        {
+            var currency = GlobalVars.GlobalCurrencyList.First();
+            Assert.Equal(currency.KeyId, new ReceiptBodyBE { CurrencyId = currency.Id }.OriginalCurrencyKeyId);
+            Assert.Null(new ReceiptBodyBE { CurrencyId = GlobalVars.GlobalCurrencyList.Max(c => c.Id) + 1 }.OriginalCurrencyKeyId);
+        }
+
+        [Fact]
         public void ClonesAreCopiesOfTheirOwnType()
         {
             Assert.Equal(20m, Assert.IsType<PaymentBankDetail>(new PaymentBankDetail { Amount = 20m }.Clone()).Amount);

@@ -367,10 +367,10 @@ namespace RalnoRa.Entities
         {
             get
             {
-                            // Needs exactly one currency with this id in the global list.
-                            // SingleOrDefault throws when two match, and .KeyId is read on the
-                            // result.
-                            return GlobalVars.GlobalCurrencyList.SingleOrDefault(c => c.Id == _currencyId).KeyId;
+                            // Needs at most one currency with this id in the global list:
+                            // SingleOrDefault throws when two match, and a currency not in the
+                            // list gives null.
+                            return GlobalVars.GlobalCurrencyList.SingleOrDefault(c => c.Id == _currencyId)?.KeyId;
             }
         }
 
