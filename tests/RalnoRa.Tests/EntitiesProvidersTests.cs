@@ -164,6 +164,27 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AddressesInsertedAtOnceByTwoCallersEachGetTheirOwnId()
+        {
+            int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            var callers = new[] { "Rua A", "Rua B" }.Select(street => System.Threading.Tasks.Task.Run(() =>
+            {
+                var db = new DbUniversal(1, "root", "", _db.Database, "127.0.0.1", port, "", "");
+                db.Open();
+                try
+                {
+                    var caller = new EntityAddressProvider(db);
+                    return Enumerable.Range(1, 40).Select(i => { var address = new EntityAddress { EntityKeyId = "C5", AddressLine1 = street + " " + i, City = "Porto" }; caller.Save(address, true); return Tuple.Create(address.AddressLine1, address.Id); }).ToList();
+                }
+                finally { db.Close(); }
+            })).ToArray();
+
+            var provider = new EntityAddressProvider(_db);
+            foreach (var saved in callers.SelectMany(c => c.Result))
+                Assert.Equal(saved.Item1, provider.Get(saved.Item2).AddressLine1);
+        }
+
+        [Fact]
         public void SuppliersContactReadAndSavedAgainStaysASuppliersContact()
         {
             var provider = new EntityContactsProvider(_db);

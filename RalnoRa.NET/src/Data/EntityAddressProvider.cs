@@ -336,9 +336,9 @@ namespace RalnoRa.Data
             }
         }
         /// <summary>
-        /// On insert, the new Id is read back as MAX(id) in the same command. A concurrent insert
-        /// could return another row's id. Returns false and sets Id to 0 only when no row comes
-        /// back.
+        /// On insert, the new Id is read back as the insert's own id in the same command, so it is
+        /// this row's id even when another caller inserts an address at the same time. Returns
+        /// false and sets Id to 0 only when no row comes back.
         /// </summary>
         public bool Save(EntityAddress Entity, bool isNew)
         {
@@ -388,8 +388,8 @@ namespace RalnoRa.Data
                                         @p_latitude,
                                         @p_longitude,
                                         0,
-                                        @p_defaultShipmentAddress);
-                            select max(ifnull(id,0)) from EntityAddresses;";
+                                        @p_defaultShipmentAddress);" +
+                            (_currentDb.DbType == (int)IniFile.DatabaseType.SQLite ? "select last_insert_rowid();" : "select LAST_INSERT_ID();");
 
                     datarow = _currentDb.GetDataRow(SQLQUERY, GetParameters(Entity));                    
 
