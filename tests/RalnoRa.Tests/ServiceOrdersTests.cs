@@ -53,7 +53,6 @@ namespace RalnoRa.Tests
             var second = NewOrder(3, "No power");
             Assert.True(provider.Save(second, true));
             second.TechnicalReport = "Fuse replaced";
-            second.AssistanceType = new AssistanceType { KeyId = "" };
             Assert.True(provider.Save(second, false));
 
             Assert.Equal(new[] { 1, 2 }, new[] { order.Number, second.Number });

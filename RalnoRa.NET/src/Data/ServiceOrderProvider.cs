@@ -861,7 +861,7 @@ namespace RalnoRa.Data
                     _currentDb.CreateParameter("@p_formatEquipment", entity.FormatEquipment),
                     _currentDb.CreateParameter("@p_backupEquipment", entity.BackupEquipment),
                     _currentDb.CreateParameter("@p_equipmentIMEI", entity.Equipment.Imei),
-                    _currentDb.CreateParameter("@p_assistanceTypeKeyId", entity.AssistanceType.KeyId),
+                    _currentDb.CreateParameter("@p_assistanceTypeKeyId", entity.AssistanceType == null ? "" : entity.AssistanceType.KeyId),
                     _currentDb.CreateParameter("@p_breakdownResponsible", entity.BreakdownResponsible),
                     _currentDb.CreateParameter("@p_closed", entity.Closed),
 					_currentDb.CreateParameter("@p_equipmentPassword", entity.Equipment.Password),
