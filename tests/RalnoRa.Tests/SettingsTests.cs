@@ -65,6 +65,17 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ExtraTablesInsertedTogetherAreNotKeptWhenOneOfThemFailsToSave()
+        {
+            var provider = new ExtraTablesAndFieldsSettingsProvider(_db);
+            var lots = Setting("Lots", 1, 0);
+            var seals = Setting("Seals", 1, 0);
+            seals.Data = "<t>" + new string('c', 300) + "</t>";
+            Assert.ThrowsAny<Exception>(() => provider.Insert(new List<ExtraTablesAndFieldsSettings> { lots, seals }));
+            Assert.Null(provider.Get(lots.Guid));
+        }
+
+        [Fact]
         public void GridFieldsAreKeptPerUserWithTheirGroupsAndDeletedOneByOne()
         {
             var provider = new DynamicGridFieldsConfigProvider(_db);

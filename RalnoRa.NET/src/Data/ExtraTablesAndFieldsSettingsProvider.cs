@@ -742,7 +742,8 @@ namespace RalnoRa.Data
         /// <summary>
         /// Saves all items as new inside one transaction, committing only after the loop ends. An
         /// exception that reaches this method rolls everything back before it is rethrown. Save
-        /// catches its own errors and returns false, so a failed row does not reach this catch.
+        /// catches its own errors and returns false, so a failed row is raised here as such an
+        /// exception and nothing of the list is kept.
         /// </summary>
         public void Insert(System.Collections.Generic.List<RalnoRa.Entities.ExtraTablesAndFieldsSettings> data)
         {
@@ -751,7 +752,8 @@ namespace RalnoRa.Data
             {
                 foreach (var item in data)
                 {
-                    Save(item, true);
+                    if (!Save(item, true))
+                        throw new Exception("Extra table or field not saved: " + item.Description);
                 }
 
                 _currentDb.CommitTransaction();
