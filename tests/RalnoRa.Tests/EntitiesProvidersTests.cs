@@ -255,6 +255,14 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void DatesOfTheSameDayAreEqualWhateverTheTimeOfDay()
+        {
+            var now = new DateTime(2026, 3, 5, 14, 35, 20).AddTicks(5001234);    // 14:35:20.5001234
+            Assert.Equal(new RalnoRa.Framework.Date(2026, 3, 5), new RalnoRa.Framework.Date(now));
+            Assert.Equal(new RalnoRa.Framework.Date(2026, 3, 5).GetHashCode(), new RalnoRa.Framework.Date(now).GetHashCode());
+        }
+
+        [Fact]
         public void ClonesAreCopiesOfTheirOwnType()
         {
             Assert.Equal(20m, Assert.IsType<PaymentBankDetail>(new PaymentBankDetail { Amount = 20m }.Clone()).Amount);

@@ -133,7 +133,7 @@ namespace RalnoRa.Framework
         {
             // Drops hours, minutes, seconds and milliseconds so that every instance sits at
             // midnight. For example, 14:35:20.500 becomes 00:00:00.000 on the same day.
-            _dt = dateTime.AddHours(-dateTime.Hour).AddMinutes(-dateTime.Minute).AddSeconds(-dateTime.Second).AddMilliseconds(-dateTime.Millisecond);
+            _dt = dateTime.Date;
         }
 
         public static TimeSpan operator -(Date d1, Date d2)
