@@ -263,6 +263,23 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void LockedDateTextGivesBackItsDateUnderAMonthFirstCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                var card = new LockedCardsBE { LockedDate = new DateTime(2021, 3, 5) };
+                card.LockedDateHolder = card.LockedDateHolder;    // "05-03-2021"
+                Assert.Equal(new DateTime(2021, 3, 5), card.LockedDate);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ClonesAreCopiesOfTheirOwnType()
         {
             Assert.Equal(20m, Assert.IsType<PaymentBankDetail>(new PaymentBankDetail { Amount = 20m }.Clone()).Amount);

@@ -51,8 +51,7 @@ namespace RalnoRa.Entities
         }
         /// <summary>
         /// Text form of LockedDate, written as dd-MM-yyyy, for example 05-03-2021. When set, text
-        /// that does not parse leaves LockedDate unchanged. Parsing follows the current culture, so
-        /// the same text may not give back the same date.
+        /// is read in that same form, and text that does not parse leaves LockedDate unchanged.
         /// </summary>
         public string LockedDateHolder
         {
@@ -63,7 +62,7 @@ namespace RalnoRa.Entities
             set
             {
                 DateTime date;
-                if (DateTime.TryParse(value, out date))
+                if (DateTime.TryParseExact(value, "dd-MM-yyyy", null, System.Globalization.DateTimeStyles.None, out date))
                 {
                     _lockedDate = date;
                 }
