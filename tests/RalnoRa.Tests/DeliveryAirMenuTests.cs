@@ -22,7 +22,8 @@ namespace RalnoRa.Tests
                 ""title"": ""Mesa 12"", ""menuRelation"": ""family"", ""orderId"": 501, ""username"": ""ana"", ""firstName"": ""Ana"", ""lastName"": ""Silva"",
                 ""extraInfo"": [{""phone"": ""912000001"", ""address"": ""Rua A"", ""number"": ""7"", ""AM_PROVIDER_NAME"": ""Glovo"", ""AM_NOTE"": ""sem cebola"", ""date"": ""2024-05-01"", ""time"": ""12:30""}],
                 ""childs"": [{""menuRelation"": ""complexItem"", ""plu"": ""M10"", ""title"": ""Menu almoco"", ""price"": 9.5, ""count"": 2,
-                    ""childs"": [{""menuRelation"": ""item"", ""plu"": ""B1"", ""title"": ""Bolo"", ""price"": 0, ""childs"": []}]}]}]}}";
+                    ""childs"": [{""menuRelation"": ""item"", ""plu"": ""B1"", ""title"": ""Bolo"", ""price"": 0, ""childs"": []},
+                        {""menuRelation"": ""complexItem"", ""plu"": ""9019"", ""title"": ""Embalagem"", ""price"": 0.3}]}]}]}}";
 
             var order = new AirMenuOrderMapper().GetOrders(response).Single();
 
@@ -31,8 +32,9 @@ namespace RalnoRa.Tests
                 new object[] { order.ExtraInfo.Name, order.ExtraInfo.MobilePhone1, order.ExtraInfo.Address, order.ExtraInfo.DoorNumber, order.ExtraInfo.Obs, order.ExtraInfo.AM_PROVIDER_NAME });
             Assert.Equal(new DateTime(2024, 5, 1, 12, 30, 0), order.ExtraInfo.DeliveryDate);
             var menu = (AmMenu)order.Table.AmFamilyList.Single().Childs.Single();
-            var item = (AmItem)menu.Childs.Single();
-            Assert.Equal(new[] { "Menu almoco 2", "Bolo 2" }, new[] { menu.Title + " " + menu.Count, item.Title + " " + item.Count });
+            // the reserved charge (9019) inside the menu is counted per menu too
+            Assert.Equal(new[] { "Menu almoco 2", "Bolo 2", "Embalagem 2" },
+                new[] { menu.Title + " " + menu.Count }.Concat(menu.Childs.Cast<AmItem>().Select(i => i.Title + " " + i.Count)));
         }
 
         [Fact]

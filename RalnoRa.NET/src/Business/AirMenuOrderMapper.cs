@@ -240,6 +240,7 @@ namespace RalnoRa.Business
                         {
                             var item = BuildAmRelationItem<AmItem>(currentFamily);
                             item.AuxPrice = currentFamily.Value<decimal>("auxPrice");
+                            item.Count *= quantityMultiplier;
                             // Reserved plu "9019" with a zero price is dropped.
                             if (!(item.Plu == "9019" && item.Price == 0))
                             {
