@@ -80,6 +80,33 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AnImageTwoStripesTallReachesThePrinterStripeByStripe()
+        {
+            string layout = Path.Combine(_dir, "logo.dok"), port = Path.Combine(_dir, "lp4"), images = Constant.PathImage;
+            File.WriteAllText(layout, "<<IMAGE=stripes.bmp>>");
+            using (var bitmap = new System.Drawing.Bitmap(2, 48))    // a white stripe of 24 rows over a black one
+            {
+                for (int y = 0; y < 48; y++)
+                    for (int x = 0; x < 2; x++)
+                        bitmap.SetPixel(x, y, y < 24 ? System.Drawing.Color.White : System.Drawing.Color.Black);
+                bitmap.Save(Path.Combine(_dir, "stripes.bmp"), System.Drawing.Imaging.ImageFormat.Bmp);
+            }
+            Constant.PathImage = _dir + Path.DirectorySeparatorChar;
+            try
+            {
+                using (var printer = new RalnoRa.CupponPrinting.CupponPrinter(new XConfigDocumentsPrintersBE { DriverId = 2, PrinterId = 4, Port = port }))
+                    printer.PrintFromFile(layout, false, null, null);
+            }
+            finally
+            {
+                Constant.PathImage = images;
+            }
+            // each stripe: ESC * 33 (24 dots a column, three bytes), width 2, then the columns and a line feed
+            Assert.Equal("\x1b*!\x02\x00" + new string('\x00', 6) + "\n" + "\x1b*!\x02\x00" + new string('\xff', 6) + "\n",
+                File.ReadAllText(port, System.Text.Encoding.GetEncoding(28591)));
+        }
+
+        [Fact]
         public void FiscalReceiptIsACommandFileInTheFolderThePrinterSoftwareReads()
         {
             var document = new DocumentHeaderBE { CreationUserId = 4, PaymentType = 2, PaymentModeEntity = new PaymentModeBE { Description = "Card" } };

@@ -488,13 +488,14 @@ namespace RalnoRa.PosDevices
 						printerBitmap.Add(printerBitmapCommand[i]);
 					}
 
-					for (var height = 0; height < image.Height; height++)
+					for (var height = 0; height * 24 < image.Height; height++)
 					{
 						printerBitmap.Clear();
-						// Each row starts with ESC * mode 1, then the width as a low byte and the
-						// top two bits of a high byte: width 300 gives 0x2C, 0x01.
+						// Each stripe of 24 rows starts with ESC * mode 33, then the width as a low byte
+						// and the top two bits of a high byte: width 300 gives 0x2C, 0x01; a line feed
+						// ends it.
 						printerBitmap.AddRange(new byte[] { 0x1b, 0x2A });
-						printerBitmap.Add(0x01);
+						printerBitmap.Add(0x21);
 						printerBitmap.Add((byte)(image.Width & 0xFF));
 						printerBitmap.Add((byte)((image.Width >> 8) & 0x03));
 						for (var width = 0; width < image.Width; width++)
@@ -506,8 +507,8 @@ namespace RalnoRa.PosDevices
 							var k = 0;
 							for (; k < 8; k++)
 							{
-								if ((height * 15) + k >= image.Height) { break; }
-								if (image.GetPixel(width, (height * 15) + k).GetBrightness() <= 0.5)
+								if ((height * 24) + k >= image.Height) { break; }
+								if (image.GetPixel(width, (height * 24) + k).GetBrightness() <= 0.5)
 								{
 									currByte = (byte)(currByte | (0x01 << (7 - k)));
 								}
@@ -517,8 +518,8 @@ namespace RalnoRa.PosDevices
 							currByte = 0x00;
 							for (k = 0; k < 8; k++)
 							{
-								if (((height * 15) + k) + 8 >= image.Height) { break; }
-								if (image.GetPixel(width, ((height * 15) + k) + 8).GetBrightness() <= 0.5)
+								if (((height * 24) + k) + 8 >= image.Height) { break; }
+								if (image.GetPixel(width, ((height * 24) + k) + 8).GetBrightness() <= 0.5)
 								{
 									currByte = (byte)(currByte | (0x01 << (7 - k)));
 								}
@@ -528,16 +529,17 @@ namespace RalnoRa.PosDevices
 							currByte = 0x00;
 							for (k = 0; k < 8; k++)
 							{
-								if (((height * 15) + k) + 16 >= image.Height) { break; }
-								if (image.GetPixel(width, ((height * 15) + k) + 16).GetBrightness() <= 0.5)
+								if (((height * 24) + k) + 16 >= image.Height) { break; }
+								if (image.GetPixel(width, ((height * 24) + k) + 16).GetBrightness() <= 0.5)
 								{
 									currByte = (byte)(currByte | (0x01 << (7 - k)));
 								}
 							}
 							printerBitmap.Add(currByte);
 						}
+						printerBitmap.Add(0x0A);
+						_printingBuffer.Add(new PrinterBuffer(printerBitmap.ToArray()));
 					}
-					_printingBuffer.Add(new PrinterBuffer(printerBitmap.ToArray()));
 				}
 			}
 			catch (Exception ex)
