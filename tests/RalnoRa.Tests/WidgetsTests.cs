@@ -216,10 +216,13 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
-        public void DynamicTableWidgetHolderKeepsTheSessionDateItIsGiven()
+        public void DynamicWidgetHoldersKeepTheSessionDateTheyAreGiven()
         {
-            var holder = new DynamicWidgetTableReport { SessionDate = new DateTime(2026, 3, 15) };
-            Assert.Equal(new DateTime(2026, 3, 15), holder.SessionDate);
+            var day = new DateTime(2026, 3, 15);
+            Assert.Equal(day, new DynamicWidgetTableReport { SessionDate = day }.SessionDate);
+            Assert.Equal(day, new DynamicWidgetDynamicTableReport { SessionDate = day }.SessionDate);
+            Assert.Equal(day, new DynamicWidgetChartReport { SessionDate = day }.SessionDate);
+            Assert.Equal(day, new DynamicWidgetDynamicChartReport { SessionDate = day }.SessionDate);
         }
 
         [Fact]

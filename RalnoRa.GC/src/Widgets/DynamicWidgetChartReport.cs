@@ -11,12 +11,11 @@ using RalnoRa.Utils.Localization;
 namespace RalnoRa.GC.Widgets
 {
     /// <summary>
-    /// Holds only a session date and an empty value list. The _sessionDate field is never assigned
-    /// here, so reading SessionDate dereferences null.
+    /// Holds only a session date, starting as today, and an empty value list.
     /// </summary>
     public class DynamicWidgetChartReport : ICloudWidgetDataHolder
     {
-        private ReportParameter<Framework.Date> _sessionDate;
+        private ReportParameter<Framework.Date> _sessionDate = new ReportParameter<Framework.Date> { Value = (Framework.Date)DateTime.Now.Date };
 
         public DateTime SessionDate
         {

@@ -10,12 +10,11 @@ using RalnoRa.Utils.Localization;
 namespace RalnoRa.GC.Widgets
 {
     /// <summary>
-    /// Same shape as the holder above: _sessionDate is never set, so the SessionDate getter
-    /// dereferences null.
+    /// Same shape as the holder above: the session date starts as today.
     /// </summary>
     public class DynamicWidgetDynamicChartReport : ICloudWidgetDataHolder
     {
-        private ReportParameter<Framework.Date> _sessionDate;
+        private ReportParameter<Framework.Date> _sessionDate = new ReportParameter<Framework.Date> { Value = (Framework.Date)DateTime.Now.Date };
 
         public DateTime SessionDate
         {

@@ -9,12 +9,11 @@ using RalnoRa.Utils.Localization;
 namespace RalnoRa.GC.Widgets
 {
     /// <summary>
-    /// A date and value holder only; _sessionDate is never assigned, so SessionDate throws
-    /// NullReferenceException when read or written.
+    /// A date and value holder only; the session date starts as today.
     /// </summary>
     public class DynamicWidgetDynamicTableReport : ICloudWidgetDataHolder
     {
-        private ReportParameter<Framework.Date> _sessionDate;
+        private ReportParameter<Framework.Date> _sessionDate = new ReportParameter<Framework.Date> { Value = (Framework.Date)DateTime.Now.Date };
 
         public DateTime SessionDate
         {
