@@ -345,7 +345,7 @@ namespace RalnoRa.GC.Reports.Reports
 						= receiptsheaders.DocumentTypeId
                         INNER JOIN users ON users.Id = receiptsheaders.CreationUserId
                         INNER JOIN receiptspaymentdetails RecPay ON RecPay.DocumentGuid= receiptsheaders.Guid
-                       LEFT OUTER JOIN businessaccountledger PayBank ON RecPay.DocumentGuid = PayBank.DocumentGuid AND RecPay.PaymentTypeId = PayBank.PaymentTypeId
+                       LEFT OUTER JOIN businessaccountledger PayBank ON RecPay.DocumentGuid = PayBank.DocumentGuid AND (PayBank.PaymentTypeId = 0 OR RecPay.PaymentTypeId = PayBank.PaymentTypeId)
                         INNER JOIN businessaccounts Bank ON Bank.Id = PayBank.BusinessAccountId
                         INNER JOIN entities ON entities.KeyId = receiptsheaders.EntityKeyId" + ReportQuery.WHERE_CLAUSE + " GROUP BY PayBank.id,Bank.Id;",
                 WhereClause = @" WHERE PayBank.BusinessAccountId != 0 And xconfigdocumentstypes.CashierFlow = 1 
