@@ -202,13 +202,13 @@ namespace RalnoRa.Start
             {
                 // A column bound to a member of a record ("Customer.KeyId").
                 int dot = name.IndexOf('.');
-                PropertyInfo owner = row.GetType().GetProperty(name.Substring(0, dot));
+                PropertyInfo owner = row.GetType().GetProperty(name.Substring(0, dot), Type.EmptyTypes);
                 object inner = owner == null ? null : owner.GetValue(row);
                 return inner == null ? "" : Field(inner, name.Substring(dot + 1));
             }
             else
             {
-                PropertyInfo property = row.GetType().GetProperty(name);
+                PropertyInfo property = row.GetType().GetProperty(name, Type.EmptyTypes);
                 value = property != null ? property.GetValue(row) : (row is RalnoRa.Entities.ExtendableObject ? ((RalnoRa.Entities.ExtendableObject)row).CustomValues[name] : null);
             }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
