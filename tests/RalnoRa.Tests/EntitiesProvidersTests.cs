@@ -164,6 +164,27 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AddressesInsertedAtOnceByTwoCallersEachGetTheirOwnId()
+        {
+            int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
+            var callers = new[] { "Rua A", "Rua B" }.Select(street => System.Threading.Tasks.Task.Run(() =>
+            {
+                var db = new DbUniversal(1, "root", "", _db.Database, "127.0.0.1", port, "", "");
+                db.Open();
+                try
+                {
+                    var caller = new EntityAddressProvider(db);
+                    return Enumerable.Range(1, 40).Select(i => { var address = new EntityAddress { EntityKeyId = "C5", AddressLine1 = street + " " + i, City = "Porto" }; caller.Save(address, true); return Tuple.Create(address.AddressLine1, address.Id); }).ToList();
+                }
+                finally { db.Close(); }
+            })).ToArray();
+
+            var provider = new EntityAddressProvider(_db);
+            foreach (var saved in callers.SelectMany(c => c.Result))
+                Assert.Equal(saved.Item1, provider.Get(saved.Item2).AddressLine1);
+        }
+
+        [Fact]
         public void SuppliersContactReadAndSavedAgainStaysASuppliersContact()
         {
             var provider = new EntityContactsProvider(_db);
@@ -223,6 +244,39 @@ namespace RalnoRa.Tests
             var dates = new object[] { new RalnoRa.Framework.Date(2026, 3, 1), new RalnoRa.Framework.Date(2026, 1, 1) };
             Array.Sort(dates);
             Assert.Equal(new RalnoRa.Framework.Date(2026, 1, 1), dates[0]);
+        }
+
+        [Fact]
+        public void ReceiptBodyInACurrencyNotInTheListHasNoCurrencyKey()
+        {
+            var currency = GlobalVars.GlobalCurrencyList.First();
+            Assert.Equal(currency.KeyId, new ReceiptBodyBE { CurrencyId = currency.Id }.OriginalCurrencyKeyId);
+            Assert.Null(new ReceiptBodyBE { CurrencyId = GlobalVars.GlobalCurrencyList.Max(c => c.Id) + 1 }.OriginalCurrencyKeyId);
+        }
+
+        [Fact]
+        public void DatesOfTheSameDayAreEqualWhateverTheTimeOfDay()
+        {
+            var now = new DateTime(2026, 3, 5, 14, 35, 20).AddTicks(5001234);    // 14:35:20.5001234
+            Assert.Equal(new RalnoRa.Framework.Date(2026, 3, 5), new RalnoRa.Framework.Date(now));
+            Assert.Equal(new RalnoRa.Framework.Date(2026, 3, 5).GetHashCode(), new RalnoRa.Framework.Date(now).GetHashCode());
+        }
+
+        [Fact]
+        public void LockedDateTextGivesBackItsDateUnderAMonthFirstCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                var card = new LockedCardsBE { LockedDate = new DateTime(2021, 3, 5) };
+                card.LockedDateHolder = card.LockedDateHolder;    // "05-03-2021"
+                Assert.Equal(new DateTime(2021, 3, 5), card.LockedDate);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -175,6 +175,29 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void SalesByYearChartReachesTheDashboardAsOneBarPerYearOnItsXYDiagram()
+        {
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, CheckingAccountFlow, StockFlow, DocumentType, CashierFlow) values (916, 'T16', 0, 'T year', 1, 2, 0, 1);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, CloseDate, TotalNetAmount) values (916, '2001-03-01', 40), (916, '2001-09-01', 2);");
+            var widget = new RalnoRa.GC.Widgets.DynamicWidgetChart(typeof(TotalSalesByYearChartReport), null);
+            widget.Refresh();
+            Assert.Equal(42m, widget.Values.Single(v => (string)v["Year"] == "2001")["Total"]);
+            var configuration = (RalnoRa.GC.Widgets.ChartWidgetConfiguration)widget.Configuration;
+            Assert.Equal(new object[] { RalnoRa.Framework.Charts.DiagramType.XYDiagram2D, RalnoRa.Framework.Charts.SeriesType.Bar },
+                new object[] { configuration.DiagramType, configuration.SeriesType });
+        }
+
+        [Fact]
+        public void GridColumnsTakeTheirOwnCaptionsAndTheProductionCustomerSortsAsInItsDeliveries()
+        {
+            // the correction's date and user are not captioned as the cashier account
+            var captions = new CashierDeclarationCorrectionReport().Columns.Select(c => c.FieldCaption).ToList();
+            Assert.Equal(captions, captions.Distinct());
+            Func<ReportBase, ColumnCustomSort.ColumnCustomSortMode> customerSort = r => r.Columns.Single(c => c.FieldName == "EntityKeyId").CustomSortMode;
+            Assert.Equal(customerSort(new ProductionOrderNEDetailDeliveryReport()), customerSort(new ProductionOrderNEDetailReport()));
+        }
+
+        [Fact]
         public void UserDefinedReportSavedThroughItsProviderRunsWithItsParameter()
         {
             var data = new DynamicReportData
@@ -385,6 +408,43 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void TotalItemsPerTableListsTheItemsOfATableAndGathersTheRowsOfNoTable()
+        {
+            Sql("insert into Items (KeyId, Description) values ('TB1', 'Soup'), ('TB2', 'Cheese');");
+            Sql("insert into XConfigDocumentsTypes (Id, KeyId, EntityType, Description, DocumentType, CashierFlow) values (915, 'T15', 0, 'T sale', 0, 1);");
+            Sql("insert into DocumentsBodys (DocumentTypeId, ItemKeyId, SaleZoneAreaObjectId, CreationDate, Quantity, CurrencyRate, ParentGuid) values " +
+                "(915, 'TB1', 71, CURDATE(), 2, 1, '" + Guid.Empty + "'), (915, 'TB2', 71, CURDATE(), 0.5, 1, '" + Guid.Empty + "');");
+            var report = new TotalItemsPerTableReport();
+            report.Refresh();
+            var table = Assert.Single(report.Values.Cast<TotalItemsPerTableData>(), x => x.Id == 71);
+            Assert.Equal(new[] { "TB1", "TB2" }, table.Document.Select(x => x.ItemKeyId));
+            Assert.Equal(new[] { 2m, 0.5m }, table.Document.Select(x => x.Quantity));
+
+            // two rows of no table (a null table id) go together under table 0
+            var rows = new System.Data.DataTable();
+            foreach (string column in new[] { "Id", "ItemKeyId", "Description", "Quantity", "TotalAmount", "Cost" })
+                rows.Columns.Add(column);
+            rows.Rows.Add(DBNull.Value, "TB1", "Soup", "1", "5", "2");
+            rows.Rows.Add(DBNull.Value, "TB2", "Cheese", "1", "6", "3");
+            var none = Assert.Single(report.GetValuesFromDataTable(rows).Cast<TotalItemsPerTableData>());
+            Assert.Equal(new[] { "TB1", "TB2" }, none.Document.Select(x => x.ItemKeyId));
+            Assert.Equal(11m, none.Total);
+        }
+
+        [Fact]
+        public void EntityCommunicationLogShowsARowWithNoDescriptor()
+        {
+            var rows = new System.Data.DataTable();
+            foreach (string column in new[] { "KeyId", "ComunicationDescriptor", "Subject" })
+                rows.Columns.Add(column);
+            rows.Rows.Add("C1", DBNull.Value, "Hello");
+            rows.Rows.Add("C1", "SalesDocument 7", "Invoice");
+            var log = new EntityCommunicationLogReport().GetValuesFromDataTable(rows).Cast<EntityCommunicationLogData>().ToList();
+            Assert.Equal(new[] { null, "Documento Venda" }, log.Select(x => x.CommunicationDescriptor));
+            Assert.Equal(new[] { "Hello", "Invoice" }, log.Select(x => x.Subject));
+        }
+
+        [Fact]
         public void TotalPerOnlinePlatformGivesEachPlatformOfADayItsOwnRow()
         {
             string doc = Guid.NewGuid().ToString();
@@ -467,10 +527,44 @@ namespace RalnoRa.Tests
             Set(report, "FinalEntity", "12");
             report.Refresh();
             var rows = report.Values.Cast<MasterData>().OrderBy(x => x.EntityKeyId).ToList();
-            Assert.Equal(new[] { 0, 12 }, rows.Select(x => x.EntityKeyId));
+            Assert.Equal(new[] { "0", "12" }, rows.Select(x => x.EntityKeyId));
             // the receipt of two lines counts once; the supplier payment (REF) is no other payment of the customer
             Assert.Equal(new[] { 10m, 20m }, rows.Select(x => x.Document.Single().TotalBank));
             Assert.Equal(new[] { 0m, 0m }, rows.Select(x => x.OtherPayments));
+
+            // an alphanumeric customer key, in the range the report offers when keys are not sorted as numbers
+            Sql("insert into Entities (Id, KeyId, EntityType, Name) values (13, 'C13', 0, 'Letters');" +
+                "insert into ReceiptsHeaders (DocumentTypeId, SerieId, Number, CreationDate, CreationUserId, EntityKeyId, Deleted, Guid) values (9, 1, 4, now(), 3, 'C13', 0, 'mr4');" +
+                "insert into ReceiptsPaymentDetails (DocumentGuid, NetAmount, CurrencyRate, PaymentTypeId) values ('mr4', 7, 1, 1);" +
+                "insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId) values ('mr4', 1);" +
+                "insert into ReceiptsBodys (DocumentGuid, CurrencyId) values ('mr4', 1);");
+            Set(report, "InitialEntity", "A");
+            Set(report, "FinalEntity", "ZZZZZZZZZ");
+            report.Refresh();
+            Assert.Equal(7m, report.Values.Cast<MasterData>().Single(x => x.EntityKeyId == "C13").Document.Single().TotalBank);
+        }
+
+        [Fact]
+        public void AReceiptPaidTwoWaysGivesEachPaymentTypeOnlyItsOwnBankAndAmount()
+        {
+            // 30 in cash to the till, 70 by cheque to the bank, the cheque with its bank details
+            Sql("insert into XConfigPaymentTypes (Id, Description, PaymentMechanism) values (931, 'Cheque T', 'CH');" +
+                "insert into Entities (KeyId, Name, EntityType) values ('P7', 'Paula', 1);" +
+                "insert into BusinessAccounts (Id, Name, Type) values (821, 'Bank P', 2), (822, 'Till P', 1);" +
+                "insert into ReceiptsHeaders (Guid, DocumentTypeId, SerieId, Number, EntityKeyId, EntityDescription, CreationUserId, CreationDate, Total, Deleted) values ('rp2', 9, 1, 4601, 'P7', 'Paula', 1, now(), 100, 0);" +
+                "insert into ReceiptsPaymentDetails (DocumentGuid, NetAmount, CurrencyRate, PaymentTypeId) values ('rp2', 30, 1, 1), ('rp2', 70, 1, 931);" +
+                "insert into BusinessAccountLedger (DocumentGuid, BusinessAccountId, Amount, PaymentTypeId) values ('rp2', 822, 30, 1), ('rp2', 821, 70, 931);" +
+                "insert into PaymentBankDetails (Guid, DocumentTypeId, SerieId, Number, PaymenttypeId, BankKeyId, Amount) values ('rp2-ch', 9, 1, 4601, 931, 'BKP', 70);");
+            var pivot = new ReceptorPivotReport();
+            Set(pivot, "InitialCustomer", "P7");
+            Set(pivot, "FinalCustomer", "P7");
+            pivot.Refresh();
+            Assert.Equal(new[] { "Bank P 70", "Till P 30" }, pivot.Values.Cast<ReceptorPivotData>().Select(x => x.Description + " " + x.Total.ToString("0")).OrderBy(x => x));
+
+            var issued = new ReceiptsIssuedByDatesReport();
+            issued.Refresh();
+            Assert.Equal(new[] { "Cheque T BKP 70", "Dinheiro  0" }, issued.Values.Cast<ReceiptsIssuedByDatesData>().Where(x => x.Number == 4601)
+                .Select(x => x.PaymentDescription + " " + x.BankKeyId + " " + x.Amount.ToString("0")).OrderBy(x => x));
         }
 
         [Fact]

@@ -216,6 +216,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void DynamicWidgetHoldersKeepTheSessionDateTheyAreGiven()
+        {
+            var day = new DateTime(2026, 3, 15);
+            Assert.Equal(day, new DynamicWidgetTableReport { SessionDate = day }.SessionDate);
+            Assert.Equal(day, new DynamicWidgetDynamicTableReport { SessionDate = day }.SessionDate);
+            Assert.Equal(day, new DynamicWidgetChartReport { SessionDate = day }.SessionDate);
+            Assert.Equal(day, new DynamicWidgetDynamicChartReport { SessionDate = day }.SessionDate);
+        }
+
+        [Fact]
         public void GetDashboardsPutsTheDefaultFirstUntilAStoredOneHasOwnerZero()
         {
             GlobalVars.LoadListEmployees();
