@@ -145,43 +145,38 @@ namespace RalnoRa.Tests
         [Fact]
         public void ContactsInsertedAtOnceByTwoCallersEachGetTheirOwnId()
         {
+            var saved = SavedByTwoCallersAtOnce("Pia", "Teo", (db, name) => new EntityContactsProvider(db).Save(new EntityContactsBE { EntityKeyId = "C4", Name = name, PicturePath = "", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true));
+
+            var provider = new EntityContactsProvider(_db);
+            foreach (var row in saved)
+                Assert.Equal(row.Item1, provider.Get(row.Item2).Name);
+        }
+
+        /// <summary>Two callers, each on its own connection, save 40 rows at the same time; gives each row's name and the id its save gave.</summary>
+        private List<Tuple<string, int>> SavedByTwoCallersAtOnce(string first, string second, Func<DbUniversal, string, int> save)
+        {
             int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
-            var callers = new[] { "Pia", "Teo" }.Select(name => System.Threading.Tasks.Task.Run(() =>
+            var callers = new[] { first, second }.Select(prefix => System.Threading.Tasks.Task.Run(() =>
             {
                 var db = new DbUniversal(1, "root", "", _db.Database, "127.0.0.1", port, "", "");
                 db.Open();
                 try
                 {
-                    var caller = new EntityContactsProvider(db);
-                    return Enumerable.Range(1, 40).Select(i => Tuple.Create(name + i, caller.Save(new EntityContactsBE { EntityKeyId = "C4", Name = name + i, PicturePath = "", Latitude = "", Longitude = "", BirthDate = new DateTime(1990, 5, 6) }, true))).ToList();
+                    return Enumerable.Range(1, 40).Select(i => Tuple.Create(prefix + i, save(db, prefix + i))).ToList();
                 }
                 finally { db.Close(); }
             })).ToArray();
-
-            var provider = new EntityContactsProvider(_db);
-            foreach (var saved in callers.SelectMany(c => c.Result))
-                Assert.Equal(saved.Item1, provider.Get(saved.Item2).Name);
+            return callers.SelectMany(c => c.Result).ToList();
         }
 
         [Fact]
         public void AddressesInsertedAtOnceByTwoCallersEachGetTheirOwnId()
         {
-            int port = int.Parse(Environment.GetEnvironmentVariable("RALNORA_DB_PORT") ?? "3306");
-            var callers = new[] { "Rua A", "Rua B" }.Select(street => System.Threading.Tasks.Task.Run(() =>
-            {
-                var db = new DbUniversal(1, "root", "", _db.Database, "127.0.0.1", port, "", "");
-                db.Open();
-                try
-                {
-                    var caller = new EntityAddressProvider(db);
-                    return Enumerable.Range(1, 40).Select(i => { var address = new EntityAddress { EntityKeyId = "C5", AddressLine1 = street + " " + i, City = "Porto" }; caller.Save(address, true); return Tuple.Create(address.AddressLine1, address.Id); }).ToList();
-                }
-                finally { db.Close(); }
-            })).ToArray();
+            var saved = SavedByTwoCallersAtOnce("Rua A ", "Rua B ", (db, street) => { var address = new EntityAddress { EntityKeyId = "C5", AddressLine1 = street, City = "Porto" }; new EntityAddressProvider(db).Save(address, true); return address.Id; });
 
             var provider = new EntityAddressProvider(_db);
-            foreach (var saved in callers.SelectMany(c => c.Result))
-                Assert.Equal(saved.Item1, provider.Get(saved.Item2).AddressLine1);
+            foreach (var row in saved)
+                Assert.Equal(row.Item1, provider.Get(row.Item2).AddressLine1);
         }
 
         [Fact]
