@@ -194,6 +194,33 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ARebuiltTransferAtTheStockCostKeepsTheDestinationAverageCost()
+        {
+            _db.ExecuteCommand("insert into xconfigwarehouses (Id, Description) values (2, 'Armazém 2');");
+            GlobalVars.LoadWarehouses();
+            new EntityProvider(_db).Save(new Entity { KeyId = "F1", EntityType = 1, Name = "Moagem Lda" }, true);
+            var item = new ItemProvider(_db).Get("B1");
+            item.StockControl = true;
+            Assert.True(new ItemProvider(_db).Save(item, false));
+            // 4 bought at 10 into each warehouse, then 2 moved from the first to the second at 10
+            foreach (var warehouse in new[] { 1, 2, 0 })
+            {
+                var manager = new SalesDocumentManager(_db, warehouse == 0 ? EDocumentType.Stock : EDocumentType.Purchase, null, warehouse == 0 ? StockFlow.transfer : StockFlow.None);
+                Assert.True(manager.Init() && manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
+                manager.DetailManager.Init(false, false);
+                Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
+                Assert.True(manager.DetailManager.SetWarehouse(Math.Max(warehouse, 1)) && manager.DetailManager.SetQuantity(warehouse == 0 ? 2 : 4, false, false));
+                Assert.True(manager.DetailManager.SetUnitPrice(10m) && manager.DetailManager.Commit(true, true));
+                manager.CurrentDocument.Details.Single().DestinationWarehouse = warehouse == 0 ? 2 : 0;
+                Assert.True(manager.Save());
+            }
+            // the purchases a day before the transfer; the rebuild costs the 2 moved against the 4 there at 10
+            _db.ExecuteCommand("update documentsbodys set TaxPointDate = TaxPointDate - interval 1 day where StockFlow = 1;");
+            new ItemStockProvider(_db).RebuildItemStockOrders(new DateTime(2000, 1, 1), "B1");
+            Assert.Equal(10m, Convert.ToDecimal(_db.ExecuteScalarCommand("select AverageCostPrice from documentsbodys where StockFlow = 3;")));
+        }
+
+        [Fact]
         public void AReferenceNamesItsOriginAndItsDestinationDocument()
         {
             var origin = NewSale(2);

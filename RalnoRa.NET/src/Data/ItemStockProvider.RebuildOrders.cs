@@ -539,11 +539,11 @@ namespace RalnoRa.Data
                         }
                         else if (ItemStock.AvailableQuantity + tt.Quantity > 0)
                         {
-                            // Here Debit is used as the incoming unit cost in the weighted
-                            // average. For example, 4 units at 10 plus 6 units with a Debit of 5
-                            // gives (40 + 30) / 10 = 7.
+                            // Debit, the line's net amount, is the value of the incoming units
+                            // in the weighted average. For example, 4 units at 10 plus 6 units
+                            // with a Debit of 30 gives (40 + 30) / 10 = 7.
                             tt.AverageCostPrice = (ItemStock.AvailableQuantity * ItemStock.AverageCostPrice
-                                                                            + Debit * tt.Quantity)
+                                                                            + Debit)
                                                                         / (ItemStock.AvailableQuantity + tt.Quantity);
                         }
 
