@@ -156,7 +156,11 @@ namespace RalnoRa.Tests
             var two = redeem(1m);
             Assert.Equal(new[] { 1, 2 }, new[] { one.Number, two.Number });
             Assert.Equal(0m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
-            Assert.Equal("B1", points.Get(dcp.Id, b.Series, 1).ItemKeyId);
+            // read back with a rate of its own, which the cached currency does not take
+            _db.ExecuteCommand("update documentsheaders set CurrencyRate = 2 where guid = @p_guid;", _db.CreateParameter("@p_guid", one.Guid.ToString()));
+            var read = points.Get(dcp.Id, b.Series, 1);
+            Assert.Equal("B1", read.ItemKeyId);
+            Assert.Equal(new[] { 2m, 1m }, new[] { read.Currency.EuroConvertionRate, GlobalVars.GlobalCurrencyList.Single(c => c.Id == read.Currency.Id).EuroConvertionRate });
             Assert.True(points.Delete(one));
             Assert.Equal(2m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
             Func<string, object> lines = table => _db.ExecuteScalarCommand("select count(*) from " + table + " where documentguid = @p_guid;", _db.CreateParameter("@p_guid", one.Guid.ToString()));

@@ -738,7 +738,7 @@ namespace RalnoRa.Data
             GlobalVars.GlobalListEntity.FirstOrDefault(
             x => x.KeyId == entityKeyId);
 
-        document.Currency = GlobalVars.GlobalCurrencyList.FirstOrDefault(x => x.Id == currencyId);
+        document.Currency = GlobalVars.GlobalCurrencyList.FirstOrDefault(x => x.Id == currencyId)?.Clone();
 
         document.TypeEntity = GlobalVars.GlobalListXConfigDocumentsTypes.FirstOrDefault(x => x.Id == document.Type);
 
@@ -746,7 +746,7 @@ namespace RalnoRa.Data
       }
 
       // The conversion rate stored on the document row replaces whatever rate the currency object
-      // already had.
+      // already had; the cached currency is cloned above, so the shared list entry keeps its own.
       document.Currency.EuroConvertionRate = euroConvertionRate;
       document.Account = new Account
       {
