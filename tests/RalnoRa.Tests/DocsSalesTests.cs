@@ -198,7 +198,7 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
-        public void ARebuiltTransferAtTheStockCostKeepsTheDestinationAverageCost()
+        public void ARebuildCostsATransferByItsAmountAndReplaysACountThatConfirmsTheStock()
         {
             _db.ExecuteCommand("insert into xconfigwarehouses (Id, Description) values (2, 'Armazém 2');");
             GlobalVars.LoadWarehouses();
@@ -206,22 +206,23 @@ namespace RalnoRa.Tests
             var item = new ItemProvider(_db).Get("B1");
             item.StockControl = true;
             Assert.True(new ItemProvider(_db).Save(item, false));
-            // 4 bought at 10 into each warehouse, then 2 moved from the first to the second at 10
-            foreach (var warehouse in new[] { 1, 2, 0 })
+            // a day apart: 4 bought at 10 into each warehouse, the first's 4 counted at 10, then 2 moved from it to the second at 10
+            foreach (var flow in new[] { StockFlow.ingoing, StockFlow.ingoing, StockFlow.inventory, StockFlow.transfer })
             {
-                var manager = new SalesDocumentManager(_db, warehouse == 0 ? EDocumentType.Stock : EDocumentType.Purchase, null, warehouse == 0 ? StockFlow.transfer : StockFlow.None);
+                _db.ExecuteCommand("update documentsbodys set TaxPointDate = TaxPointDate - interval 1 day;");
+                var manager = new SalesDocumentManager(_db, flow == StockFlow.ingoing ? EDocumentType.Purchase : EDocumentType.Stock, null, flow == StockFlow.ingoing ? StockFlow.None : flow);
                 Assert.True(manager.Init() && manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
                 manager.DetailManager.Init(false, false);
                 Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
-                Assert.True(manager.DetailManager.SetWarehouse(Math.Max(warehouse, 1)) && manager.DetailManager.SetQuantity(warehouse == 0 ? 2 : 4, false, false));
+                bool second = flow == StockFlow.ingoing && manager.CurrentDocument.Number == 2;
+                Assert.True(manager.DetailManager.SetWarehouse(second ? 2 : 1) && manager.DetailManager.SetQuantity(flow == StockFlow.transfer ? 2 : 4, false, false));
                 Assert.True(manager.DetailManager.SetUnitPrice(10m) && manager.DetailManager.Commit(true, true));
-                manager.CurrentDocument.Details.Single().DestinationWarehouse = warehouse == 0 ? 2 : 0;
+                manager.CurrentDocument.Details.Single().DestinationWarehouse = flow == StockFlow.transfer ? 2 : 0;
                 Assert.True(manager.Save());
             }
-            // the purchases a day before the transfer; the rebuild costs the 2 moved against the 4 there at 10
-            _db.ExecuteCommand("update documentsbodys set TaxPointDate = TaxPointDate - interval 1 day where StockFlow = 1;");
             new ItemStockProvider(_db).RebuildItemStockOrders(new DateTime(2000, 1, 1), "B1");
-            Assert.Equal(10m, Convert.ToDecimal(_db.ExecuteScalarCommand("select AverageCostPrice from documentsbodys where StockFlow = 3;")));
+            Func<StockFlow, decimal> average = flow => Convert.ToDecimal(_db.ExecuteScalarCommand("select AverageCostPrice from documentsbodys where StockFlow = " + (int)flow + ";"));
+            Assert.Equal(new[] { 10m, 10m }, new[] { average(StockFlow.inventory), average(StockFlow.transfer) });
         }
 
         [Fact]

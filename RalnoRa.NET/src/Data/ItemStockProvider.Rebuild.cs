@@ -11,8 +11,8 @@ namespace RalnoRa.Data
         /// close date and Id order. The columns are read by position: 0 item, 1 warehouse,
         /// 2 quantity, 3 flow, 4 behaviour, 5 date, 6 close date, 7 document, 8 detail, 9 origin
         /// detail, 10 relation type, 11 document type, 12 destination warehouse, 13 net amount
-        /// (debit), 14 Id, 15 quantity taken from the origin; then Discount and AttributeCode by
-        /// name.
+        /// (debit), 14 Id, 15 quantity taken from the origin; then Discount, AttributeCode and
+        /// NetPrice by name.
         /// With useDetailDefinition the flow and behaviour stored on each line are used instead of
         /// its document type's. seriesIds limits the lines to those series. With afterInventory
         /// the query first builds the temporary table LastInventory (the last stock count of each
@@ -65,7 +65,8 @@ namespace RalnoRa.Data
                         db.Id AS Id,
                         dr.Quantity AS OriginQuantity,
                         db.DiscountPercent1 AS Discount,
-                        ifnull(iad.StockAttributeCode, '') AS AttributeCode
+                        ifnull(iad.StockAttributeCode, '') AS AttributeCode,
+                        db.NetPrice AS NetPrice
                     FROM DocumentsBodys AS db
                         INNER JOIN Items ON db.ItemKeyId = Items.KeyId
                         INNER JOIN XConfigDocumentsTypes AS dt ON db.DocumentTypeId = dt.Id
@@ -99,7 +100,8 @@ namespace RalnoRa.Data
                         db.Id AS Id,
                         ic.Quantity * dr.Quantity AS OriginQuantity,
                         db.DiscountPercent1 AS Discount,
-                        '' AS AttributeCode
+                        '' AS AttributeCode,
+                        db.NetPrice AS NetPrice
                     FROM ItemsComposition AS ic
                         INNER JOIN DocumentsBodys AS db ON ic.ItemKeyId = db.ItemKeyId
                         INNER JOIN Items ON Items.KeyId = ic.CompositionKeyId
