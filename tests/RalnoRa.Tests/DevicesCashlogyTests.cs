@@ -132,5 +132,23 @@ namespace RalnoRa.Tests
             Assert.Equal(MessageImage.Exclamation, response.ExtraData.Type);
             Assert.Equal(0m, new BusinessAccountLedgerProvider(_db).GetTotalBalanceOfAccount(7));
         }
+
+        [Fact]
+        public void ChargeStillAnswersWhenTheTillRefusesWhatTheMachineKept()
+        {
+            // The user's till is closed, so the 2.00 the machine kept cannot be booked; the sale's own answer still comes
+            new BusinessAccountProvider(_db).Save(new BusinessAccount { Id = 8, Name = "Closed", Description = "", Password = "", Type = AccountTypes.cashier, CashierControl = CashierControl.ManualOpening }, true);
+            SystemSettings.CurrentUser = new UserBE { Id = 1, DefaultAccountId = 8 };
+            _machine.Insert(2000);
+            var id = _cashlogy.RequestSaleWithValue(15m);
+
+            var failure = Next();
+            Assert.Null(failure.OperationIdentifier);
+            Assert.False(failure.SuccessfullOperation);
+            var response = Next();
+            Assert.Equal(id, response.OperationIdentifier);
+            Assert.True(response.SuccessfullOperation);
+            Assert.Equal(3m, response.TotalChange);
+        }
     }
 }

@@ -609,17 +609,19 @@ namespace RalnoRa.PosDevices
 
 												var cashInTransactionResponse = cashRegisterTransactionManager.Transact(CashRegisterTransactionManager.CROperation.MoneyIn, cashIn, "Cashlogy backoffice");
 
+												// A failed booking is reported on its own; the sale's answer below is still sent.
 												if (cashInTransactionResponse != null && !cashInTransactionResponse.Success)
 												{
 													BusinessRuleFailureResponding(cashInTransactionResponse);
-													return;
 												}
+												else
+												{
+													var argsCashIn = new CROperationArgs {Operation = cashInTransactionResponse.ResponseData};
 
-												var argsCashIn = new CROperationArgs {Operation = cashInTransactionResponse.ResponseData};
+													OnCashRegisterOperationReceived(this, argsCashIn);
 
-												OnCashRegisterOperationReceived(this, argsCashIn);
-
-												Logger.Debug("OnCashRegisterOperationReceived fired");
+													Logger.Debug("OnCashRegisterOperationReceived fired");
+												}
 											}
 										}
 									}
