@@ -50,9 +50,11 @@ namespace RalnoRa.Tests
                 var request = payment.GenerateMBWAY("912345678", checkout.Data.TransactionId, checkout.Data.TransactionSignature);
                 Assert.Equal("MBWAY", request.Data.PaymentMethod);
                 Assert.Equal("Pending", payment.CheckPaymentStatus().Data.Status);
+                Assert.False(MBWayApiImplementationHelper._paymentCompleted);
 
                 Assert.True(gateway.Pay(checkout.Data.TransactionId));
                 Assert.Equal("Success", payment.CheckPaymentStatus(true).Data.Status);
+                Assert.True(MBWayApiImplementationHelper._paymentCompleted);
 
                 // the credit note of the invoice refunds through the payment stored with the invoice
                 var invoiceGuid = Guid.NewGuid();
@@ -75,6 +77,7 @@ namespace RalnoRa.Tests
                 var checkout = payment.GenerateCheckout("FS 1/8", 5m);
                 Assert.False(checkout.Success);
                 Assert.Contains("Invalid or expired token.", checkout.ErrorMessage);
+                Assert.False(MBWayApiImplementationHelper._paymentCompleted);
 
                 var request = payment.GenerateMBWAY("912345678", "any", "any");
                 Assert.Null(request.Data);

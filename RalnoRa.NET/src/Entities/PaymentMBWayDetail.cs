@@ -171,8 +171,8 @@ namespace RalnoRa.Entities
                 });
                 xd.Start();
                 xd.Join();
-                // Set once the thread returns, whatever the checkout result was.
-                _paymentCompleted = true;
+                // A new checkout is not paid yet; CheckPaymentStatus sets the flag once the provider reports "Success".
+                _paymentCompleted = false;
 
                 return _transactionData;
 
