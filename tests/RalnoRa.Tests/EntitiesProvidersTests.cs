@@ -258,6 +258,14 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ADateComparedWithNoDateIsUnequal()
+        {
+            RalnoRa.Framework.Date date = new RalnoRa.Framework.Date(2026, 3, 5), none = null;
+            Assert.True(date != none && none != date && !(date == none) && none == null);
+            Assert.False(date.Equals(none) || RalnoRa.Framework.Date.Equals(none, date));
+        }
+
+        [Fact]
         public void LockedDateTextGivesBackItsDateUnderAMonthFirstCulture()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;

@@ -152,7 +152,7 @@ namespace RalnoRa.Framework
 
         public static bool operator !=(Date d1, Date d2)
         {
-            return d1._dt != d2._dt;
+            return !object.Equals(d1, d2);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace RalnoRa.Framework
 
         public static bool operator ==(Date d1, Date d2)
         {
-            return d1._dt == d2._dt;
+            return object.Equals(d1, d2);
         }
 
         public static bool operator >(Date d1, Date d2)
@@ -334,7 +334,7 @@ namespace RalnoRa.Framework
 
         public bool Equals(Date value)
         {
-            return _dt.Equals(value._dt);
+            return value != null && _dt.Equals(value._dt);
         }
 
         public override bool Equals(object value)
@@ -349,7 +349,7 @@ namespace RalnoRa.Framework
 
         public static bool Equals(Date d1, Date d2)
         {
-            return d1._dt.Equals(d2._dt);
+            return d1 == d2;
         }
 
         void System.Runtime.Serialization.ISerializable.GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
