@@ -119,6 +119,19 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void HandheldInterventionsNameTheirServiceOrder()
+        {
+            var order = NewOrder(8, "Handheld intervention");
+            var intervention = NewIntervention("Visit");
+            intervention.UserId = 1;
+            order.Interventions.Add(intervention);
+            Assert.True(new ServiceOrderProvider(_db).Save(order, true));
+            var synchronizer = new MobileInterventionSynchronizer();
+            foreach (var sent in new[] { synchronizer.GetList(), synchronizer.GetList(1) })
+                Assert.Equal(order.Guid.ToString(), sent.Cast<MobileIntervention>().Single(i => i.Guid == intervention.Guid.ToString()).ServiceOrderGuid);
+        }
+
+        [Fact]
         public void ProvidersNumberAndReadOnTheDatabaseTheyWereGiven()
         {
             string other = "t_so2_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;

@@ -26,7 +26,7 @@ namespace RalnoRa.DataSync.Syncers
                     {
                         Id = c.Id,
                         Guid = c.Guid.ToString(),
-                        ServiceOrderGuid = c.Guid.ToString(),
+                        ServiceOrderGuid = c.ServiceOrderGuid.ToString(),
                         ServiceOrderNumber = c.ServiceOrderNumber,
                         ServiceOrderSerie = c.ServiceOrderSerie,
                         Urgent = c.Urgent,
@@ -63,7 +63,7 @@ namespace RalnoRa.DataSync.Syncers
                     {
                         Id = c.Id,
                         Guid = c.Guid.ToString(),
-                        ServiceOrderGuid = c.Guid.ToString(),
+                        ServiceOrderGuid = c.ServiceOrderGuid.ToString(),
                         ServiceOrderNumber = c.ServiceOrderNumber,
                         ServiceOrderSerie = c.ServiceOrderSerie,
                         Urgent = c.Urgent,
