@@ -132,6 +132,19 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ReSavingAnOrderOfAnUncachedCustomerKeepsItsCustomerData()
+        {
+            var provider = new ServiceOrderProvider(_db);
+            var order = NewOrder(9, "Keyboard");
+            order.Entity = new Entity { KeyId = "C9", Name = "Rui", Address = "Rua 1" };
+            _db.ExecuteCommand("insert ignore into equipmenttypes (KeyId, Description) values ('PC', 'Computer');");
+            Assert.True(provider.Save(order, true));
+            Assert.True(provider.Save(provider.Get(order.Guid.ToString()), false));
+
+            Assert.Equal("C9 Rui Rua 1", _db.ExecuteScalarCommand("select concat(EntityKeyId, ' ', EntityDescription, ' ', EntityAddress) from serviceorder where Guid = '" + order.Guid + "';").ToString());
+        }
+
+        [Fact]
         public void ProvidersNumberAndReadOnTheDatabaseTheyWereGiven()
         {
             string other = "t_so2_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;

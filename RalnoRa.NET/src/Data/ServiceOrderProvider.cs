@@ -1522,42 +1522,40 @@ namespace RalnoRa.Data
 
                 if (!dr.IsNull("EntityKeyId"))
                 {
-                    serviceorder.Entity = new Entity();
                     serviceorder.EntityKeyId = dr["EntityKeyId"].ToString();
-                    // The entity's snapshot columns override the cached entity only when the key
-                    // is in the global dictionary. Otherwise only EntityKeyId is kept and Entity
-                    // stays empty.
+                    serviceorder.Entity = new Entity { KeyId = serviceorder.EntityKeyId };
+                    // The order's snapshot columns override the cached entity when the key is in
+                    // the global dictionary, and fill an entity of that key alone otherwise, so
+                    // saving the order again writes back the same key and customer data.
                     if (GlobalVars.GlobalDictionaryEntities.ContainsKey(serviceorder.EntityKeyId))
-                    {
                         serviceorder.Entity = GlobalVars.GlobalDictionaryEntities[serviceorder.EntityKeyId].Clone();
 
-                        if (!dr.IsNull("EntityDescription"))
-                            serviceorder.Entity.Name = dr["EntityDescription"].ToString();
+                    if (!dr.IsNull("EntityDescription"))
+                        serviceorder.Entity.Name = dr["EntityDescription"].ToString();
 
-                        if (!dr.IsNull("EntityAddress"))
-                            serviceorder.Entity.Address = dr["EntityAddress"].ToString();
+                    if (!dr.IsNull("EntityAddress"))
+                        serviceorder.Entity.Address = dr["EntityAddress"].ToString();
 
-                        if (!dr.IsNull("EntityPostalCode"))
-                            serviceorder.Entity.PostalCode = dr["EntityPostalCode"].ToString();
+                    if (!dr.IsNull("EntityPostalCode"))
+                        serviceorder.Entity.PostalCode = dr["EntityPostalCode"].ToString();
 
-                        if (!dr.IsNull("EntityCity"))
-                            serviceorder.Entity.City = dr["EntityCity"].ToString();
+                    if (!dr.IsNull("EntityCity"))
+                        serviceorder.Entity.City = dr["EntityCity"].ToString();
 
-                        if (!dr.IsNull("EntityState"))
-                            serviceorder.Entity.State = dr["EntityState"].ToString();
+                    if (!dr.IsNull("EntityState"))
+                        serviceorder.Entity.State = dr["EntityState"].ToString();
 
-                        if (!dr.IsNull("EntityCountry"))
-                            serviceorder.Entity.Country = dr["EntityCountry"].ToString();
+                    if (!dr.IsNull("EntityCountry"))
+                        serviceorder.Entity.Country = dr["EntityCountry"].ToString();
 
-                        if (!dr.IsNull("EntityVat"))
-                            serviceorder.Entity.Vat = dr["EntityVat"].ToString();
+                    if (!dr.IsNull("EntityVat"))
+                        serviceorder.Entity.Vat = dr["EntityVat"].ToString();
 
-                        if (!dr.IsNull("EntityPhoneNumber"))
-                            serviceorder.Entity.MobilePhone1 = dr["EntityPhoneNumber"].ToString();
+                    if (!dr.IsNull("EntityPhoneNumber"))
+                        serviceorder.Entity.MobilePhone1 = dr["EntityPhoneNumber"].ToString();
 
-                        if (!dr.IsNull("EntityEmail"))
-                            serviceorder.Entity.ContactEmail = dr["EntityEmail"].ToString();
-                    }
+                    if (!dr.IsNull("EntityEmail"))
+                        serviceorder.Entity.ContactEmail = dr["EntityEmail"].ToString();
                 }
 
                 if (!dr.IsNull("Priority"))
