@@ -145,6 +145,23 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void AScheduledInterventionWithoutAKnownUserIsSavedWithItsAppointment()
+        {
+            var intervention = NewIntervention("Scheduled");
+            var inOrder = NewIntervention("Scheduled in an order");
+            intervention.ToScheduler = inOrder.ToScheduler = true;
+            intervention.UserId = 999;
+            GlobalVars.GlobalListAppointments = new System.Collections.Generic.List<AppointmentBE>();
+            try { Assert.True(new InterventionProvider(_db).Save(intervention, true)); }
+            finally { GlobalVars.GlobalListAppointments = null; }
+            var order = NewOrder(10, "Scheduled");
+            order.Interventions.Add(inOrder);
+            Assert.True(new ServiceOrderProvider(_db).Save(order, true));
+
+            Assert.All(new[] { intervention, inOrder }, i => Assert.NotNull(new AppointmentProvider(_db).GetForIntervention(i.Guid)));
+        }
+
+        [Fact]
         public void ProvidersNumberAndReadOnTheDatabaseTheyWereGiven()
         {
             string other = "t_so2_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;

@@ -699,9 +699,9 @@ namespace RalnoRa.Data
                     appointment.EntityType = Entity.EntityKeyId != "0" ? typeof(Entity).FullName + ", RalnoRa.NET" : string.Empty;
                     appointment.ReminderInfo = string.Empty;
 
-                    // Entity.User must not be null here. It comes from the employee list in Fill,
-                    // and an unknown UserId leaves it null.
-                    if(Entity.User.SchedulerResource != null)
+                    // Entity.User comes from the employee list in Fill; a UserId of 0 or one not in
+                    // that list leaves it null, and the appointment is then saved without resources.
+                    if(Entity.User?.SchedulerResource != null)
                     {
                         // Save Attendant
                         if (GlobalVars.GlobalListSchedulerResources.Any(x => x.KeyId == Entity.User.SchedulerResource))

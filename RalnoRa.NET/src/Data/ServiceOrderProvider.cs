@@ -587,7 +587,7 @@ namespace RalnoRa.Data
 
                         // Resource ids are set only when the user's scheduler resource key exists
                         // in the global list. Every resource sharing that key is added.
-                        if (intervention.User.SchedulerResource != null && GlobalVars.GlobalListSchedulerResources.Any(x => x.KeyId == intervention.User.SchedulerResource))
+                        if (intervention.User?.SchedulerResource != null && GlobalVars.GlobalListSchedulerResources.Any(x => x.KeyId == intervention.User.SchedulerResource))
                         {
                             List<SchedulerResourceBE> resources = GlobalVars.GlobalListSchedulerResources.Where(x => x.KeyId == intervention.User.SchedulerResource).ToList();
                             newApp.ResourceIds = new List<int>();
