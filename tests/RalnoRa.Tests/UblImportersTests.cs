@@ -71,6 +71,16 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ALineWithoutTheOptionalSellersItemIdentificationImportsWithoutAKey()
+        {
+            var doc = Import(UBLjallaNorTests.InvoiceWithVat("501234560").Replace("<cac:SellersItemIdentification><cbc:ID>COL-01</cbc:ID></cac:SellersItemIdentification>", ""));
+
+            Assert.Equal("PAR-M6", doc.Details[0].KeyId);
+            Assert.Equal(new object[] { null, "Cola branca", 2.5m, 4.20m },
+                new object[] { doc.Details[1].KeyId, doc.Details[1].Description, doc.Details[1].Quantity, doc.Details[1].NetPrice });
+        }
+
+        [Fact]
         public void PartyIdentificationFindsSupplierWhenTaxSchemeVatIsUnknown()
         {
             var xml = UBLjallaNorTests.InvoiceWithVat("501234560").Replace("<cbc:CompanyID>PT501234560", "<cbc:CompanyID>PT500000000");

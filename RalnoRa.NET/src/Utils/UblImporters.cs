@@ -46,8 +46,8 @@ namespace RalnoRa.Utils
             {
                 var xmlDoc = serializer.Deserialize(reader) as UBL_jallaNor.InvoiceType;
                 // Deserialization throws for a root of another type, and the member chains
-                // below throw if the supplier party or an item identification is absent; a missing
-                // due date leaves DueDate unset.
+                // below throw if the supplier party is absent; a missing due date leaves DueDate
+                // unset, and a line without the seller's item identification has no KeyId.
                 var accountingSupllierParty = xmlDoc.AccountingSupplierParty.Party;
 
                 var document = new Business.Document.ImportedDocumentInfo()
@@ -78,7 +78,7 @@ namespace RalnoRa.Utils
                 {
                     document.Details.Add(new ItemDetailImport()
                     {
-                        KeyId = invoiceLine.Item.SellersItemIdentification.ID.Value,
+                        KeyId = invoiceLine.Item.SellersItemIdentification?.ID.Value,
                         Description = invoiceLine.Item.Name.Value,
                         Quantity = invoiceLine.InvoicedQuantity.Value,
                         NetPrice = invoiceLine.Price.PriceAmount.Value
