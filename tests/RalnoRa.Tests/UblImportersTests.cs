@@ -24,7 +24,7 @@ namespace RalnoRa.Tests
 
         private static readonly Entity Supplier = new Entity { KeyId = "F1", Name = "Fornecedor Teste Lda", Vat = "501234560" };
 
-        private static ImportedDocumentInfo Import(string xml)
+        private static ImportedDocumentInfo Import(string xml, bool openElsewhereForReading = false)
         {
             GlobalVars.GlobalListEntity = new List<Entity> { new Entity { KeyId = "C1", Vat = "999999990" }, Supplier };
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
@@ -32,7 +32,9 @@ namespace RalnoRa.Tests
             try
             {
                 FileChooserDispatcher.SetDispatcherClient(new ChosenFile(path));
-                return new UblImporters().Import();
+                // as a viewer holds it: others may read it, not write it
+                using (openElsewhereForReading ? new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read) : null)
+                    return new UblImporters().Import();
             }
             finally
             {
@@ -78,6 +80,12 @@ namespace RalnoRa.Tests
             Assert.Equal("PAR-M6", doc.Details[0].KeyId);
             Assert.Equal(new object[] { null, "Cola branca", 2.5m, 4.20m },
                 new object[] { doc.Details[1].KeyId, doc.Details[1].Description, doc.Details[1].Quantity, doc.Details[1].NetPrice });
+        }
+
+        [Fact]
+        public void AnInvoiceFileThatOthersMayOnlyReadImports()
+        {
+            Assert.Equal(2, Import(UBLjallaNorTests.InvoiceWithVat("501234560"), true).Details.Count);
         }
 
         [Fact]

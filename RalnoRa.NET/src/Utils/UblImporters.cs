@@ -42,7 +42,7 @@ namespace RalnoRa.Utils
 
             // The stream is disposed when the method returns, so the whole invoice is read and
             // copied before it closes.
-            using (System.IO.Stream reader = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
+            using (System.IO.Stream reader = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 var xmlDoc = serializer.Deserialize(reader) as UBL_jallaNor.InvoiceType;
                 // Deserialization throws for a root of another type, and the member chains
