@@ -56,6 +56,38 @@ namespace RalnoRa.Tests
             return (MobilePrintJob)((SyncMessage)new SyncMessage().ParseMessage(_client.Sent[_client.Sent.Count - 1].PrepMessage)).Object;
         }
 
+        // an OS printer that prints to the queue files (the mobile one turns that off)
+        private class QueuedPrinter : OSPrinterMobile
+        {
+            public QueuedPrinter(int order) : base(new PrinterOrderBE { Id = order, PrinterId = 2 }, "queue") { PrintToDb = true; }
+            protected override void PrintFromFileInjectionPoint() { }
+        }
+
+        [Fact]
+        public void OrdersOfTwoTerminalsWhoseNumbersJoinAlikeGoToQueueFilesOfTheirOwn()
+        {
+            string layout = Path.Combine(_dir, "order.dok"), server = Constant.PathServerDatabase;
+            int terminal = IniFile.Terminal;
+            File.WriteAllText(layout, "ORDER");
+            Constant.PathServerDatabase = _dir + Path.DirectorySeparatorChar;
+            GlobalVars.PrintQueueToFiles = true;
+            try
+            {
+                foreach (var till in new[] { new[] { 1, 23 }, new[] { 12, 3 } })    // terminal 1 order 23, terminal 12 order 3
+                {
+                    IniFile.Terminal = till[0];
+                    new QueuedPrinter(till[1]) { MobileDeviceData = new MobileDevicePrintJobDeviceData("token", "credential", "device 7") }.PrintFromFile(layout, false, null, null);
+                }
+            }
+            finally
+            {
+                GlobalVars.PrintQueueToFiles = false;
+                Constant.PathServerDatabase = server;
+                IniFile.Terminal = terminal;
+            }
+            Assert.Equal(2, Directory.GetFiles(_dir, "*.2").Length);    // the finished queue files of printer 2
+        }
+
         [Fact]
         public void ALayoutIsPrintedAsTheMobileDeviceJobOfItsModule()
         {

@@ -331,11 +331,11 @@ namespace RalnoRa.PosDevices
             string openedFile = string.Empty;
 
             PrintFromFileInjectionPoint();
-            // The queue file name is built from the terminal and the order id and opened in append
-            // mode, so repeated calls for the same order add to one file.
+            // The queue file name is the terminal and the order id joined by an underscore, opened
+            // in append mode, so repeated calls for the same order add to one file.
             if (_printToDb && GlobalVars.PrintQueueToFiles)
             {
-                _printQueueFileName = Constant.PathServerDatabase + IniFile.Terminal.ToString() + _printerOrder.Id.ToString();
+                _printQueueFileName = Constant.PathServerDatabase + IniFile.Terminal.ToString() + "_" + _printerOrder.Id.ToString();
                 _printQueueFile = new System.IO.StreamWriter(_printQueueFileName, true);
             }
 

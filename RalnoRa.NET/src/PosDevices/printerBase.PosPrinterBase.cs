@@ -411,9 +411,9 @@ namespace RalnoRa.PosDevices
 
 			if (PrintFromFileCondition())
 			{
-				// Queue file name is the database path plus terminal number plus order id, opened
-				// for append.
-				_printQueueFileName = RalnoRa.Utils.Constant.PathServerDatabase + IniFile.Terminal.ToString() + _printerOrder.Id.ToString();
+				// Queue file name is the database path plus terminal number, an underscore and the
+				// order id, opened for append.
+				_printQueueFileName = RalnoRa.Utils.Constant.PathServerDatabase + IniFile.Terminal.ToString() + "_" + _printerOrder.Id.ToString();
 				_printQueueFile = new StreamWriter(_printQueueFileName, true);
 			}
 			try
