@@ -583,6 +583,24 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ItemContractSalesByCustomerListsAContractOfAnItemTheCacheDoesNotHold()
+        {
+            Sql("insert into Items (KeyId, Description, ItemType) values ('KC6', 'Care plan', 0);");
+            GlobalVars.LoadListItems();
+            // the first contract's item is added after the items were loaded
+            Sql("insert into Items (KeyId, Description, ItemType) values ('KN6', 'New plan', 0);" +
+                "insert into DocumentsHeaders (Guid, DocumentTypeId, DocumentKeyId, SerieId, Number, CreationDate, EntityKeyId, InvoiceType) values " +
+                "('6c0b2f0e-0000-4000-8000-000000000061', 1, 'FAC', 1, 62, now() - interval 1 minute, 'CC6', 'FT'), ('6c0b2f0e-0000-4000-8000-000000000062', 1, 'FAC', 1, 63, now(), 'CC6', 'FT');" +
+                "insert into ItemContractRecord (Guid, ItemKeyId, EntityKeyId, DocumentGuid, DocumentDetailGuid, RecordDate, ExpiredDate, Max_Value) values " +
+                "('6c0b2f0e-0000-4000-8000-000000000063', 'KN6', 'CC6', '6c0b2f0e-0000-4000-8000-000000000061', 'l1', now(), now() + interval 1 year, 30), " +
+                "('6c0b2f0e-0000-4000-8000-000000000064', 'KC6', 'CC6', '6c0b2f0e-0000-4000-8000-000000000062', 'l2', now(), now() + interval 1 year, 40);");
+            var report = new ItemContractSalesByCustomerReport();
+            Set(report, "Customer", "CC6");
+            report.Refresh();
+            Assert.Equal(new[] { "KN6 30 ", "KC6 40 Care plan" }, report.Values.Cast<ItemContractSalesBaseData>().Select(x => x.ItemKeyId + " " + x.MaxValue.ToString("0") + " " + x.ItemDescription));
+        }
+
+        [Fact]
         public void ReportMenuFindsAButtonOfAPluginGroupByItsCommand()
         {
             // a report plug-in's group as ReportExtensions.GetMenuOptions gathers it: buttons straight in the group and one in a nested group

@@ -697,8 +697,8 @@ namespace RalnoRa.GC.Reports.Model
             // Summaries are rebuilt from scratch on every load, so stale entries never carry over
             // between refreshes.
             this._summaries = new Dictionary<Guid, ItemContractSalesReportSummary>();
-            // Any failure is logged and the rows built so far are returned, so a bad row silently
-            // cuts the list short.
+            // Any failure is logged and passed on to the caller, so the rows built before it are
+            // never returned as if they were the whole report.
             try
             {
                 foreach (DataRow row in dataTable.Rows)
@@ -799,9 +799,8 @@ namespace RalnoRa.GC.Reports.Model
                         });
                     }
 
-                    // Throws if the item key is missing from the global item dictionary, which
-                    // ends the load through the catch below.
-                    if (contractSales.ItemKeyId != null)
+                    // An item key missing from the global item dictionary leaves the description empty.
+                    if (contractSales.ItemKeyId != null && GlobalVars.GlobalDictionaryItems.ContainsKey(contractSales.ItemKeyId))
                     {
                         contractSales.ItemDescription = GlobalVars.GlobalDictionaryItems[contractSales.ItemKeyId].Description;
                     }
@@ -838,7 +837,7 @@ namespace RalnoRa.GC.Reports.Model
                     }
 
                     // Dictionary.Add throws on a duplicate contract Guid, and that ends the load
-                    // through the catch block.
+                    // through the catch block, which passes it on.
                     _summaries.Add(contractSales.RecordGuid, new ItemContractSalesReportSummary()
                     {
                         ContractGuid = contractSales.RecordGuid,
@@ -855,6 +854,7 @@ namespace RalnoRa.GC.Reports.Model
             catch (System.Exception ex)
             {
                 Log.Write(ex);
+                throw;
             }
             return result;
         }
