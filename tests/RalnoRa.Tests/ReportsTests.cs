@@ -583,7 +583,7 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
-        public void ItemContractSalesByCustomerListsAContractOfAnItemTheCacheDoesNotHold()
+        public void ItemContractReportsListAContractOfAnItemTheCacheDoesNotHold()
         {
             Sql("insert into Items (KeyId, Description, ItemType) values ('KC6', 'Care plan', 0);");
             GlobalVars.LoadListItems();
@@ -598,6 +598,10 @@ namespace RalnoRa.Tests
             Set(report, "Customer", "CC6");
             report.Refresh();
             Assert.Equal(new[] { "KN6 30 ", "KC6 40 Care plan" }, report.Values.Cast<ItemContractSalesBaseData>().Select(x => x.ItemKeyId + " " + x.MaxValue.ToString("0") + " " + x.ItemDescription));
+            var sales = new ItemContractSalesReport();
+            Set(sales, "Customer", "CC6");
+            sales.Refresh();
+            Assert.Equal(new[] { "KN6 ", "KC6 Care plan" }, sales.Values.Cast<ItemContractSalesData>().Select(x => x.ItemKeyId + " " + x.ItemDescription));
         }
 
         [Fact]

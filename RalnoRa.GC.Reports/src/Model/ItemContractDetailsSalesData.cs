@@ -325,8 +325,8 @@ namespace RalnoRa.GC.Reports.Model
         public override IList GetValuesFromDataTable(DataTable data)
         {
             List<ItemContractDetailsSalesBaseData> _list = new List<ItemContractDetailsSalesBaseData>();
-            // Any exception is logged and stops the loop. The rows built before the failure are
-            // still returned, so a partial list is possible.
+            // Any exception is logged, stops the loop and is passed on, so the rows built before
+            // the failure are never returned as the whole list.
             try
             {
                 foreach (DataRow dr in data.Rows)
@@ -421,10 +421,9 @@ namespace RalnoRa.GC.Reports.Model
                         l.Number = Convert.ToInt32(dr["Number"].ToString());
                     }
 
-                    // ItemKeyId is null when the line has no contract. The cache lookup uses the
-                    // indexer, so a key missing from the cache throws, and the catch below ends
-                    // the reading of rows.
-                    if (l.ItemKeyId != null)
+                    // ItemKeyId is null when the line has no contract. A key missing from the item
+                    // cache leaves the description empty.
+                    if (l.ItemKeyId != null && Utils.GlobalVars.GlobalDictionaryItems.ContainsKey(l.ItemKeyId))
                     {
                         l.ItemDescription = Utils.GlobalVars.GlobalDictionaryItems[l.ItemKeyId].Description;
                     }
@@ -452,6 +451,7 @@ namespace RalnoRa.GC.Reports.Model
             catch (Exception ex)
             {
                 Log.Write(ex);
+                throw;
             }
             return _list;
         }
@@ -657,7 +657,7 @@ namespace RalnoRa.GC.Reports.Model
 
         /// <summary>
         /// Mirrors the base reader and also copies EntityKeyId, which EntityName needs. It has the
-        /// same culture dependence and the same partial-result behaviour on exceptions.
+        /// same culture dependence and passes exceptions on the same way.
         /// </summary>
         public override IList GetValuesFromDataTable(DataTable data)
         {
@@ -762,8 +762,8 @@ namespace RalnoRa.GC.Reports.Model
                     }
 
                     // The fixed not-null filter on contract.ItemKeyId means this branch runs for
-                    // every row. It still throws if the key is missing from the item cache.
-                    if (l.ItemKeyId != null)
+                    // every row. A key missing from the item cache leaves the description empty.
+                    if (l.ItemKeyId != null && Utils.GlobalVars.GlobalDictionaryItems.ContainsKey(l.ItemKeyId))
                     {
                         l.ItemDescription = Utils.GlobalVars.GlobalDictionaryItems[l.ItemKeyId].Description;
                     }
@@ -789,6 +789,7 @@ namespace RalnoRa.GC.Reports.Model
             catch (Exception ex)
             {
                 Log.Write(ex);
+                throw;
             }
             return _list;
         }

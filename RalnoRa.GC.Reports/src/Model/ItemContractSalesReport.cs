@@ -430,9 +430,10 @@ namespace RalnoRa.GC.Reports.Model
                         }
                     }
 
-                    if (contract.ItemKeyId != null)
+                    if (contract.ItemKeyId != null && GlobalVars.GlobalDictionaryItems.ContainsKey(contract.ItemKeyId))
                     {
-                        // The item description is looked up in the global item dictionary by key.
+                        // The item description is looked up in the global item dictionary by key;
+                        // a key it does not hold leaves the description empty.
                         contract.ItemDescription = GlobalVars.GlobalDictionaryItems[contract.ItemKeyId].Description;
                     }
 
@@ -471,7 +472,7 @@ namespace RalnoRa.GC.Reports.Model
                     }
 
                     // Dictionary.Add throws when a RecordGuid appears twice. The catch below then
-                    // logs the error and returns only the rows read so far.
+                    // logs the error and passes it on.
                     this._summaries.Add(contract.RecordGuid, new ItemContractSalesReportSummary()
                     {
                         ContractGuid = contract.RecordGuid,
@@ -488,6 +489,7 @@ namespace RalnoRa.GC.Reports.Model
             catch(Exception ex)
             {
                 Log.Write(ex);
+                throw;
             }
 
             return contracts;
