@@ -604,6 +604,28 @@ namespace RalnoRa.Tests
             Assert.Equal(new[] { "KN6 ", "KC6 Care plan" }, sales.Values.Cast<ItemContractSalesData>().Select(x => x.ItemKeyId + " " + x.ItemDescription));
         }
 
+        private class ReceiptsWizard : WizardFactory
+        {
+            public object Data;
+            public override void ShowManager(out List<object> results, object data) { Data = data; results = null; }
+        }
+
+        [Fact]
+        public void MBReferencesReceiptWizardTakesAPaidReferenceWhoseDocumentTypeIsNotInTheTypeList()
+        {
+            // a paid reference to one document of type key ZZ9, which the global type list does not hold
+            var reference = new MBReference(1, 61, 10m, DateTime.Now.AddDays(-1)) { RelatedGuid = Guid.NewGuid() };
+            var data = new MBReferenceData { MBReference = reference, Documents = new List<SalesDocument> { new SalesDocument { DocumentKeyId = "ZZ9", DueValue = 10m } } };
+            var wizard = new ReceiptsWizard();
+            RalnoRa.Framework.Services.WizardFactoryService.Register("GenerateMBReferencesReceiptsWizardManager", wizard);
+            var report = new MBReferencesReport { VisibleDataRequest = (s, e) => { } };
+            report.SetDataSource(new List<MBReferenceData> { data });
+            typeof(MBReferencesReport).GetMethod("GenerateReceipts_WizardManager_Request", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(report, new object[] { new CommandParameter("GenerateReceipts_Wizard_bt") });
+            Assert.Same(data, Assert.Single((List<MBReferenceData>)wizard.Data));
+            Assert.Equal(MBReferenceData.MbDocumentGenerationType.Receipt, data.DocumentGenerationType);
+        }
+
         [Fact]
         public void ReportMenuFindsAButtonOfAPluginGroupByItsCommand()
         {

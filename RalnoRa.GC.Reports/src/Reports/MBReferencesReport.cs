@@ -1332,9 +1332,10 @@ namespace RalnoRa.GC.Reports.Reports
 
         private static MBReferenceData.MbDocumentGenerationType GetDocumentGenerationType(SalesDocument document)
         {
-            // Document types other than 0 always produce a plain receipt. For type 0, only the
-            // invoice types FT and FS do; any other type produces an Fr document.
-            if (document.TypeEntity.DocumentType == 0)
+            // Document types other than 0, and a type missing from the global type list, always
+            // produce a plain receipt. For type 0, only the invoice types FT and FS do; any other
+            // type produces an Fr document.
+            if (document.TypeEntity?.DocumentType == 0)
             {
                 if (document.TypeEntity.InvoiceType == "FT" || document.TypeEntity.InvoiceType == "FS")
                 {
