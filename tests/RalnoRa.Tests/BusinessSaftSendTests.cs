@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using RalnoRa.Business;
+using RalnoRa.Entities;
 using RalnoRa.Utils;
 using Xunit;
 
@@ -12,6 +15,7 @@ namespace RalnoRa.Tests
     /// from the working folder: here the stand-in stubs/SaftSender, copied next to the tests, with the account
     /// the test sets (SENDSAFT_ACCOUNTS).
     /// </summary>
+    [Collection("IniFile")]
     public class BusinessSaftSendTests
     {
         private const string User = "123456789/1", Password = "senha-AT";
@@ -59,6 +63,36 @@ namespace RalnoRa.Tests
             {
                 Environment.SetEnvironmentVariable("SENDSAFT_ACCOUNTS", null);
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void TheScheduledTaskSubmitsEachProductsFile()
+        {
+            var files = new List<string> { Path.GetTempFileName(), Path.GetTempFileName() };
+            files.ForEach(f => File.WriteAllText(f, Saft));
+            var config = GlobalVars.GlobalXConfigBE;
+            GlobalVars.GlobalXConfigBE = new XConfigBE { UsernameAT = User, PasswordAT = SimpleCrypt.Encrypt(Password, User) };
+            Environment.SetEnvironmentVariable("SENDSAFT_ACCOUNTS", User + ":" + Password);
+            var answers = new List<AutoSaftResponseArgs>();
+            EventHandler<AutoSaftResponseArgs> answered = (sender, args) => answers.Add(args);
+            AutoSendSaft.SaftResponse += answered;
+            try
+            {
+                // the Portuguese run (country 351, which no licence here gives) has exported two products' files, the second last
+                var task = new SendSaftTask(new SendSaftSettings { IsSubmissionEnabled = true }) { StartTime = new DateTime(2026, 1, 31) };
+                const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+                typeof(SendSaftTask).GetField("_allXmlFiles", Private).SetValue(task, files);
+                typeof(SendSaftTask).GetField("_saftFullPath", Private).SetValue(task, files[1]);
+                Assert.True((bool)typeof(SendSaftTask).GetMethod("SubmitSaft", Private).Invoke(task, null));
+                Assert.Equal(new[] { 200, 200 }, answers.Select(a => a.ResponseCode));
+            }
+            finally
+            {
+                AutoSendSaft.SaftResponse -= answered;
+                Environment.SetEnvironmentVariable("SENDSAFT_ACCOUNTS", null);
+                GlobalVars.GlobalXConfigBE = config;
+                files.ForEach(File.Delete);
             }
         }
     }

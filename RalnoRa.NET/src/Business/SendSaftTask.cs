@@ -284,8 +284,8 @@ namespace RalnoRa.Business
         }
 
         /// <summary>
-        /// Submits only _saftFullPath, which is the last file exported, for the year and month of
-        /// the task's start time.
+        /// Submits every file exported in this run, for the year and month of the task's start
+        /// time; false when any submission fails.
         /// </summary>
         private bool SubmitSaft()
         {
@@ -295,8 +295,10 @@ namespace RalnoRa.Business
                 var year = StartTime.Year.ToString();
                 var month = StartTime.Month.ToString();
 
-                FunctionResponse response = sendSaftHelper.SubmitSaft(year, month, _saftFullPath);
-                return response.Success;
+                bool success = true;
+                foreach (var file in _allXmlFiles)
+                    success &= sendSaftHelper.SubmitSaft(year, month, file).Success;
+                return success;
             }
             catch (InvalidOperationException ex)
             {
@@ -327,8 +329,11 @@ namespace RalnoRa.Business
         {
             var cloudRequestManager = new CloudRequestManager();
 
-            // Uploads only the last exported file.
-            return await cloudRequestManager.UploadSaftFile(StartTime, DateTime.UtcNow, DateTime.UtcNow, _saftFullPath);
+            // Uploads every file exported in this run.
+            bool success = true;
+            foreach (var file in _allXmlFiles)
+                success &= await cloudRequestManager.UploadSaftFile(StartTime, DateTime.UtcNow, DateTime.UtcNow, file);
+            return success;
         }
     }
 }
