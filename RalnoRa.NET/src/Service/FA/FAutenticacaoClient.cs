@@ -70,11 +70,13 @@ namespace RalnoRa.Service.FA {
             _userEmail = email;
 
 
+            // The free text and the date (in the current culture, with spaces) are escaped within the attribute, and
+            // the attribute as a whole within the URL, so that it stays one entry of the space-separated scope.
             string safeAttribute = $"http://interop.gov.pt/SAFE/createSignatureAccount?enterpriseNipc={enterpriseNipc}" +
-            (!String.IsNullOrWhiteSpace(enterpriseAdditionalInfo) ? $"$enterpriseAdditionalInfo={enterpriseAdditionalInfo}" : "") +
+            (!String.IsNullOrWhiteSpace(enterpriseAdditionalInfo) ? $"$enterpriseAdditionalInfo={Uri.EscapeDataString(enterpriseAdditionalInfo)}" : "") +
             $"$email={email}" +
             $"$creationClientName={ClientName}" +
-            (expirationDate != null ? $"$expirationDate={expirationDate}" : "") +
+            (expirationDate != null ? $"$expirationDate={Uri.EscapeDataString(expirationDate.ToString())}" : "") +
             $"$signaturesLimit={signaturesLimit}";
 
             var baseAttributes = new StringBuilder();
@@ -89,7 +91,7 @@ namespace RalnoRa.Service.FA {
             baseAttributes.Append("%20");
             baseAttributes.Append(FAAttributes.DataNascimento);
             baseAttributes.Append("%20");
-            baseAttributes.Append(safeAttribute);
+            baseAttributes.Append(Uri.EscapeDataString(safeAttribute));
 
             string url = string.Format(BaseAuthUrl, AuthorizeUrl, ClientId, baseAttributes.ToString());
 
