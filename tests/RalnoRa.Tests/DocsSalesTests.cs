@@ -156,7 +156,11 @@ namespace RalnoRa.Tests
             var two = redeem(1m);
             Assert.Equal(new[] { 1, 2 }, new[] { one.Number, two.Number });
             Assert.Equal(0m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
-            Assert.Equal("B1", points.Get(dcp.Id, b.Series, 1).ItemKeyId);
+            // read back with a rate of its own, which the cached currency does not take
+            _db.ExecuteCommand("update documentsheaders set CurrencyRate = 2 where guid = @p_guid;", _db.CreateParameter("@p_guid", one.Guid.ToString()));
+            var read = points.Get(dcp.Id, b.Series, 1);
+            Assert.Equal("B1", read.ItemKeyId);
+            Assert.Equal(new[] { 2m, 1m }, new[] { read.Currency.EuroConvertionRate, GlobalVars.GlobalCurrencyList.Single(c => c.Id == read.Currency.Id).EuroConvertionRate });
             Assert.True(points.Delete(one));
             Assert.Equal(2m, new EntityPointsLedgerProvider(_db).GetEntityPoints("C1"));
             Func<string, object> lines = table => _db.ExecuteScalarCommand("select count(*) from " + table + " where documentguid = @p_guid;", _db.CreateParameter("@p_guid", one.Guid.ToString()));
@@ -191,6 +195,34 @@ namespace RalnoRa.Tests
                 Assert.Equal(manager.DocType == EDocumentType.Purchase ? 3.80m : 8.55m, 
                     Convert.ToDecimal(_db.ExecuteScalarCommand("select LastCostPrice from documentsbodys where documentguid = @p_guid;", _db.CreateParameter("@p_guid", doc.Guid.ToString()))));
             }
+        }
+
+        [Fact]
+        public void ARebuildCostsATransferByItsAmountAndReplaysACountThatConfirmsTheStock()
+        {
+            _db.ExecuteCommand("insert into xconfigwarehouses (Id, Description) values (2, 'Armazém 2');");
+            GlobalVars.LoadWarehouses();
+            new EntityProvider(_db).Save(new Entity { KeyId = "F1", EntityType = 1, Name = "Moagem Lda" }, true);
+            var item = new ItemProvider(_db).Get("B1");
+            item.StockControl = true;
+            Assert.True(new ItemProvider(_db).Save(item, false));
+            // a day apart: 4 bought at 10 into each warehouse, the first's 4 counted at 10, then 2 moved from it to the second at 10
+            foreach (var flow in new[] { StockFlow.ingoing, StockFlow.ingoing, StockFlow.inventory, StockFlow.transfer })
+            {
+                _db.ExecuteCommand("update documentsbodys set TaxPointDate = TaxPointDate - interval 1 day;");
+                var manager = new SalesDocumentManager(_db, flow == StockFlow.ingoing ? EDocumentType.Purchase : EDocumentType.Stock, null, flow == StockFlow.ingoing ? StockFlow.None : flow);
+                Assert.True(manager.Init() && manager.SetEntity(new EntityProvider(_db).GetAll().Single(e => e.KeyId == "F1")));
+                manager.DetailManager.Init(false, false);
+                Assert.True(manager.DetailManager.SetItem(new ItemProvider(_db).Get("B1")).Success);
+                bool second = flow == StockFlow.ingoing && manager.CurrentDocument.Number == 2;
+                Assert.True(manager.DetailManager.SetWarehouse(second ? 2 : 1) && manager.DetailManager.SetQuantity(flow == StockFlow.transfer ? 2 : 4, false, false));
+                Assert.True(manager.DetailManager.SetUnitPrice(10m) && manager.DetailManager.Commit(true, true));
+                manager.CurrentDocument.Details.Single().DestinationWarehouse = flow == StockFlow.transfer ? 2 : 0;
+                Assert.True(manager.Save());
+            }
+            new ItemStockProvider(_db).RebuildItemStockOrders(new DateTime(2000, 1, 1), "B1");
+            Func<StockFlow, decimal> average = flow => Convert.ToDecimal(_db.ExecuteScalarCommand("select AverageCostPrice from documentsbodys where StockFlow = " + (int)flow + ";"));
+            Assert.Equal(new[] { 10m, 10m }, new[] { average(StockFlow.inventory), average(StockFlow.transfer) });
         }
 
         [Fact]

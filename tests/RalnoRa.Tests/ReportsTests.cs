@@ -583,6 +583,50 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void ItemContractReportsListAContractOfAnItemTheCacheDoesNotHold()
+        {
+            Sql("insert into Items (KeyId, Description, ItemType) values ('KC6', 'Care plan', 0);");
+            GlobalVars.LoadListItems();
+            // the first contract's item is added after the items were loaded
+            Sql("insert into Items (KeyId, Description, ItemType) values ('KN6', 'New plan', 0);" +
+                "insert into DocumentsHeaders (Guid, DocumentTypeId, DocumentKeyId, SerieId, Number, CreationDate, EntityKeyId, InvoiceType) values " +
+                "('6c0b2f0e-0000-4000-8000-000000000061', 1, 'FAC', 1, 62, now() - interval 1 minute, 'CC6', 'FT'), ('6c0b2f0e-0000-4000-8000-000000000062', 1, 'FAC', 1, 63, now(), 'CC6', 'FT');" +
+                "insert into ItemContractRecord (Guid, ItemKeyId, EntityKeyId, DocumentGuid, DocumentDetailGuid, RecordDate, ExpiredDate, Max_Value) values " +
+                "('6c0b2f0e-0000-4000-8000-000000000063', 'KN6', 'CC6', '6c0b2f0e-0000-4000-8000-000000000061', 'l1', now(), now() + interval 1 year, 30), " +
+                "('6c0b2f0e-0000-4000-8000-000000000064', 'KC6', 'CC6', '6c0b2f0e-0000-4000-8000-000000000062', 'l2', now(), now() + interval 1 year, 40);");
+            var report = new ItemContractSalesByCustomerReport();
+            Set(report, "Customer", "CC6");
+            report.Refresh();
+            Assert.Equal(new[] { "KN6 30 ", "KC6 40 Care plan" }, report.Values.Cast<ItemContractSalesBaseData>().Select(x => x.ItemKeyId + " " + x.MaxValue.ToString("0") + " " + x.ItemDescription));
+            var sales = new ItemContractSalesReport();
+            Set(sales, "Customer", "CC6");
+            sales.Refresh();
+            Assert.Equal(new[] { "KN6 ", "KC6 Care plan" }, sales.Values.Cast<ItemContractSalesData>().Select(x => x.ItemKeyId + " " + x.ItemDescription));
+        }
+
+        private class ReceiptsWizard : WizardFactory
+        {
+            public object Data;
+            public override void ShowManager(out List<object> results, object data) { Data = data; results = null; }
+        }
+
+        [Fact]
+        public void MBReferencesReceiptWizardTakesAPaidReferenceWhoseDocumentTypeIsNotInTheTypeList()
+        {
+            // a paid reference to one document of type key ZZ9, which the global type list does not hold
+            var reference = new MBReference(1, 61, 10m, DateTime.Now.AddDays(-1)) { RelatedGuid = Guid.NewGuid() };
+            var data = new MBReferenceData { MBReference = reference, Documents = new List<SalesDocument> { new SalesDocument { DocumentKeyId = "ZZ9", DueValue = 10m } } };
+            var wizard = new ReceiptsWizard();
+            RalnoRa.Framework.Services.WizardFactoryService.Register("GenerateMBReferencesReceiptsWizardManager", wizard);
+            var report = new MBReferencesReport { VisibleDataRequest = (s, e) => { } };
+            report.SetDataSource(new List<MBReferenceData> { data });
+            typeof(MBReferencesReport).GetMethod("GenerateReceipts_WizardManager_Request", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(report, new object[] { new CommandParameter("GenerateReceipts_Wizard_bt") });
+            Assert.Same(data, Assert.Single((List<MBReferenceData>)wizard.Data));
+            Assert.Equal(MBReferenceData.MbDocumentGenerationType.Receipt, data.DocumentGenerationType);
+        }
+
+        [Fact]
         public void ReportMenuFindsAButtonOfAPluginGroupByItsCommand()
         {
             // a report plug-in's group as ReportExtensions.GetMenuOptions gathers it: buttons straight in the group and one in a nested group

@@ -119,6 +119,49 @@ namespace RalnoRa.Tests
         }
 
         [Fact]
+        public void HandheldInterventionsNameTheirServiceOrder()
+        {
+            var order = NewOrder(8, "Handheld intervention");
+            var intervention = NewIntervention("Visit");
+            intervention.UserId = 1;
+            order.Interventions.Add(intervention);
+            Assert.True(new ServiceOrderProvider(_db).Save(order, true));
+            var synchronizer = new MobileInterventionSynchronizer();
+            foreach (var sent in new[] { synchronizer.GetList(), synchronizer.GetList(1) })
+                Assert.Equal(order.Guid.ToString(), sent.Cast<MobileIntervention>().Single(i => i.Guid == intervention.Guid.ToString()).ServiceOrderGuid);
+        }
+
+        [Fact]
+        public void ReSavingAnOrderOfAnUncachedCustomerKeepsItsCustomerData()
+        {
+            var provider = new ServiceOrderProvider(_db);
+            var order = NewOrder(9, "Keyboard");
+            order.Entity = new Entity { KeyId = "C9", Name = "Rui", Address = "Rua 1" };
+            _db.ExecuteCommand("insert ignore into equipmenttypes (KeyId, Description) values ('PC', 'Computer');");
+            Assert.True(provider.Save(order, true));
+            Assert.True(provider.Save(provider.Get(order.Guid.ToString()), false));
+
+            Assert.Equal("C9 Rui Rua 1", _db.ExecuteScalarCommand("select concat(EntityKeyId, ' ', EntityDescription, ' ', EntityAddress) from serviceorder where Guid = '" + order.Guid + "';").ToString());
+        }
+
+        [Fact]
+        public void AScheduledInterventionWithoutAKnownUserIsSavedWithItsAppointment()
+        {
+            var intervention = NewIntervention("Scheduled");
+            var inOrder = NewIntervention("Scheduled in an order");
+            intervention.ToScheduler = inOrder.ToScheduler = true;
+            intervention.UserId = 999;
+            GlobalVars.GlobalListAppointments = new System.Collections.Generic.List<AppointmentBE>();
+            try { Assert.True(new InterventionProvider(_db).Save(intervention, true)); }
+            finally { GlobalVars.GlobalListAppointments = null; }
+            var order = NewOrder(10, "Scheduled");
+            order.Interventions.Add(inOrder);
+            Assert.True(new ServiceOrderProvider(_db).Save(order, true));
+
+            Assert.All(new[] { intervention, inOrder }, i => Assert.NotNull(new AppointmentProvider(_db).GetForIntervention(i.Guid)));
+        }
+
+        [Fact]
         public void ProvidersNumberAndReadOnTheDatabaseTheyWereGiven()
         {
             string other = "t_so2_" + Guid.NewGuid().ToString("N").Substring(0, 10), main = _db.Database;

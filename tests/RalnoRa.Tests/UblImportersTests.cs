@@ -24,7 +24,7 @@ namespace RalnoRa.Tests
 
         private static readonly Entity Supplier = new Entity { KeyId = "F1", Name = "Fornecedor Teste Lda", Vat = "501234560" };
 
-        private static ImportedDocumentInfo Import(string xml)
+        private static ImportedDocumentInfo Import(string xml, bool openElsewhereForReading = false)
         {
             GlobalVars.GlobalListEntity = new List<Entity> { new Entity { KeyId = "C1", Vat = "999999990" }, Supplier };
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
@@ -32,7 +32,9 @@ namespace RalnoRa.Tests
             try
             {
                 FileChooserDispatcher.SetDispatcherClient(new ChosenFile(path));
-                return new UblImporters().Import();
+                // as a viewer holds it: others may read it, not write it
+                using (openElsewhereForReading ? new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read) : null)
+                    return new UblImporters().Import();
             }
             finally
             {
@@ -68,6 +70,22 @@ namespace RalnoRa.Tests
             Assert.Equal(default(DateTime), doc.DueDate);
             Assert.Equal(new DateTime(2024, 3, 5), doc.CreationDate);
             Assert.Equal(2, doc.Details.Count);
+        }
+
+        [Fact]
+        public void ALineWithoutTheOptionalSellersItemIdentificationImportsWithoutAKey()
+        {
+            var doc = Import(UBLjallaNorTests.InvoiceWithVat("501234560").Replace("<cac:SellersItemIdentification><cbc:ID>COL-01</cbc:ID></cac:SellersItemIdentification>", ""));
+
+            Assert.Equal("PAR-M6", doc.Details[0].KeyId);
+            Assert.Equal(new object[] { null, "Cola branca", 2.5m, 4.20m },
+                new object[] { doc.Details[1].KeyId, doc.Details[1].Description, doc.Details[1].Quantity, doc.Details[1].NetPrice });
+        }
+
+        [Fact]
+        public void AnInvoiceFileThatOthersMayOnlyReadImports()
+        {
+            Assert.Equal(2, Import(UBLjallaNorTests.InvoiceWithVat("501234560"), true).Details.Count);
         }
 
         [Fact]

@@ -42,12 +42,12 @@ namespace RalnoRa.Utils
 
             // The stream is disposed when the method returns, so the whole invoice is read and
             // copied before it closes.
-            using (System.IO.Stream reader = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
+            using (System.IO.Stream reader = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 var xmlDoc = serializer.Deserialize(reader) as UBL_jallaNor.InvoiceType;
                 // Deserialization throws for a root of another type, and the member chains
-                // below throw if the supplier party or an item identification is absent; a missing
-                // due date leaves DueDate unset.
+                // below throw if the supplier party is absent; a missing due date leaves DueDate
+                // unset, and a line without the seller's item identification has no KeyId.
                 var accountingSupllierParty = xmlDoc.AccountingSupplierParty.Party;
 
                 var document = new Business.Document.ImportedDocumentInfo()
@@ -78,7 +78,7 @@ namespace RalnoRa.Utils
                 {
                     document.Details.Add(new ItemDetailImport()
                     {
-                        KeyId = invoiceLine.Item.SellersItemIdentification.ID.Value,
+                        KeyId = invoiceLine.Item.SellersItemIdentification?.ID.Value,
                         Description = invoiceLine.Item.Name.Value,
                         Quantity = invoiceLine.InvoicedQuantity.Value,
                         NetPrice = invoiceLine.Price.PriceAmount.Value
